@@ -1,0 +1,7 @@
+namespace Facebook.Unity
+{
+    /// <summary>
+    /// Callback with no arguments.
+    /// </summary>
+    public delegate void InitDelegate();
+}

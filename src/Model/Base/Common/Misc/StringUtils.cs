@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Assets.Model.Base.Gameplay.Map;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Popups;
+
+namespace Assets.Model.Base.Common.Misc
+{
+	public static class StringUtils
+	{
+		public enum ExtractLinkValueType
+		{
+			Coordinates
+		}
+
+		public static string FormatByKey(this string str, string key, string value)
+		{
+			return str.Replace("%" + key + "%", value);
+		}
+
+		public static string SafeFormat(string str, params object[] args)
+		{
+			if (str == null || args == null)
+			{
+				return str ?? string.Empty;
+			}
+			string text = str;
+			for (int i = 0; i < args.Length; i++)
+			{
+				// Replaces "{i}" and "{i:format}" placeholders literally, ignoring the format
+				// spec. The args are not checked for null.
+				text = Regex.Replace(text, "\\{" + i + "[^\\}]*\\}", args[i].ToString());
+			}
+			return text;
+		}
+
+		public static string FormatByKey(this string str, IEnumerable<string> keys, IEnumerable<string> values)
+		{
+			if (keys == null || values == null)
+			{
+				return str;
+			}
+			string[] array = keys.ToArray();
+			string[] array2 = values.ToArray();
+			if (array.Length != array2.Length)
+			{
+				return str;
+			}
+			for (int i = 0; i < array.Length; i++)
+			{
+				str = str.Replace(array[i], array2[i]);
+			}
+			return str;
+		}
+
+		public static bool Contains(this string source, string cont, StringComparison compare)
+		{
+			return source.IndexOf(cont, compare) >= 0;
+		}
+
+		/// <summary>
+		/// Lines are trimmed only when there is more than one, and at most maxLinesCount lines are
+		/// kept (0 or less keeps them all). Runs of three or more newlines collapse into one blank
+		/// line.
+		/// </summary>
+		public static string RemoveExtraEmptyLines(string sourceString, int maxLinesCount = 10)
+		{
+			string text = sourceString;
+			string[] array = text.Split('\n');
+			if (array.Length > 1)
+			{
+				for (int i = 0; i < array.Length; i++)
+				{
+					array[i] = array[i].Trim();
+				}
+			}
+			text = string.Join("\n", array, 0, (maxLinesCount > 0 && array.Length > maxLinesCount) ? maxLinesCount : array.Length);
+			return Regex.Replace(text, "[\\n]{3,}", Environment.NewLine + Environment.NewLine);
+		}
+
+		public static List<MapPos> SearchForCoordsInMessageText(StringBuilder stringBuilder)
+		{
+			// FindMatchesInText returns null on empty text, and SelectMatchesWithCode then reads
+			// its Count.
+			MatchCollection matches = FindMatchesInText(stringBuilder.ToString(), "-?[0-9]+:-?[0-9]+");
+			SelectMatchesWithCode(stringBuilder, matches, "[82BDF9][u]", "[-][/u]");
+			List<MapPos> list = new List<MapPos>();
+			for (int i = 0; i < matches.Count; i++)
+			{
+				MapPos mapPos = ConvertCoordsTextToMapPos(matches[i].Value);
+				if (mapPos != null)
+				{
+					list.Add(mapPos);
+				}
+			}
+			return list;
+		}
+
+		public static MatchCollection FindMatchesInText(string sourceString, string regExpPatternToFind)
+		{
+			if (string.IsNullOrEmpty(sourceString) || string.IsNullOrEmpty(regExpPatternToFind))
+			{
+				return null;
+			}
+			Regex regex = new Regex(regExpPatternToFind);
+			return regex.Matches(sourceString);
+		}
+
+		public static void SelectMatchesWithCode(StringBuilder stringBuilder, MatchCollection matches, string selectionBeginString, string selectionEndString)
+		{
+			if (stringBuilder.Length == 0 || matches.Count == 0)
+			{
+				return;
+			}
+			// Inserts go from the last match back to the first, so the indexes of earlier matches
+			// stay valid after each insert.
+			for (int num = matches.Count - 1; num >= 0; num--)
+			{
+				Match match = matches[num];
+				SelectTextPart(stringBuilder, match.Index, match.Length, selectionBeginString, selectionEndString);
+			}
+		}
+
+		public static void SelectTextPart(StringBuilder stringBuilder, int indexFrom, int length, string selectionBeginString, string selectionEndString)
+		{
+			// The end tag is inserted first so that indexFrom still points at the start of the
+			// match.
+			stringBuilder.Insert(indexFrom + length, selectionEndString);
+			stringBuilder.Insert(indexFrom, selectionBeginString);
+		}
+
+		public static MapPos ConvertCoordsTextToMapPos(string sourceText)
+		{
+			MapPos mapPos = null;
+			if (!string.IsNullOrEmpty(sourceText) && Constants.CoordinatesSplitters.Length != 0)
+			{
+				string[] array = sourceText.Split(Constants.CoordinatesSplitters);
+				// Each part may have at most 5 digits not counting minus signs, which keeps
+				// int.TryParse from overflowing. For example, "123456:1" is rejected.
+				if (array.Length >= 2 && array[0].Replace("-", string.Empty).Length <= 5 && array[1].Replace("-", string.Empty).Length <= 5)
+				{
+					bool flag = int.TryParse(array[0], out int result);
+					bool flag2 = int.TryParse(array[1], out int result2);
+					if (flag && flag2)
+					{
+						mapPos = new MapPos(result, result2);
+					}
+				}
+			}
+			return mapPos;
+		}
+
+		public static MapPos ExtractFirstMapPosition(string sourceString)
+		{
+			MatchCollection matchCollection = FindMatchesInText(sourceString, "-?[0-9]+:-?[0-9]+");
+			if (matchCollection == null || matchCollection.Count == 0)
+			{
+				return null;
+			}
+			return ConvertCoordsTextToMapPos(matchCollection[0].Value);
+		}
+
+		public static string MakeCoordsLinks(string sourceString)
+		{
+			if (string.IsNullOrEmpty(sourceString))
+			{
+				return sourceString;
+			}
+			// Non-empty text always gives a non-null collection here.
+			MatchCollection matchCollection = FindMatchesInText(sourceString, "-?[0-9]+:-?[0-9]+");
+			if (matchCollection.Count == 0)
+			{
+				return sourceString;
+			}
+			for (int i = 0; i < matchCollection.Count; i++)
+			{
+				Match match = matchCollection[i];
+				if (!(ConvertCoordsTextToMapPos(match.Value) == null))
+				{
+					// Replace swaps every occurrence of the text, so a repeated coordinate is
+					// wrapped again on each of its matches. Text already inside a link is matched
+					// as well.
+					sourceString = sourceString.Replace(match.Value, $"[u][url=coords:{match.Value}]{match.Value}[/url][/u]");
+				}
+			}
+			return sourceString;
+		}
+
+		public static string ExtractLinkValue(ExtractLinkValueType type, string sourceString)
+		{
+			if (string.IsNullOrEmpty(sourceString))
+			{
+				return null;
+			}
+			ExtractLinkValueType extractLinkValueType = type;
+			if (extractLinkValueType == ExtractLinkValueType.Coordinates)
+			{
+				if (!sourceString.StartsWith("coords:"))
+				{
+					return null;
+				}
+				return sourceString.Substring("coords:".Length);
+			}
+			return null;
+		}
+	}
+	public class TextCoordinatesFinder
+	{
+		private List<MapPos> _coords;
+
+		private string _processedText;
+
+		public void TextCoordinates(string textToSearch)
+		{
+			SetText(textToSearch);
+		}
+
+		/// <summary>
+		/// Null or empty text leaves the previous coordinates and processed text unchanged.
+		/// </summary>
+		public void SetText(string textToSearch)
+		{
+			if (!string.IsNullOrEmpty(textToSearch))
+			{
+				StringBuilder stringBuilder = new StringBuilder(textToSearch);
+				_coords = StringUtils.SearchForCoordsInMessageText(stringBuilder);
+				_processedText = stringBuilder.ToString();
+			}
+		}
+
+		public string GetProcessedString()
+		{
+			return _processedText;
+		}
+
+		public void OnCoordsClick()
+		{
+			if (_coords != null && _coords.Count != 0)
+			{
+				AppViewModel.Alerts.Open(PopupType.CoordinatesListPopup, new CoordinatesListPopupContext.State
+				{
+					MapPositions = _coords
+				});
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+namespace Assets.Model.Base.Gameplay.Hero.Data
+{
+    /// <summary>
+    /// InSector is 0, so an unset state reads as InSector.
+    /// </summary>
+    public enum HeroState
+    {
+        /// <summary>
+        /// В секторе.
+        /// </summary>
+        InSector = 0,
+
+        /// <summary>
+        /// В бункере.
+        /// </summary>
+        InBunker,
+
+        /// <summary>
+        /// Не в секторе.
+        /// </summary>
+        OutOfSector,
+
+        /// <summary>
+        /// Герой умер.
+        /// </summary>
+        Dead
+    }
+}

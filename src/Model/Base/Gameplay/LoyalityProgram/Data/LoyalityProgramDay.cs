@@ -1,0 +1,17 @@
+using Json;
+using Assets.Model.Base.Gameplay.Goods;
+namespace Assets.Model.Base.Gameplay.LoyalityProgram.Data
+{
+    /// <summary>
+    /// One day of the loyalty program with its prize; the special-day flag marks it apart from the
+    /// other days.
+    /// </summary>
+    public class LoyalityProgramDay {
+        [JsonAttribute("d")]
+        public int Day;
+        [JsonAttribute("p")]
+        public UserPrize Prize;
+        [JsonAttribute("s")]
+        public bool IsSpecialDay;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Model.Base.Gameplay.Quests {
+    /// <summary>
+    /// A lower value means a higher priority, with High at 0.
+    /// </summary>
+    public enum AggresiveOfferPriority {
+        High = 0,
+        Medium = 1,
+        Regular = 2
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Model.Base.Gameplay.Quests.Completions {
+    public enum GlobalMissionStateId {
+        InProgress,
+        Won,
+        Lost
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Model.Base.Gameplay.Raids.Data {
+    public enum RaidLocationKindId {
+        Attacking = 0,
+        Defensive = 1,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Model.Base.Gameplay.SectorScene {
+    public enum SectorSkinTypeStatuses {
+        Normal,
+        Invisible,
+        ForceDisabled,
+        New
+    }
+}

@@ -1,0 +1,5 @@
+namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Data {
+    public enum ExtraFavoriteUsersBoostTypeId {
+        BoostValue1 = 1
+    }
+}

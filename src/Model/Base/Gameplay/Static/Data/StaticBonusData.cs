@@ -1,0 +1,15 @@
+using Assets.Model.Base.Gameplay.Common;
+using Json;
+using Assets.Model.Base.Gameplay.GameBonus;
+using System.Collections.Generic;
+
+namespace Assets.Model.Base.Gameplay.Static.Data
+{
+    /// <summary>
+    /// Container for all bonus types.
+    /// </summary>
+    public class StaticBonusData
+    {
+        [Json("t")] public List<BonusType> BonusTypes;
+    }
+}

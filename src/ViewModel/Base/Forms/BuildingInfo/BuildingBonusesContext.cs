@@ -1,0 +1,136 @@
+using System;
+using Assets.Plugins.Runtime.Library.Extensions;
+using Assets.ViewModel.Base.Common.Contextes;
+using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.ViewModel.Base.Controls.Documents;
+using Assets.ViewModel.Base.Popups;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Static;
+
+namespace Assets.ViewModel.Base.Forms.BuildingInfo
+{
+    /// <summary>
+    /// Holds the bonus lists and flags for one building; Set records the building's type and id so
+    /// the later description click can pick a popup without the scene object.
+    /// </summary>
+    public class BuildingBonusesContext : SimpleContext
+    {
+        public readonly Collection<BuildingBonusContext> CurrLevelBonus = new Collection<BuildingBonusContext>();
+        public readonly Collection<BuildingBonusContext> NextLevelBonus = new Collection<BuildingBonusContext>();
+        public readonly BoolProperty HasNextLevel = new BoolProperty();
+        public readonly BoolProperty IsNotBuilt = new BoolProperty();
+        public readonly BoolProperty DisplayBonusDetailsButton = new BoolProperty();
+        /// <summary>
+        /// -1 means Set has not yet been given a building; OnBonusesDescriptionClick does nothing
+        /// while this stays negative.
+        /// </summary>
+        private int _buildTypeId = -1;
+        private long _buildId = -1;
+
+        public BuildingBonusesContext()
+        {
+        }
+
+        public void Set(SceneObject sceneObject, int level, BuildingBonusHelper.BuildingBonusType type)
+        {
+            // A null object leaves every property and the stored ids as they were.
+            if (sceneObject == null)
+                return;
+            _buildTypeId = sceneObject.TypeId;
+            _buildId = sceneObject.Id;
+            SetBonusInfo(sceneObject, level, type);
+        }
+
+        private void SetBonusInfo(SceneObject sceneObject, int level, BuildingBonusHelper.BuildingBonusType type)
+        {
+            int typeId = sceneObject.TypeId;
+            // Types 199 and 198 never get the details button, even when upgradeable.
+            DisplayBonusDetailsButton.Set(sceneObject.IsUpgradeable && typeId != 199 && typeId != 198);
+            HasNextLevel.Set(sceneObject.IsUpgradeable);
+            IsNotBuilt.Set(!sceneObject.IsBuilt);
+            // CurrentLevel and NextLevel are flags, so one call may fill both lists; if
+            // CurrentLevel is not set, the old current list is kept.
+            if (type.HasFlag(BuildingBonusHelper.BuildingBonusType.CurrentLevel))
+                CurrLevelBonus.Set(BuildingBonusHelper.GetBonuses(sceneObject.Type, level, sceneObject.Level));
+            // The next-level list is cleared, not left stale, whenever the flag is missing or the
+            // building cannot be upgraded.
+            if (type.HasFlag(BuildingBonusHelper.BuildingBonusType.NextLevel) && HasNextLevel.Value)
+                NextLevelBonus.Set(BuildingBonusHelper.GetBonuses(sceneObject.Type, sceneObject.NextLevel, sceneObject.Level));
+            else
+                NextLevelBonus.Clear();
+        }
+
+        public void OnBonusesDescriptionClick()
+        {
+            if (_buildTypeId < 0)
+                return;
+            // Type ids with no case here open no popup at all.
+            switch (_buildTypeId)
+            {
+                case 106:
+                case 124:
+                case 125:
+                case 126:
+                case 154:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.OneColumnBonusPopup);
+                    break;
+                case 100:
+                case 127:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.TwoColumnBonusPopup);
+                    break;
+                case 103:
+                case 105:
+                case 107:
+                case 121:
+                case 122:
+                case 156:
+                case 200:
+                case 202:
+                case 137:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.OneColumnBonusStaticTablePopup);
+                    break;
+                case 102:
+                case 104:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.ResourceProductionBonusPopup);
+                    break;
+                case 150:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.BunkerBonusPopup);
+                    break;
+                case 101:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.EmbassyBonusPopup);
+                    break;
+                case 108:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.WarehouseBonusPopup);
+                    break;
+                case 138:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.RadarBonusPopup);
+                    break;
+                case 800:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.ExtractorRigBonusPopup);
+                    break;
+                case 109:
+                    OpenBonusPopup(_buildId, _buildTypeId, PopupType.BuildingBankBonusPopup);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Static so the popup depends only on the passed ids, not on whatever Set stored later.
+        /// </summary>
+        private static void OpenBonusPopup(long buildId, int buildTypeId, PopupType popupType)
+        {
+            var popupState = new BonusesPopupContext.State
+            {
+                BuildId = buildId,
+                BuildTypeId = buildTypeId,
+                PopupType = popupType
+            };
+            AppViewModel.Alerts.Open(popupType, popupState);
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay.Static;
+using Assets.ViewModel.Base.Common.Contextes.Core;
+
+namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
+{
+	/// <summary>
+	/// One bonus column per level row. Which value is shown and which resource icon goes with it
+	/// depend on the building type id.
+	/// </summary>
+	public class OneColumnBonusPopupItemContext : BaseBonusPopupItemContext
+	{
+		public readonly IntProperty ResourceType = new IntProperty(-1);
+		public readonly StringProperty Bonus = new StringProperty();
+
+		public OneColumnBonusPopupItemContext(int level, bool needHighlight, int buildTypeId, BuildingLevelInfo levelInfo)
+			: base(level, needHighlight)
+		{
+			// With no level info the row keeps only its level, an empty bonus and resource type
+			// -1.
+			if (levelInfo == null)
+				return;
+
+			switch (buildTypeId)
+			{
+				case 109:
+					ResourceType.Set(0);
+					Bonus.Set(levelInfo.StorageLimit.Money);
+					break;
+
+				case 106:
+					ResourceType.Set(0);
+					Bonus.Set(string.Format("{0} {1}", levelInfo.Resources.Money, Localizer.Instance.Localize("forms-formBuildingInfo_perHour")));
+					break;
+
+				case 154:
+					ResourceType.Set(12);
+					Bonus.Set(string.Format("{0} {1}", levelInfo.Resources.Silver, Localizer.Instance.Localize("forms-formBuildingInfo_perHour")));
+					break;
+
+				case 127:
+					// Types with an optional bonus leave the cell empty when the value is missing,
+					// and not "???".
+					if (levelInfo.ResearchAcceleration.HasValue)
+						Bonus.Set(string.Format("+{0}%", levelInfo.ResearchAcceleration));
+					break;
+
+				case 137:
+					if (levelInfo.OccupiedLocationsLimit.HasValue)
+						Bonus.Set(levelInfo.OccupiedLocationsLimit.Value);
+					break;
+
+				case 124:
+					if (levelInfo.CaravanQuantity.HasValue)
+						Bonus.Set(string.Format("{0} {1}", levelInfo.CaravanQuantity.Value, Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-items")));
+					break;
+
+				case 126:
+					// The speed in brackets is the base caravan speed scaled by the percent and
+					// then by 60. For example, base 0.5 with +20% gives 0.5 * 1.2 * 60 = 36.
+					if (levelInfo.CaravanSpeed.HasValue)
+						Bonus.Set(string.Format("+{0}% ({1} {2})", levelInfo.CaravanSpeed, StaticData.Current.CaravanSpeed * ((100 + levelInfo.CaravanSpeed) / (double)100) * 60, Localizer.Instance.Localize("forms-formUnitDescription_kmh")));
+					break;
+
+				case 100:
+					// The sign depends on the language. Russian text shows the bonus as "+N%", and
+					// other languages show it as "-N%".
+					if (levelInfo.BuildingAcceleration.HasValue)
+						Bonus.Set(string.Format("{0}{1}%", Localizer.IsRussian ? "+" : "-", levelInfo.BuildingAcceleration.Value));
+					break;
+
+				case 125:
+					// The capacity in brackets is the base caravan capacity scaled by the percent.
+					// For example, base 1000 with +25% gives 1250.
+					if (levelInfo.CaravanCapacityPercent.HasValue)
+						Bonus.Set(string.Format("+{0}% ({1})", levelInfo.CaravanCapacityPercent, StaticData.Current.CaravanCapacity * ((100 + levelInfo.CaravanCapacityPercent) / (double)100)));
+					break;
+
+				case 103:
+				case 105:
+				case 107:
+					Bonus.Set(string.Format("{0}%", Resources.Scale(levelInfo.MiningAcceleration, 100).GetAny()));
+					// Type 107 maps to resource 0, type 103 to resource 1, and type 105 to
+					// resource 2.
+					ResourceType.Set(buildTypeId == 107 ? 0 : buildTypeId == 103 ? 1 : 2);
+					break;
+
+				case 121:
+					if (levelInfo.DefenceIntelligencePoints.HasValue)
+						Bonus.Set(string.Format("+{0}", levelInfo.DefenceIntelligencePoints));
+					break;
+
+				case 122:
+				case 200:
+				case 202:
+					if (levelInfo.DefenceBonusPoints.HasValue)
+						Bonus.Set(string.Format("+{0}", levelInfo.DefenceBonusPoints));
+					break;
+
+				default:
+					// Other types show only the first stat effect. "???" marks a type that has no
+					// bonus to display.
+					if (levelInfo.StatEffects != null && levelInfo.StatEffects.Count > 0)
+						Bonus.Set(string.Format("{0}%", levelInfo.StatEffects[0].ValueTextSigned));
+					else
+						Bonus.Set("???");
+					break;
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.Views.Base.Common.Binding2.PropertyBlock;
+using Assets.Views.Base.Common.Binding2.ReceiverBlock;
+
+namespace Assets.Views.Base.Common.Binding2.TransportBlock.ListTransport
+{
+    /// <summary>
+    /// Picks a float from Items by the property's integer index.
+    /// </summary>
+    [Serializable]
+    public sealed class FloatListTransport : ListTransportBase<float>
+    {
+    }
+}

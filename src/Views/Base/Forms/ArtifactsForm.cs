@@ -1,0 +1,20 @@
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.Artifacts;
+using Assets.Views.Base.Common;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Views.Base.Forms
+{
+  /// <summary>
+  /// Window bound to ArtifactsContext. It reports FormType.UnitInfoForm as its Type.
+  /// </summary>
+  internal class ArtifactsForm : Form<ArtifactsContext>
+  {
+    #region Properties
+
+    public override FormType Type { get { return FormType.UnitInfoForm; } }
+
+    #endregion
+  }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Views.Common.Utils
+{
+    /// <summary>
+    /// Paired hooks for enabling and disabling.
+    /// </summary>
+    public interface IActivatingPreEvent
+    {
+        void OnPreEnable();
+        void OnPreDisable();
+    }
+}

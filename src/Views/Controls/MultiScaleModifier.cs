@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Assets.Views.Controls
+{
+    /// <summary>
+    /// Applies the base scale value to extra widgets as well, and refreshes when any of them
+    /// resizes.
+    /// </summary>
+    public class MultiScaleModifier : ScaleModifier
+    {
+        public List<UIRect> DependentWidgets;
+
+        protected override void Subscribe()
+        {
+            base.Subscribe();
+            // Null entries are skipped; a null list would throw here.
+            foreach (var widget in DependentWidgets.Where(widget => widget != null))
+            {
+                widget.OnSizeChanged += Refresh;
+            }
+        }
+
+        protected override void Refresh()
+        {
+            base.Refresh();
+            foreach (var widget in DependentWidgets.Where(widget => widget != null))
+            {
+                // The z scale is set to 0.
+                widget.transform.localScale = new Vector3(ScaleValue, ScaleValue, 0);
+            }
+        }
+    }
+}
