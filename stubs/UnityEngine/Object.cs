@@ -1,8 +1,191 @@
-// Stand-in for the Unity engine: the base of every engine object.
+// Stand-in for the Unity engine: the base of every engine object (name, destroying, cloning, finding).
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
 namespace UnityEngine
 {
 	public class Object
 	{
-		public string name { get; set; }
+		private static int _lastInstanceId;
+
+		private int _instanceId = Interlocked.Increment(ref _lastInstanceId);
+		private string _name;
+
+		/// <summary>Set once the object is destroyed; from then on it compares equal to null.</summary>
+		internal bool _destroyed;
+
+		public string name
+		{
+			get { return GetName(); }
+			set { SetName(value); }
+		}
+
+		public HideFlags hideFlags { get; set; }
+
+		internal virtual string GetName() { return _name; }
+
+		internal virtual void SetName(string value) { _name = value; }
+
+		public int GetInstanceID() { return _instanceId; }
+
+		/// <summary>A member-wise copy with its own instance id (for objects that are not in a scene).</summary>
+		internal Object CloneShallow()
+		{
+			var copy = (Object)MemberwiseClone();
+			copy._instanceId = Interlocked.Increment(ref _lastInstanceId);
+			return copy;
+		}
+
+		private static bool IsNull(Object o)
+		{
+			return ReferenceEquals(o, null) || o._destroyed;
+		}
+
+		public static implicit operator bool(Object exists)
+		{
+			return !IsNull(exists);
+		}
+
+		public static bool operator ==(Object x, Object y)
+		{
+			bool xNull = IsNull(x), yNull = IsNull(y);
+			if (xNull || yNull) return xNull && yNull;
+			return ReferenceEquals(x, y);
+		}
+
+		public static bool operator !=(Object x, Object y)
+		{
+			return !(x == y);
+		}
+
+		public override bool Equals(object other)
+		{
+			var o = other as Object;
+			if (ReferenceEquals(o, null) && other != null) return false;
+			return this == o;
+		}
+
+		public override int GetHashCode()
+		{
+			return _instanceId;
+		}
+
+		public override string ToString()
+		{
+			return (IsNull(this) ? "null" : name) + " (" + GetType().FullName + ")";
+		}
+
+		/// <summary>Destroys the object at the end of the current frame.</summary>
+		public static void Destroy(Object obj)
+		{
+			Destroy(obj, 0f);
+		}
+
+		/// <summary>Destroys the object at the end of the frame that is t seconds from now.</summary>
+		public static void Destroy(Object obj, float t)
+		{
+			if (IsNull(obj)) return;
+			EngineLoop.QueueDestroy(obj, t);
+		}
+
+		public static void DestroyImmediate(Object obj)
+		{
+			EngineLoop.DestroyNow(obj);
+		}
+
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		{
+			EngineLoop.DestroyNow(obj);
+		}
+
+		/// <summary>Keeps the object's root game object when scenes are loaded.</summary>
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target as GameObject;
+			if (go == null && target is Component) go = ((Component)target).gameObject;
+			if (go == null) return;
+			SceneManagement.SceneManager.MoveToDontDestroyOnLoad(go.transform.root.gameObject);
+		}
+
+		public static T Instantiate<T>(T original) where T : Object
+		{
+			return (T)Instantiate((Object)original);
+		}
+
+		public static T Instantiate<T>(T original, Transform parent) where T : Object
+		{
+			return (T)Instantiate((Object)original, parent, false);
+		}
+
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+		{
+			return (T)Instantiate((Object)original, parent, worldPositionStays);
+		}
+
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+		{
+			return (T)Instantiate((Object)original, position, rotation);
+		}
+
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+		{
+			return (T)Instantiate((Object)original, position, rotation, parent);
+		}
+
+		public static Object Instantiate(Object original)
+		{
+			return ObjectCloner.Clone(original, null, true, null, null);
+		}
+
+		public static Object Instantiate(Object original, Transform parent)
+		{
+			return ObjectCloner.Clone(original, parent, false, null, null);
+		}
+
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+		{
+			return ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null, null);
+		}
+
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			return ObjectCloner.Clone(original, null, true, position, rotation);
+		}
+
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+		{
+			return ObjectCloner.Clone(original, parent, true, position, rotation);
+		}
+
+		/// <summary>The first live component of type T on an active game object.</summary>
+		public static T FindObjectOfType<T>() where T : Object
+		{
+			return (T)FindObjectOfType(typeof(T));
+		}
+
+		public static Object FindObjectOfType(Type type)
+		{
+			foreach (Object o in EngineLoop.FindObjects(type, false))
+			{
+				return o;
+			}
+			return null;
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			var result = new List<T>();
+			foreach (Object o in EngineLoop.FindObjects(typeof(T), false))
+			{
+				result.Add((T)o);
+			}
+			return result.ToArray();
+		}
+
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			return new List<Object>(EngineLoop.FindObjects(type, false)).ToArray();
+		}
 	}
 }

@@ -1,0 +1,24 @@
+// Stand-in for the Unity engine: the editor menu entry of a component.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName)
+		{
+			componentMenu = menuName;
+		}
+
+		public AddComponentMenu(string menuName, int order)
+		{
+			componentMenu = menuName;
+			componentOrder = order;
+		}
+
+		public string componentMenu { get; private set; }
+
+		public int componentOrder { get; private set; }
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine: a coroutine waits on it while keepWaiting is true.
+using System.Collections;
+
+namespace UnityEngine
+{
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+
+		public object Current { get { return null; } }
+
+		public bool MoveNext() { return keepWaiting; }
+
+		public void Reset() { }
+	}
+}

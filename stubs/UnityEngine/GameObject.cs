@@ -1,0 +1,393 @@
+// Stand-in for the Unity engine: an object of the scene, holding a Transform and other components.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> _components = new List<Component>();
+		internal Transform _transform;
+		internal bool _activeSelf = true;
+		internal bool _destroying;
+		internal SceneData _scene;
+
+		public GameObject()
+			: this("New Game Object")
+		{
+		}
+
+		public GameObject(string name)
+			: this(name, true)
+		{
+		}
+
+		public GameObject(string name, params Type[] components)
+			: this(name, true)
+		{
+			foreach (Type t in components)
+			{
+				AddComponent(t);
+			}
+		}
+
+		/// <summary>A game object with its Transform; registered with the engine unless a clone is being built.</summary>
+		internal GameObject(string name, bool register)
+		{
+			this.name = name;
+			_transform = (Transform)EngineLoop.CreateComponent(typeof(Transform), this);
+			_components.Add(_transform);
+			tag = "Untagged";
+			if (register)
+			{
+				_scene = SceneManager.ActiveSceneData;
+				EngineLoop.Register(this);
+			}
+		}
+
+		public Transform transform { get { return _transform; } }
+
+		public GameObject gameObject { get { return this; } }
+
+		public string tag { get; set; }
+
+		public int layer { get; set; }
+
+		public Scene scene { get { return new Scene(_scene); } }
+
+		public bool activeSelf { get { return _activeSelf; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (!_activeSelf) return false;
+				Transform parent = _transform._parent;
+				return parent == null || parent._gameObject.activeInHierarchy;
+			}
+		}
+
+		public void SetActive(bool value)
+		{
+			if (_activeSelf == value) return;
+			_activeSelf = value;
+			EngineLoop.RefreshTree(this);
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return this.tag == tag;
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract || componentType == typeof(Transform))
+			{
+				Debug.LogError("AddComponent: cannot add a component of type " + componentType);
+				return null;
+			}
+
+			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+				{
+					if (needed != null && !needed.IsAbstract && GetComponent(needed) == null)
+					{
+						AddComponent(needed);
+					}
+				}
+			}
+
+			Component component = EngineLoop.CreateComponent(componentType, this);
+			_components.Add(component);
+			var behaviour = component as MonoBehaviour;
+			if (behaviour != null)
+			{
+				EngineLoop.Register(behaviour);
+				EngineLoop.Refresh(behaviour);
+			}
+			return component;
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (Component c in _components)
+			{
+				if (c is T) return (T)(object)c;
+			}
+			return default(T);
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in _components)
+			{
+				if (type.IsInstanceOfType(c)) return c;
+			}
+			return null;
+		}
+
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in _components)
+			{
+				if (c.GetType().Name == type) return c;
+			}
+			return null;
+		}
+
+		public T[] GetComponents<T>()
+		{
+			var result = new List<T>();
+			GetComponents(result);
+			return result.ToArray();
+		}
+
+		public void GetComponents<T>(List<T> results)
+		{
+			results.Clear();
+			foreach (Component c in _components)
+			{
+				if (c is T) results.Add((T)(object)c);
+			}
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			var result = new List<Component>();
+			foreach (Component c in _components)
+			{
+				if (type.IsInstanceOfType(c)) result.Add(c);
+			}
+			return result.ToArray();
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return GetComponentInChildren<T>(false);
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			var result = new List<T>();
+			CollectInChildren(this, includeInactive, result, true);
+			return result.Count > 0 ? result[0] : default(T);
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return GetComponentInChildren(type, false);
+		}
+
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			foreach (Component c in GetComponentsInChildren<Component>(includeInactive))
+			{
+				if (type.IsInstanceOfType(c)) return c;
+			}
+			return null;
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			var result = new List<T>();
+			CollectInChildren(this, includeInactive, result, false);
+			return result.ToArray();
+		}
+
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+		{
+			result.Clear();
+			CollectInChildren(this, includeInactive, result, false);
+		}
+
+		public void GetComponentsInChildren<T>(List<T> result)
+		{
+			GetComponentsInChildren(false, result);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			var result = new List<Component>();
+			foreach (Component c in GetComponentsInChildren<Component>(includeInactive))
+			{
+				if (type.IsInstanceOfType(c)) result.Add(c);
+			}
+			return result.ToArray();
+		}
+
+		private static bool CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result, bool firstOnly)
+		{
+			if (!includeInactive && !go.activeInHierarchy) return false;
+			foreach (Component c in go._components)
+			{
+				if (c is T)
+				{
+					result.Add((T)(object)c);
+					if (firstOnly) return true;
+				}
+			}
+			foreach (Transform child in go._transform._children.ToArray())
+			{
+				if (CollectInChildren(child._gameObject, includeInactive, result, firstOnly) && firstOnly) return true;
+			}
+			return false;
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			for (Transform t = _transform; t != null; t = t._parent)
+			{
+				if (!t._gameObject.activeInHierarchy) continue;
+				T found = t._gameObject.GetComponent<T>();
+				if (found != null) return found;
+			}
+			return default(T);
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = _transform; t != null; t = t._parent)
+			{
+				if (!t._gameObject.activeInHierarchy) continue;
+				Component found = t._gameObject.GetComponent(type);
+				if (found != null) return found;
+			}
+			return null;
+		}
+
+		public T[] GetComponentsInParent<T>()
+		{
+			return GetComponentsInParent<T>(false);
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			var result = new List<T>();
+			for (Transform t = _transform; t != null; t = t._parent)
+			{
+				if (!includeInactive && !t._gameObject.activeInHierarchy) continue;
+				foreach (Component c in t._gameObject._components)
+				{
+					if (c is T) result.Add((T)(object)c);
+				}
+			}
+			return result.ToArray();
+		}
+
+		/// <summary>Calls the method of that name on every MonoBehaviour of this (active) game object.</summary>
+		public void SendMessage(string methodName)
+		{
+			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			SendMessage(methodName, null, options);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = activeInHierarchy && EngineLoop.SendMessage(this, methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+			{
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			}
+		}
+
+		/// <summary>Calls the method of that name on every MonoBehaviour of this game object and its active children.</summary>
+		public void BroadcastMessage(string methodName)
+		{
+			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter)
+		{
+			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+		}
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
+		{
+			BroadcastMessage(methodName, null, options);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (Transform t in _transform.SelfAndDescendants())
+			{
+				if (t._gameObject.activeInHierarchy && EngineLoop.SendMessage(t._gameObject, methodName, parameter)) received = true;
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+			{
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+			}
+		}
+
+		/// <summary>The first active game object of that name, or at that path ("a/b/c").</summary>
+		public static GameObject Find(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			if (name.IndexOf('/') >= 0)
+			{
+				bool rootOnly = name[0] == '/';
+				string path = rootOnly ? name.Substring(1) : name;
+				int slash = path.IndexOf('/');
+				string first = slash < 0 ? path : path.Substring(0, slash);
+				string rest = slash < 0 ? null : path.Substring(slash + 1);
+				foreach (GameObject go in EngineLoop.LiveGameObjects())
+				{
+					if (go.name != first || (rootOnly && go._transform._parent != null)) continue;
+					Transform found = rest == null ? go._transform : go._transform.Find(rest);
+					if (found != null && found._gameObject.activeInHierarchy) return found._gameObject;
+				}
+				return null;
+			}
+			foreach (GameObject go in EngineLoop.LiveGameObjects())
+			{
+				if (go.name == name && go.activeInHierarchy) return go;
+			}
+			return null;
+		}
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in EngineLoop.LiveGameObjects())
+			{
+				if (go.tag == tag && go.activeInHierarchy) return go;
+			}
+			return null;
+		}
+
+		public static GameObject FindWithTag(string tag)
+		{
+			return FindGameObjectWithTag(tag);
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			var result = new List<GameObject>();
+			foreach (GameObject go in EngineLoop.LiveGameObjects())
+			{
+				if (go.tag == tag && go.activeInHierarchy) result.Add(go);
+			}
+			return result.ToArray();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: what the engine keeps of one loaded scene.
+namespace UnityEngine.SceneManagement
+{
+	internal sealed class SceneData
+	{
+		internal string Name;
+		internal int BuildIndex;
+		internal int Handle;
+		internal bool IsLoaded;
+	}
+}
