@@ -46,7 +46,14 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform transform { get { return _transform; } }
+		public Transform transform
+		{
+			get
+			{
+				ThrowIfDestroyed();
+				return _transform;
+			}
+		}
 
 		public GameObject gameObject { get { return this; } }
 
@@ -70,6 +77,7 @@ namespace UnityEngine
 
 		public void SetActive(bool value)
 		{
+			ThrowIfDestroyed();
 			if (_activeSelf == value) return;
 			_activeSelf = value;
 			EngineLoop.RefreshTree(this);
@@ -87,6 +95,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
+			ThrowIfDestroyed();
 			if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract || componentType == typeof(Transform))
 			{
 				Debug.LogError("AddComponent: cannot add a component of type " + componentType);
@@ -117,6 +126,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>()
 		{
+			ThrowIfDestroyed();
 			foreach (Component c in _components)
 			{
 				if (c is T) return (T)(object)c;
@@ -126,6 +136,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
+			ThrowIfDestroyed();
 			foreach (Component c in _components)
 			{
 				if (type.IsInstanceOfType(c)) return c;

@@ -23,7 +23,7 @@ namespace UnityEngine
 			}
 			if (_gameObject == null || !_gameObject.activeInHierarchy || _destroyed)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + (_gameObject != null && !_gameObject._destroyed ? _gameObject.GetName() : string.Empty) + "' is inactive!");
 				return null;
 			}
 			return EngineLoop.StartCoroutine(this, routine, null);
@@ -44,7 +44,7 @@ namespace UnityEngine
 			}
 			if (_gameObject == null || !_gameObject.activeInHierarchy || _destroyed)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + (_gameObject != null && !_gameObject._destroyed ? _gameObject.GetName() : string.Empty) + "' is inactive!");
 				return null;
 			}
 			var routine = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value });

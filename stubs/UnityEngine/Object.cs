@@ -17,8 +17,16 @@ namespace UnityEngine
 
 		public string name
 		{
-			get { return GetName(); }
-			set { SetName(value); }
+			get
+			{
+				ThrowIfDestroyed();
+				return GetName();
+			}
+			set
+			{
+				ThrowIfDestroyed();
+				SetName(value);
+			}
 		}
 
 		public HideFlags hideFlags { get; set; }
@@ -28,6 +36,15 @@ namespace UnityEngine
 		internal virtual void SetName(string value) { _name = value; }
 
 		public int GetInstanceID() { return _instanceId; }
+
+		/// <summary>As in the engine, using a destroyed object throws.</summary>
+		internal void ThrowIfDestroyed()
+		{
+			if (_destroyed)
+			{
+				throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+			}
+		}
 
 		/// <summary>A member-wise copy with its own instance id (for objects that are not in a scene).</summary>
 		internal Object CloneShallow()

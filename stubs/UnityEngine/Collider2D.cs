@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: the base of 2D colliders (no physics run here).
+namespace UnityEngine
+{
+	public class Collider2D : Behaviour
+	{
+		public bool isTrigger { get; set; }
+	}
+}

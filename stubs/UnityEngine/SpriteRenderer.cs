@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine: draws a Sprite (kept, not drawn).
+namespace UnityEngine
+{
+	public sealed class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+
+		public Color color { get; set; } = Color.white;
+
+		public bool flipX { get; set; }
+
+		public bool flipY { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine: how a texture repeats.
+namespace UnityEngine
+{
+	public enum TextureWrapMode
+	{
+		Repeat,
+		Clamp
+	}
+}
