@@ -4,6 +4,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Gameplay.Payments;
 using Assets.Model.Base.Gameplay.Quests.DailyEvents.Data;
+using Assets.Model.Base.Gameplay.Quests.GlobalMissions.Data;
 using Assets.Model.Base.Gameplay.Stats;
 using Json;
 using Newtonsoft.Json;
@@ -47,7 +48,7 @@ namespace Assembly_CSharp.Tests.Json
         }
 
         [Fact]
-        public void OnlyKeyedMembersAreWrittenUnderTheirKeyOrTheirName()
+        public void OnlyKeyedMembersAreWrittenUnderTheirKeyOrTheirNameBaseMembersFirst()
         {
             var product = new IapProduct { ProductId = "gold1", Weight = 3, Price = "$1", PriceAmount = 1 };
             var written = JObject.Parse(product.ToJsonStr());
@@ -61,6 +62,12 @@ namespace Assembly_CSharp.Tests.Json
             var read = "{\"Token\":\"t1\",\"ClusterId\":null}".FromJsonStr<UserAgreementToken>();
             Assert.Equal("t1", read.Token);
             Assert.Null(read.ClusterId);
+
+            const string scaleText = "{\"s\":{\"100\":1.5,\"200\":2.0},\"x\":5,\"y\":10}";
+            var scale = scaleText.FromJsonStr<AllianceCoeffScale>();
+            Assert.Equal(2.0, scale.Items[200]);
+            Assert.Equal(10, scale.AllianceMembersCountMax);
+            Assert.Equal(scaleText, scale.ToJsonStr());
         }
 
         [Fact]
