@@ -33,20 +33,6 @@ namespace UnityEngine
 
 		public Keyframe this[int index] { get { return _keys[index]; } }
 
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
-
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < _keys.Count && _keys[i].time < key.time) i++;
-			if (i < _keys.Count && _keys[i].time == key.time) return -1;
-			_keys.Insert(i, key);
-			return i;
-		}
-
 		public float Evaluate(float time)
 		{
 			if (_keys.Count == 0) return 0f;
@@ -72,11 +58,6 @@ namespace UnityEngine
 		{
 			float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

@@ -1,15 +1,10 @@
-// Stand-in for the Unity engine: plays animation states (no clips ship; it keeps the state it is
-// told to play and its parameters).
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine: plays animation states. No clips or controllers ship: it keeps the
+// state it is told to play, and its controller has no parameters to set.
 namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 		private string _state = string.Empty;
-
-		public float speed { get; set; } = 1f;
 
 		/// <summary>The parameters of the animator's controller; no controllers ship, so there are none.</summary>
 		public AnimatorControllerParameter[] parameters { get { return new AnimatorControllerParameter[0]; } }
@@ -17,16 +12,6 @@ namespace UnityEngine
 		public int parameterCount { get { return parameters.Length; } }
 
 		public void Play(string stateName)
-		{
-			Play(stateName, -1, float.NegativeInfinity);
-		}
-
-		public void Play(string stateName, int layer)
-		{
-			Play(stateName, layer, float.NegativeInfinity);
-		}
-
-		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			_state = stateName ?? string.Empty;
 		}
@@ -43,13 +28,9 @@ namespace UnityEngine
 			return new AnimatorStateInfo(_state);
 		}
 
-		public void SetTrigger(string name) { _parameters[name] = true; }
-		public void ResetTrigger(string name) { _parameters.Remove(name); }
-		public void SetBool(string name, bool value) { _parameters[name] = value; }
-		public bool GetBool(string name) { object v; return _parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
-		public void SetInteger(string name, int value) { _parameters[name] = value; }
-		public int GetInteger(string name) { object v; return _parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
-		public void SetFloat(string name, float value) { _parameters[name] = value; }
-		public float GetFloat(string name) { object v; return _parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
+		public void SetTrigger(string name) { }
+		public void ResetTrigger(string name) { }
+		public void SetBool(string name, bool value) { }
+		public void SetInteger(string name, int value) { }
 	}
 }

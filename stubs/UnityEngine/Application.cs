@@ -11,10 +11,6 @@ namespace UnityEngine
 
 		public static bool isPlaying { get { return true; } }
 
-		public static bool isEditor { get { return false; } }
-
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-
 		public static int targetFrameRate { get; set; } = -1;
 
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;

@@ -1,8 +1,10 @@
-// Stand-in for the Unity engine: a sound (no sounds ship).
+// Stand-in for the Unity engine: a sound (no sounds ship with this build).
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		public float length { get; set; }
+		private AudioClip()
+		{
+		}
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: plays an AudioClip (silently; it only keeps its state).
+// Stand-in for the Unity engine: plays an AudioClip. No sounds ship and none is heard, so nothing
+// is ever playing.
 namespace UnityEngine
 {
 	public sealed class AudioSource : Behaviour
@@ -7,35 +8,10 @@ namespace UnityEngine
 
 		public float volume { get; set; } = 1f;
 
-		public float pitch { get; set; } = 1f;
-
-		public bool loop { get; set; }
-
-		public bool mute { get; set; }
-
-		public bool isPlaying { get; private set; }
+		public bool isPlaying { get { return false; } }
 
 		public void Play()
 		{
-			isPlaying = clip != null;
-		}
-
-		public void PlayOneShot(AudioClip clip)
-		{
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-		}
-
-		public void Stop()
-		{
-			isPlaying = false;
-		}
-
-		public void Pause()
-		{
-			isPlaying = false;
 		}
 	}
 }

@@ -6,16 +6,13 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float orthographicSize = 5f;
-		public bool orthographic;
-		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public Rect rect = new Rect(0f, 0f, 1f, 1f);
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public float orthographicSize { get; set; } = 5f;
+		public bool orthographic { get; set; }
+		public float fieldOfView { get; set; } = 60f;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public float depth { get; set; }
+		public int cullingMask { get; set; } = -1;
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
 		/// <summary>The first enabled camera tagged "MainCamera".</summary>
 		public static Camera main
@@ -24,7 +21,7 @@ namespace UnityEngine
 			{
 				foreach (Camera c in allCameras)
 				{
-					if (c.CompareTag("MainCamera")) return c;
+					if (c.gameObject.tag == "MainCamera") return c;
 				}
 				return null;
 			}
@@ -43,8 +40,6 @@ namespace UnityEngine
 				return result.ToArray();
 			}
 		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public Rect pixelRect
 		{
@@ -78,13 +73,13 @@ namespace UnityEngine
 			return transform.position + transform.rotation * local;
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
+		private Vector3 ViewportToScreenPoint(Vector3 position)
 		{
 			Rect r = pixelRect;
 			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
 		}
 
-		public Vector3 ScreenToViewportPoint(Vector3 position)
+		private Vector3 ScreenToViewportPoint(Vector3 position)
 		{
 			Rect r = pixelRect;
 			return new Vector3(r.width == 0f ? 0f : (position.x - r.x) / r.width, r.height == 0f ? 0f : (position.y - r.y) / r.height, position.z);
@@ -100,7 +95,7 @@ namespace UnityEngine
 			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
 
-		public Ray ViewportPointToRay(Vector3 position)
+		private Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
 			Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));

@@ -22,11 +22,6 @@ namespace UnityEngine
 			Log(string.Format(format, args));
 		}
 
-		public static void LogFormat(Object context, string format, params object[] args)
-		{
-			LogFormat(format, args);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Console.WriteLine("Warning: " + ToText(message));
@@ -35,11 +30,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context)
 		{
 			LogWarning(message);
-		}
-
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			LogWarning(string.Format(format, args));
 		}
 
 		public static void LogError(object message)
@@ -52,19 +42,9 @@ namespace UnityEngine
 			LogError(message);
 		}
 
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			LogError(string.Format(format, args));
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Console.Error.WriteLine("Exception: " + exception);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
 		}
 
 		private static string ToText(object message)

@@ -11,16 +11,10 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		private struct PendingDestroy
-		{
-			public Object Target;
-			public float Time;
-		}
-
 		private static readonly List<GameObject> GameObjects = new List<GameObject>();
 		private static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
 		private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-		private static readonly List<PendingDestroy> Destroys = new List<PendingDestroy>();
+		private static readonly List<Object> Destroys = new List<Object>();
 		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> Methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		private static readonly object EndOfFrame = new object();
 
@@ -232,21 +226,21 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void QueueDestroy(Object target, float delay)
+		internal static void QueueDestroy(Object target)
 		{
-			Destroys.Add(new PendingDestroy { Target = target, Time = Time.time + delay });
+			Destroys.Add(target);
 		}
 
 		private static void FlushDestroys()
 		{
-			for (int round = 0; round < 100; round++)
+			// OnDestroy may destroy more; those go in the same frame.
+			while (Destroys.Count > 0)
 			{
-				var due = Destroys.FindAll(d => d.Time <= Time.time);
-				if (due.Count == 0) break;
-				Destroys.RemoveAll(d => d.Time <= Time.time);
-				foreach (PendingDestroy d in due)
+				Object[] due = Destroys.ToArray();
+				Destroys.Clear();
+				foreach (Object target in due)
 				{
-					DestroyNow(d.Target);
+					DestroyNow(target);
 				}
 			}
 		}
@@ -372,25 +366,6 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException ?? e);
 			}
 			return true;
-		}
-
-		internal static bool SendMessage(GameObject go, string name, object value)
-		{
-			bool received = false;
-			foreach (Component c in go._components.ToArray())
-			{
-				var b = c as MonoBehaviour;
-				if (b == null || b._destroyed) continue;
-				if (FindMethod(b.GetType(), name, 1) != null)
-				{
-					received |= Send(b, name, new[] { value });
-				}
-				else
-				{
-					received |= Send(b, name, null);
-				}
-			}
-			return received;
 		}
 
 		#endregion

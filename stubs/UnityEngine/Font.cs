@@ -1,20 +1,10 @@
-// Stand-in for the Unity engine: a font (no glyphs ship).
+// Stand-in for the Unity engine: a font (no fonts ship with this build).
 namespace UnityEngine
 {
 	public sealed class Font : Object
 	{
-		public Font()
+		private Font()
 		{
-			name = string.Empty;
 		}
-
-		public Font(string name)
-		{
-			this.name = name;
-		}
-
-		public Material material { get; set; }
-
-		public bool dynamic { get { return true; } }
 	}
 }

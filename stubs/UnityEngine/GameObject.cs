@@ -23,15 +23,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components)
-			: this(name, true)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		/// <summary>A game object with its Transform; registered with the engine unless a clone is being built.</summary>
 		internal GameObject(string name, bool register)
 		{
@@ -61,8 +52,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public Scene scene { get { return new Scene(_scene); } }
-
 		public bool activeSelf { get { return _activeSelf; } }
 
 		public bool activeInHierarchy
@@ -83,11 +72,6 @@ namespace UnityEngine
 			EngineLoop.RefreshTree(this);
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
-
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));
@@ -104,12 +88,10 @@ namespace UnityEngine
 
 			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+				Type needed = require.m_Type0;
+				if (needed != null && !needed.IsAbstract && GetComponent(needed) == null)
 				{
-					if (needed != null && !needed.IsAbstract && GetComponent(needed) == null)
-					{
-						AddComponent(needed);
-					}
+					AddComponent(needed);
 				}
 			}
 
@@ -144,61 +126,27 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in _components)
-			{
-				if (c.GetType().Name == type) return c;
-			}
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			var result = new List<T>();
-			GetComponents(result);
-			return result.ToArray();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
 			foreach (Component c in _components)
 			{
-				if (c is T) results.Add((T)(object)c);
-			}
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			var result = new List<Component>();
-			foreach (Component c in _components)
-			{
-				if (type.IsInstanceOfType(c)) result.Add(c);
+				if (c is T) result.Add((T)(object)c);
 			}
 			return result.ToArray();
 		}
 
+		/// <summary>The first component of type T on this active game object or its active children.</summary>
 		public T GetComponentInChildren<T>()
 		{
-			return GetComponentInChildren<T>(false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
 			var result = new List<T>();
-			CollectInChildren(this, includeInactive, result, true);
+			CollectInChildren(this, false, result, true);
 			return result.Count > 0 ? result[0] : default(T);
 		}
 
 		public Component GetComponentInChildren(Type type)
 		{
-			return GetComponentInChildren(type, false);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			foreach (Component c in GetComponentsInChildren<Component>(includeInactive))
+			foreach (Component c in GetComponentsInChildren<Component>(false))
 			{
 				if (type.IsInstanceOfType(c)) return c;
 			}
@@ -223,12 +171,7 @@ namespace UnityEngine
 			CollectInChildren(this, includeInactive, result, false);
 		}
 
-		public void GetComponentsInChildren<T>(List<T> result)
-		{
-			GetComponentsInChildren(false, result);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			var result = new List<Component>();
 			foreach (Component c in GetComponentsInChildren<Component>(includeInactive))
@@ -256,6 +199,7 @@ namespace UnityEngine
 			return false;
 		}
 
+		/// <summary>The first component of type T on this active game object or its parents.</summary>
 		public T GetComponentInParent<T>()
 		{
 			for (Transform t = _transform; t != null; t = t._parent)
@@ -265,90 +209,6 @@ namespace UnityEngine
 				if (found != null) return found;
 			}
 			return default(T);
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = _transform; t != null; t = t._parent)
-			{
-				if (!t._gameObject.activeInHierarchy) continue;
-				Component found = t._gameObject.GetComponent(type);
-				if (found != null) return found;
-			}
-			return null;
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var result = new List<T>();
-			for (Transform t = _transform; t != null; t = t._parent)
-			{
-				if (!includeInactive && !t._gameObject.activeInHierarchy) continue;
-				foreach (Component c in t._gameObject._components)
-				{
-					if (c is T) result.Add((T)(object)c);
-				}
-			}
-			return result.ToArray();
-		}
-
-		/// <summary>Calls the method of that name on every MonoBehaviour of this (active) game object.</summary>
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = activeInHierarchy && EngineLoop.SendMessage(this, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		/// <summary>Calls the method of that name on every MonoBehaviour of this game object and its active children.</summary>
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Transform t in _transform.SelfAndDescendants())
-			{
-				if (t._gameObject.activeInHierarchy && EngineLoop.SendMessage(t._gameObject, methodName, parameter)) received = true;
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-			}
 		}
 
 		/// <summary>The first active game object of that name, or at that path ("a/b/c").</summary>
@@ -384,21 +244,6 @@ namespace UnityEngine
 				if (go.tag == tag && go.activeInHierarchy) return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var result = new List<GameObject>();
-			foreach (GameObject go in EngineLoop.LiveGameObjects())
-			{
-				if (go.tag == tag && go.activeInHierarchy) result.Add(go);
-			}
-			return result.ToArray();
 		}
 	}
 }

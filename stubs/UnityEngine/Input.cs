@@ -16,26 +16,8 @@ namespace UnityEngine
 			throw new ArgumentException("Index out of bounds.");
 		}
 
-		public static bool multiTouchEnabled { get; set; } = true;
-
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-
-		public static bool anyKey { get { return false; } }
-
-		public static bool anyKeyDown { get { return false; } }
-
-		public static bool GetKey(KeyCode key) { return false; }
-
 		public static bool GetKeyDown(KeyCode key) { return false; }
-
-		public static bool GetKeyUp(KeyCode key) { return false; }
-
-		public static bool GetMouseButton(int button) { return false; }
-
-		public static bool GetMouseButtonDown(int button) { return false; }
-
-		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 }

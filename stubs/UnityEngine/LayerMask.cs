@@ -23,11 +23,6 @@ namespace UnityEngine
 			return -1;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < Names.Length && Names[layer] != null ? Names[layer] : string.Empty;
-		}
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;

@@ -3,49 +3,22 @@ namespace UnityEngine
 {
 	public sealed class LineRenderer : Renderer
 	{
-		private Vector3[] _positions = new Vector3[0];
+		// The engine's line starts with two points.
+		private readonly Vector3[] _positions = new Vector3[2];
+		private float _startWidth = 1f;
+		private float _endWidth = 1f;
 
 		public bool useWorldSpace { get; set; } = true;
-
-		public float startWidth { get; set; } = 1f;
-
-		public float endWidth { get; set; } = 1f;
-
-		public Color startColor { get; set; } = Color.white;
-
-		public Color endColor { get; set; } = Color.white;
-
-		public int positionCount
-		{
-			get { return _positions.Length; }
-			set { System.Array.Resize(ref _positions, value); }
-		}
-
-		public void SetVertexCount(int count)
-		{
-			positionCount = count;
-		}
 
 		public void SetPosition(int index, Vector3 position)
 		{
 			_positions[index] = position;
 		}
 
-		public Vector3 GetPosition(int index)
-		{
-			return _positions[index];
-		}
-
 		public void SetWidth(float start, float end)
 		{
-			startWidth = start;
-			endWidth = end;
-		}
-
-		public void SetColors(Color start, Color end)
-		{
-			startColor = start;
-			endColor = end;
+			_startWidth = start;
+			_endWidth = end;
 		}
 	}
 }

@@ -1,31 +1,21 @@
 // Stand-in for the Unity engine: a 4x4 transformation matrix (column vectors, m<row><column>).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
 	[Serializable]
-	public struct Matrix4x4 : IEquatable<Matrix4x4>
+	public struct Matrix4x4
 	{
 		public float m00, m10, m20, m30;
 		public float m01, m11, m21, m31;
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-			m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-			m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-			m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-		}
-
-		/// <summary>Element by column-major index (row + column * 4).</summary>
-		public float this[int index]
+		private float this[int row, int column]
 		{
 			get
 			{
-				switch (index)
+				switch (row + column * 4)
 				{
 					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
 					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
@@ -36,7 +26,7 @@ namespace UnityEngine
 			}
 			set
 			{
-				switch (index)
+				switch (row + column * 4)
 				{
 					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
 					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
@@ -47,150 +37,61 @@ namespace UnityEngine
 			}
 		}
 
-		public float this[int row, int column]
+		public Vector4 GetRow(int index)
 		{
-			get { return this[row + column * 4]; }
-			set { this[row + column * 4] = value; }
+			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
-		public static Matrix4x4 identity
-		{
-			get
-			{
-				var m = new Matrix4x4();
-				m.m00 = m.m11 = m.m22 = m.m33 = 1f;
-				return m;
-			}
-		}
-
-		public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-		public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-		}
-
-		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		/// <summary>Translation, rotation and scale: scale first, then rotate, then move.</summary>
+		internal static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Vector3 x = q * new Vector3(s.x, 0f, 0f);
 			Vector3 y = q * new Vector3(0f, s.y, 0f);
 			Vector3 z = q * new Vector3(0f, 0f, s.z);
-			return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
+			var m = new Matrix4x4();
+			m.m00 = x.x; m.m10 = x.y; m.m20 = x.z;
+			m.m01 = y.x; m.m11 = y.y; m.m21 = y.z;
+			m.m02 = z.x; m.m12 = z.y; m.m22 = z.z;
+			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
+			m.m33 = 1f;
+			return m;
 		}
 
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
-		}
-
-		public static Matrix4x4 Translate(Vector3 vector) { return TRS(vector, Quaternion.identity, Vector3.one); }
-		public static Matrix4x4 Rotate(Quaternion q) { return TRS(Vector3.zero, q, Vector3.one); }
-		public static Matrix4x4 Scale(Vector3 vector) { return TRS(Vector3.zero, Quaternion.identity, vector); }
-
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-			float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-			float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			w = 1f / w;
-			return new Vector3(x * w, y * w, z * w);
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 p)
-		{
-			return new Vector3(
-				m00 * p.x + m01 * p.y + m02 * p.z + m03,
-				m10 * p.x + m11 * p.y + m12 * p.z + m13,
-				m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		public Matrix4x4 transpose
+		/// <summary>Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.</summary>
+		public Matrix4x4 inverse
 		{
 			get
 			{
-				var r = new Matrix4x4();
+				var a = new float[4, 8];
+				for (int i = 0; i < 4; i++)
+				{
+					for (int j = 0; j < 4; j++) a[i, j] = this[i, j];
+					a[i, i + 4] = 1f;
+				}
+				for (int col = 0; col < 4; col++)
+				{
+					int pivot = col;
+					for (int r = col + 1; r < 4; r++)
+						if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col])) pivot = r;
+					if (Math.Abs(a[pivot, col]) < 1E-12f) return new Matrix4x4();
+					if (pivot != col)
+						for (int j = 0; j < 8; j++) { float t = a[col, j]; a[col, j] = a[pivot, j]; a[pivot, j] = t; }
+					float d = a[col, col];
+					for (int j = 0; j < 8; j++) a[col, j] /= d;
+					for (int r = 0; r < 4; r++)
+					{
+						if (r == col) continue;
+						float f = a[r, col];
+						if (f == 0f) continue;
+						for (int j = 0; j < 8; j++) a[r, j] -= f * a[col, j];
+					}
+				}
+				var result = new Matrix4x4();
 				for (int i = 0; i < 4; i++)
 					for (int j = 0; j < 4; j++)
-						r[i, j] = this[j, i];
-				return r;
+						result[i, j] = a[i, j + 4];
+				return result;
 			}
-		}
-
-		public Matrix4x4 inverse { get { return Inverse(this); } }
-
-		public static Matrix4x4 Inverse(Matrix4x4 m)
-		{
-			// Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.
-			var a = new float[4, 8];
-			for (int i = 0; i < 4; i++)
-			{
-				for (int j = 0; j < 4; j++) a[i, j] = m[i, j];
-				a[i, i + 4] = 1f;
-			}
-			for (int col = 0; col < 4; col++)
-			{
-				int pivot = col;
-				for (int r = col + 1; r < 4; r++)
-					if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col])) pivot = r;
-				if (Math.Abs(a[pivot, col]) < 1E-12f) return zero;
-				if (pivot != col)
-					for (int j = 0; j < 8; j++) { float t = a[col, j]; a[col, j] = a[pivot, j]; a[pivot, j] = t; }
-				float d = a[col, col];
-				for (int j = 0; j < 8; j++) a[col, j] /= d;
-				for (int r = 0; r < 4; r++)
-				{
-					if (r == col) continue;
-					float f = a[r, col];
-					if (f == 0f) continue;
-					for (int j = 0; j < 8; j++) a[r, j] -= f * a[col, j];
-				}
-			}
-			var result = new Matrix4x4();
-			for (int i = 0; i < 4; i++)
-				for (int j = 0; j < 4; j++)
-					result[i, j] = a[i, j + 4];
-			return result;
-		}
-
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
-
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-		{
-			float f = 1f / Mathf.Tan(fov * Mathf.Deg2Rad / 2f);
-			var m = new Matrix4x4();
-			m.m00 = f / aspect;
-			m.m11 = f;
-			m.m22 = (zFar + zNear) / (zNear - zFar);
-			m.m23 = 2f * zFar * zNear / (zNear - zFar);
-			m.m32 = -1f;
-			return m;
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
@@ -209,33 +110,6 @@ namespace UnityEngine
 				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
 				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
 				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-		}
-
-		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-		{
-			return lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1) && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
-		}
-
-		public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) { return !(lhs == rhs); }
-
-		public bool Equals(Matrix4x4 other)
-		{
-			for (int i = 0; i < 16; i++)
-				if (!this[i].Equals(other[i])) return false;
-			return true;
-		}
-
-		public override bool Equals(object other) { return other is Matrix4x4 && Equals((Matrix4x4)other); }
-
-		public override int GetHashCode()
-		{
-			return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",
-				m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33);
 		}
 	}
 }

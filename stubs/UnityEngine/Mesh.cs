@@ -16,8 +16,6 @@ namespace UnityEngine
 			set { _vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
 		}
 
-		public int vertexCount { get { return _vertices.Length; } }
-
 		public int[] triangles { get; set; } = new int[0];
 
 		public Vector2[] uv { get; set; } = new Vector2[0];

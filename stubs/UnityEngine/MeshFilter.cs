@@ -3,18 +3,12 @@ namespace UnityEngine
 {
 	public sealed class MeshFilter : Component
 	{
-		private Mesh _mesh;
-
-		public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
+		public Mesh sharedMesh { get; set; }
 
 		public Mesh mesh
 		{
-			get
-			{
-				if (_mesh == null) _mesh = new Mesh();
-				return _mesh;
-			}
-			set { _mesh = value; }
+			get { return sharedMesh; }
+			set { sharedMesh = value; }
 		}
 	}
 }

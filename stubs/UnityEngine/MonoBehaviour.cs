@@ -12,8 +12,6 @@ namespace UnityEngine
 		internal bool _isOn;
 		internal bool _destroying;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)
@@ -69,11 +67,6 @@ namespace UnityEngine
 		public void StopAllCoroutines()
 		{
 			EngineLoop.StopCoroutines(this, c => true);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

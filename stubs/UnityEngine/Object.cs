@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the base of every engine object (name, destroying, cloning, finding).
 using System;
-using System.Collections.Generic;
 using System.Threading;
 
 namespace UnityEngine
@@ -29,13 +28,9 @@ namespace UnityEngine
 			}
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		internal virtual string GetName() { return _name; }
 
 		internal virtual void SetName(string value) { _name = value; }
-
-		public int GetInstanceID() { return _instanceId; }
 
 		/// <summary>As in the engine, using a destroyed object throws.</summary>
 		internal void ThrowIfDestroyed()
@@ -96,14 +91,8 @@ namespace UnityEngine
 		/// <summary>Destroys the object at the end of the current frame.</summary>
 		public static void Destroy(Object obj)
 		{
-			Destroy(obj, 0f);
-		}
-
-		/// <summary>Destroys the object at the end of the frame that is t seconds from now.</summary>
-		public static void Destroy(Object obj, float t)
-		{
 			if (IsNull(obj)) return;
-			EngineLoop.QueueDestroy(obj, t);
+			EngineLoop.QueueDestroy(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -130,49 +119,9 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, false);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, worldPositionStays);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
-		}
-
 		public static Object Instantiate(Object original)
 		{
-			return ObjectCloner.Clone(original, null, true, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return ObjectCloner.Clone(original, parent, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return ObjectCloner.Clone(original, null, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return ObjectCloner.Clone(original, parent, true, position, rotation);
+			return ObjectCloner.Clone(original);
 		}
 
 		/// <summary>The first live component of type T on an active game object.</summary>
@@ -188,21 +137,6 @@ namespace UnityEngine
 				return o;
 			}
 			return null;
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var result = new List<T>();
-			foreach (Object o in EngineLoop.FindObjects(typeof(T), false))
-			{
-				result.Add((T)o);
-			}
-			return result.ToArray();
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(EngineLoop.FindObjects(type, false)).ToArray();
 		}
 	}
 }

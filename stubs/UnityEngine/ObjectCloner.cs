@@ -13,7 +13,8 @@ namespace UnityEngine
 	{
 		private const int MaxDepth = 10;
 
-		internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+		/// <summary>A copy at the top of the active scene, at the original's place in the world.</summary>
+		internal static Object Clone(Object original)
 		{
 			if (ReferenceEquals(original, null) || original._destroyed)
 			{
@@ -42,24 +43,10 @@ namespace UnityEngine
 
 			Transform source = sourceRoot.transform;
 			Transform target = root.transform;
-			if (parent != null)
-			{
-				target.AttachTo(parent);
-				if (worldSpace)
-				{
-					target.position = source.position;
-					target.rotation = source.rotation;
-				}
-			}
-			else
-			{
-				root._scene = SceneManagement.SceneManager.ActiveSceneData;
-				foreach (Transform t in target.SelfAndDescendants()) t._gameObject._scene = root._scene;
-				target._localPosition = source.position;
-				target._localRotation = source.rotation;
-			}
-			if (position.HasValue) target.position = position.Value;
-			if (rotation.HasValue) target.rotation = rotation.Value;
+			root._scene = SceneManagement.SceneManager.ActiveSceneData;
+			foreach (Transform t in target.SelfAndDescendants()) t._gameObject._scene = root._scene;
+			target._localPosition = source.position;
+			target._localRotation = source.rotation;
 
 			foreach (Transform t in target.SelfAndDescendants())
 			{
@@ -81,7 +68,6 @@ namespace UnityEngine
 			copy.tag = source.tag;
 			copy.layer = source.layer;
 			copy._activeSelf = source._activeSelf;
-			copy.hideFlags = source.hideFlags;
 			map[source] = copy;
 
 			Transform from = source.transform, to = copy.transform;

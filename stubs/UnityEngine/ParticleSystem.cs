@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		public bool isPlaying { get; private set; }
 
-		public bool isStopped { get { return !isPlaying; } }
-
 		public bool enableEmission { get; set; } = true;
 
 		public void Play()
@@ -14,23 +12,9 @@ namespace UnityEngine
 			isPlaying = true;
 		}
 
-		public void Play(bool withChildren)
-		{
-			Play();
-		}
-
 		public void Stop()
 		{
 			isPlaying = false;
-		}
-
-		public void Stop(bool withChildren)
-		{
-			Stop();
-		}
-
-		public void Clear()
-		{
 		}
 	}
 }

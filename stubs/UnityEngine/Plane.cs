@@ -22,11 +22,6 @@ namespace UnityEngine
 
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
-		public float GetDistanceToPoint(Vector3 point)
-		{
-			return Vector3.Dot(m_Normal, point) + m_Distance;
-		}
-
 		/// <summary>Where the ray meets the plane; false (and the distance 0) when it runs parallel or points away.</summary>
 		public bool Raycast(Ray ray, out float enter)
 		{

@@ -22,30 +22,16 @@ namespace UnityEngine
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-		public Vector3 eulerAngles
-		{
-			get { return ToEuler(this); }
-			set { this = Euler(value); }
-		}
+		public Vector3 eulerAngles { get { return ToEuler(this); } }
 
-		public Quaternion normalized { get { return Normalize(this); } }
-
-		public static Quaternion Normalize(Quaternion q)
+		private static Quaternion Normalize(Quaternion q)
 		{
 			float m = Mathf.Sqrt(Dot(q, q));
 			if (m < Mathf.Epsilon) return identity;
 			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
 
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
-		}
-
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		internal static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
 			Vector3 n = axis.normalized;
 			float half = angle * Mathf.Deg2Rad * 0.5f;
@@ -55,7 +41,7 @@ namespace UnityEngine
 
 		public static Quaternion Euler(float x, float y, float z)
 		{
-			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+			return AngleAxis(y, Vector3.up) * AngleAxis(x, new Vector3(1f, 0f, 0f)) * AngleAxis(z, Vector3.forward);
 		}
 
 		public static Quaternion Euler(Vector3 euler)
@@ -83,6 +69,7 @@ namespace UnityEngine
 			}
 			else
 			{
+				// Looking straight up or down: the turn about Z folds into the turn about Y.
 				ey = Mathf.Atan2(-m20, m00);
 				ez = 0f;
 			}
@@ -96,11 +83,7 @@ namespace UnityEngine
 			return angle;
 		}
 
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
-		}
-
+		/// <summary>The rotation that turns Z toward forward and Y toward upwards.</summary>
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{
 			Vector3 fz = forward.normalized;
@@ -109,14 +92,14 @@ namespace UnityEngine
 			if (rx.sqrMagnitude < 1E-12f)
 			{
 				// forward is parallel to up: any perpendicular axis will do
-				rx = Vector3.Cross(Mathf.Abs(fz.x) < 0.9f ? Vector3.right : Vector3.forward, fz);
+				rx = Vector3.Cross(Mathf.Abs(fz.x) < 0.9f ? new Vector3(1f, 0f, 0f) : Vector3.forward, fz);
 			}
 			rx = rx.normalized;
 			Vector3 uy = Vector3.Cross(fz, rx);
 			return FromBasis(rx, uy, fz);
 		}
 
-		internal static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
+		private static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
 		{
 			float m00 = c0.x, m10 = c0.y, m20 = c0.z;
 			float m01 = c1.x, m11 = c1.y, m21 = c1.z;
@@ -146,22 +129,6 @@ namespace UnityEngine
 			return Normalize(q);
 		}
 
-		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
-		{
-			Vector3 a = fromDirection.normalized;
-			Vector3 b = toDirection.normalized;
-			float d = Vector3.Dot(a, b);
-			if (d >= 1f - 1E-06f) return identity;
-			if (d <= -1f + 1E-06f)
-			{
-				Vector3 axis = Vector3.Cross(Vector3.right, a);
-				if (axis.sqrMagnitude < 1E-06f) axis = Vector3.Cross(Vector3.up, a);
-				return AngleAxis(180f, axis);
-			}
-			Vector3 c = Vector3.Cross(a, b);
-			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
-		}
-
 		public static Quaternion Inverse(Quaternion rotation)
 		{
 			float n = Dot(rotation, rotation);
@@ -169,58 +136,9 @@ namespace UnityEngine
 			return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
 		}
 
-		public static float Dot(Quaternion a, Quaternion b)
+		private static float Dot(Quaternion a, Quaternion b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		}
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : Mathf.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float cos = Dot(a, b);
-			if (cos < 0f)
-			{
-				cos = -cos;
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			float k0, k1;
-			if (cos > 0.9995f)
-			{
-				k0 = 1f - t;
-				k1 = t;
-			}
-			else
-			{
-				float angle = Mathf.Acos(cos);
-				float sin = Mathf.Sin(angle);
-				k0 = Mathf.Sin((1f - t) * angle) / sin;
-				k1 = Mathf.Sin(t * angle) / sin;
-			}
-			return Normalize(new Quaternion(a.x * k0 + b.x * k1, a.y * k0 + b.y * k1, a.z * k0 + b.z * k1, a.w * k0 + b.w * k1));
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f) return to;
-			return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -239,6 +157,7 @@ namespace UnityEngine
 			return point + rotation.w * t + Vector3.Cross(u, t);
 		}
 
+		/// <summary>Equal when they turn the same way (within the engine's tolerance).</summary>
 		public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 0.999999f; }
 		public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
 

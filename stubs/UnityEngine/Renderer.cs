@@ -8,12 +8,6 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 
-		public int sortingOrder { get; set; }
-
-		public string sortingLayerName { get; set; } = "Default";
-
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-
 		public Material sharedMaterial
 		{
 			get { return _sharedMaterials.Length > 0 ? _sharedMaterials[0] : null; }

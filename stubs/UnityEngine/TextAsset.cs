@@ -7,12 +7,7 @@ namespace UnityEngine
 	{
 		private readonly byte[] _bytes;
 
-		public TextAsset()
-			: this(string.Empty)
-		{
-		}
-
-		public TextAsset(string text)
+		internal TextAsset(string text)
 		{
 			_bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
 			name = string.Empty;

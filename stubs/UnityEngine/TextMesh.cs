@@ -6,11 +6,5 @@ namespace UnityEngine
 		public string text { get; set; } = "Hello World";
 
 		public Color color { get; set; } = Color.white;
-
-		public Font font { get; set; }
-
-		public int fontSize { get; set; }
-
-		public float characterSize { get; set; } = 1f;
 	}
 }

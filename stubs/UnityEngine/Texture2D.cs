@@ -5,11 +5,6 @@ namespace UnityEngine
 	{
 		private Color[] _pixels;
 
-		public Texture2D(int width, int height)
-			: this(width, height, TextureFormat.RGBA32, true)
-		{
-		}
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			base.width = width;
@@ -33,16 +28,6 @@ namespace UnityEngine
 		{
 			if (x < 0 || y < 0 || x >= width || y >= height) return;
 			_pixels[y * width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])_pixels.Clone();
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			System.Array.Copy(colors, _pixels, Mathf.Min(colors.Length, _pixels.Length));
 		}
 
 		/// <summary>Copies a rectangle of the screen into the texture at (destX, destY); nothing is drawn here, so it reads black.</summary>

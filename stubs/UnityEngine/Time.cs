@@ -11,15 +11,13 @@ namespace UnityEngine
 		/// <summary>Seconds of the last frame, scaled by timeScale.</summary>
 		public static float deltaTime { get; internal set; }
 
-		public static float unscaledTime { get; internal set; }
+		internal static float unscaledTime { get; set; }
 
 		public static float unscaledDeltaTime { get; internal set; }
 
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 
 		public static int frameCount { get; internal set; }
-
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		public static float timeScale
 		{

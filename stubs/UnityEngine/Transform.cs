@@ -16,12 +16,11 @@ namespace UnityEngine
 		{
 		}
 
-		public bool hasChanged { get; set; }
-
+		/// <summary>Setting it keeps the place in the world, as SetParent does.</summary>
 		public Transform parent
 		{
 			get { return _parent; }
-			set { SetParent(value, true); }
+			set { SetParent(value); }
 		}
 
 		public Transform root
@@ -41,13 +40,8 @@ namespace UnityEngine
 			return _children[index];
 		}
 
+		/// <summary>Moves this transform under parent (null: to the top), keeping its place in the world.</summary>
 		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
-		}
-
-		/// <summary>Moves this transform under parent (null: to the top); worldPositionStays keeps its place in the world.</summary>
-		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (parent == _parent) return;
 			for (Transform p = parent; p != null; p = p._parent)
@@ -61,18 +55,15 @@ namespace UnityEngine
 
 			Vector3 worldPosition = position;
 			Quaternion worldRotation = rotation;
-			Vector3 worldScale = lossyScale;
+			Vector3 worldScale = LossyScale();
 
 			AttachTo(parent);
 
-			if (worldPositionStays)
-			{
-				_localPosition = parent != null ? parent.InverseTransformPoint(worldPosition) : worldPosition;
-				_localRotation = parent != null ? Quaternion.Inverse(parent.rotation) * worldRotation : worldRotation;
-				Vector3 parentScale = parent != null ? parent.lossyScale : Vector3.one;
-				_localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
-			}
-			hasChanged = true;
+			_localPosition = parent != null ? parent.InverseTransformPoint(worldPosition) : worldPosition;
+			_localRotation = parent != null ? Quaternion.Inverse(parent.rotation) * worldRotation : worldRotation;
+			Vector3 parentScale = parent != null ? parent.LossyScale() : Vector3.one;
+			_localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+
 			EngineLoop.RefreshTree(_gameObject);
 		}
 
@@ -103,23 +94,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in _children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t._parent)
-			{
-				if (t == parent) return true;
-			}
-			return false;
-		}
-
 		/// <summary>The child at a path of names ("a/b/c"), inactive ones included.</summary>
 		public Transform Find(string name)
 		{
@@ -128,19 +102,12 @@ namespace UnityEngine
 			foreach (string part in name.Split('/'))
 			{
 				Transform next = null;
-				if (part == "..")
+				foreach (Transform child in current._children)
 				{
-					next = current._parent;
-				}
-				else
-				{
-					foreach (Transform child in current._children)
+					if (child.name == part)
 					{
-						if (child.name == part)
-						{
-							next = child;
-							break;
-						}
+						next = child;
+						break;
 					}
 				}
 				if (next == null) return null;
@@ -154,57 +121,40 @@ namespace UnityEngine
 			return Find(name);
 		}
 
-		public int GetSiblingIndex()
-		{
-			return _parent != null ? _parent._children.IndexOf(this) : 0;
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (_parent == null) return;
-			List<Transform> siblings = _parent._children;
-			siblings.Remove(this);
-			siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
 		public Vector3 localPosition
 		{
 			get { return _localPosition; }
-			set { _localPosition = value; hasChanged = true; }
+			set { _localPosition = value; }
 		}
 
 		public Quaternion localRotation
 		{
 			get { return _localRotation; }
-			set { _localRotation = value; hasChanged = true; }
+			set { _localRotation = value; }
 		}
 
 		public Vector3 localScale
 		{
 			get { return _localScale; }
-			set { _localScale = value; hasChanged = true; }
+			set { _localScale = value; }
 		}
 
 		public Vector3 localEulerAngles
 		{
 			get { return _localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
+			set { _localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 position
 		{
 			get { return _parent != null ? _parent.TransformPoint(_localPosition) : _localPosition; }
-			set { localPosition = _parent != null ? _parent.InverseTransformPoint(value) : value; }
+			set { _localPosition = _parent != null ? _parent.InverseTransformPoint(value) : value; }
 		}
 
 		public Quaternion rotation
 		{
 			get { return _parent != null ? _parent.rotation * _localRotation : _localRotation; }
-			set { localRotation = _parent != null ? Quaternion.Inverse(_parent.rotation) * value : value; }
+			set { _localRotation = _parent != null ? Quaternion.Inverse(_parent.rotation) * value : value; }
 		}
 
 		public Vector3 eulerAngles
@@ -213,14 +163,12 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 lossyScale
-		{
-			get { return _parent != null ? Vector3.Scale(_parent.lossyScale, _localScale) : _localScale; }
-		}
-
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
+
+		private Vector3 LossyScale()
+		{
+			return _parent != null ? Vector3.Scale(_parent.LossyScale(), _localScale) : _localScale;
+		}
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -239,11 +187,6 @@ namespace UnityEngine
 			return _parent != null ? _parent.TransformPoint(inParent) : inParent;
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 inParent = _parent != null ? _parent.InverseTransformPoint(position) : position;
@@ -251,71 +194,21 @@ namespace UnityEngine
 			return new Vector3(Divide(v.x, _localScale.x), Divide(v.y, _localScale.y), Divide(v.z, _localScale.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-		public Vector3 TransformVector(Vector3 vector) { return TransformPoint(vector) - TransformPoint(Vector3.zero); }
-
-		public Vector3 InverseTransformVector(Vector3 vector) { return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero); }
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.World) position += translation;
-			else position += TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
+		/// <summary>Turns by Euler angles (degrees) about the transform's own axes.</summary>
 		public void Rotate(Vector3 eulers)
 		{
-			Rotate(eulers, Space.Self);
-		}
-
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = _localRotation * q;
-			else rotation = q * rotation;
+			_localRotation = _localRotation * Quaternion.Euler(eulers);
 		}
 
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+			Rotate(new Vector3(xAngle, yAngle, zAngle));
 		}
 
+		/// <summary>Turns by angle degrees about an axis of the transform's own.</summary>
 		public void Rotate(Vector3 axis, float angle)
 		{
-			localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			LookAt(worldPosition, Vector3.up);
-		}
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 direction = worldPosition - position;
-			if (direction.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(direction, worldUp);
+			_localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
 		}
 
 		public IEnumerator GetEnumerator()

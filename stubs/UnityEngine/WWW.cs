@@ -2,7 +2,6 @@
 // yielding it waits until it is done.
 using System;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 
 namespace UnityEngine
@@ -17,11 +16,6 @@ namespace UnityEngine
 		private byte[] _bytes;
 		private string _error;
 		private AssetBundle _assetBundle;
-
-		public WWW(string url)
-			: this(url, (Action<byte[]>)null)
-		{
-		}
 
 		private WWW(string url, Action<byte[]> onLoaded)
 		{
@@ -73,18 +67,12 @@ namespace UnityEngine
 			_isDone = true;
 		}
 
-		public string url { get { return _url; } }
-
 		public bool isDone { get { return _isDone; } }
 
 		public float progress { get { return _isDone ? 1f : 0f; } }
 
 		/// <summary>Null while loading and on success; the reason when the download failed.</summary>
 		public string error { get { return _isDone ? _error : null; } }
-
-		public byte[] bytes { get { return _isDone && _bytes != null ? _bytes : new byte[0]; } }
-
-		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
 		public AssetBundle assetBundle
 		{

@@ -1,11 +1,7 @@
-// Stand-in for the Unity engine: assertions that log a failure instead of throwing.
+// Stand-in for the Unity engine: the engine's assertions (the game names the namespace but calls none).
 namespace UnityEngine.Assertions
 {
 	public static class Assert
 	{
-		public static void IsTrue(bool condition, string message = null)
-		{
-			if (!condition) Debug.LogError("Assertion failed. " + (message ?? string.Empty));
-		}
 	}
 }

@@ -5,7 +5,6 @@ namespace UnityEngine.SceneManagement
 	{
 		internal string Name;
 		internal int BuildIndex;
-		internal int Handle;
 		internal bool IsLoaded;
 	}
 }

@@ -20,11 +20,8 @@ namespace UnityEngine.SceneManagement
 		private static readonly List<string> BuildOrder = new List<string>();
 		private static SceneData _active;
 		private static SceneData _dontDestroyOnLoad;
-		private static int _lastHandle;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
 		/// <summary>The scene that new game objects go to; an unnamed one before any load.</summary>
 		internal static SceneData ActiveSceneData
@@ -33,32 +30,16 @@ namespace UnityEngine.SceneManagement
 			{
 				if (_active == null)
 				{
-					_active = new SceneData { Name = string.Empty, BuildIndex = -1, Handle = ++_lastHandle, IsLoaded = true };
+					_active = new SceneData { Name = string.Empty, BuildIndex = -1, IsLoaded = true };
 					Loaded.Add(_active);
 				}
 				return _active;
 			}
 		}
 
-		public static int sceneCount { get { return Loaded.Count; } }
-
 		public static Scene GetActiveScene()
 		{
 			return new Scene(ActiveSceneData);
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded) return false;
-			Scene previous = GetActiveScene();
-			_active = scene.Data;
-			if (activeSceneChanged != null) activeSceneChanged(previous, scene);
-			return true;
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return new Scene(Loaded[index]);
 		}
 
 		/// <summary>The loaded (or loading) scene of that name; not valid when there is none.</summary>
@@ -106,7 +87,7 @@ namespace UnityEngine.SceneManagement
 			}
 			var load = new PendingLoad
 			{
-				Scene = new SceneData { Name = sceneName, BuildIndex = index, Handle = ++_lastHandle },
+				Scene = new SceneData { Name = sceneName, BuildIndex = index },
 				Mode = mode,
 				Operation = new AsyncOperation()
 			};
@@ -131,12 +112,7 @@ namespace UnityEngine.SceneManagement
 
 				load.Scene.IsLoaded = true;
 				Loaded.Add(load.Scene);
-				if (load.Mode == LoadSceneMode.Single)
-				{
-					Scene previous = new Scene(_active);
-					_active = load.Scene;
-					if (activeSceneChanged != null) activeSceneChanged(previous, new Scene(_active));
-				}
+				if (load.Mode == LoadSceneMode.Single) _active = load.Scene;
 				load.Operation.Complete();
 				if (sceneLoaded != null) sceneLoaded(new Scene(load.Scene), load.Mode);
 			}
@@ -151,14 +127,13 @@ namespace UnityEngine.SceneManagement
 			scene.IsLoaded = false;
 			Loaded.Remove(scene);
 			if (_active == scene) _active = null;
-			if (sceneUnloaded != null) sceneUnloaded(new Scene(scene));
 		}
 
 		internal static void MoveToDontDestroyOnLoad(GameObject root)
 		{
 			if (_dontDestroyOnLoad == null)
 			{
-				_dontDestroyOnLoad = new SceneData { Name = "DontDestroyOnLoad", BuildIndex = -1, Handle = ++_lastHandle, IsLoaded = true };
+				_dontDestroyOnLoad = new SceneData { Name = "DontDestroyOnLoad", BuildIndex = -1, IsLoaded = true };
 			}
 			foreach (Transform t in root.transform.SelfAndDescendants())
 			{
@@ -175,8 +150,6 @@ namespace UnityEngine.SceneManagement
 			_active = null;
 			_dontDestroyOnLoad = null;
 			sceneLoaded = null;
-			sceneUnloaded = null;
-			activeSceneChanged = null;
 		}
 	}
 }

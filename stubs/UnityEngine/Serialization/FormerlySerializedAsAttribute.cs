@@ -8,9 +8,6 @@ namespace UnityEngine.Serialization
 	{
 		public FormerlySerializedAsAttribute(string oldName)
 		{
-			this.oldName = oldName;
 		}
-
-		public string oldName { get; private set; }
 	}
 }
