@@ -3,8 +3,7 @@ namespace UnityEngine
 {
 	public enum NetworkReachability
 	{
-		NotReachable,
-		ReachableViaCarrierDataNetwork,
-		ReachableViaLocalAreaNetwork
+		NotReachable = 0,
+		ReachableViaLocalAreaNetwork = 2
 	}
 }

@@ -3,24 +3,14 @@ namespace UnityEngine
 {
 	public struct Plane
 	{
-		private Vector3 m_Normal;
-		private float m_Distance;
+		private readonly Vector3 m_Normal;
+		private readonly float m_Distance;
 
 		public Plane(Vector3 inNormal, Vector3 inPoint)
 		{
 			m_Normal = inNormal.normalized;
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
-
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = d;
-		}
-
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
 		/// <summary>Where the ray meets the plane; false (and the distance 0) when it runs parallel or points away.</summary>
 		public bool Raycast(Ray ray, out float enter)

@@ -3,8 +3,8 @@ namespace UnityEngine
 {
 	public struct Ray
 	{
-		private Vector3 m_Origin;
-		private Vector3 m_Direction;
+		private readonly Vector3 m_Origin;
+		private readonly Vector3 m_Direction;
 
 		public Ray(Vector3 origin, Vector3 direction)
 		{
@@ -12,9 +12,9 @@ namespace UnityEngine
 			m_Direction = direction.normalized;
 		}
 
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 origin { get { return m_Origin; } }
 
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+		public Vector3 direction { get { return m_Direction; } }
 
 		public Vector3 GetPoint(float distance)
 		{

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public static class RenderSettings
 	{
-		public static bool fog { get; set; }
-
 		public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
 
 		public static float fogStartDistance { get; set; }

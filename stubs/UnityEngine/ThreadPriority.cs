@@ -4,8 +4,6 @@ namespace UnityEngine
 	public enum ThreadPriority
 	{
 		Low = 0,
-		BelowNormal = 1,
-		Normal = 2,
-		High = 4
+		BelowNormal = 1
 	}
 }

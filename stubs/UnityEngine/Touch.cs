@@ -1,11 +1,12 @@
-// Stand-in for the Unity engine: one finger on the screen.
+// Stand-in for the Unity engine: one finger on the screen (Input reports none).
 namespace UnityEngine
 {
 	public struct Touch
 	{
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public TouchPhase phase { get; set; }
+		public Vector2 position { get; }
+
+		public Vector2 deltaPosition { get; }
+
+		public TouchPhase phase { get; }
 	}
 }

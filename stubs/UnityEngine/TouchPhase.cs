@@ -3,10 +3,7 @@ namespace UnityEngine
 {
 	public enum TouchPhase
 	{
-		Began,
-		Moved,
-		Stationary,
-		Ended,
-		Canceled
+		Began = 0,
+		Ended = 3
 	}
 }
