@@ -5,6 +5,18 @@ namespace UnityEngine
 	{
 		private static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
 
+		private int m_Mask;
+
+		public static implicit operator LayerMask(int intVal)
+		{
+			return new LayerMask { m_Mask = intVal };
+		}
+
+		public static implicit operator int(LayerMask mask)
+		{
+			return mask.m_Mask;
+		}
+
 		/// <summary>The index of the layer of that name, or -1.</summary>
 		public static int NameToLayer(string layerName)
 		{
