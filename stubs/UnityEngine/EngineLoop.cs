@@ -84,6 +84,27 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// Puts an asset under a Resources path, for Resources.Load to find (no assets ship with this
+		/// build). A game object (or the one of a component) becomes a prefab: with its children it
+		/// leaves its scene and counts as inactive, so its scripts get no messages; Instantiate copies
+		/// it as active as it was. Register a game object before adding its components, so that their
+		/// Awake waits for the copies.
+		/// </summary>
+		public static void AddResource(string path, Object asset)
+		{
+			var go = asset as GameObject;
+			if (go == null && asset is Component) go = ((Component)asset)._gameObject;
+			if (go != null)
+			{
+				go = go._transform.root._gameObject;
+				go._isPrefab = true;
+				foreach (Transform t in go._transform.SelfAndDescendants()) t._gameObject._scene = null;
+				RefreshTree(go);
+			}
+			Resources.Add(path, asset);
+		}
+
 		/// <summary>Destroys every object (with OnDisable and OnDestroy), forgets scenes, coroutines and unsaved preferences, and resets time.</summary>
 		public static void Reset()
 		{
@@ -96,6 +117,7 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Destroys.Clear();
 			SceneManager.Reset();
+			Resources.Clear();
 			PlayerPrefs.Unload();
 			Time.frameCount = 0;
 			Time.time = 0f;

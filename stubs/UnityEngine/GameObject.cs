@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal bool _activeSelf = true;
 		internal bool _destroying;
 		internal SceneData _scene;
+		internal bool _isPrefab;
 
 		public GameObject()
 			: this("New Game Object")
@@ -60,7 +61,7 @@ namespace UnityEngine
 			{
 				if (!_activeSelf) return false;
 				Transform parent = _transform._parent;
-				return parent == null || parent._gameObject.activeInHierarchy;
+				return parent == null ? !_isPrefab : parent._gameObject.activeInHierarchy;
 			}
 		}
 

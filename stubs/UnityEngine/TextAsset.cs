@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		private readonly byte[] _bytes;
 
-		internal TextAsset(string text)
+		public TextAsset(string text)
 		{
 			_bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
 			name = string.Empty;
