@@ -1,0 +1,4 @@
+// Stand-in for the NGUI interface kit: UIButton, a clickable control.
+public class UIButton : UIWidgetContainer
+{
+}
