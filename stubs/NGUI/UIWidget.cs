@@ -266,6 +266,9 @@ public class UIWidget : UIRect
         set { mMaterial = value; }
     }
 
+    /// <summary>
+    /// The texture of the widget's material.
+    /// </summary>
     public virtual Texture mainTexture
     {
         get
@@ -273,7 +276,14 @@ public class UIWidget : UIRect
             Material mat = material;
             return mat != null ? mat.mainTexture : null;
         }
-        set { throw new NotSupportedException(GetType().Name + " takes its texture from its material"); }
+        set
+        {
+            Material mat = material;
+            if (mat != null)
+            {
+                mat.mainTexture = value;
+            }
+        }
     }
 
     /// <summary>
