@@ -6,6 +6,7 @@ using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Network.GameServer.Dto;
 using Assets.Model.Base.Network.GameServer.Utils;
+using Assets.Model.Base.Network.GameServer.Utils.Signature;
 using Assets.Model.Base.Network.HttpServer;
 using Json;
 using UnityEngine;
@@ -60,6 +61,15 @@ namespace Assets.Model.Base.Network.GameServer
         public GameRequest SetSegment(int segmentId)
         {
                 Url = AppModel.Settings.GameServer.Segments[segmentId];
+            return this;
+        }
+
+        /// <summary>
+        /// Sends the data in the query string of a GET instead of the body of a POST.
+        /// </summary>
+        public GameRequest UseHttpGet()
+        {
+            HttpMethod = "GET";
             return this;
         }
 

@@ -3,6 +3,7 @@ using System.Net;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Network.GameServer.Dto;
 using Assets.Model.Base.Network.GameServer.Utils;
+using Assets.Model.Base.Network.GameServer.Utils.Signature;
 using Assets.Model.Base.Network.HttpServer;
 using Json;
 using UnityEngine;
