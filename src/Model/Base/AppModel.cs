@@ -7,7 +7,6 @@ using Assets.Model.Base.Common.CrossPromo;
 using Assets.Model.Base.Common.Debugging;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Events;
-using Assets.Model.Base.Common.Icons;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.Loyalty;
 using Assets.Model.Base.Common.Notification;

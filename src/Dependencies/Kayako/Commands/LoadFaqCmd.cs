@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Model.Base;
-using Assets.Model.Base.Models.Language;
 using KayakoRestApi.Core;
 using KayakoRestApi.Core.Knowledgebase;
 using KayakoRestApi.Core.Tickets;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Model.Base;
-using Assets.Model.Base.AppModel;
 using Assets.Model.Base.Common.Errors;
 using KayakoRestApi.Core.Tickets;
 
@@ -25,7 +24,7 @@ namespace Assets.Dependencies.Kayako.Commands
             try
 			{                
                 var result = _support.Client.Extensions.GetTickets(_kayakoUserId, _departmentId);
-				MainThread.DispatchOrEnqueue("Kayako.UpdateTickets", () =>
+				AppModel.MainThread.DispatchOrEnqueue("Kayako.UpdateTickets", () =>
 				{
                     UpdateUnread(result);
 					_support.UpdateTickets(result);
@@ -40,7 +39,7 @@ namespace Assets.Dependencies.Kayako.Commands
         private void UpdateUnread(IEnumerable<Ticket> tickets)
         {
             if (tickets == null) { return; }
-            var knownPostIds = Settings.KayakoKnownPostsIds;
+            var knownPostIds = AppModel.Settings.KayakoKnownPostsIds;
             var toSave = new Dictionary<int, int>();
             int count = 0;
             foreach (var t in tickets)
@@ -59,7 +58,7 @@ namespace Assets.Dependencies.Kayako.Commands
                     toSave.Add(t.Id, t.LastPost.Id);
                 }
             }
-            Settings.KayakoKnownPostsIds = toSave;
+            AppModel.Settings.KayakoKnownPostsIds = toSave;
             _support.UpdateUnreadCount(count);
         }
     }

@@ -13,7 +13,7 @@ namespace Assets.Model.Base.Common.Errors
         public Dictionary<string, string> MessageKeyParams;
 
         public ClientLogicException(string message, Exception inner) : base(message, inner) { }
-        public ClientLogicException(string message) : this(message, null) { }
+        public ClientLogicException(string message) : this(message, (Exception) null) { }
         /// <summary>
         /// Format overloads run string.Format right away, so a bad format string throws
         /// FormatException here instead of building this exception.
@@ -23,7 +23,7 @@ namespace Assets.Model.Base.Common.Errors
         public ClientLogicException(string format, params object[] args) : this(string.Format(format, args)) { }
 
         public ClientLogicException(ErrorCode code, string message, Exception inner) : base(message, inner) { Code = code; }
-        public ClientLogicException(ErrorCode code, string message) : this(code, message, null) { }
+        public ClientLogicException(ErrorCode code, string message) : this(code, message, (Exception) null) { }
         public ClientLogicException(ErrorCode code, string format, object arg0) : this(code, string.Format(format, arg0)) { }
         public ClientLogicException(ErrorCode code, string format, object arg0, object arg1) : this(code, string.Format(format, arg0, arg1)) { }
         /// <summary>

@@ -11,6 +11,7 @@ namespace Assets.Model.Base.Common.Errors
     {
         Auth, // executed from authorization window
         SignIn, // executed from sign in window
+        InitGame, // executed while the game loads after sign in
         AutoRefresh, // this command executed by timer
         GameCommand // executed from the game context. for example after trading action is confirmed
     }

@@ -3,14 +3,9 @@ namespace Assets.Model.Base.Common.Misc
     using System;
     using System.Linq;
     using Gameplay;
-    using Gameplay.Base.Buildings;
-    using Gameplay.BattleField;
-    using Gameplay.Common.ResourceTypes;
     using Gameplay.Common.SceneObjects;
     using Gameplay.Common.SceneObjectTypes.Info;
     using Localization;
-    using Shared.Commands.BuildingCommands;
-    using Shared.Math.Common;
     using ViewModel.Base.Forms.BuildingInfo;
 
     /// <summary>

@@ -1,11 +1,11 @@
 namespace Assets.Model.Base.Common.Misc
 {
     /// <summary>
-    /// Disabled is 0, so an unset value reads as the program being off.
+    /// Unavailable is 0, so an unset value reads as the program being off.
     /// </summary>
     public enum DailyLoyaltyProgramState
     {
-        Disabled,
-        Enabled
+        Unavailable,
+        Available
     }
 }

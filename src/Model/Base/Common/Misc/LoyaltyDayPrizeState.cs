@@ -7,6 +7,6 @@ namespace Assets.Model.Base.Common.Misc
     {
         Unavailable,
         Available,
-        Taken
+        Received
     }
 }

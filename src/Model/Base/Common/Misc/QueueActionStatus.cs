@@ -20,6 +20,6 @@ namespace Assets.Model.Base.Common.Misc
         Fail,
 
         // empty action queue
-        QueueIsEmpty
+        Empty
     }
 }

@@ -8,10 +8,7 @@ namespace Assets.Model.Base.Common.Misc
     using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
     using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
     using Assets.Model.Base.Gameplay.Common.SceneObjects;
-    using Assets.Model.Base.Gameplay.Effects;
-    using Assets.Model.Base.Gameplay.Emitter;
     using Assets.Model.Base.Gameplay.Map;
-    using Assets.Model.Base.Gameplay.Resources;
     using Assets.Model.Base.Gameplay.Static;
     using Assets.Model.Base.Gameplay.Troops;
     using Assets.Model.Base.Gameplay.Units;

@@ -7,8 +7,6 @@ namespace Assets.Model.Base.Common.Misc
     using Assets.Model.Base.Gameplay.Locations;
     using Assets.Model.Base.Gameplay.Troops;
     using Assets.Model.Base.Gameplay.Units;
-    using Assets.Model.Base.Ui.Resource.Static;
-    using Assets.Model.Base.Victorina.MapViewports;
     using Assets.ViewModel.Base.Controls;
 
     public static class TroopsInEmitterHelper

@@ -8,9 +8,6 @@ namespace Assets.Model.Base.Common.Misc
     using Assets.Model.Base.Gameplay.Map;
     using Assets.Model.Base.Gameplay.Static;
     using Assets.Model.Base.Gameplay.Troops;
-    using Assets.Model.Base.Myst.TroopsViewer;
-    using Assets.Model.Base.Victorina.Common;
-    using Assets.Model.Base.Victorina.MapViewports;
     using Assets.ViewModel.Base.Controls;
     using Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification;
 

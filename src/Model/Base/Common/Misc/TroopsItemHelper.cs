@@ -4,7 +4,6 @@ namespace Assets.Model.Base.Common.Misc
     using System.Globalization;
     using System.Linq;
     using Assets.Model.Base.Common.Localization;
-    using Assets.Model.Base.Common.Units.Classifications.Base.Constructors;
     using Assets.Model.Base.Gameplay;
     using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
     using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;

@@ -3,6 +3,8 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.TroopsInfo;
+using TroopItem = Assets.ViewModel.Base.Forms.TroopsInfo.TroopItem;
+using TroopsClassification = Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -3,6 +3,7 @@ namespace Assets.Model.Base.Common.Misc
   using Assets.Model.Base.Gameplay.Troops;
   using Assets.Model.Base.Gameplay.Units;
   using Assets.ViewModel.Base.Forms;
+  using SendTroops = Assets.ViewModel.Base.Forms.SendTroops;
   using System;
   
 

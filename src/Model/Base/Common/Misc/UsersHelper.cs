@@ -1,12 +1,7 @@
 using System.Linq;
-using Assets.Model.Base.Common.Assets;
 using Assets.Model.Base.Common.Localization;
-using Assets.Model.Base.Common.Navigation.Sequencing.Chains;
-using Assets.Model.Base.Common.Navigation.Sequencing.Session;
-using Assets.Model.Base.Common.Navigation.Sequencing.Storages.Types;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Hero.Data;
-using Assets.Model.Base.Gameplay.Hero.Shots.Types;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Misc;
 using Assets.Model.Base.Gameplay.Static;
@@ -15,7 +10,6 @@ using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Bunker;
 using Assets.ViewModel.Base.Forms.CommandCenter;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Tutorial;
 using Assets.Views.Base.Wizard2;
 
 namespace Assets.Model.Base.Common.Misc

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Misc;
+using Assets.Model.Base.Gameplay.Tracking;
 using Assets.Model.Base.Gameplay.Users.Data;
 
 namespace Assets.Model.Base.Common.Notification

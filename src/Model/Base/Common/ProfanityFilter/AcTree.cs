@@ -2,9 +2,19 @@ namespace Assets.Model.Base.Common.ProfanityFilter
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
 
     internal static class AcTree
     {
+        /// <summary>
+        /// Builds with failure links; ignoreCase first puts the keywords in lower case, as the text
+        /// searched is.
+        /// </summary>
+        public static AcTreeNode Build(IEnumerable<string> keywords, bool ignoreCase = false)
+        {
+            return Build(ignoreCase ? keywords.Select(k => k.ToLower()) : keywords, true, true);
+        }
+
         public static AcTreeNode Build(IEnumerable<string> keywords, bool findFailures, bool addKeywords)
         {
             // Failure links must be built after every transition exists, since they point into the

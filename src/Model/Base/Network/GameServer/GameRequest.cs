@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Assets.Model.Base.Common.Device;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Gameplay.Login;

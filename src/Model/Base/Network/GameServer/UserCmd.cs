@@ -1,7 +1,6 @@
 using System;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Normalization;
-using Assets.Model.Base.Gameplay.Validation;
 using Assets.Model.Base.Network.GameServer.Dto;
 
 namespace Assets.Model.Base.Network.GameServer

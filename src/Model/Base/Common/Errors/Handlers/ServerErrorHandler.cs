@@ -67,7 +67,7 @@ namespace Assets.Model.Base.Common.Errors.Handlers
 
         public override bool ShouldSuspendModel(FaultDto faultDto, ErrorSource source, bool forceRelogin)
         {
-            return forceRelogin || source == ErrorSource.Game || source == ErrorSource.SignIn ||
+            return forceRelogin || source == ErrorSource.InitGame || source == ErrorSource.SignIn ||
                    source == ErrorSource.AutoRefresh;
         }
 

@@ -42,9 +42,9 @@ namespace Assets.Model.Base.Common.Errors.Handlers
 
         public override DialogResult GetButtons(FaultDto faultDto, ErrorSource source, bool forceRelogin)
         {
-            // Retry is offered only when neither relogin is needed nor the source is Game or
+            // Retry is offered only when neither relogin is needed nor the source is InitGame or
             // SignIn.
-            return faultDto.ShouldRelogin || forceRelogin || source == ErrorSource.Game || source == ErrorSource.SignIn ? (DialogResult.Continue | DialogResult.Relogin) : (DialogResult.Continue | DialogResult.Relogin | DialogResult.Retry);
+            return faultDto.ShouldRelogin || forceRelogin || source == ErrorSource.InitGame || source == ErrorSource.SignIn ? (DialogResult.Continue | DialogResult.Relogin) : (DialogResult.Continue | DialogResult.Relogin | DialogResult.Retry);
         }
 
         public override bool ShouldSuspendModel(FaultDto faultDto, ErrorSource source, bool forceRelogin)
@@ -52,7 +52,7 @@ namespace Assets.Model.Base.Common.Errors.Handlers
             // The null check guards only this method; GetButtons reads faultDto.ShouldRelogin
             // without one.
             return (faultDto != null && faultDto.ShouldRelogin) ||
-                   (forceRelogin || source == ErrorSource.Game || source == ErrorSource.SignIn) ||
+                   (forceRelogin || source == ErrorSource.InitGame || source == ErrorSource.SignIn) ||
                    source == ErrorSource.AutoRefresh;
         }
     }

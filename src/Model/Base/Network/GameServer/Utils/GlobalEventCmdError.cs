@@ -3,7 +3,6 @@ using Assets.Model.Base.Common.Notification;
 using Assets.Model.Base.Network.AuthServer;
 using Assets.Model.Base.Network.GameServer.Dto;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 
 namespace Assets.Model.Base.Network.GameServer.Utils
 {
@@ -18,7 +17,7 @@ namespace Assets.Model.Base.Network.GameServer.Utils
         public bool NativePopup;
         public bool Notification;
         public NotificationTransitionType? TransitionType;
-        public AlertButtonData[] ButtonsData;
+        public ButtonContext.AlertButtonData[] ButtonsData;
         /// <summary>
         /// Called with the button the user chose.
         /// </summary>
