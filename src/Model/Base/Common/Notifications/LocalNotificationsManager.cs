@@ -2,8 +2,6 @@ namespace Assets.Model.Base.Common.Notifications
 {
 	using Assets.Dependencies.Notifications;
 
-	using Assets.Main;
-
 	using Assets.Model.Base.Common.Localization;
 	using Assets.Model.Base.Common.Settings;
 	using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
