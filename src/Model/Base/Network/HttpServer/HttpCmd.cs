@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 
 namespace Assets.Model.Base.Network.HttpServer
@@ -253,7 +254,22 @@ namespace Assets.Model.Base.Network.HttpServer
                     }
                 }
 
-                using (var webResponse = (HttpWebResponse) webRequest.GetResponse())
+                HttpWebResponse webResponse;
+                try
+                {
+                    // The asynchronous call is the one that Abort can stop.
+                    webResponse = (HttpWebResponse) webRequest.EndGetResponse(webRequest.BeginGetResponse(null, null));
+                }
+                catch (WebException e)
+                {
+                    if (ExplicitlyAborted)
+                    {
+                        throw AbortedException();
+                    }
+                    throw TransportException(e);
+                }
+
+                using (webResponse)
                 {
                     HttpCmdStats.ResponseLength += Response.Init(webResponse);
                 }
@@ -335,6 +351,37 @@ namespace Assets.Model.Base.Network.HttpServer
             {
                 UnityEngine.Debug.LogException(e);
             }
+        }
+
+        /// <summary>
+        /// A failure to reach the server comes as a WebException with the socket error as its inner
+        /// exception and the status that names it, as the error handlers read it.
+        /// </summary>
+        private static WebException TransportException(WebException e)
+        {
+            var socketException = e.InnerException as SocketException ??
+                                  (e.InnerException == null ? null : e.InnerException.InnerException as SocketException);
+            if (e.Response != null || socketException == null || e.InnerException == socketException)
+            {
+                return e;
+            }
+
+            WebExceptionStatus status;
+            switch (socketException.SocketErrorCode)
+            {
+                case SocketError.HostNotFound:
+                case SocketError.TryAgain:
+                case SocketError.NoData:
+                    status = WebExceptionStatus.NameResolutionFailure;
+                    break;
+                case SocketError.TimedOut:
+                    status = WebExceptionStatus.Timeout;
+                    break;
+                default:
+                    status = WebExceptionStatus.ConnectFailure;
+                    break;
+            }
+            return new WebException(e.Message, socketException, status, null);
         }
 
         private static WebException AbortedException()
