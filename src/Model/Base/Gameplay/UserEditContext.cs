@@ -1,19 +1,13 @@
 using System;
 using System.Security.Cryptography;
 
-using Assets.Model.Base.DataAccess;
-using Assets.Model.Base.Network.Client.Dto;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.Users.Data.Statistics;
 using Assets.Model.Base.Gameplay.Stats;
-using Assets.Model.Base.Gameplay.Stats.Data;
 using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Technologies;
-using Assets.Model.Base.Gameplay.Technologies.Data;
 using Assets.Model.Base.Gameplay.Clan;
 using Assets.Model.Base.Gameplay.Locations;
-using Assets.Model.Base.Gameplay.Locations.Data;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static;		// Using static data of known users.
@@ -30,20 +24,13 @@ using Assets.Model.Base.Gameplay.Raids.Data;
 using Assets.Model.Base.Gameplay.Shop.BlackMarket;
 using Assets.Model.Base.Gameplay.Shop.BlackMarket.Data;
 using Assets.Model.Base.Gameplay.Trading;
-using Assets.Model.Base.Gameplay.Trading.Data;
-using Assets.Model.Base.Gameplay.Tutorials;
-using Assets.Model.Base.Gameplay.Tutorials.Data;
 using Assets.Model.Base.Gameplay.Messages.Data;
-using Assets.Model.Base.Gameplay.Minions;
-using Assets.Model.Base.Gameplay.Minions.Data;
 using Assets.Model.Base.Gameplay.LoyalityProgram;
 using Assets.Model.Base.Gameplay.LoyalityProgram.Data;
 using Assets.Model.Base.Gameplay.ResourcesConversion;
 using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
 
 using Assets.Model.Base.Gameplay.Invitation;
-using Assets.Model.Base.Gameplay.Invitation.Data;
-using Assets.Model.Base.Gameplay.Intelligence;
 
 using Assets.Model.Base.Network.GameServer;
 using Assets.Model.Base.Gameplay.Alliances.Data;
@@ -55,8 +42,6 @@ using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Occupation;
 using Assets.Model.Base.Gameplay.Artifacts;
-using Assets.Model.Base.Gameplay.Misc.ClimateWar;
-using Assets.Model.Base.Gameplay.Misc.Data;
 using Assets.Model.Base.Gameplay.Artifacts.Data;
 
 

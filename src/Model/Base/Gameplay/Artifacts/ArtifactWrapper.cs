@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Assets.Model.Base.Common.Time;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;
-using Assets.Model.Base.Gameplay.Objects;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Time.Data;
 using Assets.Model.Base.Gameplay.Users;
 
 namespace Assets.Model.Base.Gameplay.Artifacts {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Errors;
-using Assets.Model.Base.Common.Utils;
-using Assets.Model.Base.Gameplay.Bunker.Data;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
@@ -16,7 +14,6 @@ using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Units.Payloads;
-using Assets.Model.Base.Gameplay.Units.Payloads.Resident;
 using Assets.Plugins.Runtime.Library.Extensions;
 
 namespace Assets.Model.Base.Gameplay.EntityEffects

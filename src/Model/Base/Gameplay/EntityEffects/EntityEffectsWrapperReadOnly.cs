@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Model.Base.Common.Events;
-using Assets.Model.Base.Gameplay.Artifact;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
-using Assets.Model.Base.Gameplay.Sectors;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.Model.Base.Gameplay.Users;
-using Assets.Model.Base.Gameplay.WorldObjectBuilder;
 
 namespace Assets.Model.Base.Gameplay.EntityEffects
 {

@@ -11,7 +11,6 @@ using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Hero.Commands;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.SvaUI;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
 

@@ -13,8 +13,6 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users;
-using Assets.Model.Base.Gameplay.World.Data;
-using Assets.Model.Base.Services;
 using UnityEngine;
 
 #endregion

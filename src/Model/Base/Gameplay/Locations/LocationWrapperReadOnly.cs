@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using Assets.Model.Base.Common.Analytics.LocationEvent;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Locations.Mines;
 using Assets.Model.Base.Gameplay.Locations.Notes;
-using Assets.Model.Base.Gameplay.Locations.Towers;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Static;
@@ -14,7 +12,6 @@ using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
-using Assets.Scripts.Common.Utility.Misc;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Locations

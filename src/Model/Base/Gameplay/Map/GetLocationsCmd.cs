@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.Async;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.Common;

@@ -1,5 +1,4 @@
 using Assets.Model.Base.Network.GameServer;
-using Assets.Model.Base.Network.GameServer.Protocol;
 
 namespace Assets.Model.Base.Gameplay.Map
 {

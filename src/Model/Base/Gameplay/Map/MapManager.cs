@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Logging;
-using Assets.Model.Base.Gameplay.Alliances.List;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.AutoRefresh;
 using Assets.Model.Base.Gameplay.Locations;

@@ -1,24 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.Profiling;
-using Assets.Model.Base.Game.Path.Find;
 using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Gameplay.Battle.Reports;
-using Assets.Model.Base.Gameplay.Buildings;
-using Assets.Model.Base.Gameplay.Chats;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Currency;
 using Assets.Model.Base.Gameplay.Locations;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Messages.Data;
 using Assets.Model.Base.Gameplay.Normalization;
-using Assets.Model.Base.Gameplay.Research;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.VIP;
 using Assets.Model.Base.Network.GameServer;
 using Json;
 

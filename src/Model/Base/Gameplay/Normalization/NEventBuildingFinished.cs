@@ -4,7 +4,6 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Notification;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Utils;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Users.Data;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info.BuildingMining;
 using Assets.Model.Base.Common.Logging;
 
 namespace Assets.Model.Base.Gameplay.Normalization

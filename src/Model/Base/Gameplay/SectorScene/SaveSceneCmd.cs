@@ -1,7 +1,6 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Details.Troops;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Network.GameServer;
 using Json;

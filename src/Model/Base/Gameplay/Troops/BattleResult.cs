@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Gameplay.Common.MonsterSquads.Data;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Units;

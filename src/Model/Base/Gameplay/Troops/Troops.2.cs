@@ -12,13 +12,10 @@ using UnityEngine;
 namespace Assets.Model.Base.Gameplay.Troops
 {
     using Assets.Model.Base.Gameplay.Alliances.Data;
-    using Assets.Model.Base.Gameplay.Battle.Data;
     using Assets.Model.Base.Gameplay.Items.Data;
     using Assets.Model.Base.Gameplay.Locations;
     using Assets.Model.Base.Gameplay.Messages.Data;
     using Assets.Model.Base.Gameplay.Static;
-    using Assets.Model.Base.Gameplay.Troops.Data;
-    using Assets.Model.Base.Gameplay.Units.Data;
     using Assets.ViewModel.Base.Controls;
 
     using Zlib;

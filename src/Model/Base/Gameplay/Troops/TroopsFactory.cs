@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using Json;
-using Assets.Model.Base.Gameplay.Construction;
 using Json.Converters;
 using Assets.Model.Base.Gameplay.Normalization;
 

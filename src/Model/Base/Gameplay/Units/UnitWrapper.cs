@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.DataAccess;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.Minions;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static;
@@ -15,10 +13,8 @@ using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.Users.Data.Statistics;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Network.GameServer.Dto;
-using Assets.Model.Base.Utils;
 
 namespace Assets.Model.Base.Gameplay.Units
 {

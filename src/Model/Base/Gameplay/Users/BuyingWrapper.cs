@@ -3,7 +3,6 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info.Interfaces;
 using Assets.Model.Base.Gameplay.Invitation;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Technologies;

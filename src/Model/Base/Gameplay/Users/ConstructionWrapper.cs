@@ -7,9 +7,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.EntityEffects;
-using Assets.Model.Base.Gameplay.EntityEffects.Common;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
-using Assets.Model.Base.Gameplay.EntityStat.Data;
 using Assets.Model.Base.Gameplay.Users.Data;
 
 namespace Assets.Model.Base.Gameplay.Users {

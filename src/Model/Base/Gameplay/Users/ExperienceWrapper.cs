@@ -7,7 +7,6 @@ namespace Assets.Model.Base.Gameplay.Users {
 	using Assets.Model.Base.Gameplay.Static;
 	using Assets.Model.Base.Gameplay.Users.Commands;
 	using Assets.Model.Base.Gameplay.Users.Data;
-	using Assets.Utils.Helpers;
 
 	/// <summary>
 	/// Wraps the user's account data with tutorial tracking and experience changes; tutorial states

@@ -4,7 +4,6 @@ namespace Assets.Model.Base.Gameplay.Users {
 	using Assets.Model.Base.Common.Logging;
 	using Assets.Model.Base.Common.Settings;
 	using Assets.Model.Base.Gameplay.Users.Data;
-	using Assets.Utils.Helpers;
 
 	/// <summary>
 	/// Read-only view of the server-side game settings; writes live in GameSettingsWrapper.

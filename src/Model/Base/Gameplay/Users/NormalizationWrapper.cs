@@ -2,7 +2,6 @@ namespace Assets.Model.Base.Gameplay.Users {
 	using System;
 	using Assets.Model.Base.Common.Events;
 	using Assets.Model.Base.Gameplay.Users.Data;
-	using Assets.Utils.Helpers;
 
 	/// <summary>
 	/// Exposes the time of the user's last normalization; the writable form is

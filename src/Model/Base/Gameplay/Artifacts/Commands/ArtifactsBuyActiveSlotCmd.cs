@@ -4,7 +4,6 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users;
-using Assets.Model.Base.Gameplay.Wallet;
 using Assets.Model.Base.Network.GameServer;
 
 namespace Assets.Model.Base.Gameplay.Artifacts.Commands {

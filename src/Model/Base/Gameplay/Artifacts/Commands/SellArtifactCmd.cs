@@ -3,7 +3,6 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;
-using Assets.Model.Base.Gameplay.Common.Sell;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Network.GameServer;
 

@@ -1,6 +1,5 @@
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Utils;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes

@@ -1,6 +1,5 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
-using Assets.Model.Base.Common.ModelSharedParts;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;

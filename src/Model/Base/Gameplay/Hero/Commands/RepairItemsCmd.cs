@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
-using Assets.Model.Base.Common.ModelSharedParts;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;

@@ -1,8 +1,6 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Hero.Data;
-using Assets.Model.Base.Gameplay.Hero.Effects;
-using Assets.Model.Base.Gameplay.ScriptableGameplay;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Network.GameServer;
 using Json;

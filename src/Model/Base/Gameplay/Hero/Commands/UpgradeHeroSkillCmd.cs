@@ -1,9 +1,7 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.EntityEffects.Commands;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
-using Assets.Model.Base.Gameplay.EntityEffects.Requests;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Commands;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Normalization;
-using Assets.Model.Base.Gameplay.Scene.Data;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Utils;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Hero.Data

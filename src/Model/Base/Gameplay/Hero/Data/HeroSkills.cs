@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Hack.Data;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Utils;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Hero.Data

@@ -3,7 +3,6 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Locations.Mines;
 
 using Json;
-using Assets.Model.Base.Gameplay.Loots.Data;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common;
 

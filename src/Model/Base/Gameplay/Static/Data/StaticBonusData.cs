@@ -1,6 +1,5 @@
 using Assets.Model.Base.Gameplay.Common;
 using Json;
-using Assets.Model.Base.Gameplay.GameBonus;
 using System.Collections.Generic;
 
 namespace Assets.Model.Base.Gameplay.Static.Data

@@ -5,7 +5,6 @@ using System.Reflection;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Logging;
-using Assets.Model.Base.Common.Protocol.Server;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;

@@ -1,6 +1,4 @@
-using Assets.Model.Base.Common.Exceptions;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Configs;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Users.Data

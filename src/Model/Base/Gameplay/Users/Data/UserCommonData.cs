@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.Collections;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Normalization;
-using Model.Base.Common.Serializing;
 using KayakoRestApi.Core.Tickets;
 using Assets.ViewModel.Base;
 using Json;

@@ -5,9 +5,7 @@ using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Misc;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Users.Cmd;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.Users.Notes.Cmd;
 using Assets.Model.Base.Network.GameServer;
 
 namespace Assets.Model.Base.Gameplay.Users.Notes {
