@@ -417,9 +417,9 @@ namespace Assets.Model.Base.Gameplay.Units
          */
         public double GetFreeRessurectionPercent()
         {
-            // Only the TroopsResurrectionObservatory2 building gives a free revival percent; with
+            // Only the hospital building gives a free revival percent; with
             // no such building, no level info or no value set, the result is 0.
-            var observatory = User.Sector.Buildings.FirstOrDefault(b => b.TypeId == (int)LocationObjectTypeId.TroopsResurrectionObservatory2);
+            var observatory = User.Sector.Buildings.FirstOrDefault(b => b.TypeId == BuildingTypeId.BuildingIdHospital);
 
             if (observatory == null)
             {

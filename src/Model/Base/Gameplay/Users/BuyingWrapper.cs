@@ -215,33 +215,29 @@ namespace Assets.Model.Base.Gameplay.Users
 				new ShopTabData
 				{
 					Tab = ShopTab.ResourceBuildings,
-					Groups = new List<int>{(int)BuildingInfo.BuildingGroup.Resource}
+					Groups = new List<int>{(int)BuildingGroupId.Resource}
 				},
 				new ShopTabData
 				{
 					Tab = ShopTab.CommandBuildings,
-					Groups = new List<int>{(int)BuildingInfo.BuildingGroup.Base}
+					Groups = new List<int>{(int)BuildingGroupId.Administrative}
 				},
 				new ShopTabData
 				{
 					Tab = ShopTab.MilitaryBuildings,
-					Groups = new List<int>{(int)BuildingInfo.BuildingGroup.Military}
+					Groups = new List<int>{(int)BuildingGroupId.Military}
 				},
 				new ShopTabData
 				{
 					Tab = ShopTab.ImprovementBuildings,
-					Groups = new List<int>
-					{
-						(int)BuildingInfo.BuildingGroup.Library,
-						(int)BuildingInfo.BuildingGroup.Warehouse,
-						(int)BuildingInfo.BuildingGroup.Paladium,
-						(int)BuildingInfo.BuildingGroup.Victory,
-					},
+					// No building group of the static data is an improvement group, so this tab
+					// lists nothing.
+					Groups = new List<int>(),
 				},
 				new ShopTabData
 				{
 					Tab = ShopTab.DefenseBuildings,
-					Groups = new List<int>{(int)BuildingInfo.BuildingGroup.Defense},
+					Groups = new List<int>{(int)BuildingGroupId.Defensive},
 				},
 			};
 			// BK-18096.
@@ -337,7 +333,7 @@ namespace Assets.Model.Base.Gameplay.Users
 			// building.
 			if (levelToBuy <= 1 && (so.IsTechnology || so.IsBuilding))
 			{
-				if (so.IsTechnology && _user.Technologies.HasActiveTechnology(so.Type.Id, RacesType.Human))
+				if (so.IsTechnology && _user.Technologies.HasActiveTechnology(so.Type.Id))
 					return BuyableStatus.ObjectsLimitReached;
 
 				var sameSo = _user.Sector.GetBuildingsByType(so.Type.Id).ToList();

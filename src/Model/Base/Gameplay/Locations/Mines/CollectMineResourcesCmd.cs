@@ -3,6 +3,7 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Network.GameServer;
+using Assets.Model.Base.Gameplay.Static.Data;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Locations.Mines

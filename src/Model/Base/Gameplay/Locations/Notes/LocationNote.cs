@@ -2,6 +2,7 @@ using System;
 using Assets.Model.Base.Gameplay.Locations.Mines;
 using Assets.Model.Base.Gameplay.Locations.Monsters;
 using Assets.Model.Base.Gameplay.Locations.Wonder;
+using Assets.Model.Base.Gameplay.Locations.Towers;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Misc;
 using Assets.Model.Base.Gameplay.Users;

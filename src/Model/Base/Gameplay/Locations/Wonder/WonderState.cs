@@ -9,6 +9,7 @@ namespace Assets.Model.Base.Gameplay.Locations.Wonder
         /// Normal is 0, the default of an unset state.
         /// </summary>
         Normal = 0, //обычное чудо
-        Siege = 1 //осаждаемое чудо
+        Siege = 1, //осаждаемое чудо
+        Tournament = 2
     }
 }

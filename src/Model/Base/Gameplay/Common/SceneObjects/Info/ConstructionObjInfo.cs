@@ -117,7 +117,7 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjects.Info
                 // is reported as 100.
                 if (!InstantFinish && normalizationTime > ConstructionFinishTime.Value)
                 {
-                    if (Normalizer.Mode == IntegrityInspectionMode.PerformChecks)
+                    if (Normalizer.Mode == NormalizationMode.Full)
                         Log.Error("Construction finish time < NormalizationTime");
                     return 100;
                 }
