@@ -204,6 +204,51 @@ namespace Assets.Model.Base.Gameplay.Artifacts
             return GetBonusesByAffectedTypes(artifactTypesId, typeIds);
         }
 
+        /// <summary>
+        /// Sums the troop bonuses of the given artifact types for each troop type they affect.
+        /// An artifact without AffectedTypes affects every troop type in typeIds; with typeIds
+        /// null, only the types the artifacts name are listed.
+        /// </summary>
+        public static Dictionary<int, ArtifactTypeInfo> GetBonusesByAffectedTypes(IEnumerable<int> artifactTypeIds, IEnumerable<int> typeIds)
+        {
+            var result = new Dictionary<int, ArtifactTypeInfo>();
+            foreach (var artifactTypeId in artifactTypeIds)
+            {
+                var sot = StaticData.GetObjectType(artifactTypeId);
+                var info = sot != null ? sot.ArtifactInfo : null;
+                if (info == null)
+                    continue;
+
+                var affected = typeIds ?? info.AffectedTypes;
+                if (affected == null)
+                    continue;
+
+                foreach (var typeId in affected)
+                {
+                    if (info.AffectedTypes != null && !info.AffectedTypes.Contains(typeId))
+                        continue;
+
+                    ArtifactTypeInfo sum;
+                    if (!result.TryGetValue(typeId, out sum))
+                        result.Add(typeId, sum = new ArtifactTypeInfo());
+
+                    sum.AttackBonus = AddBonus(sum.AttackBonus, info.AttackBonus);
+                    sum.DefenseBonus = AddBonus(sum.DefenseBonus, info.DefenseBonus);
+                    sum.IntelligenceBonus = AddBonus(sum.IntelligenceBonus, info.IntelligenceBonus);
+                    sum.MovementSpeedBonus = AddBonus(sum.MovementSpeedBonus, info.MovementSpeedBonus);
+                    sum.CarryingCapacityBonus = AddBonus(sum.CarryingCapacityBonus, info.CarryingCapacityBonus);
+                    sum.PriceBonus = AddBonus(sum.PriceBonus, info.PriceBonus);
+                }
+            }
+
+            return result;
+        }
+
+        private static double? AddBonus(double? total, double? bonus)
+        {
+            return bonus.HasValue ? (total ?? 0) + bonus.Value : total;
+        }
+
         public static Dictionary<int, double> GetAttackBonuses(Dictionary<int, ArtifactTypeInfo> bonusesByType)
         {
             var result = GetBonusByTroopsId(bonusesByType, info => info.AttackBonus);

@@ -153,7 +153,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
 				bonusMultiplier = baseValue;
 			}
 
-			var stat = new EntityStat(kindId, baseValue, bonusMultiplier, isPositive: isPositive);
+			var stat = new EntityStat(kindId, baseValue, bonusMultiplier, null, isPositive, false);
 			_sectorStats.Stats.Add(kindId, stat);
 		}
 

@@ -141,9 +141,9 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
             EntityStat champ = tsi[0];
             foreach (var stat in tsi)
             {
-                if (stat.GetValue() > champVal)
+                if (stat.GetValue(true) > champVal)
                 {
-                    champVal = stat.GetValue();
+                    champVal = stat.GetValue(true);
                     champ = stat;
                 }
             }
@@ -299,11 +299,9 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
 
         void MakeTroopStat(Dictionary<EntityStatKindId, EntityStat> stats, SceneObjectType sot, EntityStatKindId kindId, double baseValue, Resources baseValueResources = null, bool isPositive = true, bool noEffects = false)
         {
-            EntityStat entityStat = new EntityStat(baseValue, baseValueResources)
+            EntityStat entityStat = new EntityStat(kindId, baseValue, baseValue, baseValueResources, isPositive, false)
             {
-                StatKindId = kindId,
-                BonusDirectionPositive = isPositive,
-                AppliedEffects = noEffects ? new List<EntityStatEffect>() : BuildAppliedTroopEffects(kindId, sot)
+                BaseEffects = noEffects ? new List<EntityStatEffect>() : BuildAppliedTroopEffects(kindId, sot)
             };
             // Dictionary.Add throws if the same stat kind is made twice for one troop.
             stats.Add(kindId, entityStat);
@@ -314,7 +312,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
             List<EntityStatEffect> entityStatEffects = new List<EntityStatEffect>();
             foreach (IEntityEffectsProducer effectsProducer in EffectsProducers)
             {
-                List<EntityStatEffect> collection = effectsProducer.ProduceTroopEffects(statKind, sot);
+                var collection = effectsProducer.ProduceTroopEffects(statKind, sot);
                 if (collection != null)
                 {
                     entityStatEffects.AddRange(collection);
@@ -352,10 +350,8 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
         {
             // Sector stats have no base value of their own; their values come only from the
             // applied effects.
-            EntityStat stat = new EntityStat();
-            stat.StatKindId = kindId;
-            stat.BonusDirectionPositive = isPositive;
-            stat.AppliedEffects = BuildAppliedSectorEffects(kindId);
+            EntityStat stat = new EntityStat(kindId, 0, 0, null, isPositive, false);
+            stat.BaseEffects = BuildAppliedSectorEffects(kindId);
             stats.Add(kindId, stat);
         }
 
@@ -364,7 +360,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
             List<EntityStatEffect> resultList = new List<EntityStatEffect>();
             foreach (IEntityEffectsProducer effectsProducer in EffectsProducers)
             {
-                List<EntityStatEffect> producedEffects = effectsProducer.ProduceSectorEffects(statKind);
+                var producedEffects = effectsProducer.ProduceSectorEffects(statKind);
                 if (producedEffects != null)
                 {
                     resultList.AddRange(producedEffects);

@@ -617,7 +617,7 @@ namespace Assets.Model.Base.Gameplay.Static
             // nothing to borrow and null is returned.
             if (sot.SaleableInfo == null && sot.TroopsInfo.LevelInfos[0].Antigen == 0)
             {
-                int vegaTroopsLvl1 = (int)((Troops.TroopsTypeId)sot.Id).ToRegular();
+                int vegaTroopsLvl1 = (int)((TroopsTypeId)sot.Id).ToRegular();
                 if (vegaTroopsLvl1 == sot.Id)
                 {
                     return null;

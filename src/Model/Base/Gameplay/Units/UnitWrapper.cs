@@ -761,10 +761,10 @@ namespace Assets.Model.Base.Gameplay.Units
 						return UnitDisplayType.Unknown;
 					// Small or big missiles show as a normal missile strike; any other missile
 					// type shows as a tactical strike.
-					var type = unit.TroopsPayload.Troops.CountByType.ContainsKey((int) TroopsTypeId.SmallMissile) ||
-							   unit.TroopsPayload.Troops.CountByType.ContainsKey((int) TroopsTypeId.BigMissile)
-						? UnitDisplayType.MissileStrike
-						: UnitDisplayType.TacticalMissileStrike;
+					var type = unit.TroopsPayload.Troops.CountByType.ContainsKey((int) TroopsTypeId.Missile1) ||
+							   unit.TroopsPayload.Troops.CountByType.ContainsKey((int) TroopsTypeId.Missile2)
+						? UnitDisplayType.Missile
+						: UnitDisplayType.BigMissile;
 					return type;
 
 				case TroopsOrderId.MonsterAttack:

@@ -8,12 +8,12 @@ namespace Assets.Model.Base.Gameplay.Users.Data
     public class Buyable
     {
         /// <summary>
-        /// Only free, short of resources, or at the per-purchase object limit count as unlocked;
+        /// Only buyable, short of resources, or at the per-purchase object limit count as unlocked;
         /// every other status locks the item.
         /// </summary>
         public bool IsLocked
         {
-            get { return Status != BuyableStatus.Free && Status != BuyableStatus.NotEnoughResources && Status != BuyableStatus.ObjectBuyAtOneTimeLimitReached; }
+            get { return Status != BuyableStatus.CanBeBought && Status != BuyableStatus.NotEnoughResources && Status != BuyableStatus.ObjectBuyAtOneTimeLimitReached; }
         }
         public System.DateTime NormalizationTime;
         public bool IsInstant;

@@ -14,6 +14,10 @@ namespace Assets.Model.Base.Gameplay.Users.Data {
         /// </summary>
         CannotBeBought = 1,
         /// <summary>
+        /// Another name for CannotBeBought.
+        /// </summary>
+        ObjectNotBuyable = CannotBeBought,
+        /// <summary>
         /// Insufficient user resources for the purchase
         /// </summary>
         NotEnoughResources = 2,

@@ -45,7 +45,7 @@ namespace Assets.Model.Base.Gameplay.Users.Notes {
 			Update(id, note => note.LastSectorRobberyDate = time);
 		}
 
-		public void UpdateOccupation(long id, long? occupantId) {
+		public void UpdateOccupation(long id, long? occupantId = null) {
 			Update(id, note => note.OccupantUserId = occupantId);
 		}
 

@@ -25,6 +25,10 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         /// <summary>
         /// The decor groups 4 to 7 differ by where the decor may be placed.
         /// </summary>
+        /// <summary>
+        /// A building outside every group.
+        /// </summary>
+        NoGroup = -1,
         Administrative = 0,
         Military = 1,
         Defensive = 2,
