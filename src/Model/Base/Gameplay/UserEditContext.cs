@@ -127,6 +127,14 @@ namespace Assets.Model.Base.Gameplay
         }
 
 		/// <summary>
+		/// Merges the server copy into the data, or takes it when there is none yet.
+		/// </summary>
+		public void Update<T>(ref T data, T other) where T : class, IUpdatable<T>
+		{
+			UpdatableUtils.Update(this, ref data, other);
+		}
+
+		/// <summary>
 		/// Replaces the user's game data with the full server copy, inside this edit context.
 		/// </summary>
 		public void UpdateOnFullUserRefresh(UserGameData userGameData)

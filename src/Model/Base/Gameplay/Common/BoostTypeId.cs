@@ -21,5 +21,15 @@ namespace Assets.Model.Base.Gameplay.Common
         InstantBiochips = 11,
         ResourcesSilver = 17,
         InstantCraftOrder = 19,
+
+        /// <summary>
+        /// Other names of the building and technology speed-ups.
+        /// </summary>
+        Building = InstantBuilding,
+        BuildingSpeedup = InstantBuilding,
+        AccelerationBoost = InstantBuilding,
+        Technology = InstantTechnology,
+        ResearchSpeedup = InstantTechnology,
+        AccelerationBoostForTechnology = InstantTechnology,
     }
 }

@@ -48,8 +48,8 @@ namespace Assets.Model.Base.Gameplay.Common
         }
 
         /// <summary>
-        /// Resource boosts map to ItemEffect, TroopsMovingForward to Array, and all other types to
-        /// Boost.
+        /// Resource boosts map to ItemEffect, TroopsMovingForward to MovementBoost, and all other types
+        /// to TimeBoost.
         /// </summary>
         public static ItemKindId ToItemKindId(this BoostTypeId typeId)
         {
@@ -58,7 +58,7 @@ namespace Assets.Model.Base.Gameplay.Common
                 return ItemKindId.ItemEffect;
             }
 
-            return typeId == BoostTypeId.TroopsMovingForward ? ItemKindId.Array : ItemKindId.Boost;
+            return typeId == BoostTypeId.TroopsMovingForward ? ItemKindId.MovementBoost : ItemKindId.TimeBoost;
         }
     }
 }

@@ -13,5 +13,10 @@ namespace Assets.Model.Base.Gameplay.Common
         Artifacts = 5,
         BlackCrystals = 6,
         Silver = 12,
+
+        /// <summary>
+        /// No resource type.
+        /// </summary>
+        Undefined = -1,
     }
 }

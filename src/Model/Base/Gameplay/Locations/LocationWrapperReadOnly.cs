@@ -65,7 +65,7 @@ namespace Assets.Model.Base.Gameplay.Locations
             // Returns the first unit already inside this location's sector that matches the owner
             // and target; with isHeroSquad only units carrying a hero count. Returns null if none
             // match.
-            return location.GameData.WorldData.Units.Find(u => u.StateInTargetSector != null && u.OwnerUserId == ownerId && u.TargetUserId == targetId && u.TargetTypeId == UnitTargetType.Location && (!isHeroSquad || u.ContainsHero));
+            return location.GameData.WorldData.Units.Find(u => u.StateInTargetSector != null && u.OwnerUserId == ownerId && u.TargetUserId == targetId && u.TargetTypeId == MapObjectTypeId.UserOrLocation && (!isHeroSquad || u.ContainsHero));
         }
 
         public Resources GetMinedResources(Location location)

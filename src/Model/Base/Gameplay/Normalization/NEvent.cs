@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
 
 namespace Assets.Model.Base.Gameplay.Normalization

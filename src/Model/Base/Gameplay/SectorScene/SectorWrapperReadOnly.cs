@@ -93,7 +93,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
             return Scene.SceneObjects.Find(o => o.TypeId == typeId && o.Level == level);
         }
 
-        public IEnumerable<SceneObject> GetBuildings(int typeId, int minLevel)
+        public IEnumerable<SceneObject> GetBuildings(int typeId, int minLevel = 0)
         {
             return Scene.SceneObjects.Where(o => o.Type.Id == typeId && o.ConstructionInfo.Level >= minLevel);
         }

@@ -31,6 +31,12 @@ namespace Assets.Model.Base.Gameplay.Troops {
         TroopsReviewCreation = 12,
         ThisUserMissiles = 13,
         HeroSquadLosses = 14,
-        HeroSquadReview = 15
+        HeroSquadReview = 15,
+        RaidTroops = 16,
+
+        /// <summary>
+        /// No filter chosen.
+        /// </summary>
+        None = -1
     }
 }

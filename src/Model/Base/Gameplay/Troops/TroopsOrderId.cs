@@ -31,6 +31,19 @@ namespace Assets.Model.Base.Gameplay.Troops {
         MissileStrike1 = 20,
 
         MonsterAttack = 21,
-        BattleReportHeroSquadReview = 30
+        BattleReportHeroSquadReview = 30,
+
+        /// <summary>
+        /// Orders against a raid location: attacking it or defending it.
+        /// </summary>
+        AttackRaid = 12,
+        Defense = 13,
+
+        /// <summary>
+        /// Other names of the raid and review orders.
+        /// </summary>
+        ToRaidLocationAttack = AttackRaid,
+        ToRaidLocationDefence = Defense,
+        Review = TroopsReview
     }
 }

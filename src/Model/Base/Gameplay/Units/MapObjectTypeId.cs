@@ -10,6 +10,14 @@ namespace Assets.Model.Base.Gameplay.Units {
         RaidLocation = 1,
         Emitter = 2,
         Alliance = 3,
-        Wonder = 4
+        Wonder = 4,
+
+        /// <summary>
+        /// Other names: a user's sector is a user or location target, a tower is an emitter.
+        /// </summary>
+        User = UserOrLocation,
+        UserBase = UserOrLocation,
+        Village = UserOrLocation,
+        UnitLocation = Emitter
     }
 }

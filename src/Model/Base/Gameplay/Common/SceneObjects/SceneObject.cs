@@ -106,6 +106,14 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjects {
             };
         }
 
+        public bool CanBeSold() {
+            return Artifacts.ArtifactWrapperReadOnly.CanBeSold(this);
+        }
+
+        public int GetArtifactLevel() {
+            return Artifacts.ArtifactWrapperReadOnly.GetArtifactLevel(this);
+        }
+
         public static SceneObject MakeHeroSkill(int typeId) {
             return new SceneObject {
                 TypeId = typeId,

@@ -47,7 +47,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
 
 		protected override void Edit( UserEditContext user, Output output )
 		{
-			user.Hero.AddInventoryItem( output.HeroItemObject, hasToForceTimestampUpdate: false );
+			user.Hero.AddInventoryItem( output.HeroItemObject, incrementSortingId: false );
 			user.Hero.ChangeExperience( output.Experience, user.EntityEffects );
 
 			// Removed last, after the item and experience have been applied.

@@ -23,6 +23,13 @@ namespace Assets.Model.Base.Gameplay.Hero.Data
         /// <summary>
         /// Герой умер.
         /// </summary>
-        Dead
+        Dead,
+
+        /// <summary>
+        /// Other names: an idle hero is in the sector, a hero in the space office is in the
+        /// bunker.
+        /// </summary>
+        Idle = InSector,
+        InSpaceOffice = InBunker
     }
 }

@@ -262,7 +262,23 @@ namespace Assets.Model.Base.Gameplay.Items.Data
         /// <summary>
         /// Сбрасывает навыки героя
         /// </summary>
-        HeroSkillReset = 26
+        HeroSkillReset = 26,
+
+        /// <summary>
+        /// Kinds the depository tabs list besides the ones above.
+        /// </summary>
+        HeroGift = 27,
+        SectorSkin = 28,
+        ResourceBag = 29,
+        EventCard = 30,
+        UserSkin = 31,
+        SectorEffect = 32,
+        HeroSkillPoint = 33,
+        HeroFavoritePoint = 34,
+        Lottery = 35,
+        Booster = 36,
+        MoneyBag = 37,
+        QuestAccelerator = 38
     }
 
     /// <summary>
@@ -281,6 +297,12 @@ namespace Assets.Model.Base.Gameplay.Items.Data
         UnitUpgradeItem = 2310,
 
         TechResearchItem = 2340,
+
+        /// <summary>
+        /// Other names of the research and construction items.
+        /// </summary>
+        Booklet = TechResearchItem,
+        WorkPermit = ConstractionItem,
 
         #endregion
 

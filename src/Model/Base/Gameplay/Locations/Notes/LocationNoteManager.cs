@@ -165,6 +165,17 @@ namespace Assets.Model.Base.Gameplay.Locations.Notes
             return result;
         }
 
+        /// <summary>
+        /// Refreshes the note of a loaded location, or adds one made from it.
+        /// </summary>
+        public void Update(Location location)
+        {
+            if (Contains(location.Id))
+                Update(location.Id, note => note.Update(location));
+            else
+                Update(LocationNote.FromLocation(location));
+        }
+
         public void UpdateAllianceOwner(IEnumerable<long> locationIds, long allianceId)
         {
             if (locationIds == null)

@@ -76,6 +76,21 @@ namespace Assets.Model.Base.Gameplay.Units.Payloads
 			}
 		}
 
+		/// <summary>
+		/// Copy whose troops can change without touching this payload.
+		/// </summary>
+		public TroopsPayload Clone()
+		{
+			return new TroopsPayload
+			{
+				Order = Order,
+				Troops = Troops != null ? Troops.Clone() : null,
+				HeroSquad = HeroSquad != null ? new HeroSquad { Troops = HeroSquad.Troops != null ? HeroSquad.Troops.Clone() : null } : null,
+				SupportTroops = SupportTroops != null ? new List<SupportTroops>(SupportTroops) : null,
+				Resources = Resources != null ? Resources.Clone() : null
+			};
+		}
+
 		public SupportTroops GetSupportTroops(long userId)
 		{
 			if (SupportTroops == null)

@@ -59,6 +59,12 @@ namespace Assets.Model.Base.Gameplay.Users.Data
         [JsonAttribute("p")]
         public int CaravanCapacityPercent; // percent
 
+        /// <summary>
+        /// Caravan capacity percent bought at the black market; null until the first purchase.
+        /// </summary>
+        [JsonAttribute(".cb")]
+        public int? CaravanCapacityPercentBoost; // percent
+
         [JsonAttribute("s")]
         public double CaravanSpeed; // tiles per hour
 
@@ -150,6 +156,7 @@ namespace Assets.Model.Base.Gameplay.Users.Data
             CaravanQuantity = other.CaravanQuantity;
             CaravanCapacity = other.CaravanCapacity;
             CaravanCapacityPercent = other.CaravanCapacityPercent;
+            CaravanCapacityPercentBoost = other.CaravanCapacityPercentBoost;
             CaravanSpeed = other.CaravanSpeed;
             CaravanSpeedPercent = other.CaravanSpeedPercent;
             NumberOfAllies = other.NumberOfAllies;
@@ -179,6 +186,7 @@ namespace Assets.Model.Base.Gameplay.Users.Data
             hash = hash * 397 ^ CaravanQuantity;
             hash = hash * 397 ^ CaravanCapacity.GetHashCode();
             hash = hash * 397 ^ CaravanCapacityPercent;
+            hash = hash * 397 ^ CaravanCapacityPercentBoost.GetHashCode();
             hash = hash * 397 ^ CaravanSpeed.GetHashCode();
             hash = hash * 397 ^ CaravanSpeedPercent;
             hash = hash * 397 ^ NumberOfAllies;
@@ -325,6 +333,7 @@ namespace Assets.Model.Base.Gameplay.Users.Data
             // The item effect is truncated to an integer percent before it is added. The alliance
             // modifier below is also only applied while the user is in an alliance.
             buildingsCaravanCapacity += (int) user.Items.GetEffect(ItemEffectTypeId.CaravansCapacity);
+            buildingsCaravanCapacity += CaravanCapacityPercentBoost ?? 0;
 
             if (user.Alliance.UserInAlliance)
                 buildingsCaravanCapacity += (int) user.Alliance.GetStatModifier(EntityStatKindId.SectorCaravanCapacity);

@@ -134,6 +134,18 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         /// Герой
         /// </summary>
         Hero = 21,
+
+        /// <summary>
+        /// Groups the unit shop tabs and the troop sending groups ask for.
+        /// </summary>
+        Human = 22,
+        Android = 23,
+        Light = 24,
+        Carriers = 25,
+        OwnArmy = 26,
+        OwnEquipment = 27,
+        Gear = 28,
+        AbandonedArmy = 29,
     }
 
     /// <summary>
@@ -147,6 +159,12 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         All = -1,
         Attacking,
         Defensive,
-        Recon
+        Recon,
+        Power,
+
+        /// <summary>
+        /// No kind chosen; the same value as All.
+        /// </summary>
+        Default = All
     }
 }
