@@ -18,7 +18,6 @@ namespace Assets.Model.Base.Gameplay.Troops
     using Assets.Model.Base.Gameplay.Static;
     using Assets.ViewModel.Base.Controls;
 
-    using Zlib;
 
     public class TroopsKit
     {

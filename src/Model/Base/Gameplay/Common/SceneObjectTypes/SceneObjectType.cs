@@ -7,6 +7,27 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes
     /// <summary>Тип объекта (живет в библиотеке и не меняется).</summary>
     public class SceneObjectType
     {
+        /// <summary>
+        /// Building type ids by the names some callers use; the values are those of
+        /// BuildingTypeId. The clicker buildings are the ore buildings, the defence towers the
+        /// detectors and turrets.
+        /// </summary>
+        public const int Headquarters = BuildingTypeId.BuildingIdSenate;
+        public const int EmbassyMerkator = BuildingTypeId.BuildingIdConsulate;
+        public const int ResourceBuildingUran = BuildingTypeId.BuildingIdUraniumMine;
+        public const int ResourceBuildingTitanium = BuildingTypeId.BuildingIdTitaniumShaft;
+        public const int ClickerBuilding = BuildingTypeId.BuildingIdHousingEstateOre;
+        public const int ClickerBuildingUran = BuildingTypeId.BuildingIdUraniumOre;
+        public const int ClickerBuildingTitanium = BuildingTypeId.BuildingIdTitaniumOre;
+        public const int BarrierTower = BuildingTypeId.BuildingIdDetectors;
+        public const int MamaLane = BuildingTypeId.BuildingIdGunTurrets;
+        public const int RocketTower = BuildingTypeId.BuildingIdMissileTurrets;
+        public const int IndustrialSyndicate = BuildingTypeId.BuildingIdIndustrialSyndicate;
+        public const int MineRig = BuildingTypeId.BuildingIdIndustrialRadar;
+        public const int Bunker = BuildingTypeId.BuildingIdBunker;
+        public const int LifeTower = BuildingTypeId.BuildingIdHospital;
+        public const int ExtractorRig = BuildingTypeId.BuildingIdExtractorRig;
+
         [JsonAttribute("i")]
         public int Id;
 
