@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Static;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Locations.Towers
@@ -18,6 +20,12 @@ namespace Assets.Model.Base.Gameplay.Locations.Towers
         [JsonAttribute("c")]
         public DateTime? ConsumptionStartTime;
 
+        /// <summary>
+        /// Resources contributed so far towards the next level.
+        /// </summary>
+        [JsonAttribute("r")]
+        public Resources Resources;
+
         [JsonAttribute("at")]
         public List<AntigenTransfer> AntigenTransferHistory;
 
@@ -26,5 +34,14 @@ namespace Assets.Model.Base.Gameplay.Locations.Towers
 
         [JsonAttribute("rt")]
         public List<ResourceTransfer> ResourceTransferHistory;
+
+        /// <summary>
+        /// Stock over the limit of the tower's level, both whole, for example "120/500".
+        /// </summary>
+        [JsonSkip]
+        public string AntigenToMaxAntigenString
+        {
+            get { return string.Format("{0}/{1}", (int)Antigen, (int)StaticData.Current.TowerData.AntigenLimitByLevel[Level - 1]); }
+        }
     }
 }
