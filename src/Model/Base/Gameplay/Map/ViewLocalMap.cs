@@ -3,7 +3,6 @@ using System.Linq;
 using Base.Common.Numerics;
 using Json;
 using Fixed = Base.Common.Numerics.Fixed;
-using Vector2 = Base.Common.Numerics.Vector2;
 using UnityEngine;
 using Zlib;
 

@@ -41,7 +41,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Data
     public int Id;
 
     [Json(IsTransient = false, Name = "m")]
-    public Common.Localization.LocalizedText Name;
+    public Assets.Model.Base.Common.Localization.LocalizedText Name;
 
     //Урл скина в полную силу / в большую графику
     [Json(IsTransient = false, Name = "u")]
