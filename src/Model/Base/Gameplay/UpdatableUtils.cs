@@ -163,7 +163,22 @@ namespace Assets.Model.Base.Gameplay
             }
         }
 
-        public static bool IsDifferent<T>(List<T> data, List<T> other)
+        /// <summary>
+        /// Same merge, then onUpdate runs for every value that was updated in place, after the
+        /// whole merge; onCreate runs for each added value as it is added.
+        /// </summary>
+        public static void Update<TK, TV>(UserEditContext user, ref Dictionary<TK, TV> data, Dictionary<TK, TV> other, Action<UserEditContext, TV, TV> update,
+            Action<UserEditContext, TV> onUpdate, Action<UserEditContext, TV> onCreate)
+            where TV : class
+        {
+            var updated = new List<TV>();
+            Update(user, ref data, other, (u, t, o) => { update(u, t, o); updated.Add(t); }, onCreate);
+            if (onUpdate != null)
+                foreach (var value in updated)
+                    onUpdate(user, value);
+        }
+
+        public static bool IsDifferent<T>(this List<T> data, List<T> other)
         {
             var earlyResult = EarlyDiffCheck(data, other);
             if (earlyResult != null)

@@ -246,7 +246,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
             return (radar != null ? radar.Level : 0);
         }
 
-        public SceneObject GetBuildingWithMaxLevel(int typeId,int minLevel ,int? maxLevel)
+        public SceneObject GetBuildingWithMaxLevel(int typeId,int minLevel = 0,int? maxLevel = null)
         {
             var buildings = GetBuildings(typeId,minLevel).ToList();
             if (!buildings.AotAny())

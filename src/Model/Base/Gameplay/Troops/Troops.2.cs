@@ -95,7 +95,7 @@ namespace Assets.Model.Base.Gameplay.Troops
         /// <param name="filter">Критерий фильтрации.</param>
         /// <param name="settings">Настройки фильтрации.</param>
         /// <returns>Отфильтрованный список войск.</returns>
-        public static Dictionary<int, long> GetFilteredTroops(UserReadContext user, TroopsFilterCategories filter, FilterSettings settings)
+        public static Dictionary<int, long> GetFilteredTroops(UserReadContext user, TroopsFilterCategories filter, FilterSettings settings = default(FilterSettings))
         {
             // Categories without a case here return null. Callers must handle null as well as an
             // empty dictionary.

@@ -79,6 +79,9 @@ namespace Assets.Model.Base.Gameplay.Users.Notes {
 			get { return Id == 0; }
 		}
 
+		public UserNote() {
+		}
+
 		public UserNote(User user, int segmentId) {
 			Id = user.Id;
 			SegmentId = segmentId;

@@ -14,7 +14,8 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         Robot = 6,
         Holidays = 7,
         Military = 8,
-        Decor = 9
+        Decor = 9,
+        Gravitation = 10
     }
 
     /// <summary>
@@ -23,12 +24,12 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
     public enum BuildingGroupId
     {
         /// <summary>
-        /// The decor groups 4 to 7 differ by where the decor may be placed.
-        /// </summary>
-        /// <summary>
         /// A building outside every group.
         /// </summary>
         NoGroup = -1,
+        /// <summary>
+        /// The decor groups 4 to 7 differ by where the decor may be placed.
+        /// </summary>
         Administrative = 0,
         Military = 1,
         Defensive = 2,
