@@ -10,7 +10,7 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes
         /// <summary>
         /// Building type ids by the names some callers use; the values are those of
         /// BuildingTypeId. The clicker buildings are the ore buildings, the defence towers the
-        /// detectors and turrets.
+        /// detectors and turrets, the unit shop the barracks.
         /// </summary>
         public const int Headquarters = BuildingTypeId.BuildingIdSenate;
         public const int EmbassyMerkator = BuildingTypeId.BuildingIdConsulate;
@@ -27,6 +27,9 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes
         public const int Bunker = BuildingTypeId.BuildingIdBunker;
         public const int LifeTower = BuildingTypeId.BuildingIdHospital;
         public const int ExtractorRig = BuildingTypeId.BuildingIdExtractorRig;
+        public const int Unitshop = BuildingTypeId.BuildingIdBarracks;
+        public const int Radar = BuildingTypeId.BuildingIdIndustrialRadar;
+        public const int GatewayTrade = BuildingTypeId.BuildingIdTradeGate;
 
         [JsonAttribute("i")]
         public int Id;
