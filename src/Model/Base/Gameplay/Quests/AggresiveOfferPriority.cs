@@ -5,6 +5,7 @@ namespace Assets.Model.Base.Gameplay.Quests {
     public enum AggresiveOfferPriority {
         High = 0,
         Medium = 1,
-        Regular = 2
+        Regular = 2,
+        Low = Regular
     }
 }

@@ -21,5 +21,6 @@ namespace Assets.Model.Base.Gameplay.Ratings {
         AlliancePureTerritory = 15,
         GlobalMission = 13,
         GlobalMissionAlliance = 14,
+        GuildHelpPoints = 16,
     }
 }

@@ -76,6 +76,14 @@ namespace Assets.Model.Base.Gameplay.Technologies
 		}
 
 		/// <summary>
+		/// The first technology under research, or null when none is.
+		/// </summary>
+		public SceneObject ResearchingTechnology
+		{
+			get { return ResearchingTechnologies.FirstOrDefault(); }
+		}
+
+		/// <summary>
 		/// Sell prices are clamped to at least 20 for the second, third and fourth resource slots,
 		/// while the remaining slots are held at 0.
 		/// </summary>

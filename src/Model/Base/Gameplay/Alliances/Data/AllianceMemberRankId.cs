@@ -20,6 +20,21 @@ namespace Assets.Model.Base.Gameplay.Alliances.Data
         Staff = 70,
         Recruit = 80,
         Trainee = 90,
-        Invited = 1000
+        Invited = 1000,
+
+        /// <summary>
+        /// Other names the callers give the same ranks: None and Nobody stand for no rank, Unknown
+        /// and NonRegisteredRank for the first value past the members' ranks.
+        /// </summary>
+        None = 0,
+        Nobody = None,
+        ViceLeader = Deputy,
+        Master = Procurator,
+        MangamentMaster = Elite,
+        Elder = Attacker,
+        Guardian = Defender,
+        Newbie = Trainee,
+        Unknown = Invited,
+        NonRegisteredRank = Invited
     }
 }

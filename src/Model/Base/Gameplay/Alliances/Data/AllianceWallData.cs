@@ -26,6 +26,14 @@ namespace Assets.Model.Base.Gameplay.Alliances.Data
 		{
 		}
 
+		/// <summary>
+		/// Call after the Messages list was changed in place, so the next read rebuilds the lookup.
+		/// </summary>
+		public void ResetMessagesById()
+		{
+			_messagesById = null;
+		}
+
 		public void Update(UserEditContext user, AllianceWallData other)
 		{
 			LastMessageId = other.LastMessageId;

@@ -6,6 +6,7 @@ namespace Assets.Model.Base.Gameplay.Clan.Data
         /// Normal is 0, the default state of a clan member record.
         /// </summary>
         Normal = 0,
-        Invited = 1
+        Invited = 1,
+        Active = Normal
     }
 }

@@ -76,6 +76,7 @@ namespace Assets.Model.Base.Gameplay.LoyalityProgram.Data
 		public List<int> ArtifactTypes;
 		[JsonAttribute("b")]
 		public Dictionary<int, int> Items;
+		public Dictionary<int, int> BlackMarketItems { get { return Items; } }
 		[JsonAttribute("v")]
 		public int VipPoints;
 		[JsonAttribute("m")]

@@ -27,6 +27,29 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 		}
 		
 		/// <summary>
+		/// The Purge calls hand the pending ids to the next request and empty the pending set; null
+		/// when nothing waits.
+		/// </summary>
+		public IEnumerable<long> PurgeReadMessages() {
+			return Purge(ReadMessageIds);
+		}
+
+		public IEnumerable<long> PurgeDeletedMessages() {
+			return Purge(DeletedMessageIds);
+		}
+
+		public IEnumerable<int> PurgeReadGlobalMessages() {
+			return Purge(ReadGlobalMessagesIds);
+		}
+
+		private static List<T> Purge<T>(HashSet<T> pending) {
+			if (pending.Count == 0) return null;
+			var purged = pending.ToList();
+			pending.Clear();
+			return purged;
+		}
+
+		/// <summary>
 		/// Puts the given ids back into the read-id collection.
 		/// </summary>
 		public void UndoPurgeReadMessages(IEnumerable<long> readMessages) {
@@ -49,7 +72,7 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 
 
 		public void VipStatusContinued(int itemId, bool success) {
-			MessageTypeId subjectTypeId = success ? MessageTypeId.VipStatusContinuationSucceed : MessageTypeId.VipStatusContinuationFailed;
+			MessageTypeId subjectTypeId = success ? MessageTypeId.VipContinuationSucceded : MessageTypeId.VipContinuationFailed;
 
 			// A system message from sender id 0 to the local player, timestamped with server UTC
 			// time.
@@ -287,6 +310,18 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 			message.Header.IsRead = true;
 			ReadMessageIds.Add(message.Header.Id);
 			return true;
+		}
+
+		/// <summary>
+		/// A new battle report moves the player's last battle date up to the battle's time.
+		/// </summary>
+		public void ProcessBattle(Message message) {
+			if (message.Body.TypeId != MessageTypeId.BattleResult || message.Body.BattleResult == null) return;
+			var stats = User.GameData.StatsData;
+			DateTime battleTime = message.Body.BattleResult.Time;
+			if (stats.LastBattleDate == null || stats.LastBattleDate.Value < battleTime) {
+				stats.LastBattleDate = battleTime;
+			}
 		}
 
 		public void ProcessNewMessage(UserEditContext user, Message message) {

@@ -36,6 +36,10 @@ namespace Assets.Model.Base.Gameplay.Quests.Completions {
         DailyQuestCompleted = 29,
         AllianceDailyQuestCompleted = 30,
         VipDailyQuestCompleted = 31,
-        SuccessfulAttack = 32
+        SuccessfulAttack = 32,
+        /// <summary>
+        /// The top-of-the-ratings stats that the top achievements filter drops.
+        /// </summary>
+        MaxUsers = RatingTop10
     }
 }

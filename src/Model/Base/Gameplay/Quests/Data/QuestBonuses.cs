@@ -42,6 +42,7 @@ namespace Assets.Model.Base.Gameplay.Quests.Data {
         [JsonAttribute(".he")] public int HeroExperience;
 
         [JsonAttribute(".mc")] public Dictionary<int, int[]> MaterialsCountByGradeAndType;
+        [JsonAttribute(".wg")] public QuestBonusesWeights Weights;
 
         /// <summary>
         /// Adds the other bundle's positive amounts and list entries onto a clone of this one; a

@@ -9,5 +9,9 @@ namespace Assets.Model.Base.Gameplay.Quests.Data {
 		Upcoming = 3,
 		InProgress = 5,
 		Completed = 9,
+		/// <summary>
+		/// A new quest is the one a player may start.
+		/// </summary>
+		Available = New,
 	}
 }

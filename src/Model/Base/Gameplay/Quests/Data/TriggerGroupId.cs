@@ -1,6 +1,7 @@
 namespace Assets.Model.Base.Gameplay.Quests.Data {
     public enum TriggerGroupId {
         Unknown = 0,
+        Undefined = Unknown,
         Revenge = 1,
         BattleFailure = 2,
         GoldRunningLow = 3,
