@@ -4,20 +4,12 @@ using System.Linq.Expressions;
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Events;
-using Assets.Model.Base.Core;
-using Assets.Model.Base.Core.Logic;
-using Assets.Model.Base.Core.Util.Migrations;
 using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Gameplay.Alliances.Towers;
-using Assets.Model.Base.Gameplay.Alliances.Towers.Data;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Config;
-using Assets.Model.Base.Gameplay.Definition;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Network.GameServer;
 using Assets.Model.Base.Network.GameServer.Dto;
-using Assets.Model.Base.Network.Http;
 using UnityEngine;
 
 namespace Assets.Model.Base.Gameplay.Alliances

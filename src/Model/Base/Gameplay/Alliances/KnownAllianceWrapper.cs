@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Network.GameServer.Dto;
-using Assets.Model.Base.Qa;
 
 namespace Assets.Model.Base.Gameplay.Alliances
 {

@@ -1,12 +1,6 @@
 using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Common.Caching;
-using Assets.Model.Base.Common.Caching.Malo;
-using Assets.Model.Base.Common.Loc;
-using Assets.Model.Base.Common.Session;
 using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Network.GameServer;
-using Assets.Model.Base.Network.LobbyServer.Malo;
-using Assets.Model.Base.Gameplay.Common.Data.Protos;
 using UnityEngine;
 
 namespace Assets.Model.Base.Gameplay.Alliances {

@@ -8,7 +8,6 @@ using Assets.Model.Base.Gameplay.Alliances;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.AutoRefresh;
 using Assets.Model.Base.Gameplay.Chat.Data;
-using Assets.Model.Base.Gameplay.Lobby;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Common.ProfanityFilter;
 

@@ -19,7 +19,6 @@ using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Popups;
 using Json;
 using Assets.Model.Base.Common.Localization;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Analytics;
 
@@ -439,10 +438,10 @@ namespace Assets.Model.Base.Gameplay.Login
 		/// </summary>
 		private void OnUpdate(UpdateTexts updateTexts, bool isMandatory)
 		{
-			AlertButtonData[] array = new AlertButtonData[(!isMandatory) ? 2 : 1];
+			ButtonContext.AlertButtonData[] array = new ButtonContext.AlertButtonData[(!isMandatory) ? 2 : 1];
 			if (isMandatory)
 			{
-				array[0] = new AlertButtonData
+				array[0] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.UpdateButtonText,
 					Type = DialogResult.Download
@@ -450,12 +449,12 @@ namespace Assets.Model.Base.Gameplay.Login
 			}
 			else
 			{
-				array[0] = new AlertButtonData
+				array[0] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.CancelButtonText,
 					Type = DialogResult.Continue
 				};
-				array[1] = new AlertButtonData
+				array[1] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.UpdateButtonText,
 					Type = DialogResult.Download

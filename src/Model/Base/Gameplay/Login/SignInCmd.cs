@@ -21,6 +21,7 @@ using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Network.GameServer;
+using Assets.Model.Base.Network.GameServer.Dto;
 using Assets.Model.Base.Network.GameServer.Utils;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Popups;

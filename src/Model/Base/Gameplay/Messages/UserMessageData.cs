@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Model.Base.Common.ProfanityFilter;
-using Assets.Model.Base.Common.Utils;
 using Assets.Model.Base.Gameplay.Messages.Data;
 using Json;
 

@@ -9,7 +9,6 @@ namespace Assets.Model.Base.Gameplay.Misc
     using Assets.Model.Base.Gameplay.Users;
     using Assets.Model.Base.Gameplay.Messages;
     using Assets.Model.Base.Gameplay.Messages.Data;
-    using Assets.Model.Base.Gameplay.Misc.Json;
     using Assets.Model.Base.Gameplay.Units;
     using Assets.Model.Base.Gameplay.Ratings;
     using Assets.Model.Base.Gameplay.Invitation;
@@ -282,7 +281,7 @@ namespace Assets.Model.Base.Gameplay.Misc
                 AddUserId(ids, unit.OwnerUserId);
                 // A unit's target id is taken as a player only when it targets a player. Other
                 // target kinds must not add it as a user.
-                if (unit.TargetTypeId == TargetType.Player)
+                if (unit.TargetTypeId == MapObjectTypeId.UserOrLocation && !unit.TargetIsLocation)
                     AddUserId(ids, unit.TargetUserId);
             }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Model.Base.Common.Utils;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Misc

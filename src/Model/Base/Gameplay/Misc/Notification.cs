@@ -1,6 +1,4 @@
 using Assets.Model.Base.Common.Notification;
-using Assets.Model.Base.Common.Push;
-using Assets.Model.Base.Gameplay.Providers;
 using Assets.Model.Base.Gameplay.Users.Data;
 
 namespace Assets.Model.Base.Gameplay.Misc

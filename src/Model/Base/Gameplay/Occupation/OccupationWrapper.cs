@@ -1,8 +1,4 @@
 using Assets.Model.Base.Common.Events;
-using Assets.Model.Base.Gameplay.Events;
-using Assets.Model.Base.Gameplay.Events.CommandEvents;
-using Assets.Model.Base.Gameplay.Resources;
-using Assets.Model.Base.Gameplay.Sectors;
 using Assets.Model.Base.Gameplay.Users;
 
 namespace Assets.Model.Base.Gameplay.Occupation

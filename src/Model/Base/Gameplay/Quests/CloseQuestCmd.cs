@@ -1,6 +1,5 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Gameplay.Quests.Data;
-using Assets.Model.Base.LocalAssets;
 using Assets.Model.Base.Network.GameServer;
 using Json;
 using System.Collections.Generic;

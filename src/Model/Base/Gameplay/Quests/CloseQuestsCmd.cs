@@ -2,8 +2,6 @@ using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Quests.Data;
-using Assets.Model.Base.Gameplay.Quests.Rewards;
-using Assets.Model.Base.LocalAssets;
 using Assets.Model.Base.Network.GameServer;
 using Json;
 using System.Collections.Generic;

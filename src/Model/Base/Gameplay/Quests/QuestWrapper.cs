@@ -14,7 +14,6 @@ using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Network.GameServer;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Ext;
 
 namespace Assets.Model.Base.Gameplay.Quests
 {

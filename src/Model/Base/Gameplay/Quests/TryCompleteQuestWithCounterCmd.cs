@@ -9,7 +9,6 @@ using Assets.Model.Base.Network.GameServer;
 using System;
 using System.Linq;
 using System.Reflection;
-using Assets.Model.Base.Gameplay.Quests.Data.Conditions.Stateful.Data;
 
 namespace Assets.Model.Base.Gameplay.Quests
 {

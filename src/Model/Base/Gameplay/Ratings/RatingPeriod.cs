@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Assets.Model.Base.Common.Analytics;
+using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.LoyalityProgram.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
@@ -67,7 +68,7 @@ namespace Assets.Model.Base.Gameplay.Ratings
 
   public class GetRatingsPrizesCmd : GameCmd<RatingType[], List<GetRatingsPrizesCmd.Output>>
   {
-    private static readonly Common.Logging.ILog Log = Common.Logging.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+    private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
     private readonly RatingType[] _ratingTypes;
 
     public GetRatingsPrizesCmd(params RatingType[] ratingTypes)
@@ -130,4 +131,10 @@ namespace Assets.Model.Base.Gameplay.Ratings
     }
   }
 
+  public enum RatingPeriod
+  {
+    AllTime = 0,
+    ThisWeek = 1,
+    LastWeek = 2,
+  }
 }

@@ -2,16 +2,15 @@ using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Artifacts;
 using Assets.Model.Base.Gameplay.Artifacts.Data;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Common.BoostTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.DailyQuests.Data;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.LoyalityProgram.Data;
 using Assets.Model.Base.Gameplay.Quests;
+using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Quests.DailyEvents.Data;
 using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
 using Assets.Model.Base.Gameplay.SectorScene;
@@ -209,7 +208,7 @@ namespace Assets.Model.Base.Gameplay.Shop
 			return AppModel.DailyEvents.ScaleForEvent(DailyEventContentId.SectorSkinDiscount, skin.Price).GoldMoney;
 		}
 
-		public Resources GetInstantObjectPrice(BoostTypeId boostTypeId, long? objectId)
+		public Resources GetInstantObjectPrice(BoostTypeId boostTypeId, long? objectId = null)
 		{
 			if (objectId == null)
 			{
@@ -526,7 +525,7 @@ namespace Assets.Model.Base.Gameplay.Shop
 		/// Each troop type is rounded on its own before summing, so the total can differ from
 		/// rounding the whole sum.
 		/// </summary>
-		public Resources GetResurrectionPriceWithDiscount(Troops troops, int discount)
+		public Resources GetResurrectionPriceWithDiscount(Troops.Troops troops, int discount)
 		{
 			var result = new Resources();
 			foreach (var kvp in troops.CountByType)

@@ -4,7 +4,6 @@ namespace Assets.Model.Base.Gameplay.Stats {
     using Assets.Model.Base.Common;
     using Assets.Model.Base.Gameplay.Alliances.Data;
     using Assets.Model.Base.Gameplay.Troops;
-    using Assets.Model.Base.Gameplay.Util;
     using Assets.Model.Base.Gameplay.Users;
     using System.Linq;
     using Assets.Model.Base.Gameplay.Common.SceneObjects;

@@ -4,11 +4,8 @@ using Json;
 using Assets.Model.Base.Common;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Events;
-using Assets.Model.Base.Common.Normalization;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjects.Config;
 using Assets.Model.Base.Gameplay.Normalization;
-using Assets.Model.Base.Gameplay.Quests.CompletionProgress;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 
 namespace Assets.Model.Base.Gameplay.Technologies

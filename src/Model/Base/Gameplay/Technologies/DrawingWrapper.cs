@@ -4,8 +4,6 @@ using Assets.Model.Base.Common;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjects.Config;
-using Assets.Model.Base.Gameplay.Quests.CompletionProgress;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Users;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Json;
 using Assets.Model.Base.Common;
-using Assets.Model.Base.Common.Normalization;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Normalization;
 

@@ -4,22 +4,17 @@ using System.Linq;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Common.Safe;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Effects;
 using Assets.Model.Base.Gameplay.EntityEffects;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
-using Assets.Model.Base.Gameplay.Gfx;
 using Assets.Model.Base.Gameplay.Normalization;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users;
-using Assets.Model.Base.Gameplay.Objects.Events;
-using ProtocolApi.Messages.GameServer.Base;
 
 namespace Assets.Model.Base.Gameplay.Technologies
 {

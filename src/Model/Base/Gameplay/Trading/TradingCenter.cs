@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Network.GameServer;
-using ProtocolApi;
-using ProtocolApi.Messages.GameServer.Base;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Trading

@@ -1,6 +1,5 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Gameplay.Bonus;
 using Assets.Model.Base.Network.GameServer;
 using Json;
 

@@ -1,5 +1,4 @@
 using Assets.Model.Base.Common;
-using Assets.Model.Base.Common.Merges;
 using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Network.GameServer;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.Merges;
 using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Network.GameServer;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Common.Notes;
-using Assets.Model.Base.Qa;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Alliances.Data

@@ -6,7 +6,6 @@ using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
-using Assets.Model.Base.Qa;
 using Json;
 
 #pragma warning disable 414
@@ -137,6 +136,6 @@ namespace Assets.Model.Base.Gameplay.Alliances.Data
 		public long UserId;
 
 		[Json("t")]
-		public Troops Troops;
+		public Troops.Troops Troops;
 	}
 }

@@ -1,5 +1,4 @@
 using Json;
-using Assets.Model.Base.Gameplay.Goods;
 namespace Assets.Model.Base.Gameplay.LoyalityProgram.Data
 {
     /// <summary>

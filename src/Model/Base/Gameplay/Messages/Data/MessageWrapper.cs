@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.AppVars.Data;
-using Assets.Model.Base.Common.Extension;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Notification;
-using Assets.Model.Base.Common.Serialization.Json;
-using Assets.Model.Base.Gameplay.Battles.Ex;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.Server;
-using Assets.Model.Base.Gameplay.Database;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Presentation.Scenes;
 
 namespace Assets.Model.Base.Gameplay.Messages.Data {
 	public class MessageWrapper : MessageWrapperReadonly {

@@ -1,7 +1,6 @@
 using System;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Logging;
-using Assets.Model.Base.Gameplay.Battles.Data;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Misc;
 using Assets.Model.Base.Gameplay.Quests.Data;

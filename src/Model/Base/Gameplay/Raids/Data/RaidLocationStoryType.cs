@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Ext;
 using Assets.Model.Base.Common.Localization;
 using Json;
 

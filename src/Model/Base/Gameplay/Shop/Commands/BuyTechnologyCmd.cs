@@ -6,6 +6,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
     using Base.Common.Misc;
     using Base.Gameplay.Common;
     using Base.Gameplay.Common.SceneObjects;
+    using Base.Gameplay.Common.SceneObjects.Info;
     using Base.Gameplay.Common.SceneObjectTypes;
     using Base.Gameplay.Items.Data;
 

@@ -5,6 +5,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
 	using Base.Gameplay.Common;
 	using Base.Gameplay.Common.SceneObjects;
 	using Base.Gameplay.Common.SceneObjects.Info;
+	using Base.Gameplay.Common.SceneObjectTypes.Info;
 	using Base.Gameplay.Items.Data;
 	using Base.Gameplay.Troops;
 
@@ -58,7 +59,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
 							);
 			}
 
-			SaleableTroopsInfo saleableInfo = o.Type.SaleableInfo;
+			SaleableTypeInfo saleableInfo = o.Type.SaleableInfo;
 			Base.Gameplay.Troops.Troops troopsRequired = saleableInfo.RequiredTroops(1);
 			if (o.Type.SaleableInfo.RequiredTroops(1) != null)
 			{

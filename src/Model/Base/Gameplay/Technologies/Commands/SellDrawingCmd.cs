@@ -1,5 +1,4 @@
 namespace Assets.Model.Base.Gameplay.Technologies.Commands {
-    using StreamProtocol;
     using Assets.Model.Base.Gameplay.Static;
     using Assets.Model.Base.Network.GameServer;
     using Assets.Model.Base.Gameplay.Users.Data;

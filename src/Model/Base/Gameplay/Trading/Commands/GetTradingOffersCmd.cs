@@ -4,7 +4,6 @@ using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Network.GameServer;
-using ProtocolApi.Messages.GameServer.Base;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Trading.Commands

@@ -15,7 +15,6 @@ using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Network.GameServer;
 using Json;
-using Assets.Model.Base.Network.GameServer.Realm;
 
 namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
 {

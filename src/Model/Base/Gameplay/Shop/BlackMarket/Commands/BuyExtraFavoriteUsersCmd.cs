@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay.Shop.BlackMarket.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Network.GameServer;
 using Json;
-using Assets.Model.Base.Network.GameServer.Realm;
 
 namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Network.GameServer;
-using Assets.Model.Base.Network.GameServer.Realm;
 
 namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
 {

@@ -2,7 +2,6 @@ using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Network.GameServer;
-using Assets.Model.Base.Network.GameServer.Realm;
 using System.Collections.Generic;
 
 namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands

@@ -4,7 +4,6 @@ using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Network.GameServer;
-using Assets.Model.Base.Network.GameServer.Realm;
 
 namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
 {
