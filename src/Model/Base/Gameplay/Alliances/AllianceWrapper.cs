@@ -416,7 +416,7 @@ namespace Assets.Model.Base.Gameplay.Alliances
             var notLoadedTowers = Towers.OccupiedTowerIds.Where(towerId => !AppModel.LocationNotes.Contains(towerId)).ToList();
             if (notLoadedUsers.Count > 0 || notLoadedAlliances.Count > 0 || notLoadedTowers.Count > 0)
             {
-                new GetNotesCmd(notLoadedUsers, notLoadedAlliances, notLoadedTowers, loadCombatLog:true, loadRandomNames:true, loadRandomRanks:true).Execute();
+                new GetNotesCmd(notLoadedUsers, notLoadedAlliances, notLoadedTowers, true, true, true).Execute();
             }
         }
     }
