@@ -31,8 +31,11 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 			return Purge(DeletedMessageIds);
 		}
 
+		/// <summary>
+		/// Global read marks live only in this wrapper, so they are sent and kept.
+		/// </summary>
 		public IEnumerable<int> PurgeReadGlobalMessages() {
-			return Purge(ReadGlobalMessagesIds);
+			return ReadGlobalMessagesIds.Count == 0 ? null : ReadGlobalMessagesIds.ToList();
 		}
 
 		private static List<T> Purge<T>(HashSet<T> pending) {

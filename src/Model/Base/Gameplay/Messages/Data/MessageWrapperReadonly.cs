@@ -97,12 +97,10 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 		}
 
 		/// <summary>
-		/// A global message is read once the player opened it here or the server has it as read.
+		/// The read marks of global messages are kept only here.
 		/// </summary>
 		public bool IsRead(GlobalMessage message) {
-			if (ReadGlobalMessagesIds.Contains(message.Id)) return true;
-			UserGlobalMessageData globalData = User.GameData.GlobalMessagesData;
-			return globalData != null && globalData.ReadIds != null && globalData.ReadIds.Contains(message.Id);
+			return ReadGlobalMessagesIds.Contains(message.Id);
 		}
 
 		public int GetGlobalMessagesUnreadCount() {
