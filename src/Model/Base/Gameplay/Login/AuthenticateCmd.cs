@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using Assets.ClientLib.Alerts.Models;
 using Assets.Dependencies.Build;
 using Assets.Model.Base.Common;
 using Assets.Model.Base.Common.Events;
