@@ -1,6 +1,5 @@
 using System;
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Net.API;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
@@ -15,17 +14,13 @@ using Assets.ViewModel.Base.Forms.CommandCenter;
 using Assets.ViewModel.Base.Forms.Cyberlab;
 using Assets.ViewModel.Base.Forms.Embassy;
 using Assets.ViewModel.Base.Forms.Hero;
-using Assets.ViewModel.Base.Forms.LostLand;
 using Assets.ViewModel.Base.Forms.Radar;
 using Assets.ViewModel.Base.Forms.Senate;
-using Assets.ViewModel.Base.Forms.TraderSender;
 using Assets.ViewModel.Base.Forms.UnitInfo;
 using Assets.ViewModel.Base.Forms.UnitShop;
 using Assets.ViewModel.Base.Forms.Bank;
-using Assets.ViewModel.Base.Forms.TradeHistory;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
-using Assets.ViewModel.Base.Forms.Goblin;
 using Assets.ViewModel.Base.Forms.Wonder;
 
 namespace Assets.ViewModel.Base

@@ -1,4 +1,3 @@
-using Assets.ViewModel.Base.Controllers;
 
 namespace Assets.ViewModel.Base
 {

@@ -1,5 +1,5 @@
 using System;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;

@@ -4,7 +4,7 @@ using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.Views.Base.TDR.ScaledProgress;
+using static Assets.Views.Base.TDR.ScaledProgress;
 using System.Collections.Generic;
 using System.Linq;
 

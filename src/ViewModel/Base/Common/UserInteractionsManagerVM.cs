@@ -4,7 +4,7 @@ using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.UserInteractions;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
+using static Assets.ViewModel.Base.Popups.ButtonContext;
 using System;
 
 namespace Assets.ViewModel.Base.Common

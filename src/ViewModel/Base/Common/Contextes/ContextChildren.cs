@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.Model.Base.AppModel;
+using static Assets.Model.Base.AppModel;
 using Assets.Model.Base.Common.Logging;
 
 namespace Assets.ViewModel.Base.Common.Contextes

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
+using static Assets.Model.Base.AppModel;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Gameplay;
 

@@ -5,6 +5,7 @@ namespace Assets.ViewModel.Base.Common.Contextes
     [Flags]
     public enum RefreshableMask
     {
+        Empty                = 0,
         /// <summary>
         /// EventA to EventH use bits 0 to 7 and all fall inside CustomEvents.
         /// </summary>

@@ -231,9 +231,9 @@ namespace Assets.ViewModel.Base.Common.Misc
 
             if (missingItems != null && missingItems.Count > 0)
             {
-                var type = so.IsTechnology ? ItemTypeId.Booklet : ItemTypeId.WorkPermit;
+                var type = so.IsTechnology ? ItemTypeId.TechResearchItem : ItemTypeId.ConstractionItem;
                 // The missing-items list is indexed by item type id, so it must have an entry at
-                // the Booklet or WorkPermit index.
+                // the TechResearchItem or ConstractionItem index.
                 MiniBankHelper.ShowMissingItemsPopup(missingItems[(int)type], type);
             }
             else if (upgradeRes.GoldMoney > 0d)

@@ -6,7 +6,7 @@ using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Payments;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
+using static Assets.ViewModel.Base.Popups.ButtonContext;
 
 namespace Assets.ViewModel.Base.Common.Misc
 {

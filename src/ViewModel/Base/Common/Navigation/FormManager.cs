@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.Reference;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Dialogs.Controls;
 using Assets.ViewModel.Base.Popups;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -57,8 +55,8 @@ namespace Assets.ViewModel.Base.Common.Navigation
         /// </summary>
         private readonly Dictionary<int, FormState> _forms = new Dictionary<int, FormState>();
         /// <summary>
-        /// Second instances, created when a type that is not VisualCondition.Ever is opened again
-        /// while its first instance already exists.
+        /// Second instances, created when a type is opened again while its first instance is still
+        /// shown (not closed).
         /// </summary>
         private readonly Dictionary<int, FormState> _secondaryForms = new Dictionary<int, FormState>();
         private readonly Dictionary<int, UnityEngine.GameObject> _prefabs = new Dictionary<int, UnityEngine.GameObject>();
@@ -393,14 +391,14 @@ namespace Assets.ViewModel.Base.Common.Navigation
             FormState formState;
             if (_forms.TryGetValue((int)type, out formState))
             {
-                // A VisualCondition.Ever type always reuses its first instance; other types reuse
-                // a second instance if one is cached.
-                if (formState.Form.VisualCondition == VisualCondition.Ever || _secondaryForms.TryGetValue((int)type, out formState))
+                // A closed first instance is reused; while it is shown, a second instance is
+                // reused if one is cached.
+                if (formState.Form.VisualCondition == FormVisualCondition.Closed || _secondaryForms.TryGetValue((int)type, out formState))
                 {
                     return formState;
                 }
 
-                // If visual condition is ShaShlyk and item is not found
+                // The first instance is shown and no second one is cached yet
                 formState = Create(type);
                 _secondaryForms[(int)type] = formState;
                 return formState;
@@ -505,9 +503,9 @@ namespace Assets.ViewModel.Base.Common.Navigation
                 return;
             }
 
-            // Destroys only idle Ever-type instances that are not in the back-stack; their entries
+            // Destroys only closed instances that are not in the back-stack; their entries
             // stay in the cache.
-            var forms = _forms.Where(kvp => kvp.Value.Form.VisualCondition == VisualCondition.Ever && _openedForms.All(state => (int)state.Form.Type != kvp.Key) && kvp.Value.Instance != null);
+            var forms = _forms.Where(kvp => kvp.Value.Form.VisualCondition == FormVisualCondition.Closed && _openedForms.All(state => (int)state.Form.Type != kvp.Key) && kvp.Value.Instance != null);
             foreach (var kvp in forms)
             {
                 DestroyForm(kvp.Value);

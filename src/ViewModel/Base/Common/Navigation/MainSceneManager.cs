@@ -1,16 +1,14 @@
 using System.Collections.Generic;
-using Assets.Analytics;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Locations;
 using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.Mining;
 using Assets.ViewModel.Base.Controls.MainScene;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
+using Assets.ViewModel.Base.Controls.MainScene.Sector;
 using Assets.ViewModel.Base.Controls.MapScene;
 using Assets.ViewModel.Base.Controls.UIScene;
-using Assets.ViewModel.Base.Dialogs.Controls;
 using Assets.ViewModel.Base.Popups;
 
 namespace Assets.ViewModel.Base.Common.Navigation
@@ -20,6 +18,14 @@ namespace Assets.ViewModel.Base.Common.Navigation
         public MainSceneContext MainSceneContext = new MainSceneContext();
         public MapSceneContext MapSceneContext = new MapSceneContext();
         public UISceneContext UiSceneContext = new UISceneContext();
+
+        /// <summary>
+        /// The scene contexts seen as one: the global map lives in the map scene's context and the
+        /// sector in the main scene's.
+        /// </summary>
+        public MainSceneManager Context { get { return this; } }
+        public GlobalMapContext GlobalMap { get { return MapSceneContext.GlobalMap; } }
+        public SectorContext Sector { get { return MainSceneContext.Sector; } }
 
         /// <summary>
         /// Without an active model, pos is null and the overload below still opens the map at it.

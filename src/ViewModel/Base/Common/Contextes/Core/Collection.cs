@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Model.Base.Common.Data;
 using Assets.Dependencies.Utility;
 using System.Linq;
 

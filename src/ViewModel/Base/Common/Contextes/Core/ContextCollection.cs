@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Assets.Dependencies.Utility;
-using Assets.Model.Base.AppModel.Localization;
 using Assets.Model.Base.Gameplay;
 
 namespace Assets.ViewModel.Base.Common.Contextes.Core {

@@ -1,4 +1,4 @@
-using Torsaro.Mvc.Ext.Common;
+using System.Collections.Generic;
 
 namespace Assets.ViewModel.Base.Common.Contextes.Core {
     /// <summary>
@@ -26,5 +26,46 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core {
         /// The index must be within Count.
         /// </summary>
         VariableContext GetItemPlaceholder(int collectionItemIndex);
+    }
+
+    /// <summary>
+    /// A slot holding one context that may be swapped. Bindings that resolved a path through the
+    /// slot register here, and OnChange tells listeners that the held context was replaced.
+    /// </summary>
+    public abstract class VariableContext : Context {
+        private List<IBinding> _dependencies;
+
+        public event VariableContextChangeDelegate OnChange;
+
+        public abstract IContext BaseValue { get; }
+
+        public void AddBindingDependency(IBinding binding) {
+            if (binding == null)
+                return;
+
+            if (_dependencies == null)
+                _dependencies = new List<IBinding>();
+
+            if (!_dependencies.Contains(binding))
+                _dependencies.Add(binding);
+        }
+
+        /// <summary>
+        /// Bindings are one-shot, as on Property: they are handed out and forgotten, and must
+        /// register again when they resolve the path anew.
+        /// </summary>
+        protected IBinding[] GetDependenciesAndCleanup() {
+            if (_dependencies == null)
+                return new IBinding[0];
+
+            var bindings = _dependencies.ToArray();
+            _dependencies.Clear();
+            return bindings;
+        }
+
+        protected void InvokeOnChange() {
+            if (OnChange != null)
+                OnChange();
+        }
     }
 }
