@@ -145,6 +145,9 @@ namespace Assets.ViewModel.Base {
         HeroItemDisassembleResultPopup,
         CrossPromoPopup,
         UnitQueueDetailsPopup,
-        GlobalDataProtectionPopup
+        GlobalDataProtectionPopup,
+        BankItemPackDetailsPopup,
+        BonusesPopup,
+        InfoPopup
     }
 }

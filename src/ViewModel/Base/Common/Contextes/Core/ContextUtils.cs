@@ -23,7 +23,7 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
             return item;
 	    }
 		                                                          
-		public static T Make<T, TV>(UserReadContext user, TV value) where T : SimpleContext, ISettableContext2<TV>, new()
+		public static T Make<T, TV>(this UserReadContext user, TV value) where T : SimpleContext, ISettableContext2<TV>, new()
 		{
 			var item = new T();
 			item.Set(user, value);

@@ -70,6 +70,13 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
     {
         public abstract T Value { get; }
 
+        public T ValueOrDefault { get { return Value; } }
+
+        public T Read()
+        {
+            return Value;
+        }
+
         public static implicit operator T(ReadProperty<T> prop)
         {
             return prop.Value;
