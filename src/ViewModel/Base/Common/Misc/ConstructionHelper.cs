@@ -135,17 +135,15 @@ namespace Assets.ViewModel.Base.Common.Misc
         }
 
         /// <summary>
-        /// Level 0 means not upgraded unless local storage is involved; for local storage,
-        /// ChainMail and LampFire never count as being upgraded.
+        /// Level 0 means not upgraded unless local storage is involved; for local storage, a
+        /// level above 0 counts.
         /// </summary>
         public static bool IsNowBeingUpgraded(SceneObject sceneObject, UserReadContext user)
         {
             bool isLocalStorage = user.Construction.CheckLocalStorage(sceneObject);
             return (sceneObject.Level != 0 && !isLocalStorage)
                    || (sceneObject.Level > 0
-                       && isLocalStorage
-                       && sceneObject.TypeId != (int)SceneObjectTypeId.ChainMail
-                       && sceneObject.TypeId != (int)SceneObjectTypeId.LampFire);
+                       && isLocalStorage);
         }
 
         #region Private Methods
