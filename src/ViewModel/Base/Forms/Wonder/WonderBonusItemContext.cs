@@ -34,14 +34,14 @@ namespace Assets.ViewModel.Base.Forms.Wonder
 
         private int _position = 0;
 
-        private List<WonderBonusesTabContext.BonusState> _inUsage;
+        private List<WonderSettingsTabContext.BonusState> _inUsage;
 
         public WonderBonusItemContext(int pos)
         {
             _position = pos;
         }
 
-        public void Set(long? allyId, int? bonusId, List<WonderBonusesTabContext.BonusState> bonusesInUsage)
+        public void Set(long? allyId, int? bonusId, List<WonderSettingsTabContext.BonusState> bonusesInUsage)
         {
             // Only slot 0 is marked as the owner alliance.
             OwnerAlliance.Set(_position == 0 ? 1 : 0 );

@@ -41,7 +41,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
         /// the indexes given to the item contexts below. Built once and then edited by the
         /// selection callbacks.
         /// </summary>
-        private Dictionary<int, WonderBonusesTabContext.BonusState> _allyAndBonusStates;
+        private Dictionary<int, WonderSettingsTabContext.BonusState> _allyAndBonusStates;
         private LocationNote _locationNote;
         private Location _location;
 
@@ -186,12 +186,12 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             if (_locationNote.OccupantAllianceId == null)
                 return;
 
-            _allyAndBonusStates = new Dictionary<int, WonderBonusesTabContext.BonusState>();
+            _allyAndBonusStates = new Dictionary<int, WonderSettingsTabContext.BonusState>();
 
             // The holder slot always exists, with a null bonus when the holder has none yet.
             if (bonuses != null && bonuses.ContainsKey(_locationNote.OccupantAllianceId.Value))
             {
-                _allyAndBonusStates.Add(_allyAndBonusStates.Count, new WonderBonusesTabContext.BonusState()
+                _allyAndBonusStates.Add(_allyAndBonusStates.Count, new WonderSettingsTabContext.BonusState()
                 {
                     AllianceId = _locationNote.OccupantAllianceId.Value,
                     BonusId = bonuses[_locationNote.OccupantAllianceId.Value]
@@ -199,7 +199,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             }
             else
             {
-                _allyAndBonusStates.Add(_allyAndBonusStates.Count, new WonderBonusesTabContext.BonusState()
+                _allyAndBonusStates.Add(_allyAndBonusStates.Count, new WonderSettingsTabContext.BonusState()
                 {
                     AllianceId = _locationNote.OccupantAllianceId.Value,
                     BonusId = null
@@ -230,7 +230,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
                 {
                     // Filled entries take the next free key, so positive bonuses must be added
                     // before negative ones for keys 1-3 and 4-6 to line up.
-                    _allyAndBonusStates.Add(_allyAndBonusStates.Count, new WonderBonusesTabContext.BonusState()
+                    _allyAndBonusStates.Add(_allyAndBonusStates.Count, new WonderSettingsTabContext.BonusState()
                     {
                         AllianceId = bonus.Key,
                         BonusId = bonus.Value
@@ -253,7 +253,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             // than three of a kind would make these keys collide and Add throws.
             for (int i = bonusesCount; i < maxCount; i++)
             {
-                _allyAndBonusStates.Add(kind == WonderBonusKind.Positive ? i + 1 : i + 4, new WonderBonusesTabContext.BonusState());
+                _allyAndBonusStates.Add(kind == WonderBonusKind.Positive ? i + 1 : i + 4, new WonderSettingsTabContext.BonusState());
             }
         }
 
