@@ -9,6 +9,7 @@ using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Faq;
@@ -157,6 +158,48 @@ namespace Assets.Dependencies.Kayako {
         public string UserId { get; private set; }
         public bool HasAttachemt { get { return _imagePaths.AotAny(); } }
         public bool IsInited { get; private set; }
+
+        /// <summary>
+        /// The sign-in answer's advice on asking the player to rate the app.
+        /// </summary>
+        public AppRate.AppRateRecomendation NeedToAppRate { get; set; }
+
+        /// <summary>
+        /// Replies from support the player has not read yet.
+        /// </summary>
+        public int SupportReplyCount {
+            get { return UnreadCount; }
+        }
+
+        public void Init() {
+            InitKayakoClient();
+        }
+
+        public void SetUserId(string userId) {
+            UserId = userId;
+        }
+
+        public void LeaveBradcrumb(string breadcrumb) {
+            LeaveBreadcrumbs(breadcrumb);
+        }
+
+        /// <summary>
+        /// The conversation, FAQ and review screens of the phone's support SDK are what the game
+        /// shows when the help desk can't be used; there is no such screen to open here.
+        /// </summary>
+        public void ShowConversation() {
+            Log.Info("Native support conversation is not available");
+        }
+
+        public void ShowFaqSection(string section) {
+            Log.InfoFormat("Native support FAQ section {0} is not available", section);
+        }
+
+        public void TryShowReviewAlert(int delayMs) {
+            if (NeedToAppRate == AppRate.AppRateRecomendation.Recommended) {
+                Log.Info("Native review alert is not available");
+            }
+        }
 
         /// <summary>
         /// Tickets, User, Department and UnreadCount are kept. Only InitConversion's success sets

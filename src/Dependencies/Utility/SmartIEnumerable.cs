@@ -6,7 +6,7 @@ namespace Assets.Dependencies.Utility
 {
     public static class SmartIEnumerable
     {
-        public static SmartIEnumerable<T> Make<T>(List<T> list)
+        public static SmartIEnumerable<T> Make<T>(this List<T> list)
         {
             return new SmartIEnumerable<T>(list);
         }
@@ -16,7 +16,7 @@ namespace Assets.Dependencies.Utility
             return new SmartIEnumerable<T>(array);
         }
 
-        public static SmartIEnumerable<T> MakeToArray<T>(IEnumerable<T> source)
+        public static SmartIEnumerable<T> MakeToArray<T>(this IEnumerable<T> source)
         {
             return new SmartIEnumerable<T>(source).ForceToArray();
         }

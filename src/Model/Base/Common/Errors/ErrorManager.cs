@@ -37,7 +37,7 @@ namespace Assets.Model.Base.Common.Errors
             return handler.GetMessage(faultDto, source);
         }
 
-        public DialogResult GetButtons(FaultDto faultDto, ErrorSource source, bool forceRelogin)
+        public DialogResult GetButtons(FaultDto faultDto, ErrorSource source, bool forceRelogin = false)
         {
             var handler = ResolveHandler(faultDto);
             return handler.GetButtons(faultDto, source, forceRelogin);

@@ -38,7 +38,7 @@ namespace Assets.Model.Base.Common.Loyalty
             {
                 if (_index != null)
                 {
-                    AppViewModel.OverlayForms.Open(PopupType.Loyalty, new LoyaltyPopupContext.State() { Bonus = _bonus, Index = _index.Value });
+                    AppViewModel.OverlayForms.Open(PopupType.LoyaltyPopup, new LoyaltyPopupContext.State() { Bonus = _bonus, Index = _index.Value });
                 }
             }
         }

@@ -48,7 +48,7 @@ namespace Assets.Model.Base.Common.Notification
 				Localizer.Instance.Localize(message), groupId, transitionType));
 		}
 
-		public void Push(string message, NotificationGroupId groupId)
+		public void Push(string message, NotificationGroupId groupId = default(NotificationGroupId))
 		{
 			this.EnqueueNotification(new Assets.Model.Base.Gameplay.Misc.Notification(Localizer.Instance.Localize(message), groupId, NotificationTransitionType.Undefined));
 		}

@@ -52,8 +52,8 @@ namespace Assets.Model.Base.Network.GameServer
         protected GameCmd() {
         }
 
-        protected GameRequest<TIn> Init(string method, TIn data) {
-            return Request = new GameRequest<TIn>(method, data);
+        protected GameRequest<TIn> Init(string cmdName, TIn input) {
+            return Request = new GameRequest<TIn>(cmdName, input);
         }
 
         sealed protected override void OnOk() {
