@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Misc;
+using Assets.Model.Base.Gameplay.Tracking;
 using Assets.Model.Base.Gameplay.Users.Data;
 
 namespace Assets.Model.Base.Common.Notification
@@ -47,7 +48,7 @@ namespace Assets.Model.Base.Common.Notification
 				Localizer.Instance.Localize(message), groupId, transitionType));
 		}
 
-		public void Push(string message, NotificationGroupId groupId)
+		public void Push(string message, NotificationGroupId groupId = default(NotificationGroupId))
 		{
 			this.EnqueueNotification(new Assets.Model.Base.Gameplay.Misc.Notification(Localizer.Instance.Localize(message), groupId, NotificationTransitionType.Undefined));
 		}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using Assets.ClientLib.Alerts.Models;
 using Assets.Dependencies.Build;
 using Assets.Model.Base.Common;
 using Assets.Model.Base.Common.Events;
@@ -19,7 +18,6 @@ using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Popups;
 using Json;
 using Assets.Model.Base.Common.Localization;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Analytics;
 
@@ -439,10 +437,10 @@ namespace Assets.Model.Base.Gameplay.Login
 		/// </summary>
 		private void OnUpdate(UpdateTexts updateTexts, bool isMandatory)
 		{
-			AlertButtonData[] array = new AlertButtonData[(!isMandatory) ? 2 : 1];
+			ButtonContext.AlertButtonData[] array = new ButtonContext.AlertButtonData[(!isMandatory) ? 2 : 1];
 			if (isMandatory)
 			{
-				array[0] = new AlertButtonData
+				array[0] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.UpdateButtonText,
 					Type = DialogResult.Download
@@ -450,12 +448,12 @@ namespace Assets.Model.Base.Gameplay.Login
 			}
 			else
 			{
-				array[0] = new AlertButtonData
+				array[0] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.CancelButtonText,
 					Type = DialogResult.Continue
 				};
-				array[1] = new AlertButtonData
+				array[1] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.UpdateButtonText,
 					Type = DialogResult.Download

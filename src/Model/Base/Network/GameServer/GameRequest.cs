@@ -1,11 +1,11 @@
 using System;
 using System.Text;
-using Assets.Model.Base.Common.Device;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Network.GameServer.Dto;
 using Assets.Model.Base.Network.GameServer.Utils;
+using Assets.Model.Base.Network.GameServer.Utils.Signature;
 using Assets.Model.Base.Network.HttpServer;
 using Json;
 using UnityEngine;
@@ -60,6 +60,15 @@ namespace Assets.Model.Base.Network.GameServer
         public GameRequest SetSegment(int segmentId)
         {
                 Url = AppModel.Settings.GameServer.Segments[segmentId];
+            return this;
+        }
+
+        /// <summary>
+        /// Sends the data in the query string of a GET instead of the body of a POST.
+        /// </summary>
+        public GameRequest UseHttpGet()
+        {
+            HttpMethod = "GET";
             return this;
         }
 

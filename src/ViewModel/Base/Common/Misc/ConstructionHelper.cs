@@ -135,17 +135,15 @@ namespace Assets.ViewModel.Base.Common.Misc
         }
 
         /// <summary>
-        /// Level 0 means not upgraded unless local storage is involved; for local storage,
-        /// ChainMail and LampFire never count as being upgraded.
+        /// Level 0 means not upgraded unless local storage is involved; for local storage, a
+        /// level above 0 counts.
         /// </summary>
         public static bool IsNowBeingUpgraded(SceneObject sceneObject, UserReadContext user)
         {
             bool isLocalStorage = user.Construction.CheckLocalStorage(sceneObject);
             return (sceneObject.Level != 0 && !isLocalStorage)
                    || (sceneObject.Level > 0
-                       && isLocalStorage
-                       && sceneObject.TypeId != (int)SceneObjectTypeId.ChainMail
-                       && sceneObject.TypeId != (int)SceneObjectTypeId.LampFire);
+                       && isLocalStorage);
         }
 
         #region Private Methods
@@ -231,9 +229,9 @@ namespace Assets.ViewModel.Base.Common.Misc
 
             if (missingItems != null && missingItems.Count > 0)
             {
-                var type = so.IsTechnology ? ItemTypeId.Booklet : ItemTypeId.WorkPermit;
+                var type = so.IsTechnology ? ItemTypeId.TechResearchItem : ItemTypeId.ConstractionItem;
                 // The missing-items list is indexed by item type id, so it must have an entry at
-                // the Booklet or WorkPermit index.
+                // the TechResearchItem or ConstractionItem index.
                 MiniBankHelper.ShowMissingItemsPopup(missingItems[(int)type], type);
             }
             else if (upgradeRes.GoldMoney > 0d)

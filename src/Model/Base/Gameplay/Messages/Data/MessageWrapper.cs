@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.AppVars.Data;
-using Assets.Model.Base.Common.Extension;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Notification;
-using Assets.Model.Base.Common.Serialization.Json;
-using Assets.Model.Base.Gameplay.Battles.Ex;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.Server;
-using Assets.Model.Base.Gameplay.Database;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Presentation.Scenes;
 
 namespace Assets.Model.Base.Gameplay.Messages.Data {
 	public class MessageWrapper : MessageWrapperReadonly {
@@ -26,6 +19,32 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 			UpdateOnFullUserRefresh();
 		}
 		
+		/// <summary>
+		/// The Purge calls hand the pending ids to the next request and empty the pending set; null
+		/// when nothing waits.
+		/// </summary>
+		public IEnumerable<long> PurgeReadMessages() {
+			return Purge(ReadMessageIds);
+		}
+
+		public IEnumerable<long> PurgeDeletedMessages() {
+			return Purge(DeletedMessageIds);
+		}
+
+		/// <summary>
+		/// Global read marks live only in this wrapper, so they are sent and kept.
+		/// </summary>
+		public IEnumerable<int> PurgeReadGlobalMessages() {
+			return ReadGlobalMessagesIds.Count == 0 ? null : ReadGlobalMessagesIds.ToList();
+		}
+
+		private static List<T> Purge<T>(HashSet<T> pending) {
+			if (pending.Count == 0) return null;
+			var purged = pending.ToList();
+			pending.Clear();
+			return purged;
+		}
+
 		/// <summary>
 		/// Puts the given ids back into the read-id collection.
 		/// </summary>
@@ -49,7 +68,7 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 
 
 		public void VipStatusContinued(int itemId, bool success) {
-			MessageTypeId subjectTypeId = success ? MessageTypeId.VipStatusContinuationSucceed : MessageTypeId.VipStatusContinuationFailed;
+			MessageTypeId subjectTypeId = success ? MessageTypeId.VipContinuationSucceded : MessageTypeId.VipContinuationFailed;
 
 			// A system message from sender id 0 to the local player, timestamped with server UTC
 			// time.
@@ -287,6 +306,18 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 			message.Header.IsRead = true;
 			ReadMessageIds.Add(message.Header.Id);
 			return true;
+		}
+
+		/// <summary>
+		/// A new battle report moves the player's last battle date up to the battle's time.
+		/// </summary>
+		public void ProcessBattle(Message message) {
+			if (message.Body.TypeId != MessageTypeId.BattleResult || message.Body.BattleResult == null) return;
+			var stats = User.GameData.StatsData;
+			DateTime battleTime = message.Body.BattleResult.Time;
+			if (stats.LastBattleDate == null || stats.LastBattleDate.Value < battleTime) {
+				stats.LastBattleDate = battleTime;
+			}
 		}
 
 		public void ProcessNewMessage(UserEditContext user, Message message) {
