@@ -1,9 +1,8 @@
 // Stand-in for the NGUI interface kit: BetterList<T>, a list whose backing array and count are
 // open to the caller.
-using System.Collections;
 using System.Collections.Generic;
 
-public class BetterList<T> : IEnumerable<T>
+public class BetterList<T>
 {
     /// <summary>
     /// The backing array; it may be longer than size.
@@ -19,19 +18,6 @@ public class BetterList<T> : IEnumerable<T>
     {
         get { return buffer[i]; }
         set { buffer[i] = value; }
-    }
-
-    public IEnumerator<T> GetEnumerator()
-    {
-        for (int i = 0; i < size; i++)
-        {
-            yield return buffer[i];
-        }
-    }
-
-    IEnumerator IEnumerable.GetEnumerator()
-    {
-        return GetEnumerator();
     }
 
     public void Clear()

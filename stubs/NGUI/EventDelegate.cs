@@ -8,11 +8,6 @@ public class EventDelegate
 
     private readonly Callback mCallback;
 
-    /// <summary>
-    /// A one-shot delegate is dropped from its list after it runs once.
-    /// </summary>
-    public bool oneShot;
-
     public EventDelegate(Callback call)
     {
         mCallback = call;
@@ -50,7 +45,7 @@ public class EventDelegate
     }
 
     /// <summary>
-    /// Runs every valid delegate of the list in order; one-shot ones are removed after running.
+    /// Runs the delegates of the list in order, as the list stood when the call began.
     /// </summary>
     public static void Execute(List<EventDelegate> list)
     {
@@ -58,26 +53,12 @@ public class EventDelegate
         {
             return;
         }
-        for (int i = 0; i < list.Count; )
+        foreach (var del in list.ToArray())
         {
-            var del = list[i];
-            if (del == null)
+            if (del != null)
             {
-                list.RemoveAt(i);
-                continue;
+                del.Execute();
             }
-            del.Execute();
-            // The callback may have changed the list.
-            if (i >= list.Count || list[i] != del)
-            {
-                continue;
-            }
-            if (del.oneShot)
-            {
-                list.RemoveAt(i);
-                continue;
-            }
-            i++;
         }
     }
 

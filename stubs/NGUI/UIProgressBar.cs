@@ -1,6 +1,5 @@
 // Stand-in for the NGUI interface kit: UIProgressBar, a bar filled from 0 to 1 in a direction,
 // shown by its foreground widget.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIProgressBar : UIWidgetContainer
@@ -17,11 +16,6 @@ public class UIProgressBar : UIWidgetContainer
     /// The widget that shows the filled part.
     /// </summary>
     public UIWidget foregroundWidget;
-
-    /// <summary>
-    /// Called after the value changes.
-    /// </summary>
-    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     private float mValue = 1f;
 
@@ -56,7 +50,6 @@ public class UIProgressBar : UIWidgetContainer
             }
             mValue = v;
             ForceUpdate();
-            EventDelegate.Execute(onChange);
         }
     }
 
