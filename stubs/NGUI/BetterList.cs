@@ -50,6 +50,24 @@ public class BetterList<T>
         size = newSize;
     }
 
+    /// <summary>
+    /// Sets the count and makes the backing array exactly that long, so that it can be handed on
+    /// whole.
+    /// </summary>
+    public void ResizeTrimmed(int newSize)
+    {
+        if (buffer == null || buffer.Length != newSize)
+        {
+            var newBuffer = new T[newSize];
+            if (buffer != null)
+            {
+                System.Array.Copy(buffer, newBuffer, System.Math.Min(size, newSize));
+            }
+            buffer = newBuffer;
+        }
+        size = newSize;
+    }
+
     public void Add(T item)
     {
         if (buffer == null || size == buffer.Length)

@@ -67,7 +67,7 @@ public class UICamera : MonoBehaviour
     /// <summary>
     /// The layers whose objects receive the camera's events.
     /// </summary>
-    public LayerMask eventReceiverMask = -1;
+    public int eventReceiverMask = -1;
 
     private Camera mCam;
 

@@ -125,6 +125,15 @@ public class UIScrollView : MonoBehaviour
     }
 
     /// <summary>
+    /// Moves the content by an offset given in world space.
+    /// </summary>
+    public void MoveAbsolute(Vector3 absolute)
+    {
+        Transform t = cachedTransform;
+        MoveRelative(t.InverseTransformPoint(absolute) - t.InverseTransformPoint(Vector3.zero));
+    }
+
+    /// <summary>
     /// Pulls the content back inside the panel on the given axes: at once when instant or without
     /// springs, else sprung over the next frames. True when it had to move.
     /// </summary>

@@ -4,6 +4,11 @@ using UnityEngine;
 
 public class UISlider : UIProgressBar
 {
+    /// <summary>
+    /// Where the bar's stop mark sits, as a fraction of the bar.
+    /// </summary>
+    public double StopPosition { get; set; }
+
     private float mLeftTime;
 
     private float mSpeed;
