@@ -24,7 +24,11 @@ namespace Assets.Model.Base.Gameplay.Chat
             NewsRoom,
             GlobalRoom,
             EntireAllianceRoom,
-            TrueAllianceRoom
+            TrueAllianceRoom,
+            /// <summary>
+            /// The value GetAvailableRooms gives a hidden or unknown room.
+            /// </summary>
+            None = -1
         }
 
         private readonly Dictionary<string, ChatRoom> _rooms = new Dictionary<string, ChatRoom>();

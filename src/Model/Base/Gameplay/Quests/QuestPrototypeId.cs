@@ -71,6 +71,11 @@ namespace Assets.Model.Base.Gameplay.Quests {
         Reinforcement24h = 33650,
         RaidLocation1 = 40001,
         ChoseFirstHeroSkin = 154001,
-        CreateFirstHeroItem = 154002
+        CreateFirstHeroItem = 154002,
+
+        /// <summary>
+        /// The tutorial's reward quest is done by clicking a resource building.
+        /// </summary>
+        TutorialGetRewardFromChapter1 = FluentQuestId.ResourceClickers
     }
 }

@@ -154,6 +154,11 @@ namespace Assets.Model.Base.Gameplay.Quests
             return Quests.Values.FirstOrDefault(q => q.PrototypeId == prototypeId);
         }
 
+        public Quest GetByPrototype(QuestPrototypeId prototypeId)
+        {
+            return GetByPrototype((int)prototypeId);
+        }
+
         /// <summary>
         /// Ids of known quests whose open state has no Rev, plus any id listed in RemovedStates.
         /// Because &amp;&amp; binds tighter than ||, a removed id is included even when it has no
