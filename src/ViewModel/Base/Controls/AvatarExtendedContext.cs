@@ -3,7 +3,7 @@ using Assets.Model.Base.Gameplay.Locations.Monsters;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Raids.Data;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -74,7 +74,7 @@ namespace Assets.ViewModel.Base.Controls
 			ApplyMapPos(locationNote.MapPos);
 		}
 
-		public void Set(LocationReportInfo mine)
+		public void Set(BattleResult.LocationReportInfo mine)
 		{
 			AvatarType.Set((int) AvatarTypes.MineLocation);
 			MineLocationAvatarContext.Set(mine);

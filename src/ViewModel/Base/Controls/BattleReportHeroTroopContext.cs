@@ -4,7 +4,6 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.Plugins.Runtime.Library.Extensions;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -58,7 +57,7 @@ namespace Assets.ViewModel.Base.Controls
 		{
 		}
 
-        public void SetFirstSide([NotNull] UserReadContext user, Troops initial, Troops losses, HeroBattleInfo heroBattleInfo, bool heroHasBrokenItems, int equipmentDurabilityLost, long messageId)
+        public void SetFirstSide([NotNull] UserReadContext user, Troops initial, Troops losses, BattleResult.HeroBattleInfo heroBattleInfo, bool heroHasBrokenItems, int equipmentDurabilityLost, long messageId)
         {
             // Every setter resets first so that the visibility, click action and squad counts from
             // an earlier report do not carry over.
@@ -104,7 +103,7 @@ namespace Assets.ViewModel.Base.Controls
             IsVisible.Set(true);
         }
 
-        public void SetOneHero([NotNull] HeroBattleInfo battleInfo, bool hasSquad)
+        public void SetOneHero([NotNull] BattleResult.HeroBattleInfo battleInfo, bool hasSquad)
         {
             Reset();
             HeroFramesState.Set(0);
@@ -112,7 +111,7 @@ namespace Assets.ViewModel.Base.Controls
             IsVisible.Set(true);
         }
 
-        public void SetMultipleHeroes([NotNull] List<HeroBattleInfo> heroBattleInfos)
+        public void SetMultipleHeroes([NotNull] List<BattleResult.HeroBattleInfo> heroBattleInfos)
         {
             Reset();
 
@@ -148,7 +147,7 @@ namespace Assets.ViewModel.Base.Controls
             IsVisible.Set(true);
         }
 
-		public void SetMainHeroAndReinforcementHeroes([NotNull] HeroBattleInfo mainHeroInfo, List<HeroBattleInfo> otherHeroesInfo, bool canHaveSquad)
+		public void SetMainHeroAndReinforcementHeroes([NotNull] BattleResult.HeroBattleInfo mainHeroInfo, List<BattleResult.HeroBattleInfo> otherHeroesInfo, bool canHaveSquad)
 		{
 			Reset();
 
@@ -196,7 +195,7 @@ namespace Assets.ViewModel.Base.Controls
 		/// Unlike the other setters, this one does not call Reset, so values not written here keep
 		/// what they were before.
 		/// </summary>
-		public void SetRecon(long reconnedSectorOwnerId, [NotNull] List<HeroBattleInfo> heroBattleInfos, bool needCombineHeroes)
+		public void SetRecon(long reconnedSectorOwnerId, [NotNull] List<BattleResult.HeroBattleInfo> heroBattleInfos, bool needCombineHeroes)
 		{
             IsVisible.Set(!heroBattleInfos.IsNullOrEmpty());
 
@@ -207,7 +206,7 @@ namespace Assets.ViewModel.Base.Controls
 
             // The hero owned by the scouted sector's owner is shown separately, unless heroes are
             // combined.
-            HeroBattleInfo currentAttackingHero = heroBattleInfos.FirstOrDefault(heroInfo => heroInfo.UserId == reconnedSectorOwnerId);
+            BattleResult.HeroBattleInfo currentAttackingHero = heroBattleInfos.FirstOrDefault(heroInfo => heroInfo.UserId == reconnedSectorOwnerId);
 
 			if (needCombineHeroes)
 			{
@@ -230,7 +229,7 @@ namespace Assets.ViewModel.Base.Controls
 
 			for (int i = 0; i < heroBattleInfos.Count; i++)
 			{
-				HeroBattleInfo heroBattleInfo = heroBattleInfos[i];
+				BattleResult.HeroBattleInfo heroBattleInfo = heroBattleInfos[i];
 
 				if (heroBattleInfo == null)
 				{
@@ -264,7 +263,7 @@ namespace Assets.ViewModel.Base.Controls
             _onClickAction = () =>
             {
                 // The filter runs when the click happens, over the list captured at set time.
-                List<HeroBattleInfo> destroyedHeroesBattleInfos = heroBattleInfos.Where(heroInfo => heroInfo.UserId != reconnedSectorOwnerId).ToList();
+                List<BattleResult.HeroBattleInfo> destroyedHeroesBattleInfos = heroBattleInfos.Where(heroInfo => heroInfo.UserId != reconnedSectorOwnerId).ToList();
 
                 OpenDestroyedHeroesForm(needCombineHeroes ? heroBattleInfos : destroyedHeroesBattleInfos);
             };
@@ -274,7 +273,7 @@ namespace Assets.ViewModel.Base.Controls
 		/// Like SetRecon, this does not call Reset, so values from an earlier setter stay unless
 		/// they are overwritten here.
 		/// </summary>
-		public void SetReinforcements(HeroBattleInfo heroInfo, Troops heroSquadTroops)
+		public void SetReinforcements(BattleResult.HeroBattleInfo heroInfo, Troops heroSquadTroops)
 		{
             IsVisible.Set(heroInfo != null);
 
@@ -303,7 +302,7 @@ namespace Assets.ViewModel.Base.Controls
 			}
 		}
 
-        private void SetCommonSingleHeroData(HeroBattleInfo heroBattleInfo)
+        private void SetCommonSingleHeroData(BattleResult.HeroBattleInfo heroBattleInfo)
         {
             SetHeroAvatarData(heroBattleInfo);
 
@@ -311,13 +310,13 @@ namespace Assets.ViewModel.Base.Controls
             HeroStatusText.Set(Localizer.Instance.Localize((HeroIsDead.Value ? "forms-battleResultReport_heroKilled" : "forms-battleResultReport_heroSurvived")));
         }
 
-        private void SetHeroAvatarData(HeroBattleInfo heroBattleInfo)
+        private void SetHeroAvatarData(BattleResult.HeroBattleInfo heroBattleInfo)
 		{
             HeroLevel.Set(heroBattleInfo.HeroLevel);
             HeroUrl.Set(HeroWrapperReadOnly.GetHeroSkinType(heroBattleInfo.HeroSkinTypeId).UrlSmall);
         }
 
-        private void SetSingleHeroDataForSecondSide(HeroBattleInfo heroBattleInfo, bool canHaveSquad)
+        private void SetSingleHeroDataForSecondSide(BattleResult.HeroBattleInfo heroBattleInfo, bool canHaveSquad)
         {
             SetCommonSingleHeroData(heroBattleInfo);
             SquadUnitsLostSingle.Set(heroBattleInfo.TroopsLossesCount ?? 0);
@@ -339,7 +338,7 @@ namespace Assets.ViewModel.Base.Controls
             SquadUnitsLostSingle.Set(0);
         }
 
-		private static void OpenDestroyedHeroesForm(List<HeroBattleInfo> battleInfos)
+		private static void OpenDestroyedHeroesForm(List<BattleResult.HeroBattleInfo> battleInfos)
 		{
 			AppViewModel.Forms.Open(FormType.BattleResultDestroyedHeroesForm, new BattleResultDestroyedHeroesFormContext.State { HeroBattleInfos = battleInfos });
 		}

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Raids.Data;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Controls.MainScene.Map;
@@ -48,7 +48,7 @@ namespace Assets.ViewModel.Base.Controls
 
 		private RaidLocation _raidLocation;
 		private LocationNote _locationNote;
-		private LocationReportInfo _mineInfo;
+		private BattleResult.LocationReportInfo _mineInfo;
 
 		public readonly IntProperty Level = new IntProperty();
 		public readonly IntProperty AvatarIndex = new IntProperty();
@@ -105,7 +105,7 @@ namespace Assets.ViewModel.Base.Controls
 		/// The mine is stored before any check, and the raid location and note fields are left as
 		/// they are. A click therefore prefers an earlier note or raid over this mine.
 		/// </summary>
-		public void Set(LocationReportInfo mine)
+		public void Set(BattleResult.LocationReportInfo mine)
 		{
 			_mineInfo = mine;
 			var mineType = Model.Base.Gameplay.Static.StaticData.Current.MineData.GetMineType(mine.TypeId);

@@ -5,7 +5,7 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Common.Localization;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
+using Assets.Model.Base.Gameplay.Troops;
 
 namespace Assets.ViewModel.Base.Controls {
     /// <summary>
@@ -49,7 +49,7 @@ namespace Assets.ViewModel.Base.Controls {
         /// <summary>
         /// A location report is shown as a location note.
         /// </summary>
-        public void Set(LocationReportInfo mine) {
+        public void Set(BattleResult.LocationReportInfo mine) {
             if (mine != null) {
                 SetMapInfo((int)Type.LocationNote , mine.Name, mine.Pos);
                 AvatarContext.Set(mine);

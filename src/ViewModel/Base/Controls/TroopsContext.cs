@@ -17,7 +17,6 @@ using Assets.Model.Base.Gameplay.Modification;
 using Assets.Model.Base.Gameplay.NPC;
 using Assets.Model.Base.Gameplay.Research;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.Model.Base.Sector;
 using Assets.Plugins.Runtime.Library.Extensions;
 using Assets.ViewModel.Base.Common.Contextes;
@@ -46,7 +45,7 @@ namespace Assets.ViewModel.Base.Controls
         private bool _isProtectiveShieldActive;
         public bool HasLossesForHospital { get; private set; }
 
-        public void Set(UserReadContext user, Dictionary<int, long> troops, TroopsFilterCategories? filter, TroopsOwnerType ownerType, bool isIntelligence, Dictionary<int, long> bunkerTroops, HeroBattleInfo heroInfo = null, Troops heroSquadTroops = null)
+        public void Set(UserReadContext user, Dictionary<int, long> troops, TroopsFilterCategories? filter, TroopsOwnerType ownerType, bool isIntelligence, Dictionary<int, long> bunkerTroops, BattleResult.HeroBattleInfo heroInfo = null, Troops heroSquadTroops = null)
         {
             _ownerType = ownerType;
             var allTroops = TroopsFilterHelper.ConvertTroopsList(troops, null, false);
@@ -77,10 +76,10 @@ namespace Assets.ViewModel.Base.Controls
             // protected sector.
             _isProtectiveShieldActive = br.SectorUnderProtection && user.Id == br.SectorUserId;
 
-            HeroBattleInfo heroInfo = null;
+            BattleResult.HeroBattleInfo heroInfo = null;
             if (!br.HeroBattleInfos.IsNullOrEmpty())
             {
-                heroInfo = br.HeroBattleInfos.FirstOrDefault((HeroBattleInfo info) => info.UserId == user.Id);
+                heroInfo = br.HeroBattleInfos.FirstOrDefault((BattleResult.HeroBattleInfo info) => info.UserId == user.Id);
             }
             var heroInitialsTroops = br.HeroSquadTroopsInitial;
             var heroLostsTroops = br.HeroSquadTroopsLosses;
@@ -188,7 +187,7 @@ namespace Assets.ViewModel.Base.Controls
                     return;
                 }
 
-                var heroInfo = br.HeroBattleInfos.FirstOrDefault((HeroBattleInfo info) => info.UserId == br.AttackerUserId);
+                var heroInfo = br.HeroBattleInfos.FirstOrDefault((BattleResult.HeroBattleInfo info) => info.UserId == br.AttackerUserId);
                 if (heroInfo == null)
                 {
                     return;
@@ -214,9 +213,9 @@ namespace Assets.ViewModel.Base.Controls
                     mainHeroId = br.SectorUserId;
                 }
 
-                var heroInfos = br.HeroBattleInfos.Where((HeroBattleInfo info) => info.UserId != br.AttackerUserId).ToList();
+                var heroInfos = br.HeroBattleInfos.Where((BattleResult.HeroBattleInfo info) => info.UserId != br.AttackerUserId).ToList();
 
-                var mainHeroInfo = mainHeroId < 0 ? null : heroInfos.FirstOrDefault((HeroBattleInfo info) => info.UserId == mainHeroId);
+                var mainHeroInfo = mainHeroId < 0 ? null : heroInfos.FirstOrDefault((BattleResult.HeroBattleInfo info) => info.UserId == mainHeroId);
                 if (mainHeroInfo != null)
                 {
                     // The main hero is taken out so the remaining infos hold only reinforcement
@@ -235,7 +234,7 @@ namespace Assets.ViewModel.Base.Controls
             }
         }
 
-        public void SetReinforcementBattleResult(UserReadContext user, Troops ordinaryTroops, Troops heroSquadTroops, HeroBattleInfo heroInfo)
+        public void SetReinforcementBattleResult(UserReadContext user, Troops ordinaryTroops, Troops heroSquadTroops, BattleResult.HeroBattleInfo heroInfo)
         {
             // Reinforcement troops are always treated as foreign, with no filter and no bunker. A
             // null troop object passes on as a null list.

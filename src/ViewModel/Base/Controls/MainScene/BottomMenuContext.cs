@@ -41,7 +41,6 @@ using Assets.ViewModel.Base.Forms.Rating;
 using Assets.ViewModel.Base.Forms.ScientificCenter;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Alliances;
-using Assets.Model.Base.Gameplay.Chat.ChatManager;
 using Assets.Model.Base.Gameplay.Static.Models;
 using Assets.Model.Base.Gameplay.UserInteractions.Commands;
 using Assets.Model.Base.Gameplay.Users.Notes;
@@ -150,7 +149,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
         /// Ascending, None-free list of rooms. It is the index source for both the selection and
         /// the indicators.
         /// </summary>
-        private List<RoomTabType> _avaliableChatRooms = new List<RoomTabType>();
+        private List<ChatManager.RoomTabType> _avaliableChatRooms = new List<ChatManager.RoomTabType>();
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         #endregion
 
@@ -356,7 +355,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
             // read the new list.
             _avaliableChatRooms = AppModel.Chat.GetAvailableRooms(user)
                                            .Where(
-                                               roomTabType => roomTabType != RoomTabType.None)
+                                               roomTabType => roomTabType != ChatManager.RoomTabType.None)
                                            .OrderBy(roomTabType => roomTabType).ToList();
 
             ChatBriefControl.Set(_avaliableChatRooms.Select(roomTabType => new ChatBriefControlContext(roomTabType)));

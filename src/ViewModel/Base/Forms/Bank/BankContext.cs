@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Model.Base;
-using Assets.Model.Base.AotFixes;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Payments;

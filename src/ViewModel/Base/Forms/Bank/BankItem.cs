@@ -18,9 +18,7 @@ using Assets.ViewModel.Base.Forms.Depository;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.CheckBoxContext;
 
 namespace Assets.ViewModel.Base.Forms.Bank
 {
@@ -309,8 +307,8 @@ namespace Assets.ViewModel.Base.Forms.Bank
 							Localizer.Instance.Localize("forms-formBank-temporarily_unavailable"),
 							new[]
 							{
-								new AlertButtonData { Type = DialogResult.Continue },
-								new AlertButtonData { Type = DialogResult.Support }
+								new ButtonContext.AlertButtonData { Type = DialogResult.Continue },
+								new ButtonContext.AlertButtonData { Type = DialogResult.Support }
 							},
 							result =>
 							{

@@ -1,5 +1,5 @@
 using System;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Quests.Data;

@@ -14,7 +14,6 @@ using Assets.Model.Base.Gameplay.UsersExtensions;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 
 namespace Assets.ViewModel.Base.Forms.DailyQuests
 {
@@ -367,17 +366,17 @@ namespace Assets.ViewModel.Base.Forms.DailyQuests
             if (!needGold)
                 return;
 
-            AlertButtonData[] singChoiceButtons =
+            ButtonContext.AlertButtonData[] singChoiceButtons =
                 {
-                    new AlertButtonData
+                    new ButtonContext.AlertButtonData
                     {
                         Type = DialogResult.Ok,
-                        ColorType = ButtonColorType.Crystal,
+                        ColorType = ButtonContext.ButtonColorType.Crystal,
                         ButtonCaption = Localizer.Instance.Localize("global-app_ok"),
                         GoldMoney = _boostCost.GoldMoney
                     },
 
-                    new AlertButtonData
+                    new ButtonContext.AlertButtonData
                     {
                         Type = DialogResult.Cancel
                     },

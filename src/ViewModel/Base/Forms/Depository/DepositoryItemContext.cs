@@ -18,7 +18,6 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Hud.InformationPanel;
 using Assets.ViewModel.Base.Popups;
 using UnityEngine;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using System;
 using System.Collections.Generic;
@@ -252,10 +251,10 @@ namespace Assets.ViewModel.Base.Forms.Depository
 					{
 						this.AppViewModel.Dialogs.OpenMessageBox(
 							Localization.Get("forms-formItems_artifactWillBeRemoved_message"),
-							new AlertButtonData[]
+							new ButtonContext.AlertButtonData[]
 							{
-								new AlertButtonData(){ Type = DialogResult.Yes },
-								new AlertButtonData(){ Type = DialogResult.No },
+								new ButtonContext.AlertButtonData(){ Type = DialogResult.Yes },
+								new ButtonContext.AlertButtonData(){ Type = DialogResult.No },
 							},
 							delegate (DialogResult result)
 							{

@@ -12,7 +12,6 @@ using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using Assets.ViewModel.Base.TDR.Popups;
 using Assets.ViewModel.Base.Common.Misc;
 
@@ -158,8 +157,8 @@ namespace Assets.ViewModel.Base.Forms.Emitters
             var destWillHave = currentValue + destLocCtx.AntigenWithPenalty;
             if (destWillHave > maxLimitForAddition)
                 AppViewModel.Dialogs.OpenMessageBox(string.Format(Localization.Get("forms-formSendAntigen_warning"), (maxLimitForAddition - currentValue)),
-                    new AlertButtonData { Type = DialogResult.Yes },
-                    new AlertButtonData { Type = DialogResult.No },
+                    new ButtonContext.AlertButtonData { Type = DialogResult.Yes },
+                    new ButtonContext.AlertButtonData { Type = DialogResult.No },
                     result =>
                     {
                         if (result == DialogResult.Yes)

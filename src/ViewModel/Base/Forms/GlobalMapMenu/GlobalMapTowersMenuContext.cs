@@ -6,7 +6,7 @@ using Assets.ViewModel.Base.Forms.Wonder;
 using Assets.ViewModel.Base.OverlayForms;
 using Assets.Views.Base.Forms;
 using System;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Units;
 
 namespace Assets.ViewModel.Base.Forms.GlobalMapMenu

@@ -16,7 +16,7 @@ using Assets.ViewModel.Base.Forms.CommandCenter;
 using Assets.ViewModel.Base.Forms.TradeGateway;
 using Assets.ViewModel.Base.OverlayForms;
 using System;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Raids;
 using Assets.Model.Base.Gameplay.Static.Data;

@@ -1,4 +1,4 @@
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.Locations;

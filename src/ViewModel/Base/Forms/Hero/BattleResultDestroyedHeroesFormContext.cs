@@ -14,7 +14,6 @@ using Assets.ViewModel.Base.Controls;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.Model.Base.Network.GameServer;
 
 namespace Assets.ViewModel.Base.Forms.Hero
@@ -38,7 +37,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 		/// <summary>
 		/// Battle-result variant: missing counts and power values show as 0.
 		/// </summary>
-		public void Set(UserNote userNote, HeroBattleInfo heroBattleInfo)
+		public void Set(UserNote userNote, BattleResult.HeroBattleInfo heroBattleInfo)
 		{
 			SetUserNoteCommonData(userNote);
 
@@ -197,7 +196,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 
 		public class State
 		{
-			public List<HeroBattleInfo> HeroBattleInfos;
+			public List<BattleResult.HeroBattleInfo> HeroBattleInfos;
 
 			public List<Troops> HeroSquadsTroops;
 			public List<long> HeroSquadsOwners;

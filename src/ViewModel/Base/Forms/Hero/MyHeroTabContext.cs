@@ -16,10 +16,8 @@ using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using Assets.ViewModel.Base.Common.Localization;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.CheckBoxContext;
 
 
 namespace Assets.ViewModel.Base.Forms.Hero {
@@ -191,9 +189,9 @@ namespace Assets.ViewModel.Base.Forms.Hero {
                 _allEquipmentRepairMissingBerillium = equipmentRepairPrice - (int)user.Resources.Raw.Silver;
             }
 
-            AlertButtonData acceptButton = new AlertButtonData {
+            ButtonContext.AlertButtonData acceptButton = new ButtonContext.AlertButtonData {
                 ButtonCaption = Localization.Get("forms-hero_repair"),
-                ColorType = ButtonColorType.Orange,
+                ColorType = ButtonContext.ButtonColorType.Orange,
                 Type = DialogResult.Ok
             };
 

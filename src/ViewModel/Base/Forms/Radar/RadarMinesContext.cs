@@ -12,7 +12,6 @@ using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls.DropDown;
-using Assets.ViewModel.Base.Controls.DropDown.DropDownItemContext;
 using Assets.ViewModel.Base.Forms.CommandCenter.Locations;
 
 namespace Assets.ViewModel.Base.Forms.Radar
@@ -48,7 +47,7 @@ namespace Assets.ViewModel.Base.Forms.Radar
 			// The order of these keys must match the index cases in CheckResourceType, with index
 			// 0 meaning all types.
 			string[] resources = new string[7] { "forms-formRadar_grouopRadar_type_all", "forms-formRadar_grouopRadar_type_uranium", "forms-formRadar_grouopRadar_type_titanium", "forms-formRadar_grouopRadar_type_money", "forms-formRadar_grouopRadar_type_crystalls", "forms-formRadar_grouopRadar_type_bioplasm", "forms-formRadar_grouopRadar_type_artifacts" };
-			MineTypes.Set(resources.Select((string filter) => new DropdownItemState
+			MineTypes.Set(resources.Select((string filter) => new DropDownItemContext.DropdownItemState
 			{
 				SpriteName = string.Empty,
 				Text = filter

@@ -1,14 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Dependencies.Utility;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Locations.Monsters;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls.DropDown;
-using Assets.ViewModel.Base.Controls.DropDown.DropDownItemContext;
 
 namespace Assets.ViewModel.Base.Forms.Radar {
   /// <summary>
@@ -76,7 +75,7 @@ namespace Assets.ViewModel.Base.Forms.Radar {
         "forms-radar_monsters_filterMidLvl",
         "forms-radar_monsters_filterHighLvl"
       };
-      FilterContext.Set(texts.Select(filter => new DropdownItemState { SpriteName = string.Empty, Text = filter }).ToList(), 0);
+      FilterContext.Set(texts.Select(filter => new DropDownItemContext.DropdownItemState { SpriteName = string.Empty, Text = filter }).ToList(), 0);
       FilterContext.SetIndex(0);
     }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Assets.Dependencies.Utility.Attributes;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Common.SettingData;

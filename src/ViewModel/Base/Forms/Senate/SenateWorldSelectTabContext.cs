@@ -1,4 +1,4 @@
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Network.AuthServer;
 using Assets.ViewModel.Base.Common.Contextes;

@@ -10,7 +10,6 @@ using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.Model.Base.Network.GameServer;
@@ -45,7 +44,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 
 			public string TitleKey;
 
-			public HeroBattleInfo BattleResultHeroInfo;
+			public BattleResult.HeroBattleInfo BattleResultHeroInfo;
 
 			public Dictionary<int, long> SquadSectorTroops;
 

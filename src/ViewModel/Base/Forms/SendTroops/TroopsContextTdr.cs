@@ -10,7 +10,6 @@ using Assets.Model.Base.Gameplay.Orders;
 using Assets.Model.Base.Gameplay.Outpost;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.ViewModel.Base.Common.Contextes;
@@ -46,7 +45,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
             public Dictionary<int, long> SelectedSquadBunkerTroops;
             public Dictionary<int, long> OccupiedSectorTroops;
             public Dictionary<int, long> OccupiedBunkerTroops;
-            public HeroBattleInfo BattleResultHeroInfo;
+            public BattleResult.HeroBattleInfo BattleResultHeroInfo;
         }
 
         #endregion

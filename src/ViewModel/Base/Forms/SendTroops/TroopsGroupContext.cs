@@ -10,7 +10,6 @@ using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Common.Localization;
@@ -340,7 +339,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
 			HeroSquadsTotalDefense.Set(power[TroopsKindId.Defensive]);
 		}
 
-		public void SetSingleHeroBattleInfo(HeroBattleInfo battleResultHeroInfo)
+		public void SetSingleHeroBattleInfo(BattleResult.HeroBattleInfo battleResultHeroInfo)
 		{
 			IsLossesDisplay.Set(battleResultHeroInfo != null);
 

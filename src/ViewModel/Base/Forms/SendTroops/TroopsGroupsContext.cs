@@ -7,7 +7,6 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
@@ -27,7 +26,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 			public TroopsFilterCategories FilterCategories;
 			public long OwnerId;
 			public bool HeroShownOutsideTroops;
-			public HeroBattleInfo BattleResultHeroInfo;
+			public BattleResult.HeroBattleInfo BattleResultHeroInfo;
 			public Dictionary<int, long> LostTroops;
 			public bool IsFormedHeroSquad;
 			public Dictionary<int, long> HeroSquadsTroops;

@@ -40,7 +40,6 @@ using Assets.ViewModel.Base.Forms.ResearchPlace;
 using Assets.ViewModel.Base.Forms.TechInfo_PopupForms;
 using Assets.ViewModel.Base.Forms.TechTree;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -708,16 +707,16 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
             // cheaper ones go straight through.
             if (price.GoldMoney >= StaticData.Current.CrystalsToShowInstantUpgradeAlert)
             {
-                AlertButtonData[] buttons =
+                ButtonContext.AlertButtonData[] buttons =
                     {
-                        new AlertButtonData
+                        new ButtonContext.AlertButtonData
                         {
                             Type = DialogResult.Ok,
                             ColorType = ButtonContext.ButtonColorType.Crystal,
                             ButtonCaption = Localizer.Instance.Localize("global-app_ok"),
                             GoldMoney = price.GoldMoney
                         },
-                        new AlertButtonData { Type = DialogResult.Cancel }
+                        new ButtonContext.AlertButtonData { Type = DialogResult.Cancel }
                     };
                 AppViewModel.Dialogs.OpenMessageBox(
                     Localizer.Instance.Localize("popups-upgrade-confirmInstantUpgrade_message"),

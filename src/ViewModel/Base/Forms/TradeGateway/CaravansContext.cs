@@ -1,4 +1,4 @@
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Diagnostics;
 using Assets.Model.Base.Common.SceneObjectTypes.Core;
 using Assets.Model.Base.Common.Units.SizeType;

@@ -1,4 +1,4 @@
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Diagnostics;
 using Assets.Model.Base.Common.Pools;
 using Assets.Model.Base.Gameplay;

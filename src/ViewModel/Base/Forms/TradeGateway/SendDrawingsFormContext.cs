@@ -20,7 +20,6 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
     using Assets.ViewModel.Base.Common.Contextes;
     using Assets.ViewModel.Base.Common.Contextes.Core;
     using Assets.ViewModel.Base.Controls.DropDown;
-    using Assets.ViewModel.Base.Controls.DropDown.DropDownItemContext;
     using Assets.ViewModel.Base.Forms.TechInfo;
 
     using UnitsUnitSendCmd = Assets.Model.Base.Gameplay.Units.UnitSendCmd;
@@ -130,7 +129,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
                     _techTypes.Add(idx++, sceneObject.Id);
                 }
                 // Selection resets to row 0 each time the list is rebuilt.
-                TechnologySelector.Set((SmartIEnumerable<DropdownItemState>)techList.Select(sellTech => new DropdownItemState { SpriteName = string.Empty, Text = sellTech }).ToList(), 0, false);
+                TechnologySelector.Set((SmartIEnumerable<DropDownItemContext.DropdownItemState>)techList.Select(sellTech => new DropDownItemContext.DropdownItemState { SpriteName = string.Empty, Text = sellTech }).ToList(), 0, false);
             }
 
             UpdateAvailability();

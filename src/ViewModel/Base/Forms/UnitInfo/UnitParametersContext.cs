@@ -12,7 +12,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
     using Model.Base.Gameplay.Common.SceneObjectTypes.Info;
     using Model.Base.Gameplay.EntityEffects.Data;
     using Model.Base.Gameplay.Troops;
-    using Model.Base.Gameplay.Units.UnitWrapperReadOnly;
+    using Assets.Model.Base.Gameplay.Units;
 
     /// <summary>
     /// This view-model holds the bindable values of the unit parameters panel for one troop type.
@@ -57,7 +57,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
 
         private SceneObjectType _type;
         private bool _isOwn;
-        private UnitSource _unitSource;
+        private UnitWrapperReadOnly.UnitSource _unitSource;
         private bool _isFormedHeroSquad;
 
         #endregion
@@ -72,7 +72,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
         public void Set(
             UserReadContext user,
             SceneObjectType currentTroopType,
-            UnitSource source,
+            UnitWrapperReadOnly.UnitSource source,
             TroopsOwnerType troopsOwnerType,
             bool isFormedHeroSquad = false)
         {
@@ -119,7 +119,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
                 // This follows the same 1-for-recon rule as ReconAttackerBar. The leader cases set
                 // it directly per kind.
                 ColorId.Set(isReconKind ? 1 : 0);
-                // Recon troops show intelligence in place of attack. Both use UnitSource.Default,
+                // Recon troops show intelligence in place of attack. Both use UnitWrapperReadOnly.UnitSource.Default,
                 // so only training time depends on the source passed in.
                 string attackString = isReconKind
                                           ? string.Format(
@@ -131,7 +131,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
                                                   EntityStatKindId.TroopsIntelligence,
                                                   _isFormedHeroSquad)
                                                   .GetValueTextFormated(
-                                                      _isOwn, UnitSource.Default))
+                                                      _isOwn, UnitWrapperReadOnly.UnitSource.Default))
                                           : string.Format(
                                               "{0} {1}",
                                               Localizer.Instance.Localize(
@@ -141,7 +141,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
                                                   EntityStatKindId.TroopsAttack,
                                                   _isFormedHeroSquad)
                                                   .GetValueTextFormated(
-                                                      _isOwn, UnitSource.Default));
+                                                      _isOwn, UnitWrapperReadOnly.UnitSource.Default));
                 AttackString.Set(attackString);
                 SetUnitDefence(user);
             }
@@ -244,7 +244,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
                             Localizer.Instance.Localize("forms-formUnitDescription_attack"),
                             user.EntityEffects.GetTroopStat(
                                 _type.Id, EntityStatKindId.TroopsAttack, _isFormedHeroSquad)
-                                .GetValueTextFormated(_isOwn, UnitSource.Default)));
+                                .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default)));
 
                     var defFromInfantry = user.EntityEffects.GetTroopStat(
                         _type.Id, EntityStatKindId.TroopsDefenseInfantry, _isFormedHeroSquad);
@@ -329,18 +329,18 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
             Speed.Set(
                 user.EntityEffects.GetTroopStat(
                     _type.Id, EntityStatKindId.TroopsSpeed, _isFormedHeroSquad)
-                    .GetValueTextFormated(_isOwn, UnitSource.Default));
+                    .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default));
             Capacity.Set(
                 user.EntityEffects.GetTroopStat(
                     _type.Id, EntityStatKindId.TroopsResourcesCapacity, _isFormedHeroSquad)
-                    .GetValueTextFormated(_isOwn, UnitSource.Default));
+                    .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default));
             // Consumption and training time are read with the hero-squad flag false, unlike speed
             // and capacity.
             Consumption.Set(
                 user.EntityEffects.GetTroopStat(
                     _type.Id, EntityStatKindId.TroopsConsumption, false)
-                    .GetValueTextFormated(_isOwn, UnitSource.Default));
-            // Training time alone is formatted with the caller's UnitSource, and only its popup
+                    .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default));
+            // Training time alone is formatted with the caller's UnitWrapperReadOnly.UnitSource, and only its popup
             // passes that source on.
             TrainingTime.Set(
                 user.EntityEffects.GetTroopStat(
@@ -357,19 +357,19 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
             DefFromInfantry.Set(
                 user.EntityEffects.GetTroopStat(
                     _type.Id, EntityStatKindId.TroopsDefenseInfantry, _isFormedHeroSquad)
-                    .GetValueTextFormated(_isOwn, UnitSource.Default));
+                    .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default));
             DefFromArmored.Set(
                 user.EntityEffects.GetTroopStat(
                     _type.Id, EntityStatKindId.TroopsDefenseArmoured, _isFormedHeroSquad)
-                    .GetValueTextFormated(_isOwn, UnitSource.Default));
+                    .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default));
             DefFromArtillery.Set(
                 user.EntityEffects.GetTroopStat(
                     _type.Id, EntityStatKindId.TroopsDefenseArtillery, _isFormedHeroSquad)
-                    .GetValueTextFormated(_isOwn, UnitSource.Default));
+                    .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default));
             DefFromAir.Set(
                 user.EntityEffects.GetTroopStat(
                     _type.Id, EntityStatKindId.TroopsDefenseAerospace, _isFormedHeroSquad)
-                    .GetValueTextFormated(_isOwn, UnitSource.Default));
+                    .GetValueTextFormated(_isOwn, UnitWrapperReadOnly.UnitSource.Default));
         }
 
         #endregion
@@ -475,7 +475,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
         }
 
         /// <summary>
-        /// The only popup state that carries UnitSource, matching the training-time text formatted
+        /// The only popup state that carries UnitWrapperReadOnly.UnitSource, matching the training-time text formatted
         /// with _unitSource.
         /// </summary>
         private void OnTrainingTimeClick()

@@ -1,7 +1,7 @@
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Units.UnitWrapperReadOnly;
+using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -31,7 +31,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
         public void Set(
             UserReadContext user,
             SceneObjectType type,
-            UnitSource source,
+            UnitWrapperReadOnly.UnitSource source,
             bool strategist
         )
         {
@@ -47,7 +47,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
 
             switch (source)
             {
-                case UnitSource.Default:
+                case UnitWrapperReadOnly.UnitSource.Default:
                 {
                     if (missingObjects.Count != 0)
                     {
@@ -104,7 +104,7 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
 
                 // Black market purchases are bounded by both a minimal level and a daily count,
                 // with separate values for strategist troops.
-                case UnitSource.BlackMarket:
+                case UnitWrapperReadOnly.UnitSource.BlackMarket:
                     ShowRequired.Set(false);
 
                     if (strategist)
@@ -125,18 +125,18 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
 
                     break;
 
-                case UnitSource.Mutation:
+                case UnitWrapperReadOnly.UnitSource.Mutation:
                     ShowRequired.Set(false);
                     _mode = UnitInfoContext.UnitInfoFormMode.CanBuy;
                     break;
 
                 // Mode is left untouched here, so it keeps whatever value a previous Set call gave
                 // it.
-                case UnitSource.NonBuyingSource:
+                case UnitWrapperReadOnly.UnitSource.NonBuyingSource:
                     ShowRequired.Set(false);
                     break;
 
-                case UnitSource.UpgradableUnit:
+                case UnitWrapperReadOnly.UnitSource.UpgradableUnit:
                     RequiredItems.Set(missingObjects, obj =>
                     {
                         var item = new RelatedObjItemContext();

@@ -7,7 +7,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Units.UnitWrapperReadOnly;
+using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
@@ -117,7 +117,7 @@ namespace Assets.ViewModel.Base.Forms.UnitShop
             if (NumSlotsAggregated == 1)
             {
                 AppViewModel.Forms.Open(FormType.UnitInfoForm,
-                    new UnitInfoContext.State(TroopType.Value, UnitSource.Default, null, TroopsOwnerType.Own, false));
+                    new UnitInfoContext.State(TroopType.Value, UnitWrapperReadOnly.UnitSource.Default, null, TroopsOwnerType.Own, false));
             }
             else
             {

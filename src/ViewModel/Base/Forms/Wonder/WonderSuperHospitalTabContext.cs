@@ -5,7 +5,7 @@ using Assets.Model.Base.AppModel.Static;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Common.Resources;
+using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;

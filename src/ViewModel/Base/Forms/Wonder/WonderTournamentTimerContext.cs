@@ -3,7 +3,7 @@ using Assets.Model.Base.Gameplay.Locations.Wonder;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Model.Base.Gameplay.Locations.Notes;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.AppModel.Kayako;
 using JetBrains.Annotations;
 

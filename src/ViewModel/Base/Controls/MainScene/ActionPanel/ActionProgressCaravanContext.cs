@@ -14,7 +14,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Shorts;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Shorts.Building;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base.Forms.Boost;
 using Assets.ViewModel.Base.Forms.TradeGateway;

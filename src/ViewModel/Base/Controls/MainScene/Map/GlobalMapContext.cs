@@ -20,7 +20,7 @@ using Assets.ViewModel.Base.Common.Functions;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.Views.Base.GlobalMap;
 using UnityEngine;
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Band;
@@ -100,7 +100,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		/// <summary>
 		/// Only the position of the current mode is moved. The other mode keeps its last position.
 		/// </summary>
-		public void MoveMapToPosition(MapPosStruct pos, bool tween)
+		public void MoveMapToPosition(MapPosStruct pos, bool tween = false)
 		{
 			if(GlobalMapState == GlobalMapStates.Normal)
 			{

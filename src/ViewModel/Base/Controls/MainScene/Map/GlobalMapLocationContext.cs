@@ -60,7 +60,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		
 		public override void OpenMenu()
 		{
-			AppViewModel.Popups.Open(global::Assets.ViewModel.Base.Popups.PopupType.GlobalMapLocationMenuPopup, this.Note);
+			AppViewModel.Popups.Open(global::Assets.ViewModel.Base.PopupType.GlobalMapLocationMenuPopup, this.Note);
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 			}
 			else
 			{
-				AppViewModel.Popups.Open(global::Assets.ViewModel.Base.Popups.PopupType.MonsterInteractionPopup, new global::Assets.ViewModel.Base.Popups.MonsterInteractionPopupContext.State
+				AppViewModel.Popups.Open(global::Assets.ViewModel.Base.PopupType.MonsterInteractionPopup, new global::Assets.ViewModel.Base.Popups.MonsterInteractionPopupContext.State
 				{
 					Id = this.NoteId
 				});

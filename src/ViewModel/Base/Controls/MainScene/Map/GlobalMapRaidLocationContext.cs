@@ -110,7 +110,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 				return;
 			}
 			
-			AppViewModel.Popups.Open(global::Assets.ViewModel.Base.Popups.PopupType.GlobalMapRaidLocationMenuPopup, this.Note);
+			AppViewModel.Popups.Open(global::Assets.ViewModel.Base.PopupType.GlobalMapRaidLocationMenuPopup, this.Note);
 		}
 		
 		public void TogglePointer(bool enabled)

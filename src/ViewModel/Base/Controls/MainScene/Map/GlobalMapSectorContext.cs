@@ -256,7 +256,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 				return;
 			}
 			
-			AppViewModel.Popups.Open(global::Assets.ViewModel.Base.Popups.PopupType.GlobalMapSectorMenuPopup, this.Note);
+			AppViewModel.Popups.Open(global::Assets.ViewModel.Base.PopupType.GlobalMapSectorMenuPopup, this.Note);
 		}
 		
 		public override void OpenOccupantMenu()
@@ -267,7 +267,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 			
 			if (note != null)
 			{
-				AppViewModel.Popups.Open(global::Assets.ViewModel.Base.Popups.PopupType.GlobalMapSectorMenuPopup, note);
+				AppViewModel.Popups.Open(global::Assets.ViewModel.Base.PopupType.GlobalMapSectorMenuPopup, note);
 			}
 		}
 

@@ -40,15 +40,18 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
 
         public enum Result
         {
-            Positive,
-            Negative
+            Victory,
+            Defeat
         }
 
+        /// <summary>
+        /// None is every report without a battle, such as arrived reinforcements.
+        /// </summary>
         public enum States
         {
-            Win,
-            Lose,
-            Reinforcement
+            Victory,
+            Defeat,
+            None
         }
 
         public readonly BoolProperty IsPositive = new BoolProperty();
@@ -170,9 +173,9 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
             }
 
             var details = AdvisersReportHelper.GetMilitaryDetails(user, message);
-            // Reinforcement reports have no losses text; every other state shows the localized
+            // Reports without a battle have no losses text; every other state shows the localized
             // losses label.
-            Description.Set(details.State == States.Reinforcement
+            Description.Set(details.State == States.None
                                 ? string.Empty
                                 : Localizer.Instance.Localize("forms-battleResultForm-losses"));
             State.Set((int)details.State);

@@ -1,4 +1,4 @@
-using Assets.Model.Base.AppModel;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;

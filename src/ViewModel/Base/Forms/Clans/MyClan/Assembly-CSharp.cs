@@ -24,7 +24,6 @@ namespace Assets.ViewModel.Base.Forms.Clans.MyClan
 	using Assets.ViewModel.Base.Forms.Embassy.EmbassyItems;
 	using Assets.ViewModel.Base.Forms.Wonder;
 	using Assets.ViewModel.Base.Popups;
-	using Assets.ViewModel.Base.Popups.ButtonContext;
 	using Assets.ViewModel.Base.TDR.Popups;
 	using System;
 	using System.Collections.Generic;
@@ -244,16 +243,16 @@ namespace Assets.ViewModel.Base.Forms.Clans.MyClan
 			{
 				return;
 			}
-			AlertButtonData[] buttonsData = new AlertButtonData[]
+			ButtonContext.AlertButtonData[] buttonsData = new ButtonContext.AlertButtonData[]
 			{
-				new AlertButtonData
+				new ButtonContext.AlertButtonData
 				{
 					Type = DialogResult.Ok,
-					ColorType = ButtonColorType.Crystal,
+					ColorType = ButtonContext.ButtonColorType.Crystal,
 					ButtonCaption = Localizer.Instance.Localize("forms-clanPreferences_applyNameChange"),
 					GoldMoney = StaticData.Current.ChangeAllianceNamePrice.GoldMoney
 				},
-				new AlertButtonData
+				new ButtonContext.AlertButtonData
 				{
 					Type = DialogResult.Cancel
 				}

@@ -11,8 +11,6 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Embassy.Emblem;
 using Assets.ViewModel.Base.Forms.Wonder;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
-using Assets.ViewModel.Base.Popups.CheckBoxContext;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using System.Linq;
@@ -160,7 +158,7 @@ namespace Assets.ViewModel.Base.Forms.Clans.Recommendations
                 new AcceptAllianceInvitationCmd(_id)
                     .IfOk(cmd =>
                     {
-                        AppViewModel.Dialogs.OpenMessageBox(Localization.Get("forms-formConsulate_invite_in_process"), new[] { new AlertButtonData { Type = DialogResult.Ok } }, result =>
+                        AppViewModel.Dialogs.OpenMessageBox(Localization.Get("forms-formConsulate_invite_in_process"), new[] { new ButtonContext.AlertButtonData { Type = DialogResult.Ok } }, result =>
                         {
                             if (result == DialogResult.Ok)
                             {

@@ -55,16 +55,6 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.Locations
             HasUnit.Set(unit != null);
         }
 
-        protected override void OnEnabled()
-        {
-            Progress.Enable();
-        }
-
-        protected override void OnDisabled()
-        {
-            Progress.Disable();
-        }
-
         public void OnGoToMapClick()
         {
             if (_mapPos == null)

@@ -16,7 +16,6 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 
 namespace Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits
 {
@@ -226,8 +225,8 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits
 			AppViewModel.Dialogs.OpenMessageBox(Localizer.Instance.Localize("forms-clanBoard_sendRequestAlert"),
 				new[]
 				{
-					new AlertButtonData {Type = DialogResult.Yes},
-					new AlertButtonData {Type = DialogResult.No}
+					new ButtonContext.AlertButtonData {Type = DialogResult.Yes},
+					new ButtonContext.AlertButtonData {Type = DialogResult.No}
 				},
 				result =>
 				{
