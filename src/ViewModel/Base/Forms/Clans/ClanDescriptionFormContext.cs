@@ -8,6 +8,7 @@ using Assets.Model.Base.Gameplay.Achievements;
 using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
+using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Network.GameServer;
@@ -21,7 +22,7 @@ using Assets.ViewModel.Base.Forms.Wonder;
 
 namespace Assets.ViewModel.Base.Forms.Clans
 {
-	[DependsOnModel( typeof( AllianceNotes ), typeof( LocationNotes ) )]
+	[DependsOnModel( typeof(AllianceNoteManager), typeof(LocationNoteManager) )]
 	public class ClanDescriptionFormContext: FormContext<ClanDescriptionFormContext.State>
 	{
 		public readonly StringProperty ClanName = new StringProperty();

@@ -3,7 +3,9 @@ using Assets.Model.Base;
 using Assets.Model.Base.AppModel.Commands.Base;
 using Assets.Model.Base.Common.Attributes;
 using Assets.Model.Base.Gameplay.Alliances.Commands;
+using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
+using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -13,7 +15,7 @@ using Assets.ViewModel.Base.Forms.Wonder;
 
 namespace Assets.ViewModel.Base.Forms.Clans
 {
-	[DependsOnModel(typeof( AllianceNotes ), typeof( LocationNotes ))]
+	[DependsOnModel(typeof(AllianceNoteManager), typeof(LocationNoteManager))]
 	public class ClanEmittersFormContext : FormContext<ClanEmittersFormContext.State>
 	{
 		public readonly Collection<WonderEmittersListItemContext> Wonders = new Collection<WonderEmittersListItemContext>();
