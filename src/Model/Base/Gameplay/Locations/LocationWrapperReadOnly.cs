@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using Assets.Model.Base.Common.Analytics.LocationEvent;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Locations.Mines;
 using Assets.Model.Base.Gameplay.Locations.Notes;
-using Assets.Model.Base.Gameplay.Locations.Towers;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Static;
@@ -14,7 +12,6 @@ using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
-using Assets.Scripts.Common.Utility.Misc;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Locations
@@ -68,7 +65,7 @@ namespace Assets.Model.Base.Gameplay.Locations
             // Returns the first unit already inside this location's sector that matches the owner
             // and target; with isHeroSquad only units carrying a hero count. Returns null if none
             // match.
-            return location.GameData.WorldData.Units.Find(u => u.StateInTargetSector != null && u.OwnerUserId == ownerId && u.TargetUserId == targetId && u.TargetTypeId == UnitTargetType.Location && (!isHeroSquad || u.ContainsHero));
+            return location.GameData.WorldData.Units.Find(u => u.StateInTargetSector != null && u.OwnerUserId == ownerId && u.TargetUserId == targetId && u.TargetTypeId == MapObjectTypeId.UserOrLocation && (!isHeroSquad || u.ContainsHero));
         }
 
         public Resources GetMinedResources(Location location)

@@ -5,7 +5,6 @@ using System.Reflection;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Common.Patterns.Updatable;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
@@ -14,7 +13,6 @@ using Assets.Model.Base.Gameplay.EntityEffects;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Normalization;
 using Assets.Model.Base.Gameplay.Quests.Completions;
-using Assets.Model.Base.Gameplay.Research;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
@@ -95,7 +93,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
             return Scene.SceneObjects.Find(o => o.TypeId == typeId && o.Level == level);
         }
 
-        public IEnumerable<SceneObject> GetBuildings(int typeId, int minLevel)
+        public IEnumerable<SceneObject> GetBuildings(int typeId, int minLevel = 0)
         {
             return Scene.SceneObjects.Where(o => o.Type.Id == typeId && o.ConstructionInfo.Level >= minLevel);
         }
@@ -248,7 +246,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
             return (radar != null ? radar.Level : 0);
         }
 
-        public SceneObject GetBuildingWithMaxLevel(int typeId,int minLevel ,int? maxLevel)
+        public SceneObject GetBuildingWithMaxLevel(int typeId,int minLevel = 0,int? maxLevel = null)
         {
             var buildings = GetBuildings(typeId,minLevel).ToList();
             if (!buildings.AotAny())

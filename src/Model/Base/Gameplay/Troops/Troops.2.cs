@@ -12,16 +12,12 @@ using UnityEngine;
 namespace Assets.Model.Base.Gameplay.Troops
 {
     using Assets.Model.Base.Gameplay.Alliances.Data;
-    using Assets.Model.Base.Gameplay.Battle.Data;
     using Assets.Model.Base.Gameplay.Items.Data;
     using Assets.Model.Base.Gameplay.Locations;
     using Assets.Model.Base.Gameplay.Messages.Data;
     using Assets.Model.Base.Gameplay.Static;
-    using Assets.Model.Base.Gameplay.Troops.Data;
-    using Assets.Model.Base.Gameplay.Units.Data;
     using Assets.ViewModel.Base.Controls;
 
-    using Zlib;
 
     public class TroopsKit
     {
@@ -99,7 +95,7 @@ namespace Assets.Model.Base.Gameplay.Troops
         /// <param name="filter">Критерий фильтрации.</param>
         /// <param name="settings">Настройки фильтрации.</param>
         /// <returns>Отфильтрованный список войск.</returns>
-        public static Dictionary<int, long> GetFilteredTroops(UserReadContext user, TroopsFilterCategories filter, FilterSettings settings)
+        public static Dictionary<int, long> GetFilteredTroops(UserReadContext user, TroopsFilterCategories filter, FilterSettings settings = default(FilterSettings))
         {
             // Categories without a case here return null. Callers must handle null as well as an
             // empty dictionary.
