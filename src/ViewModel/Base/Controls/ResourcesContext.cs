@@ -2,7 +2,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Forms.Facilitys.EquipmentItems;
 
 namespace Assets.ViewModel.Base.Controls
 {

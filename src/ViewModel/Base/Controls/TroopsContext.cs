@@ -1,29 +1,17 @@
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Common.Network.Library.RBack;
-using Assets.Model.Base.Common.Network.Library.RBack.BattleResult;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector.Item;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector.Troop;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector.Troop.SquadGroup;
-using Assets.Model.Base.Common.Network.Library.RBack.Transport;
-using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Common.Items;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.ContentChecker;
-using Assets.Model.Base.Gameplay.Modification;
-using Assets.Model.Base.Gameplay.NPC;
-using Assets.Model.Base.Gameplay.Research;
-using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Sector;
-using Assets.Plugins.Runtime.Library.Extensions;
-using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification;
-using System.Collections.Generic;
 using System.Linq;
+using Assets.Model.Base.Gameplay.Units;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay.Troops;
+using Assets.Plugins.Runtime.Library.Extensions;
+using Assets.ViewModel.Base.Common.Contextes;
+using System.Collections.Generic;
 
 namespace Assets.ViewModel.Base.Controls
 {
@@ -201,7 +189,7 @@ namespace Assets.ViewModel.Base.Controls
                 // a sector with an owner (SectorUserId >= 0), it is the sector owner. Otherwise it
                 // is -1, meaning there is no main hero and every non-attacker hero is listed
                 // equally.
-                var isSector = br.SectorTypeId == SectorObjectTypeId.Sector && br.SectorUserId >= 0;
+                var isSector = br.SectorTypeId == MapObjectTypeId.User && br.SectorUserId >= 0;
                 var isReinforcement = br.AttackerTroopsOrder == TroopsOrderId.Reinforcement || br.AttackerTroopsOrder == TroopsOrderId.Liberation;
                 long mainHeroId = -1;
                 if (isReinforcement)

@@ -11,7 +11,6 @@ namespace Assets.ViewModel.Base.Controls
 	using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 	using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 	using Assets.Model.Base.Gameplay.Items.Data;
-	using Assets.Model.Base.Gameplay.Notification.Informer;
 	using Assets.Model.Base.Gameplay.Shop.Commands;
 	using Assets.Model.Base.Gameplay.Static;
 	using Assets.Model.Base.Gameplay.Users.Data;

@@ -6,12 +6,10 @@ using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Misc;
-using Assets.ViewModel.Base.Common.Popups;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms;
 using JetBrains.Annotations;
 using System.Collections.Generic;
-using Assets.ViewModel.Base.Common.Contextes.Core.ForTests;
 
 namespace Assets.ViewModel.Base.Popups
 {

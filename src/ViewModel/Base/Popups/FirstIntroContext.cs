@@ -1,7 +1,6 @@
 using System;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Forms.FirstIntro;
 
 namespace Assets.ViewModel.Base.Popups
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Network.GameServer;
-using Assets.Model.Gameplay.Login;
 using Assets.ViewModel.Base.Common.Contextes;
 using UnityEngine;
 

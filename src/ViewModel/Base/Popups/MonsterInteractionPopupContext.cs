@@ -3,10 +3,8 @@ using System;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Localization;
-using Assets.Model.Base.Common.Model;
 using Assets.Model.Base.Network.GameServer;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Common.Extensions;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
@@ -20,7 +18,6 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Misc;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Tutorial;
 
 using JetBrains.Annotations;
 

@@ -3,16 +3,8 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Sector.SceneObjects.Buildings;
-using Assets.ViewModel.Base.Common.Base;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.FacebookExtensions;
-using Assets.ViewModel.Base.Service.FacebookAdapter;
-using Assets.ViewModel.Base.WebService;
-using Assets.ViewModel.Base.WebService.Common;
-using Assets.ViewModel.Base.WebService.Providers;
-using Assets.ViewModel.Base.WebService.Providers.Common;
 
 namespace Assets.ViewModel.Base.Popups
 {

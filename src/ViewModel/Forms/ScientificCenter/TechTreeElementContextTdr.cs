@@ -1,11 +1,7 @@
 using System;
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Resources;
-using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Rewards;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -15,13 +11,9 @@ using UnityEngine;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Common.Localization;
-using Assets.ViewModel.Base.Twiiter;
-using Assets.Model.Base.Network.Login.Enums;
-using Assets.Model.Network.Common.Protocol.Data;
-using Assets.Model.Network.Protocol.Data;
-using Assets.Model.Network.Protocol.Events.Technologies;
-using Assets.Model.Base.Gameplay.Layers;
-using Assets.Model.Base.Gameplay.Face;
+using Assets.Model.Base.Gameplay.Users.Data;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Static.Data;
 
 namespace Assets.ViewModel.Forms.ScientificCenter
 {
@@ -278,7 +270,7 @@ namespace Assets.ViewModel.Forms.ScientificCenter
             IsInProgress.Set(sceneObject.ConstructionInfo.IsInProgress);
             ShowTime.Set(IsInProgress.Value);
 
-            IsReached.Set(sceneObject.Buyable.Status == ConstructionStatus.NotAvailable || IsInvented || IsInProgress);
+            IsReached.Set(sceneObject.Buyable.Status == BuyableStatus.ObjectNotBuyable || IsInvented || IsInProgress);
             if (sceneObject.ConstructionInfo.LeftTime != null && sceneObject.ConstructionInfo.Progress != null)
             {
                 // Progress is a percentage; 40 gives a start value of 0.4 for the bar.

@@ -3,15 +3,9 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Analytics;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Forms.Popups;
-using Assets.ViewModel.Base.Popups.PremiumStorePopups;
-using Assets.ViewModel.Base.Twiiter;
 using System;
 using Assets.ViewModel.Base.Common.Contextes;
-using Assets.ViewModel.Base.NewShop;
-using Assets.ViewModel.Base.NewStorage;
 
 namespace Assets.ViewModel.Forms.ScientificCenter
 {

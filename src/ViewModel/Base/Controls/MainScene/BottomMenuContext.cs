@@ -41,13 +41,9 @@ using Assets.ViewModel.Base.Forms.Rating;
 using Assets.ViewModel.Base.Forms.ScientificCenter;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Alliances;
-using Assets.Model.Base.Gameplay.Static.Models;
-using Assets.Model.Base.Gameplay.UserInteractions.Commands;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Network.GameServer;
-using Assets.ViewModel.Base.Controls.MainScene.HappyHour;
-using Assets.ViewModel.Base.Popups.PopupComponents.MessageBox;
-using Assets.Model.Base.Gameplay.Advertising;
 
 namespace Assets.ViewModel.Base.Controls.MainScene
 {

@@ -2,8 +2,6 @@ using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes;
-using Assets.ViewModel.Base.Forms.MoreGold;
-using Assets.ViewModel.Base.Forms.Quests.Aggressive;
 using Assets.ViewModel.Base.Popups;
 
 

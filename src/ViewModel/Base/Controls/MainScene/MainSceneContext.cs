@@ -4,9 +4,7 @@ using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Navigation;
-using Assets.ViewModel.Base.Controls.MainScene.LocationInfo;
 using Assets.ViewModel.Base.Controls.MainScene.Sector;
-using Assets.ViewModel.Base.Controls.Navigation.MenuActions;
 using Assets.Views.Base;
 
 namespace Assets.ViewModel.Base.Controls.MainScene

@@ -9,6 +9,7 @@ namespace Assets.ViewModel.Base.Controls.NotificationPopup {
     using Model.Base.Gameplay.Misc;
     using Model.Base.Gameplay.Users.Data;
     using Views.Base.Wizard2;
+    using Assets.Model.Base.Gameplay.Tracking;
 
     public class NotificationsContext : RefreshableContext {
         public readonly Collection<NotificationContext> Notifications = new Collection<NotificationContext>();

@@ -3,6 +3,7 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Payments;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.Model.Base.Gameplay.Stats;
 
 namespace Assets.ViewModel.Base.Forms.Bank
 {

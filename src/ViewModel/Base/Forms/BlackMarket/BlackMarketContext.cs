@@ -51,13 +51,22 @@ namespace Assets.ViewModel.Base.Forms.BlackMarket
             Skins = 1,
             StrategyUnits = 2,
             Units = 3,
-            Hospital = 4
+            Hospital = 4,
+            /// <summary>
+            /// Resource packs and weapons are sold on the items tab.
+            /// </summary>
+            Conversion = Items,
+            Weapons = Items
         }
 
         public enum BMNestedTab
         {
             First = 0,
-            Second = 1
+            Second = 1,
+            /// <summary>
+            /// The special offers are the additional items of the second sub tab.
+            /// </summary>
+            Special = Second
         }
 
         public BlackMarketContext()
@@ -100,7 +109,7 @@ namespace Assets.ViewModel.Base.Forms.BlackMarket
             HospitalIsEmpty.Set(false);
             // This shows the time remaining until the nearest lost unit's time, measured against
             // server time rather than the device clock.
-            HospitalTimer.Set(DateFormatHelper.GetDateTimeString(nearestUnitTime.Value - ServerTime.UtcNow, DateFormatModes.Short));
+            HospitalTimer.Set(DateFormatHelper.GetDateTimeString(nearestUnitTime.Value - AppModel.ServerTime.UtcNow, DateFormatModes.Short));
         }
 
         public override void OnCloseClick()

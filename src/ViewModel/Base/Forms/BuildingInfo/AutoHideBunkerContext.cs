@@ -6,7 +6,6 @@ using Assets.Model.Base.Gameplay.Misc;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Forms.Base;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {

@@ -2,7 +2,6 @@ using System;
 using Assets.Plugins.Runtime.Library.Extensions;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Controls.Documents;
 using Assets.ViewModel.Base.Popups;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;

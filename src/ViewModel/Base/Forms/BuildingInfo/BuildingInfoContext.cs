@@ -7,13 +7,13 @@ using Assets.ViewModel.Base.Forms.Cyberlab;
 using Assets.ViewModel.Base.Forms.Radar;
 using Assets.ViewModel.Base.Forms.TradeGateway;
 using Assets.ViewModel.Base.Forms.Wonder;
-using Assets.ViewModel.Base.Scene;
-using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {

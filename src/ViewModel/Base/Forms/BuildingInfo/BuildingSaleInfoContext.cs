@@ -4,7 +4,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Items.Data.Types;
 using Assets.Model.Base.Gameplay.Normalization;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base.Common.Contextes;

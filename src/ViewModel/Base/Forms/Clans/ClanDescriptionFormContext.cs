@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Model.Base;
-using Assets.Model.Base.AppModel.Commands.Base;
-using Assets.Model.Base.Common.Attributes;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Achievements;
 using Assets.Model.Base.Gameplay.Alliances.Commands;

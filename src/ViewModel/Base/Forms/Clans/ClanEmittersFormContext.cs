@@ -1,7 +1,5 @@
 using System.Linq;
 using Assets.Model.Base;
-using Assets.Model.Base.AppModel.Commands.Base;
-using Assets.Model.Base.Common.Attributes;
 using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Alliances.Notes;

@@ -1,6 +1,5 @@
 using System;
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Contexts;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
@@ -10,7 +9,6 @@ using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.UsersExtensions;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Popups;

@@ -1,4 +1,3 @@
-using Assets.Model.Base.Common.Contexts;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Shop.BlackMarket.Data;
 using Assets.ViewModel.Base.Common.Contextes;

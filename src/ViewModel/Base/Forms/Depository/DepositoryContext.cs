@@ -1,17 +1,11 @@
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Template;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.UserContext;
-using Assets.Model.Base.Gameplay.UserContext.Components.Resources;
-using Assets.Model.Base.TechSystem;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Focus;
 using System;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Units;
-using Assets.ViewModel.Base.Forms.Shop;
 using Assets.ViewModel.Base.Common.Navigation;
 
 namespace Assets.ViewModel.Base.Forms.Depository

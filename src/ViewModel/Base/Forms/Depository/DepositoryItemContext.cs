@@ -1,30 +1,27 @@
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Commands;
-using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Units;
-using Assets.Model.Base.Gameplay.Events.Commands;
-using Assets.Model.Base.Gameplay.Events.Data;
 using Assets.Model.Base.Gameplay.Items.Commands;
-using Assets.Model.Base.Gameplay.Items.Data;
-using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Loading;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Hud.InformationPanel;
 using Assets.ViewModel.Base.Popups;
-using UnityEngine;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.ViewModel;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Items.Data;
+using Assets.Model.Base.Gameplay.Map;
+using UnityEngine;
+using System.Collections.Generic;
 
 namespace Assets.ViewModel.Base.Forms.Depository
 {
@@ -240,7 +237,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 				{
 					// Artifacts need an active Arsenal of level 1 or higher; otherwise a
 					// notification is pushed and nothing is executed.
-					if (user.Sector.HasActiveBuilding((int)BuildingModelId.Arsenal, 1) == false)
+					if (user.Sector.HasActiveBuilding((int)BuildingTypeId.BuildingIdArsenal, 1) == false)
 					{
 						AppModel.Notifications.Push("forms-depositoryForm_artifactItem_sectorDoesNotHaveArsenal");
 
@@ -309,7 +306,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 			// the HasValue test adds nothing.
 			if (this._itemType.EffectTypeId == ItemEffectTypeId.CaravansCapacity && this._itemType.EffectTypeId.HasValue)
 			{
-				if (user.Sector.HasAnyBuilding((int)BuildingModelId.TradeGate) == false)
+				if (user.Sector.HasAnyBuilding((int)BuildingTypeId.BuildingIdTradeGate) == false)
 				{
 					AppModel.Notifications.Push("forms-depositoryForm_caravansCapacityItem_sectorDoesNotHaveTradeGate");
 

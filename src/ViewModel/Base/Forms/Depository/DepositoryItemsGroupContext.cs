@@ -4,11 +4,7 @@ using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Common.Localization;
-using Assets.ViewModel.Base.Common.Utils;
 using Assets.Model.Base.Gameplay.Items.Commands;
-using Assets.ViewModel.Base.Common.Sound;
-using Assets.ViewModel.Base.Common.Sprites;
-using Assets.Model.Base.Common.Commands;
 using UnityEngine;
 using Assets.ViewModel.Base.Popups;
 

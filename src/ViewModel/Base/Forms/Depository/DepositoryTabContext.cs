@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base;
 using System.Linq;
-using Assets.Model.Base.Gameplay.Sectors;
-using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Common.Misc;
 
 namespace Assets.ViewModel.Base.Forms.Depository
 {

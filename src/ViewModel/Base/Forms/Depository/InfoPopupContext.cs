@@ -9,6 +9,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Popups;
 using System;
+using Assets.ViewModel.Base.Common.Contextes;
 
 namespace Assets.ViewModel.Base.Forms.Depository
 {
@@ -16,7 +17,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
     /// Popup that describes one owned item or resource and, for items opened from the depository,
     /// offers selling and using it.
     /// </summary>
-    public class InfoPopupContext : Common.Contextes.PopupContextRefreshable<InfoPopupContext.State>
+    public class InfoPopupContext : PopupContextRefreshable<InfoPopupContext.State>
     {
         public readonly StringProperty Name = new StringProperty();
         public readonly StringProperty Description = new StringProperty();

@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Model.Base;
-using Assets.Model.Base.ClientSettings;
-using Assets.Model.Base.Utils;
-using Assets.Model.Base.Common.Extensions;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Static;
@@ -13,9 +10,6 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Misc;
 using Assets.ViewModel.Base.Common.Navigation;
-using Assets.ViewModel.Base.Forms.Buildings.Contexts;
-using Assets.ViewModel.Base.Forms.Dialogs.Alliances;
-using Assets.ViewModel.Base.Forms.Exchange.Common;
 using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.Forms;
 

@@ -5,11 +5,11 @@ using Assets.Model.Base.Gameplay.Locations;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.ViewModelExtensions.Extensions;
-using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.Emitters;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.ViewModel.Base.Common.Contextes;
+using Assets.ViewModel.Base.Controls;
 
 namespace Assets.ViewModel.Base.Forms.Embassy
 {
@@ -17,7 +17,7 @@ namespace Assets.ViewModel.Base.Forms.Embassy
     /// Lists emitter towers held by an alliance: the player's own alliance comes from the server
     /// and the location cache, any other from location notes.
     /// </summary>
-    public class AllianceEmittersContext : Common.Contextes.FormContext<AllianceEmittersContext.State>
+    public class AllianceEmittersContext : FormContext<AllianceEmittersContext.State>
     {
         public class State
         {

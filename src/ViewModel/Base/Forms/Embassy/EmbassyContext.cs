@@ -4,13 +4,10 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Instances;
-using Assets.Model.Base.Gameplay.SceneObjects;
+using Assets.ViewModel.Base.Forms.BuildingInfo;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.EventHelpers;
-using Assets.ViewModel.Base.Common.Popups;
-using Assets.ViewModel.Base.Forms.BuildingInfo;
 
 namespace Assets.ViewModel.Base.Forms.Embassy
 {

@@ -176,7 +176,7 @@ namespace Assets.ViewModel.Base.Forms.Emitters
     /// One history row. Each Set overload sets every visibility flag, so a reused row does not show
     /// fields left over from another kind of entry.
     /// </summary>
-    public class EmitterHistoryItemContext : SimpleContext, Common.Contextes.ISettableContext<EmitterHistoryItemContext.State>
+    public class EmitterHistoryItemContext : SimpleContext, ISettableContext<EmitterHistoryItemContext.State>
     {
         public readonly StringProperty EmitterName = new StringProperty();
         public readonly StringProperty TransactionDate = new StringProperty();

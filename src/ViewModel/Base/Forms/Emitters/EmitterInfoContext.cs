@@ -6,14 +6,11 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Locations;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Units;
-using Assets.Model.Base.Gameplay.Users.Data.EventHistory;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Utils;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Forms.Emitters.EmitterConversion;
 using Assets.ViewModel.Base.Forms.Emitters.EmmiterUnits;
-using Assets.ViewModel.Base.Forms.Reports;
 using Assets.ViewModel.Base.Popups;
 
 namespace Assets.ViewModel.Base.Forms.Emitters

@@ -15,7 +15,6 @@ using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Utils;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Popups;
 

@@ -1,7 +1,6 @@
 using Assets.Model.Base.Common.Misc;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Controls.Core;
 using KayakoRestApi.Core.Knowledgebase;
 
 namespace Assets.ViewModel.Base.Forms.Faq

@@ -3,7 +3,6 @@ using Assets.Model.Base.Common.Misc;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Misc;
-using Assets.ViewModel.Base.Controls.Core;
 using Assets.ViewModel.Base.Popups;
 using KayakoRestApi.Core.Tickets;
 

@@ -1,6 +1,5 @@
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Controls.Core;
 using KayakoRestApi.Core.Tickets;
 
 namespace Assets.ViewModel.Base.Forms.Faq

@@ -3,11 +3,11 @@ using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Wonder;
-using Assets.ViewModel.Base.OverlayForms;
-using Assets.Views.Base.Forms;
 using System;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Units;
+using Assets.Model.Base.Gameplay.UserInteractions;
+using Assets.Views.Base.Forms;
 
 namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 {
@@ -24,13 +24,13 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 
 		protected override void RefreshOnNormalized(UserReadContext user)
 		{
-			MissileStrikesAvailable.Set(user.Interactions.GetAggressiveActionsCount(UserInteractions.ActionType.MissileStrike));
+			MissileStrikesAvailable.Set(user.Interactions.GetAggressiveActionsCount(ActionType.MissileStrike));
 		}
 
 		protected override void Refresh(UserReadContext user)
 		{
 			IsMissileStrikeEnable.Set(AppModel.Settings.Features.IsMissilesEnabled);
-			MissileStrikesAvailable.Set(user.Interactions.GetAggressiveActionsCount(UserInteractions.ActionType.MissileStrike));
+			MissileStrikesAvailable.Set(user.Interactions.GetAggressiveActionsCount(ActionType.MissileStrike));
 		}
 
 		public void TrySendTroops(TroopsOrderId orderId)

@@ -14,13 +14,12 @@ using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Forms.Boost;
 using Assets.ViewModel.Base.Forms.CommandCenter;
 using Assets.ViewModel.Base.Forms.TradeGateway;
-using Assets.ViewModel.Base.OverlayForms;
-using System;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Raids;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Network.GameServer;
+using System;
 
 namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 {
@@ -81,7 +80,7 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 				UserName.Set(raidLocation.Type.Name);
 				UserLevel.Set(Localizer.Instance.Localize("controls-userProfileControl-userProfileControl_level",
 					raidLocation.Level));
-				UserStatus.Set((int)UserStatuses.Idle);
+				UserStatus.Set((int)UserNote.UserNoteStatus.UnknownUser);
 			}
 			else if (unit.TargetUserId < 0)
 			{
@@ -104,7 +103,7 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 				UserLevel.Set(locationNote.IsTower
 					? Localizer.Instance.Localize("controls-userProfileControl-userProfileControl_level", locationNote.TowerInfo.Level)
 					: string.Empty);
-				UserStatus.Set((int) UserStatuses.Idle);
+				UserStatus.Set((int)UserNote.UserNoteStatus.UnknownUser);
 			}
 			else
 			{

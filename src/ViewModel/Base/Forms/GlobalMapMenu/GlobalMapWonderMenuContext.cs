@@ -10,7 +10,6 @@ using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Forms.Wonder;
-using Assets.ViewModel.Base.OverlayForms;
 using Assets.Views.Base.Forms;
 using System;
 using Assets.Model.Base.Common.Localization;

@@ -1,26 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.Exceptions;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Chat;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Quests.GlobalMissions;
-using Assets.Model.Base.Gameplay.Quests.Missions;
 using Assets.Model.Base.Gameplay.Ratings.GlobalMission;
-using Assets.Model.Base.Gameplay.Resources;
-using Assets.Model.Base.Gameplay.Tabs;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Forms.Base;
-using Assets.ViewModel.Base.Forms.MyParty.MyPartyMember;
 using Assets.ViewModel.Base.Forms.PromoQuests;
-using Assets.ViewModel.Base.Notifications;
 
 namespace Assets.ViewModel.Base.Forms.GlobalMission
 {

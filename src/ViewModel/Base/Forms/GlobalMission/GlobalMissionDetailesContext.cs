@@ -1,10 +1,8 @@
-using Assets.Model.Base.Common.Exceptions;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Forms.Base;
 
 namespace Assets.ViewModel.Base.Forms.GlobalMission
 {

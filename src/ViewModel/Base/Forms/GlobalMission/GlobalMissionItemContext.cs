@@ -1,15 +1,10 @@
-using Assets.Model.Base.Common.Exceptions;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Payment;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Quests.GlobalMissions;
-using Assets.Model.Base.Gameplay.Quests.Missions;
-using Assets.Model.Base.Gameplay.Resources;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Forms.Base;
 
 namespace Assets.ViewModel.Base.Forms.GlobalMission
 {

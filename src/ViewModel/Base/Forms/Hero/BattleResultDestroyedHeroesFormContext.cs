@@ -9,7 +9,6 @@ using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Plugins.Runtime.Library.Extensions;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Contextes.Interfaces;
 using Assets.ViewModel.Base.Controls;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;

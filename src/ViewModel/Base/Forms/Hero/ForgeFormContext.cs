@@ -7,7 +7,7 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
-using Assets.ViewModel.Base.Popups.ConfirmPopup;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using UnityEngine;
 
 namespace Assets.ViewModel.Base.Forms.Hero
@@ -52,7 +52,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
             CheckEmptyState();
             CanGoBack.Set(false);
 
-            var building = user.Sector.GetBuildingByType(BuildingTypeId.Forge);
+            var building = user.Sector.GetBuildingByType(BuildingTypeId.BuildingIdHeroCraftWorkshop);
             if (building == null)
             {
                 // The forge building must exist in the sector before this form can be opened.

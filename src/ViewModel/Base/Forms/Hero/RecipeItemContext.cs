@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.ExtensionClasses;
-using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Data;
@@ -9,6 +7,7 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.Model.Base.Gameplay;
 
 namespace Assets.ViewModel.Base.Forms.Hero
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Common.ExtensionClasses;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Structures;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;

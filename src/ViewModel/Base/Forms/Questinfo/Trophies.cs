@@ -1,5 +1,4 @@
-using Assets.Model.Base.Gameplay.Logical;
-using Assets.ViewModel.Base.Common.Buttons;
+using Assets.Model.Base.Common.Misc;
 
 namespace Assets.ViewModel.Base.Forms.Questinfo
 {
@@ -24,19 +23,19 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
             public bool UserHasAllWorkers, SwapValueAndCount, ShowCount, ShowDescription, ShowTitleWithoutCount, Trimmed;
         }
         /// <summary>
-        /// Each member equals its ResourceTypes value, so casting between the two enums keeps the
-        /// meaning.
+        /// Each member equals its TrophyHelper.Types value, so casting between the two enums keeps
+        /// the meaning.
         /// </summary>
         public enum Types
         {
-            Resources = ResourceTypes.Resource,
-            Experience = ResourceTypes.Experience,
-            Troops = ResourceTypes.Troop,
-            Item = ResourceTypes.InventoryItem,
-            Crystals = ResourceTypes.Crystal,
-            GlobalQuestBonus = ResourceTypes.GlobalQuestBonus,
-            Antifact = ResourceTypes.Antifact,
-            Antigen = ResourceTypes.Antigen
+            Resources = (int) TrophyHelper.Types.Resources,
+            Experience = (int) TrophyHelper.Types.Experience,
+            Troops = (int) TrophyHelper.Types.Troops,
+            Item = (int) TrophyHelper.Types.Item,
+            Crystals = (int) TrophyHelper.Types.Crystals,
+            GlobalQuestBonus = (int) TrophyHelper.Types.GlobalQuestBonus,
+            Antifact = (int) TrophyHelper.Types.Antifact,
+            Antigen = (int) TrophyHelper.Types.Antigen
         }
     }
 }

@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Raids.Data;
 using Assets.Model.Base.Gameplay.Technologies;
-using Assets.ViewModel.Base.Common.Widgets;
 using Assets.ViewModel.Base.Common.Contextes;
 
 namespace Assets.ViewModel.Base.Forms.Questinfo

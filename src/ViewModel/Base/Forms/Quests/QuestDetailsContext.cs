@@ -8,7 +8,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Essences.Description;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Completions;

@@ -1,21 +1,16 @@
 using System;
 using Assets.Model.Base;
-using Assets.Model.Base.Common.GameServer.All;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.Upgrades;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Network.GameServer;
-using Assets.ViewModel.Base.Common.Base;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Boost;
-using Assets.ViewModel.Base.Forms.DynamicForm;
-using Assets.ViewModel.Base.Forms.Upgrades;
 
 namespace Assets.ViewModel.Base.Forms.Quests
 {

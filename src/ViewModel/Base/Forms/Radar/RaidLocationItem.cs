@@ -1,18 +1,12 @@
 using System;
 using System.Linq;
-using Assets.Dependencies.Utility.Attributes;
+using JetBrains.Annotations;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Common.SettingData;
-using Assets.Model.Base.Gameplay.Common.Notifications;
-using Assets.Model.Base.Gameplay.Items.Data;
-using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.Map.Watchtower;
 using Assets.Model.Base.Gameplay.Raids.Data;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users;
@@ -27,6 +21,9 @@ using Assets.ViewModel.Base.Popups;
 using Assets.Views.Base.Common;
 using Assets.Views.Base.Controls.MainScene.Map;
 using Assets.Views.Base.Forms;
+using Assets.Model.Base.Gameplay.Items.Data;
+using Assets.Model.Base.Gameplay.Locations.Notes;
+using Assets.Model.Base.Gameplay.Static.Data;
 
 
 namespace Assets.ViewModel.Base.Forms.Radar {

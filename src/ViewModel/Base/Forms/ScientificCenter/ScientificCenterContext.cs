@@ -1,9 +1,9 @@
 using System;
 using Assets.Model.Base.Gameplay;
-using Assets.ViewModel.Base.Common.Base;
-using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
+using Assets.Model.Base;
+using Assets.ViewModel.Base.Common.Contextes;
 
 namespace Assets.ViewModel.Base.Forms.ScientificCenter
 {

@@ -4,7 +4,6 @@ using Assets.ViewModel.Base.Forms.Common;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.ViewModel.Base.Common.Localization.Core;
 
 namespace Assets.ViewModel.Base.Forms.ScientificCenter
 {

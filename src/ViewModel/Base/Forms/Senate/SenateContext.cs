@@ -1,21 +1,15 @@
-using Assets.Model.Base.Common.Handling;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Common.DataStruct;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Users;
-using Assets.Model.Base.Network.Data;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using System;
 using System.ComponentModel;
-using Assets.Model.Base.Common.Handling.BaseEvents;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.ResourceInfo;
 using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.Users.Logic;
 
 
 namespace Assets.ViewModel.Base.Forms.Senate

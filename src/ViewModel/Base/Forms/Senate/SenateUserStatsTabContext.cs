@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Domain.Avatars;
-using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
@@ -23,6 +21,8 @@ using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.Boost;
 using Assets.ViewModel.Base.Popups;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay;
 
 namespace Assets.ViewModel.Base.Forms.Senate
 {

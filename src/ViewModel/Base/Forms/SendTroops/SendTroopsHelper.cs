@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
-using Assets.ViewModel.Base.Common.Constants;
 using Assets.ViewModel.Base.Common.Localization;
 
 namespace Assets.ViewModel.Base.Forms.SendTroops

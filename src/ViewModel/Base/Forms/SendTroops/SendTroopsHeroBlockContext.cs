@@ -7,12 +7,10 @@ using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Users.Notes;
-using Assets.Model.Base.Gameplay.Users.Troops.ExpectedCalculators;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
-using Assets.ViewModel.Base.Forms.BattleResultForm.Contexts;
 
 using System;
 using System.Collections.Generic;

@@ -11,9 +11,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.UnitInfo;
-using Assets.ViewModel.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info.Battles;
 
 
 namespace Assets.ViewModel.Base.Forms.SendTroops {

@@ -6,8 +6,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
-using Assets.Model.Base.Gameplay.Orders;
-using Assets.Model.Base.Gameplay.Outpost;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;

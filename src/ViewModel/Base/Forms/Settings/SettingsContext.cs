@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Dependencies.Build;
 using Assets.Model.Base;
-using Assets.Model.Base.AppModel.Social;
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Settings;
@@ -10,7 +9,6 @@ using Assets.Model.Base.Gameplay.Misc;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Forms.Object;
 using Assets.ViewModel.Base.Popups;
 using UnityEngine;
 

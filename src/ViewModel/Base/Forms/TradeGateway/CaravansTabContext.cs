@@ -1,16 +1,11 @@
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Diagnostics;
-using Assets.Model.Base.Common.Pools;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Common.Things;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Trading;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Startup;
-using Assets.ViewModel.Base.Controls.Core;
 using System.Collections.Generic;
 using System.Linq;
 

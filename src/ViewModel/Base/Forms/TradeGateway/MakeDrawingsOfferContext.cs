@@ -1,8 +1,6 @@
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Gameplay.Check;
-using Assets.Model.Base.Gameplay.SkillTrees.Data;
 using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Trading;
 using Assets.Model.Base.Gameplay.Trading.Commands;
@@ -11,8 +9,6 @@ using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Contextes.Dialogs;
-using Assets.ViewModel.Base.Common.Contextes.Viewers;
 
 namespace Assets.ViewModel.Base.Forms.TradeGateway
 {

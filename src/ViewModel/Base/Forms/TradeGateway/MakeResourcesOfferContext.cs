@@ -8,7 +8,6 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
   using Assets.Model.Base.Gameplay.Trading.Commands;
   using Assets.Model.Base.Gameplay.Units.Payloads;
   using Assets.Model.Base.Gameplay.Users.Data;
-  using Assets.Model.Base.Utils;
   using Assets.ViewModel.Base.Common.Contextes;
   using Assets.ViewModel.Base.Common.Contextes.Core;
   using Assets.ViewModel.Base.Common.Navigation;

@@ -2,7 +2,6 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
 {
     using System;
 
-    using Assets.Dependencies.MathLib;
     using Assets.Model.Base;
     using Assets.Model.Base.Common.Localization;
     using Assets.Model.Base.Gameplay;
@@ -10,7 +9,6 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
     using Assets.Model.Base.Gameplay.Units;
     using Assets.Model.Base.Gameplay.Units.Payloads;
     using Assets.Model.Base.Network.GameServer;
-    using Assets.Movement.Base.Misc;
 
     using Assets.ViewModel.Base.Common;
     using Assets.ViewModel.Base.Common.Contextes;

@@ -7,6 +7,8 @@ using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Units;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 
 namespace Assets.ViewModel.Base.Forms.TroopsSending
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Model.Base.AppStates;
-using Assets.Model.Base.Common.Models;
 using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Alliances.Commands;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Assets.Model.Base.AppStates;
 using Assets.Model.Base.Common.Localization;
-using Assets.Model.Base.Common.Models;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Ratings;
-using Assets.Model.Base.Gameplay.Ratings.Commands;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Clans;

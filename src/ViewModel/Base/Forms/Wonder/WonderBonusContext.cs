@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.EntityEffects.Commands;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base.Common.Contextes;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Assets.Model.Base.AppStates;
 using Assets.Model.Base.Common.Localization;
-using Assets.Model.Base.Common.Models;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Model.Base.AppModel.Serializable.CacheProvider;
-using Assets.Model.Base.AppModel.Static;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
@@ -9,7 +7,6 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Troops.Losses;
 using JetBrains.Annotations;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -18,7 +15,6 @@ using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.BlackMarket;
 using Assets.ViewModel.Base.Forms.UnitShop;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Gameplay.Controls;
 
 namespace Assets.ViewModel.Base.Forms.Wonder
 {

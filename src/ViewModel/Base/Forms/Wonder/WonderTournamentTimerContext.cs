@@ -4,7 +4,6 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base;
-using Assets.Model.Base.AppModel.Kayako;
 using JetBrains.Annotations;
 
 namespace Assets.ViewModel.Base.Forms.Wonder
@@ -35,12 +34,12 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             if(locNote.WonderInfo.SiegeState == WonderState.Tournament && locNote.WonderInfo.SiegeStartTime.HasValue)
             {
                 // Server time is used, so the countdown does not depend on the device clock.
-                timeInSeconds = (locNote.WonderInfo.SiegeStartTime.Value - ServerTime.UtcNow).TotalSeconds;
+                timeInSeconds = (locNote.WonderInfo.SiegeStartTime.Value - AppModel.ServerTime.UtcNow).TotalSeconds;
                 TimerDescription.Set(Localization.Get("forms-wonderInfo_tournamentTimer_description"));
             }
             else if (locNote.WonderInfo.SiegeState == WonderState.Siege && locNote.WonderInfo.SiegeCloseTime.HasValue)
             {
-                timeInSeconds = (locNote.WonderInfo.SiegeCloseTime.Value - ServerTime.UtcNow).TotalSeconds;
+                timeInSeconds = (locNote.WonderInfo.SiegeCloseTime.Value - AppModel.ServerTime.UtcNow).TotalSeconds;
                 TimerDescription.Set(Localization.Get("forms-wonderInfo_tournamentTimer_endDescription"));
             }
 

@@ -4,8 +4,6 @@ using System.Linq;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Characteristics.Building;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Enums;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static;

@@ -1,22 +1,13 @@
 using System;
-using Assets.Model.Base.Common.BillingContextes.ItemsParsers;
-using Assets.Model.Base.Common.DTO;
-using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Common.Orders;
-using Assets.Model.Base.Common.Orders.Transportation;
-using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Common.Resource;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Characteristics.Building;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Enums;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Shorts;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Shorts.Building;
-using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base.Forms.Boost;
+using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Map;
+using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base.Forms.TradeGateway;
 
 namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
@@ -46,9 +37,9 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
 			if (ObjectFinder.GetCorrespondingObject(user) == null)
 				return;
 
-			// Under Speedup the cost is the gold price of an instant return. It is recomputed on
+			// Under a paid boost the cost is the gold price of an instant return. It is recomputed on
 			// each refresh because it depends on the time left.
-			if (BoostKind.Value == (int)BoostType.Speedup)
+			if (BoostKind.Value == (int)BoostKindId.PaidBoost)
 				BoostCost.Set(user.Shop.GetInstantUnitReturnPrice(caravan).GoldMoney);
 
 			SetDurationText(caravan.LeftTime);
@@ -112,11 +103,11 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
 				return;
 
 			var boostKind = BoostKind.Value;
-			// Speedup returns the caravan at once without a confirmation popup. Every other kind
+			// A paid boost returns the caravan at once without a confirmation popup. Every other kind
 			// opens the boost popup.
 			switch (boostKind)
 			{
-				case (int)BoostType.Speedup: 
+				case (int)BoostKindId.PaidBoost: 
 					var returnInstantlyCmd = new UnitReturnInstantlyCmd(caravan);
 					returnInstantlyCmd.Execute();
 					break;

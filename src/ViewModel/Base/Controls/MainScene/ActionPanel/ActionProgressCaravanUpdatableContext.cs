@@ -1,12 +1,7 @@
 using System.Linq;
-using Assets.Model.Base.Common.BillingContextes.ItemsParsers;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Common.Resource;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Characteristics.Building;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Enums;
 using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.Unit.Data;
 using Assets.Model.Base.Gameplay.Units;
 
 namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel

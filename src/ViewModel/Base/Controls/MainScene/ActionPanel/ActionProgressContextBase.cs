@@ -24,7 +24,6 @@ using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.CommandCenter;
 using Assets.ViewModel.Base.Forms.TechInfo;
 using Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits;
-using Assets.ViewModel.Base.Forms.Unit;
 using Assets.ViewModel.Base.Popups;
 using JetBrains.Annotations;
 

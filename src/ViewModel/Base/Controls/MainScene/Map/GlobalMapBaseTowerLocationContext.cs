@@ -1,11 +1,7 @@
 using Assets.Model.Base;
-using Assets.Model.Base.Gameplay.Locations.Instances;
 using Assets.Model.Base.Gameplay.Locations.Notes;
-using Assets.Model.Base.Gameplay.Locations.Sceneries;
-using Assets.Model.Common.Extensions;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Embassy.Emblem;
-using Assets.Views.Base.Extensions;
 using Debug = UnityEngine.Debug;
 
 

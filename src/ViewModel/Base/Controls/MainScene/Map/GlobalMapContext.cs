@@ -1,29 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.AppModel.GameLogic.GameplayActions.DashboardActions;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Locations;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Raids.Data;
-using Assets.Model.Base.Gameplay.RequestScene;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
-using Assets.ViewModel.Base.Common.Contextes.Complex.BoundaryForms;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Functions;
 using Assets.ViewModel.Base.Common.Navigation;
-using Assets.Views.Base.GlobalMap;
 using UnityEngine;
-using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Band;
+using Assets.ViewModel.Base.Popups;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Troops;
+using Assets.Views.Base.GlobalMap;
+using Assets.Model.Base;
 
 namespace Assets.ViewModel.Base.Controls.MainScene.Map
 {

@@ -9,7 +9,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Messages.Commands;
 using Assets.Model.Base.Gameplay.Messages.Data;
-using Assets.Model.Base.Gameplay.Notes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;

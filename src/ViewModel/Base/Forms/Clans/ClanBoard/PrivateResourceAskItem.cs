@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.CommandCenter.TroopsInSector;
-using Assets.ViewModel.Base.Forms.Common.RequestRenderer;
 using Assets.ViewModel.Base.Forms.TradeGateway;
 
 namespace Assets.ViewModel.Base.Forms.Clans.ClanBoard

@@ -7,20 +7,15 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Static.RefD;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
-using Assets.Model.Base.Gameplay.Users.Notes.Commands;
-using Assets.Model.Base.Gameplay.Users.Notes.RefD;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Forms.Clans.AllianceMemberDialog;
 using Assets.ViewModel.Base.Forms.Clans.Invitations;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.Clans.ClanChangeRankPopup;
 
 namespace Assets.ViewModel.Base.Forms.Clans.ClanMembers
 {

@@ -9,8 +9,6 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Forms.Clans.ClanMembers.ClanEditing;
-using Assets.ViewModel.Base.Forms.Clans.ClanMembers.ClanMessage;
 using Assets.ViewModel.Base.Forms.Clans.Invitations;
 using Assets.ViewModel.Base.Forms.Mail;
 

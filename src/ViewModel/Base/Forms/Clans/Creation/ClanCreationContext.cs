@@ -6,7 +6,6 @@ using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.Users.Events;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;

@@ -14,7 +14,6 @@ using Assets.ViewModel.Base.Popups;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using System.Linq;
-using Assets.Model.Base.Gameplay.Academies;
 using Assets.Model.Base.Network.GameServer;
 using Assets.Model.Base.Common.Localization;
 using Assets.ViewModel.Base.Forms.Embassy.EmbassyItems;

@@ -3,7 +3,6 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Buying;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Troops;

@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Locations;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.Regions.Towers;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Network.GameServer;

@@ -5,18 +5,17 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
-using Assets.Model.Base.Tweaks;
-using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Form;
 using Assets.ViewModel.Base.Forms.SendTroops;
-using Assets.ViewModel.Base.Forms.TroopsInfo.TroopItem;
 using Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification;
 using Debug = UnityEngine.Debug;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Network.GameServer;
+using Assets.Model.Base;
+using Assets.ViewModel.Base.Common.Contextes;
+using Assets.ViewModel.Base.Forms.TroopsInfo.TroopItem;
 
 
 namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification

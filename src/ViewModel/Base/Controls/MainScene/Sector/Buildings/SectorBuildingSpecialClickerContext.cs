@@ -1,5 +1,4 @@
 using Assets.Model.Base;
-using Assets.Model.Base.AppConstants;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Locations.Notes;
