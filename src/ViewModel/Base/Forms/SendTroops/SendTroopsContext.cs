@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Configs.Local;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
@@ -10,7 +9,6 @@ using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.Model.Base.Network.GameServer;
@@ -45,7 +43,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 
 			public string TitleKey;
 
-			public HeroBattleInfo BattleResultHeroInfo;
+			public BattleResult.HeroBattleInfo BattleResultHeroInfo;
 
 			public Dictionary<int, long> SquadSectorTroops;
 

@@ -9,7 +9,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Messages.Commands;
 using Assets.Model.Base.Gameplay.Messages.Data;
-using Assets.Model.Base.Gameplay.Notes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
@@ -40,15 +39,18 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
 
         public enum Result
         {
-            Positive,
-            Negative
+            Victory,
+            Defeat
         }
 
+        /// <summary>
+        /// None is every report without a battle, such as arrived reinforcements.
+        /// </summary>
         public enum States
         {
-            Win,
-            Lose,
-            Reinforcement
+            Victory,
+            Defeat,
+            None
         }
 
         public readonly BoolProperty IsPositive = new BoolProperty();
@@ -170,9 +172,9 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
             }
 
             var details = AdvisersReportHelper.GetMilitaryDetails(user, message);
-            // Reinforcement reports have no losses text; every other state shows the localized
+            // Reports without a battle have no losses text; every other state shows the localized
             // losses label.
-            Description.Set(details.State == States.Reinforcement
+            Description.Set(details.State == States.None
                                 ? string.Empty
                                 : Localizer.Instance.Localize("forms-battleResultForm-losses"));
             State.Set((int)details.State);
