@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Common.Binding.Core;
+using Assets.Views.Common.Utils;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using UnityEngine;
 
@@ -12,7 +13,7 @@ namespace Assets.Views.Base.Common.Binding2
    /// Base for bindings. It collects BindingPaths, finds NguiDataContext components up the
    /// hierarchy, and binds or unbinds as the object starts, enables and is destroyed.
    /// </summary>
-   public abstract class BindingBase : InstantiateBehaviour, IBinding
+   public abstract class BindingBase : InstantiateInitBehaviour, IBinding
    {
       private bool _pathsRegistered;
       private bool _contextDirty;

@@ -4,7 +4,7 @@ namespace Assets.Views.Common.Binding.Core
     public enum NguiBindingDirection
     {
         /// <summary>Two way binding</summary>
-        TwoWay, 
+        Automatic, 
         /// <summary>Binding from model to view</summary>
         ModelToViewOnly, 
         /// <summary>Binding from view to model</summary>

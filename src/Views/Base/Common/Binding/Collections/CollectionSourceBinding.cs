@@ -368,6 +368,18 @@ namespace Assets.Views.Base.Common.Binding.Collections
             widget.ResetAnchors();
         }
 
+        /// <summary>
+        /// Selects in the collection the item that the given object shows, found by its name.
+        /// </summary>
+        public void OnSelectionChange(GameObject item)
+        {
+            int index;
+            if (Collection != null && item != null && int.TryParse(item.name, out index))
+            {
+                Collection.SelectedIndex = index;
+            }
+        }
+
         public GameObject GetItemByIndex(int index)
         {
             return _currentGameObjects.ElementAtOrDefault(index);

@@ -18,7 +18,7 @@ namespace Assets.Views.Base.Common.Binding.Core
         /// </summary>
         public bool ForceBindingsUpdate;
 
-        public NguiItemsSourceBinding ItemsSource { get; set; }
+        public CollectionSourceBinding ItemsSource { get; set; }
 
         protected override bool UpdateBindingsOnContextUpdate
         {
