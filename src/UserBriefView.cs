@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Assets.Utils;
-using Assets.ViewModel.Base.AspectParameters.Extractor;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Controls.MainScene;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
-using Assets.ViewModel.Base.Controls.MainScene.Map.SectorElement;
 using Assets.Views.Common.Buttons;
-using Assets.Zlib.JsonEx;
-using Assets.Zlib.Localization;
 using UnityEngine;
 
 /// <summary>

@@ -7,6 +7,7 @@ using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base;
 using Assets.Model.Base.Network.HttpServer.Caching;
+using Assets.Common.PerformanceProfiler;
 using Assets.Views.Base.Common.Misc;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Misc;

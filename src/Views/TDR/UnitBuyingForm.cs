@@ -1,13 +1,8 @@
 using Assets.Views.Base.Common;
-using Assets.Views.Base.IOPort.DragAndDrop;
-using Assets.Views.Base.Panels;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Forms.UnitInfo;
-using Assets.Model.Base.Editor;
 using Assets.Model.Base.Gameplay.Units;
-using Assets.Model.Base.Properties;
-using Assets.Model.Base.Monsters;
 
 namespace Assets.Views.TDR
 {

@@ -4,7 +4,6 @@ using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Forms.Settings;
 using Assets.Views.Base.Common;
-using Assets.Views.Base.Panels;
 
 namespace Assets.Views.Base.Forms
 {

@@ -1,12 +1,9 @@
 using System;
 using UnityEngine;
-using Assets.Model.Base.Gameplay.ScientificCenter;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Forms.ScientificCenter;
 using Assets.Views.Base.Common;
-using Assets.Views.Base.UITiles;
-using Assets.ViewModel.Base.Properties;
 
 namespace Assets.Views.Base.Forms
 {

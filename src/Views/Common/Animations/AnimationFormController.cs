@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using Assets.Common.PerformanceProfiler;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Navigation;
 using UnityEngine;

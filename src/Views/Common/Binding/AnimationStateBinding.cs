@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.Views.Base.Common.ComponentExtender.Attributes;
-using Assets.Views.Base.Common.ComponentExtender.Manager;
 using Assets.Views.Common.Animations;
 using Assets.Views.Common.Binding.Core;
 using Assets.Views.Common.Binding.Core.Helpers;

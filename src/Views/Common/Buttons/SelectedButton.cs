@@ -1,5 +1,4 @@
 using System;
-using Assets.Views.Common.Binding.Base;
 using Assets.Views.Common.Binding.Core;
 using Assets.Views.Common.Binding.UI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using Assets.Common.PerformanceProfiler;
-using Assets.Views.Common.Core;
 
 namespace Assets.Views.Common.Cameras
 {

@@ -1,7 +1,6 @@
 namespace Assets.Views.Controls.Bindings
 {    
     using Assets.Model.Base;
-    using Assets.Model.Base.Gameplay.Common.GameContent.Info;
     using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
     using Assets.Model.Base.Gameplay.Static;
     using Assets.ViewModel.Base.Common.Contextes.Core;

@@ -4,13 +4,11 @@ using System.Linq;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Localization;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Common.Binding.Core;
 using Assets.Views.Common.Binding.Core.Helpers;
 using Assets.Views.Common.Binding.UI;
-using Assets.Views.Common.Common.Binding.Controls;
 using UnityEngine;
 
 namespace Assets.Views.Controls.Bindings

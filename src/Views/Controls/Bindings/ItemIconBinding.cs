@@ -1,9 +1,5 @@
-using Assets.ViewModel.Base.Controls.Components.Inventory;
-using Assets.ViewModel.Base.Controls.MainScene.Items;
 using Assets.Views.Base.Common.Binding.Core;
-using Assets.Views.Base.Common.Views.NGUI;
 using Assets.Views.Common.Binding.Core.Helpers;
-using Assets.Views.Common.UI.Animations;
 using UnityEngine;
 
 namespace Assets.Views.Controls.Bindings

@@ -1,5 +1,3 @@
-using Assets.ViewModel.Base.Controls.Components.Inventory;
-using Assets.ViewModel.Base.Controls.MainScene.Items;
 using Assets.Views.Common.Binding.Core.Helpers;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Utils;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Common.Binding.Core;
 

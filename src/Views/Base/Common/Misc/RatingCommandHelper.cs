@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Ratings;
 using Assets.Model.Base.Gameplay.Ratings.GlobalMission;
 using Assets.Model.Base.Network.GameServer;
-using Assets.Model.Base.Utils;
 using Assets.ViewModel.Base.Forms.Rating;
 
 namespace Assets.Views.Base.Common.Misc

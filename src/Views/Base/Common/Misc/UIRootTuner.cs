@@ -2,7 +2,6 @@ using Assets.Views.Common.Utils;
 
 using UnityEngine;
 
-using Common.Loggers;
 
 namespace Assets.Views.Base.Common.Misc
 {

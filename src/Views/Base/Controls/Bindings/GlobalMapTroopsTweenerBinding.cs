@@ -1,5 +1,4 @@
 using Assets.Model.Packages.Managers.ResourcesManagement.Helpers;
-using Assets.ViewModel.Base.AnimTrig;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Base.Common.Binding.UI;

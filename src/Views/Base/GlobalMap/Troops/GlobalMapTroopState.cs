@@ -5,9 +5,9 @@ namespace Assets.Views.Base.GlobalMap.Troops
     /// </summary>
     public enum GlobalMapTroopState
     {
-        Idle = 0,
-        Start = 1,
-        Flying = 2, //Покадровая анимация при полете
-        Finish = 3
+        ToIdle = 0,
+        ToStart = 1,
+        ToFlying = 2, //Покадровая анимация при полете
+        ToFinish = 3
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Assets.ViewModel.Base.AnimTrig;
 using UnityEngine;
 
 namespace Assets.Views.Base.GlobalMap.Troops

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.Views.Base.Common.Binding.Core;
-using Assets.Views.Base.Common.ComponentExtender.Attributes;
-using Assets.Views.Base.Common.ComponentExtender.ComponentExtenders;
 using Assets.Views.Common.Buttons;
 using Assets.Views.Controls;
 using UnityEngine;

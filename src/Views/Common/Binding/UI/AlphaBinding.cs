@@ -1,7 +1,6 @@
 using System;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Common.Binding.Core;
-using Assets.Views.Common.Binding.Core.Attributes;
 using Assets.Views.Common.Binding.Core.Helpers;
 using UnityEngine;
 

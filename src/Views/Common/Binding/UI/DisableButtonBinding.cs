@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.ViewModel.Base.Common.Binding.Core.BindingSource;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Common.Binding.Commands;
 using Assets.Views.Common.Binding.Core;

@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Common.Binding.Core;
 using Assets.Views.Common.Binding.Utils;
+using Assets.Views.Common.Utils;
 using UnityEngine;
 
 // ReSharper disable CoVariantArrayConversion

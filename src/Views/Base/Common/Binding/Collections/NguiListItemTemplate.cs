@@ -1,4 +1,5 @@
 using Assets.Views.Base.Common.Binding.Core;
+using Assets.Views.Common.Utils;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using UnityEngine;
 

@@ -1,13 +1,10 @@
 using System.Collections;
 using System.Reflection;
-using Assets.ViewModel.Base.Common.Binding.Core.BindingSource;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Common.Widget.Core;
 using Assets.Views.Common.Binding.UI;
 using Assets.Views.Common.Binding.Core;
 using Assets.Views.Common.Layouts;
 using UnityEngine;
-using Logger = Assets.Model.Base.Common.Logging.Logger;
 
 namespace Assets.Views.Base.Common.Binding.UI
 {

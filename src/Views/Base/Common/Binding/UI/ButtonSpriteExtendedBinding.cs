@@ -1,9 +1,7 @@
 using System;
-using Assets.ViewModel.Base.Common.Binding.Core.BindingSource;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Common.Binding.Core;
-using Assets.Views.Common.Binding.Core.Attributes;
 using Assets.Views.Common.Binding.Core.Helpers;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
-using Assets.Model.Base.Gameplay.DataTypes;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Base.Controls.MainScene.Sector.Building;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.Views.Base.Common.Utils;
 using UnityEngine;
 using Assets.ViewModel.Base.Controls.MainScene.Sector;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;

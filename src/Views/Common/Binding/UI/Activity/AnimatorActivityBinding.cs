@@ -1,5 +1,4 @@
 using System;
-using Assets.ViewModel.Base.Common.Binding.Core.BindingSource;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Common.Binding.Core;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.ViewModel.Base.Common.Binding.Core.BindingSource;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Common.Binding.Core;
 using Assets.Views.Common.Binding.UI;

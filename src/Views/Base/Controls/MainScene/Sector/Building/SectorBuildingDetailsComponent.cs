@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using Assets.ViewModel.Base.Controls.MainScene.Buildings.Base;
 using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using UnityEngine;
-using Assets.Views.Base.Controls.MainScene.Buildings.Base;
 using Assets.Views.Base.Common.Buttons;
-using Assets.Views.Base.Extensions;
 using Assets.Views.Common.Cameras;
 using Assets.Views.Common.Buttons;
 using Assets.ViewModel.Base.Common.Contextes.Core;

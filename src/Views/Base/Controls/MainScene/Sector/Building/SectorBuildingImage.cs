@@ -5,7 +5,6 @@ using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using UnityEngine;
 using Assets.Views.Base.Common.Buttons;
 using Assets.Views.Common.Buttons;
-using Assets.Views.Base.Extensions;
 
 namespace Assets.Views.Base.Controls.MainScene.Sector.Building
 {

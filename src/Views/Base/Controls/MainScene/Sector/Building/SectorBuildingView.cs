@@ -8,7 +8,6 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls.MainScene.Sector;
 using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using Assets.Views.Base.Common.Misc;
-using Assets.Views.Base.Controls.MainScene.Sector.Binding;
 using Assets.Views.Common.Buttons;
 using UnityEngine;
 using BuildingOnSectorState = Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings.SectorBuildingInfoContext.BuildingOnSectorState;

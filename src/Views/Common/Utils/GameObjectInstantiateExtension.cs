@@ -1,8 +1,7 @@
 using System;
-using Assets.Views.Common.Utils;
 using UnityEngine;
 
-namespace Assets.Views.Base.Common.Binding {
+namespace Assets.Views.Common.Utils {
 	public static class GameObjectInstantiateExtension {
 		/// <summary>
 		/// Instances the GameObject for thisObj. After Instantiate will be executed preInitCallback. After that Object will be init.
