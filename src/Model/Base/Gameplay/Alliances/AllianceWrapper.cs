@@ -4,20 +4,12 @@ using System.Linq.Expressions;
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Events;
-using Assets.Model.Base.Core;
-using Assets.Model.Base.Core.Logic;
-using Assets.Model.Base.Core.Util.Migrations;
 using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Gameplay.Alliances.Towers;
-using Assets.Model.Base.Gameplay.Alliances.Towers.Data;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Config;
-using Assets.Model.Base.Gameplay.Definition;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Network.GameServer;
 using Assets.Model.Base.Network.GameServer.Dto;
-using Assets.Model.Base.Network.Http;
 using UnityEngine;
 
 namespace Assets.Model.Base.Gameplay.Alliances
@@ -424,7 +416,7 @@ namespace Assets.Model.Base.Gameplay.Alliances
             var notLoadedTowers = Towers.OccupiedTowerIds.Where(towerId => !AppModel.LocationNotes.Contains(towerId)).ToList();
             if (notLoadedUsers.Count > 0 || notLoadedAlliances.Count > 0 || notLoadedTowers.Count > 0)
             {
-                new GetNotesCmd(notLoadedUsers, notLoadedAlliances, notLoadedTowers, loadCombatLog:true, loadRandomNames:true, loadRandomRanks:true).Execute();
+                new GetNotesCmd(notLoadedUsers, notLoadedAlliances, notLoadedTowers, true, true, true).Execute();
             }
         }
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Model.Base.Qa;
 using Json;
 
 namespace Assets.Model.Base.Gameplay.Alliances.Data
@@ -24,6 +23,14 @@ namespace Assets.Model.Base.Gameplay.Alliances.Data
 
 		public AllianceWallData()
 		{
+		}
+
+		/// <summary>
+		/// Call after the Messages list was changed in place, so the next read rebuilds the lookup.
+		/// </summary>
+		public void ResetMessagesById()
+		{
+			_messagesById = null;
 		}
 
 		public void Update(UserEditContext user, AllianceWallData other)

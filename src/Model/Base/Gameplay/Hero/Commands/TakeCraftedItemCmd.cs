@@ -1,8 +1,6 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Hero.Data;
-using Assets.Model.Base.Gameplay.Hero.Effects;
-using Assets.Model.Base.Gameplay.ScriptableGameplay;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Network.GameServer;
 using Json;
@@ -49,7 +47,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
 
 		protected override void Edit( UserEditContext user, Output output )
 		{
-			user.Hero.AddInventoryItem( output.HeroItemObject, hasToForceTimestampUpdate: false );
+			user.Hero.AddInventoryItem( output.HeroItemObject, incrementSortingId: false );
 			user.Hero.ChangeExperience( output.Experience, user.EntityEffects );
 
 			// Removed last, after the item and experience have been applied.
