@@ -3,29 +3,21 @@ using Assets.Model.Base.Common;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Logging;
-using Assets.Model.Base.Common.Network;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Network.HttpServer.Caching;
-using Assets.Model.Base.Utils;
 using Assets.Views.Base.Common.Bundles;
-using Assets.Views.Base.Common.ExecutionQueue;
 using Assets.Views.Base.Common.Misc;
 using Assets.Views.Base.Common.WebTexture;
-using Assets.Views.Base.Config;
-using Assets.Views.Common.TextureCaching;
 using Assets.Views.Common.Utils;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Bundles;
 using Assets.ViewModel.Base.Common.Config;
-using Assets.ViewModel.Common.ResolutionManagement;
 using Assets.Views.Common;
-using Assets.Views.Common.Utils.Localization;
 using Assets.Dependencies;
 using Assets.Dependencies.Advertising;
 using Assets.Dependencies.Build;
-using Assets.Dependencies.Extensions;
 using Assets.Dependencies.Helpers;
 using Assets.Dependencies.Notifications;
 using Assets.Dependencies.Storages;
@@ -165,7 +157,7 @@ namespace Assets.Views.Base
             AppViewModel.Init(this, AppConfig);
 
             // External services init tasks
-            MobileAppTracking.MobileAppTrackingPlugin.Init();
+            Dependencies.Advertising.MobileAppTracking.MobileAppTrackingPlugin.Init();
 
             // Google Analytics
             GoogleAnalyticsPlugin.Init();
@@ -231,9 +223,9 @@ namespace Assets.Views.Base
             // scenes in the build settings.
             var sceneId = (SceneId)scene.buildIndex;
             Log.Info("OnLevelWasLoaded " + sceneId);
-            // Only a build index that maps to Undef releases a pending callback; other loaded
-            // scenes leave the stack untouched.
-            if (sceneId == SceneId.Undef)
+            // Only the loading scene releases a pending callback: the switches to the other
+            // scenes release theirs themselves, so other loaded scenes leave the stack untouched.
+            if (sceneId == SceneId.Loading)
             {
                 if (_sceneLoadedCallbacks.Count > 0)
                 {
@@ -322,7 +314,25 @@ namespace Assets.Views.Base
             }
         }
 
+        /// <summary>
+        /// Dispatched to the views after the view model has handled a memory warning.
+        /// </summary>
+        public struct MemoryWarningData
+        {
+        }
+
         #region Screen size management
+
+        /// <summary>
+        /// Applies the design size to the UI root again, for a root that comes up after start.
+        /// </summary>
+        public static void UpdateScreenSettings()
+        {
+            if (Instance != null)
+            {
+                ((AppView)Instance)._screen.SetUIRootSize();
+            }
+        }
 
         public Boolean IsHdModeSupported { get { return _screen.IsHdModeSupported; } }
         public Boolean IsHdModeSwitchable { get { return _screen.IsHdModeSwitchable; } }

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Assets.Model.Base.Common.ExceptionHandler;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.Misc;

@@ -99,9 +99,9 @@ namespace Assets.Views.Common
             }
 
             var hdModeSetting = AppModel.Settings.HdModeEnabled;
-            // A Default setting follows screen support. Otherwise the stored choice applies before
+            // An Undefined setting follows screen support. Otherwise the stored choice applies before
             // the corrections below.
-            var isHdModeEnabled = hdModeSetting == SettingState.Default ? isScreenSupported : hdModeSetting == SettingState.Enabled;
+            var isHdModeEnabled = hdModeSetting == SettingState.Undefined ? isScreenSupported : hdModeSetting == SettingState.Enabled;
 
             // HD is forced off on unsupported screens, whatever the setting says.
             if (isHdModeEnabled && !isScreenSupported)

@@ -1,6 +1,5 @@
 using Assets.Views.Base.Common;
 using Assets.ViewModel.Base;
-using Assets.ViewModel.Base.Forms.Base;
 using Assets.ViewModel.Base.Forms.Bank;
 
 namespace Assets.Views.Popups

@@ -12,7 +12,7 @@ using UnityEngine;
 namespace Assets.Views.Base.Common
 {
     // ReSharper disable once InconsistentNaming
-    public abstract class Form<TContext> : BaseView<TContext>, IFormState, IAnimationFormHandler
+    public abstract class Form<TContext> : BaseView<TContext>, IFormState, IAnimatedForm
         where TContext : FormContext, new()
     {
         IEnumerable<IAnimationFormHandler> _animationHandlers;
@@ -101,7 +101,7 @@ namespace Assets.Views.Base.Common
         {
             // Uses an existing disabler component and adds a widget disabler the first time one is
             // missing.
-            get { return _gentlyDisabler ?? (_gentlyDisabler = GetComponent(typeof (IGentlyDisabler)) as IGentlyDisabler ?? gameObject.AddComponent<Assets.Views.Controls.MainScene.Navigation.UIWidgetDisabler>()); }
+            get { return _gentlyDisabler ?? (_gentlyDisabler = GetComponent(typeof (IGentlyDisabler)) as IGentlyDisabler ?? gameObject.AddComponent<Assets.Views.Controls.MainScene.Navigation.UIWidgetGentlyDisabler>()); }
         }
         public object CurrentContextState { get { return GetRootContextState(); } }
 

@@ -6,11 +6,7 @@ using Assets.Views.Base.Common;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
-using Assets.ViewModel.Base.FilterForm;
-using Assets.Views.Base.UITiles;
-using Assets.ViewModel.Base.Forms.Sql;
-using Assets.ViewModel.Project.Forms.Sql;
+using static Assets.Model.Base.Gameplay.Troops.BattleResult;
 using Assets.ViewModel.Base.Common.Navigation;
 
 namespace Assets.Views.Base.Forms

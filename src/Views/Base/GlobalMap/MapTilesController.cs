@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Model.Base;
 using Assets.ViewModel.Base;
-using Assets.ViewModel.Base.Common.Utils;
 using Assets.Views.Base.Controls.MainScene.Map.Controls;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Assets.ViewModel.Base;
-using Assets.ViewModel.Base.Common.Contextes.ExtensionMethods;
 using Assets.ViewModel.Base.Popups;
 using Assets.Views.Base.Common;
 

@@ -1,11 +1,11 @@
 namespace Assets.Views.Base.Wizard2
 {
     /// <summary>
-    /// InProgress is 0, so an unset state reads as not done.
+    /// Started is 0, so an unset state reads as not finished.
     /// </summary>
     public enum ProgressState
     {
-        InProgress = 0,
-        Done = 1
+        Started = 0,
+        Finished = 1
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Assets.Model.Base.Gameplay.Login.Bundles.Bundle;
+using static Assets.Model.Base.Gameplay.Login.Bundles.Bundle;
 using Object = UnityEngine.Object;
 
 namespace Assets.Views.Base.Common.Bundles

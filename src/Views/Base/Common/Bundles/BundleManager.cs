@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
-using Assets.Model.Base.AppModel;
+using static Assets.Model.Base.AppModel;
 using Assets.Model.Base.Common;
 using Assets.Model.Base.Common.Events;
 using Assets.Model.Base.Common.Logging;

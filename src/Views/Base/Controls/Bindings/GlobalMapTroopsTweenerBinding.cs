@@ -1,4 +1,3 @@
-using Assets.Model.Packages.Managers.ResourcesManagement.Helpers;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Base.Common.Binding.UI;

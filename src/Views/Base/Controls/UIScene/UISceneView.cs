@@ -1,4 +1,3 @@
-using Assets.Extensions;
 using Assets.Model.Base.Common.Localization;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms;

@@ -1,5 +1,6 @@
 using System;
 using Assets.Views.Common.Binding.Core;
+using Assets.Views.Common.Binding.UI;
 using Assets.Views.Common.Layouts;
 using UnityEngine;
 

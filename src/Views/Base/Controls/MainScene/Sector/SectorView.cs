@@ -1,4 +1,4 @@
-using Assets.ViewModel.Base.AppViewModel;
+using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Controls.MainScene.Sector;
 using Assets.Views.Base.Common;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Assets.ViewModel.Base;
-using Assets.ViewModel.Base.Maps.Global;
+using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.Views.Common.Buttons;
 using UnityEngine;
 
@@ -35,9 +35,9 @@ namespace Assets.Views.Base.Controls.MainScene.Map.Controls
         {
             int mapScale;
             int mapLength;
-            // The limit per axis is MaxMapPosition times 300, or times 10 when the map is Full.
+            // The limit per axis is MaxMapPosition times 300, or times 10 on the towers map.
             // With the default that is 30,000,000 or 1,000,000.
-            if (AppViewModel.SceneManager.MapSceneContext.GlobalMap.GlobalMapState != GlobalMapState.Full)
+            if (AppViewModel.SceneManager.MapSceneContext.GlobalMap.GlobalMapState != GlobalMapContext.GlobalMapStates.Towers)
             {
                 mapScale = 300;
             }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.Views.Base.Common.Misc;
-using Assets.Views.Base.Common.Misc.Managing;
+using Assets.Views.Base.Common.Bundles;
 using Assets.Views.Controls.Helpers;
 using UnityEngine;
 
@@ -14,7 +14,7 @@ namespace  Assets.Views.Base.Controls.MainScene.Map.Controls
     public class GlobalMapEmptySpaceView : MonoBehaviour
     {
         public UISprite Target;
-        public ModuleLoader Loader;
+        public BundleLoader Loader;
         public List<string> BundleNames;
         GlobalSpritesList.SpriteData _data;
 

@@ -128,11 +128,11 @@ namespace Assets.Views.Base.Controls.MainScene.Map.Rulers
             {
                 case TargetProperty.X:
                     draggablePosition = _mapView.ChunksController.View.transform.localPosition.x;
-                    targetPosition = _globalMapCurrentState == GlobalMapContext.GlobalMapStates.Represent ? _mapView.ChunksController.GetCurrentPosition().X : _mapView.EmitterTilesController.GetCurrentPosition().X;
+                    targetPosition = _globalMapCurrentState == GlobalMapContext.GlobalMapStates.Normal ? _mapView.ChunksController.GetCurrentPosition().X : _mapView.EmitterTilesController.GetCurrentPosition().X;
                     break;
                 case TargetProperty.Y:
                     draggablePosition = _mapView.ChunksController.View.transform.localPosition.y;
-                    targetPosition = _globalMapCurrentState == GlobalMapContext.GlobalMapStates.Represent ? _mapView.ChunksController.GetCurrentPosition().Y : _mapView.EmitterTilesController.GetCurrentPosition().Y;
+                    targetPosition = _globalMapCurrentState == GlobalMapContext.GlobalMapStates.Normal ? _mapView.ChunksController.GetCurrentPosition().Y : _mapView.EmitterTilesController.GetCurrentPosition().Y;
                     break;
             }
 
