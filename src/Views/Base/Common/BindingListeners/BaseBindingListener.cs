@@ -136,4 +136,13 @@ namespace Assets.Views.Base.Common.BindingListeners
 			OnChange();
 		}
 	}
+
+	/// <summary>
+	/// TargetObject is the component acted on in OnChange; it may be on a different object from the
+	/// sources.
+	/// </summary>
+	public abstract class BaseBindingListener<T> : BaseBindingListener where T : Component
+	{
+		public T TargetObject;
+	}
 }
