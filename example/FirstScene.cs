@@ -1,0 +1,57 @@
+// The start example's first scene: what the engine builds from the game's first scene before its
+// first frame: the loading scene with the `_AppView` object, whose AppView gets the settings and
+// the serialized fields (its bundle and web texture managers, on child objects) that the scene
+// gives it before it wakes.
+using System.Reflection;
+using Assets.ViewModel.Base.Common.Config;
+using Assets.Views.Base;
+using Assets.Views.Base.Common.Bundles;
+using Assets.Views.Base.Common.WebTexture;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Start
+{
+    public static class FirstScene
+    {
+        public static AppView Load()
+        {
+            SceneManager.LoadScene(AppView.LoadingSceneName);
+            EngineLoop.Step();
+
+            var appObject = new GameObject(AppView.ObjectName);
+            appObject.SetActive(false);
+
+            var appView = appObject.AddComponent<AppView>();
+            appView.AppConfig = new AppConfig();
+            SetSerializedField(appView, "_bundles", Child<BundleManager>(appObject));
+            SetSerializedField(appView, "_webTextures", Child<WebTextureManager>(appObject));
+
+            appObject.SetActive(true);
+            return appView;
+        }
+
+        private static T Child<T>(GameObject parent) where T : Component
+        {
+            var child = new GameObject(typeof(T).Name);
+            child.transform.SetParent(parent.transform);
+            return child.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A private field marked [SerializeField], set as the engine sets it from the scene.
+        /// </summary>
+        private static void SetSerializedField(object target, string name, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,176 @@
+// Stand-in for the game's game server (one segment): checks each call's user, key, session and
+// signature, signs its answers, signs the user in with the static data and the user it keeps for
+// the account, and answers every other method with the plain result its command reads (no game
+// rules: the client computes them itself). The static data, the new user and the plain results
+// come from the files in Data/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Assets.Model.Base.Common.Errors;
+using Assets.Model.Base.Gameplay.Alliances.Notes;
+using Assets.Model.Base.Gameplay.Locations.Notes;
+using Assets.Model.Base.Gameplay.Login;
+using Assets.Model.Base.Gameplay.Messages.Data;
+using Assets.Model.Base.Gameplay.Payments;
+using Assets.Model.Base.Gameplay.Quests.Data;
+using Assets.Model.Base.Gameplay.Quests.GlobalMissions;
+using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Users;
+using Assets.Model.Base.Gameplay.Users.Notes;
+using Assets.Model.Base.Network.GameServer.Dto;
+using Assets.Model.Base.Network.GameServer.Utils.Signature;
+using Json;
+using Newtonsoft.Json.Linq;
+
+namespace Servers
+{
+    public class GameServer : HttpStandIn
+    {
+        private const long RefreshTimeoutMs = 60000;
+        private const long RefreshUserNoteTimeoutMs = 300000;
+
+        private readonly Accounts _accounts;
+        private readonly string _staticDataText;
+        private readonly string _staticDataHash;
+        private readonly string _newUserText;
+        private readonly JObject _plainResults;
+
+        public GameServer(int port, Accounts accounts, string dataFolder)
+            : base(port)
+        {
+            _accounts = accounts;
+            _staticDataText = File.ReadAllText(Path.Combine(dataFolder, "static-data.json"));
+            _staticDataHash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(_staticDataText))).ToLowerInvariant();
+            _newUserText = File.ReadAllText(Path.Combine(dataFolder, "new-user.json"));
+            _plainResults = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "plain-results.json")));
+        }
+
+        protected override string Answer(Call call)
+        {
+            var get = call.HttpMethod == "GET";
+            var userId = get ? call.Query["uid"] : call.Header("signin-userId");
+            var authKey = get ? call.Query["auth"] : call.Header("signin-authKey");
+            var sign = get ? call.Query["sign"] : call.Header("sign-code");
+
+            var account = _accounts.BySocialId(userId);
+            if (account == null || account.GameAuthKey == null || account.GameAuthKey != authKey)
+            {
+                return Faults.Text(ErrorCode.Unknown, "Not authenticated", true);
+            }
+
+            var seed = call.Method + userId + authKey;
+            if (!string.Equals(sign, SignatureUtils.GenerateRequestSignature(call.Body, seed), StringComparison.OrdinalIgnoreCase))
+            {
+                return Faults.Text(ErrorCode.Unknown, "Invalid request signature");
+            }
+
+            // A sign-in starts a new session; every other call must come in the current one.
+            var session = call.Header("signin-session");
+            if (call.Method != "SignIn2" && !string.IsNullOrEmpty(session) && session != account.SessionId)
+            {
+                return Faults.Text(ErrorCode.AnotherUserSessionIsActive, "Another session is active", true);
+            }
+
+            switch (call.Method)
+            {
+                case "Client.GetStaticData":
+                    // Read by the client without a signature.
+                    return _staticDataText;
+                case "SignIn2":
+                    return Signed(SignIn(account, call.Body.FromJsonStr<SignInDto>(false)), seed);
+            }
+            return Signed(PlainAnswer(call), seed);
+        }
+
+        private static string Signed(string json, string seed)
+        {
+            return json + "!" + SignatureUtils.GenerateRequestSignature(json, seed);
+        }
+
+        private string SignIn(Account account, SignInDto input)
+        {
+            bool isNewUser;
+            User user;
+            lock (account)
+            {
+                isNewUser = account.User == null;
+                if (isNewUser)
+                {
+                    account.User = _newUserText.FromJsonStr<User>(false);
+                    account.User.Id = account.Id;
+                    account.User.GameData.NormalizationTime = DateTime.UtcNow;
+                }
+                if (input.UserSocialData != null)
+                {
+                    account.User.SocialData = input.UserSocialData;
+                }
+                account.SessionId = Accounts.NewKey();
+                user = account.User;
+            }
+            Log("Signed in {0}{1}", account.Id, isNewUser ? " (new user)" : string.Empty);
+
+            var knowsStaticData = input.KnownStaticDataHashes != null && input.KnownStaticDataHashes.Contains(_staticDataHash);
+            return new SignInResultDto2
+            {
+                SignInResult = new SignInResultDto
+                {
+                    ServerAddresses = new List<string> { Address },
+                    SegmentId = 0,
+                    SessionId = account.SessionId,
+                    LocaleName = account.Locale,
+                    StaticDataHash = _staticDataHash,
+                    ServerTime = DateTime.UtcNow,
+                    RefreshTimeoutMs = RefreshTimeoutMs,
+                    IsNewUser = isNewUser,
+                    User = user,
+                    UserFriendIds = new List<long>(),
+                    UserNotes = new List<UserNote>(),
+                    SignInParameters = new List<string>(),
+                    LastGlobalMessages = new List<GlobalMessage>(),
+                    LocationNotes = new List<LocationNote>(),
+                    AllianceNotes = new List<AllianceNote>(),
+                    GlobalMissionsClientData = new Dictionary<int, GlobalMissionUiData>(),
+                    ResurrectionPrices = new Dictionary<int, double>(),
+                    Quests = new List<Quest>(),
+                    UnityProducts = new List<IapProduct>(),
+                    MobilePrices = new List<IapProduct>()
+                },
+                StaticData = knowsStaticData ? null : _staticDataText.FromJsonStr<StaticData>(false)
+            }.ToJsonStr(false);
+        }
+
+        /// <summary>
+        /// The plain result of the method (Data/plain-results.json names those that are not an
+        /// empty object), in the envelope of a user or an alliance call when the call came in one.
+        /// </summary>
+        private string PlainAnswer(Call call)
+        {
+            var value = _plainResults[call.Method] ?? new JObject();
+
+            var body = string.IsNullOrEmpty(call.Body) || !call.Body.StartsWith("{") ? null : JObject.Parse(call.Body);
+            if (body != null && body["r"] != null && body["t"] != null && body["j"] != null)
+            {
+                return new ResponseDto<JToken>
+                {
+                    ServerTime = DateTime.UtcNow,
+                    RefreshTimeoutMs = RefreshTimeoutMs,
+                    RefreshUserNoteTimeoutMs = RefreshUserNoteTimeoutMs,
+                    Value = value
+                }.ToJsonStr(false);
+            }
+            if (body != null && body["i"] != null && body["r"] != null && body["t"] == null)
+            {
+                return new AllianceResponseDto<JToken>
+                {
+                    RefreshTimeoutMs = RefreshTimeoutMs,
+                    RefreshUserNoteTimeoutMs = RefreshUserNoteTimeoutMs,
+                    Value = value
+                }.ToJsonStr(false);
+            }
+            return value.ToString(Newtonsoft.Json.Formatting.None);
+        }
+    }
+}

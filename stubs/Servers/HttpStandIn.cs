@@ -1,0 +1,150 @@
+// Stand-in for the HTTP front of the game's servers: listens on 127.0.0.1, reads a call (its
+// method from the "server-method" header of a POST or the "method" field of a GET's query), hands
+// it to the server and writes the answer back as UTF-8 JSON text, gzip-packed when the client
+// accepts gzip.
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web;
+
+namespace Servers
+{
+    public abstract class HttpStandIn : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        /// <summary>
+        /// Port 0 takes a free one.
+        /// </summary>
+        protected HttpStandIn(int port)
+        {
+            Port = port == 0 ? FreePort() : port;
+            _listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+        }
+
+        public int Port { get; private set; }
+
+        /// <summary>
+        /// "host:port", as the servers name each other.
+        /// </summary>
+        public string Address
+        {
+            get { return "127.0.0.1:" + Port; }
+        }
+
+        public void Start()
+        {
+            _listener.Start();
+            Task.Run(Listen);
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+
+        /// <summary>
+        /// The answer's text: JSON, a signed JSON or "e" and a fault.
+        /// </summary>
+        protected abstract string Answer(Call call);
+
+        protected void Log(string format, params object[] args)
+        {
+            Console.WriteLine("[" + GetType().Name + "] " + string.Format(format, args));
+        }
+
+        private async Task Listen()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await _listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                _ = Task.Run(() => Serve(context));
+            }
+        }
+
+        private void Serve(HttpListenerContext context)
+        {
+            var request = context.Request;
+            var response = context.Response;
+            try
+            {
+                string body;
+                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                {
+                    body = reader.ReadToEnd();
+                }
+
+                var query = HttpUtility.ParseQueryString(request.Url.Query);
+                var call = new Call
+                {
+                    HttpMethod = request.HttpMethod,
+                    Headers = request.Headers,
+                    Query = query,
+                    Method = request.HttpMethod == "GET" ? query["method"] : request.Headers["server-method"],
+                    Body = request.HttpMethod == "GET" ? query["data"] : body
+                };
+
+                string text;
+                try
+                {
+                    text = Answer(call);
+                }
+                catch (Exception e)
+                {
+                    Log("{0}: {1}", call.Method, e);
+                    text = Faults.Text(0, e.Message);
+                }
+
+                var data = Encoding.UTF8.GetBytes(text);
+                var acceptEncoding = request.Headers["Accept-Encoding"];
+                if (acceptEncoding != null && acceptEncoding.Contains("gzip"))
+                {
+                    using (var packed = new MemoryStream())
+                    {
+                        using (var gzip = new GZipStream(packed, CompressionMode.Compress))
+                        {
+                            gzip.Write(data, 0, data.Length);
+                        }
+                        data = packed.ToArray();
+                    }
+                    response.AddHeader("Content-Encoding", "gzip");
+                }
+
+                response.StatusCode = 200;
+                response.ContentType = "application/json; charset=utf-8";
+                response.ContentLength64 = data.Length;
+                response.OutputStream.Write(data, 0, data.Length);
+            }
+            catch (Exception e)
+            {
+                Log("{0}", e);
+                response.StatusCode = 500;
+            }
+            finally
+            {
+                response.Close();
+            }
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+}
