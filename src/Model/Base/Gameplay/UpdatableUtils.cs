@@ -117,8 +117,12 @@ namespace Assets.Model.Base.Gameplay
             }
         }
 
-        public static void Update<TK, TV>(UserEditContext user, ref Dictionary<TK, TV> data, Dictionary<TK, TV> other, Action<UserEditContext, TV, TV> onUpdate,
-            Action<UserEditContext, TV> onAdd = null, Action<UserEditContext, TV> onRemove = null)
+        /// <summary>
+        /// onUpdate, when given, runs for every value that was updated in place, after the whole
+        /// merge.
+        /// </summary>
+        public static void Update<TK, TV>(UserEditContext user, ref Dictionary<TK, TV> data, Dictionary<TK, TV> other, Action<UserEditContext, TV, TV> update,
+            Action<UserEditContext, TV> onCreate = null, Action<UserEditContext, TV> onRemove = null, Action<UserEditContext, TV> onUpdate = null)
             where TV : class
         {
             if (other == null)
@@ -127,21 +131,25 @@ namespace Assets.Model.Base.Gameplay
             if (data == null)
             {
                 data = other;
-                if (onAdd != null)
+                if (onCreate != null)
                     foreach (var d in data)
-                        onAdd(user, d.Value);
+                        onCreate(user, d.Value);
                 return;
             }
 
             // Keys are copied first because removing entries while enumerating the dictionary
             // would throw.
             var keys = data.Keys.ToList();
+            var updated = new List<TV>();
 
             foreach (var k in keys)
             {
                 TV otherElement;
                 if (other.TryGetValue(k, out otherElement))
-                    onUpdate(user, data[k], otherElement);
+                {
+                    update(user, data[k], otherElement);
+                    updated.Add(data[k]);
+                }
                 else
                 {
                     if (onRemove != null)
@@ -156,23 +164,12 @@ namespace Assets.Model.Base.Gameplay
                 var v = kvp.Value;
                 if (!data.ContainsKey(k))
                 {
-                    if (onAdd != null)
-                        onAdd(user, v);
+                    if (onCreate != null)
+                        onCreate(user, v);
                     data.Add(k, v);
                 }
             }
-        }
 
-        /// <summary>
-        /// Same merge, then onUpdate runs for every value that was updated in place, after the
-        /// whole merge; onCreate runs for each added value as it is added.
-        /// </summary>
-        public static void Update<TK, TV>(UserEditContext user, ref Dictionary<TK, TV> data, Dictionary<TK, TV> other, Action<UserEditContext, TV, TV> update,
-            Action<UserEditContext, TV> onUpdate, Action<UserEditContext, TV> onCreate)
-            where TV : class
-        {
-            var updated = new List<TV>();
-            Update(user, ref data, other, (u, t, o) => { update(u, t, o); updated.Add(t); }, onCreate);
             if (onUpdate != null)
                 foreach (var value in updated)
                     onUpdate(user, value);

@@ -27,7 +27,7 @@ namespace Assets.Model.Base.Gameplay.Common {
         /// <summary>
         /// Trailing resources default to 0 so callers may pass only the leading four.
         /// </summary>
-        public Resources(double goldMoney, double money, double uranium, double titanite, double biochips = 0, double blackCrystals = 0, double silver = 0) {
+        public Resources(double goldMoney, double money, double uranium = 0, double titanite = 0, double biochips = 0, double blackCrystals = 0, double silver = 0) {
             GoldMoney = goldMoney;
             Money = money;
             Uranium = uranium;

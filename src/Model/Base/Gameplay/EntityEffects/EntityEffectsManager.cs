@@ -843,7 +843,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
 		 * sources nullable
 		 */
 		public List<EntityStat> GetFilteredStatsAndGroupEffects(EntityStatKindId[] statKindIds,
-			StatEffectsByActivation byActivation = StatEffectsByActivation.All, EffectSourceKindId[] sources = null)
+			StatEffectsByActivation byActivation = StatEffectsByActivation.All, params EffectSourceKindId[] sources)
 		{
 			Dictionary<KeyValuePair<EntityStatKindId, int?>, EntityStat> effectEntities =
 				GetFilteredStats(statKindIds, byActivation, sources);

@@ -30,7 +30,7 @@ namespace Assets.Model.Base.Gameplay.Units
 
     public UnitSendCmd(long ownerUserId, long targetUserId, TradingPayload tradingPayload, TroopsPayload troopsPayload,
       long? requestId = null, MapObjectTypeId targetTypeId = MapObjectTypeId.UserOrLocation, Troops.Troops bunkerTroops = null,
-      bool isUneffectiveAction = false, int? monsterAttacksCount = null, Troops.Troops squadBunkerTroops = null)
+      bool confirmTroopsSending = false, int? monsterAttacksCount = null, Troops.Troops squadBunkerTroops = null)
     {
       EventCategory = EventCategory.Units;
       // Id 0 marks a demo user. This is only logged; the command is still built.
@@ -48,7 +48,7 @@ namespace Assets.Model.Base.Gameplay.Units
           TradingPayload = tradingPayload,
           TroopsPayload = troopsPayload?.Clone(),
           BunkerTroops = bunkerTroops != null ? new Troops.Troops(bunkerTroops) : null,
-          TargetSectorShield = isUneffectiveAction,
+          TargetSectorShield = confirmTroopsSending,
           RequestId = requestId,
           MonsterAttacksCount = monsterAttacksCount,
           BunkerHeroSquadTroops = squadBunkerTroops

@@ -446,8 +446,8 @@ namespace Assets.Model.Base.Gameplay.Units {
             Unit unit,
             MapPos from,
             MapPos to,
-            bool includingBunkerTroops,
-            bool isOwn) {
+            bool includingBunkerTroops = false,
+            bool isOwn = true) {
 
             //пусть любой отряд призраков летит со скоростью призрачной ракеты
             if(unit.TroopsPayload != null && unit.TroopsPayload.Troops != null &&

@@ -151,7 +151,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 			get { return _bonusValueActiveEffects ?? _bonusMultiplier * GetBonusFromEffects(EntityEffectsManager.StatEffectsByActivation.Active) / 100; }
 		}
 
-		public double GetValue(bool includeActiveEffects)
+		public double GetValue(bool includeActiveEffects = true)
 		{
 			if (!includeActiveEffects)
 			{
@@ -197,12 +197,18 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 			return res;
 		}
 
-		public string GetValueText(bool includeActiveEffects, bool detailed = false, bool round = true, int beautyCoef = 1)
+		/// <summary>
+		/// With addSign a positive plain value is written with a leading "+".
+		/// </summary>
+		public string GetValueText(bool includeActiveEffects = true, bool detailed = false, bool round = true, int beautyCoef = 1, bool addSign = false)
 		{
-			return detailed ? GetValueDetailedText(includeActiveEffects, round, beautyCoef) : ValueToString(round, GetValue(includeActiveEffects) * beautyCoef);
+			if (detailed)
+				return GetValueDetailedText(includeActiveEffects, round, beautyCoef);
+			var value = GetValue(includeActiveEffects) * beautyCoef;
+			return (addSign && value > 0 ? "+" : string.Empty) + ValueToString(round, value);
 		}
 
-		public string GetValueDetailedText(bool includeActiveEffects, bool round = true, int beautyCoef = 1)
+		public string GetValueDetailedText(bool includeActiveEffects = true, bool round = true, int beautyCoef = 1)
 		{
 			// When the total with effects is zero, only the plain value is shown, with no
 			// breakdown. This check runs even if includeActiveEffects is false.

@@ -26,7 +26,11 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
 			public bool FromEquipment;
 		}
 
-		public RepairItemsCmd( List< long > itemIds, [CanBeNull] Resources missingResources, bool fromEquipment )
+		/// <summary>
+		/// Without fromEquipment the items are taken as the hero's equipped ones, as the repair of
+		/// the whole equipment sends them.
+		/// </summary>
+		public RepairItemsCmd( List< long > itemIds, [CanBeNull] Resources missingResources, bool fromEquipment = true )
 		{
 			EventCategory = EventCategory.Hero;
 			Init( "HeroManager.RepairItems", new Input { ItemObjIds = itemIds, MissingResources = missingResources, FromEquipment = fromEquipment } );

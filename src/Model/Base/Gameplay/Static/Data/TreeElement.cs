@@ -12,6 +12,10 @@ namespace Assets.Model.Base.Gameplay.Static.Data
         [JsonAttribute(".a")] public List<TreeElementArrow> Arrows = new List<TreeElementArrow>();
         [JsonAttribute("x")] public int X;
         [JsonAttribute("y")] public int Y;
+        /// <summary>
+        /// The drawn pieces of the cell (lines and corners to its neighbours), as Part flags.
+        /// </summary>
+        [JsonAttribute("e")] public Part Elements;
     }
 
     public class TreeElementArrow

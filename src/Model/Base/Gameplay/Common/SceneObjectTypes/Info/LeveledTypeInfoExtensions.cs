@@ -30,7 +30,7 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         /// Levels are 1-based. Level 1 reads index 0, and 0, negatives or values past the end
         /// return null. A null LevelInfos throws.
         /// </summary>
-        public static T GetLevelInfo<T>(this ILeveledTypeInfo<T> info, int level)
+        public static T GetLevelInfo<T>(this ILeveledTypeInfo<T> info, int level = 1)
             where T : class
         {
             if (level < 1 || level > info.LevelInfos.Length)

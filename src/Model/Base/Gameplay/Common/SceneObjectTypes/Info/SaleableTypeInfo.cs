@@ -72,7 +72,7 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         /// Returns 0 for a missing map, a missing item type or a count that is not positive. Level
         /// is 1-based and has no bound check.
         /// </summary>
-        public int GetRequiredItemsCountByTypeId(ItemTypeId itemType, int level)
+        public int GetRequiredItemsCountByTypeId(ItemTypeId itemType, int level = 1)
         {
             var levelInfo = LevelInfos[level - 1];
 

@@ -7,13 +7,13 @@ namespace Assets.Model.Base.Gameplay.Troops
     /// Families of troop type ids: the regular units, their Gold and Mutant variants, and the
     /// special families. The mappings follow the id layout of TroopsTypeId.
     /// </summary>
-    public static class TroopsTypeIdExt
+    public static class TroopsTypeIdExtensions
     {
         private static readonly Dictionary<TroopsTypeId, TroopsTypeId> GoldByRegular = new Dictionary<TroopsTypeId, TroopsTypeId>();
         private static readonly Dictionary<TroopsTypeId, TroopsTypeId> MutantByRegular = new Dictionary<TroopsTypeId, TroopsTypeId>();
         private static readonly Dictionary<TroopsTypeId, TroopsTypeId> RegularByVariant = new Dictionary<TroopsTypeId, TroopsTypeId>();
 
-        static TroopsTypeIdExt()
+        static TroopsTypeIdExtensions()
         {
             // The sixteen first units: Gold is +16, Mutant is +63.
             for (int id = (int)TroopsTypeId.InfantryUnit1; id <= (int)TroopsTypeId.AirUnit4; id++)
