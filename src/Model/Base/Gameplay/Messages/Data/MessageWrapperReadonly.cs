@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Assets.Model.Base.Common.Events;
+using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users;
 
 namespace Assets.Model.Base.Gameplay.Messages.Data {
@@ -89,6 +90,13 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 
 		public bool IsInExtendedList(long userId) {
 			return Data.ExtendedHistoryUsers.Contains(userId);
+		}
+
+		/// <summary>
+		/// True while the extended-history list is below the limit the static data sets.
+		/// </summary>
+		public bool CanAddToExtendedList() {
+			return Data.ExtendedHistoryUsers.Count < StaticData.Current.ExtendedHistoryMaxUsers;
 		}
 
 		public bool DialogHasUnreadMessages(long withUserId) {
