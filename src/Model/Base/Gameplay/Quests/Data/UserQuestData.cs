@@ -76,14 +76,7 @@ namespace Assets.Model.Base.Gameplay.Quests.Data
             // incoming list must hold each quest at most once.
             UpdatableUtils.Update(
                 user, ref OpenedStateById, otherDictById,
-                (u, t, o) => t.Update(u, o),
-                onUpdate: (u, state) =>
-                {
-                    var data = u.Quests[state.QuestId];
-                    if (data == null)
-                        return;
-                },
-                onCreate: null);
+                (u, t, o) => t.Update(u, o));
 
             // Runs only after the opened states are merged, so filtering and caching see the new
             // set of states.
