@@ -77,6 +77,11 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
             return Value;
         }
 
+        public T ReadProperty()
+        {
+            return Value;
+        }
+
         public static implicit operator T(ReadProperty<T> prop)
         {
             return prop.Value;
