@@ -77,11 +77,6 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
             return Value;
         }
 
-        public T ReadProperty()
-        {
-            return Value;
-        }
-
         public static implicit operator T(ReadProperty<T> prop)
         {
             return prop.Value;
@@ -109,6 +104,11 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
         public override T Value
         {
             get { return _value; }
+        }
+
+        public T ReadProperty()
+        {
+            return _value;
         }
         
         // ReSharper disable once HeapView.PossibleBoxingAllocation
