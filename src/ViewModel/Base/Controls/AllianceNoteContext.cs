@@ -12,6 +12,7 @@ using Assets.ViewModel.Base.Forms.Wonder;
 using Assets.ViewModel.Base.Popups;
 using System;
 using System.Linq;
+using Assets.Model.Base;
 
 namespace Assets.ViewModel.Base.Controls
 {

@@ -15,6 +15,11 @@ namespace Assets.ViewModel.Base.Controls {
         /// Currently serves only for incoming units on the global map.
         /// Defines that troops owner is unknown, because of do not have enough intelligence.
         /// </summary>
-        Unknown
+        Unknown,
+        /// <summary>
+        /// Units that belong to the user alone show as own.
+        /// </summary>
+        Personal = Own,
+        Global = Foreign
     }
 }

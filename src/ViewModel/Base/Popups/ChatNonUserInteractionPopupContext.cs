@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Forms.Common;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;

@@ -7,6 +7,8 @@ using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 
 namespace Assets.ViewModel.Base.Popups
 {
@@ -71,7 +73,7 @@ namespace Assets.ViewModel.Base.Popups
         {
             // a type of the stat that will be shown
             public InfoPopupType InfoType;
-            public SceneObjectTypes.SceneObjectType TroopSot;
+            public SceneObjectType TroopSot;
             public TroopsOwnerType TroopsOwnerType;
             public Assets.Model.Base.Gameplay.Units.UnitWrapperReadOnly.UnitSource UnitSource;
             public bool IsHeroSquadUnitInfo;
@@ -398,7 +400,7 @@ namespace Assets.ViewModel.Base.Popups
                 }
                 // Missile troops show only their total; when they have no rows, the check below
                 // shows the no-influence text.
-                if (_isOwn && CurrentState.TroopSot.TroopsInfo.GroupId != SceneObjectTypes.Info.TroopsGroupId.Missile)
+                if (_isOwn && CurrentState.TroopSot.TroopsInfo.GroupId != TroopsGroupId.Missile)
                 {
                     // Missile Troops do not have bonuses
                     var attack = user.EntityEffects.GetTroopStat(CurrentState.TroopSot.Id, EntityStatKindId.TroopsAttack, CurrentState.IsHeroSquadUnitInfo);
@@ -430,7 +432,7 @@ namespace Assets.ViewModel.Base.Popups
                     EmptyText.Set(Model.Base.Common.Localization.Localizer.Instance.Localize(NotYoursUnit));
                     return;
                 }
-                if (_isOwn && CurrentState.TroopSot.TroopsInfo.GroupId != SceneObjectTypes.Info.TroopsGroupId.Missile)
+                if (_isOwn && CurrentState.TroopSot.TroopsInfo.GroupId != TroopsGroupId.Missile)
                 {
                     // Missile Troops do not have bonuses                   
                     var interligence = user.EntityEffects.GetTroopStat(troopSotId, EntityStatKindId.TroopsIntelligence, false);                    
@@ -479,7 +481,7 @@ namespace Assets.ViewModel.Base.Popups
                     EmptyText.Set(Model.Base.Common.Localization.Localizer.Instance.Localize(NotYoursUnit));
                     return;
                 }
-                if (CurrentState.TroopSot.TroopsInfo.GroupId != SceneObjectTypes.Info.TroopsGroupId.Missile && _isOwn)
+                if (CurrentState.TroopSot.TroopsInfo.GroupId != TroopsGroupId.Missile && _isOwn)
                 {
                     // Missile Troops do not have bonuses
                     AddEffectsToDetails(user.EntityEffects.GetTroopStat(troopSotId, defType, CurrentState.IsHeroSquadUnitInfo), true);
@@ -536,7 +538,7 @@ namespace Assets.ViewModel.Base.Popups
                 // Black market units also skip the breakdown, so they show only the total and then
                 // the no-influence text.
                 if (_isOwn && 
-                    CurrentState.TroopSot.TroopsInfo.GroupId != SceneObjectTypes.Info.TroopsGroupId.Missile 
+                    CurrentState.TroopSot.TroopsInfo.GroupId != TroopsGroupId.Missile 
                     && CurrentState.UnitSource != Model.Base.Gameplay.Units.UnitWrapperReadOnly.UnitSource.BlackMarket)
                 {
                     // Missile Troops do not have bonuses, and no effects are shown for black market units

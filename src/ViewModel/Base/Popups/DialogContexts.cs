@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms;
 using JetBrains.Annotations;
 using System.Collections.Generic;
+using Assets.Model.Base.Common.Misc;
 
 namespace Assets.ViewModel.Base.Popups
 {

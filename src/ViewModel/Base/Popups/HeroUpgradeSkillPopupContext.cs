@@ -29,6 +29,17 @@ namespace Assets.ViewModel.Base.Popups
     public readonly StringProperty CurrentBonus = new StringProperty();
     public readonly StringProperty NextBonus = new StringProperty();
     public readonly IntProperty Stage = new IntProperty();
+
+    /// <summary>
+    /// The order matters: the popup compares stages by their numbers.
+    /// </summary>
+    public enum Stages
+    {
+      NotAvaliable,
+      Buy,
+      Upgrade,
+      MaxLevel
+    }
     
     protected override void Set()
     {

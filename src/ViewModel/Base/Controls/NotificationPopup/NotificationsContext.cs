@@ -10,6 +10,7 @@ namespace Assets.ViewModel.Base.Controls.NotificationPopup {
     using Model.Base.Gameplay.Users.Data;
     using Views.Base.Wizard2;
     using Assets.Model.Base.Gameplay.Tracking;
+    using Assets.Views.Base.Wizard2;
 
     public class NotificationsContext : RefreshableContext {
         public readonly Collection<NotificationContext> Notifications = new Collection<NotificationContext>();

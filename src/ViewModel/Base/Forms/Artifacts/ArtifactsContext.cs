@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.TDR.Popups;
+using ArtifactNavigationContext = Assets.ViewModel.Base.Popups.ArtifactNavigationContext;
 using UnityEngine;
 using UnityEngine.Assertions;
 using Assets.Model.Base.Common.Errors;

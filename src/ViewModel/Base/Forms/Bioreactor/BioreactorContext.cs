@@ -99,7 +99,8 @@ namespace Assets.ViewModel.Base.Forms.Bioreactor
         public enum Tab
         {
             ProductionTab,
-            UnitTab
+            UnitTab,
+            Making = ProductionTab
         }
 
         public class State

@@ -255,7 +255,11 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         {
             Shortened,
             Full,
-            Info
+            Info,
+            /// <summary>
+            /// No mode: the construction info is not shown.
+            /// </summary>
+            None
         }
     }
 }

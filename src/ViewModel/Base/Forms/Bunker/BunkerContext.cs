@@ -20,7 +20,7 @@ namespace Assets.ViewModel.Base.Forms.Bunker
     /// </summary>
     public class BunkerContext : FormContext<BunkerContext.State>
     {
-        public enum Tab { BuildingInfo, TroopsInfo}
+        public enum Tab { BuildingInfo, TroopsInfo, Research = BuildingInfo }
 
         public readonly BoolProperty IsEmpty = new BoolProperty();
         public readonly StringProperty EmptyText = new StringProperty();

@@ -192,7 +192,13 @@ namespace Assets.ViewModel.Base.Forms.Clans
             ClanMembers,
             Emitters,
             GlobalEvents,
-            HelpEvents
+            HelpEvents,
+            Members = ClanMembers,
+            ClanSearch = Recommendations,
+            /// <summary>
+            /// The members' requests for resources and other help.
+            /// </summary>
+            Resources = HelpEvents
         }
 
         public class State

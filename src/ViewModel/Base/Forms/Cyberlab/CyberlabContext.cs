@@ -24,7 +24,11 @@ namespace Assets.ViewModel.Base.Forms.Cyberlab
 
         public enum Tab
         {
-            InvitedFriends
+            InvitedFriends,
+            /// <summary>
+            /// The building's own tab, opened from the sector.
+            /// </summary>
+            Upgrade = InvitedFriends
         }
 
         public readonly FriendsTabContext FriendsTab = new FriendsTabContext();

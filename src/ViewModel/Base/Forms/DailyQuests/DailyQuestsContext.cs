@@ -350,7 +350,7 @@ namespace Assets.ViewModel.Base.Forms.DailyQuests
 
 		private void OnEnterClan()
 		{
-			AppViewModel.Forms.Open(FormType.FORM_CLAN_PROFILE, new ClanContext.State()
+			AppViewModel.Forms.Open(FormType.ClanForm, new ClanContext.State()
 			{
 				TabToOpen = ClanContext.Tab.Recommendations,
 				NeedToGoBack = true

@@ -194,12 +194,12 @@ namespace Assets.ViewModel.Base.Forms.Depository
 					// UsersHelper.CheckResourcesAddSave.
 					if (!UsersHelper.CheckResourcesAddSave(_itemType.Resources))
 					{
-						this.AppViewModel.Dialogs.OpenMessageBox(
+						AppViewModel.Dialogs.OpenMessageBox(
 							$"{Localizer.Instance.Localize("forms-formItems_resourcesWarning_title")}\n\n" +
 							$"{Localizer.Instance.Localize("forms-formItems_resourcesWarning_message")}",
 							DialogResult.Yes | DialogResult.No,
-							useLocalize: true,
-							callback: delegate (DialogResult result)
+							true,
+							delegate (DialogResult result)
 							{
 								if (result == DialogResult.Yes)
 								{
@@ -217,11 +217,11 @@ namespace Assets.ViewModel.Base.Forms.Depository
 					// and the user is above the skilled level.
 					if (user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningMoney).GetValue() < 0 && user.Experience.Level > StaticData.Current.SkilledUserLevel)
 					{
-						this.AppViewModel.Dialogs.OpenMessageBox(
+						AppViewModel.Dialogs.OpenMessageBox(
 							Localizer.Instance.Localize("quests_claimReward_troops_warning_message"),
 							DialogResult.Yes | DialogResult.No,
-							useLocalize: true,
-							callback: delegate (DialogResult result)
+							true,
+							delegate (DialogResult result)
 							{
 								if (result == DialogResult.Yes)
 								{
@@ -246,7 +246,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 
 					if (user.ArtifactData.IsTemporaryStorageFull())
 					{
-						this.AppViewModel.Dialogs.OpenMessageBox(
+						AppViewModel.Dialogs.OpenMessageBox(
 							Localization.Get("forms-formItems_artifactWillBeRemoved_message"),
 							new ButtonContext.AlertButtonData[]
 							{
@@ -372,11 +372,11 @@ namespace Assets.ViewModel.Base.Forms.Depository
 		{
 			if (user.Items.HasSimilarEffect(_itemType))
 			{
-				this.AppViewModel.Dialogs.OpenMessageBox(
+				AppViewModel.Dialogs.OpenMessageBox(
 					Model.Base.Common.Localization.Localizer.Instance.Localize("forms-formItems_alreadyHaveEffect_message"),
 					DialogResult.Yes | DialogResult.No,
-					useLocalize: true,
-					callback: delegate (DialogResult result)
+					true,
+					delegate (DialogResult result)
 					{
 						if (result == DialogResult.Yes)
 						{
@@ -424,11 +424,11 @@ namespace Assets.ViewModel.Base.Forms.Depository
 
 				if (user.Items.HasEffect(ItemEffectTypeId.SectorShield))
 				{
-					this.AppViewModel.Dialogs.OpenMessageBox(
+					AppViewModel.Dialogs.OpenMessageBox(
 						Localizer.Instance.Localize("forms-formItems_alreadyUnderPeaceShield_message"),
 						DialogResult.Yes | DialogResult.No,
-						useLocalize: true,
-						callback: delegate (DialogResult result)
+						true,
+						delegate (DialogResult result)
 						{
 							if (result == DialogResult.Yes)
 							{

@@ -124,6 +124,7 @@ namespace Assets.ViewModel.Base.Forms.Embassy
         {
             BuildingInfo,
             AllianceInfo,
+            LevelingUp = BuildingInfo,
         }
 
         public class State

@@ -14,6 +14,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.TDR.Popups;
 using Assets.ViewModel.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Users.Data;
 
 namespace Assets.ViewModel.Base.Forms.Emitters
 {
@@ -180,7 +181,7 @@ namespace Assets.ViewModel.Base.Forms.Emitters
                 new SendAntigenCmd(loc, destLoc, InputSelectorValue.Value, destLocCtx != null ? destLocCtx.AntigenWithPenalty : null)
                     .IfOk((IGameCmd cmd) =>
                     {
-                        AppModel.Notifications.Push("forms-EmitterForm_antigen_sent_text", Users.Data.NotificationGroupId.Alliance);
+                        AppModel.Notifications.Push("forms-EmitterForm_antigen_sent_text", NotificationGroupId.Alliance);
                         // Marks the form dirty so stock and destinations reload after a successful
                         // send.
                         MarkAsDirty();
@@ -191,7 +192,7 @@ namespace Assets.ViewModel.Base.Forms.Emitters
 
         public void OpenCalculator()
         {
-            AppViewModel.Popups.Open(PopupType.Calculator, new CalculatorPopupContext.State
+            AppViewModel.Popups.Open(PopupType.CalculatorPopup, new CalculatorPopupContext.State
             {
                 NeedToUseSignedValues = false,
                 SimpleValue = true,

@@ -89,7 +89,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 				}
 				else
 				{
-					AppViewModel.Popups.Open(PopupType.HeroChangeSkinPopup, new HeroChangeSkinPopupContext.State
+					AppViewModel.Popups.Open(PopupType.HeroChangeSkinPopup, new HeroChangeSkinPopupContext.State2
 					{
 						SkinId = _selectedSkinId,
 						SkinApplied = SkinApplied

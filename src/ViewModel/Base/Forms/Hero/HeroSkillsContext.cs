@@ -4,6 +4,7 @@ using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Popups;
+using Assets.Model.Base;
 
 namespace Assets.ViewModel.Base.Forms.Hero
 {

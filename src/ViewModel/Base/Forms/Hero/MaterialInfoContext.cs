@@ -85,7 +85,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
                 FirstInitialValue = 0,
                 IgnoreMinValueDuringInput = true
             };
-            AppViewModel.Popups.Open(PopupType.OpenCalculatorPopupComponent, state);
+            AppViewModel.Popups.Open(PopupType.CalculatorPopup, state);
         }
 
         public void OnCalculatorValueSet(CalculatorDataFields data)

@@ -9,13 +9,9 @@ using Assets.Model.Base.Gameplay.Messages.Data;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using System.Linq;
 using Assets.Model.Base.Gameplay.Raids.Data;
-using Assets.Model.Base.Gameplay.Static.Types;
-using Assets.ViewModel.Base.Common.Contextes.Helpers;
-using Assets.ViewModel.Base.Common.Misc.Configuration;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Forms.Advisers;
 using Assets.ViewModel.Base.Forms.Radar;
-using SmartFormat;
 
 namespace Assets.ViewModel.Base.Forms.Questinfo
 {
@@ -113,9 +109,9 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
 
             using (var userContext = AppModel.ReadUser())
             {
-                // The level comes from a string item converted to int. A missing or non-numeric
-                // item is not handled here.
-                int lastInfectedLocationLevel = Item["QuestInfectedLocationLevel"].String().To<int>();
+                // The level comes from a string in the local settings converted to int. A missing
+                // or non-numeric value is not handled here.
+                int lastInfectedLocationLevel = int.Parse(AppModel.Settings.Local.GetString("QuestInfectedLocationLevel"));
                 var lastInfectedLocations = userContext.Raids.Locations.Where(r => r.Level == lastInfectedLocationLevel);
                 
                 foreach (var location in lastInfectedLocations)

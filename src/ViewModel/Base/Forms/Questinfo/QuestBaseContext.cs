@@ -23,6 +23,7 @@ using Assets.ViewModel.Base.Forms.Radar;
 using Assets.ViewModel.Base.Forms.TechInfo;
 using UnityEngine;
 using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Units;
 
 namespace Assets.ViewModel.Base.Forms.Questinfo
 {
@@ -448,8 +449,8 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
                         new UnitInfoContext.State(
                             _sceneObjectType,
                             _sceneObjectType.TroopsInfo.SupportParameters == null
-                                ? (troopCount == 1 ? UnitInfoContext.UnitSource.UnitShop : UnitInfoContext.UnitSource.UnitShop)
-                                : UnitInfoContext.UnitSource.Support,
+                                ? (troopCount == 1 ? UnitWrapperReadOnly.UnitSource.Default : UnitWrapperReadOnly.UnitSource.Default)
+                                : UnitWrapperReadOnly.UnitSource.BlackMarket,
                             null,
                             TroopsOwnerType.Own));
                     break;
@@ -459,25 +460,25 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
                 case QuestsUtils.QuestTargetType.UnitShop:
                     break;
                 case QuestsUtils.QuestTargetType.UnitShopInfantry:
-                    AppViewModel.Forms.Open(FormType.UnitShop, new UnitShopContext.State
+                    AppViewModel.Forms.Open(FormType.UnitShopForm, new UnitShopContext.State
                     {
                         TabToOpen = UnitShopContext.Tab.Infantry
                     });
                     break;
                 case QuestsUtils.QuestTargetType.UnitShopArtillery:
-                    AppViewModel.Forms.Open(FormType.UnitShop, new UnitShopContext.State
+                    AppViewModel.Forms.Open(FormType.UnitShopForm, new UnitShopContext.State
                     {
                         TabToOpen = UnitShopContext.Tab.Artillery
                     });
                     break;
                 case QuestsUtils.QuestTargetType.UnitShopArmored:
-                    AppViewModel.Forms.Open(FormType.UnitShop, new UnitShopContext.State
+                    AppViewModel.Forms.Open(FormType.UnitShopForm, new UnitShopContext.State
                     {
                         TabToOpen = UnitShopContext.Tab.Armoured
                     });
                     break;
                 case QuestsUtils.QuestTargetType.UnitShopAeroSpace:
-                    AppViewModel.Forms.Open(FormType.UnitShop,new UnitShopContext.State{TabToOpen = UnitShopContext.Tab.Aerospace});
+                    AppViewModel.Forms.Open(FormType.UnitShopForm,new UnitShopContext.State{TabToOpen = UnitShopContext.Tab.Aerospace});
                     break;
                 case QuestsUtils.QuestTargetType.UserProfile:
                     AppViewModel.Forms.Close();

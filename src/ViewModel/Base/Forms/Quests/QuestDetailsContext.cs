@@ -425,7 +425,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
         // cancel or error alike.
         _isBoostProcessInProgress = true;
         var boost = new BuyBoostTdrCmd(obj.IsBuilding ? BoostTypeId.Building : BoostTypeId.Technology, 
-                                       obj, null, withoutConfirm: false);
+                                       obj, null);
 
         boost.IfCancelledOrError(lmbd =>
         {

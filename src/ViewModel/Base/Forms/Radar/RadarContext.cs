@@ -23,7 +23,11 @@ namespace Assets.ViewModel.Base.Forms.Radar
 			RadarInfo,
 			RadarLocations,
 			RadarMines,
-			RadarMonsters
+			RadarMonsters,
+			/// <summary>
+			/// The building's own tab, opened from the sector.
+			/// </summary>
+			Timing = RadarInfo
 		}
 
 		public class State

@@ -27,11 +27,11 @@ namespace Assets.ViewModel.Base.Forms.Senate
 		public void Init()
 		{
 		    // Without credentials no request is sent and the list stays empty.
-		    if (Settings.AuthServer.Credentials == null)
+		    if (AppModel.Settings.AuthServer.Credentials == null)
 		        return;
 
-		    Settings.AuthServer.Credentials.Validate("SenateWorldInit");
-		    var curServer = Settings.AuthServer.Credentials.ClusterId;
+		    AppModel.Settings.AuthServer.Credentials.Validate("SenateWorldInit");
+		    var curServer = AppModel.Settings.AuthServer.Credentials.ClusterId;
 			
 			new GetGameServersCmd()
 				.IfOk(cmd =>
@@ -44,7 +44,7 @@ namespace Assets.ViewModel.Base.Forms.Senate
 					    // The second argument ends up in CanMoveToServer, so it is true for every
 					    // world except the current cluster; a null ClusterId compares against 0,
 					    // leaving every world movable unless one has Id 0.
-					    item.Set(server, server.Id != curServer.GetValueOrDefault());
+					    item.Set(server, server.Id != curServer);
 						Collection.Add(item);
 					}
 				})
@@ -257,7 +257,7 @@ namespace Assets.ViewModel.Base.Forms.Senate
 		public void OnChangeServerButtonClicked()
 		{
 		    // The chosen Id must be stored before the restart so the app starts on that world.
-		    Settings.AuthServer.ServerToSelect = Id.Value;
+		    AppModel.Settings.AuthServer.ServerToSelect = Id.Value;
 			AppViewModel.Restart();
 		}
 	}

@@ -360,7 +360,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 					// current selection.
 					if (((UnitSendCmd)cmd).ConfirmTroopsSending)
 					{
-						AppViewModel.Dialogs.OpenMessageBox(Localizer.Instance.Localize("attackValidator_targetUserUnderPeaceShield_message"), DialogResult.Yes | DialogResult.No, closeCurrentForm: true, delegate(DialogResult result)
+						AppViewModel.Dialogs.OpenMessageBox(Localizer.Instance.Localize("attackValidator_targetUserUnderPeaceShield_message"), DialogResult.Yes | DialogResult.No, true, delegate(DialogResult result)
 						{
 							if (result == DialogResult.Yes)
 							{
@@ -675,7 +675,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 
 		private void ShowAlertPopUp(string message, Func<Troops, bool> onOkAction = null, Troops selectedTroops = null)
 		{
-			AppViewModel.Dialogs.OpenMessageBox(message, DialogResult.Yes | DialogResult.No, closeCurrentForm: true, delegate(DialogResult result)
+			AppViewModel.Dialogs.OpenMessageBox(message, DialogResult.Yes | DialogResult.No, true, delegate(DialogResult result)
 			{
 				// Yes resends only when the callback accepts the troops, or when neither callback
 				// nor troops were given, which is how every call here uses it.

@@ -706,7 +706,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 
         public void OpenCalculator()
         {
-            AppViewModel.Popups.Open(PopupType.Calculator,
+            AppViewModel.Popups.Open(PopupType.CalculatorPopup,
                                      new CalculatorPopupContext.State
                                      {
                                          NeedToUseSignedValues = false,

@@ -65,13 +65,9 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
 		{
 			get
 			{
-				// A negative owner id means monster troops; zero and positive ids other than the
-				// current user mean another player.
-				return _ownerId == AppModel.UserId
-					? TroopsOwnerType.Me
-					: _ownerId >= 0
-						? TroopsOwnerType.Player
-						: TroopsOwnerType.Monster;
+				// Troops of another player and monster troops (negative owner ids) are both
+				// foreign.
+				return _ownerId == AppModel.UserId ? TroopsOwnerType.Own : TroopsOwnerType.Foreign;
 			}
 		}
 
@@ -311,7 +307,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
 			if (heroSquadTroops == null || heroSquadTroops.Count == 0) return;
 			HeroesCount.Set(1);
 
-			if (OwnerType == TroopsOwnerType.Me)
+			if (OwnerType == TroopsOwnerType.Own)
 			{
 				SetHeroAvatarData(user);
 			}
@@ -353,7 +349,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
 		private void SetSingleHeroData(UserReadContext user)
 		{
 			HeroesCount.Set(1);
-			if (OwnerType == TroopsOwnerType.Me)
+			if (OwnerType == TroopsOwnerType.Own)
 			{
 				SetOwnSingleHeroData(user);
 			}

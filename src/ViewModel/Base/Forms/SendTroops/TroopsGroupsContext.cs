@@ -62,9 +62,8 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 
 		TroopsOwnerType OwnerType
 		{
-			// The current user is Own, negative owner ids are NPC, and every other positive id
-			// counts as Ally.
-			get { return _state.OwnerId == AppModel.UserId ? TroopsOwnerType.Own : _state.OwnerId < 0 ? TroopsOwnerType.NPC : TroopsOwnerType.Ally ; }
+			// The current user is Own; NPC troops (negative owner ids) and allies are foreign.
+			get { return _state.OwnerId == AppModel.UserId ? TroopsOwnerType.Own : TroopsOwnerType.Foreign; }
 		}
 
 				

@@ -703,7 +703,7 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
                         {
                             if (result == DialogResult.Ok)
                                 InstantBuyTechnology();
-                        }, comment: true);
+                        });
             }
             else
             {

@@ -324,7 +324,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
     public void OpenCalculator(Action<CalculatorDataFields> okAction, int min, int max)
     {
       AppViewModel.Popups.Open(
-        PopupType.Calculator,
+        PopupType.CalculatorPopup,
         new CalculatorPopupContext.State
         {
           NeedToUseSignedValues = false,

@@ -272,7 +272,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
         {
             AppViewModel.Popups
                 .Open(
-                    PopupType.Calculator,
+                    PopupType.CalculatorPopup,
                     new CalculatorPopupContext.State
                     {
                         NeedToUseSignedValues = false,

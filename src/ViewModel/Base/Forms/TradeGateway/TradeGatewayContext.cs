@@ -166,6 +166,10 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
             Resources,
             Technologies,
             Caravans,
+            /// <summary>
+            /// Sending resources to other players.
+            /// </summary>
+            Delivery = Resources,
         }
     }
 }

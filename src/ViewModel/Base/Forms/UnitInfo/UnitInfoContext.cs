@@ -152,15 +152,15 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
         {
             // The calculator's limits are read at the moment it opens, so they reflect the
             // purchase section's minimum and maximum as of the last refresh.
-            AppViewModel.Popups.Open(PopupType.Calculator,
+            AppViewModel.Popups.Open(PopupType.CalculatorPopup,
                 new CalculatorPopupContext.State
                 {
                     NeedToUseSignedValues = false,
                     SimpleValue = true,
                     OnOkClickAction = OnCalculatorValueSet,
                     StickToLeft = true,
-                    MinValue = DefaultContext.MinUnitQuantity.Get(),
-                    MaxValue = DefaultContext.MaxUnitQuantity.Get()
+                    MinValue = DefaultContext.MinUnitQuantity.Value,
+                    MaxValue = DefaultContext.MaxUnitQuantity.Value
                 });
         }
 

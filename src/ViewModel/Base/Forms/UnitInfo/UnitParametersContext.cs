@@ -388,8 +388,8 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
                 {
                     InfoType = _type.TroopsInfo.KindId
                                == TroopsKindId.Recon
-                                   ? DetailedStatsPopupContext.InfoPopupType.Intelligence
-                                   : DetailedStatsPopupContext.InfoPopupType.AttackLevel,
+                                   ? DetailedStatsPopupContext.InfoPopupType.TroopsIntelligence
+                                   : DetailedStatsPopupContext.InfoPopupType.TroopsAttack,
                     TroopSot = _type,
                     TroopsOwnerType = _troopsOwnerType,
                     IsHeroSquadUnitInfo = _isFormedHeroSquad

@@ -212,7 +212,14 @@ namespace Assets.ViewModel.Base.Forms.UnitShop
             Armoured,
             Artillery,
             Aerospace,
-            Queue
+            Queue,
+            /// <summary>
+            /// The shop's troop kinds by their unit groups: cybernetic (human) units on the infantry
+            /// tab, androids on the artillery tab, unit carriers on the aerospace tab.
+            /// </summary>
+            Cybernetic = Infantry,
+            Android = Artillery,
+            UnitCarriers = Aerospace
         }
 
         public readonly UnitShopTabContext Infantry = new UnitShopTabContext(Tab.Infantry);

@@ -267,7 +267,7 @@ namespace Assets.ViewModel.Base.Forms.UpgradableUnit
 
         public void OpenCalculator()
         {
-            AppViewModel.Popups.Open(PopupType.Calculator, new CalculatorPopupContext.State
+            AppViewModel.Popups.Open(PopupType.CalculatorPopup, new CalculatorPopupContext.State
             {
                 NeedToUseSignedValues = false,
                 SimpleValue = true,

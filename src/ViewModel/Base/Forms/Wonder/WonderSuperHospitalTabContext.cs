@@ -96,7 +96,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             {
                 // Once the revival window has run out, this tab is replaced by the black market
                 // opened on its hospital tab, without going back.
-                AppViewModel.Forms.Open(FormType.BlackMarket, new BlackMarketContext.State() 
+                AppViewModel.Forms.Open(FormType.BlackMarketForm, new BlackMarketContext.State() 
                 {
                     NeedToGoBack = false,
                     TabToOpen = BlackMarketContext.BMTabs.Hospital

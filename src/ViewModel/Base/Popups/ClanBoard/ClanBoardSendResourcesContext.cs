@@ -142,7 +142,7 @@ namespace Assets.ViewModel.Base.Popups.ClanBoard
                 MaxValue = MaxWantedResourcesAmount
             };
 
-            AppViewModel.Popups.Open(PopupType.ShowCalculator, state);
+            AppViewModel.Popups.Open(PopupType.CalculatorPopup, state);
         }
 
         public void OnCalculatorValueSet(CalculatorDataFields data)

@@ -87,7 +87,7 @@ namespace Assets.ViewModel.Base.Popups.ClanBoard {
         /// </summary>
         public void OpenTimeSelectionPopup(WallMessageGroupId type, bool withDays = false) {
             AppViewModel.Popups.Open(
-                withDays ? PopupType.DatePicker : PopupType.TimePicker,
+                withDays ? PopupType.DayHourSelectorPopup : PopupType.HourMinuteSelectorPopup,
                 new DateTimeSelectorContext.State {
                     OnOkAction = OnOkAction,
                     MaxMinutesValue =

@@ -45,7 +45,7 @@ namespace Assets.ViewModel.Base.Popups.Hero
                 FormType.ClothesForm,
                 new ClothesFormContext.State
                     {
-                        TabToOpen = CurrentState.IsWeapon ? ClothesFormContext.EquipmentTabs.Weapons : ClothesFormContext.EquipmentTabs.Armor,
+                        TabToOpen = CurrentState.IsWeapon ? ClothesFormContext.EquipmentTabs.Weapon : ClothesFormContext.EquipmentTabs.Clothes,
                         ItemIdToSelect = CurrentState.ItemId
                     });
         }

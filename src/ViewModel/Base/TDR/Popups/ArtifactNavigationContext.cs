@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Common.ModelTime;
-using Assets.Model.Base.Data.GameServer.Models.Responses;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Artifacts;
 using Assets.Model.Base.Gameplay.Common;
@@ -12,17 +10,13 @@ using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Failable;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.TDR;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Formatters;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.Artifacts;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Common;
 using Assets.Views;
 
 namespace Assets.ViewModel.Base.TDR.Popups
@@ -309,7 +303,7 @@ namespace Assets.ViewModel.Base.TDR.Popups
             if (needArsenal)
             {
                 Close(false);
-                AppViewModel.Forms.Open(Views.FormType.ArtifactsForm, new ArtifactsContext.State());
+                AppViewModel.Forms.Open(FormType.ArtifactsForm, new ArtifactsContext.State());
             }
             else
             {

@@ -13,6 +13,7 @@ using Assets.ViewModel.Base.Forms.Boost;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Popups;
 using System;
+using Assets.Model.Base;
 
 namespace Assets.ViewModel.Base.Controls.ActionPanel.Items
 {
@@ -311,7 +312,7 @@ namespace Assets.ViewModel.Base.Controls.ActionPanel.Items
 			case ActionPanelBuildItemContext.ActionTypes.BoostWithCrystals:
 				// The purchase confirmation opens only when the crystal check passes; otherwise
 				// that check shows its own popup.
-				if (resources != null && resources.CheckAndShowMissingCrystalsPopup())
+				if (resources != null && MiniBankHelper.CheckAndShowMissingCrystalsPopup(resources))
 				{
 					AppViewModel.Popups.Open(PopupType.PurchaseConfirmationPopup, new PurchaseConfirmationContext.State
 					{
@@ -349,7 +350,7 @@ namespace Assets.ViewModel.Base.Controls.ActionPanel.Items
 				{
 					return;
 				}
-				if (!workerInfo.Price.CheckAndShowMissingCrystalsPopup())
+				if (!MiniBankHelper.CheckAndShowMissingCrystalsPopup(workerInfo.Price))
 				{
 					return;
 				}

@@ -9,7 +9,6 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.MessageConstants;
 using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Assets.Model.Base.Gameplay.Static;
@@ -17,19 +16,14 @@ using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.Users.Editing;
 using Assets.Model.Base.Gameplay.Users.Notes;
-using Assets.Model.Base.Gameplay.Users.Reading;
-using Assets.Model.Base.Gameplay.Users.Reading.Components.MessagesComponent;
 using Assets.Model.Base.Network;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Contracts;
 using Assets.ViewModel.Base.Common.Misc;
 using Assets.ViewModel.Base.Common.Navigation;
-using Assets.ViewModel.Base.Common.Scenes;
 using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using Assets.ViewModel.Base.Popups;
 using Assets.Views.Base;
@@ -447,7 +441,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
         private void HideAllPointers(LayerId layerId, bool isActive)
         {
             // Only reacts when the sector layer is being hidden.
-            if (layerId != LayerId.Sector || isActive) return;
+            if (layerId != LayerId.Ground || isActive) return;
 
             _moveToBuilding = null;
             _moveToPosition = null;
@@ -1278,11 +1272,11 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
                 if (sceneObjectContext.HasInfoContext)
                 {
                     sceneObjectContext.Context.Value.SetBuildingEditing(false);
-                    // Resource buildings go back to OnSector and all other buildings to
-                    // Clusterized, the same as after a successful apply.
+                    // Resource buildings go back to Slot and all other buildings to
+                    // Placed, the same as after a successful apply.
                     sceneObjectContext.Context.Value.SetOnSectorState(IsResourceBuilding(sceneObjectContext.TypeId)
-                        ? SectorBuildingInfoContext.BuildingOnSectorState.OnSector
-                        : SectorBuildingInfoContext.BuildingOnSectorState.Clusterized);
+                        ? SectorBuildingInfoContext.BuildingOnSectorState.Slot
+                        : SectorBuildingInfoContext.BuildingOnSectorState.Placed);
                     // Unsaved temporary positions are thrown away.
                     sceneObjectContext.Context.Value.ResetPosition();
                 }
@@ -1398,8 +1392,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
                 if (sc.HasInfoContext)
                 {
                     sc.Context.Value.SetOnSectorState(IsResourceBuilding(sc.TypeId)
-                        ? SectorBuildingInfoContext.BuildingOnSectorState.OnSector
-                        : SectorBuildingInfoContext.BuildingOnSectorState.Clusterized);
+                        ? SectorBuildingInfoContext.BuildingOnSectorState.Slot
+                        : SectorBuildingInfoContext.BuildingOnSectorState.Placed);
                 }
             }
 

@@ -3,6 +3,7 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Messages.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.Model.Base;
 
 namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
 {

@@ -111,7 +111,7 @@ namespace Assets.ViewModel.Base.Forms.BlackMarket.Items
             new BuySectorSkinCmd(_skin).IfOk(cmd =>
             {
 
-                Notifications.PushLocalizedNotification(Localizer.Instance.Localize("forms-formBlackMarket-blackMarketItem-success-title"), NotificationGroupId.ItemsUse);
+                AppModel.Notifications.PushLocalizedNotification(Localizer.Instance.Localize("forms-formBlackMarket-blackMarketItem-success-title"), NotificationGroupId.ItemsUse);
             }).Execute();
         }
 

@@ -136,11 +136,11 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification
 
             TotalTroopsAmount = user.Troops.GetTroopsAmount(_filteredTroops);
 
-            var ownerType = TroopsOwnerType.Other;
+            var ownerType = TroopsOwnerType.Foreign;
             // Troops count as the user's own only when the owner id is the current user. A missing
             // owner id is treated as another player's.
             if (_ownerId.HasValue && _ownerId == AppModel.UserId)
-                ownerType = TroopsOwnerType.User;
+                ownerType = TroopsOwnerType.Own;
 
             Troops.Set(user, _filteredTroops, _filter.CategoryFilter, ownerType, _filter.KindIdfilter == TroopsKindId.Recon);
 
