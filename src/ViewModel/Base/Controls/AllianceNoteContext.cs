@@ -70,7 +70,7 @@ namespace Assets.ViewModel.Base.Controls
 		/// Stores the id and clears the pending-join flag before looking up the note; if no note
 		/// exists for the id, all displayed values keep their previous contents.
 		/// </summary>
-		public void Set(UserReadContext user, long allianceId, bool isAcademy)
+		public void Set(UserReadContext user, long allianceId, bool hideButtons)
 		{
 			this._allianceId = allianceId;
 			this._waitJoinCommand = false;

@@ -44,7 +44,7 @@ namespace Assets.ViewModel.Base.Controls {
             get { return !this.IsHideEmpty || ((int) this._value >= 1); }
         }
 
-        public void SetValue(double value, bool isEnough, string postValue = "", bool needFormat = false) {
+        public void SetValue(double value, bool isEnough = true, string postValue = "", bool needFormat = false) {
             this._value = value;
             this._postValue = postValue ?? string.Empty;
 

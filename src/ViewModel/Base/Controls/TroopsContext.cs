@@ -33,7 +33,7 @@ namespace Assets.ViewModel.Base.Controls
         private bool _isProtectiveShieldActive;
         public bool HasLossesForHospital { get; private set; }
 
-        public void Set(UserReadContext user, Dictionary<int, long> troops, TroopsFilterCategories? filter, TroopsOwnerType ownerType, bool isIntelligence, Dictionary<int, long> bunkerTroops, BattleResult.HeroBattleInfo heroInfo = null, Troops heroSquadTroops = null)
+        public void Set(UserReadContext user, Dictionary<int, long> troops, TroopsFilterCategories? filter, TroopsOwnerType ownerType, bool isIntelligence, Dictionary<int, long> bunkerTroops = null, BattleResult.HeroBattleInfo heroInfo = null, Troops heroSquadTroops = null)
         {
             _ownerType = ownerType;
             var allTroops = TroopsFilterHelper.ConvertTroopsList(troops, null, false);

@@ -256,8 +256,8 @@ namespace Assets.ViewModel.Base.Popups
 
         public void ClosePopup()
         {
-            // Closing with updateCallback set lets the opener react to the close.
-            Close(updateCallback : true);
+            // A synchronous close, so the opener reacts to it at once.
+            Close(true);
         }
 
         public class State

@@ -174,7 +174,7 @@ namespace Assets.ViewModel.Base.Forms.Bank
 
 						if (discountData.Bonuses != null)
 						{
-							goldMoney += discountData.Bonuses.Resources.GoldMoney;
+							goldMoney += (long) discountData.Bonuses.Resources.GoldMoney;
 						}
 
 						NewAmount.Set(goldMoney);
@@ -226,7 +226,7 @@ namespace Assets.ViewModel.Base.Forms.Bank
 						foreach (var item in _chosenItems)
 						{
 							var itemContext = new ItemContext();
-							itemContext.Set(item.Key, item.Value, isShort: true, selectable: false, onClick: null);
+							itemContext.Set(item.Key, item.Value);
 							Items.Add(itemContext);
 
 							// Checked after adding, so at most ItemsCountToShow items are listed;

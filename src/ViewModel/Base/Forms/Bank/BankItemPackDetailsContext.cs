@@ -42,7 +42,7 @@ namespace Assets.ViewModel.Base.Forms.Bank
 			// Needs at least one chosen item; First() throws on an empty dictionary, e.g. for
 			// plain products.
 			SecondItemDescription.Set(item.ChosenItems.First().Key.GraphicsInfo.Name);
-			SecondItemEntity.Set(item.ChosenItems.First().Key, item.ChosenItems.First().Value, isShort: true, selectable: false, onClick: null);
+			SecondItemEntity.Set(item.ChosenItems.First().Key, item.ChosenItems.First().Value);
 			DetailsPopupHeaderText.Set(item.Title.Value);
 			PriceLabel.Set(!string.IsNullOrEmpty(item.Product.Price) ? item.Product.Price : string.Format("{0} USD", item.Product.Amount));
 			Tier.Set(item.Tier);

@@ -169,7 +169,7 @@ namespace Assets.ViewModel.Base.Forms.Bank
             Model.Base.Gameplay.Common.Resources bonus = discountData.DepositDiscount.PromotionOffer.GetResources();
 
             long productGoldAmount = depositProductInfo != null ? depositProductInfo.GoldMoney : 0;
-            long bonusAmount = bonus != null ? bonus.GoldMoney : 0;
+            long bonusAmount = bonus != null ? (long) bonus.GoldMoney : 0;
 
             return productGoldAmount + bonusAmount;
         }

@@ -39,7 +39,7 @@ namespace Assets.ViewModel.Base.Forms.BlackMarket
 			HasContent.Set(itemType != null);
 			if (HasContent.Value)
 			{
-				Item.Set(itemType);
+				Item.Set(itemType, 1);
 			}
 		}
 		

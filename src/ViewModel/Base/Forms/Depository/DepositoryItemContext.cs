@@ -96,7 +96,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 			// The click handler is attached only when CanBeActivated is true at this point.
 			// SetActiveItemData runs afterwards and can clear CanBeActivated, but the handler
 			// stays attached.
-			this.Item.Set(itemObject.Type, user.Items.GetItemsCount(itemObject.Id), showCount: true, showInSector: !_itemObject.ActivatedAt.HasValue, onClick: (CanBeActivated ? ActivateItem : (Action)null));
+			this.Item.Set(itemObject.Type, user.Items.GetItemsCount(itemObject.Id), true, !_itemObject.ActivatedAt.HasValue, CanBeActivated ? ActivateItem : (Action)null);
 
 			SetActiveItemData(user, itemObject);
 		}

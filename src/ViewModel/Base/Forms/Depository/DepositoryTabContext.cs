@@ -109,7 +109,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 				groups.Add(group);
 			}
 
-			IsEmptyTab.Set(!groups.AotAny<DepositoryItemsGroupContext>());
+			IsEmptyTab.Set(!groups.AotAny());
 			this.Collection.Set(groups);
 
 			// Only the first row is flagged, so the view can treat it differently.

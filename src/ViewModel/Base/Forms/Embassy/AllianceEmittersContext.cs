@@ -109,7 +109,12 @@ namespace Assets.ViewModel.Base.Forms.Embassy
                             var levelCompares = location1.GameData.TowerData.Level.CompareTo(location.GameData.TowerData.Level);
                             return levelCompares != 0 ? levelCompares : location.Id.CompareTo(location1.Id);
                         });
-                        Emitters.Set(user, myTowers);
+                        Emitters.Set(myTowers.Select(location =>
+                        {
+                            var item = new EmittersListItemContext();
+                            item.Set(user, location);
+                            return item;
+                        }));
                     }
                     ShowList.Set(user.Alliance.Towers != null && AotFixes.AotAny(myTowers));
                     ShowNewbieInfo.Set(!ShowList);

@@ -94,7 +94,7 @@ namespace Assets.ViewModel.Base.Forms.Emitters
                 // upgrade. Gold is zeroed, so contributions never ask for gold.
                 _upgradeCost = Resources.Scale(staticTowerData.UpgradePrice[towerData.Level - 1].Clone(), 0.01);
                 _upgradeCost.GoldMoney = 0;
-                UpgradeCost.Set(_upgradeCost, user: user);
+                UpgradeCost.Set(_upgradeCost, userCtx: user);
             }
 
             // Stored money divided by the per-percent price gives the progress in percent. For

@@ -54,7 +54,7 @@ namespace Assets.ViewModel.Base.Forms.Emitters
         /// <summary>
         /// Plain list use: the source id stays 0, so no loss is calculated.
         /// </summary>
-        public void Set(long destLocId, bool isOwn)
+        public void Set(long destLocId, bool isOwn = false)
         {
             DestId = destLocId;
             IsSendAntigenForm.Set(false);

@@ -32,8 +32,8 @@ namespace Assets.ViewModel.Base.Forms.GlobalMission
 
 		public void ClosePopup()
 		{
-			// forward: false is passed so the close does not go forward to another form.
-			Close(forward: false);
+			// An asynchronous close; no other form is opened.
+			Close(false);
 		}
 
 		public void OnGotoGMClick()

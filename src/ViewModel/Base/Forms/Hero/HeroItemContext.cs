@@ -77,7 +77,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 			Subscriber.Enable(user.Hero.InventoryChanged);
 		}
 
-		public void Set(long itemId, Action<long> callback, UserReadContext residentUser = null)
+		public void Set(long itemId, Action<long> callback = null, UserReadContext residentUser = null)
 		{
 			Id = itemId;
 			// Only one click callback is kept, whichever Set was called last.
@@ -102,7 +102,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 			MarkAsDirty();
 		}
 
-		public void SetEmpty(Action<long> callback)
+		public void SetEmpty(Action<long> callback = null)
 		{
 			Set(Empty, callback);
 		}
@@ -113,7 +113,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 			_onClickContextCallback = null;
 		}
 
-		public void SetGhost(HeroItemKindId kind, Action<long> callback)
+		public void SetGhost(HeroItemKindId kind, Action<long> callback = null)
 		{
 			// The template is set before the id, because refresh returns early for ghosts and
 			// never sets it.

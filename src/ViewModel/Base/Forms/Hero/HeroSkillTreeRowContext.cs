@@ -15,10 +15,10 @@ namespace Assets.ViewModel.Base.Forms.Hero
 
 		public HeroSkillTreeRowContext()
 		{
-			Collection.Set(new HeroSkillTreeElementContext()
+			Collection.Set(new[] { new HeroSkillTreeElementContext()
 				, new HeroSkillTreeElementContext()
 				, new HeroSkillTreeElementContext()
-				);
+				});
 		}
 
 		#region Logging

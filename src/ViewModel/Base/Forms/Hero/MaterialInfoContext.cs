@@ -56,13 +56,13 @@ namespace Assets.ViewModel.Base.Forms.Hero
                 Count.Set(materialData.Count);
                 // Per-piece price is the grade's silver sell price rounded to a whole number, e.g.
                 // 2.5 rounds to 2 under Mathf's banker's rounding.
-                _priceForPiece = Mathf.RoundToInt(materialType.GradeInfos[_materialData.Grade].SellPrice.Silver);
+                _priceForPiece = Mathf.RoundToInt((float) materialType.GradeInfos[_materialData.Grade].SellPrice.Silver);
                 // Each new selection resets the sell quantity to one, so a count chosen for a
                 // previous material is not carried over.
                 _materialsCountForSale = InitialMaterialsCount;
                 UpdateSellData();
 
-                MaterialSlot.SetData(materialData, showCount:true, clickAction:null, showEmptySlotIcon:false, populateEmptySlots:true);
+                MaterialSlot.SetData(materialData, true, null, false, true);
             }
         }
 

@@ -100,7 +100,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
             // higher grade or count.
             var dTuples = tuples.OrderByDescending(tuple => tuple.Grade).ThenByDescending(tuple => tuple.Count).ToList(); // sort by descending
 
-            Materials.Set(dTuples, tuple => new MaterialContext(tuple, showCount: true, clickAction: OnMaterialClick, showEmptySlotIcon:false, populateEmptySlots: true));
+            Materials.Set(dTuples, tuple => new MaterialContext(tuple, true, OnMaterialClick, false, true));
         }
 
         public void OnMaterialClick(MaterialItemData materialData, MaterialContext matContext)

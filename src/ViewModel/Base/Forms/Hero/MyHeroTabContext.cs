@@ -249,7 +249,7 @@ namespace Assets.ViewModel.Base.Forms.Hero {
 
             for (int i = 0; i < grouppedEffects.Count; i++) {
                 var effect = new HeroEffectItemContext();
-                effect.Set(AppModel.ResidentUserContext, grouppedEffects[i]);
+                effect.Set(AppModel.ResidentUserContext, grouppedEffects[i], i % 2 == 1);
                 effectsToShow.Add(effect);
             }
             return effectsToShow;

@@ -107,8 +107,8 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			}
 			else if (completion.ByStats != null)
 			{
-				currentCount = user.Stats.GetValue(completion.ByStats.StatsTypeId);
-				requiredCount = completion.ByStats.ValueRequired;
+				currentCount = (long) user.Stats.GetValue(completion.ByStats.StatsTypeId);
+				requiredCount = (long) completion.ByStats.ValueRequired;
 			}
 			// Clamps progress so it never shows more than required, e.g. 7 built of 5 required
 			// shows as 5.

@@ -224,7 +224,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
                                              // lowest-scoring entry.
                                              _lastIdValue = i.EntityId;
                                              var context = new RatingItemContext();
-                                             context.Set(i, _place);
+                                             context.Set(i, _place, _ratingType);
                                              if (_userId == i.EntityId)
                                                  context.SetCurrentUser(true);
 

@@ -150,7 +150,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
         /// and stays "1000". For clans with a territory value, the occupied-territory text is shown
         /// instead of points.
         /// </summary>
-        public void SetCorrectPointsValue(double? territory, long points, bool isPlayer)
+        public void SetCorrectPointsValue(double? territory, long points, bool isPlayer = true)
         {
             if (isPlayer)
             {
@@ -169,7 +169,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
         /// Zero or negative places show "??". Larger places are capped by the limit for the chosen
         /// rating kind.
         /// </summary>
-        public void SetPlaceMode(int place, bool isUserRating)
+        public void SetPlaceMode(int place, bool isUserRating = true)
         {
             PlaceInt.Set(place);
             switch (place)

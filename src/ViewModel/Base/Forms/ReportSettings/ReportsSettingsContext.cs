@@ -63,7 +63,7 @@ namespace Assets.ViewModel.Base.Forms.ReportSettings
                 SelectedPercent = user.Messages.BattleReportReinforcementLossesThreshold ?? -1
             });
 
-            Items.Set(_failedAttacksOnYourSector, _failedAttacksOnEmmiters, _failedAttacksOnReinforcments);
+            Items.Set(new[] { _failedAttacksOnYourSector, _failedAttacksOnEmmiters, _failedAttacksOnReinforcments });
         }
 
         /// <summary>

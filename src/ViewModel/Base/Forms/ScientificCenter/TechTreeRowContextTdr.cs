@@ -15,7 +15,7 @@ namespace Assets.ViewModel.Base.Forms.ScientificCenter
 		public readonly Collection<TechTreeElementContextTdr> Collection = new Collection<TechTreeElementContextTdr>();
 		public TechTreeRowContextTdr()
 		{
-			Collection.Set(new TechTreeElementContextTdr(), new TechTreeElementContextTdr(), new TechTreeElementContextTdr());
+			Collection.Set(new[] { new TechTreeElementContextTdr(), new TechTreeElementContextTdr(), new TechTreeElementContextTdr() });
 		}
 
 		private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

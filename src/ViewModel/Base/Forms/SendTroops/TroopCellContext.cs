@@ -67,7 +67,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
         private bool _isFormedHeroSquad;
         
         public void Set(SceneObjectType troopType, long totalCount, long selectedCount, bool isFocused,
-                        Action<TroopCellContext> onFocusCallback, TroopsOwnerType owner,
+                        Action<TroopCellContext> onFocusCallback, TroopsOwnerType owner = TroopsOwnerType.Own,
                         Dictionary<int, long> selectedTroops = null, bool isLossesDisplay = false,
                         bool isFormedHeroSquad = false) {
             _troopType = troopType;
@@ -142,7 +142,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
             }
         }
 
-        public void SetViewMode(bool singleTapMode, bool isViewingFormedHeroSquad) {
+        public void SetViewMode(bool singleTapMode, bool isViewingFormedHeroSquad = false) {
             _singleTapMode = singleTapMode;
             _isFormedHeroSquad = isViewingFormedHeroSquad;
         }

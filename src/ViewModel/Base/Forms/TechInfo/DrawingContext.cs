@@ -33,7 +33,7 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
         /// Refreshes this tile for reuse and returns it, so calls can be chained. A null type
         /// leaves the previous Type and IconUrl in place.
         /// </summary>
-        public DrawingContext Set(SceneObjectType type, bool isCollected, int partNumber, int count, bool isLearned, bool isSelectable = false, Action onClickCallback = null)
+        public DrawingContext Set(SceneObjectType type, bool isCollected, int partNumber, int count, bool isLearned = false, bool isSelectable = false, Action onClickCallback = null)
         {
             if (Type.Value != type && type != null)
             {

@@ -128,7 +128,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
         private void FillUpOffers()
         {
             // Clears the collection before the rebuilt list is set.
-            this.ItemsCollection.Set();
+            this.ItemsCollection.Clear();
 
             var list = new List<OffersItemContext>();
 

@@ -323,9 +323,9 @@ namespace Assets.ViewModel.Base.Forms.Clans.MyClan
 			AppViewModel.Popups.Open(PopupType.CalculatorPopup, new CalculatorPopupContext.State
 			{
 				NeedToUseSignedValues = false,
-				SimpleValue = new bool?(true),
+				SimpleValue = true,
 				OnOkClickAction = new Action<CalculatorDataFields>(this.OnCalculatorValueSet),
-				StickToLeft = new bool?(true),
+				StickToLeft = true,
 				MinValue = new int?(this._minRequiredLevel),
 				MaxValue = new int?(this._maxRequiredLevel),
 				FirstInitialValue = new int?(this._modelReqLevel),

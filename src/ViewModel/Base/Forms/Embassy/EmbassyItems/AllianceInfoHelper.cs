@@ -17,7 +17,7 @@ namespace Assets.ViewModel.Base.Forms.Embassy.EmbassyItems
         /// Rounds to 2 decimals, then up to a whole unit; 1234.567 gives 1235, shown as 1.2 in
         /// thousands. Values up to 1000 use the unit format.
         /// </summary>
-        public static string GetAllianceOccupiedTerritoryString(double val, bool showTitle)
+        public static string GetAllianceOccupiedTerritoryString(double val, bool showTitle = true)
         {
             var distance = Math.Ceiling(Math.Round(val, 2));
                 
