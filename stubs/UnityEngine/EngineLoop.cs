@@ -11,16 +11,10 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		private struct PendingDestroy
-		{
-			public Object Target;
-			public float Time;
-		}
-
 		private static readonly List<GameObject> GameObjects = new List<GameObject>();
 		private static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
 		private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-		private static readonly List<PendingDestroy> Destroys = new List<PendingDestroy>();
+		private static readonly List<Object> Destroys = new List<Object>();
 		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> Methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		private static readonly object EndOfFrame = new object();
 
@@ -90,6 +84,27 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// Puts an asset under a Resources path, for Resources.Load to find (no assets ship with this
+		/// build). A game object (or the one of a component) becomes a prefab: with its children it
+		/// leaves its scene and counts as inactive, so its scripts get no messages; Instantiate copies
+		/// it as active as it was. Register a game object before adding its components, so that their
+		/// Awake waits for the copies.
+		/// </summary>
+		public static void AddResource(string path, Object asset)
+		{
+			var go = asset as GameObject;
+			if (go == null && asset is Component) go = ((Component)asset)._gameObject;
+			if (go != null)
+			{
+				go = go._transform.root._gameObject;
+				go._isPrefab = true;
+				foreach (Transform t in go._transform.SelfAndDescendants()) t._gameObject._scene = null;
+				RefreshTree(go);
+			}
+			Resources.Add(path, asset);
+		}
+
 		/// <summary>Destroys every object (with OnDisable and OnDestroy), forgets scenes, coroutines and unsaved preferences, and resets time.</summary>
 		public static void Reset()
 		{
@@ -102,6 +117,7 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Destroys.Clear();
 			SceneManager.Reset();
+			Resources.Clear();
 			PlayerPrefs.Unload();
 			Time.frameCount = 0;
 			Time.time = 0f;
@@ -232,21 +248,21 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void QueueDestroy(Object target, float delay)
+		internal static void QueueDestroy(Object target)
 		{
-			Destroys.Add(new PendingDestroy { Target = target, Time = Time.time + delay });
+			Destroys.Add(target);
 		}
 
 		private static void FlushDestroys()
 		{
-			for (int round = 0; round < 100; round++)
+			// OnDestroy may destroy more; those go in the same frame.
+			while (Destroys.Count > 0)
 			{
-				var due = Destroys.FindAll(d => d.Time <= Time.time);
-				if (due.Count == 0) break;
-				Destroys.RemoveAll(d => d.Time <= Time.time);
-				foreach (PendingDestroy d in due)
+				Object[] due = Destroys.ToArray();
+				Destroys.Clear();
+				foreach (Object target in due)
 				{
-					DestroyNow(d.Target);
+					DestroyNow(target);
 				}
 			}
 		}
@@ -372,25 +388,6 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException ?? e);
 			}
 			return true;
-		}
-
-		internal static bool SendMessage(GameObject go, string name, object value)
-		{
-			bool received = false;
-			foreach (Component c in go._components.ToArray())
-			{
-				var b = c as MonoBehaviour;
-				if (b == null || b._destroyed) continue;
-				if (FindMethod(b.GetType(), name, 1) != null)
-				{
-					received |= Send(b, name, new[] { value });
-				}
-				else
-				{
-					received |= Send(b, name, null);
-				}
-			}
-			return received;
 		}
 
 		#endregion

@@ -7,11 +7,6 @@ namespace UnityEngine
 	{
 		private readonly byte[] _bytes;
 
-		public TextAsset()
-			: this(string.Empty)
-		{
-		}
-
 		public TextAsset(string text)
 		{
 			_bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);

@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Common.Binding.Core;
 using Assets.Views.Common.Binding.Utils;
+using Assets.Views.Common.Utils;
 using UnityEngine;
 
 // ReSharper disable CoVariantArrayConversion
@@ -366,6 +367,18 @@ namespace Assets.Views.Base.Common.Binding.Collections
 
             // Applies the new anchor targets to the widget.
             widget.ResetAnchors();
+        }
+
+        /// <summary>
+        /// Selects in the collection the item that the given object shows, found by its name.
+        /// </summary>
+        public void OnSelectionChange(GameObject item)
+        {
+            int index;
+            if (Collection != null && item != null && int.TryParse(item.name, out index))
+            {
+                Collection.SelectedIndex = index;
+            }
         }
 
         public GameObject GetItemByIndex(int index)
