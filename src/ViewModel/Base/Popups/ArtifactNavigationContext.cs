@@ -21,7 +21,7 @@ namespace Assets.ViewModel.Base.Popups
 	/// Popup for one artifact. The assigned state fills every field and decides which buttons show,
 	/// and the button handlers forward to Listener with SlotId.
 	/// </summary>
-	internal class ArtifactNavigationContext : PopupContext<ArtifactNavigationContext.StateBase>
+	public class ArtifactNavigationContext : PopupContext<ArtifactNavigationContext.StateBase>
 	{
 		public IListener Listener;
 		public int SlotId;

@@ -105,7 +105,7 @@ namespace Assets.ViewModel.Base.Popups
 
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
 
         public class State

@@ -287,6 +287,12 @@ namespace Assets.ViewModel.Base.Popups
                 return;
             }
 
+            SceneObject soInProgress;
+            using (UserReadContext user = AppModel.ReadUser())
+            {
+                soInProgress = _soInProgressRef.Get(user);
+            }
+
             // A free boost, or a user with no boost items, buys the boost straight away; otherwise
             // the boost popup lets the user choose.
             if (_isFree || (_boughtAccelerationBoostsCount != null && _boughtAccelerationBoostsCount == 0))
@@ -294,7 +300,7 @@ namespace Assets.ViewModel.Base.Popups
                 BoostTypeId boostType = _isBuilding ? BoostTypeId.AccelerationBoost : BoostTypeId.AccelerationBoostForTechnology;
 
                 // The popup closes only once the command actually starts.
-                new BuyBoostTdrCmd(boostType, _soInProgressRef)
+                new BuyBoostTdrCmd(boostType, soInProgress)
                     .BlockUi()
                     .IfStarting(cmd => ClosePopup())
                     .Execute();
@@ -302,7 +308,7 @@ namespace Assets.ViewModel.Base.Popups
             else
             {
                 ClosePopup();
-                AppViewModel.OverlayForms.Open(PopupType.BoostPopup, new BoostContext.State(_soInProgressRef));
+                AppViewModel.OverlayForms.Open(PopupType.BoostPopup, new BoostContext.State(soInProgress));
             }
         }
     }

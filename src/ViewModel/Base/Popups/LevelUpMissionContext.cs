@@ -112,7 +112,7 @@ namespace Assets.ViewModel.Base.Popups
         [UsedImplicitly]
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
     }
 }

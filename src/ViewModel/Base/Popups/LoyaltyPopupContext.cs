@@ -51,7 +51,7 @@ namespace Assets.ViewModel.Base.Popups
         [UsedImplicitly]
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
     }
 }

@@ -303,14 +303,11 @@ namespace Assets.ViewModel.Base.Popups
         {
             new UnitSendCmd(AppModel.UserId,
                             -_id,
-                            targetSign: null,
-                            payload: payload,
-                            speedMultiplier: null,
+                            null,
+                            payload,
                             targetTypeId: MapObjectTypeId.UserOrLocation,
-                            timeToArrive: null,
-                            clockwise: false,
-                            strikesAmount: strikesAmount,
-                            heroManeuverTroops: heroInBunker ? troops : null)
+                            monsterAttacksCount: strikesAmount,
+                            squadBunkerTroops: heroInBunker ? troops : null)
                 .IfOk((IGameCmd c) =>
                 {
                     _alreadySent = true;
@@ -381,7 +378,7 @@ namespace Assets.ViewModel.Base.Popups
                                                            user.MapPos,
                                                            note.MapPos,
                                                            heroInBunker,
-                                                           detailed: true);
+                                                           true);
                 // Arriving exactly at escape time still counts as in time.
                 return timeSpan <= escapeTimeLeft;
             }
@@ -390,7 +387,7 @@ namespace Assets.ViewModel.Base.Popups
         [UsedImplicitly]
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Assets.ViewModel.Base.Popups
 
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
 
         public void OnClick()

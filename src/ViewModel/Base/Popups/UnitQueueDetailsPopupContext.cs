@@ -38,7 +38,7 @@ namespace Assets.ViewModel.Base.Popups
 
         private void OnCloseClick()
         {
-            Close();
+            Close(false);
         }
 
         /// <summary>

@@ -333,7 +333,7 @@ public class TriggerManagerContext : RefreshableContext
 		for (int i = 0; i < itemsIconUrls.Count; i++)
 		{
 			string url = itemsIconUrls[i];
-			if (AppView.Bundles.GetOrWaitAtlas(url, mayNotExist: true, delegate
+			if (AppView.Bundles.GetOrWaitAtlas(url, false, delegate
 			{
 				OnSpriteLoaded(quest.Id);
 			}) != null)

@@ -88,7 +88,7 @@ namespace Assets.ViewModel.Base.Forms.Bank
 
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
 
         #endregion

@@ -42,7 +42,7 @@ namespace Assets.ViewModel.Base.Forms.Bank
 
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
 
         #region CurrentState

@@ -72,7 +72,7 @@ namespace Assets.ViewModel.Base.Forms.Bioreactor
 				// A missing duration is shown as zero time instead of failing.
 				TimeSpan span = durationHoursWithEffects.HasValue ? TimeSpan.FromHours(durationHoursWithEffects.Value) : new TimeSpan(0L);
 				
-				Time.Set(DateFormatHelper.GetDateTimeString(span));
+				Time.Set(DateFormatHelper.GetDateTimeString(span, DateFormatModes.Full));
 
 				if (job != null)
 				{
@@ -100,7 +100,7 @@ namespace Assets.ViewModel.Base.Forms.Bioreactor
 			TimeSpan? leftTime = conversionJob.ConversionFinishTime.HasValue ? (TimeSpan?)(conversionJob.ConversionFinishTime.Value - AppModel.ServerTime.UtcNow) : null;
 			if (leftTime != null)
 			{
-				ProgressTime.Set(DateFormatHelper.GetDateTimeString(leftTime.Value));
+				ProgressTime.Set(DateFormatHelper.GetDateTimeString(leftTime.Value, DateFormatModes.Full));
 				LeftTime.Set((float)leftTime.Value.TotalSeconds);
 				
 				TimeSpan? totalTime = conversionJob.ConversionStartTime.HasValue ? (TimeSpan?)(AppModel.ServerTime.UtcNow - conversionJob.ConversionStartTime.Value) : null;

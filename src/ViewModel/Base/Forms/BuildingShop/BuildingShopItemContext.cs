@@ -43,7 +43,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingShop
             Name.Set(data.Type.Name);
             Description.Set(data.Type.Description);
             BuildingTypeId.Set(data.Type.Id);
-            Level.Set(BuildingFormatHelper.GetBuildingPreviewLevel(data.Type));
+            Level.Set(BuildingFormatHelper.GetBuildingPreviewLevel(data.Type, 0));
             // The defence value comes from level 1 and is 0 when that level has no bonus.
             DefenseValue.Set(data.Type.BuildingInfo.GetLevelInfo<BuildingLevelInfo>(1).DefenceBonusPoints ?? 0);
             _slotId = data.SlotId;

@@ -336,7 +336,7 @@ namespace Assets.ViewModel.Base.Forms.DailyQuests
                             OnRewardCollected(_kind);
 
                     }).Execute();
-                });
+                }, null);
         }
 
         public void OnStartQuest()

@@ -215,7 +215,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 				{
 					// The troops warning is shown only when money mining in the sector is negative
 					// and the user is above the skilled level.
-					if (user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningMoney).GetValue() < 0 && user.Experience.Level > StaticData.Current.SkilledUserLevel)
+					if (user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningMoney).GetValue(true) < 0 && user.Experience.Level > StaticData.Current.SkilledUserLevel)
 					{
 						AppViewModel.Dialogs.OpenMessageBox(
 							Localizer.Instance.Localize("quests_claimReward_troops_warning_message"),

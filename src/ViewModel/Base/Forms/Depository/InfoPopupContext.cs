@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Popups;
 using System;
 using Assets.ViewModel.Base.Common.Contextes;
+using Assets.Model.Base.Gameplay.Users.Data;
 
 namespace Assets.ViewModel.Base.Forms.Depository
 {
@@ -207,7 +208,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
         private void ExecuteCommand()
         {
             new SellItemCmd(Item.Value.Id).IfOk(a =>
-                Model.Base.AppModel.Notifications.PushLocalizedNotification(string.Format(Model.Base.Common.Localization.Localizer.Instance.Localize("forms-formDepository-itemSold"), Name.Value))
+                Model.Base.AppModel.Notifications.PushLocalizedNotification(string.Format(Model.Base.Common.Localization.Localizer.Instance.Localize("forms-formDepository-itemSold"), Name.Value), NotificationGroupId.ItemsUse)
             ).Execute();
         }
     }

@@ -59,7 +59,7 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 
 		public void ClosePopup()
 		{
-			Close();
+			Close(false);
 		}
 
 		public void OnReinforcement()

@@ -150,7 +150,7 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 				if (unit == null)
 					return;
 				AppViewModel.OverlayForms.Open(PopupType.BoostPopup, new BoostContext.State(unit));
-				Close();
+				Close(false);
 			}
 		}
 
@@ -190,17 +190,17 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 				AppViewModel.Forms.Open(FormType.CommandCenterForm, new CommandCenterContext.State { TabToOpen = CommandCenterContext.Tab.MovingUnits, 
 					SubTabIdx = IsMineUnit ? CommandCenterContext.SubTab.Mine : CommandCenterContext.SubTab.Others } );
 			}
-			Close();
+			Close(false);
 		}
 
 		private void OnTimeout()
 		{
-			Close();
+			Close(false);
 		}
 
 		public void ClosePopup()
 		{
-			Close();
+			Close(false);
 		}
 
 		public class State

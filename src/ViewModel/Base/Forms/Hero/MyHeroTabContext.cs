@@ -137,8 +137,8 @@ namespace Assets.ViewModel.Base.Forms.Hero {
 
             // Only effects whose source is a hero item are listed, split by whether they are
             // currently active.
-            var activeEffects = user.EntityEffects.GetFilteredStatsAndGroupEffects(null, EntityEffectsManager.StatEffectsByActivation.Active, EffectSourceKindId.HeroItem);
-            var inactiveEffects = user.EntityEffects.GetFilteredStatsAndGroupEffects(null, EntityEffectsManager.StatEffectsByActivation.Inactive, EffectSourceKindId.HeroItem);
+            var activeEffects = user.EntityEffects.GetFilteredStatsAndGroupEffects(null, EntityEffectsManager.StatEffectsByActivation.Active, new[] { EffectSourceKindId.HeroItem });
+            var inactiveEffects = user.EntityEffects.GetFilteredStatsAndGroupEffects(null, EntityEffectsManager.StatEffectsByActivation.Inactive, new[] { EffectSourceKindId.HeroItem });
             EquipmentEffectsActive.Set(CreateItemEffectsContextsCollection(activeEffects));
             EquipmentEffectsInactive.Set(CreateItemEffectsContextsCollection(inactiveEffects));
 
@@ -263,7 +263,7 @@ namespace Assets.ViewModel.Base.Forms.Hero {
             // The items are queried again here. If they were repaired while the dialog was open,
             // the player gets the "durability is full" notice instead of a command.
             if (EquipmentItemsToRepair.Count == 0) {
-                AppModel.Notifications.PushLocalizedNotification(Localizer.Instance.Localize("notification-repairing_durabilityIsFull"));
+                AppModel.Notifications.PushLocalizedNotification(Localizer.Instance.Localize("notification-repairing_durabilityIsFull"), NotificationGroupId.None);
             } else if (_allEquipmentRepairMissingBerillium > 0) {
                 // Берилла не хватает, отправляем диалог
                 AppViewModel.Dialogs.ShowMissingResourcesPopup(Resources.FromSilver(_allEquipmentRepairMissingBerillium), MissingResPopupCallback);
@@ -277,9 +277,9 @@ namespace Assets.ViewModel.Base.Forms.Hero {
         /// missing-resources popup it carries the amount the player chose to cover.
         /// </summary>
         private void CallRepairAllItemsCmd(Resources missingRes = null) {
-            new RepairItemsCmd(EquipmentItemsToRepair.Select(item => item.Id).ToList(), missingRes)
+            new RepairItemsCmd(EquipmentItemsToRepair.Select(item => item.Id).ToList(), missingRes, true)
                 .IfOk(cmd => {
-                    AppModel.Notifications.PushLocalizedNotification(Localizer.Instance.Localize("forms-hero_NotificationEquipmentRepaired"));
+                    AppModel.Notifications.PushLocalizedNotification(Localizer.Instance.Localize("forms-hero_NotificationEquipmentRepaired"), NotificationGroupId.None);
                 })
                 .Execute();
         }

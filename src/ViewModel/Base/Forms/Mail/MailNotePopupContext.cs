@@ -165,7 +165,7 @@ namespace Assets.ViewModel.Base.Forms.Mail
 
         public void ClosePopup()
         {
-            Close();
+            Close(false);
         }
     }
 }

@@ -8,6 +8,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using System;
 using System.Reflection;
 using System.Threading;
+using Assets.Common.PerformanceProfiler;
 
 namespace Assets.ViewModel.Base.Forms.PromoQuests
 {

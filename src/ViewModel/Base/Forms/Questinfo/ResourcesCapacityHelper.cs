@@ -189,7 +189,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
 								callbackCommand();
 							else
 								AppViewModel.Forms.Open(FormType.BuildingInfoForm,
-									new BuildingInfoContext.State(building));
+									new BuildingInfoContext.State(sob));
 						}
 					});
 				}

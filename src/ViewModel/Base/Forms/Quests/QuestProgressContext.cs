@@ -301,24 +301,30 @@ namespace Assets.ViewModel.Base.Forms.Quests
 				return;
 			BoostTypeId boostTypeId;
 			long troopsOrderId = 0;
+			SceneObject requiredObject;
+			TroopsOrder requiredTroopOrder = null;
 			// Ids and types are read inside the user context, then commands run after it is
 			// closed.
 			using (var ctx = AppModel.ReadUser())
 			{
 				var sceneObject = _requiredUserRef.Get(ctx);
+				requiredObject = sceneObject;
 				// Returns when the required object is missing, even if a troop order is set.
 				if (sceneObject == null)
 					return;
 				boostTypeId = GetBoostTypeId(sceneObject);
 				if(!_requiredTroopOrderRef.IsNull)
-					troopsOrderId = _requiredTroopOrderRef.Get(ctx).Id;
+				{
+					requiredTroopOrder = _requiredTroopOrderRef.Get(ctx);
+					troopsOrderId = requiredTroopOrder.Id;
+				}
 			}
 			if (FreeBoost)
 			{
 				if (!_requiredUserRef.IsNull)
 				{
 					// The object boost takes priority over a troop order when both are set.
-					new BuyBoostTdrCmd(boostTypeId, _requiredUserRef)
+					new BuyBoostTdrCmd(boostTypeId, requiredObject)
 						.IfOk(cmd => MarkAsDirty())
 						.Execute();
 				}
@@ -333,9 +339,9 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			{
 				// Paid boosts open the confirmation popup instead of buying straight away.
 				if (!_requiredTroopOrderRef.IsNull && _troopOrderTypeId != null)
-					AppViewModel.OverlayForms.Open(PopupType.BoostPopup, new BoostContext.State(_requiredTroopOrderRef));
+					AppViewModel.OverlayForms.Open(PopupType.BoostPopup, new BoostContext.State(requiredTroopOrder));
 				else if (!_requiredUserRef.IsNull)
-					AppViewModel.OverlayForms.Open(PopupType.BoostPopup, new BoostContext.State(_requiredUserRef));
+					AppViewModel.OverlayForms.Open(PopupType.BoostPopup, new BoostContext.State(requiredObject));
 			}
 		}
 	}

@@ -324,12 +324,12 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			{
 				if (bonuses.Resources != null)
 				{
-					UsersHelper.ShowAlertAddResourcesNotSave(bonuses.Resources, claimAction);
+					UsersHelper.ShowAlertAddResourcesNotSave(bonuses.Resources, claimAction, null);
 				}
 			};
 			if (bonuses.Troops != null)
 			{
-				UsersHelper.ShowAlertAddTroopsNotSave(bonuses.Troops, callbackAction);
+				UsersHelper.ShowAlertAddTroopsNotSave(bonuses.Troops, callbackAction, null);
 			}
 			else if (bonuses.Resources != null)
 			{

@@ -76,7 +76,8 @@ namespace Assets.ViewModel.Base.Forms.ScientificCenter
 			{
 				case Tab.Info:
 					TitleText.SetLocalizedValue("forms-scientificCenter-header");
-					BuildingInfo.Set(_objectRef);
+					using (var user = AppModel.ReadUserOrUseCurrent())
+						BuildingInfo.Set(_objectRef.Get(user));
 					_currentTab = BuildingInfo;
 					break;
 				case Tab.TechTree:

@@ -103,7 +103,7 @@ namespace Assets.ViewModel.Base.Forms.ScientificCenter
 		{
 			// A missing remaining time shows as zero.
 			return DateFormatHelper.GetDateTimeString(so.ConstructionInfo.LeftTime.HasValue ?
-				so.ConstructionInfo.LeftTime.Value : new TimeSpan(0));
+				so.ConstructionInfo.LeftTime.Value : new TimeSpan(0), DateFormatModes.Full);
 		}
 	}
 }

@@ -259,17 +259,17 @@ namespace Assets.ViewModel.Base.Forms.Senate
             var localizator = Assets.Model.Base.Common.Localization.Localizer.Instance;
             // Each rate is the detailed stat text inserted into the per-hour localization
             // template.
-            UraniumSpeed.Set(localizator.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningUranium).GetValueDetailedText()));
-            TitaniteSpeed.Set(localizator.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningTitanite).GetValueDetailedText()));
-            SilverSpeed.Set(localizator.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningSilver).GetValueDetailedText()));
+            UraniumSpeed.Set(localizator.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningUranium).GetValueDetailedText(true)));
+            TitaniteSpeed.Set(localizator.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningTitanite).GetValueDetailedText(true)));
+            SilverSpeed.Set(localizator.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningSilver).GetValueDetailedText(true)));
         }
 
         private void SetDynamicData(UserReadContext user)
         {
-            MoneyResultValue.Set(Assets.Model.Base.Common.Localization.Localizer.Instance.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningMoney).GetValueDetailedText()));
+            MoneyResultValue.Set(Assets.Model.Base.Common.Localization.Localizer.Instance.Localize(PerHour, user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningMoney).GetValueDetailedText(true)));
             // Colour index 0 marks a negative money income and 1 marks anything else, so a rate of
             // exactly zero counts as positive.
-            MoneyResultValueColor.Set(user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningMoney).GetValue() < 0 ? 0 : 1);
+            MoneyResultValueColor.Set(user.EntityEffects.GetSectorStat(EntityStatKindId.SectorMiningMoney).GetValue(true) < 0 ? 0 : 1);
 
             double money = user.Resources.Raw.Money;
             double titanite = user.Resources.Raw.Titanite;

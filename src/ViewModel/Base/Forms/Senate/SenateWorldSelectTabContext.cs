@@ -3,6 +3,7 @@ using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Network.AuthServer;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.Common.PerformanceProfiler;
 
 namespace Assets.ViewModel.Base.Forms.Senate
 {

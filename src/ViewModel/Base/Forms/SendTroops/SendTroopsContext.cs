@@ -293,7 +293,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 			TroopsInfo.UnselectTroops(troopsKindId);
 		}
 
-		private void SendTroopsCmd()
+		private void SendTroopsCmd(bool shieldConfirmed = false)
 		{
 			Troops releaseTroops = new Troops
 			{
@@ -345,7 +345,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 			// Bunker troops and released squad troops go as separate arguments only when
 			// non-empty; in the bunker-return branch both were nulled, so both arguments become
 			// null and everything travels inside the payload.
-			new UnitSendCmd(CurrentState.OwnerId, CurrentState.TargetId, null, payload, CurrentState.RequestId, CurrentState.MapObjectType, (bunkerTroops != null && bunkerTroops.CountByType.AotAny()) ? bunkerTroops : null, confirmTroopsSending: true, null, (releaseTroops != null && releaseTroops.CountByType.AotAny()) ? releaseTroops : null).IfFinished(delegate
+			new UnitSendCmd(CurrentState.OwnerId, CurrentState.TargetId, null, payload, CurrentState.RequestId, CurrentState.MapObjectType, (bunkerTroops != null && bunkerTroops.CountByType.AotAny()) ? bunkerTroops : null, shieldConfirmed, null, (releaseTroops != null && releaseTroops.CountByType.AotAny()) ? releaseTroops : null).IfFinished(delegate
 			{
 			}).IfOk(delegate
 			{
@@ -355,16 +355,16 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 			})
 				.IfError(delegate(IGameCmd cmd)
 				{
-					// On error, if the command still carries the confirm flag, the user is asked
-					// to confirm; Yes re-enters this method and builds the payloads again from the
-					// current selection.
+					// When the target is under a peace shield the command carries the confirm flag and
+					// the user is asked to confirm; Yes re-enters this method, builds the payloads
+					// again from the current selection and sends them past the shield.
 					if (((UnitSendCmd)cmd).ConfirmTroopsSending)
 					{
 						AppViewModel.Dialogs.OpenMessageBox(Localizer.Instance.Localize("attackValidator_targetUserUnderPeaceShield_message"), DialogResult.Yes | DialogResult.No, true, delegate(DialogResult result)
 						{
 							if (result == DialogResult.Yes)
 							{
-								SendTroopsCmd();
+								SendTroopsCmd(true);
 							}
 						}, null, true);
 					}

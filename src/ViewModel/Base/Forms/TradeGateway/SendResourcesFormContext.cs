@@ -139,7 +139,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
             using (var user = AppModel.ReadUser())
             {
                 var payload = new TradingPayload { CaravanSpeed = user.Units.CaravanSpeed, Resources = _resourceTypeSelected, NumberOfCaravans = CaravansRequired };
-                var timeSpan = user.Units.GetTimeSpan(new Unit { TargetUserId = CurrentState.TargetUserId, TradingPayload = payload }, user.MapPos, note.MapPos);
+                var timeSpan = user.Units.GetTimeSpan(new Unit { TargetUserId = CurrentState.TargetUserId, TradingPayload = payload }, user.MapPos, note.MapPos, false, true);
                 DeliveryTime.Set(timeSpan.GetDateTimeString(Assets.Model.Base.Common.Misc.DateFormatModes.Full, false, false));
             }
         }

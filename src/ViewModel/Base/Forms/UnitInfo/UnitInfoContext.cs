@@ -62,6 +62,11 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
                 IsHeroSquad = isHeroSquad;
             }
 
+            public State(SceneObjectType sceneObj, UnitWrapperReadOnly.UnitSource unitSource)
+                : this(sceneObj, unitSource, null, Controls.TroopsOwnerType.Own)
+            {
+            }
+
             public State(TroopsTypeId troopId, UnitWrapperReadOnly.UnitSource unitSource)
             :this(StaticData.GetObjectType((int) troopId), unitSource, null, Controls.TroopsOwnerType.Own)
             {

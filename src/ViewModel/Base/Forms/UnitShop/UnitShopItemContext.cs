@@ -240,7 +240,7 @@ namespace Assets.ViewModel.Base.Forms.UnitShop
             // leave them untouched.
             if (IsAttackingUnit)
             {
-                Attack.Set(user.EntityEffects.GetTroopStat(troopTypeId, EntityStatKindId.TroopsAttack).GetValueText(round: true, addSign: false));
+                Attack.Set(user.EntityEffects.GetTroopStat(troopTypeId, EntityStatKindId.TroopsAttack).GetValueText(true, round: true));
                 TypeSprite.Set("attack_icon");
             }
             else if (IsDefensiveUnit)
@@ -252,12 +252,12 @@ namespace Assets.ViewModel.Base.Forms.UnitShop
                 EffectiveDefenceType.Set(groupId.GetLocalizedName());
                 EffectiveDefenceTypeIcon.Set(groupId.GetSpriteName());
 
-                Defense.Set(stat.GetValueText(round: true, addSign: false));
+                Defense.Set(stat.GetValueText(true, round: true));
                 TypeSprite.Set("defence_icon");
             }
             else if (IsReconUnit)
             {
-                ReconDefense.Set(user.EntityEffects.GetTroopStat(troopTypeId, EntityStatKindId.TroopsIntelligence).GetValueText(round: true, addSign: false));
+                ReconDefense.Set(user.EntityEffects.GetTroopStat(troopTypeId, EntityStatKindId.TroopsIntelligence).GetValueText(true, round: true));
                 TypeSprite.Set("spy_action_icon");
             }
         }
@@ -274,7 +274,7 @@ namespace Assets.ViewModel.Base.Forms.UnitShop
             var towersLoad = location.GameData.TowerData.Antigen;
             // Abs keeps the per-unit cost positive whatever the stored sign; a zero cost would
             // make the division below divide by zero.
-            var antigenPerUnit = Math.Abs((int)Type.Value.TroopsInfo.GetLevelInfo<TroopsLevelInfo>().Antigen);
+            var antigenPerUnit = Math.Abs((int)Type.Value.TroopsInfo.GetLevelInfo(1).Antigen);
             var emittedUnits = TroopsInEmitterHelper.GetTroopsInEmitter(user, location, _isHeroSquad, !_isHeroSquad);
 
             // The indexer expects this type in the emitter result and throws if it is missing.
@@ -330,7 +330,7 @@ namespace Assets.ViewModel.Base.Forms.UnitShop
                     maxCount = user.Troops.WonderBattleLosses.TroopsLosses.GetCountById(Type.Value.Id);
                     break;
                 default:
-                    rate = user.Shop.GetPrice(Type);
+                    rate = user.Shop.GetPrice(Type.Value, 1);
                     break;
             }
 

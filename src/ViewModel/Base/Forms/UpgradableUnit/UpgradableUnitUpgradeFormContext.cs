@@ -79,7 +79,7 @@ namespace Assets.ViewModel.Base.Forms.UpgradableUnit
             var sot = user.Buying.GetBuyingObject(_toSot);
             if (sot != null)
             {
-                _currentUuCost = sot.Type.SaleableInfo.GetRequiredItemsCountByTypeId(ItemTypeId.UnitUpgradeItem);
+                _currentUuCost = sot.Type.SaleableInfo.GetRequiredItemsCountByTypeId(ItemTypeId.UnitUpgradeItem, sot.NextLevel);
                 RequiredResources.SetUpgradableUnitItems(_currentUuCost, true, string.Empty);
             }
 

@@ -173,7 +173,7 @@ namespace Assets.ViewModel.Base.Popups.ClanBoard
             // Unsubscribing here keeps a closed popup from handling later selections; other close
             // paths skip it.
             Technology.OnItemSelected -= OnTechnologySelected;
-            Close();
+            Close(false);
         }
     }
 }

@@ -127,7 +127,7 @@ namespace Assets.ViewModel.Base.Popups.ClanBoard
 
         public void OnCloseClick()
         {
-            Close();
+            Close(false);
         }
 
         public void OpenCalculator()

@@ -102,7 +102,7 @@ namespace Assets.ViewModel.Base.Popups.Hero
 
         private void OnCloseClick()
         {
-            Close();
+            Close(false);
         }
 
         private void InitItemSlot(UserReadContext user, HeroItemContext itemContext,

@@ -25,7 +25,7 @@ namespace Assets.ViewModel.Base.TDR.Popups
     /// Popup for one artifact: either a placed scene object tied to a slot, or only an object type
     /// (preview, or opened outside the arsenal). State decides which flags and actions apply.
     /// </summary>
-    class ArtifactNavigationContext : PopupContext<ArtifactNavigationContext.State>
+    public class ArtifactNavigationContext : PopupContext<ArtifactNavigationContext.State>
     {
         private const long ArsenalTypeId = 139;
 

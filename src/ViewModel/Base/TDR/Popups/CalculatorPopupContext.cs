@@ -8,7 +8,7 @@ namespace Assets.ViewModel.Base.TDR.Popups
 	/// A numeric keypad for two fields, X and Y. Each value is clamped to the configured range
 	/// while digits are typed.
 	/// </summary>
-	class CalculatorPopupContext : PopupContext<CalculatorPopupContext.State>
+	public class CalculatorPopupContext : PopupContext<CalculatorPopupContext.State>
 	{
 		public const string Key0 = "0";
 		public const string Key1 = "1";

@@ -221,7 +221,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
 
 		private void FillConstruction(UserReadContext user, ref List<ActionProgressContextBase> container)
 		{
-			var objectsInConstruction = user.Sector.GetBuildingInConstructionProgress(onlyDone: false, filterDefences: true);
+			var objectsInConstruction = user.Sector.GetBuildingInConstructionProgress(false, true);
 
 			foreach (var sceneObject in objectsInConstruction)
 				container.Add(new ActionProgressSceneObjectContext(sceneObject, user));

@@ -890,7 +890,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
                         }
                     }
                 }
-                _cellsBBox.Set(minx, miny, maxx, maxy);
+                _cellsBBox = new Vector4(minx, miny, maxx, maxy);
             }
         }
 

@@ -110,13 +110,13 @@ public class SectorTreasureContext : RefreshableContext
 		case 0:
 			// The resource type decides which constructor slot gets the value; any other type
 			// yields empty resources.
-			result = new Resources(0.0, 0.0, _value);
+			result = new Resources(0.0, 0.0, _value, 0.0);
 			break;
 		case 1:
 			result = new Resources(0.0, 0.0, 0.0, _value);
 			break;
 		case 2:
-			result = new Resources(0.0, _value);
+			result = new Resources(0.0, _value, 0.0, 0.0);
 			break;
 		}
 		return result;

@@ -774,7 +774,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
         private static string GetTechName(Message message)
         {
             if (message.Body.TechnologyId != null)
-                return (string)StaticData.GetObjectType((long)message.Body.TechnologyId).Name ?? "[technology]";
+                return (string)StaticData.GetObjectType(message.Body.TechnologyId.Value).Name ?? "[technology]";
             else if (message.Body.DrawingPart != null)
                 return (string)StaticData.GetTechnologyForDrawing(message.Body.DrawingPart.TypeId).Name;
             return "[technology]";
@@ -941,7 +941,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
         {
             if (message.Body.AllianceAchievementTypeId != null)
             {
-                AllianceAchievementType achievementType = StaticData.Current.AllianceData.GetAchievementType((long)message.Body.AllianceAchievementTypeId);
+                AllianceAchievementType achievementType = StaticData.Current.AllianceData.GetAchievementType(message.Body.AllianceAchievementTypeId.Value);
                 if (achievementType != null && achievementType.TextName != null)
                     return (string)achievementType.TextName;
             }

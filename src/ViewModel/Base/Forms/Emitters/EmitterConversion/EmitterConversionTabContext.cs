@@ -96,7 +96,7 @@ namespace Assets.ViewModel.Base.Forms.Emitters.EmitterConversion
                 user,
                 locationData,
                 onlyHeroSquad: onlyHeroSquad,
-                isUncommon: !onlyHeroSquad);
+                withoutHeroSquad: !onlyHeroSquad);
             var units = EmitterUnitsHelper.GetYoursAllyUnits(locationData);
 
             var level = locationData.GameData.TowerData.Level;

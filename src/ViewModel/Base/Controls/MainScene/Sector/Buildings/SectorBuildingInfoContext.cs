@@ -16,7 +16,20 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
     public class SectorBuildingInfoContext : RefreshableContext, ISettableContext<long>
     {
         public enum BuildingOnSectorState {None, Static, Slot, Placed, New, Changed, Active}
-        public enum BuildingState { None, Normal, Broken, Upgrading, Notifying };
+        /// <summary>
+        /// Default is the state before the building is read (None); the image keeps its own first
+        /// animation then.
+        /// </summary>
+        public enum BuildingState { None, Normal, Broken, Upgrading, Notifying, Default = None };
+
+        /// <summary>
+        /// The skeleton (outline) a building shows on the sector, by the int value of OnSector:
+        /// EditMoving is the building taken to be moved in the edit mode.
+        /// </summary>
+        public static class BuildingSkeletonType
+        {
+            public const int EditMoving = (int)BuildingOnSectorState.Active;
+        }
 
         public class SectorBuildingInfo
         {
