@@ -12,6 +12,7 @@ using Assets.ViewModel.Base.Forms.Wonder;
 using Assets.ViewModel.Base.Popups;
 using System;
 using System.Linq;
+using Assets.Model.Base;
 
 namespace Assets.ViewModel.Base.Controls
 {
@@ -69,7 +70,7 @@ namespace Assets.ViewModel.Base.Controls
 		/// Stores the id and clears the pending-join flag before looking up the note; if no note
 		/// exists for the id, all displayed values keep their previous contents.
 		/// </summary>
-		public void Set(UserReadContext user, long allianceId, bool isAcademy)
+		public void Set(UserReadContext user, long allianceId, bool hideButtons)
 		{
 			this._allianceId = allianceId;
 			this._waitJoinCommand = false;

@@ -107,8 +107,8 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			}
 			else if (completion.ByStats != null)
 			{
-				currentCount = user.Stats.GetValue(completion.ByStats.StatsTypeId);
-				requiredCount = completion.ByStats.ValueRequired;
+				currentCount = (long) user.Stats.GetValue(completion.ByStats.StatsTypeId);
+				requiredCount = (long) completion.ByStats.ValueRequired;
 			}
 			// Clamps progress so it never shows more than required, e.g. 7 built of 5 required
 			// shows as 5.
@@ -324,12 +324,12 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			{
 				if (bonuses.Resources != null)
 				{
-					UsersHelper.ShowAlertAddResourcesNotSave(bonuses.Resources, claimAction);
+					UsersHelper.ShowAlertAddResourcesNotSave(bonuses.Resources, claimAction, null);
 				}
 			};
 			if (bonuses.Troops != null)
 			{
-				UsersHelper.ShowAlertAddTroopsNotSave(bonuses.Troops, callbackAction);
+				UsersHelper.ShowAlertAddTroopsNotSave(bonuses.Troops, callbackAction, null);
 			}
 			else if (bonuses.Resources != null)
 			{
