@@ -6,9 +6,12 @@ namespace Assets.Plugins.Runtime.Library.Extensions {
     public static class TypeExtensions {
         /// <summary>
         /// Finds a public extension method of that name whose first parameter takes the type, in
-        /// the static classes of the loaded assemblies; null when there is none.
+        /// the static classes of the loaded assemblies; null when there is none. Of several, the
+        /// one for the nearest base type wins, so an extension of TweenPosition beats one of
+        /// UITweener for a TweenPosition.
         /// </summary>
         public static MethodInfo TryGetMethodInExtensions(this Type type, string name) {
+            MethodInfo found = null;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
                 Type[] types;
                 try {
@@ -29,13 +32,14 @@ namespace Assets.Plugins.Runtime.Library.Extensions {
                             continue;
                         }
                         ParameterInfo[] parameters = method.GetParameters();
-                        if (parameters.Length > 0 && parameters[0].ParameterType.IsAssignableFrom(type)) {
-                            return method;
+                        if (parameters.Length > 0 && parameters[0].ParameterType.IsAssignableFrom(type)
+                            && (found == null || found.GetParameters()[0].ParameterType.IsAssignableFrom(parameters[0].ParameterType))) {
+                            found = method;
                         }
                     }
                 }
             }
-            return null;
+            return found;
         }
     }
 }

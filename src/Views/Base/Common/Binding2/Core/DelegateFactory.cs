@@ -479,8 +479,9 @@ namespace Assets.Views.Base.Common.Binding2.Core
 				_name = value;
                 // The key combines T's short type name with the method name as h(T)*397 ^ h(name),
                 // in unchecked int arithmetic that wraps on overflow. With h(T)=10 and h(name)=3
-                // the key is 3970 ^ 3 = 3969. The target's runtime type isn't part of the key.
-                // Assigning null throws at _name.GetHashCode().
+                // the key is 3970 ^ 3 = 3969. Invoke mixes in the target's runtime type, so methods
+                // of one name on different components get their own delegates. Assigning null
+                // throws at _name.GetHashCode().
                 _delegateHash = typeof (T).Name.GetHashCode();
 			    _delegateHash = (_delegateHash*397) ^ _name.GetHashCode();
 			}
@@ -546,7 +547,7 @@ namespace Assets.Views.Base.Common.Binding2.Core
         {
             var del =
                 DelegatesCashe.GetInstance()
-                              .GetOrAddDelegate(_delegateHash, () =>
+                              .GetOrAddDelegate(_delegateHash ^ (_target == null ? 0 : _target.GetType().GetHashCode()), () =>
                                                                {
                                                                    var type = _target.GetType();
                                                                    // Type.GetMethod(string) searches public methods

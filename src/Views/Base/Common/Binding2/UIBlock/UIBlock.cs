@@ -254,7 +254,7 @@ namespace Assets.Views.Base.Common.Binding2.UIBlock
 							{
 								ReceiverKind.ComponetMethod, new List<KeyValuePair<Type, string>>
 								{
-									new KeyValuePair<Type, string>(typeof(UIWidget), "SetAnchor"),
+									new KeyValuePair<Type, string>(typeof(UIWidget), "WidgetAnchorBindingReceive"),
 								}
 							}
 						};
