@@ -7,11 +7,15 @@ namespace UnityEngine
 
 		private int m_Mask;
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
+		public static implicit operator LayerMask(int intVal)
+		{
+			return new LayerMask { m_Mask = intVal };
+		}
 
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
+		public static implicit operator int(LayerMask mask)
+		{
+			return mask.m_Mask;
+		}
 
 		/// <summary>The index of the layer of that name, or -1.</summary>
 		public static int NameToLayer(string layerName)
@@ -21,11 +25,6 @@ namespace UnityEngine
 				if (Names[i] != null && Names[i] == layerName) return i;
 			}
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < Names.Length && Names[layer] != null ? Names[layer] : string.Empty;
 		}
 
 		public static int GetMask(params string[] layerNames)

@@ -1,30 +1,17 @@
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
-using Assets.Model.Base.Common.Network.Library.RBack;
-using Assets.Model.Base.Common.Network.Library.RBack.BattleResult;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector.Item;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector.Troop;
-using Assets.Model.Base.Common.Network.Library.RBack.Sector.Troop.SquadGroup;
-using Assets.Model.Base.Common.Network.Library.RBack.Transport;
-using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Common.Items;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.ContentChecker;
-using Assets.Model.Base.Gameplay.Modification;
-using Assets.Model.Base.Gameplay.NPC;
-using Assets.Model.Base.Gameplay.Research;
-using Assets.Model.Base.Gameplay.Troops;
-using Assets.Model.Base.Gameplay.Troops.BattleResult;
-using Assets.Model.Base.Sector;
-using Assets.Plugins.Runtime.Library.Extensions;
-using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification;
-using System.Collections.Generic;
 using System.Linq;
+using Assets.Model.Base.Gameplay.Units;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay.Troops;
+using Assets.Plugins.Runtime.Library.Extensions;
+using Assets.ViewModel.Base.Common.Contextes;
+using System.Collections.Generic;
 
 namespace Assets.ViewModel.Base.Controls
 {
@@ -46,7 +33,7 @@ namespace Assets.ViewModel.Base.Controls
         private bool _isProtectiveShieldActive;
         public bool HasLossesForHospital { get; private set; }
 
-        public void Set(UserReadContext user, Dictionary<int, long> troops, TroopsFilterCategories? filter, TroopsOwnerType ownerType, bool isIntelligence, Dictionary<int, long> bunkerTroops, HeroBattleInfo heroInfo = null, Troops heroSquadTroops = null)
+        public void Set(UserReadContext user, Dictionary<int, long> troops, TroopsFilterCategories? filter, TroopsOwnerType ownerType, bool isIntelligence, Dictionary<int, long> bunkerTroops, BattleResult.HeroBattleInfo heroInfo = null, Troops heroSquadTroops = null)
         {
             _ownerType = ownerType;
             var allTroops = TroopsFilterHelper.ConvertTroopsList(troops, null, false);
@@ -77,10 +64,10 @@ namespace Assets.ViewModel.Base.Controls
             // protected sector.
             _isProtectiveShieldActive = br.SectorUnderProtection && user.Id == br.SectorUserId;
 
-            HeroBattleInfo heroInfo = null;
+            BattleResult.HeroBattleInfo heroInfo = null;
             if (!br.HeroBattleInfos.IsNullOrEmpty())
             {
-                heroInfo = br.HeroBattleInfos.FirstOrDefault((HeroBattleInfo info) => info.UserId == user.Id);
+                heroInfo = br.HeroBattleInfos.FirstOrDefault((BattleResult.HeroBattleInfo info) => info.UserId == user.Id);
             }
             var heroInitialsTroops = br.HeroSquadTroopsInitial;
             var heroLostsTroops = br.HeroSquadTroopsLosses;
@@ -188,7 +175,7 @@ namespace Assets.ViewModel.Base.Controls
                     return;
                 }
 
-                var heroInfo = br.HeroBattleInfos.FirstOrDefault((HeroBattleInfo info) => info.UserId == br.AttackerUserId);
+                var heroInfo = br.HeroBattleInfos.FirstOrDefault((BattleResult.HeroBattleInfo info) => info.UserId == br.AttackerUserId);
                 if (heroInfo == null)
                 {
                     return;
@@ -202,7 +189,7 @@ namespace Assets.ViewModel.Base.Controls
                 // a sector with an owner (SectorUserId >= 0), it is the sector owner. Otherwise it
                 // is -1, meaning there is no main hero and every non-attacker hero is listed
                 // equally.
-                var isSector = br.SectorTypeId == SectorObjectTypeId.Sector && br.SectorUserId >= 0;
+                var isSector = br.SectorTypeId == MapObjectTypeId.User && br.SectorUserId >= 0;
                 var isReinforcement = br.AttackerTroopsOrder == TroopsOrderId.Reinforcement || br.AttackerTroopsOrder == TroopsOrderId.Liberation;
                 long mainHeroId = -1;
                 if (isReinforcement)
@@ -214,9 +201,9 @@ namespace Assets.ViewModel.Base.Controls
                     mainHeroId = br.SectorUserId;
                 }
 
-                var heroInfos = br.HeroBattleInfos.Where((HeroBattleInfo info) => info.UserId != br.AttackerUserId).ToList();
+                var heroInfos = br.HeroBattleInfos.Where((BattleResult.HeroBattleInfo info) => info.UserId != br.AttackerUserId).ToList();
 
-                var mainHeroInfo = mainHeroId < 0 ? null : heroInfos.FirstOrDefault((HeroBattleInfo info) => info.UserId == mainHeroId);
+                var mainHeroInfo = mainHeroId < 0 ? null : heroInfos.FirstOrDefault((BattleResult.HeroBattleInfo info) => info.UserId == mainHeroId);
                 if (mainHeroInfo != null)
                 {
                     // The main hero is taken out so the remaining infos hold only reinforcement
@@ -235,7 +222,7 @@ namespace Assets.ViewModel.Base.Controls
             }
         }
 
-        public void SetReinforcementBattleResult(UserReadContext user, Troops ordinaryTroops, Troops heroSquadTroops, HeroBattleInfo heroInfo)
+        public void SetReinforcementBattleResult(UserReadContext user, Troops ordinaryTroops, Troops heroSquadTroops, BattleResult.HeroBattleInfo heroInfo)
         {
             // Reinforcement troops are always treated as foreign, with no filter and no bunker. A
             // null troop object passes on as a null list.

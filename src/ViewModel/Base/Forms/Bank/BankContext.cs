@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Assets.Model.Base;
-using Assets.Model.Base.AotFixes;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Payments;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Stats;
-using Assets.Model.Base.Quests;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Misc;

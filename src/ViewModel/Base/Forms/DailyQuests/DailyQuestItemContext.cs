@@ -1,6 +1,5 @@
 using System;
 using Assets.Model.Base;
-using Assets.Model.Base.Common.Contexts;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
@@ -10,11 +9,9 @@ using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.UsersExtensions;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 
 namespace Assets.ViewModel.Base.Forms.DailyQuests
 {
@@ -367,17 +364,17 @@ namespace Assets.ViewModel.Base.Forms.DailyQuests
             if (!needGold)
                 return;
 
-            AlertButtonData[] singChoiceButtons =
+            ButtonContext.AlertButtonData[] singChoiceButtons =
                 {
-                    new AlertButtonData
+                    new ButtonContext.AlertButtonData
                     {
                         Type = DialogResult.Ok,
-                        ColorType = ButtonColorType.Crystal,
+                        ColorType = ButtonContext.ButtonColorType.Crystal,
                         ButtonCaption = Localizer.Instance.Localize("global-app_ok"),
                         GoldMoney = _boostCost.GoldMoney
                     },
 
-                    new AlertButtonData
+                    new ButtonContext.AlertButtonData
                     {
                         Type = DialogResult.Cancel
                     },

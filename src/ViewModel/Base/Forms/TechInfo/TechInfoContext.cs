@@ -1,6 +1,5 @@
 using Assets.Model.Base;
 using Assets.Model.Base.Common;
-using Assets.Model.Base.Common.CommunicationBetweenClients;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
@@ -8,39 +7,18 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Decorations;
-using Assets.Model.Base.Gameplay.GridLogic;
 using Assets.Model.Base.Gameplay.Normalization;
-using Assets.Model.Base.Gameplay.Scene.Interfaces;
-using Assets.Model.Base.Gameplay.Services;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Data;
-using Assets.Model.Base.Gameplay.Users.Defenes;
-using Assets.Model.Base.Gameplay.Users.Mail.MailContent;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
-using Assets.ViewModel.Base.Common.Contextes.Icons;
-using Assets.ViewModel.Base.Common.CommunicationBetweenClients;
-using Assets.ViewModel.Base.Common.InteGame;
 using Assets.ViewModel.Base.Common.Misc;
-using Assets.ViewModel.Base.Common.Misc.ConstructionProcess;
-using Assets.ViewModel.Base.Common.Miсro;
 using Assets.ViewModel.Base.Controls;
-using Assets.ViewModel.Base.Controls.OnMap;
 using Assets.ViewModel.Base.Forms;
 using Assets.ViewModel.Base.Forms.Boost;
 using Assets.ViewModel.Base.Forms.Common;
-using Assets.ViewModel.Base.Forms.DefenseDetails;
-using Assets.ViewModel.Base.Forms.FormHangarForDefence;
-using Assets.ViewModel.Base.Forms.FriendProfile;
-using Assets.ViewModel.Base.Forms.Information;
-using Assets.ViewModel.Base.Forms.Information.Basecamp11;
-using Assets.ViewModel.Base.Forms.ResearchPlace;
-using Assets.ViewModel.Base.Forms.TechInfo_PopupForms;
-using Assets.ViewModel.Base.Forms.TechTree;
 using Assets.ViewModel.Base.Popups;
-using Assets.ViewModel.Base.Popups.ButtonContext;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -708,16 +686,16 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
             // cheaper ones go straight through.
             if (price.GoldMoney >= StaticData.Current.CrystalsToShowInstantUpgradeAlert)
             {
-                AlertButtonData[] buttons =
+                ButtonContext.AlertButtonData[] buttons =
                     {
-                        new AlertButtonData
+                        new ButtonContext.AlertButtonData
                         {
                             Type = DialogResult.Ok,
                             ColorType = ButtonContext.ButtonColorType.Crystal,
                             ButtonCaption = Localizer.Instance.Localize("global-app_ok"),
                             GoldMoney = price.GoldMoney
                         },
-                        new AlertButtonData { Type = DialogResult.Cancel }
+                        new ButtonContext.AlertButtonData { Type = DialogResult.Cancel }
                     };
                 AppViewModel.Dialogs.OpenMessageBox(
                     Localizer.Instance.Localize("popups-upgrade-confirmInstantUpgrade_message"),
