@@ -278,7 +278,7 @@ namespace Assets.Views.Base.GlobalMap
                 chunkCache.Value.Clear();
             }
 
-            if (AppViewModel.SceneManager.UiSceneContext.SectorActive.ReadProperty())
+            if (AppViewModel.SceneManager.UiSceneContext.SectorActive.Read())
             {
                 foreach (var chunk in _chunks)
                     Destroy(chunk.gameObject);
