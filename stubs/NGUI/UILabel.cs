@@ -214,6 +214,16 @@ public class UILabel : UIWidget
         return match.Success ? match.Groups[1].Value : null;
     }
 
+    /// <summary>
+    /// Whether the whole text fits the label, with the part that fits. Text is never measured
+    /// (there is no font), so it always fits.
+    /// </summary>
+    public bool Wrap(string text, out string final)
+    {
+        final = text;
+        return true;
+    }
+
     public override void SelfUpdate()
     {
         base.SelfUpdate();
