@@ -60,9 +60,11 @@ namespace Assembly_CSharp.Tests.Contexts
         [Fact]
         public void CombinedDialogButtonsComeApartInTheEnumOrder()
         {
+            // The error alert passes the combined members; only single buttons come out.
             Assert.Equal(new[] { DialogResult.Cancel, DialogResult.Retry, DialogResult.Relogin },
-                (DialogResult.Relogin | DialogResult.Retry | DialogResult.Cancel).FetchButtons());
-            Assert.Equal(new[] { DialogResult.Ok }, DialogResult.Ok.FetchButtons());
+                DialogResult.RetryCancelRelogin.FetchButtons());
+            Assert.Equal(new[] { DialogResult.Ok, DialogResult.Cancel },
+                (DialogResult.Cancel | DialogResult.Ok).FetchButtons());
         }
     }
 }

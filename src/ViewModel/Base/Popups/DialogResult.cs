@@ -51,6 +51,9 @@ namespace Assets.ViewModel.Base.Popups {
         /// </summary>
         ConntectToFb = 1 << 24,
 
-        GoToGlobalMissions = 1 << 25
+        GoToGlobalMissions = 1 << 25,
+
+        RetryCancel = Retry | Cancel,
+        RetryCancelRelogin = Retry | Cancel | Relogin
     }
 }

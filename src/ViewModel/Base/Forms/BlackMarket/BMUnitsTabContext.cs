@@ -130,7 +130,7 @@ namespace Assets.ViewModel.Base.Forms.BlackMarket
                         // type with no TroopsInfo or SaleableInfo is never listed.
                         shouldBeAdded = type.TroopsInfo != null
                                         && type.SaleableInfo != null
-                                        && !TroopsTypeIdExt.IsStrategyUnit((TroopsTypeId) type.Id)
+                                        && !TroopsTypeIdExtensions.IsStrategyUnit((TroopsTypeId) type.Id)
                                         && (kindId == TroopsKindId.Attacking
                                             ? type.TroopsInfo.KindId == TroopsKindId.Attacking
                                             : type.TroopsInfo.KindId == TroopsKindId.Defensive || type.TroopsInfo.KindId == TroopsKindId.Recon);
@@ -140,7 +140,7 @@ namespace Assets.ViewModel.Base.Forms.BlackMarket
                     case UnitsTabKind.StrategyUnitsTab:
                         shouldBeAdded = type.TroopsInfo != null
                                         && type.SaleableInfo != null
-                                        && TroopsTypeIdExt.IsStrategyUnit((TroopsTypeId) type.Id)
+                                        && TroopsTypeIdExtensions.IsStrategyUnit((TroopsTypeId) type.Id)
                                         && (kindId == TroopsKindId.Attacking
                                             ? type.TroopsInfo.KindId == TroopsKindId.Attacking
                                             : type.TroopsInfo.KindId == TroopsKindId.Defensive || type.TroopsInfo.KindId == TroopsKindId.Recon);
