@@ -1,8 +1,8 @@
 // Stand-in for the game's game server (one segment): checks each call's user, key, session and
 // signature, signs its answers, signs the user in with the static data and the user it keeps for
-// the account, and answers every other method with the plain result its command reads (no game
-// rules: the client computes them itself). The static data, the new user and the plain results
-// come from the files in Data/.
+// the account, shows another account's user to a visitor, and answers every other method with the
+// plain result its command reads (no game rules: the client computes them itself). The static
+// data, the new user and the plain results come from the files in Data/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,6 +81,16 @@ namespace Servers
                     return _staticDataText;
                 case "SignIn2":
                     return Signed(SignIn(account, call.Body.FromJsonStr<SignInDto>(false)), seed);
+                case "VisitUser":
+                    var visited = _accounts.BySocialId("pm" + call.Body.FromJsonStr<long>(false));
+                    if (visited == null || visited.User == null)
+                    {
+                        return Faults.Text(ErrorCode.Generic_ObjectNotFound, "User not found");
+                    }
+                    lock (visited)
+                    {
+                        return Signed(visited.User.ToJsonStr(false), seed);
+                    }
             }
             return Signed(PlainAnswer(call), seed);
         }
