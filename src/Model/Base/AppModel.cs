@@ -132,6 +132,7 @@ namespace Assets.Model.Base
 
 		public static void Init()
 		{
+			Settings.Init();
 			Social.Init();
 			Settings.Refresh();
 		}

@@ -38,7 +38,7 @@ namespace Assets.Model.Base.Common.Logging
         void WarnFormat(IFormatProvider provider, string format, params object[] args);
 
         void Error(object message);
-        void Error(object message, Exception exception, Object context = null);
+        void Error(object message, Exception exception = null, Object gameObject = null);
         void ErrorFormat(string format, params object[] args);
         void ErrorFormat(string format, object arg0);
         void ErrorFormat(string format, object arg0, object arg1);

@@ -249,11 +249,11 @@ namespace Assets.Model.Base.Common.Logging
             }
         }
 
-        public void Error(object message, Exception exception, Object context = null)
+        public void Error(object message, Exception exception = null, Object gameObject = null)
         {
             if (IsErrorEnabled)
             {
-                ErrorImpl(message, exception, context);
+                ErrorImpl(message, exception, gameObject);
             }
         }
 

@@ -33,7 +33,7 @@ namespace Assets.Model.Base.Common.Misc
         // 0 - выводится вся строка
         // 1 - выводится вся строка без секунд
         // 2 - выводится 2 крайних значения (дни-часы, часы-минуты, минуты-секунды)
-        public static string GetDateTimeString(TimeSpan time, DateFormatModes mode, bool colonFormat = false, bool shortLocalization = false, bool ignoreWeeks = false)
+        public static string GetDateTimeString(this TimeSpan time, DateFormatModes mode, bool colonFormat = false, bool shortLocalization = false, bool ignoreWeeks = false)
         {
             switch (mode)
             {

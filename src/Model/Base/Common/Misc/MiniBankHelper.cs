@@ -15,7 +15,7 @@ namespace Assets.Model.Base.Common.Misc
 		/// <summary>
 		/// A null cost returns false without showing any popup.
 		/// </summary>
-		public static bool CheckAndShowMissingCrystalsPopup(Resources cost)
+		public static bool CheckAndShowMissingCrystalsPopup(this Resources cost)
 		{
 			if (cost == null)
 			{

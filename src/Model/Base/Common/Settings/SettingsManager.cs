@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Assets.Dependencies.Build;
 using Assets.Dependencies.Helpers;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.SocialInteraction.Facebook;
@@ -391,6 +392,25 @@ namespace Assets.Model.Base.Common.Settings
             GameServer.Update(dto);
             Features = new FeatureSettings(dto);
             KayakoEnabled = Features.KayakoEnabled;
+        }
+
+        /// <summary>
+        /// What is known before any server answer: the device, the auth server of the build's list
+        /// with the stored account, and the game server credentials, whose address comes later
+        /// with the auth answer. No platform is compiled for, so the device type is None.
+        /// </summary>
+        public void Init()
+        {
+            Device = new DeviceData
+            {
+                DeviceType = DeviceOSId.None,
+                DeviceLocale = DeviceManager.GetLocale(),
+                AppClientVersion = BuildSettings.ClientVersion,
+                VersionCode = BuildSettings.CurrentConfig.ClientVersionCode
+            };
+            AppBundleName = DeviceManager.GetBundleName();
+            AuthServer = new AuthServerSettings(BuildSettings.GetCurrentServerUrl()) { Credentials = AuthenticateUtils.LoadCredentials() };
+            GameServer = new GameServerSettings(BuildSettings.ClientVersion, GetDeviceCulture().Name);
         }
 
         public void Refresh()

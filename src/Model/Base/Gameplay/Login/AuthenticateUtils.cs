@@ -43,6 +43,23 @@ namespace Assets.Model.Base.Gameplay.Login
         }
 
         /// <summary>
+        /// The account the next authentication starts from: the one marked for Facebook, else the
+        /// social one, else the guest one; null when none is stored.
+        /// </summary>
+        public static AuthServerUserCredentials LoadCredentials()
+        {
+            foreach (var accountType in new[] { AccountType.Authorized, AccountType.Social, AccountType.Guest })
+            {
+                var json = AppModel.Settings.Local.GetString(string.Format(CredentialsKeyFormat, accountType));
+                if (!string.IsNullOrEmpty(json))
+                {
+                    return JsonMain.FromJsonStr<AuthServerUserCredentials>(json);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// A device with nothing stored gets a new record with a new client GUID; it is stored by
         /// SaveClientData after the first successful authentication.
         /// </summary>

@@ -94,6 +94,11 @@ namespace Assets.Model.Base.Network.HttpServer
         public bool AllowHttpRetry { get; protected set; }
 
         /// <summary>
+        /// Milliseconds before the exchange is aborted with a timeout; 0 keeps the default.
+        /// </summary>
+        public int Timeout { get; protected set; }
+
+        /// <summary>
         /// True once Abort was called: the error that follows is the abort, not a fault.
         /// </summary>
         public bool ExplicitlyAborted { get; private set; }
@@ -190,7 +195,7 @@ namespace Assets.Model.Base.Network.HttpServer
                 HttpCmd.AddPendingCommand(this);
                 lock (_sync)
                 {
-                    _retryTimer = new Timer(_ => OnRetryTimer(error), null, RetryDelay, Timeout.InfiniteTimeSpan);
+                    _retryTimer = new Timer(_ => OnRetryTimer(error), null, RetryDelay, System.Threading.Timeout.InfiniteTimeSpan);
                 }
                 return;
             }
@@ -233,6 +238,10 @@ namespace Assets.Model.Base.Network.HttpServer
             HttpCmdStats.RequestTotal++;
 
             var webRequest = Request.BuildWebRequest();
+            if (Timeout > 0)
+            {
+                webRequest.Timeout = Timeout;
+            }
             lock (_sync)
             {
                 if (ExplicitlyAborted)

@@ -128,8 +128,8 @@ namespace Assets.Model.Base.Common.Errors.Handlers
             // Retry and Cancel. This matches the condition in ShouldSuspendModel, so relogin is
             // offered exactly when the model is suspended.
             return (forceRelogin || source == ErrorSource.InitGame || source == ErrorSource.SignIn)
-                ? DialogResult.RetryCancelRelogin
-                : DialogResult.RetryCancel;
+                ? DialogResult.Retry | DialogResult.Cancel | DialogResult.Relogin
+                : DialogResult.Retry | DialogResult.Cancel;
         }
 
         /// <summary>
