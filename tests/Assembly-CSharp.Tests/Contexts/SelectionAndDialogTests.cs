@@ -60,9 +60,9 @@ namespace Assembly_CSharp.Tests.Contexts
         [Fact]
         public void CombinedDialogButtonsComeApartInTheEnumOrder()
         {
-            // The error alert passes the combined members; only single buttons come out.
+            // The error alert's Retry, Cancel and Relogin.
             Assert.Equal(new[] { DialogResult.Cancel, DialogResult.Retry, DialogResult.Relogin },
-                DialogResult.RetryCancelRelogin.FetchButtons());
+                (DialogResult.Relogin | DialogResult.Retry | DialogResult.Cancel).FetchButtons());
             Assert.Equal(new[] { DialogResult.Ok, DialogResult.Cancel },
                 (DialogResult.Cancel | DialogResult.Ok).FetchButtons());
         }

@@ -51,9 +51,6 @@ namespace Assets.ViewModel.Base.Popups {
         /// </summary>
         ConntectToFb = 1 << 24,
 
-        GoToGlobalMissions = 1 << 25,
-
-        RetryCancel = Retry | Cancel,
-        RetryCancelRelogin = Retry | Cancel | Relogin
+        GoToGlobalMissions = 1 << 25
     }
 }

@@ -62,9 +62,8 @@ namespace Assets.ViewModel.Base.Popups
 
             foreach (DialogResult v in values)
             {
-                // None is skipped because a flag test on it would never be set, and the combined
-                // members (RetryCancel ...) because they are no button of their own.
-                if (v == DialogResult.None || ((int)v & ((int)v - 1)) != 0)
+                // None is skipped because a flag test on it would never be set.
+                if (v == DialogResult.None)
                     continue;
 
                 if ((buttons & v) > 0)

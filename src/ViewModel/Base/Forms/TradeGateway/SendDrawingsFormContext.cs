@@ -21,6 +21,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
     using Assets.ViewModel.Base.Common.Contextes.Core;
     using Assets.ViewModel.Base.Controls.DropDown;
     using Assets.ViewModel.Base.Forms.TechInfo;
+    using Assets.Model.Base.Common.Misc;
 
     using UnitsUnitSendCmd = Assets.Model.Base.Gameplay.Units.UnitSendCmd;
 

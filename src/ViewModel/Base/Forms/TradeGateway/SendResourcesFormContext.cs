@@ -14,6 +14,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
     using Assets.ViewModel.Base.Common.Contextes;
     using Assets.ViewModel.Base.Common.Contextes.Core;
     using Assets.ViewModel.Base.TDR.Popups;
+    using Assets.Model.Base.Common.Misc;
 
     /// <summary>
     /// Form for sending a chosen amount of uranium, titanite or money by caravan, limited by stock

@@ -86,11 +86,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
 
             if (resurrectionTimeLeft.Ticks > 0)
             {
-                HospitalCloseTimer.Set(resurrectionTimeLeft.GetDateTimeString(
-                    DateFormatModes.Short,
-                    shortNotation: false,
-                    addInfinitySymbol: false,
-                    abbreviateVariableContent: false));
+                HospitalCloseTimer.Set(resurrectionTimeLeft.GetDateTimeString(DateFormatModes.Short));
             }
             else
             {
