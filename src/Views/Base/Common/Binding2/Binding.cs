@@ -24,7 +24,8 @@ namespace Assets.Views.Base.Common.Binding2
       public Binding()
       {
          // The UI and property blocks get this binding in their constructors. SynchronizerBlock is
-         // not created here, so it must be assigned before Awake, or OnAwake throws.
+         // not created here, so it must be assigned before Awake, which hands it this binding, or
+         // OnAwake throws.
          UiBlock = new UIBlock.UIBlock(this);
          PropertyBlock = new PropertyBlock.PropertyBlock(this);
          ReceiverBlock = new ReceiverBlock.ReceiverBlock();
@@ -40,6 +41,7 @@ namespace Assets.Views.Base.Common.Binding2
 
       protected override void OnAwake()
       {
+         SynchronizerBlock.OuterBinding = this;
          SynchronizerBlock.OnAwake();
       }
 
@@ -48,6 +50,9 @@ namespace Assets.Views.Base.Common.Binding2
       /// </summary>
       protected override void RegisterPaths()
       {
+         // The first context update can come before Awake, so the synchronizer gets this binding
+         // here as well.
+         SynchronizerBlock.OuterBinding = this;
          PropertyBlock.RegisterPaths();
       }
 
