@@ -1,8 +1,10 @@
-// The start example's first scene: what the engine builds from the game's first scene before its
-// first frame: the loading scene with the `_AppView` object, whose AppView gets the settings and
-// the serialized fields (its bundle and web texture managers, on child objects) that the scene
-// gives it before it wakes.
+// The start example's first scene: what the engine builds from the game's build and first scene
+// before its first frame: the string tables, and the loading scene with the `_AppView` object,
+// whose AppView gets the settings and the serialized fields (its bundle and web texture managers,
+// on child objects) that the scene gives it before it wakes.
+using System.Globalization;
 using System.Reflection;
+using Assets.Model.Base.Common.Settings;
 using Assets.ViewModel.Base.Common.Config;
 using Assets.Views.Base;
 using Assets.Views.Base.Common.Bundles;
@@ -16,6 +18,13 @@ namespace Start
     {
         public static AppView Load()
         {
+            // The game's string tables (Resources/Strings/<language>) do not ship: empty ones.
+            foreach (var language in LanguageHelper.Languages)
+            {
+                var name = new CultureInfo(language.ToLocale()).TwoLetterISOLanguageName;
+                EngineLoop.AddResource("Strings/" + name, new TextAsset(string.Empty) { name = name });
+            }
+
             SceneManager.LoadScene(AppView.LoadingSceneName);
             EngineLoop.Step();
 

@@ -67,7 +67,8 @@ namespace Servers
                         }
                     }.ToJsonStr(false);
                 case "GetForumKey":
-                    return new GetForumKeyCmd.ForumKeyDto().ToJsonStr(false);
+                    // An empty forum key answer: there is no forum.
+                    return "{}";
                 case "SetDeviceToken":
                     return "null";
             }
@@ -107,7 +108,7 @@ namespace Servers
                 account.GameAuthSeed = Accounts.NewKey();
                 account.SessionId = null;
             }
-            Log("Authenticated {0}", account.Id);
+            Log("{0}: authenticated", account.Id);
 
             var manifest = new Manifest
             {

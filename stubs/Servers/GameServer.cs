@@ -74,6 +74,7 @@ namespace Servers
                 return Faults.Text(ErrorCode.AnotherUserSessionIsActive, "Another session is active", true);
             }
 
+            Log("{0}: {1}", account.Id, call.Method);
             switch (call.Method)
             {
                 case "Client.GetStaticData":
@@ -120,7 +121,7 @@ namespace Servers
                 account.SessionId = Accounts.NewKey();
                 user = account.User;
             }
-            Log("Signed in {0}{1}", account.Id, isNewUser ? " (new user)" : string.Empty);
+            Log("{0}: signed in{1}", account.Id, isNewUser ? " (new user)" : string.Empty);
 
             var knowsStaticData = input.KnownStaticDataHashes != null && input.KnownStaticDataHashes.Contains(_staticDataHash);
             return new SignInResultDto2

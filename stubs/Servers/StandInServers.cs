@@ -10,12 +10,14 @@ namespace Servers
     {
         public StandInServers(int authPort = 0, int gamePort = 0, string dataFolder = null)
         {
-            var accounts = new Accounts();
-            Game = new GameServer(gamePort, accounts, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "Data"));
-            Auth = new AuthServer(authPort, accounts, () => Game.Address);
+            Accounts = new Accounts();
+            Game = new GameServer(gamePort, Accounts, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "Data"));
+            Auth = new AuthServer(authPort, Accounts, () => Game.Address);
             Game.Start();
             Auth.Start();
         }
+
+        public Accounts Accounts { get; private set; }
 
         public AuthServer Auth { get; private set; }
 
