@@ -105,11 +105,6 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
         {
             get { return _value; }
         }
-
-        public T ReadProperty()
-        {
-            return _value;
-        }
         
         // ReSharper disable once HeapView.PossibleBoxingAllocation
         public override object GetRawValue()
