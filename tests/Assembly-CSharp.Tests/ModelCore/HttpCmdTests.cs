@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Assembly_CSharp.Tests.ModelCore
 {
+	[Collection("Shared model state")]
 	public class HttpCmdTests
 	{
 		private class PingRequest : HttpRequest
@@ -41,10 +42,11 @@ namespace Assembly_CSharp.Tests.ModelCore
 			public Exception Error;
 			public bool FromCache;
 
-			public PingCmd(string url, bool retry = false)
+			public PingCmd(string url, bool retry = false, int timeout = 0)
 			{
 				Request = new PingRequest(url, "{\"p\":1}");
 				AllowHttpRetry = retry;
+				Timeout = timeout;
 			}
 
 			protected override bool OnHttpStarting()
@@ -163,20 +165,22 @@ namespace Assembly_CSharp.Tests.ModelCore
 		}
 
 		[Fact]
-		public void AbortEndsAWaitingCommandWithAnExplicitAbort()
+		public void AbortOrTimeoutEndsACommandWhoseAnswerIsLate()
 		{
 			var port = FreePort();
 			using (var listener = new HttpListener())
 			{
 				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 				listener.Start();
-				var received = new ManualResetEventSlim();
+				var received = new SemaphoreSlim(0);
 				var server = Task.Run(() =>
 				{
-					var context = listener.GetContext();
-					received.Set();
-					Thread.Sleep(3000);
-					try { context.Response.Close(); } catch (Exception) { }
+					for (var i = 0; i < 2; i++)
+					{
+						var context = listener.GetContext();
+						received.Release();
+						Task.Delay(3000).ContinueWith(_ => { try { context.Response.Close(); } catch (Exception) { } });
+					}
 				});
 
 				var cmd = new PingCmd("http://127.0.0.1:" + port + "/");
@@ -188,6 +192,14 @@ namespace Assembly_CSharp.Tests.ModelCore
 				Assert.Equal("starting error finished", cmd.Steps);
 				Assert.True(cmd.ExplicitlyAborted);
 				Assert.Equal(WebExceptionStatus.RequestCanceled, ((WebException) cmd.Error).Status);
+
+				// A command with a timeout gives up on its own, as the auto-refresh poll does.
+				var timed = new PingCmd("http://127.0.0.1:" + port + "/", timeout: 500);
+				timed.Execute();
+				Assert.True(timed.Finished.Wait(TimeSpan.FromSeconds(2)));
+				Assert.Equal("starting error finished", timed.Steps);
+				Assert.False(timed.ExplicitlyAborted);
+				Assert.Equal(WebExceptionStatus.Timeout, ((WebException) timed.Error).Status);
 				server.Wait();
 			}
 		}
