@@ -1,7 +1,6 @@
 using Assets.Model.Base.Common.Events;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Popups;
-using Assets.Views.Base.Common.Binding;
 using Assets.Views.Base.Common.Misc;
 using Assets.Views.Common.Utils;
 using System;

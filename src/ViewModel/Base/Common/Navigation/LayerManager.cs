@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using Assets.Model.Base.Common.Logging;
 using Assets.Views.Base;
-using Assets.Views.Base.Common.Binding;
 using Assets.Views.Base.Sound;
 using Assets.Views.Common.Utils;
 using UnityEngine;
