@@ -7,14 +7,13 @@ using Assets.ViewModel.Base.Controls.MainScene;
 namespace Assets.ViewModel.Base.Controls.UIScene
 {
     /// <summary>
-    /// Root context of the interface scene that lies over both the sector and the map: the bottom
-    /// menu, the building menu and the managers that open popups by themselves. It tells the
-    /// views whether the sector or the map is shown and whether animations are on.
+    /// Root context of the interface scene that lies over both the sector and the map: the
+    /// managers that open popups by themselves (the bottom and building menus have views that make
+    /// their own contexts). It tells the views whether the sector or the map is shown and whether
+    /// animations are on.
     /// </summary>
     public class UISceneContext : RefreshableContext
     {
-        public readonly BottomMenuContext BottomMenu = new BottomMenuContext();
-        public readonly BuildingMenuContext BuildingMenu = new BuildingMenuContext();
         public readonly TriggerManagerContext TriggerManager = new TriggerManagerContext();
         public readonly LevelUpManagerContext LevelUpManager = new LevelUpManagerContext();
         public readonly AutoReportOpeningContext AutoReportOpening = new AutoReportOpeningContext();

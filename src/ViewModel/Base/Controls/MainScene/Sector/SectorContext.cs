@@ -362,20 +362,18 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
         private void FillTreasuresList(UserReadContext user)
         {
             _treasures.Clear();
-            GenerateRandomSlotsIndexes();
 
             Resources availableTreasureBoxes;
             int availableTreasures = user.Treasure.GetAvailableBoxes(user.Id, out availableTreasureBoxes);
             Resources boxesValues = user.Treasure.GetBoxesValues();
 
             // Returns with an empty list when there are no slots or no boxes.
-            // GenerateRandomSlotsIndexes has already read _treasureSlots.Count above, so this null
-            // check comes too late to protect that call.
             if (_treasureSlots == null ||
                 _treasureSlots.Count == 0 ||
                 availableTreasures <= 0 ||
                 availableTreasureBoxes.GetAny() <= 0)
                 return;
+            GenerateRandomSlotsIndexes();
 
             // ti runs through titanite, then uranium, then money boxes, and each box takes the
             // next shuffled slot. The total number of boxes must not exceed _treasureSlots.Count,
