@@ -1,11 +1,13 @@
 // The start example's first scene: what the engine builds from the game's build and first scene
-// before its first frame: the string tables, and the loading scene with the `_AppView` object,
-// whose AppView gets the settings and the serialized fields (its bundle and web texture managers,
-// on child objects) that the scene gives it before it wakes.
+// before its first frame: the string tables and prefabs of its Resources, and the loading scene
+// with the `_AppView` object, whose AppView gets the settings and the serialized fields (its
+// bundle and web texture managers, on child objects) that the scene gives it before it wakes.
+using System;
 using System.Globalization;
 using System.Reflection;
 using Assets.Model.Base.Common.Settings;
 using Assets.ViewModel.Base.Common.Config;
+using Assets.ViewModel.Base.Common.Navigation;
 using Assets.Views.Base;
 using Assets.Views.Base.Common.Bundles;
 using Assets.Views.Base.Common.WebTexture;
@@ -25,6 +27,18 @@ namespace Start
                 EngineLoop.AddResource("Strings/" + name, new TextAsset(string.Empty) { name = name });
             }
 
+            // No art ships either: the layers' camera, and for each form and popup view of the
+            // game's views a blank prefab holding just that view, where the form and popup
+            // managers load it from.
+            EngineLoop.AddResource("Prefabs/Controls/UICamera", new GameObject("UICamera"));
+            foreach (var type in typeof(AppView).Assembly.GetTypes())
+            {
+                if (!type.IsAbstract && type.Namespace != null && type.Namespace.StartsWith("Assets.Views") && typeof(MonoBehaviour).IsAssignableFrom(type) && (typeof(IForm).IsAssignableFrom(type) || typeof(IPopup).IsAssignableFrom(type)))
+                {
+                    AddViewPrefab(type);
+                }
+            }
+
             SceneManager.LoadScene(AppView.LoadingSceneName);
             EngineLoop.Step();
 
@@ -38,6 +52,17 @@ namespace Start
 
             appObject.SetActive(true);
             return appView;
+        }
+
+        private static void AddViewPrefab(Type viewType)
+        {
+            var prefab = new GameObject(viewType.Name);
+            prefab.SetActive(false);
+            var view = prefab.AddComponent(viewType);
+            var form = view as IForm;
+            var path = form != null ? "Prefabs/Forms/" + form.Type : "Prefabs/Popups/" + ((IPopup)view).Type;
+            EngineLoop.AddResource(path.Replace("_", "/"), prefab);
+            prefab.SetActive(true);
         }
 
         private static T Child<T>(GameObject parent) where T : Component

@@ -1,6 +1,7 @@
 // Stand-in for the game's auth server: checks a device's or an account's credentials, gives the
 // account its keys for the game server and names the game server to play on (the stand-in game
-// server of the same program). An empty bundle manifest: there are no bundles to download.
+// server of the same program). An empty bundle manifest: there are no bundles to download. A
+// method's next call gets the answer a host set for it, if any.
 using System;
 using System.Collections.Generic;
 using Assets.Model.Base.Common.Errors;
@@ -35,6 +36,12 @@ namespace Servers
 
         protected override string Answer(Call call)
         {
+            var next = TakeNextAnswer(call.Method);
+            if (next != null)
+            {
+                return next;
+            }
+
             switch (call.Method)
             {
                 case "Authenticate":

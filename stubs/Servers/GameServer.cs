@@ -1,8 +1,9 @@
 // Stand-in for the game's game server (one segment): checks each call's user, key, session and
 // signature, signs its answers, signs the user in with the static data and the user it keeps for
 // the account, shows another account's user to a visitor, and answers every other method with the
-// plain result its command reads (no game rules: the client computes them itself). The static
-// data, the new user and the plain results come from the files in Data/.
+// plain result its command reads (no game rules: the client computes them itself), or with the
+// answer a host set for the method's next call. The static data, the new user and the plain
+// results come from the files in Data/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,6 +76,11 @@ namespace Servers
             }
 
             Log("{0}: {1}", account.Id, call.Method);
+            var next = TakeNextAnswer(call.Method);
+            if (next != null)
+            {
+                return next.StartsWith("e") ? next : Signed(PlainAnswer(call, JToken.Parse(next)), seed);
+            }
             switch (call.Method)
             {
                 case "Client.GetStaticData":
@@ -93,7 +99,7 @@ namespace Servers
                         return Signed(visited.User.ToJsonStr(false), seed);
                     }
             }
-            return Signed(PlainAnswer(call), seed);
+            return Signed(PlainAnswer(call, _plainResults[call.Method] ?? new JObject()), seed);
         }
 
         private static string Signed(string json, string seed)
@@ -154,13 +160,12 @@ namespace Servers
         }
 
         /// <summary>
-        /// The plain result of the method (Data/plain-results.json names those that are not an
-        /// empty object), in the envelope of a user or an alliance call when the call came in one.
+        /// The method's result (the plain one comes from Data/plain-results.json, which names
+        /// those that are not an empty object), in the envelope of a user or an alliance call when
+        /// the call came in one.
         /// </summary>
-        private string PlainAnswer(Call call)
+        private string PlainAnswer(Call call, JToken value)
         {
-            var value = _plainResults[call.Method] ?? new JObject();
-
             var body = string.IsNullOrEmpty(call.Body) || !call.Body.StartsWith("{") ? null : JObject.Parse(call.Body);
             if (body != null && body["r"] != null && body["t"] != null && body["j"] != null)
             {

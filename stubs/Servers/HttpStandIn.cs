@@ -1,8 +1,9 @@
 // Stand-in for the HTTP front of the game's servers: listens on 127.0.0.1, reads a call (its
 // method from the "server-method" header of a POST or the "method" field of a GET's query), hands
 // it to the server and writes the answer back as UTF-8 JSON text, gzip-packed when the client
-// accepts gzip.
+// accepts gzip. It keeps each call it read, and the answers a host set for a method's next calls.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -16,6 +17,8 @@ namespace Servers
     public abstract class HttpStandIn : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
+        private readonly List<Call> _calls = new List<Call>();
+        private readonly Dictionary<string, Queue<string>> _nextAnswers = new Dictionary<string, Queue<string>>();
 
         /// <summary>
         /// Port 0 takes a free one.
@@ -36,6 +39,38 @@ namespace Servers
             get { return "127.0.0.1:" + Port; }
         }
 
+        /// <summary>
+        /// The calls read so far, oldest first.
+        /// </summary>
+        public Call[] Calls
+        {
+            get
+            {
+                lock (_calls)
+                {
+                    return _calls.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The answer to the next call of the method, in place of the one the server makes: the
+        /// JSON value its command reads, or a fault (Faults.Text). Several wait in turn.
+        /// </summary>
+        public void SetNextAnswer(string method, string text)
+        {
+            lock (_nextAnswers)
+            {
+                Queue<string> answers;
+                if (!_nextAnswers.TryGetValue(method, out answers))
+                {
+                    answers = new Queue<string>();
+                    _nextAnswers.Add(method, answers);
+                }
+                answers.Enqueue(text);
+            }
+        }
+
         public void Start()
         {
             _listener.Start();
@@ -51,6 +86,18 @@ namespace Servers
         /// The answer's text: JSON, a signed JSON or "e" and a fault.
         /// </summary>
         protected abstract string Answer(Call call);
+
+        /// <summary>
+        /// The answer set for this call of the method, or null.
+        /// </summary>
+        protected string TakeNextAnswer(string method)
+        {
+            lock (_nextAnswers)
+            {
+                Queue<string> answers;
+                return method != null && _nextAnswers.TryGetValue(method, out answers) && answers.Count > 0 ? answers.Dequeue() : null;
+            }
+        }
 
         protected void Log(string format, params object[] args)
         {
@@ -95,6 +142,11 @@ namespace Servers
                     Method = request.HttpMethod == "GET" ? query["method"] : request.Headers["server-method"],
                     Body = request.HttpMethod == "GET" ? query["data"] : body
                 };
+
+                lock (_calls)
+                {
+                    _calls.Add(call);
+                }
 
                 string text;
                 try

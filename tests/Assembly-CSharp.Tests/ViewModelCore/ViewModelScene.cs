@@ -1,4 +1,5 @@
 using System;
+using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Bundles;
@@ -26,7 +27,7 @@ namespace Assembly_CSharp.Tests.ViewModelCore
         public static void Load()
         {
             View.Defer = false;
-            EngineLoop.Reset();
+            SignedInSession.ResetAsNewProcess();
             SceneManager.LoadScene("LoadingScene");
             EngineLoop.Step();
             new GameObject("UI Root").AddComponent<UIRoot>();

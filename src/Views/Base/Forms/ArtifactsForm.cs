@@ -7,13 +7,13 @@ using UnityEngine;
 namespace Assets.Views.Base.Forms
 {
   /// <summary>
-  /// Window bound to ArtifactsContext. It reports FormType.UnitInfoForm as its Type.
+  /// Window bound to ArtifactsContext.
   /// </summary>
   internal class ArtifactsForm : Form<ArtifactsContext>
   {
     #region Properties
 
-    public override FormType Type { get { return FormType.UnitInfoForm; } }
+    public override FormType Type { get { return FormType.ArtifactsForm; } }
 
     #endregion
   }
