@@ -162,7 +162,8 @@ namespace Servers
         /// <summary>
         /// The method's result (the plain one comes from Data/plain-results.json, which names
         /// those that are not an empty object), in the envelope of a user or an alliance call when
-        /// the call came in one.
+        /// the call came in one; a user call's envelope says that the user is now one revision on
+        /// from the one the call knew, as after an edit.
         /// </summary>
         private string PlainAnswer(Call call, JToken value)
         {
@@ -174,6 +175,8 @@ namespace Servers
                     ServerTime = DateTime.UtcNow,
                     RefreshTimeoutMs = RefreshTimeoutMs,
                     RefreshUserNoteTimeoutMs = RefreshUserNoteTimeoutMs,
+                    UserRevision = (long)body["r"] + 1,
+                    UserNormalizationTime = DateTime.UtcNow,
                     Value = value
                 }.ToJsonStr(false);
             }
