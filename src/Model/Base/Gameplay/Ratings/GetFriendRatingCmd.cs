@@ -40,11 +40,9 @@ namespace Assets.Model.Base.Gameplay.Ratings
                 RatingType.UserRaids
             };
 
-            // Missing tops are skipped, so with no cached tops at all the check is true and the
-            // loop below meets a null top.
+            // A type with no cached top sends the request.
             bool allFriendsIsContainedOnCacheCurrentRating = ratingTypes.Select(rating => AppModel.Ratings[_period, rating])
-                .Where(top => top != null)
-                .All(top => _firendUserIds.Select(firendUserId => top.Items.Find(i => i.EntityId == firendUserId)).All(ratingItem => ratingItem != null));
+                .All(top => top != null && _firendUserIds.Select(firendUserId => top.Items.Find(i => i.EntityId == firendUserId)).All(ratingItem => ratingItem != null));
 
             if (allFriendsIsContainedOnCacheCurrentRating)
             {
