@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.AutoRefresh;
+using Assets.Model.Base.Gameplay.Chat;
+using Assets.Model.Base.Gameplay.Messages.Commands;
+using Xunit;
+
+namespace Assembly_CSharp.Tests.Commands.Social
+{
+	/// <summary>
+	/// The chat and mail side commands: a chat line, a chat ban, a mail black list entry, and the
+	/// auto refresh that carries the chat rooms and the user's revision.
+	/// </summary>
+	[Collection("Shared model state")]
+	public class ChatCmdTests
+	{
+		private static long Revision()
+		{
+			return SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.Revision; });
+		}
+
+		[Fact]
+		public void ChatLineGoesToTheActiveRoom()
+		{
+			var room = SignedInSession.Run(() => AppModel.Chat.GetRoomStringIdByType(AppModel.Chat.ActiveRoomTabIndex));
+
+			SignedInSession.SetNextAnswer("ChatSendMessage", "{\"s\":true}");
+
+			Assert.True(SignedInSession.Execute(() => new ChatSendMessageCmd("hello all", room)));
+
+			var sent = Sent.Body("ChatSendMessage");
+			Assert.Equal("m", (string)sent["r"]);
+			Assert.Equal("hello all", (string)sent["m"]);
+		}
+
+		[Fact]
+		public void ChatBanSendsTheUserTheHoursAndTheReason()
+		{
+			Assert.True(SignedInSession.Execute(() => new BanUserInChatCmd(5301, 24, "spam")));
+
+			var sent = Sent.Body("BanUserInChat");
+			Assert.Equal(new[] { 5301, 24 }, new[] { "i", "h" }.Select(k => (int)sent[k]));
+			Assert.Equal("spam", (string)sent["r"]);
+		}
+
+		[Fact]
+		public void BlackListedUserIsKeptInTheUsersMail()
+		{
+			// The user's mail data with its black list, as the server's users have it.
+			SignedInSession.Run(() => { using (var user = AppModel.EditUser()) user.RawGameData.MessageData.BlackList = user.RawGameData.MessageData.BlackList ?? new List<long>(); });
+
+			Assert.True(SignedInSession.Execute(() => new MessageBlackListAddCmd(5302)));
+
+			Assert.Equal(5302, (long)Sent.Value("Messages.BlackListAdd"));
+			Assert.Contains(5302L, SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.Messages.BlackList.ToList(); }));
+		}
+
+		[Fact]
+		public void AutoRefreshAsksForTheChatRoomsAndTakesTheUsersNewRevision()
+		{
+			var revision = Revision();
+
+			Assert.True(SignedInSession.Execute(() => new AutoRefreshCmd()));
+
+			var sent = Sent.Body("AutoRefresh");
+			Assert.Equal(revision, (long)sent["r"]);
+			Assert.Equal(new[] { "m", "n" }, sent["chat"]["r"].Select(r => (string)r));
+			Assert.Equal(revision + 1, Revision());
+		}
+	}
+}
