@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
+using Assets.Dependencies.Helpers;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Gameplay.Login;
@@ -16,6 +17,19 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	[Collection("Shared model state")]
 	public class LoginCmdTests
 	{
+		[Fact]
+		public void SignInAtTheStartSentTheBundleAndDeviceAndKeptTheSessionAndTheStaticData()
+		{
+			var account = SignedInSession.Account;
+
+			var sent = Sent.Body("SignIn2");
+			Assert.Equal(SignedInSession.Run(() => AppModel.Settings.AppBundleName), (string)sent["bn"]);
+			Assert.Equal(SignedInSession.Run(() => DeviceManager.GetDeviceUniqueIdentifier()), (string)sent[".ud"]);
+			Assert.Equal(account.SessionId, SignedInSession.Run(() => AppModel.Settings.GameServer.Credentials.SessionId));
+			Assert.NotNull(SignedInSession.Run(() => StaticData.Current));
+			Assert.NotEmpty(SignedInSession.Run(() => new StaticDataCache().GetKnownHashes()));
+		}
+
 		[Fact]
 		public void AcceptingUserAgreementsSendsThemAndReadsTheToken()
 		{

@@ -98,6 +98,22 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		}
 
 		[Fact]
+		public void FriendRatingIsAskedWhileATopIsMissingThenServedFromTheCache()
+		{
+			SignedInSession.Run(() => AppModel.Ratings.Clear());
+			SignedInSession.SetNextAnswer("Rating.GetFriendRating", "{\"t\":{\"1\":{\"t\":[{\"u\":951,\"p\":5}]},\"2\":{\"t\":[]},\"3\":{\"t\":[]},\"4\":{\"t\":[]},\"5\":{\"t\":[]}}}");
+			var calls = Sent.Count("Rating.GetFriendRating");
+
+			Assert.True(SignedInSession.Execute(() => new GetFriendRatingCmd(RatingPeriod.LastWeek)));
+			Assert.True(SignedInSession.Execute(() => new GetFriendRatingCmd(RatingPeriod.LastWeek)));
+
+			Assert.Equal(calls + 1, Sent.Count("Rating.GetFriendRating"));
+			Assert.Equal(2, (int)Sent.Body("Rating.GetFriendRating")["p"]);
+			Assert.Empty(Sent.Body("Rating.GetFriendRating")["f"]);
+			Assert.Equal(new long[] { 951 }, Entities(RatingPeriod.LastWeek, RatingType.UserAttacker));
+		}
+
+		[Fact]
 		public void PrizesOfARatingAreAskedOnceThenServedFromTheCache()
 		{
 			SignedInSession.Run(() => AppModel.Ratings.Clear());
