@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
+using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.AutoRefresh;
 using Assets.Model.Base.Gameplay.Chat;
 using Assets.Model.Base.Gameplay.Messages.Commands;
+using Assets.Model.Base.Gameplay.Users.Data;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Commands.Social
@@ -113,6 +115,18 @@ namespace Assembly_CSharp.Tests.Commands.Social
 			Assert.Equal(revision, (long)sent["r"]);
 			Assert.Equal(new[] { "m", "n" }, sent["chat"]["r"].Select(r => (string)r));
 			Assert.Equal(revision + 1, Revision());
+		}
+
+		[Fact]
+		public void FailedAutoRefreshGivesBackThePendingTutorialStepForTheNextOne()
+		{
+			SignedInSession.Run(() => { using (var user = AppModel.EditUser()) user.Experience.MarkStepCompleted(UserTutorialId.Main, "refresh-step", true); });
+			SignedInSession.SetNextFault("AutoRefresh", ErrorCode.Unknown, "busy");
+
+			Assert.False(SignedInSession.Execute(() => new AutoRefreshCmd()));
+			Assert.True(SignedInSession.Execute(() => new AutoRefreshCmd()));
+
+			Assert.Equal("refresh-step", (string)Sent.Body("AutoRefresh")[".t"].Single()[".s"]);
 		}
 	}
 }
