@@ -39,6 +39,10 @@ namespace Start
                 }
             }
 
+            // The engine's scenes are not written here either: the UI scene gets only the blank
+            // root object with its UIRoot that the layers look for in it when it loads.
+            SceneManager.SetSceneContent(AppView.UiSceneName, () => new GameObject("UI Root").AddComponent<UIRoot>());
+
             SceneManager.LoadScene(AppView.LoadingSceneName);
             EngineLoop.Step();
 

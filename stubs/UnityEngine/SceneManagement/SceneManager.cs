@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: scene loading. No scene content ships, so a loaded scene starts
-// empty. As in the engine, LoadScene completes at the start of the next frame (EngineLoop.Step);
-// a Single load destroys the objects of the other scenes, except those kept by DontDestroyOnLoad.
+// empty, unless the start gave that scene's name content to build (SetSceneContent, which plays
+// the scene file's part). As in the engine, LoadScene completes at the start of the next frame
+// (EngineLoop.Step); a Single load destroys the objects of the other scenes, except those kept by DontDestroyOnLoad.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -18,6 +20,7 @@ namespace UnityEngine.SceneManagement
 		private static readonly List<SceneData> Loaded = new List<SceneData>();
 		private static readonly List<PendingLoad> Pending = new List<PendingLoad>();
 		private static readonly List<string> BuildOrder = new List<string>();
+		private static readonly Dictionary<string, Action> Contents = new Dictionary<string, Action>();
 		private static SceneData _active;
 		private static SceneData _dontDestroyOnLoad;
 
@@ -54,6 +57,15 @@ namespace UnityEngine.SceneManagement
 				if (p.Scene.Name == name) return new Scene(p.Scene);
 			}
 			return default(Scene);
+		}
+
+		/// <summary>
+		/// Not the engine's: what the scene of that name holds, built into it each time it loads,
+		/// as the engine builds a scene from its file.
+		/// </summary>
+		public static void SetSceneContent(string sceneName, Action build)
+		{
+			Contents[sceneName] = build;
 		}
 
 		public static void LoadScene(string sceneName)
@@ -113,8 +125,26 @@ namespace UnityEngine.SceneManagement
 				load.Scene.IsLoaded = true;
 				Loaded.Add(load.Scene);
 				if (load.Mode == LoadSceneMode.Single) _active = load.Scene;
+				BuildContent(load.Scene);
 				load.Operation.Complete();
 				if (sceneLoaded != null) sceneLoaded(new Scene(load.Scene), load.Mode);
+			}
+		}
+
+		/// <summary>The scene's content, its new objects going to that scene.</summary>
+		private static void BuildContent(SceneData scene)
+		{
+			Action build;
+			if (!Contents.TryGetValue(scene.Name, out build)) return;
+			SceneData active = _active;
+			_active = scene;
+			try
+			{
+				build();
+			}
+			finally
+			{
+				_active = active;
 			}
 		}
 
@@ -147,6 +177,7 @@ namespace UnityEngine.SceneManagement
 			Loaded.Clear();
 			Pending.Clear();
 			BuildOrder.Clear();
+			Contents.Clear();
 			_active = null;
 			_dontDestroyOnLoad = null;
 			sceneLoaded = null;

@@ -41,6 +41,7 @@ namespace Assembly_CSharp.Tests.Session
 
         private static AppView _appView;
         private static bool _sectorReached;
+        private static Exception _failedStart;
 
         public static readonly StandInServers Servers = new StandInServers();
 
@@ -176,6 +177,11 @@ namespace Assembly_CSharp.Tests.Session
             {
                 return;
             }
+            // A start that failed fails the later tests at once.
+            if (_failedStart != null)
+            {
+                throw new XunitException("The program did not start signed in: " + _failedStart.Message);
+            }
 
             var mark = ConsoleLog.Instance.Count;
             TestMainThread.Run(() =>
@@ -192,7 +198,15 @@ namespace Assembly_CSharp.Tests.Session
                 AppViewModel.OnSceneSwitched += OnSceneSwitched;
                 _appView = FirstScene.Load();
             });
-            StepUntilHolds(() => IsUp, "the sector scene signed in", StartTimeoutMs, mark);
+            try
+            {
+                StepUntilHolds(() => IsUp, "the sector scene signed in", StartTimeoutMs, mark);
+            }
+            catch (XunitException e)
+            {
+                _failedStart = e;
+                throw;
+            }
         }
 
         private static void OnSceneSwitched(SceneId scene)
