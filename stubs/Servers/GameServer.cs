@@ -163,14 +163,15 @@ namespace Servers
         /// The method's result (the plain one comes from Data/plain-results.json, which names
         /// those that are not an empty object), in the envelope of a user or an alliance call when
         /// the call came in one; a user call's envelope says that the user is now one revision on
-        /// from the one the call knew, as after an edit.
+        /// from the one the call knew, as after an edit. The auto refresh's own parts stand at the
+        /// envelope's top level.
         /// </summary>
         private string PlainAnswer(Call call, JToken value)
         {
             var body = string.IsNullOrEmpty(call.Body) || !call.Body.StartsWith("{") ? null : JObject.Parse(call.Body);
             if (body != null && body["r"] != null && body["t"] != null && body["j"] != null)
             {
-                return new ResponseDto<JToken>
+                var envelope = new ResponseDto<JToken>
                 {
                     ServerTime = DateTime.UtcNow,
                     RefreshTimeoutMs = RefreshTimeoutMs,
@@ -179,6 +180,15 @@ namespace Servers
                     UserNormalizationTime = DateTime.UtcNow,
                     Value = value
                 }.ToJsonStr(false);
+                // The auto refresh's answer is the envelope itself, with its parts beside the user's.
+                if (call.Method != "AutoRefresh" || !(value is JObject))
+                {
+                    return envelope;
+                }
+                var merged = JObject.Parse(envelope);
+                merged.Remove("o");
+                merged.Merge(value);
+                return merged.ToString(Newtonsoft.Json.Formatting.None);
             }
             if (body != null && body["i"] != null && body["r"] != null && body["t"] == null)
             {
