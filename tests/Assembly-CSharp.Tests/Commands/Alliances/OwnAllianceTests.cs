@@ -260,12 +260,12 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
         [Fact]
         public void TroopsAreSharedOnAPostThroughTheUsersSegment()
         {
-            Assert.True(SignedInSession.Execute(() => new AllianceWallShareTroopsInfoCmd(4, new Troops(9300, 3), new Troops(9300, 5))));
+            Assert.True(SignedInSession.Execute(() => new AllianceWallShareTroopsInfoCmd(4, new Troops(TroopsTypeId.InfantryUnit1, 3), new Troops(TroopsTypeId.InfantryUnit1, 5))));
 
             var sent = Sent("ShareTroopsInfo")["o"];
             Assert.Equal(4, (long)sent["i"]);
-            Assert.Equal(3, (long)sent["b"]["t"]["9300"]);
-            Assert.Equal(5, (long)sent["s"]["t"]["9300"]);
+            Assert.Equal(3, (long)sent["b"]["t"]["1"]);
+            Assert.Equal(5, (long)sent["s"]["t"]["1"]);
         }
 
         [Fact]

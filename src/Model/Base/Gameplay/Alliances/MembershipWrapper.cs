@@ -41,12 +41,14 @@ namespace Assets.Model.Base.Gameplay.Alliances {
 
     public void AddMember(AllianceMember member) {
       MembershipData.Members.Add(member);
+      MembershipData.IdToMembersMapping[member.UserId] = member;
       MembersChanged.Enqueue();
     }
     
     public void RemoveMember(AllianceMember member) {
       // Matches by UserId; MembersChanged is queued even when no member matched.
       MembershipData.Members.RemoveAll(m => m.UserId == member.UserId);
+      MembershipData.IdToMembersMapping.Remove(member.UserId);
       MembersChanged.Enqueue();
     }
 
