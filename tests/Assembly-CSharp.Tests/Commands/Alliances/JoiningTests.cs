@@ -127,5 +127,39 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
             Assert.False(SignedInSession.Execute(() => new AllianceJoinAcademyCmd(note)));
             Assert.False(Read(u => u.Alliance.IsAcademyJoiningRequestInProgress));
         }
+
+        [Fact]
+        public void AnAcceptedInvitationLeavesTheListAndOnlyAnExistingOneIsSent()
+        {
+            Edit(u => u.RawGameData.AllianceData.Invitations = new List<UserAllianceInvitation> { new UserAllianceInvitation { AllianceId = 8107, InviterUserId = 8907 } });
+
+            Assert.True(SignedInSession.Execute(() => new AcceptAllianceInvitationCmd(8107)));
+            Assert.Equal(8107, (long)Sent("Alliance.AcceptInvitation")["o"]);
+            Assert.Empty(Read(u => u.Alliance.UserAllainceInvitations.ToList()));
+
+            var calls = SignedInSession.Servers.Game.Calls.Count(c => c.Method == "Alliance.AcceptInvitation");
+            Assert.False(SignedInSession.Execute(() => new AcceptAllianceInvitationCmd(8107)));
+            Assert.Equal(calls, SignedInSession.Servers.Game.Calls.Count(c => c.Method == "Alliance.AcceptInvitation"));
+        }
+
+        [Fact]
+        public void AJoinToARandomAcademyLeavesTheChoiceToTheServer()
+        {
+            Assert.True(SignedInSession.Execute(() => new AllianceJoinRandomAcademyCmd()));
+
+            Assert.NotNull(SignedInSession.LastCall("Alliance.JoinRandomAcademy"));
+        }
+
+        [Fact]
+        public void AnAllianceFetchedKeepsTheNotesOfItsUsers()
+        {
+            KnowAlliance(8108, "Foxes");
+            Answer("GetAlliance", "{'i':8108,'n':'Foxes','d':{},'u':[{'i':8908,'g':0,'n':'Fox'}]}");
+
+            Assert.True(SignedInSession.Execute(() => new GetAllianceCmd(8108)));
+
+            Assert.Equal(8108, (long)Sent("GetAlliance"));
+            Assert.Equal("Fox", SignedInSession.Run(() => AppModel.UserNotes[8908].UserName));
+        }
     }
 }

@@ -399,5 +399,41 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
             Assert.True(SignedInSession.Execute(() => new AllianceAchievementApplyBonusCmd(AllianceAchievementTypeId.Raiders)));
             Assert.Equal((int)AllianceAchievementTypeId.Raiders, (int)Sent("AllianceAchievement.ApplyBonus")["o"]);
         }
+
+        [Fact]
+        public void BonusesOfAnAchievementAreClaimedWithItsType()
+        {
+            Assert.True(SignedInSession.Execute(() => new AllianceAchievementApplyBonusesCmd(AchievementTypeId.RatingTop10)));
+
+            Assert.Equal((int)AchievementTypeId.RatingTop10, (int)Sent("AllianceAchievement.ApplyBonus")["o"]);
+        }
+
+        [Fact]
+        public void EventsEndOnlyOnceTheNotesOfTheAlliancesTheyNameAreKnown()
+        {
+            Answer("GetAllianceEvents", "{'e':[{'f':8261,'s':8262}],'m':false}");
+            Answer("GetAllianceNotes", "[{'i':8261,'g':0,'a':'Hawks'},{'i':8262,'g':0,'a':'Crows'}]");
+
+            Assert.True(SignedInSession.Execute(() => new GetAllianceEventsCmd(AllianceEventsOrder.Desc, 10)));
+
+            var sent = Sent("GetAllianceEvents");
+            Assert.Equal((int)AllianceEventsOrder.Desc, (int)sent["o"]);
+            Assert.Equal(10, (int)sent["c"]);
+            Assert.Equal(new long[] { 8261, 8262 }, Sent("GetAllianceNotes").Select(t => (long)t).OrderBy(i => i));
+            Assert.Equal("Crows", SignedInSession.Run(() => AppModel.AllianceNotes[8262].Name));
+        }
+
+        [Fact]
+        public void ProposalsEndOnlyOnceTheNotesOfTheAlliancesTheyNameAreKnown()
+        {
+            Answer("Alliance.GetProposalSearchItems", "{'i':[{'i':8263,'p':{'t':3}}]}");
+            Answer("UserNoteManager.GetNotes", "{'u':[],'a':[{'i':8263,'g':0,'a':'Lynx'}],'l':[]}");
+
+            Assert.True(SignedInSession.Execute(() => new GetAllianceProposalsCmd(20)));
+
+            Assert.Equal(20, (int)Sent("Alliance.GetProposalSearchItems")["c"]);
+            Assert.Equal(8263, (long)Sent("UserNoteManager.GetNotes")["a"][0]);
+            Assert.Equal("Lynx", SignedInSession.Run(() => AppModel.AllianceNotes[8263].Name));
+        }
     }
 }
