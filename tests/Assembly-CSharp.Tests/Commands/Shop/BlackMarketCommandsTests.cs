@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.SectorScene;
+using Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands;
+using Assets.Model.Base.Gameplay.Shop.BlackMarket.Data;
+using Assets.Model.Base.Gameplay.Static.Data;
+using Xunit;
+
+namespace Assembly_CSharp.Tests.Commands.Shop
+{
+    [Collection("Shared model state")]
+    public class BlackMarketCommandsTests
+    {
+        [Fact]
+        public void BuyResourcesChargesTheServersPriceForTheServersResources()
+        {
+            ShopSession.SetResources(new Resources(50, 100));
+
+            Assert.True(SignedInSession.Execute(() => new BuyResourcesCmd(Resources.FromMoney(40), Resources.FromGoldMoney(8))));
+
+            var sent = ShopSession.Sent("BlackMarket.BuyResources");
+            Assert.Equal(40, (double)sent[".r"]["m"]);
+            Assert.Equal(8, (double)sent[".p"]["g"]);
+            var resources = ShopSession.GetResources();
+            Assert.Equal(42, resources.GoldMoney);
+            Assert.Equal(140, resources.Money);
+        }
+
+        [Fact]
+        public void BuyCaravansCapacityBoostChargesAndRaisesTheBoostUpToTheMaximum()
+        {
+            ShopSession.EditStaticData(data =>
+            {
+                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData();
+                data.BlackMarketData.CaravansCapacityBoosts = new List<CaravansCapacityBoostType>
+                {
+                    new CaravansCapacityBoostType { TypeId = CaravansCapacityBoostTypeId.BoostValue2, Price = Resources.FromGoldMoney(15), BoostValue = 20 }
+                };
+                data.KnownUsersData = data.KnownUsersData ?? new StaticKnownUsersData();
+                data.KnownUsersData.MaxCaravansCapacityBoost = 50;
+            });
+            ShopSession.SetResources(Resources.FromGoldMoney(40));
+            ShopSession.Edit(user => user.ConstructionData.CaravanCapacityPercentBoost = 40);
+
+            Assert.True(SignedInSession.Execute(() => new BuyCaravansCapacityBoostCmd(CaravansCapacityBoostTypeId.BoostValue2)));
+
+            Assert.Equal(2, (int)ShopSession.Sent("BlackMarket.BuyCaravansCapacity")["i"]);
+            Assert.Equal(25, ShopSession.GetResources().GoldMoney);
+            Assert.Equal(50, SignedInSession.Run(() => ShopSession.Read(user => user.ConstructionData.CaravanCapacityPercentBoost)));
+        }
+
+        [Fact]
+        public void BuyExtraFavoriteUsersChargesAndRaisesTheCountUpToTheLimit()
+        {
+            ShopSession.EditStaticData(data =>
+            {
+                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData();
+                data.BlackMarketData.ExtraFavoriteUsersBoosts = new List<ExtraFavoriteUsersBoostType>
+                {
+                    new ExtraFavoriteUsersBoostType { TypeId = ExtraFavoriteUsersBoostTypeId.BoostValue1, Price = Resources.FromGoldMoney(10), BoostValue = 5 }
+                };
+                data.KnownUsersData = data.KnownUsersData ?? new StaticKnownUsersData();
+                data.KnownUsersData.MaxExtraFavoriteUsersLimit = 10;
+            });
+            ShopSession.SetResources(Resources.FromGoldMoney(30));
+            ShopSession.Edit(user => user.KnownUsers.ExtraFavoriteUsersCount = 8);
+
+            Assert.True(SignedInSession.Execute(() => new BuyExtraFavoriteUsersCmd(ExtraFavoriteUsersBoostTypeId.BoostValue1)));
+
+            Assert.Equal(1, (int)ShopSession.Sent("BlackMarket.BuyExtraFavoriteUsers")["i"]);
+            Assert.Equal(20, ShopSession.GetResources().GoldMoney);
+            Assert.Equal(10, SignedInSession.Run(() => ShopSession.Read(user => user.KnownUsers.ExtraFavoriteUsersCount)));
+        }
+
+        [Fact]
+        public void BuySectorSkinChargesItsGoldAndMakesItCurrent()
+        {
+            var skin = Skin(9701);
+            ShopSession.SetResources(Resources.FromGoldMoney(100));
+
+            Assert.True(SignedInSession.Execute(() => new BuySectorSkinCmd(skin)));
+
+            Assert.Equal(9701, (int)ShopSession.Sent("BuyCitySkin"));
+            Assert.Equal(70, ShopSession.GetResources().GoldMoney);
+            var skinData = SignedInSession.Run(() => ShopSession.Read(user => user.Sector.SkinData));
+            Assert.Contains(9701, skinData.PurchasedSkinTypeIds);
+            Assert.Equal(9701, skinData.CurrentSkinTypeId);
+        }
+
+        [Fact]
+        public void SelectSectorSkinMakesABoughtSkinCurrentAndMinusOneNone()
+        {
+            Skin(9702);
+            ShopSession.Edit(user => user.Sector.SkinData = new UserCitySkinData { PurchasedSkinTypeIds = new List<int> { 9702 }, CurrentSkinTypeId = -1 });
+
+            Assert.True(SignedInSession.Execute(() => new SelectSectorSkinCmd(9702)));
+            Assert.Equal(9702, (int)ShopSession.Sent("SelectCitySkin"));
+            Assert.Equal(9702, SignedInSession.Run(() => ShopSession.Read(user => user.Sector.SkinData.CurrentSkinTypeId)));
+
+            Assert.True(SignedInSession.Execute(() => new SelectSectorSkinCmd(-1)));
+            Assert.Equal(-1, SignedInSession.Run(() => ShopSession.Read(user => user.Sector.SkinData.CurrentSkinTypeId)));
+        }
+
+        /// <summary>
+        /// A skin on sale for 30 gold, in the static data.
+        /// </summary>
+        private static SectorSkinType Skin(int id)
+        {
+            var skin = new SectorSkinType { Id = id, Price = Resources.FromGoldMoney(30), DateExpires = DateTime.UtcNow.AddDays(1), Status = SectorSkinTypeStatuses.Normal };
+            ShopSession.EditStaticData(data =>
+            {
+                var skins = new List<SectorSkinType>(data.SectorSkinTypes ?? new SectorSkinType[0]);
+                skins.RemoveAll(s => s.Id == id);
+                skins.Add(skin);
+                data.SectorSkinTypes = skins.ToArray();
+            });
+            return skin;
+        }
+    }
+}

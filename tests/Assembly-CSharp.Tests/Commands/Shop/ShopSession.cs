@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Static;
+using Newtonsoft.Json.Linq;
+
+namespace Assembly_CSharp.Tests.Commands.Shop
+{
+    /// <summary>
+    /// What the shop command tests set up on the signed-in session: the static data's types that
+    /// the stand-in server's data leaves out (added once a run of the program: a new run loads
+    /// the cached static data again), the user's balance, and the value a command sent.
+    /// </summary>
+    internal static class ShopSession
+    {
+        /// <summary>
+        /// Adds the types that the static data lacks and caches it again, on the main thread.
+        /// </summary>
+        public static void EnsureTypes(params SceneObjectType[] types)
+        {
+            SignedInSession.Run(() =>
+            {
+                var missing = types.Where(t => StaticData.GetObjectType(t.Id) == null).ToList();
+                if (missing.Count > 0)
+                {
+                    StaticData.Current.SceneObjectTypes.AddRange(missing);
+                    StaticData.Current = StaticData.Current;
+                }
+            });
+        }
+
+        /// <summary>
+        /// Sets what the test needs in the static data and caches it again, on the main thread.
+        /// </summary>
+        public static void EditStaticData(Action<StaticData> edit)
+        {
+            SignedInSession.Run(() =>
+            {
+                edit(StaticData.Current);
+                StaticData.Current = StaticData.Current;
+            });
+        }
+
+        public static void SetResources(Resources resources)
+        {
+            Edit(user => user.Resources.Set(resources));
+        }
+
+        public static Resources GetResources()
+        {
+            return SignedInSession.Run(() => Read(user => user.Resources.Raw.Clone()));
+        }
+
+        /// <summary>
+        /// Reads the user; on the main thread only (in a Run or a StepUntil condition).
+        /// </summary>
+        public static T Read<T>(Func<UserReadContext, T> read)
+        {
+            using (var user = AppModel.ReadUser())
+            {
+                return read(user);
+            }
+        }
+
+        /// <summary>
+        /// Edits the user on the main thread.
+        /// </summary>
+        public static void Edit(Action<UserEditContext> edit)
+        {
+            SignedInSession.Run(() =>
+            {
+                using (var user = AppModel.EditUser())
+                {
+                    edit(user);
+                }
+            });
+        }
+
+        /// <summary>
+        /// The value ("o") of the last call of the method, as the server read it.
+        /// </summary>
+        public static JToken Sent(string method)
+        {
+            var call = SignedInSession.LastCall(method);
+            return call == null ? null : JObject.Parse(call.Body)["o"];
+        }
+    }
+}
