@@ -14,10 +14,16 @@ namespace Assembly_CSharp.Tests.Commands.Shop
     [Collection("Shared model state")]
     public class BlackMarketCommandsTests
     {
+        public BlackMarketCommandsTests()
+        {
+            ShopSession.CompleteUser();
+        }
+
         [Fact]
         public void BuyResourcesChargesTheServersPriceForTheServersResources()
         {
             ShopSession.SetResources(new Resources(50, 100));
+            SignedInSession.SetNextAnswer("BlackMarket.BuyResources", "{\".r\":{\"m\":45},\".p\":{\"g\":9}}");
 
             Assert.True(SignedInSession.Execute(() => new BuyResourcesCmd(Resources.FromMoney(40), Resources.FromGoldMoney(8))));
 
@@ -25,8 +31,8 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.Equal(40, (double)sent[".r"]["m"]);
             Assert.Equal(8, (double)sent[".p"]["g"]);
             var resources = ShopSession.GetResources();
-            Assert.Equal(42, resources.GoldMoney);
-            Assert.Equal(140, resources.Money);
+            Assert.Equal(41, resources.GoldMoney);
+            Assert.Equal(145, resources.Money);
         }
 
         [Fact]
@@ -34,7 +40,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         {
             ShopSession.EditStaticData(data =>
             {
-                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData();
+                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData { Items = new List<BlackMarketItem>() };
                 data.BlackMarketData.CaravansCapacityBoosts = new List<CaravansCapacityBoostType>
                 {
                     new CaravansCapacityBoostType { TypeId = CaravansCapacityBoostTypeId.BoostValue2, Price = Resources.FromGoldMoney(15), BoostValue = 20 }
@@ -57,7 +63,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         {
             ShopSession.EditStaticData(data =>
             {
-                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData();
+                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData { Items = new List<BlackMarketItem>() };
                 data.BlackMarketData.ExtraFavoriteUsersBoosts = new List<ExtraFavoriteUsersBoostType>
                 {
                     new ExtraFavoriteUsersBoostType { TypeId = ExtraFavoriteUsersBoostTypeId.BoostValue1, Price = Resources.FromGoldMoney(10), BoostValue = 5 }

@@ -5,6 +5,8 @@ using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Hero.Data;
+using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Newtonsoft.Json.Linq;
 
@@ -42,6 +44,19 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             {
                 edit(StaticData.Current);
                 StaticData.Current = StaticData.Current;
+            });
+        }
+
+        /// <summary>
+        /// Gives the user the hero's craft factory and the resources conversion part, which the
+        /// stand-in's new user lacks and which the normalizer reads when the user's effects change.
+        /// </summary>
+        public static void CompleteUser()
+        {
+            Edit(user =>
+            {
+                user.RawGameData.HeroData.CraftFactory = user.RawGameData.HeroData.CraftFactory ?? new HeroCraftFactory();
+                user.RawGameData.ResourcesConversionData = user.RawGameData.ResourcesConversionData ?? new UserResourcesConversionData { NextJobId = 1 };
             });
         }
 
