@@ -4,7 +4,10 @@ using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
 using Assets.Model.Base.Gameplay.Static;
@@ -58,6 +61,48 @@ namespace Assembly_CSharp.Tests.Commands.Shop
                 user.RawGameData.HeroData.CraftFactory = user.RawGameData.HeroData.CraftFactory ?? new HeroCraftFactory();
                 user.RawGameData.ResourcesConversionData = user.RawGameData.ResourcesConversionData ?? new UserResourcesConversionData { NextJobId = 1 };
             });
+        }
+
+        /// <summary>
+        /// A 2x2 building type on sale in the static data: level 1 for 100 money, level 2 for 200,
+        /// a minute each, with the given storage limit and repair time at every level.
+        /// </summary>
+        public static SceneObjectType BuildingType(int id, Resources storageLimit = null)
+        {
+            var type = new SceneObjectType
+            {
+                Id = id,
+                GraphicsInfo = new GraphicsTypeInfo { SizeX = 2, SizeY = 2 },
+                BuildingInfo = new BuildingTypeInfo
+                {
+                    CanBeBroken = true,
+                    CanRepair = true,
+                    LevelInfos = new[] { new BuildingLevelInfo { StorageLimit = storageLimit, RepairSeconds = 600 }, new BuildingLevelInfo { StorageLimit = storageLimit, RepairSeconds = 600 } }
+                },
+                SaleableInfo = new SaleableTypeInfo
+                {
+                    LevelInfos = new[] { new SaleableLevelInfo { Price = Resources.FromMoney(100), ConstructionSeconds = 60 }, new SaleableLevelInfo { Price = Resources.FromMoney(200), ConstructionSeconds = 60 } }
+                }
+            };
+            EnsureTypes(type);
+            return SignedInSession.Run(() => StaticData.GetObjectType(id));
+        }
+
+        /// <summary>
+        /// Puts a built building of the type in the sector, at the place given; returns it.
+        /// </summary>
+        public static SceneObject PlaceBuilding(SceneObjectType type, long id, int x, int level = 1, bool broken = false)
+        {
+            var building = new SceneObject
+            {
+                Id = id,
+                Type = type,
+                GraphicsInfo = new GraphicsObjInfo { X = x, Y = 90 },
+                BuildingInfo = new BuildingObjInfo { Broken = broken },
+                ConstructionInfo = new ConstructionObjInfo { Level = level }
+            };
+            Edit(user => user.Sector.PlaceObject(building));
+            return building;
         }
 
         public static void SetResources(Resources resources)
