@@ -93,7 +93,7 @@ namespace Assets.Model.Base.Gameplay.Items.Commands
 
             // refund
             if (_price.NotEquals(output.Price))
-                user.Resources.Add(_price.Substract(output.Price));
+                user.Resources.Add(_price.Clone().Substract(output.Price));
         }
 
         protected override bool Undo(UserEditContext user, Input input)
