@@ -279,7 +279,7 @@ namespace Assets.Model.Base.Gameplay.Hero
             var recipe = StaticData.Current.HeroData.RecipeById[CurrentCraftOrder.RecipeId];
             if (recipe != null)
             {
-                var item = StaticData.Current.HeroData.HeroItemById[recipe.TypeId];
+                var item = StaticData.Current.HeroData.HeroItemById[recipe.ApplicableToItemId];
                 if (item != null)
                 {
                     return item;

@@ -86,7 +86,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
             user.Hero.AddCraftOrder(output);
             
             if (_price.NotEquals(output.Price))
-                user.Resources.Add(_price.Substract(output.Price));
+                user.Resources.Add(_price.Clone().Substract(output.Price));
         }
 
         protected override bool Undo(UserEditContext user, Input input)

@@ -69,7 +69,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
                 user.Hero.RemoveEquipmentItem( input.SlotId );
                 // The server-provided sorting id places the returned item in the inventory order.
                 equippedItem.SortingId = sortingId;
-                user.Hero.AddInventoryItem( equippedItem, incrementSortingId: true );
+                user.Hero.AddInventoryItem( equippedItem, incrementSortingId: false );
 
                 // Only a pure unequip shows this notice; a swap shows the equip notice below
                 // instead.

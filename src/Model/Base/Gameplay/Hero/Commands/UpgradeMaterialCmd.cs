@@ -84,13 +84,13 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
     }
 
     /// <summary>
-    /// Undo removes the given count at the input grade and restores four times that count one grade
-    /// lower, the reverse ratio of PreEdit.
+    /// Undo removes the merged materials of the next grade and restores the input count at the
+    /// input grade, the reverse of PreEdit.
     /// </summary>
     protected override bool Undo(UserEditContext user, Input input)
     {
-      user.Hero.RemoveMaterial(input.MaterialId, input.Grade, input.Count);
-      user.Hero.AddMaterial(input.MaterialId, input.Grade - 1, input.Count * 4);
+      user.Hero.RemoveMaterial(input.MaterialId, input.Grade + 1, input.Count / 4);
+      user.Hero.AddMaterial(input.MaterialId, input.Grade, input.Count);
       return true;
     }
   }
