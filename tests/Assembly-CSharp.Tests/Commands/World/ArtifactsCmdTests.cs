@@ -10,7 +10,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class ArtifactsCmdTests
+    public class ArtifactsCmdTests : KeepsUserResources
     {
         [Fact]
         public void BuyActiveSlotOpensTheSlotForTheExpectedPrice()
@@ -79,7 +79,6 @@ namespace Assembly_CSharp.Tests.Commands.World
         /// </summary>
         private static void Layout(Dictionary<long, string> artifactsBySlot)
         {
-            World.CompleteUser();
             World.Edit(u =>
             {
                 u.Resources.Raw.GoldMoney = 100;

@@ -18,7 +18,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class HeroCmdTests
+    public class HeroCmdTests : KeepsUserResources
     {
         [Fact]
         public void ChangeEquipmentItemPutsTheItemOnAndTakesItBackToTheInventory()
@@ -124,7 +124,6 @@ namespace Assembly_CSharp.Tests.Commands.World
                 hero.HeroSkins = new List<HeroSkinType> { new HeroSkinType { Id = 2 } };
                 hero.CraftCancelTimeSeconds = 600;
             });
-            World.CompleteUser();
             World.Edit(u =>
             {
                 u.Resources.Raw.GoldMoney = 100;

@@ -13,7 +13,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class HeroCraftCmdTests
+    public class HeroCraftCmdTests : KeepsUserResources
     {
         [Fact]
         public void BeginItemCraftTakesTheMaterialsAndTheServerPriceAndKeepsTheOrder()

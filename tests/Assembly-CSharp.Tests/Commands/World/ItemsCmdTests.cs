@@ -10,7 +10,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class ItemsCmdTests
+    public class ItemsCmdTests : KeepsUserResources
     {
         [Fact]
         public void BuyItemPutsTheItemInStockAtTheServerPriceAndTakesItAllBackOnAFault()

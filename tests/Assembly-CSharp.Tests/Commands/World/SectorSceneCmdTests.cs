@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
@@ -76,13 +77,13 @@ namespace Assembly_CSharp.Tests.Commands.World
                 {
                     var moved = u.Sector.Buildings.Find(b => b.Id == 802);
                     moved.GraphicsInfo.X = 5;
-                    return new Scene { SceneObjects = new List<SceneObject> { moved } };
+                    return new Scene { SceneObjects = u.RawGameData.Sector.SectorScene.SceneObjects.FindAll(b => b.Id != 801) };
                 });
 
                 Assert.True(World.ExecuteHidden("Assets.Model.Base.Gameplay.SectorScene.SaveSceneCmd", scene, new List<long> { 801 }));
 
                 Assert.Equal(801, (long)World.Sent("SaveScene")["d"][0]);
-                Assert.Equal(5, (int)World.Sent("SaveScene")["s"]["o"][0]["gi"]["x"]);
+                Assert.Equal(5, (int)World.Sent("SaveScene")["s"]["o"].Single(o => (long)o["i"] == 802)["gi"]["x"]);
                 Assert.Equal(new long[] { 802 }, World.Read(u => u.Sector.Buildings.FindAll(b => b.TypeId == 9401).ConvertAll(b => b.Id)));
                 Assert.Contains(9401L, World.Read(u => u.RawGameData.Sector.BuildingsDeletedByUserTypeIds));
                 Assert.Equal(money + 10, World.Read(u => u.Resources.Raw.Money));

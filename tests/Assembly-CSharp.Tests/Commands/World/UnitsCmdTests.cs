@@ -15,19 +15,12 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class UnitsCmdTests : IDisposable
+    public class UnitsCmdTests : KeepsUserResources
     {
-        /// <summary>
-        /// Takes the tests' troops and units away again: troops in a sector without money to keep
-        /// them are disbanded by the normalizer, which other tests' money would set off.
-        /// </summary>
-        public void Dispose()
+        public override void Dispose()
         {
-            World.Edit(u =>
-            {
-                u.RawGameData.TroopsData.Troops.CountByType.Remove(9302);
-                u.RawGameData.WorldData.Units.RemoveAll(n => n.UnitId == 9501 || n.TargetUserId == 5401);
-            });
+            World.Edit(u => u.RawGameData.WorldData.Units.RemoveAll(n => n.UnitId == 9501 || n.TargetUserId == 5401));
+            base.Dispose();
         }
 
         [Fact]
@@ -104,7 +97,6 @@ namespace Assembly_CSharp.Tests.Commands.World
                     s.SceneObjectTypes.Add("{\"i\":9302,\"ti\":{\"g\":1,\"k\":1,\"lc\":[{\"r\":{},\"b\":{\"d\":[{\"g\":0},{\"g\":4},{\"g\":2},{\"g\":6}]}}]}}".FromJsonStr<SceneObjectType>(false));
                 s.KnownUsersData = s.KnownUsersData ?? new StaticKnownUsersData { MatesLimit = 10, EnemiesLimit = 10 };
             });
-            World.CompleteUser();
             var me = SignedInSession.Run(() => AppModel.UserId);
             World.Edit(u =>
             {

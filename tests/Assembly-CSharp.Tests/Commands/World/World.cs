@@ -2,8 +2,6 @@ using System;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
-using Assets.Model.Base.Gameplay.Hero.Data;
-using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Network.GameServer;
 using Newtonsoft.Json.Linq;
@@ -35,22 +33,6 @@ namespace Assembly_CSharp.Tests.Commands.World
                 {
                     edit(user);
                 }
-            });
-        }
-
-        /// <summary>
-        /// Gives the user the parts a real user has and the new user of the server stand-in lacks
-        /// (asked of the lead): the hero's craft factory and the resources conversion part, which
-        /// the normalizer reads whenever the user's effects change.
-        /// </summary>
-        public static void CompleteUser()
-        {
-            Edit(u =>
-            {
-                if (u.RawGameData.HeroData.CraftFactory == null)
-                    u.RawGameData.HeroData.CraftFactory = new HeroCraftFactory();
-                if (u.RawGameData.ResourcesConversionData == null)
-                    u.RawGameData.ResourcesConversionData = new UserResourcesConversionData { NextJobId = 1 };
             });
         }
 
