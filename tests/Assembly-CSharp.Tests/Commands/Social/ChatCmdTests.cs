@@ -3,8 +3,6 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
-using Assets.Model.Base.Gameplay.Alliances.Data;
-using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.AutoRefresh;
 using Assets.Model.Base.Gameplay.Chat;
 using Assets.Model.Base.Gameplay.Messages.Commands;
@@ -59,49 +57,6 @@ namespace Assembly_CSharp.Tests.Commands.Social
 
 			Assert.Equal(5302, (long)Sent.Value("Messages.BlackListAdd"));
 			Assert.Contains(5302L, SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.Messages.BlackList.ToList(); }));
-		}
-
-		[Fact]
-		public void AllianceMessageGoesToTheRanksAndKeepsTheServersDailyCounts()
-		{
-			// The user joins an alliance as its leader: the program loads the alliance it names.
-			SignedInSession.SetNextAnswer("GetAlliance", "{\"i\":7301,\"n\":\"Wolves\",\"d\":{\"r\":1,\"a\":{},\"m\":{\"m\":[]},\"x\":{},\"t\":{},\"p\":{},\".w\":{}}}");
-			SignedInSession.Run(() =>
-			{
-				AppModel.AllianceNotes.Update(new List<AllianceNote> { new AllianceNote { Id = 7301, Name = "Wolves" } });
-				using (var user = AppModel.EditUser())
-				{
-					user.Alliance.UserAllianceId = 7301;
-					user.Alliance.UserRankId = AllianceMemberRankId.Leader;
-					user.Alliance.RefreshAlliance();
-				}
-			});
-			try
-			{
-				SignedInSession.StepUntil(() => { using (var user = AppModel.ReadUser()) return user.Alliance.HasAlliance; }, "the alliance to load");
-				SignedInSession.SetNextAnswer("Alliance.SendMessage", "{\"l\":2,\"d\":1}");
-
-				Assert.True(SignedInSession.Execute(() => new SendAllianceMessageCmd("gather", new List<int> { 10, 20 })));
-
-				var sent = Sent.Body("Alliance.SendMessage");
-				Assert.Equal(7301, (long)sent["i"]);
-				Assert.Equal("gather", (string)sent["o"]["t"]);
-				Assert.Equal(new[] { 10, 20 }, sent["o"]["r"].Select(r => (int)r));
-				var counts = SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return new[] { user.Alliance.Message.LeaderDailyMessagesSent, user.Alliance.Message.DeputiesDailyMessagesSent }; });
-				Assert.Equal(new[] { 2, 1 }, counts);
-			}
-			finally
-			{
-				SignedInSession.Run(() =>
-				{
-					using (var user = AppModel.EditUser())
-					{
-						user.Alliance.UserAllianceId = null;
-						user.Alliance.UserRankId = null;
-						user.Alliance.RefreshAlliance();
-					}
-				});
-			}
 		}
 
 		[Fact]

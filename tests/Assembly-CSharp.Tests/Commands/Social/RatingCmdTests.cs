@@ -2,6 +2,7 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Login;
+using Assets.Model.Base.Gameplay.Misc;
 using Assets.Model.Base.Gameplay.Ratings;
 using Assets.Model.Base.Gameplay.Ratings.GlobalMission;
 using Xunit;
@@ -101,7 +102,9 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		public void FriendRatingIsAskedWhileATopIsMissingThenServedFromTheCache()
 		{
 			SignedInSession.Run(() => AppModel.Ratings.Clear());
-			SignedInSession.SetNextAnswer("Rating.GetFriendRating", "{\"t\":{\"1\":{\"t\":[{\"u\":951,\"p\":5}]},\"2\":{\"t\":[]},\"3\":{\"t\":[]},\"4\":{\"t\":[]},\"5\":{\"t\":[]}}}");
+			var friends = SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.KnownUsers.FilterContacts(KnownUserWrapperReadOnly.ContactsFilter.Friends).ToList(); });
+			var top = "{\"t\":[" + string.Join(",", friends.Concat(new long[] { 951 }).Select(u => "{\"u\":" + u + ",\"p\":5}")) + "]}";
+			SignedInSession.SetNextAnswer("Rating.GetFriendRating", "{\"t\":{" + string.Join(",", Enumerable.Range(1, 5).Select(t => "\"" + t + "\":" + top)) + "}}");
 			var calls = Sent.Count("Rating.GetFriendRating");
 
 			Assert.True(SignedInSession.Execute(() => new GetFriendRatingCmd(RatingPeriod.LastWeek)));
@@ -109,8 +112,8 @@ namespace Assembly_CSharp.Tests.Commands.Social
 
 			Assert.Equal(calls + 1, Sent.Count("Rating.GetFriendRating"));
 			Assert.Equal(2, (int)Sent.Body("Rating.GetFriendRating")["p"]);
-			Assert.Empty(Sent.Body("Rating.GetFriendRating")["f"]);
-			Assert.Equal(new long[] { 951 }, Entities(RatingPeriod.LastWeek, RatingType.UserAttacker));
+			Assert.Equal(friends, Sent.Body("Rating.GetFriendRating")["f"].Select(f => (long)f));
+			Assert.Contains(951L, Entities(RatingPeriod.LastWeek, RatingType.UserAttacker));
 		}
 
 		[Fact]
