@@ -1,10 +1,10 @@
-using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.AutoRefresh;
 using Assets.Model.Base.Gameplay.Chat;
+using Assets.Model.Base.Gameplay.Chat.Data;
 using Assets.Model.Base.Gameplay.Messages.Commands;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Xunit;
@@ -18,6 +18,20 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	[Collection("Shared model state")]
 	public class ChatCmdTests
 	{
+		/// <summary>
+		/// An auto refresh whose answer brings the global room with one line.
+		/// </summary>
+		private static void RefreshGlobalRoom(string line)
+		{
+			SignedInSession.SetNextAnswer("AutoRefresh", "{\"chat\":{\"s\":77,\"i\":5,\"r\":[{\"r\":\"m\",\"m\":[{\"i\":5,\"u\":5401,\"n\":\"Ann\",\"m\":\"" + line + "\"}]}]}}");
+			Assert.True(SignedInSession.Execute(() => new AutoRefreshCmd()));
+		}
+
+		private static ChatMessage LastGlobalLine()
+		{
+			return SignedInSession.Run(() => AppModel.Chat.GetRoom(ChatRoom.RadioRoomId).Messages.Last());
+		}
+
 		private static long Revision()
 		{
 			return SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.Revision; });
@@ -38,6 +52,20 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		}
 
 		[Fact]
+		public void RefusedChatLineOfABannedUserShowsTheBanInTheGlobalRoom()
+		{
+			RefreshGlobalRoom("hi");
+			SignedInSession.SetNextAnswer("ChatSendMessage", "{\"s\":false,\"r\":\"flood\",\"b\":\"2030-01-01T00:00:00Z\"}");
+
+			Assert.True(SignedInSession.Execute(() => new ChatSendMessageCmd("again", ChatRoom.RadioRoomId)));
+
+			var notice = LastGlobalLine().AdministrativeMessage;
+			Assert.Equal(AdministrativeChatMessageType.BannedUserAnswer, notice.Type);
+			Assert.Equal("flood", notice.BanReason);
+			Assert.Equal(2030, notice.BannedUntil.Value.Year);
+		}
+
+		[Fact]
 		public void ChatBanSendsTheUserTheHoursAndTheReason()
 		{
 			Assert.True(SignedInSession.Execute(() => new BanUserInChatCmd(5301, 24, "spam")));
@@ -50,9 +78,6 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		[Fact]
 		public void BlackListedUserIsKeptInTheUsersMail()
 		{
-			// The user's mail data with its black list, as the server's users have it.
-			SignedInSession.Run(() => { using (var user = AppModel.EditUser()) user.RawGameData.MessageData.BlackList = user.RawGameData.MessageData.BlackList ?? new List<long>(); });
-
 			Assert.True(SignedInSession.Execute(() => new MessageBlackListAddCmd(5302)));
 
 			Assert.Equal(5302, (long)Sent.Value("Messages.BlackListAdd"));
@@ -60,15 +85,16 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		}
 
 		[Fact]
-		public void AutoRefreshAsksForTheChatRoomsAndTakesTheUsersNewRevision()
+		public void AutoRefreshAsksForTheChatRoomsAndTakesTheRoomsAndTheUsersNewRevision()
 		{
 			var revision = Revision();
 
-			Assert.True(SignedInSession.Execute(() => new AutoRefreshCmd()));
+			RefreshGlobalRoom("morning");
 
 			var sent = Sent.Body("AutoRefresh");
 			Assert.Equal(revision, (long)sent["r"]);
 			Assert.Equal(new[] { "m", "n" }, sent["chat"]["r"].Select(r => (string)r));
+			Assert.NotNull(SignedInSession.Run(() => AppModel.Chat.GetRoom(ChatRoom.RadioRoomId)));
 			Assert.Equal(revision + 1, Revision());
 		}
 
