@@ -32,6 +32,7 @@ namespace Servers
     {
         private const long RefreshTimeoutMs = 60000;
         private const long RefreshUserNoteTimeoutMs = 300000;
+        private const int ChatMaxMessagesPerRoom = 100;
 
         private readonly Accounts _accounts;
         private readonly string _staticDataText;
@@ -141,6 +142,7 @@ namespace Servers
                     StaticDataHash = _staticDataHash,
                     ServerTime = DateTime.UtcNow,
                     RefreshTimeoutMs = RefreshTimeoutMs,
+                    ChatMaxMessagesPerRoom = ChatMaxMessagesPerRoom,
                     IsNewUser = isNewUser,
                     User = user,
                     UserFriendIds = new List<long>(),
