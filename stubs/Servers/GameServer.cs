@@ -170,7 +170,7 @@ namespace Servers
             var body = string.IsNullOrEmpty(call.Body) || !call.Body.StartsWith("{") ? null : JObject.Parse(call.Body);
             if (body != null && body["r"] != null && body["t"] != null && body["j"] != null)
             {
-                return new ResponseDto<JToken>
+                var envelope = new ResponseDto<JToken>
                 {
                     ServerTime = DateTime.UtcNow,
                     RefreshTimeoutMs = RefreshTimeoutMs,
@@ -178,7 +178,17 @@ namespace Servers
                     UserRevision = (long)body["r"] + 1,
                     UserNormalizationTime = DateTime.UtcNow,
                     Value = value
-                }.ToJsonStr(false);
+                };
+                // The auto refresh's answer is the envelope itself, its own keys beside the
+                // envelope's.
+                if (call.Method == "AutoRefresh" && value is JObject)
+                {
+                    envelope.Value = null;
+                    var merged = JObject.Parse(envelope.ToJsonStr(false));
+                    merged.Merge(value);
+                    return merged.ToString(Newtonsoft.Json.Formatting.None);
+                }
+                return envelope.ToJsonStr(false);
             }
             if (body != null && body["i"] != null && body["r"] != null && body["t"] == null)
             {

@@ -1,34 +1,44 @@
 using System;
+using System.Linq;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.Views.Base.Common;
+using Xunit.Sdk;
 
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
     /// Opens forms and popups in the signed-in program as their callers do, and closes what a
-    /// test left open.
+    /// test left open. An exception that the program caught and reported (its refreshes report
+    /// them to Crashlytics and go on) while a test ran fails the test.
     /// </summary>
     [Xunit.Collection("Shared model state")]
     public abstract class FormJobs : IDisposable
     {
+        private long? _mark;
+
         /// <summary>
         /// The form opens through AppViewModel.Forms on the next frame; its context once it is
         /// open and has had a frame to refresh.
         /// </summary>
-        protected static TContext OpenForm<TContext>(FormType type, object state = null) where TContext : IContext, new()
+        protected TContext OpenForm<TContext>(FormType type, object state = null) where TContext : IContext, new()
         {
             IFormState form = null;
+            var mark = Mark();
             SignedInSession.Run(() => AppViewModel.Forms.Open(type, state));
             SignedInSession.StepUntil(() => (form = AppViewModel.Forms.CurrentForm) != null && form.Type == type && form.VisualCondition == FormVisualCondition.Opened, type + " to open");
             SignedInSession.StepFrames(1);
+            AssertNoReportedException(mark);
             return ((BaseView<TContext>)form).Context;
         }
 
-        protected static TContext OpenPopup<TContext>(PopupManager popups, PopupType type, object state = null) where TContext : IContext, new()
+        protected TContext OpenPopup<TContext>(PopupManager popups, PopupType type, object state = null) where TContext : IContext, new()
         {
             IPopupState popup = null;
             Action<IPopupState> onChanged = p =>
@@ -38,6 +48,7 @@ namespace Assembly_CSharp.Tests.Forms
                     popup = p;
                 }
             };
+            var mark = Mark();
             SignedInSession.Run(() =>
             {
                 popups.PopupChanged += onChanged;
@@ -52,7 +63,48 @@ namespace Assembly_CSharp.Tests.Forms
                 SignedInSession.Run(() => popups.PopupChanged -= onChanged);
             }
             SignedInSession.StepFrames(1);
+            AssertNoReportedException(mark);
             return ((BaseView<TContext>)popup).Context;
+        }
+
+        /// <summary>
+        /// Reads the signed-in user's model on the main thread.
+        /// </summary>
+        protected static T ReadUser<T>(Func<UserReadContext, T> read)
+        {
+            return SignedInSession.Run(() =>
+            {
+                using (var user = AppModel.ReadUser())
+                {
+                    return read(user);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Changes the signed-in user's model on the main thread, as an edit of the program does.
+        /// </summary>
+        protected static void EditUser(Action<UserEditContext> edit)
+        {
+            SignedInSession.Run(() =>
+            {
+                using (var user = AppModel.EditUser())
+                {
+                    edit(user);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Changes the static data and caches it again, as a new static data would be.
+        /// </summary>
+        protected static void EditStatic(Action<StaticData> change)
+        {
+            SignedInSession.Run(() =>
+            {
+                change(StaticData.Current);
+                StaticData.Current = StaticData.Current;
+            });
         }
 
         public void Dispose()
@@ -69,6 +121,31 @@ namespace Assembly_CSharp.Tests.Forms
                 AppViewModel.Forms.CloseSync();
                 return AppViewModel.Forms.FormsCount == 0;
             }, "the forms to close");
+            if (_mark.HasValue)
+            {
+                AssertNoReportedException(_mark.Value);
+            }
+        }
+
+        private long Mark()
+        {
+            // The session's start, when this is the first use, comes before the mark.
+            SignedInSession.Run(() => { });
+            var mark = ConsoleLog.Instance.Count;
+            if (!_mark.HasValue)
+            {
+                _mark = mark;
+            }
+            return mark;
+        }
+
+        private static void AssertNoReportedException(long mark)
+        {
+            var log = ConsoleLog.Instance.Since(mark, 3000);
+            if (log.Split('\n').Any(line => line.StartsWith("[Crashlytics] exception:")))
+            {
+                throw new XunitException("The program reported an exception. Log:" + Environment.NewLine + log);
+            }
         }
     }
 }

@@ -9,6 +9,7 @@ using Assembly_CSharp.Tests.ModelCore;
 using Assets.Dependencies.Build;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
+using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Threads;
 using Assets.Model.Base.Network.GameServer.Utils;
 using Assets.ViewModel.Base;
@@ -192,6 +193,8 @@ namespace Assembly_CSharp.Tests.Session
                 EngineLoop.Quit();
                 ResetAsNewProcess();
                 MainThreadField.SetValue(AppModel.MainThread, null);
+                // Nor has it a localizer yet: AppView sets its own, with the settings' culture.
+                Localizer.Init(null);
                 BuildSettings.AuthServers.Url = Servers.Auth.Url;
                 _sectorReached = false;
                 AppViewModel.OnSceneSwitched -= OnSceneSwitched;
