@@ -107,7 +107,7 @@ namespace Assembly_CSharp.Tests.Forms
             });
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             SignedInSession.Run(() =>
             {
