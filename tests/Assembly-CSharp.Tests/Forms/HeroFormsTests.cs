@@ -12,7 +12,9 @@ using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Hero;
 using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.Popups.Hero;
@@ -231,6 +233,32 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheDestroyedHeroesFormListsTheBattlesHeroesWithTheirOwnersNotes()
+        {
+            SignedInSession.SetNextAnswer("GetUserNotes", "{\"z\":[{\"i\":7001,\"n\":\"Raider\",\"m\":{\"x\":12,\"y\":34}}]}");
+            // The form's context is internal to the game: it is opened and read by reflection.
+            var contextType = typeof(HeroContext).Assembly.GetType("Assets.ViewModel.Base.Forms.Hero.BattleResultDestroyedHeroesFormContext");
+            var state = Activator.CreateInstance(contextType.GetNestedType("State"));
+            state.GetType().GetField("HeroBattleInfos").SetValue(state, new List<BattleResult.HeroBattleInfo>
+            {
+                new BattleResult.HeroBattleInfo { UserId = 7001, HeroLevel = 4, HeroSkinTypeId = 2, IsDeath = true, TroopsInitialCount = 50, TroopsLossesCount = 30 }
+            });
+            var open = typeof(FormJobs).GetMethod("OpenForm", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(contextType);
+            var destroyed = Refreshed(open.Invoke(null, new object[] { FormType.BattleResultDestroyedHeroesForm, state }));
+
+            Assert.Equal(0, Field<IntProperty>(destroyed, "FormTitleIconId").Value);
+            Assert.Equal(1, Field<IntProperty>(destroyed, "TotalHeroesDestroyedValue").Value);
+            var heroes = Field<Collection>(destroyed, "DestroyedHeroes");
+            SignedInSession.StepUntil(() => heroes.Count == 1, "the owners' notes");
+            Assert.Contains("7001", SignedInSession.LastCall("GetUserNotes").Body);
+            var hero = ((IEnumerable<object>)heroes).Single();
+            // A dead hero shows its squad's losses.
+            Assert.Equal(30, Field<LongProperty>(hero, "SquadCount").Value);
+            Assert.Equal(4, Field<IntProperty>(hero, "HeroLevel").Value);
+            Assert.Equal("skin2_small", Field<StringProperty>(hero, "HeroUrl").Value);
+        }
+
+        [Fact]
         public void TheDisassembleResultPopupNamesTheReceivedMaterial()
         {
             var result = Refreshed(OpenPopup<HeroItemDisassembleResultPopupContext>(AppViewModel.Popups, PopupType.HeroItemDisassembleResultPopup, new HeroItemDisassembleResultPopupContext.State { MaterialId = Wire, MaterialGrade = 3 }));
@@ -238,6 +266,11 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal("Wire", result.ReceivedMaterialName.Value);
             Assert.Equal(3, result.ReceivedMaterialGradeId.Value);
             Assert.Equal(Wire, result.ReceivedMaterialSlot.TypeId);
+        }
+
+        private static T Field<T>(object context, string name)
+        {
+            return (T)context.GetType().GetField(name).GetValue(context);
         }
 
         /// <summary>
@@ -328,8 +361,8 @@ namespace Assembly_CSharp.Tests.Forms
                 },
                 HeroSkins = new List<HeroSkinType>
                 {
-                    new HeroSkinType { Id = 1, Name = Text("Ranger"), Url = "skin1" },
-                    new HeroSkinType { Id = 2, Name = Text("Scout"), Url = "skin2" }
+                    new HeroSkinType { Id = 1, Name = Text("Ranger"), Url = "skin1", UrlSmall = "skin1_small" },
+                    new HeroSkinType { Id = 2, Name = Text("Scout"), Url = "skin2", UrlSmall = "skin2_small" }
                 },
                 HeroItems = new List<HeroItemType>
                 {

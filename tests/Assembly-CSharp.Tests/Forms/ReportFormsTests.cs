@@ -1,14 +1,69 @@
+using System.Globalization;
 using System.Linq;
+using Assets.Model.Base.Common.Localization;
+using Assets.ViewModel.Base.Common.Localization;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.ReportSettings;
+using Assets.ViewModel.Base.Forms.Advisers;
+using Assets.Model.Base.Gameplay.Messages.Data;
+using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Static.Data;
+using Json;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
 {
     public class ReportFormsTests : FormJobs
     {
+        [Fact]
+        public void TheMonsterBattleReportSumsTheStrikesOfEachKindAndShowsTheMonster()
+        {
+            var userId = SignedInSession.Run(() => AppModel.UserId);
+            var message = ("{\"h\":{\"i\":9001},\"b\":{\"t\":20,\"b\":{\"o\":21,\"a\":" + userId + ",\".ma\":{\"es\":12,\"hl\":0,\"mt\":5,\"s\":["
+                + "{\"t\":0,\"c\":2,\"d\":100},{\"t\":1,\"c\":1,\"d\":300},{\"t\":0,\"c\":3,\"d\":50}]}}}}").FromJsonStr<Message>(false);
+            var monsters = "{\"m\":[{\"i\":5,\"l\":7,\"h\":1000}],\"s\":[]}".FromJsonStr<StaticMonsterData>(false);
+            StaticMonsterData savedMonsters = null;
+            SignedInSession.Run(() =>
+            {
+                // The program's localizer has a culture, which dates its reports; the test
+                // thread's has none.
+                var localizer = (NguiLocalizerWrapper)Localizer.Instance;
+                localizer.CurrentCulture = localizer.CurrentCulture ?? new CultureInfo("en-US");
+                savedMonsters = StaticData.Current.MonsterData;
+                StaticData.Current.MonsterData = monsters;
+                using (var user = AppModel.ReadUser())
+                {
+                    user.Messages.Messages.Add(message);
+                }
+            });
+            try
+            {
+                var report = OpenForm<MonsterBattleContext>(FormType.MonsterBattleReportForm, new MonsterBattleContext.State { MessageId = 9001 });
+                SignedInSession.Run(() => AppViewModel.RefreshQueue.Refresh());
+
+                Assert.Equal(7, report.MonsterLevel.Value);
+                Assert.Equal(1000, report.MonsterMaxHealth.Value);
+                Assert.True(report.IsMonsterKilled.Value);
+                Assert.Equal(12, report.EnergySpent.Value);
+                // The simple strikes in one section (2 + 3), the critical one in another.
+                Assert.Equal(new[] { 5, 1 }, report.Strikes.Select(s => s.StrikesCount.Value).ToArray());
+                Assert.True(report.Report.IsMonster.Value);
+            }
+            finally
+            {
+                SignedInSession.Run(() =>
+                {
+                    StaticData.Current.MonsterData = savedMonsters;
+                    using (var user = AppModel.ReadUser())
+                    {
+                        user.Messages.Messages.Remove(message);
+                    }
+                });
+            }
+        }
+
         [Fact]
         public void TheReportSettingsFormShowsTheThresholdsAndSavesTheChosenOnes()
         {
