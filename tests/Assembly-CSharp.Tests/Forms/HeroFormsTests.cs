@@ -6,6 +6,8 @@ using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
@@ -18,6 +20,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Hero;
 using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.Popups.Hero;
+using Json;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
@@ -111,9 +114,8 @@ namespace Assembly_CSharp.Tests.Forms
             // The rifle at half its durability costs half its 200 silver to repair.
             var alert = PopupOpenedBy<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, tab.OnRepairAllClick);
             Assert.Equal("100", alert.Resources.Silver.Value.Value);
-            SignedInSession.Run(() => alert.Buttons[0].OnClick());
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("HeroManager.RepairItems") != null, "the repair to be sent");
-            Assert.Contains("[11]", SignedInSession.LastCall("HeroManager.RepairItems").Body);
+            var repair = ServerCalls.SentBy("HeroManager.RepairItems", () => alert.Buttons[0].OnClick());
+            Assert.Contains("[11]", repair.Body);
         }
 
         [Fact]
@@ -128,9 +130,7 @@ namespace Assembly_CSharp.Tests.Forms
 
             SignedInSession.Run(() => change.InventoryItems[1].OnSlotClick());
             Assert.Equal(14, change.SelectedItemInfo.SelectedItem.Id);
-            SignedInSession.Run(change.OnEquipClick);
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("HeroManager.ChangeEquipmentItem") != null, "the equipping to be sent");
-            Assert.Contains("14", SignedInSession.LastCall("HeroManager.ChangeEquipmentItem").Body);
+            Assert.Contains("14", ServerCalls.SentBy("HeroManager.ChangeEquipmentItem", change.OnEquipClick).Body);
         }
 
         [Fact]
@@ -183,9 +183,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(crafting.CanCraft.Value);
             Assert.Equal(StaticHeroData.GradesCount, crafting.ProbabilityItems.Count);
 
-            SignedInSession.Run(crafting.OnCraftClick);
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("HeroManager.BeginItemCraft") != null, "the craft to be sent");
-            Assert.Contains("702", SignedInSession.LastCall("HeroManager.BeginItemCraft").Body);
+            Assert.Contains("702", ServerCalls.SentBy("HeroManager.BeginItemCraft", crafting.OnCraftClick).Body);
         }
 
         [Fact]
@@ -207,8 +205,7 @@ namespace Assembly_CSharp.Tests.Forms
             });
             Assert.Equal("skin2", customization.SelectedSkinUrl.Value);
             Assert.True(customization.CanBeChanged.Value);
-            SignedInSession.Run(customization.OnChooseClick);
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("HeroManager.ChangeSkin") != null, "the skin to be sent");
+            Assert.EndsWith("\"o\":2}", ServerCalls.SentBy("HeroManager.ChangeSkin", customization.OnChooseClick).Body);
         }
 
         [Fact]
@@ -235,13 +232,13 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheDestroyedHeroesFormListsTheBattlesHeroesWithTheirOwnersNotes()
         {
-            SignedInSession.SetNextAnswer("GetUserNotes", "{\"z\":[{\"i\":7001,\"n\":\"Raider\",\"m\":{\"x\":12,\"y\":34}}]}");
+            SignedInSession.SetNextAnswer("GetUserNotes", "{\"z\":[{\"i\":70391,\"n\":\"Raider\",\"m\":{\"x\":12,\"y\":34}}]}");
             // The form's context is internal to the game: it is opened and read by reflection.
             var contextType = typeof(HeroContext).Assembly.GetType("Assets.ViewModel.Base.Forms.Hero.BattleResultDestroyedHeroesFormContext");
             var state = Activator.CreateInstance(contextType.GetNestedType("State"));
             state.GetType().GetField("HeroBattleInfos").SetValue(state, new List<BattleResult.HeroBattleInfo>
             {
-                new BattleResult.HeroBattleInfo { UserId = 7001, HeroLevel = 4, HeroSkinTypeId = 2, IsDeath = true, TroopsInitialCount = 50, TroopsLossesCount = 30 }
+                new BattleResult.HeroBattleInfo { UserId = 70391, HeroLevel = 4, HeroSkinTypeId = 2, IsDeath = true, TroopsInitialCount = 50, TroopsLossesCount = 30 }
             });
             var open = typeof(FormJobs).GetMethod("OpenForm", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(contextType);
             var destroyed = Refreshed(open.Invoke(null, new object[] { FormType.BattleResultDestroyedHeroesForm, state }));
@@ -250,12 +247,53 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(1, Field<IntProperty>(destroyed, "TotalHeroesDestroyedValue").Value);
             var heroes = Field<Collection>(destroyed, "DestroyedHeroes");
             SignedInSession.StepUntil(() => heroes.Count == 1, "the owners' notes");
-            Assert.Contains("7001", SignedInSession.LastCall("GetUserNotes").Body);
+            Assert.Contains("70391", SignedInSession.LastCall("GetUserNotes").Body);
             var hero = ((IEnumerable<object>)heroes).Single();
             // A dead hero shows its squad's losses.
             Assert.Equal(30, Field<LongProperty>(hero, "SquadCount").Value);
             Assert.Equal(4, Field<IntProperty>(hero, "HeroLevel").Value);
             Assert.Equal("skin2_small", Field<StringProperty>(hero, "HeroUrl").Value);
+        }
+
+        [Fact]
+        public void TheForgeListsTheRecipeKindsWithTheRecipesTheMaterialsAllow()
+        {
+            // The hero's workshop in the sector.
+            var workshopType = "{\"i\":156,\"n\":{\"c\":\"Workshop\"},\"bi\":{\"lc\":[{}]}}".FromJsonStr<SceneObjectType>(false);
+            var workshop = "{\"i\":5001,\"t\":156,\"c\":{\"l\":1}}".FromJsonStr<SceneObject>(false);
+            SignedInSession.Run(() =>
+            {
+                StaticData.Current.SceneObjectTypes.Add(workshopType);
+                StaticData.Current = StaticData.Current;
+                using (var user = AppModel.ReadUser())
+                {
+                    user.Sector.Buildings.Add(workshop);
+                }
+            });
+            try
+            {
+                var forge = Refreshed(OpenForm<ForgeFormContext>(FormType.ForgeForm, new ForgeFormContext.State { TabToOpen = ForgeFormContext.Tab.Recipes }));
+
+                Assert.Equal("Workshop", forge.TitleText.Value);
+                Assert.False(forge.CraftingExists.Value);
+                var weapons = Refreshed(forge.RecipesTab).RecipesList.Single();
+                Assert.Equal("Weapons", weapons.KindName.Value);
+                Assert.Equal("2", weapons.AllKindRecipesCount.Value);
+                // The three scraps and three wires make either recipe.
+                Assert.Equal("2", weapons.RecipesReadyToCreateCount.Value);
+            }
+            finally
+            {
+                SignedInSession.Run(() =>
+                {
+                    using (var user = AppModel.ReadUser())
+                    {
+                        user.Sector.Buildings.Remove(workshop);
+                    }
+                    StaticData.Current.SceneObjectTypes.Remove(workshopType);
+                    StaticData.Current = StaticData.Current;
+                });
+            }
         }
 
         [Fact]

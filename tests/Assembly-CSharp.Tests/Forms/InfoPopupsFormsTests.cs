@@ -36,9 +36,7 @@ namespace Assembly_CSharp.Tests.Forms
                 Agreements = new List<int> { 3, 7 }
             });
 
-            SignedInSession.Run(popup.OnAccept);
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("AcceptUserAgreement") != null, "the agreement to be sent");
-            Assert.Contains("[3,7]", SignedInSession.LastCall("AcceptUserAgreement").Body);
+            Assert.Contains("[3,7]", ServerCalls.SentBy("AcceptUserAgreement", popup.OnAccept).Body);
         }
 
         [Fact]
