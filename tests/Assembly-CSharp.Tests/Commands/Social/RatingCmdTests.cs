@@ -2,6 +2,7 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Login;
+using Assets.Model.Base.Gameplay.Misc;
 using Assets.Model.Base.Gameplay.Ratings;
 using Assets.Model.Base.Gameplay.Ratings.GlobalMission;
 using Xunit;
@@ -95,6 +96,24 @@ namespace Assembly_CSharp.Tests.Commands.Social
 			Assert.Equal(new[] { 1, 941, 15 }, new[] { "r", "u", "c" }.Select(k => (int)Sent.Body("Rating.FindUser")[k]));
 			Assert.Equal(new long[] { 941 }, Entities(RatingPeriod.ThisWeek, RatingType.UserRobber));
 			Assert.Equal("Robber", SignedInSession.Run(() => AppModel.UserNotes[941].UserName));
+		}
+
+		[Fact]
+		public void FriendRatingIsAskedWhileATopIsMissingThenServedFromTheCache()
+		{
+			SignedInSession.Run(() => AppModel.Ratings.Clear());
+			var friends = SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.KnownUsers.FilterContacts(KnownUserWrapperReadOnly.ContactsFilter.Friends).ToList(); });
+			var top = "{\"t\":[" + string.Join(",", friends.Concat(new long[] { 951 }).Select(u => "{\"u\":" + u + ",\"p\":5}")) + "]}";
+			SignedInSession.SetNextAnswer("Rating.GetFriendRating", "{\"t\":{" + string.Join(",", Enumerable.Range(1, 5).Select(t => "\"" + t + "\":" + top)) + "}}");
+			var calls = Sent.Count("Rating.GetFriendRating");
+
+			Assert.True(SignedInSession.Execute(() => new GetFriendRatingCmd(RatingPeriod.LastWeek)));
+			Assert.True(SignedInSession.Execute(() => new GetFriendRatingCmd(RatingPeriod.LastWeek)));
+
+			Assert.Equal(calls + 1, Sent.Count("Rating.GetFriendRating"));
+			Assert.Equal(2, (int)Sent.Body("Rating.GetFriendRating")["p"]);
+			Assert.Equal(friends, Sent.Body("Rating.GetFriendRating")["f"].Select(f => (long)f));
+			Assert.Contains(951L, Entities(RatingPeriod.LastWeek, RatingType.UserAttacker));
 		}
 
 		[Fact]
