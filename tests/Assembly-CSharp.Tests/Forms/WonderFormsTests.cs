@@ -31,17 +31,13 @@ namespace Assembly_CSharp.Tests.Forms
         private static IDisposable WonderBonuses()
         {
             var kept = SignedInSession.Run(() => StaticData.Current.WonderData);
-            SignedInSession.Run(() =>
+            var data = new StaticWonderData { Bonuses = new List<WonderBonus>() };
+            foreach (var (id, name, kind) in new[] { (1, "Rally", WonderBonusKind.Positive), (2, "Forge", WonderBonusKind.Positive), (3, "Plague", WonderBonusKind.Negative), (4, "Harvest", WonderBonusKind.Positive) })
             {
-                var data = new StaticWonderData { Bonuses = new List<WonderBonus>() };
-                foreach (var (id, name, kind) in new[] { (1, "Rally", WonderBonusKind.Positive), (2, "Forge", WonderBonusKind.Positive), (3, "Plague", WonderBonusKind.Negative), (4, "Harvest", WonderBonusKind.Positive) })
-                {
-                    data.Bonuses.Add(new WonderBonus { Id = id, Kind = kind, Name = new LocalizedText { Value = name }, Effects = new List<EntityStatEffect>() });
-                }
-                data.Cache();
-                StaticData.Current.WonderData = data;
-            });
-            return new Restore(() => SignedInSession.Run(() => StaticData.Current.WonderData = kept));
+                data.Bonuses.Add(new WonderBonus { Id = id, Kind = kind, Name = new LocalizedText { Value = name }, Effects = new List<EntityStatEffect>() });
+            }
+            EditStatic(s => s.WonderData = data);
+            return new Restore(() => EditStatic(s => s.WonderData = kept));
         }
 
         private sealed class Restore : IDisposable
