@@ -1,14 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assembly_CSharp.Tests.Commands.World;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
+using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Misc;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Navigation;
+using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Popups;
 using Assets.Views.Base.Common;
+using Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -19,25 +26,9 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void ACommandRefusedForWantOfConsentOpensTheDataProtectionPopupWhoseAcceptSendsTheAgreements()
         {
-            IPopupState popup = null;
-            Action<IPopupState> onChanged = p =>
-            {
-                if (p.Type == PopupType.GlobalDataProtectionPopup && p.IsOpened)
-                {
-                    popup = p;
-                }
-            };
-            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged += onChanged);
-            try
-            {
-                SignedInSession.SetNextFault("UnityNotificationManager.SaveSettings", ErrorCode.UserAgreementIsNotAccepted, "[3,7]");
-                Assert.False(SignedInSession.Execute(() => new SetNotificationSettingsCmd(new Dictionary<int, int> { { 4, 1 } })));
-                SignedInSession.StepUntil(() => popup != null, "the data protection popup to open");
-            }
-            finally
-            {
-                SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged -= onChanged);
-            }
+            SignedInSession.SetNextFault("UnityNotificationManager.SaveSettings", ErrorCode.UserAgreementIsNotAccepted, "[3,7]");
+            var popup = OpenedBy(AppViewModel.Alerts, PopupType.GlobalDataProtectionPopup, () =>
+                Assert.False(SignedInSession.Execute(() => new SetNotificationSettingsCmd(new Dictionary<int, int> { { 4, 1 } }))));
             var consent = ((BaseView<GlobalDataProtectionPopupContext>)popup).Context;
 
             SignedInSession.SetNextAnswer("AcceptUserAgreement", "{'t':'token-37'}");
@@ -49,6 +40,79 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(new[] { 3, 7 }, JToken.Parse(SignedInSession.LastCall("AcceptUserAgreement").Body).Select(a => (int)a).ToArray());
             Assert.True(SignedInSession.Run(() => AppModel.Settings.UserAgreementToken.UserId == AppModel.Settings.GameServer.Credentials.UserSocialId));
             Assert.False(popup.IsOpened);
+        }
+
+        [Fact]
+        public void TheBuildingsBonusDetailsListEveryLevelAndHighlightTheBuildingsOwn()
+        {
+            SceneObjectType kept = null;
+            World.Static(s =>
+            {
+                kept = s.SceneObjectTypes.Find(t => t.Id == 100);
+                s.SceneObjectTypes.Remove(kept);
+                s.SceneObjectTypes.Add("{'i':100,'n':{'c':'Command Center'},'bi':{'g':0,'lc':[{'c':5},{'c':10},{'c':15}]}}".FromJsonStr<SceneObjectType>(false));
+            });
+            World.Edit(u => u.RawGameData.Sector.SectorScene.SceneObjects.Add("{'i':8100,'t':100,'c':{'l':2},'bi':{},'gi':{'x':1,'y':1}}".FromJsonStr<SceneObject>(false)));
+            try
+            {
+                // As the building's info form does: its bonuses block, then the details button.
+                var popup = OpenedBy(AppViewModel.Alerts, PopupType.TwoColumnBonusPopup, () => SignedInSession.Run(() =>
+                {
+                    var bonuses = new BuildingBonusesContext();
+                    using (var user = AppModel.ReadUser())
+                    {
+                        var building = user.Sector.GetBuilding(8100);
+                        bonuses.Set(building, building.Level, BuildingBonusHelper.BuildingBonusType.CurrentLevel | BuildingBonusHelper.BuildingBonusType.NextLevel);
+                    }
+                    bonuses.OnBonusesDescriptionClick();
+                }));
+                var details = ((BaseView<BonusesPopupContext>)popup).Context;
+
+                Assert.EndsWith("Command Center", details.BuildingName.Value);
+                Assert.Equal(new[] { 1, 2, 3 }, details.TwoColumnBonuses.Select(r => r.BonusLevel.Value).ToArray());
+                Assert.Equal(new[] { false, true, false }, details.TwoColumnBonuses.Select(r => r.NeedHighlight.Value).ToArray());
+                Assert.EndsWith("10%", details.TwoColumnBonuses.ElementAt(1).FirstBonus.Value);
+                Assert.Empty(details.OneColumnBonuses);
+            }
+            finally
+            {
+                World.Edit(u => u.RawGameData.Sector.SectorScene.SceneObjects.RemoveAll(b => b.Id == 8100));
+                World.Static(s =>
+                {
+                    s.SceneObjectTypes.RemoveAll(t => t.Id == 100);
+                    if (kept != null)
+                    {
+                        s.SceneObjectTypes.Add(kept);
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// The popup of the type that the program opens on the popup manager while the action runs.
+        /// </summary>
+        private static IPopupState OpenedBy(PopupManager popups, PopupType type, Action action)
+        {
+            IPopupState popup = null;
+            Action<IPopupState> onChanged = p =>
+            {
+                if (p.Type == type && p.IsOpened)
+                {
+                    popup = p;
+                }
+            };
+            SignedInSession.Run(() => popups.PopupChanged += onChanged);
+            try
+            {
+                action();
+                SignedInSession.StepUntil(() => popup != null, type + " to open");
+            }
+            finally
+            {
+                SignedInSession.Run(() => popups.PopupChanged -= onChanged);
+            }
+            SignedInSession.StepFrames(1);
+            return popup;
         }
     }
 }
