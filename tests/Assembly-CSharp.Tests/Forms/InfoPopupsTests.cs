@@ -8,7 +8,14 @@ using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Misc;
+using Assets.Model.Base.Gameplay.Payments;
+using Assets.Model.Base.Gameplay.Quests;
+using Assets.Model.Base.Gameplay.Quests.Data;
+using Assets.Model.Base.Gameplay.Stats;
+using Assets.ViewModel.Base.Forms.Bank;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Navigation;
@@ -85,6 +92,47 @@ namespace Assembly_CSharp.Tests.Forms
                         s.SceneObjectTypes.Add(kept);
                     }
                 });
+            }
+        }
+
+        [Fact]
+        public void ThePackDetailsShowTheCrystalsTheFirstItemLargeAndTheOtherItemsAsRows()
+        {
+            List<IapProduct> products = null;
+            ItemsCmdTests.AddItemType("{'i':9601,'v':17,'g':{'n':{'c':'Shield'}}}");
+            ItemsCmdTests.AddItemType("{'i':9602,'v':17,'g':{'n':{'c':'Boost'}}}");
+            SignedInSession.Run(() =>
+            {
+                products = AppModel.Payments.Products;
+                AppModel.Payments.Products = new List<IapProduct> { "{'i':'pack.1','g':300,'a':4.99,'p':2}".FromJsonStr<IapProduct>(false) };
+            });
+            try
+            {
+                // As the bank's entry of a quest's item pack does: the offer, then its details button.
+                var popup = OpenedBy(AppViewModel.Alerts, PopupType.BankItemPackDetailsPopup, () => SignedInSession.Run(() =>
+                {
+                    var pack = new BankItem();
+                    Assert.True(pack.Set(new DiscountQuestData
+                    {
+                        DepositDiscount = new QuestDepositDiscount { ProductId = "pack.1", KindId = DiscountKindId.ItemsDiscount },
+                        Bonuses = "{'.b':[{'i':9601,'c':2},{'i':9602,'c':5},{'i':9601,'c':1}]}".FromJsonStr<QuestBonuses>(false),
+                        Name = "{'c':'Starter pack'}".FromJsonStr<LocalizedText>(false)
+                    }, 0));
+                    pack.OnDetailsClick();
+                }));
+                var details = ((BaseView<BankItemPackDetailsContext>)popup).Context;
+
+                Assert.Equal("Starter pack", details.DetailsPopupHeaderText.Value);
+                Assert.Equal("300", details.FirstItemDescription.Value);
+                Assert.Equal("4.99 USD", details.PriceLabel.Value);
+                Assert.Equal("Shield", details.SecondItemDescription.Value);
+                Assert.Equal(3, details.SecondItemEntity.ItemsCount.Value);
+                Assert.Equal(new[] { "Boost" }, details.DetailsItems.Select(i => i.ItemDescription.Value).ToArray());
+            }
+            finally
+            {
+                SignedInSession.Run(() => AppModel.Payments.Products = products);
+                World.Static(s => s.ItemsData.Items.RemoveAll(t => t.Id == 9601 || t.Id == 9602));
             }
         }
 
