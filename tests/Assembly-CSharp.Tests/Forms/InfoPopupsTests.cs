@@ -33,6 +33,8 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void ACommandRefusedForWantOfConsentOpensTheDataProtectionPopupWhoseAcceptSendsTheAgreements()
         {
+            // A token kept by an earlier run of the program stays in the settings.
+            SignedInSession.Run(() => AppModel.Settings.UserAgreementToken = null);
             SignedInSession.SetNextFault("UnityNotificationManager.SaveSettings", ErrorCode.UserAgreementIsNotAccepted, "[3,7]");
             var popup = OpenedBy(AppViewModel.Alerts, PopupType.GlobalDataProtectionPopup, () =>
                 Assert.False(SignedInSession.Execute(() => new SetNotificationSettingsCmd(new Dictionary<int, int> { { 4, 1 } }))));
