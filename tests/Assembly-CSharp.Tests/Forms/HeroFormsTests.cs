@@ -11,7 +11,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
-using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
+using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
@@ -41,60 +41,54 @@ namespace Assembly_CSharp.Tests.Forms
 
         private StaticHeroData _savedStatic;
         private readonly Dictionary<FieldInfo, object> _savedHero = new Dictionary<FieldInfo, object>();
+        private List<Assets.Model.Base.Gameplay.Common.SceneObjects.SceneObject> _savedSkills;
+        private int _savedSkillPoints;
         private double _savedSilver;
-        private object _savedSkills;
         private List<ItemObject> _savedItems;
-        private UserResourcesConversionData _savedConversion;
-
-        private static readonly FieldInfo SkillsData = typeof(HeroSkillsWrapperReadonly).GetField("Data", BindingFlags.Instance | BindingFlags.NonPublic);
+        private UserCitySkinData _savedSectorSkin;
 
         public HeroFormsTests()
         {
-            SignedInSession.Run(() =>
+            EditStatic(data =>
             {
-                _savedStatic = StaticData.Current.HeroData;
-                StaticData.Current.HeroData = StaticHero();
-                StaticData.Current.HeroData.Cache();
-                using (var user = AppModel.ReadUser())
+                _savedStatic = data.HeroData;
+                data.HeroData = StaticHero();
+            });
+            EditUser(user =>
+            {
+                var hero = user.Hero.HeroData;
+                foreach (var field in typeof(UserHeroData).GetFields())
                 {
-                    var hero = user.Hero.HeroData;
-                    foreach (var field in typeof(UserHeroData).GetFields())
-                    {
-                        _savedHero[field] = field.GetValue(hero);
-                    }
-                    SetHero(hero);
-                    // The skills' wrapper keeps the skills the user signed in with, which the
-                    // stand-in's new user has none of.
-                    _savedSkills = SkillsData.GetValue(user.Hero.Skills);
-                    SkillsData.SetValue(user.Hero.Skills, hero.Skills);
-                    _savedItems = user.RawGameData.ItemsData.Items;
-                    // Normalizing a change of the hero's effects reads the resources conversion,
-                    // which the stand-in's new user has none of.
-                    _savedConversion = user.RawGameData.ResourcesConversionData;
-                    user.RawGameData.ResourcesConversionData = _savedConversion ?? new UserResourcesConversionData();
-                    _savedSilver = user.Resources.Raw.Silver;
-                    user.Resources.Raw.Silver = 500;
+                    _savedHero[field] = field.GetValue(hero);
                 }
+                // The skills stay the user's own object, which the hero's skills wrapper holds.
+                _savedSkills = hero.Skills.UpgradedSkills;
+                _savedSkillPoints = hero.Skills.SkillPoints;
+                SetHero(hero);
+                _savedItems = user.RawGameData.ItemsData.Items;
+                _savedSilver = user.Resources.Raw.Silver;
+                user.Resources.Raw.Silver = 500;
+                // No sector skin: the hero's effects read the current skin's defence.
+                _savedSectorSkin = user.Sector.SkinData;
+                user.Sector.SkinData = null;
             });
         }
 
         public new void Dispose()
         {
             base.Dispose();
-            SignedInSession.Run(() =>
+            EditStatic(data => data.HeroData = _savedStatic);
+            EditUser(user =>
             {
-                StaticData.Current.HeroData = _savedStatic;
-                using (var user = AppModel.ReadUser())
+                foreach (var saved in _savedHero)
                 {
-                    foreach (var saved in _savedHero)
-                    {
-                        saved.Key.SetValue(user.Hero.HeroData, saved.Value);
-                    }
-                    SkillsData.SetValue(user.Hero.Skills, _savedSkills);
-                    user.RawGameData.ItemsData.Items = _savedItems;
-                    user.RawGameData.ResourcesConversionData = _savedConversion;
-                    user.Resources.Raw.Silver = _savedSilver;
+                    saved.Key.SetValue(user.Hero.HeroData, saved.Value);
                 }
+                user.Hero.HeroData.Skills.UpgradedSkills = _savedSkills;
+                user.Hero.HeroData.Skills.SkillPoints = _savedSkillPoints;
+                user.RawGameData.ItemsData.Items = _savedItems;
+                user.Resources.Raw.Silver = _savedSilver;
+                user.Sector.SkinData = _savedSectorSkin;
             });
         }
 
@@ -195,14 +189,8 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal("skin1", customization.SelectedSkinUrl.Value);
 
             // Changing the skin uses up the user's skin change item.
-            SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.ReadUser())
-                {
-                    user.RawGameData.ItemsData.Items = new List<ItemObject> { new ItemObject { Id = 5200 } };
-                }
-                customization.OnSelectOther(2);
-            });
+            EditUser(user => user.RawGameData.ItemsData.Items = new List<ItemObject> { new ItemObject { Id = 5200 } });
+            SignedInSession.Run(() => customization.OnSelectOther(2));
             Assert.Equal("skin2", customization.SelectedSkinUrl.Value);
             Assert.True(customization.CanBeChanged.Value);
             Assert.EndsWith("\"o\":2}", ServerCalls.SentBy("HeroManager.ChangeSkin", customization.OnChooseClick).Body);
@@ -240,8 +228,8 @@ namespace Assembly_CSharp.Tests.Forms
             {
                 new BattleResult.HeroBattleInfo { UserId = 70391, HeroLevel = 4, HeroSkinTypeId = 2, IsDeath = true, TroopsInitialCount = 50, TroopsLossesCount = 30 }
             });
-            var open = typeof(FormJobs).GetMethod("OpenForm", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(contextType);
-            var destroyed = Refreshed(open.Invoke(null, new object[] { FormType.BattleResultDestroyedHeroesForm, state }));
+            var open = typeof(FormJobs).GetMethod("OpenForm", BindingFlags.Instance | BindingFlags.NonPublic).MakeGenericMethod(contextType);
+            var destroyed = Refreshed(open.Invoke(this, new object[] { FormType.BattleResultDestroyedHeroesForm, state }));
 
             Assert.Equal(0, Field<IntProperty>(destroyed, "FormTitleIconId").Value);
             Assert.Equal(1, Field<IntProperty>(destroyed, "TotalHeroesDestroyedValue").Value);
@@ -261,15 +249,8 @@ namespace Assembly_CSharp.Tests.Forms
             // The hero's workshop in the sector.
             var workshopType = "{\"i\":156,\"n\":{\"c\":\"Workshop\"},\"bi\":{\"lc\":[{}]}}".FromJsonStr<SceneObjectType>(false);
             var workshop = "{\"i\":5001,\"t\":156,\"c\":{\"l\":1}}".FromJsonStr<SceneObject>(false);
-            SignedInSession.Run(() =>
-            {
-                StaticData.Current.SceneObjectTypes.Add(workshopType);
-                StaticData.Current = StaticData.Current;
-                using (var user = AppModel.ReadUser())
-                {
-                    user.Sector.Buildings.Add(workshop);
-                }
-            });
+            EditStatic(data => data.SceneObjectTypes.Add(workshopType));
+            EditUser(user => user.Sector.Buildings.Add(workshop));
             try
             {
                 var forge = Refreshed(OpenForm<ForgeFormContext>(FormType.ForgeForm, new ForgeFormContext.State { TabToOpen = ForgeFormContext.Tab.Recipes }));
@@ -284,15 +265,8 @@ namespace Assembly_CSharp.Tests.Forms
             }
             finally
             {
-                SignedInSession.Run(() =>
-                {
-                    using (var user = AppModel.ReadUser())
-                    {
-                        user.Sector.Buildings.Remove(workshop);
-                    }
-                    StaticData.Current.SceneObjectTypes.Remove(workshopType);
-                    StaticData.Current = StaticData.Current;
-                });
+                EditUser(user => user.Sector.Buildings.Remove(workshop));
+                EditStatic(data => data.SceneObjectTypes.Remove(workshopType));
             }
         }
 
@@ -359,7 +333,8 @@ namespace Assembly_CSharp.Tests.Forms
             hero.State = HeroState.InSector;
             hero.CraftFactory = new HeroCraftFactory();
             hero.Skins = new HeroSkinData();
-            hero.Skills = new HeroSkills { UpgradedSkills = new List<Assets.Model.Base.Gameplay.Common.SceneObjects.SceneObject>(), SkillPoints = 3 };
+            hero.Skills.UpgradedSkills = new List<Assets.Model.Base.Gameplay.Common.SceneObjects.SceneObject>();
+            hero.Skills.SkillPoints = 3;
             hero.CraftMaterials = new HeroMaterials
             {
                 MaterialGradesByType = new Dictionary<int, int[]>
@@ -408,10 +383,9 @@ namespace Assembly_CSharp.Tests.Forms
                     Item(Shotgun, HeroItemKindId.Weapon, "Shotgun", 3),
                     Item(Helmet, HeroItemKindId.Helmet, "Helmet", 2)
                 },
-                HeroItemKindGraphicsById = new Dictionary<HeroItemKindId, StaticHeroData.HeroItemKindGraphicsInfo>
-                {
-                    { HeroItemKindId.Weapon, new StaticHeroData.HeroItemKindGraphicsInfo { Name = Text("Weapons"), Url = "weapons" } }
-                },
+                // Every slot's kind, for its empty slot's template.
+                HeroItemKindGraphicsById = new[] { HeroItemKindId.Helmet, HeroItemKindId.Bag, HeroItemKindId.Armor, HeroItemKindId.Gloves, HeroItemKindId.Ammunition, HeroItemKindId.Weapon }
+                    .ToDictionary(k => k, k => new StaticHeroData.HeroItemKindGraphicsInfo { Name = Text(k == HeroItemKindId.Weapon ? "Weapons" : k.ToString()), Url = k.ToString().ToLowerInvariant() }),
                 RecipesByItemKindId = new Dictionary<HeroItemKindId, List<Recipe>>
                 {
                     { HeroItemKindId.Weapon, new List<Recipe> { Recipe(701, Shotgun), Recipe(702, Rifle) } }

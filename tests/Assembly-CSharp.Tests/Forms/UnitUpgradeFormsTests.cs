@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
-using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.UpgradableUnit;
@@ -22,15 +20,8 @@ namespace Assembly_CSharp.Tests.Forms
                 Unit(9200, "Hound", "{\"p\":{\"m\":100}}"),
                 Unit(9201, "Wolf", "{\"p\":{\"m\":100},\".ru\":{\"t\":{\"9200\":3}},\".ri\":{\"2310\":2}}")
             };
-            SignedInSession.Run(() =>
-            {
-                StaticData.Current.SceneObjectTypes.AddRange(types);
-                StaticData.Current = StaticData.Current;
-                using (var user = AppModel.ReadUser())
-                {
-                    user.Troops.Get().CountByType[9200] = 7;
-                }
-            });
+            EditStatic(data => data.SceneObjectTypes.AddRange(types));
+            EditUser(user => user.Troops.Get().CountByType[9200] = 7);
             try
             {
                 var upgrade = OpenForm<UpgradableUnitUpgradeFormContext>(FormType.UpgradableUnitUpgradeForm, new UpgradableUnitUpgradeFormContext.State(TroopsTypeId.UpgradeableUnit11, TroopsTypeId.UpgradeableUnit12));
@@ -53,21 +44,14 @@ namespace Assembly_CSharp.Tests.Forms
             }
             finally
             {
-                SignedInSession.Run(() =>
-                {
-                    using (var user = AppModel.ReadUser())
-                    {
-                        user.Troops.Get().CountByType.Remove(9200);
-                    }
-                    types.ForEach(t => StaticData.Current.SceneObjectTypes.Remove(t));
-                    StaticData.Current = StaticData.Current;
-                });
+                EditUser(user => user.Troops.Get().CountByType.Remove(9200));
+                EditStatic(data => types.ForEach(t => data.SceneObjectTypes.Remove(t)));
             }
         }
 
         private static SceneObjectType Unit(int id, string name, string saleableLevel)
         {
-            return ("{\"i\":" + id + ",\"n\":{\"c\":\"" + name + "\"},\"si\":{\"lc\":[" + saleableLevel + "]},\"ti\":{\"g\":22,\"k\":0,\"lc\":[{\"r\":{},\"b\":{\"a\":12,\"d\":[{\"g\":0,\"d\":3}]},\"s\":5,\"c\":10}]}}").FromJsonStr<SceneObjectType>(false);
+            return ("{\"i\":" + id + ",\"n\":{\"c\":\"" + name + "\"},\"gi\":{\"li\":{\"1\":{\"u\":\"" + name.ToLowerInvariant() + "\"}}},\"si\":{\"lc\":[" + saleableLevel + "]},\"ti\":{\"g\":22,\"k\":0,\"lc\":[{\"r\":{},\"b\":{\"a\":12,\"d\":[{\"g\":0,\"d\":3}]},\"s\":5,\"c\":10}]}}").FromJsonStr<SceneObjectType>(false);
         }
     }
 }
