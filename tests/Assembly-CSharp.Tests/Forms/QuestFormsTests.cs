@@ -6,6 +6,7 @@ using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.DailyQuests;
+using Assets.ViewModel.Base.Forms.PromoQuests;
 using Assets.ViewModel.Base.Forms.Quests;
 using Xunit;
 
@@ -62,6 +63,19 @@ namespace Assembly_CSharp.Tests.Forms
 
             Assert.Equal("Train", details.Title.Value);
             Assert.False(details.IsCompleted.Value);
+        }
+
+        [Fact]
+        public void ThePromoQuestsFormOpensTheFirstPromotionsTab()
+        {
+            OpenQuest(new Quest { Id = 8104, PrototypeId = 8104, Name = new LocalizedText { Value = "Promo" }, Group = QuestGroup.Promotion }, QuestStateId.InProgress);
+
+            var promos = OpenForm<PromoQuestsContext>(FormType.PromoQuestsForm);
+
+            Assert.True(promos.PromoQuestsPresent.Value);
+            Assert.Equal(1, promos.PromoTabItems.Count());
+            Assert.Equal("Promo", promos.QuestName.Value);
+            Assert.True(promos.IsQuestInProgress.Value);
         }
 
         [Fact]
