@@ -147,7 +147,7 @@ namespace Servers
                     User = user,
                     UserFriendIds = new List<long>(),
                     UserNotes = new List<UserNote>(),
-                    SignInParameters = new List<string>(),
+                    SignInParameters = new List<string> { "k_e" },
                     LastGlobalMessages = new List<GlobalMessage>(),
                     LocationNotes = new List<LocationNote>(),
                     AllianceNotes = new List<AllianceNote>(),
