@@ -9,17 +9,22 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.Shop
 {
     [Collection("Shared model state")]
-    public class ShopCommandsTests
+    public class ShopCommandsTests : IDisposable
     {
         public ShopCommandsTests()
         {
             ShopSession.CompleteUser();
         }
 
+        public void Dispose()
+        {
+            ShopSession.RemoveTestBuildings();
+        }
+
         [Fact]
         public void BuyBuildingPlacesItUnderTheServersIdThenCancelBuyRemovesItWithItsCompensation()
         {
-            var type = ShopSession.BuildingType(9401);
+            var type = ShopSession.BuildingType(8801);
             ShopSession.SetResources(Resources.FromMoney(300));
             var finish = DateTime.UtcNow.AddMinutes(1);
             SignedInSession.SetNextAnswer("Buy", "{\"i\":5001,\"p\":{\"m\":90},\"t\":\"" + DateTime.UtcNow.ToString("o") + "\",\"f\":\"" + finish.ToString("o") + "\"}");
@@ -27,7 +32,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.True(SignedInSession.Execute(() => new BuyBuildingCmd(type, 10, 10)));
 
             var sent = ShopSession.Sent("Buy")["o"];
-            Assert.Equal(9401, (int)sent["t"]);
+            Assert.Equal(8801, (int)sent["t"]);
             Assert.Equal(10, (int)sent["gi"]["x"]);
             Assert.Equal(210, ShopSession.GetResources().Money);
             var building = SignedInSession.Run(() => ShopSession.Read(user => user.Sector.GetBuilding(5001)));
@@ -44,7 +49,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         [Fact]
         public void UpgradeBuildingChargesTheNextLevelAndTakesTheServersTimes()
         {
-            var building = ShopSession.PlaceBuilding(ShopSession.BuildingType(9402), 5002, 20);
+            var building = ShopSession.PlaceBuilding(ShopSession.BuildingType(8802), 5002, 20);
             ShopSession.SetResources(Resources.FromMoney(250));
             var finish = DateTime.UtcNow.AddMinutes(2);
             SignedInSession.SetNextAnswer("Buy", "{\"i\":5002,\"p\":{\"m\":200},\"t\":\"" + DateTime.UtcNow.ToString("o") + "\",\"f\":\"" + finish.ToString("o") + "\"}");
@@ -59,7 +64,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         [Fact]
         public void RepairBuildingStartsTheRepairOfABrokenBuildingAtTheServersTimes()
         {
-            var building = ShopSession.PlaceBuilding(ShopSession.BuildingType(9403), 5003, 30, broken: true);
+            var building = ShopSession.PlaceBuilding(ShopSession.BuildingType(8803), 5003, 30, broken: true);
             var finish = DateTime.UtcNow.AddMinutes(10);
             SignedInSession.SetNextAnswer("RepairBuilding", "{\"s\":\"" + DateTime.UtcNow.ToString("o") + "\",\"f\":\"" + finish.ToString("o") + "\"}");
 

@@ -64,7 +64,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         }
 
         /// <summary>
-        /// A 2x2 building type on sale in the static data: level 1 for 100 money, level 2 for 200,
+        /// A 2x2 building type (id 8800 to 8899) on sale in the static data: level 1 for 100 money, level 2 for 200,
         /// a minute each, with the given storage limit and repair time at every level.
         /// </summary>
         public static SceneObjectType BuildingType(int id, Resources storageLimit = null)
@@ -103,6 +103,23 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             };
             Edit(user => user.Sector.PlaceObject(building));
             return building;
+        }
+
+        /// <summary>
+        /// Takes the buildings of the test types (ids 8800 to 8899) out of the sector again.
+        /// </summary>
+        public static void RemoveTestBuildings()
+        {
+            Edit(user =>
+            {
+                foreach (var building in user.Sector.Buildings.FindAll(b => b.TypeId >= 8800 && b.TypeId < 8900))
+                {
+                    building.ConstructionInfo.ConstructionStartTime = null;
+                    building.ConstructionInfo.ConstructionFinishTime = null;
+                    user.Sector.RemoveSceneObject(building);
+                }
+                user.Workers.Update();
+            });
         }
 
         public static void SetResources(Resources resources)
