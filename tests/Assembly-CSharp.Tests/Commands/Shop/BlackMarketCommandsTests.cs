@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.SectorScene;
 using Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands;
 using Assets.Model.Base.Gameplay.Shop.BlackMarket.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Troops;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Commands.Shop
@@ -108,6 +112,27 @@ namespace Assembly_CSharp.Tests.Commands.Shop
 
             Assert.True(SignedInSession.Execute(() => new SelectSectorSkinCmd(-1)));
             Assert.Equal(-1, SignedInSession.Run(() => ShopSession.Read(user => user.Sector.SkinData.CurrentSkinTypeId)));
+        }
+
+        [Fact]
+        public void BuyFreeResurrectionRaisesTheTroopsAndKeepsTheServersLosses()
+        {
+            ShopSession.EnsureTypes(new SceneObjectType { Id = 9801, TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } } });
+            ShopSession.SetResources(Resources.FromMoney(1000));
+            ShopSession.Edit(user =>
+            {
+                user.Troops.RawFreeLosses = new List<TroopsLosses> { new TroopsLosses { LossesDate = DateTime.UtcNow, ExpirationDate = DateTime.UtcNow.AddDays(1), Losses = new Troops(9801, 5) } };
+                user.Troops.Get().CountByType.Remove(9801);
+            });
+            var expires = DateTime.UtcNow.AddDays(1).ToString("o");
+            SignedInSession.SetNextAnswer("BuyFreeResurrection", "{\"t\":{\"t\":{\"9801\":3}},\"i\":[{\"e\":\"" + expires + "\",\"d\":\"" + expires + "\",\"l\":{\"t\":{\"9801\":1}}}]}");
+
+            Assert.True(SignedInSession.Execute(() => new BuyFreeResurrectionCmd(new Troops(9801, 3), false)));
+
+            Assert.Equal(3, (long)ShopSession.Sent("BuyFreeResurrection")["t"]["t"]["9801"]);
+            Assert.Equal(3, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.Get().CountByType[9801])));
+            Assert.Equal(1, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.RawFreeLosses.Single().Losses.CountByType[9801])));
+            ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9801));
         }
 
         /// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.ResourcesConversion;
+using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -72,6 +74,28 @@ namespace Assembly_CSharp.Tests.Commands.Shop
 
             Assert.Equal(5003, (long)ShopSession.Sent("RepairBuilding")["i"]);
             Assert.Equal(finish, SignedInSession.Run(() => ShopSession.Read(user => user.Sector.GetBuilding(5003)).ConstructionInfo.ConstructionFinishTime.Value.ToUniversalTime()));
+        }
+
+        [Fact]
+        public void StartResourceConversionJobTakesItsInputAndKeepsTheServersJob()
+        {
+            ShopSession.PlaceBuilding(ShopSession.BuildingType(8804, Resources.FromMoney(1000)), 5004, 40);
+            ShopSession.EditStaticData(data => data.ResourcesConversionData = new StaticResourcesConversionData
+            {
+                ConversionJobTypes = new List<ResourcesConversionJobType> { new ResourcesConversionJobType { Id = 7, InResources = Resources.FromBiochips(10), OutResources = Resources.FromMoney(50), DurationHours = 1 } }
+            });
+            ShopSession.SetResources(Resources.FromBiochips(10));
+            var finish = DateTime.UtcNow.AddHours(1);
+            SignedInSession.SetNextAnswer("StartConversionJob", "{\"j\":{\"i\":71,\"t\":7,\"f\":\"" + finish.ToString("o") + "\",\"c\":{\"c\":10},\"o\":{\"m\":50}}}");
+
+            Assert.True(SignedInSession.Execute(() => new StartResourceConversionJobCmd(7, 1)));
+
+            Assert.Equal(7, (int)ShopSession.Sent("StartConversionJob")["i"]);
+            Assert.Equal(0, ShopSession.GetResources().Biochips);
+            var job = SignedInSession.Run(() => ShopSession.Read(user => user.ResourcesConversion.CurrentJob));
+            Assert.Equal(71, job.Id);
+            Assert.Equal(finish, job.ConversionFinishTime.Value.ToUniversalTime());
+            ShopSession.Edit(user => user.ResourcesConversion.CurrentJob = null);
         }
 
         [Fact]
