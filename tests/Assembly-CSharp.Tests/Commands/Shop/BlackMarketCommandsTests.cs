@@ -135,6 +135,28 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9801));
         }
 
+        [Fact]
+        public void BuyResurrectionChargesTheGoldPriceAndRefundsTheServersDiscount()
+        {
+            ShopSession.EnsureTypes(new SceneObjectType { Id = 9801, TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } } });
+            ShopSession.EditStaticData(data => data.ResurrectionData = data.ResurrectionData ?? new StaticResurrectionData());
+            ShopSession.SetResources(new Resources(10, 1000));
+            ShopSession.Edit(user =>
+            {
+                user.Shop.SetRessurectionPrices(new Dictionary<int, double> { { 9801, 2 } });
+                user.Troops.RawLosses = new List<TroopsLosses> { new TroopsLosses { LossesDate = DateTime.UtcNow, ExpirationDate = DateTime.UtcNow.AddDays(1), Losses = new Troops(9801, 5) } };
+                user.Troops.Get().CountByType.Remove(9801);
+            });
+            SignedInSession.SetNextAnswer("BuyResurrection", "{\"p\":{\"g\":5},\"t\":{\"t\":{\"9801\":3}},\"i\":[]}");
+
+            Assert.True(SignedInSession.Execute(() => new BuyResurrectionCmd(new Troops(9801, 3), false)));
+
+            Assert.Equal(3, (long)ShopSession.Sent("BuyResurrection")["t"]["t"]["9801"]);
+            Assert.Equal(5, ShopSession.GetResources().GoldMoney);
+            Assert.Equal(3, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.Get().CountByType[9801])));
+            ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9801));
+        }
+
         /// <summary>
         /// A skin on sale for 30 gold, in the static data.
         /// </summary>

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.ResourcesConversion;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Shop.Commands;
@@ -96,6 +100,27 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.Equal(71, job.Id);
             Assert.Equal(finish, job.ConversionFinishTime.Value.ToUniversalTime());
             ShopSession.Edit(user => user.ResourcesConversion.CurrentJob = null);
+        }
+
+        [Fact]
+        public void BuyTroopsWithoutConstructionTimeChargesTheCountAndAddsTheTroops()
+        {
+            ShopSession.EnsureTypes(new SceneObjectType
+            {
+                Id = 9802,
+                TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } },
+                SaleableInfo = new SaleableTypeInfo { LevelInfos = new[] { new SaleableLevelInfo { Price = Resources.FromMoney(10) } } }
+            });
+            var type = SignedInSession.Run(() => StaticData.GetObjectType(9802));
+            ShopSession.SetResources(Resources.FromMoney(100));
+            SignedInSession.SetNextAnswer("Buy", "{\"p\":{\"m\":40}}");
+
+            Assert.True(SignedInSession.Execute(() => new BuyTroopsCmd(SceneObjectFactory.MakeBuyingTroops(type, 4))));
+
+            Assert.Equal(4, (long)ShopSession.Sent("Buy")["o"]["ti"]["c"]);
+            Assert.Equal(60, ShopSession.GetResources().Money);
+            Assert.Equal(4, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.Get().CountByType[9802])));
+            ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9802));
         }
 
         [Fact]
