@@ -124,6 +124,27 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         }
 
         [Fact]
+        public void UpgradeRobotTurnsItIntoTheNextTypeForTheDifferenceInPrice()
+        {
+            var robot = ShopSession.PlaceBuilding(ShopSession.BuildingType(8805), 5005, 50, level: 2);
+            ShopSession.BuildingType(8806).SaleableInfo.LevelInfos[0].Price = Resources.FromMoney(500);
+            ShopSession.EditStaticData(data => data.RobotUpgradeList = new[] { 8805, 8806 });
+            ShopSession.SetResources(Resources.FromMoney(400));
+            var finish = DateTime.UtcNow.AddMinutes(1);
+            SignedInSession.SetNextAnswer("UpgradeRobot", "{\"p\":{\"m\":300},\"o\":{\"i\":5005,\"t\":8806,\"c\":{\"l\":0,\"f\":\"" + finish.ToString("o") + "\"},\"bi\":{},\"gi\":{\"x\":50,\"y\":90}}}");
+
+            Assert.True(SignedInSession.Execute(() => new UpgradeRobotCmd(robot, 8806)));
+
+            var sent = ShopSession.Sent("UpgradeRobot");
+            Assert.Equal(5005, (long)sent["o"]);
+            Assert.Equal(8806, (int)sent["l"]);
+            Assert.Equal(100, ShopSession.GetResources().Money);
+            var upgraded = SignedInSession.Run(() => ShopSession.Read(user => user.Sector.GetBuilding(5005)));
+            Assert.Equal(8806, upgraded.TypeId);
+            Assert.Equal(finish, upgraded.ConstructionInfo.ConstructionFinishTime.Value.ToUniversalTime());
+        }
+
+        [Fact]
         public void RepairBuildingForFriendAsksTheServerOnceADayAFriend()
         {
             Assert.True(SignedInSession.Execute(() => new RepairBuildingForFriendCmd(9601, 0, 33)));

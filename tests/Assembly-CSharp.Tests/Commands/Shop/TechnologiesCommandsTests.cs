@@ -1,8 +1,12 @@
+using System;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay.Shop.Commands;
+using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Technologies.Commands;
 using Xunit;
@@ -30,6 +34,31 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.Equal(2, (int)sent["p"]);
             Assert.Equal(130, ShopSession.GetResources().Money);
             Assert.False(SignedInSession.Run(() => ShopSession.Read(user => user.Drawings.HasDrawingPart(part))));
+        }
+
+        [Fact]
+        public void BuyTechnologyStartsItsResearchUnderTheServersIdAndTimes()
+        {
+            ShopSession.CompleteUser();
+            ShopSession.EnsureTypes(new SceneObjectType
+            {
+                Id = 9803,
+                TechnologyInfo = new TechnologyTypeInfo { LevelInfos = new[] { new TechnologyLevelInfo() } },
+                SaleableInfo = new SaleableTypeInfo { LevelInfos = new[] { new SaleableLevelInfo { Price = Resources.FromMoney(30), ConstructionSeconds = 600 } } }
+            });
+            var technology = SignedInSession.Run(() => SceneObjectFactory.MakeBuyingTechnology(StaticData.GetObjectType(9803)));
+            ShopSession.SetResources(Resources.FromMoney(100));
+            var finish = DateTime.UtcNow.AddMinutes(10);
+            SignedInSession.SetNextAnswer("Buy", "{\"i\":6001,\"p\":{\"m\":30},\"f\":\"" + finish.ToString("o") + "\"}");
+
+            Assert.True(SignedInSession.Execute(() => new BuyTechnologyCmd(technology)));
+
+            Assert.Equal(9803, (int)ShopSession.Sent("Buy")["o"]["t"]);
+            Assert.Equal(70, ShopSession.GetResources().Money);
+            var researched = SignedInSession.Run(() => ShopSession.Read(user => user.Technologies[9803]));
+            Assert.Equal(6001, researched.Id);
+            Assert.Equal(finish, researched.ConstructionInfo.ConstructionFinishTime.Value.ToUniversalTime());
+            ShopSession.Edit(user => user.Technologies.Remove(researched));
         }
     }
 }
