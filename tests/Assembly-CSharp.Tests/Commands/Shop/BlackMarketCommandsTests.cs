@@ -157,6 +157,27 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9801));
         }
 
+        [Fact]
+        public void BuyBlackMarketOfferChargesTheTroopsPriceAndAddsThem()
+        {
+            ShopSession.EnsureTypes(new SceneObjectType { Id = 9804, TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } } });
+            ShopSession.EditStaticData(data =>
+            {
+                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData { Items = new List<BlackMarketItem>() };
+                data.BlackMarketData.TroopTypes = new[] { new BlackMarketTroopsType { TroopsTypeId = (TroopsTypeId)9804, MinCount = 1, MaxCount = 10, Price = Resources.FromGoldMoney(2) } };
+            });
+            ShopSession.SetResources(new Resources(20, 1000));
+
+            Assert.True(SignedInSession.Execute(() => new BuyBlackMarketOfferCmd(9804, 4)));
+
+            var sent = ShopSession.Sent("BlackMarket.Buy");
+            Assert.Equal(9804, (int)sent["i"]);
+            Assert.Equal(4, (int)sent["n"]);
+            Assert.Equal(12, ShopSession.GetResources().GoldMoney);
+            Assert.Equal(4, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.Get().CountByType[9804])));
+            ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9804));
+        }
+
         /// <summary>
         /// A skin on sale for 30 gold, in the static data.
         /// </summary>

@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.ResourcesConversion;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Units;
+using Assets.Model.Base.Gameplay.Units.States;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -142,6 +147,38 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             var upgraded = SignedInSession.Run(() => ShopSession.Read(user => user.Sector.GetBuilding(5005)));
             Assert.Equal(8806, upgraded.TypeId);
             Assert.Equal(finish, upgraded.ConstructionInfo.ConstructionFinishTime.Value.ToUniversalTime());
+        }
+
+        [Fact]
+        public void ApplyMovementBoostSpendsTheItemAndTakesTheServersArrivalTime()
+        {
+            ShopSession.EditStaticData(data =>
+            {
+                data.ItemsData = data.ItemsData ?? new StaticItemsData { Items = new List<ItemType>() };
+                data.ItemsData.Items.RemoveAll(i => i.Id == 9805);
+                data.ItemsData.Items.Add(new ItemType { Id = 9805, BoostData = new ItemBoostData(), GraphicsInfo = new ItemGraphicsInfo { ActivationMessage = new LocalizedText { Value = "boost" } } });
+            });
+            var unit = new Unit { UnitId = 7001, OwnerUserId = SignedInSession.Run(() => AppModel.UserId), StateMovingForward = new UnitStateMoving { DepartureTime = DateTime.UtcNow, ArrivalTime = DateTime.UtcNow.AddHours(1) } };
+            ShopSession.Edit(user =>
+            {
+                user.Units.Add(unit);
+                user.Items.AddItem(9805, 2);
+            });
+            var arrival = DateTime.UtcNow.AddMinutes(30);
+            SignedInSession.SetNextAnswer("ApplyMovementBoost", "{\"a\":\"" + arrival.ToString("o") + "\"}");
+
+            Assert.True(SignedInSession.Execute(() => new ApplyMovementBoostCmd(unit, 9805, false)));
+
+            var sent = ShopSession.Sent("ApplyMovementBoost");
+            Assert.Equal(7001, (long)sent["i"]);
+            Assert.Equal(9805, (int)sent["b"]);
+            Assert.Equal(1, SignedInSession.Run(() => ShopSession.Read(user => user.Items.GetItemsCount(9805))));
+            Assert.Equal(arrival, SignedInSession.Run(() => unit.StateMovingForward.ArrivalTime.ToUniversalTime()));
+            ShopSession.Edit(user =>
+            {
+                user.Units.Remove(unit);
+                user.Items.RemoveItem(9805, 1);
+            });
         }
 
         [Fact]
