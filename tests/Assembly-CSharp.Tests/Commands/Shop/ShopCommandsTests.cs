@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
@@ -179,6 +180,25 @@ namespace Assembly_CSharp.Tests.Commands.Shop
                 user.Units.Remove(unit);
                 user.Items.RemoveItem(9805, 1);
             });
+        }
+
+        [Fact]
+        public void BuyBoostTdrFinishesABuildingUnderConstructionAtOnce()
+        {
+            var building = ShopSession.PlaceBuilding(ShopSession.BuildingType(8807), 5007, 60, level: 0);
+            ShopSession.EditStaticData(data => data.UserLevelData = data.UserLevelData ?? new StaticUserLevelData { PointsForLevel = Enumerable.Repeat(int.MaxValue, 100).ToArray() });
+            ShopSession.Edit(user => user.ConstructionData.SetConstructionPeriod(building, user.Normalization.Time));
+            ShopSession.SetResources(Resources.FromGoldMoney(100));
+            var price = SignedInSession.Run(() => ShopSession.Read(user => user.Shop.GetInstantObjectPrice(BoostTypeId.InstantBuilding, 5007)));
+            SignedInSession.SetNextAnswer("BuyBoost", "{\"r\":" + JObject.FromObject(new { g = price.GoldMoney }) + "}");
+
+            Assert.True(SignedInSession.Execute(() => new BuyBoostTdrCmd(BoostTypeId.InstantBuilding, building)));
+
+            var sent = ShopSession.Sent("BuyBoost");
+            Assert.Equal(5007, (long)sent["i"]);
+            Assert.Equal(1, (int)sent["l"]);
+            Assert.Equal(100 - price.GoldMoney, ShopSession.GetResources().GoldMoney);
+            Assert.Equal(1, SignedInSession.Run(() => ShopSession.Read(user => user.Sector.GetBuilding(5007)).Level));
         }
 
         [Fact]
