@@ -1,0 +1,66 @@
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Items.Data;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.Questinfo;
+using Assets.ViewModel.Base.Popups;
+using Xunit;
+using static Assembly_CSharp.Tests.Forms.FormSteps;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// The alerts that ask the user before an action: a shortage and a storage that is full.
+    /// </summary>
+    public class AlertPopupsTests : FormJobs
+    {
+        [Fact]
+        public void TheShortageAlertShowsTheMissingPermitsAndLeadsToTheMarket()
+        {
+            MarketSells();
+            var alert = OpenedPopup<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, () => AppViewModel.Dialogs.ShowMissingItemsPopup(3, ItemTypeId.ConstractionItem));
+
+            Assert.Equal(2, alert.Buttons.Count);
+            Assert.True(alert.Resources.ConstructionItems.Visibility.Value);
+            Assert.Equal("3", alert.Resources.ConstructionItems.Value.Value);
+            Assert.False(alert.Resources.TechResearchItems.Visibility.Value);
+
+            OpenedForm<Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext>(FormType.BlackMarketForm, () => alert.Buttons[0].OnClick());
+        }
+
+        [Fact]
+        public void TheCapacityAlertCountsTheLostMoneyAndClaimsOnOk()
+        {
+            BuildingType(109, "Storage");
+            var limit = ReadUser(u => u.Resources.ResourcesLimit.Money);
+            var money = ReadUser(u => u.Resources.Raw.Money);
+            var claimed = false;
+
+            var capacity = OpenedPopup<CapacityAlertPopupContext>(AppViewModel.Popups, PopupType.CapacityAlertPopup,
+                () => ResourcesCapacityHelper.CheckResourcesLosses(new Resources { Money = limit - money + 40 }, () => claimed = true));
+
+            Assert.Equal("40", capacity.RequiredResources.Money.Value.Value);
+            Assert.True(capacity.ShowOk.Value);
+            Assert.False(claimed);
+
+            SignedInSession.Run(() => capacity.OnOkClick());
+            Assert.True(claimed);
+        }
+
+        [Fact]
+        public void TheWorkersPopupCountsTheWorkersAgainstTheirMaximum()
+        {
+            // The one worker that the static data allows, as the server counts it for the user.
+            EditUser(u => u.RawGameData.ConstructionData.ConstructionWorkersCount = 1);
+
+            // As the action panel opens it when no worker is free.
+            var workers = OpenPopup<BuyWorkerPopupContext>(AppViewModel.OverlayForms, PopupType.BuyWorkerPopup, new BuyWorkerPopupContext.State(null, null, false));
+
+            Assert.Equal("1", workers.AvailableWorkers.Value);
+            Assert.Equal("1", workers.MaxWorkers.Value);
+            Assert.Equal("0", workers.BusyWorkers.Value);
+            Assert.True(workers.IsMaxWorkersCount.Value);
+            Assert.Equal(0, workers.Constructions.Count);
+        }
+    }
+}

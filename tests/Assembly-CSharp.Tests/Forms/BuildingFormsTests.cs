@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.Artifacts;
+using Assets.ViewModel.Base.Forms.Bunker;
+using Assets.ViewModel.Base.Forms.CommandCenter;
+using Assets.ViewModel.Base.Forms.Cyberlab;
+using Assets.ViewModel.Base.Forms.Embassy;
+using Assets.ViewModel.Base.Forms.TradeGateway;
+using Json;
+using Newtonsoft.Json.Linq;
+using Assets.ViewModel.Base.Common.Contextes.Core;
+using Xunit;
+using static Assembly_CSharp.Tests.Forms.FormSteps;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// The forms of the sector's buildings, opened as a tap on the building opens them.
+    /// </summary>
+    public class BuildingFormsTests : FormJobs
+    {
+        private static TContext Tap<TContext>(SceneObject building, FormType type) where TContext : IContext, new()
+        {
+            return OpenedForm<TContext>(type, () => AppViewModel.Forms.OpenBuilding(building));
+        }
+
+        [Fact]
+        public void TheTradeGatewaySearchesTheSelectedRangeOfResources()
+        {
+            var gateway = Tap<TradeGatewayContext>(Build(124, "Trade gateway", 1), FormType.TradeGatewayForm);
+
+            // A tap opens the delivery tab, with the saved range of its sliders.
+            Assert.Equal((int)TradeGatewayContext.Tab.Resources, gateway.TabIndex.Value);
+            Assert.Equal(500, gateway.ResourcesTab.LowerSliderValue.Value);
+            Assert.Equal(10000, gateway.ResourcesTab.UpperSliderValue.Value);
+
+            SignedInSession.Run(() => gateway.ResourcesTab.UpperSliderValue.Set(25000));
+            SignedInSession.SetNextAnswer("TradingOffers.GetOffers", "{\"c\":0,\"o\":[],\"n\":[]}");
+            var offers = OpenedForm<TradingOffersContext>(FormType.TradingOffersForm, Click(gateway.ResourcesTab, "OnSearchResourcesClick"));
+
+            var request = JObject.Parse(SignedInSession.LastCall("TradingOffers.GetOffers").Body);
+            Assert.Equal(500, (long)request["n"]);
+            // 20000 and more on the upper slider is no upper limit.
+            Assert.Equal(long.MaxValue, (long)request["x"]);
+            SignedInSession.StepUntil(() => !offers.IsLoading.Value && offers.IsEmptyLabelShow.Value, "no offers to be found");
+        }
+
+        [Fact]
+        public void TheEmbassyShowsTheConsulateOnItsBuildingTab()
+        {
+            // The market's rates price the building's instant upgrade.
+            MarketSells();
+            var embassy = Tap<EmbassyContext>(Build(101, "Consulate", 2), FormType.EmbassyForm);
+
+            Assert.Equal("Consulate", embassy.TitleText.Value);
+            Assert.Equal((int)EmbassyContext.Tab.BuildingInfo, embassy.TabIndex.Value);
+            Assert.Equal(2, embassy.BuildingInfo.Level.Value);
+        }
+
+        [Fact]
+        public void TheCyberlabCountsTheFriendsAndCyborgs()
+        {
+            EditStatic(s =>
+            {
+                if (s.CyborgData == null)
+                {
+                    s.CyborgData = new StaticCyborgData { CyborgsLimit = 10, CyborgsCreatedDailyLimit = 3 };
+                }
+            });
+
+            var lab = Tap<CyberlabContext>(Build(600, "Cyberlab", 1), FormType.CyberlabForm);
+
+            Assert.Equal(0f, lab.FriendsTab.FriendsCount.Value);
+            Assert.Equal(0L, lab.FriendsTab.CyborgsCount.Value);
+            Assert.Equal(10f, lab.FriendsTab.MaxCyborgsCount.Value);
+            // None of today's three made yet.
+            Assert.Equal(3, lab.FriendsTab.MutagenCount.Value);
+        }
+
+        [Fact]
+        public void TheCommandCenterTotalsTheTroopsInTheSector()
+        {
+            var center = Tap<CommandCenterContext>(Build(110, "Command center", 1), FormType.CommandCenterForm);
+
+            var rows = center.TroopsInSector.TroopsInSectorList;
+            Assert.Equal(2, rows.Count);
+            Assert.Equal("25", rows[0].TroopsAmount.Value);
+            // Nothing is in the bunker.
+            Assert.Equal("0", rows[1].TroopsAmount.Value);
+        }
+
+        [Fact]
+        public void TheBunkerIsEmptyOfTroops()
+        {
+            MarketSells();
+            var bunker = Tap<BunkerContext>(Build(150, "Bunker", 1), FormType.BunkerForm);
+
+            Assert.True(bunker.IsEmpty.Value);
+            Assert.Equal(1, bunker.BuildingInfoTab.Level.Value);
+        }
+
+        [Fact]
+        public void TheArtifactsFormLaysOutItsCells()
+        {
+            // Two active slots a kind; the user's layout, as the server keeps it: the storage
+            // beyond its first ten slots locked.
+            EditStatic(s => s.ArtifactData.ActiveArtifactsNumberByKind = 2);
+            EditUser(u => u.RawGameData.ArtifactData.ArtifactsLayout = Enumerable.Range(0, 66).Select(i => i >= 26 ? -1L : 0L).ToList());
+
+            var artifacts = Tap<ArtifactsContext>(Build(139, "Artifact lab", 1), FormType.ArtifactsForm);
+
+            Assert.Equal(6, artifacts.ActiveCells.Count);
+            Assert.Equal(10, artifacts.QuarantineCells.Count);
+            Assert.Equal(50, artifacts.RepositoryCells.Count);
+        }
+
+        [Fact]
+        public void TheMarketLaysOutItsItemsThreeToARow()
+        {
+            MarketSells(1, 2, 3, 4);
+
+            var market = Tap<Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext>(Build(120, "Market", 1), FormType.BlackMarketForm);
+
+            Assert.Equal((int)Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext.BMTabs.Items, market.GlobalTabIndex.Value);
+            Assert.Equal(2, market.Items.Rows.Count);
+        }
+    }
+}

@@ -1,0 +1,185 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Static;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Common;
+using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.ViewModel.Base.Common.Localization;
+using Assets.ViewModel.Base.Common.Navigation;
+using Assets.Views.Base.Common;
+using Json;
+using Xunit.Sdk;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// What the user does around a form: a building put in the sector, a button of a view
+    /// pressed, and the form or popup that a caller of the program opened.
+    /// </summary>
+    internal static class FormSteps
+    {
+        /// <summary>
+        /// The culture that the program's localizer gets at its start, which the test thread's
+        /// localizer lacks; forms that print local times need it.
+        /// </summary>
+        public static void WithCulture()
+        {
+            SignedInSession.Run(() =>
+            {
+                var localizer = Localizer.Instance as NguiLocalizerWrapper;
+                if (localizer != null && localizer.CurrentCulture == null)
+                {
+                    localizer.CurrentCulture = CultureInfo.GetCultureInfo("en");
+                }
+            });
+        }
+
+        /// <summary>
+        /// The building type in the static data, as a new static data would bring it.
+        /// </summary>
+        public static void BuildingType(int typeId, string name)
+        {
+            SignedInSession.Run(() =>
+            {
+                var data = StaticData.Current;
+                if (!data.SceneObjectTypes.Exists(t => t.Id == typeId))
+                {
+                    data.SceneObjectTypes.Add(("{\"i\":" + typeId + ",\"n\":{\"c\":\"" + name + "\"},\"bi\":{\"g\":4,\"lc\":[{},{},{}]},\"si\":{\"lc\":[{\"p\":{}},{\"p\":{}},{\"p\":{}}]}}").FromJsonStr<SceneObjectType>(false));
+                    StaticData.Current = data;
+                }
+            });
+        }
+
+        /// <summary>
+        /// The building, of that type and at that level, in the user's sector.
+        /// </summary>
+        public static SceneObject Build(int typeId, string name, int level)
+        {
+            BuildingType(typeId, name);
+            return SignedInSession.Run(() =>
+            {
+                using (var user = AppModel.EditUser())
+                {
+                    var building = user.Sector.GetBuildingByType(typeId);
+                    if (building == null)
+                    {
+                        building = ("{\"i\":" + (5000 + typeId) + ",\"t\":" + typeId + ",\"c\":{\"l\":" + level + "},\"bi\":{},\"gi\":{\"x\":1,\"y\":1}}").FromJsonStr<SceneObject>(false);
+                        user.RawGameData.Sector.SectorScene.SceneObjects.Add(building);
+                    }
+                    return building;
+                }
+            });
+        }
+
+        /// <summary>
+        /// The market's static data with the ids of the items it sells, where the static data
+        /// has none.
+        /// </summary>
+        public static void MarketSells(params int[] itemIds)
+        {
+            SignedInSession.Run(() =>
+            {
+                var data = StaticData.Current;
+                if (data.BlackMarketData == null)
+                {
+                    data.BlackMarketData = "{\"a\":[],\"i\":[],\".as\":[]}".FromJsonStr<Assets.Model.Base.Gameplay.Static.Data.StaticBlackMarketData>(false);
+                }
+                if (data.BlackMarketData.ResourcesPerGoldPrice == null)
+                {
+                    data.BlackMarketData.ResourcesPerGoldPrice = new System.Collections.Generic.Dictionary<Assets.Model.Base.Gameplay.Common.ResourceTypeId, double>
+                    {
+                        { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Money, 100 }, { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Uranium, 100 }, { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Titanite, 100 }, { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Silver, 100 }
+                    };
+                }
+                if (data.SectorSkinTypes == null)
+                {
+                    data.SectorSkinTypes = new Assets.Model.Base.Gameplay.SectorScene.SectorSkinType[0];
+                }
+                if (data.ResurrectionData == null)
+                {
+                    data.ResurrectionData = new Assets.Model.Base.Gameplay.Static.Data.StaticResurrectionData();
+                }
+                data.BlackMarketData.ItemsForSale = itemIds;
+                StaticData.Current = data;
+            });
+        }
+
+        /// <summary>
+        /// A button of a view: the context's handler that the button calls.
+        /// </summary>
+        public static Action Click(object context, string handler)
+        {
+            return () => context.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(context, null);
+        }
+
+        /// <summary>
+        /// The context of the form that the action (a caller of the program, run on the main
+        /// thread) opens, once it is open and has had a frame to refresh; an exception that the
+        /// program reported meanwhile fails the test.
+        /// </summary>
+        public static TContext OpenedForm<TContext>(FormType type, Action open) where TContext : IContext, new()
+        {
+            IFormState form = null;
+            var mark = Mark();
+            SignedInSession.Run(open);
+            SignedInSession.StepUntil(() => (form = AppViewModel.Forms.CurrentForm) != null && form.Type == type && form.VisualCondition == FormVisualCondition.Opened, type + " to open");
+            SignedInSession.StepFrames(1);
+            AssertNoReportedException(mark);
+            return ((BaseView<TContext>)form).Context;
+        }
+
+        /// <summary>
+        /// The context of the popup that the action opens on the manager, as OpenedForm.
+        /// </summary>
+        public static TContext OpenedPopup<TContext>(PopupManager popups, PopupType type, Action open) where TContext : IContext, new()
+        {
+            IPopupState popup = null;
+            Action<IPopupState> onChanged = p =>
+            {
+                if (p.Type == type && p.IsOpened)
+                {
+                    popup = p;
+                }
+            };
+            var mark = Mark();
+            SignedInSession.Run(() =>
+            {
+                popups.PopupChanged += onChanged;
+                open();
+            });
+            try
+            {
+                SignedInSession.StepUntil(() => popup != null, type + " to open");
+            }
+            finally
+            {
+                SignedInSession.Run(() => popups.PopupChanged -= onChanged);
+            }
+            SignedInSession.StepFrames(1);
+            AssertNoReportedException(mark);
+            return ((BaseView<TContext>)popup).Context;
+        }
+
+        private static long Mark()
+        {
+            SignedInSession.Run(() => { });
+            return ConsoleLog.Instance.Count;
+        }
+
+        private static void AssertNoReportedException(long mark)
+        {
+            var log = ConsoleLog.Instance.Since(mark, 3000);
+            if (log.Split('\n').Any(line => line.StartsWith("[Crashlytics] exception:")))
+            {
+                throw new XunitException("The program reported an exception. Log:" + Environment.NewLine + log);
+            }
+        }
+    }
+}

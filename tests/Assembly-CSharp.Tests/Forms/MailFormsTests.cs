@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Chat;
+using Assets.Model.Base.Gameplay.Messages.Data;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.Chat;
+using Assets.ViewModel.Base.Forms.Mail;
+using Xunit;
+using static Assembly_CSharp.Tests.Forms.FormSteps;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// The mail form, a dialog, a news item and the chat, on the user's messages and the chat
+    /// rooms.
+    /// </summary>
+    public class MailFormsTests : FormJobs
+    {
+        private const long Writer = 7001;
+
+        public MailFormsTests()
+        {
+            WithCulture();
+        }
+
+        private static void AddUnreadMessageFrom(long userId, long id)
+        {
+            EditUser(user =>
+            {
+                // The new user's mail comes without a black list.
+                if (user.RawGameData.MessageData.BlackList == null)
+                {
+                    user.RawGameData.MessageData.BlackList = new List<long>();
+                }
+                user.Messages.AddMessage(new Message
+                {
+                    Header = new MessageHeader { Id = id },
+                    Body = new MessageBody { TypeId = MessageTypeId.UserMessage, UserIdFrom = userId, UserIdTo = AppModel.UserId, Time = DateTime.UtcNow, Text = "Hello" }
+                }, true);
+            });
+        }
+
+        [Fact]
+        public void TheMailFormCountsTheUnreadDialogs()
+        {
+            var before = ReadUser(u => u.Messages.UnreadDialogsCount);
+            AddUnreadMessageFrom(Writer + 1, 9101);
+
+            var mail = OpenForm<MailFormContext>(FormType.MailForm);
+
+            Assert.Equal((before + 1).ToString(), mail.UnreadDialogsCount.Value);
+            Assert.True(mail.DialogsBadgeIsNeeded.Value);
+        }
+
+        [Fact]
+        public void TheDialogFormShowsTheDialogMarksItReadAndSendsTheAnswer()
+        {
+            AddUnreadMessageFrom(Writer, 9102);
+
+            var dialog = OpenForm<MailDialogFormContext>(FormType.MailDialogForm, new MailDialogFormContext.State { DialogUserId = Writer });
+
+            Assert.Equal(1, dialog.DialogMessages.Count);
+            Assert.True(dialog.CanInteract.Value);
+            Assert.False(ReadUser(u => u.Messages.DialogHasUnreadMessages(Writer)));
+
+            SignedInSession.Run(() =>
+            {
+                dialog.MessageTextToSend.Set("  Thanks  ");
+                dialog.OnSendMessageClick();
+            });
+            SignedInSession.StepUntil(() => SignedInSession.LastCall("Messages.Send") != null, "the message to be sent");
+            Assert.Contains("Thanks", SignedInSession.LastCall("Messages.Send").Body);
+        }
+
+        [Fact]
+        public void TheNewsFormShowsTheMessagePagesToTheNextAndMarksItRead()
+        {
+            var older = new GlobalMessage { Id = 31, Header = new LocalizedText { Value = "Older" }, FromTime = DateTime.UtcNow.AddDays(-1) };
+            var newer = new GlobalMessage { Id = 32, Header = new LocalizedText { Value = "Newer" }, Text = new LocalizedText { Value = "Body" }, FromTime = DateTime.UtcNow };
+            EditUser(user => user.Messages.UpdateGlobalMessages(new List<GlobalMessage> { older, newer }));
+
+            var news = OpenForm<NewsDetailsFormContext>(FormType.NewsDetailsForm, new NewsDetailsFormContext.State { Message = newer });
+
+            Assert.Equal("Newer", news.NewsTitle.Value);
+            Assert.Equal("Body", news.Description.Value);
+            // Newest first: the older message is the next one.
+            Assert.True(news.IsNextButtonEnabled.Value);
+            Assert.False(news.IsPrevButtonEnabled.Value);
+            SignedInSession.StepUntil(() =>
+            {
+                using (var user = AppModel.ReadUser())
+                {
+                    return user.Messages.IsRead(newer);
+                }
+            }, "the news to be marked read");
+            Assert.False(ReadUser(u => u.Messages.IsRead(older)));
+        }
+
+        [Fact]
+        public void TheChatListsTheRoomsAndSendsTheTypedLine()
+        {
+            var chat = OpenForm<ChatFormContext>(FormType.ChatForm);
+
+            Assert.Contains(chat.Rooms, r => r.Room == ChatManager.RoomTabType.GlobalRoom);
+            Assert.Equal((int)ChatManager.RoomTabType.GlobalRoom, chat.ActiveRoom.Value);
+            Assert.False(chat.CanSend.Value);
+
+            SignedInSession.Run(() =>
+            {
+                chat.MessageText.Set("Hi all");
+                chat.OnSendClick();
+            });
+            Assert.True(SignedInSession.Run(() => chat.CanSend.Value));
+            SignedInSession.StepUntil(() => SignedInSession.LastCall("ChatSendMessage") != null, "the line to be sent");
+            Assert.Contains("Hi all", SignedInSession.LastCall("ChatSendMessage").Body);
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Trading.Commands;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.TradeGateway;
+using Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static Assembly_CSharp.Tests.Forms.FormSteps;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// The trade gateway's offers found on the server, and a new offer of resources.
+    /// </summary>
+    public class TradingFormsTests : FormJobs
+    {
+        [Fact]
+        public void TheOffersFormListsTheFoundOffersAndLeadsToANewOfTheSameResources()
+        {
+            SignedInSession.SetNextAnswer("TradingOffers.GetOffers", "{\"c\":1,\"o\":[{\"i\":5,\"u\":" + AppModel.UserId + ",\"o\":{\"r\":{\"u\":100}},\"s\":{\"r\":{\"t\":150}},\"t\":\"" + DateTime.UtcNow.ToString("o") + "\"}],\"n\":[]}");
+
+            // As the gateway's search of titanite for uranium opens it.
+            var offers = OpenForm<TradingOffersContext>(FormType.TradingOffersForm, new TradingOffersContext.State
+            {
+                Type = TradingOffersContext.OfferType.Resources,
+                GetOffersRequest = new GetOffersDto { Count = 100, OfferTypeFilter = OfferTypeFilter.Uranium, SearchTypeFilter = OfferTypeFilter.Titanite, ResOfferedMinFilter = 500, ResOfferedMaxFilter = 10000, AllianceMates = new List<long>() }
+            });
+            SignedInSession.StepUntil(() => !offers.IsLoading.Value && offers.ItemsCollection.Count > 0, "the offers");
+
+            Assert.Equal(1, offers.ItemsCollection.Count);
+            Assert.False(offers.IsEmptyLabelShow.Value);
+            // The user's own offer, which the user may take back.
+            Assert.True(offers.ItemsCollection[0].IsMyOffer.Value);
+            Assert.Equal((int)TradingOffersContext.OfferType.Resources, offers.ItemsCollection[0].Type.Value);
+
+            var make = OpenedForm<MakeResourcesOfferContext>(FormType.MakeResourcesOfferForm, Click(offers, "OnGotoMakeOfferClick"));
+
+            // The user offers what the found offers ask for, and asks what they offer.
+            Assert.Equal((int)OfferTypeFilter.Titanite, make.ResourcesSelection.MyResourceId.Value);
+            Assert.Equal((int)OfferTypeFilter.Uranium, make.ResourcesSelection.AlienResourceId.Value);
+        }
+
+        [Fact]
+        public void ANewOfferAsksBetweenHalfAndTwiceWhatItSellsAndSendsIt()
+        {
+            // Ten caravans of a thousand at most.
+            EditStatic(s =>
+            {
+                s.ConstructionData.MaxCaravanCapacity = 1000;
+                s.ConstructionData.MaxCaravanQuantity = 10;
+            });
+            // Three caravans of five hundred, as the server counts them for the user.
+            EditUser(u =>
+            {
+                u.RawGameData.ConstructionData.CaravanQuantity = 3;
+                u.RawGameData.ConstructionData.CaravanCapacity = 500;
+            });
+            var make = OpenForm<MakeResourcesOfferContext>(FormType.MakeResourcesOfferForm, new MakeResourcesOfferContext.State { MySelected = OfferTypeFilter.Money, AlienSelected = OfferTypeFilter.Uranium });
+
+            SignedInSession.Run(() => make.SellInputSelector.Set(7));
+
+            Assert.Equal(7, make.SellInputSelector.Value);
+            Assert.Equal(4, make.GainMinQuantity.Value);
+            Assert.Equal(4, make.GainInputSelector.Value);
+            Assert.Equal(14, make.GainMaxQuantity.Value);
+            Assert.True(make.ButtonEnabled.Value);
+            Assert.Equal(1, make.CaravansRequired.Value);
+
+            SignedInSession.Run(Click(make, "OnMakeOfferClick"));
+            SignedInSession.StepUntil(() => SignedInSession.LastCall("TradingOffers.AddOffer") != null, "the offer to be sent");
+            var offer = JObject.Parse(SignedInSession.LastCall("TradingOffers.AddOffer").Body);
+            Assert.Contains("\"m\":7", offer.ToString(Newtonsoft.Json.Formatting.None));
+            Assert.Contains("\"u\":4", offer.ToString(Newtonsoft.Json.Formatting.None));
+        }
+    }
+}
