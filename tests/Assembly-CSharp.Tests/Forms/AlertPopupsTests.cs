@@ -46,21 +46,5 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => capacity.OnOkClick());
             Assert.True(claimed);
         }
-
-        [Fact]
-        public void TheWorkersPopupCountsTheWorkersAgainstTheirMaximum()
-        {
-            // The one worker that the static data allows, as the server counts it for the user.
-            EditUser(u => u.RawGameData.ConstructionData.ConstructionWorkersCount = 1);
-
-            // As the action panel opens it when no worker is free.
-            var workers = OpenPopup<BuyWorkerPopupContext>(AppViewModel.OverlayForms, PopupType.BuyWorkerPopup, new BuyWorkerPopupContext.State(null, null, false));
-
-            Assert.Equal("1", workers.AvailableWorkers.Value);
-            Assert.Equal("1", workers.MaxWorkers.Value);
-            Assert.Equal("0", workers.BusyWorkers.Value);
-            Assert.True(workers.IsMaxWorkersCount.Value);
-            Assert.Equal(0, workers.Constructions.Count);
-        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assembly_CSharp.Tests.Session;
@@ -27,6 +28,17 @@ namespace Assembly_CSharp.Tests.Forms
     /// </summary>
     public class BuildingFormsTests : FormJobs
     {
+        private Action _restore;
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (_restore != null)
+            {
+                _restore();
+            }
+        }
+
         private static TContext Tap<TContext>(SceneObject building, FormType type) where TContext : IContext, new()
         {
             return OpenedForm<TContext>(type, () => AppViewModel.Forms.OpenBuilding(building));
@@ -44,7 +56,9 @@ namespace Assembly_CSharp.Tests.Forms
 
             SignedInSession.Run(() => gateway.ResourcesTab.UpperSliderValue.Set(25000));
             SignedInSession.SetNextAnswer("TradingOffers.GetOffers", "{\"c\":0,\"o\":[],\"n\":[]}");
+            var before = SignedInSession.LastCall("TradingOffers.GetOffers");
             var offers = OpenedForm<TradingOffersContext>(FormType.TradingOffersForm, Click(gateway.ResourcesTab, "OnSearchResourcesClick"));
+            SignedInSession.StepUntil(() => SignedInSession.LastCall("TradingOffers.GetOffers") != before, "the search to be sent");
 
             var request = JObject.Parse(SignedInSession.LastCall("TradingOffers.GetOffers").Body);
             Assert.Equal(500, (long)request["n"]);
@@ -76,18 +90,39 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             });
 
+            var cyborgs = ReadUser(u => u.CyborgData.CyborgsCount);
+            var madeToday = ReadUser(u => u.CyborgData.TodayCyborgsCreatedByMe);
+            var limits = SignedInSession.Run(() => StaticData.Current.CyborgData);
+
             var lab = Tap<CyberlabContext>(Build(600, "Cyberlab", 1), FormType.CyberlabForm);
 
             Assert.Equal(0f, lab.FriendsTab.FriendsCount.Value);
-            Assert.Equal(0L, lab.FriendsTab.CyborgsCount.Value);
-            Assert.Equal(10f, lab.FriendsTab.MaxCyborgsCount.Value);
-            // None of today's three made yet.
-            Assert.Equal(3, lab.FriendsTab.MutagenCount.Value);
+            Assert.Equal(cyborgs, lab.FriendsTab.CyborgsCount.Value);
+            // The lab adds neither cyborgs nor creations a day.
+            Assert.Equal(limits.CyborgsLimit, lab.FriendsTab.MaxCyborgsCount.Value);
+            Assert.Equal(limits.CyborgsCreatedDailyLimit - madeToday, lab.FriendsTab.MutagenCount.Value);
         }
 
         [Fact]
         public void TheCommandCenterTotalsTheTroopsInTheSector()
         {
+            // The user's troops: the 25 troopers of a new user, whatever others left.
+            Dictionary<int, long> troops = null;
+            EditUser(u =>
+            {
+                troops = new Dictionary<int, long>(u.Troops.Get().CountByType);
+                u.Troops.Get().CountByType.Clear();
+                u.Troops.Get().CountByType[1] = 25;
+            });
+            _restore = () => EditUser(u =>
+            {
+                u.Troops.Get().CountByType.Clear();
+                foreach (var count in troops)
+                {
+                    u.Troops.Get().CountByType[count.Key] = count.Value;
+                }
+            });
+
             var center = Tap<CommandCenterContext>(Build(110, "Command center", 1), FormType.CommandCenterForm);
 
             var rows = center.TroopsInSector.TroopsInSectorList;

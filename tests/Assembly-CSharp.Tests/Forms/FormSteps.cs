@@ -120,6 +120,22 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         /// <summary>
+        /// The call of the method that the action (a press of the program's, run on the main
+        /// thread) sent to the servers.
+        /// </summary>
+        public static Servers.Call Sent(string method, Action action)
+        {
+            var before = SignedInSession.LastCall(method);
+            SignedInSession.Run(action);
+            SignedInSession.StepUntil(() =>
+            {
+                var call = SignedInSession.LastCall(method);
+                return call != null && call != before;
+            }, method + " to be sent");
+            return SignedInSession.LastCall(method);
+        }
+
+        /// <summary>
         /// The context of the form that the action (a caller of the program, run on the main
         /// thread) opens, once it is open and has had a frame to refresh; an exception that the
         /// program reported meanwhile fails the test.

@@ -68,13 +68,8 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(dialog.CanInteract.Value);
             Assert.False(ReadUser(u => u.Messages.DialogHasUnreadMessages(Writer)));
 
-            SignedInSession.Run(() =>
-            {
-                dialog.MessageTextToSend.Set("  Thanks  ");
-                dialog.OnSendMessageClick();
-            });
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("Messages.Send") != null, "the message to be sent");
-            Assert.Contains("Thanks", SignedInSession.LastCall("Messages.Send").Body);
+            SignedInSession.Run(() => dialog.MessageTextToSend.Set("  Thanks  "));
+            Assert.Contains("Thanks", Sent("Messages.Send", dialog.OnSendMessageClick).Body);
         }
 
         [Fact]
@@ -110,14 +105,9 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal((int)ChatManager.RoomTabType.GlobalRoom, chat.ActiveRoom.Value);
             Assert.False(chat.CanSend.Value);
 
-            SignedInSession.Run(() =>
-            {
-                chat.MessageText.Set("Hi all");
-                chat.OnSendClick();
-            });
-            Assert.True(SignedInSession.Run(() => chat.CanSend.Value));
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("ChatSendMessage") != null, "the line to be sent");
-            Assert.Contains("Hi all", SignedInSession.LastCall("ChatSendMessage").Body);
+            SignedInSession.Run(() => chat.MessageText.Set("Hi all"));
+            Assert.True(chat.CanSend.Value);
+            Assert.Contains("Hi all", Sent("ChatSendMessage", chat.OnSendClick).Body);
         }
     }
 }

@@ -69,11 +69,10 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(make.ButtonEnabled.Value);
             Assert.Equal(1, make.CaravansRequired.Value);
 
-            SignedInSession.Run(Click(make, "OnMakeOfferClick"));
-            SignedInSession.StepUntil(() => SignedInSession.LastCall("TradingOffers.AddOffer") != null, "the offer to be sent");
-            var offer = JObject.Parse(SignedInSession.LastCall("TradingOffers.AddOffer").Body);
-            Assert.Contains("\"m\":7", offer.ToString(Newtonsoft.Json.Formatting.None));
-            Assert.Contains("\"u\":4", offer.ToString(Newtonsoft.Json.Formatting.None));
+            var offer = JObject.Parse(Sent("TradingOffers.AddOffer", Click(make, "OnMakeOfferClick")).Body);
+            // Seven money offered for four uranium.
+            Assert.Equal(7, (double)offer.SelectToken("$..o.r.m"));
+            Assert.Equal(4, (double)offer.SelectToken("$..s.r.u"));
         }
     }
 }
