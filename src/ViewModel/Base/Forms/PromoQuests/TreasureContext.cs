@@ -193,7 +193,7 @@ namespace Assets.ViewModel.Base.Forms.PromoQuests
                 var propertyField = this.GetType().GetField("ChestState" + i);
                 if (propertyField != null)
                 {
-                    var chestStateProperty = propertyField.GetValue(this) as IntProperty;
+                    var chestStateProperty = propertyField.GetValue(this) as Property<int>;
                     if (chestStateProperty != null)
                     {
                         // Field names are 1-based and _selectedChestIdx is 0-based, so chest index

@@ -1,0 +1,74 @@
+using System;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.PromoQuests;
+using Assets.ViewModel.Base.TDR.Popups;
+using Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// The treasure chests of a discount quest and the artifact slot purchase.
+    /// </summary>
+    public class PurchaseFormsTests : FormJobs
+    {
+        private static JToken Sent(string method)
+        {
+            return JToken.Parse(SignedInSession.LastCall(method).Body)["o"];
+        }
+
+        [Fact]
+        public void AChestOfTheTreasureFormOpensOnTheServerAndShowsItsDiscount()
+        {
+            SignedInSession.SetNextAnswer("OpenTreasureBox", "{\"s\":true,\"d\":30}");
+            var treasure = OpenForm<TreasureContext>(FormType.TreasureForm, new TreasureContext.State(7001));
+
+            SignedInSession.Run(() => treasure.OnChestClicked2());
+            SignedInSession.StepUntil(() => treasure.DiscountPercent2.Value == "30%", "the chest's discount");
+
+            Assert.Equal(1, (int)Sent("OpenTreasureBox")["b"]);
+            Assert.Equal(7001, (int)Sent("OpenTreasureBox")["p"]);
+            Assert.True(treasure.WasOpened.Value);
+            Assert.Equal((int)TreasureContext.ChestState.ChestOpen, treasure.ChestState2.Value);
+            Assert.Equal((int)TreasureContext.ChestState.ChestDisable, treasure.ChestState1.Value);
+            Assert.Equal((int)TreasureContext.ChestState.ChestDisable, treasure.ChestState3.Value);
+        }
+
+        [Fact]
+        public void AnActiveArtifactSlotCostsTheStaticCrystalPriceAndIsBoughtAtIt()
+        {
+            var artifactData = SignedInSession.Run(() => StaticData.Current.ArtifactData);
+            SignedInSession.Run(() => StaticData.Current.ArtifactData = "{\"y\":30,\"p\":10,\"r\":{}}".FromJsonStr<StaticArtifactData>());
+            try
+            {
+                SignedInSession.Run(() =>
+                {
+                    using (var user = AppModel.EditUser())
+                        user.Resources.Add(new Resources(100 - user.Resources.Raw.GoldMoney, 0));
+                });
+                // Slot 2 is one of the six active slots.
+                var slot = OpenPopup<ArtifactBuySlotContext>(AppViewModel.OverlayForms, PopupType.ArtifactBuySlotPopup, new ArtifactBuySlotContext.State(2));
+
+                Assert.Equal(30, slot.Price.Resources.GoldMoney);
+                Assert.True(slot.IsGoldPrice.Value);
+                Assert.Equal(100, slot.YourCrystals.Value);
+                Assert.True(slot.IsEnoughCrystals.Value);
+
+                SignedInSession.Run(() => slot.OnOpenClicked());
+                SignedInSession.StepUntil(() => SignedInSession.LastCall("BuyActiveSlot") != null, "the slot to be bought");
+                Assert.Equal(2, (int)Sent("BuyActiveSlot")["i"]);
+                Assert.Equal(30, (double)Sent("BuyActiveSlot")["p"]["g"]);
+            }
+            finally
+            {
+                SignedInSession.Run(() => StaticData.Current.ArtifactData = artifactData);
+            }
+        }
+    }
+}
