@@ -32,6 +32,7 @@ namespace Servers
     {
         private const long RefreshTimeoutMs = 60000;
         private const long RefreshUserNoteTimeoutMs = 300000;
+        private const int ChatMaxMessagesPerRoom = 100;
 
         private readonly Accounts _accounts;
         private readonly string _staticDataText;
@@ -141,6 +142,7 @@ namespace Servers
                     StaticDataHash = _staticDataHash,
                     ServerTime = DateTime.UtcNow,
                     RefreshTimeoutMs = RefreshTimeoutMs,
+                    ChatMaxMessagesPerRoom = ChatMaxMessagesPerRoom,
                     IsNewUser = isNewUser,
                     User = user,
                     UserFriendIds = new List<long>(),
@@ -163,7 +165,8 @@ namespace Servers
         /// The method's result (the plain one comes from Data/plain-results.json, which names
         /// those that are not an empty object), in the envelope of a user or an alliance call when
         /// the call came in one; a user call's envelope says that the user is now one revision on
-        /// from the one the call knew, as after an edit.
+        /// from the one the call knew, as after an edit. The auto refresh's own parts stand at the
+        /// envelope's top level.
         /// </summary>
         private string PlainAnswer(Call call, JToken value)
         {
@@ -178,17 +181,16 @@ namespace Servers
                     UserRevision = (long)body["r"] + 1,
                     UserNormalizationTime = DateTime.UtcNow,
                     Value = value
-                };
-                // The auto refresh's answer is the envelope itself, its own keys beside the
-                // envelope's.
-                if (call.Method == "AutoRefresh" && value is JObject)
+                }.ToJsonStr(false);
+                // The auto refresh's answer is the envelope itself, with its parts beside the user's.
+                if (call.Method != "AutoRefresh" || !(value is JObject))
                 {
-                    envelope.Value = null;
-                    var merged = JObject.Parse(envelope.ToJsonStr(false));
-                    merged.Merge(value);
-                    return merged.ToString(Newtonsoft.Json.Formatting.None);
+                    return envelope;
                 }
-                return envelope.ToJsonStr(false);
+                var merged = JObject.Parse(envelope);
+                merged.Remove("o");
+                merged.Merge(value);
+                return merged.ToString(Newtonsoft.Json.Formatting.None);
             }
             if (body != null && body["i"] != null && body["r"] != null && body["t"] == null)
             {
