@@ -1,95 +1,162 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Assembly_CSharp.Tests.Commands.Alliances;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Alliances;
+using Assets.Model.Base.Gameplay.Alliances.Notes;
+using Assets.Model.Base.Gameplay.EntityEffects.Data;
+using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Wonder;
-using Json;
 using Xunit;
+using static Assembly_CSharp.Tests.Commands.Alliances.AllianceCalls;
 
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
-    /// The wonder's bonus pickers and list, and the alliance's tournament logo picker.
+    /// The wonder's forms: its holder, the tournament's bonuses and alliances to pick, and the
+    /// alliance's tournament logo.
     /// </summary>
     public class WonderFormsTests : FormJobs
     {
-        private const string Bonuses = "{\"b\":[" +
-            "{\"i\":1,\"k\":0,\"n\":{\"c\":\"Attack\"},\"e\":[]}," +
-            "{\"i\":2,\"k\":0,\"n\":{\"c\":\"Defence\"},\"e\":[]}," +
-            "{\"i\":3,\"k\":1,\"n\":{\"c\":\"Slow march\"},\"e\":[]}," +
-            "{\"i\":4,\"k\":0,\"n\":{\"c\":\"Speed\"},\"e\":[]}]}";
-
-        private static void WithBonuses(Action test)
+        /// <summary>
+        /// The static data's wonder bonuses (the stand-in's static data has none) while the scope
+        /// lasts: 1 and 2 and 4 positive, 3 negative.
+        /// </summary>
+        private static IDisposable WonderBonuses()
         {
-            var wonderData = SignedInSession.Run(() => StaticData.Current.WonderData);
-            SignedInSession.Run(() =>
+            var kept = SignedInSession.Run(() => StaticData.Current.WonderData);
+            var data = new StaticWonderData { Bonuses = new List<WonderBonus>() };
+            foreach (var (id, name, kind) in new[] { (1, "Rally", WonderBonusKind.Positive), (2, "Forge", WonderBonusKind.Positive), (3, "Plague", WonderBonusKind.Negative), (4, "Harvest", WonderBonusKind.Positive) })
             {
-                StaticData.Current.WonderData = Bonuses.FromJsonStr<StaticWonderData>();
-                StaticData.Current.WonderData.Cache();
-            });
-            try
-            {
-                test();
+                data.Bonuses.Add(new WonderBonus { Id = id, Kind = kind, Name = new LocalizedText { Value = name }, Effects = new List<EntityStatEffect>() });
             }
-            finally
+            EditStatic(s => s.WonderData = data);
+            return new Restore(() => EditStatic(s => s.WonderData = kept));
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action _restore;
+
+            public Restore(Action restore)
             {
-                SignedInSession.Run(() => StaticData.Current.WonderData = wonderData);
+                _restore = restore;
+            }
+
+            public void Dispose()
+            {
+                _restore();
             }
         }
 
         [Fact]
-        public void TheBonusSelectionOffersTheFreeBonusesOfItsKindAndAnswersThePickedOne()
+        public void TheWonderInfoFormShowsTheHoldingAllianceAndItsLeader()
         {
-            WithBonuses(() =>
+            Answer("GetLocationNotes", "[{'i':7090,'a':'Spire','c':8290,'.w':{'st':0}}]");
+            Assert.True(SignedInSession.Execute(() => new GetLocationNotesCmd(new List<long> { 7090 })));
+            Answer("GetAllianceNotes", "[{'i':8290,'g':0,'f':'1_2_3','a':'Herons','o':8990,'e':1}]");
+            Answer("GetUserNotes", "{'z':[{'i':8990,'n':'Heron King'}]}");
+
+            var wonder = OpenForm<WonderInfoContext>(FormType.WonderInfoForm, new WonderInfoContext.State { TabToOpen = WonderInfoContext.Tab.Info, WonderId = 7090 });
+
+            SignedInSession.StepUntil(() => wonder.InfoTab.OwnerAllianceLeader.Value == "Heron King", "the leader's name");
+            Assert.True(wonder.InfoTab.HasOwner.Value);
+            Assert.Equal("Herons", wonder.InfoTab.OwnerAlliance.Value);
+        }
+
+        [Fact]
+        public void TheBonusPickerOffersTheUnusedBonusesOfTheSlotsKindAndAnswersThePick()
+        {
+            using (WonderBonuses())
             {
-                var answer = (Position: -1, Bonus: -1);
+                var answers = new List<(int, int)>();
                 var select = OpenForm<WonderBonusSelectContext>(FormType.WonderBonusSelectForm, new WonderBonusSelectContext.State
                 {
                     BonusesInUse = new List<int> { 1 },
-                    IsPositive = true,
+                    OnAnswer = (position, id) => answers.Add((position, id)),
                     Position = 2,
-                    OnAnswer = (position, bonus) => answer = (position, bonus)
+                    IsPositive = true
                 });
 
-                Assert.Equal(new[] { "Defence", "Speed" }, select.Items.Select(i => i.Bonus.BonusName.Value));
+                Assert.Equal(new[] { "Forge", "Harvest" }, select.Items.Select(i => i.Bonus.BonusName.Value));
                 Assert.True(select.Items.First().ItemSelected.Value);
-
                 SignedInSession.Run(() =>
                 {
                     select.Items.Last().OnClickCallback();
                     select.OnСhooseButtonClicked();
                 });
-                Assert.False(select.Items.First().ItemSelected.Value);
-                Assert.Equal((2, 4), answer);
-            });
+
+                Assert.Equal(new[] { (2, 4) }, answers);
+            }
         }
 
         [Fact]
-        public void TheBonusViewListsEveryBonusOfBothKinds()
+        public void TheBonusViewListsEveryBonusWithItsKind()
         {
-            WithBonuses(() =>
+            using (WonderBonuses())
             {
                 var view = OpenForm<WonderBonusViewContext>(FormType.WonderBonusViewForm);
 
-                Assert.Equal(new[] { 1, 2, 3, 4 }, view.Items.Select(i => i.Bonus.BonusId.Value));
+                Assert.Equal(new[] { "Rally", "Forge", "Plague", "Harvest" }, view.Items.Select(i => i.Bonus.BonusName.Value));
                 Assert.Equal(new[] { true, true, false, true }, view.Items.Select(i => i.IsPositive.Value));
-            });
+            }
         }
 
         [Fact]
-        public void TheLogoSelectionListsTheServersLogosAndMarksThePickedOne()
+        public void TheAlliancePickerOffersTheRankedAlliancesHoldingTowersThatNoOtherSlotUses()
         {
-            SignedInSession.SetNextAnswer("Alliance.GetAvailableLogos", "[\"logo_wolf\",\"logo_bear\",\"logo_hawk\"]");
+            Answer("GetAllianceNotes", "[{'i':8291,'g':0,'f':'1_2_3','a':'Ibis','e':2},{'i':8292,'g':0,'f':'1_2_3','a':'Egrets','e':0},{'i':8293,'g':0,'f':'1_2_3','a':'Storks','e':1}]");
+            Assert.True(SignedInSession.Execute(() => new AllianceGetNotesCmd(new List<long> { 8291, 8292, 8293 })));
+            Answer("Rating.GetTop", "{'t':[{'u':8293,'p':90},{'u':8291,'p':70},{'u':8292,'p':50}]}");
+            var answers = new List<(int, long)>();
 
-            var logos = OpenForm<WonderAllianceLogoSelectContext>(FormType.WonderAllianceLogoSelectForm);
-            SignedInSession.StepUntil(() => logos.Items.Count == 3, "the logos to come");
+            var select = OpenForm<WonderAllianceSelectContext>(FormType.WonderAllianceSelectForm, new WonderAllianceSelectContext.State
+            {
+                AllianceInUse = new List<long> { 8293 },
+                OnAnswer = (position, id) => answers.Add((position, id)),
+                Position = 3
+            });
+            SignedInSession.StepUntil(() => !select.ShowOverlay.Value && select.Items.Count > 0, "the ranking");
 
-            Assert.Equal(new[] { true, false, false }, logos.Items.Select(i => i.ItemSelected.Value));
-            SignedInSession.Run(() => logos.Items.ElementAt(1).OnClick());
-            Assert.Equal(new[] { false, true, false }, logos.Items.Select(i => i.ItemSelected.Value));
+            Assert.Equal(new[] { 8291L }, select.Items.Select(i => i.AllianceId.Value));
+            SignedInSession.Run(() =>
+            {
+                select.OnСhooseButtonClicked();
+                select.Items.Single().OnClickCallback();
+                select.OnСhooseButtonClicked();
+            });
+            Assert.Equal(new[] { (3, 8291L) }, answers);
+        }
+
+        [Fact]
+        public void TheLogoPickerListsTheAvailableLogosAndSendsThePickedOne()
+        {
+            // An alliance is fetched at most once in 30 s: the wrapper forgets the last fetch of
+            // another test's alliance, as a new run of the program, so that the user's own loads.
+            Edit(u => typeof(AllianceWrapper).GetField("_allianceRefreshTimeMs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(u.Alliance, int.MaxValue));
+            using (new OwnAlliance())
+            {
+                Answer("Alliance.GetAvailableLogos", "['crane','heron','kite']");
+
+                var logos = OpenForm<WonderAllianceLogoSelectContext>(FormType.WonderAllianceLogoSelectForm);
+                SignedInSession.StepUntil(() => logos.Items.Count == 3, "the logos");
+
+                Assert.Equal(new[] { true, false, false }, logos.Items.Select(i => i.ItemSelected.Value));
+                var sent = SignedInSession.LastCall("Alliance.UpdateSettings");
+                SignedInSession.Run(() =>
+                {
+                    logos.Items[1].OnClick();
+                    logos.OnСhooseButtonClicked();
+                });
+                SignedInSession.StepUntil(() => SignedInSession.LastCall("Alliance.UpdateSettings") != sent, "the settings to be sent");
+                Assert.Equal("heron", (string)Sent("Alliance.UpdateSettings")["o"][".f"]);
+            }
         }
     }
 }
