@@ -22,6 +22,19 @@ namespace Assembly_CSharp.Tests.Forms
     public class SettingsFormsTests : FormJobs
     {
         [Fact]
+        public void TheSettingsFormShowsTheUsersSettingsAndAToggleWritesThemBack()
+        {
+            var music = SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.GameSettings.MusicEnabled; });
+
+            var settings = OpenForm<SettingsContext>(FormType.SettingsForm);
+
+            Assert.Equal(music, settings.MusicEnabled.Value);
+            SignedInSession.Run(() => settings.MusicEnabled.Set(!music));
+            Assert.Equal(!music, SignedInSession.Run(() => { using (var user = AppModel.ReadUser()) return user.GameSettings.MusicEnabled; }));
+            SignedInSession.Run(() => settings.MusicEnabled.Set(music));
+        }
+
+        [Fact]
         public void TheNotificationSettingsShowTheUsersGroupsAndSaveTheTogglesAsTheNewMask()
         {
             var before = SignedInSession.Run(() =>
