@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assembly_CSharp.Tests.Commands.Alliances;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Forms.Clans.ClanBoard;
@@ -14,7 +16,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
-    /// The clan board's global event details, on the wall of the alliance the user leads.
+    /// The clan board's global event details and troops review, on the wall of the alliance the user leads.
     /// </summary>
     public class ClanBoardFormsTests : FormJobs
     {
@@ -60,6 +62,36 @@ namespace Assembly_CSharp.Tests.Forms
             finally
             {
                 EditStatic(s => s.AllianceData.AllianceWallSettings = wallSettings);
+            }
+        }
+
+        [Fact]
+        public void TheTroopsReviewListsTheSharedTroopsWithTheirTotalFirstForTheLeader()
+        {
+            using (new OwnAlliance())
+            {
+                var me = ReadUser(u => u.Id);
+                EditUser(u => u.Alliance.Wall.AddMessage(new AllianceWallMessage
+                {
+                    Id = 51,
+                    CreatorId = me,
+                    GroupId = WallMessageGroupId.Troops,
+                    TypeId = WallMessageTypeId.TroopsReview,
+                    State = new WallMessageState
+                    {
+                        SharedTroopsData = new List<TroopsSharingInfo>
+                        {
+                            new TroopsSharingInfo { UserId = me, Troops = new Troops { CountByType = { { (int)TroopsTypeId.InfantryUnit1, 25 } } } },
+                            new TroopsSharingInfo { UserId = 8911, Troops = new Troops { CountByType = { { (int)TroopsTypeId.InfantryUnit1, 10 } } } }
+                        }
+                    }
+                }, false));
+
+                var review = OpenForm<TroopsReviewContext>(FormType.TroopsReviewForm, new GlobalEventsContextBase.State { MessageId = 51 });
+
+                Assert.True(review.IsAllianceLeadershipMember.Value);
+                Assert.Equal(new[] { "35", "25", "10" }, review.UnitsList.Select(i => i.TroopsAmount.Value));
+                Assert.Equal(new[] { false, true, false }, review.UnitsList.Select(i => i.IsMe.Value));
             }
         }
     }
