@@ -214,5 +214,30 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.False(SignedInSession.Execute(() => new RepairBuildingForFriendCmd(9602, 0, 34)));
             Assert.Equal(33, (long)JObject.Parse(SignedInSession.LastCall("RepairBuildingForFriend").Body)["b"]);
         }
+
+        [Fact]
+        public void BuyConstructionWorkerChargesTheNextWorkersPriceAndReadiesItsSlot()
+        {
+            var count = ShopSession.Read(user => user.Workers.AvailableCount);
+            var price = SignedInSession.Run(() => StaticData.Current.ConstructionData.GetWorkerNextPrice(count));
+            ShopSession.SetResources(Resources.FromGoldMoney(100));
+            SignedInSession.SetNextAnswer("BuyConstructionWorker", "{\"r\":{\"g\":" + (price.GoldMoney - 5) + "}}");
+            try
+            {
+                Assert.True(SignedInSession.Execute(() => new BuyConstructionWorkerCmd()));
+
+                Assert.Equal(count + 1, ShopSession.Read(user => user.Workers.AvailableCount));
+                Assert.Equal(count + 1, ShopSession.Read(user => user.Workers.FreeWorkersCount));
+                Assert.Equal(100 - price.GoldMoney + 5, ShopSession.GetResources().GoldMoney);
+            }
+            finally
+            {
+                ShopSession.Edit(user =>
+                {
+                    user.ConstructionData.ConstructionWorkersCount = count;
+                    user.Workers.Update();
+                });
+            }
+        }
     }
 }

@@ -130,12 +130,11 @@ namespace Assets.Model.Base.Gameplay.Users {
 
             SceneObject[] buildings = Sector.GetBuildingInConstructionProgress(true, false);
 
-            // Only unlocked slots are matched; a slot in any state other than Ready or Busy is
-            // left unchanged here.
+            // Only unlocked slots are matched; an unlocked slot that is not busy is ready.
             for (int i = 0; i < availiableCount; ++i) {
                 WorkerInfo info = Workers[i];
 
-                if (info.State == WorkerState.Ready) {
+                if (info.State != WorkerState.Busy) {
                     info.SetState(WorkerState.Ready, null, null);
                     continue;
                 }

@@ -44,10 +44,10 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
 		protected override void Edit(UserEditContext user, Output output)
 		{
 			// Refunds the difference between the local and the server price. For example, 100
-			// charged and 90 reported gives 10 back.
+			// charged and 90 reported gives 10 back. The static price itself stays as it is.
 			if (_price.NotEquals(output.Price))
 			{
-				user.Resources.Add(_price.Substract(output.Price));
+				user.Resources.Add(_price.Clone().Substract(output.Price));
 			}
 		}
 
