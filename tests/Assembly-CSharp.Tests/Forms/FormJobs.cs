@@ -29,9 +29,17 @@ namespace Assembly_CSharp.Tests.Forms
         /// </summary>
         protected TContext OpenForm<TContext>(FormType type, object state = null) where TContext : IContext, new()
         {
+            return OpenFormBy<TContext>(type, () => AppViewModel.Forms.Open(type, state));
+        }
+
+        /// <summary>
+        /// The form of that type that the program's own opener (run on the main thread) opens.
+        /// </summary>
+        protected TContext OpenFormBy<TContext>(FormType type, Action open) where TContext : IContext, new()
+        {
             IFormState form = null;
             var mark = Mark();
-            SignedInSession.Run(() => AppViewModel.Forms.Open(type, state));
+            SignedInSession.Run(open);
             SignedInSession.StepUntil(() => (form = AppViewModel.Forms.CurrentForm) != null && form.Type == type && form.VisualCondition == FormVisualCondition.Opened, type + " to open");
             SignedInSession.StepFrames(1);
             AssertNoReportedException(mark);
