@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.Views.Base.Common;
 using Xunit.Sdk;
+using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
 {
@@ -19,7 +20,7 @@ namespace Assembly_CSharp.Tests.Forms
     /// them to Crashlytics and go on) while a test ran fails the test.
     /// </summary>
     [Xunit.Collection("Shared model state")]
-    public abstract class FormJobs : IDisposable
+    public abstract class FormJobs : IDisposable, IClassFixture<FreshStart>
     {
         private long? _mark;
 

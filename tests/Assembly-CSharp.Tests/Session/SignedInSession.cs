@@ -42,6 +42,7 @@ namespace Assembly_CSharp.Tests.Session
 
         private static AppView _appView;
         private static bool _sectorReached;
+        private static bool _afresh;
         private static Exception _failedStart;
 
         public static readonly StandInServers Servers = new StandInServers();
@@ -141,6 +142,25 @@ namespace Assembly_CSharp.Tests.Session
         }
 
         /// <summary>
+        /// Runs the program anew, as a new run, signed in to a user that the game server makes again
+        /// from its new user's data: what earlier tests changed in the user, the model and the
+        /// static data is gone.
+        /// </summary>
+        public static void StartAfresh()
+        {
+            TestMainThread.Run(() =>
+            {
+                var account = AppModel.IsActive ? Servers.Accounts.BySocialId("pm" + AppModel.UserId) : null;
+                if (account != null)
+                {
+                    account.User = null;
+                }
+            });
+            _afresh = true;
+            EnsureStarted();
+        }
+
+        /// <summary>
         /// Puts the engine and the view model back as a new process has them: EngineLoop.Reset
         /// destroys every object and asset, and the popup managers forget the popups and prefabs
         /// they kept of them, and the view model the scenes it reached.
@@ -174,10 +194,11 @@ namespace Assembly_CSharp.Tests.Session
         {
             var up = false;
             TestMainThread.Run(() => up = IsUp);
-            if (up)
+            if (up && !_afresh)
             {
                 return;
             }
+            _afresh = false;
             // A start that failed fails the later tests at once.
             if (_failedStart != null)
             {

@@ -15,7 +15,7 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
     /// network.
     /// </summary>
     [Collection("Shared model state")]
-    public class ClanTests
+    public class ClanTests : IClassFixture<FreshStart>
     {
         [Fact]
         public void AnInvitedUserIsListedAsInvited()

@@ -15,7 +15,7 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
     /// invitations alliances sent.
     /// </summary>
     [Collection("Shared model state")]
-    public class JoiningTests
+    public class JoiningTests : IClassFixture<FreshStart>
     {
         /// <summary>
         /// The alliance's note, as the search or the note call brings it.

@@ -25,7 +25,7 @@ namespace Assembly_CSharp.Tests.Commands.Locations
     /// the monsters the radar finds.
     /// </summary>
     [Collection("Shared model state")]
-    public class LocationTests
+    public class LocationTests : IClassFixture<FreshStart>
     {
         private static LocationNote Note(long id)
         {

@@ -14,7 +14,7 @@ namespace Assembly_CSharp.Tests.Commands.Locations
     /// note caches and served from them while it is fresh.
     /// </summary>
     [Collection("Shared model state")]
-    public class MapTests
+    public class MapTests : IClassFixture<FreshStart>
     {
         private static int Calls(string method)
         {

@@ -16,7 +16,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.Shop
 {
     [Collection("Shared model state")]
-    public class BlackMarketCommandsTests
+    public class BlackMarketCommandsTests : IClassFixture<FreshStart>
     {
         public BlackMarketCommandsTests()
         {

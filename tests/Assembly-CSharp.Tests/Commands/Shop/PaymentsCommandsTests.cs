@@ -14,7 +14,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
     /// server returns and consumes the purchase.
     /// </summary>
     [Collection("Shared model state")]
-    public class PaymentsCommandsTests
+    public class PaymentsCommandsTests : IClassFixture<FreshStart>
     {
         [Fact]
         public void GooglePurchaseIsSentWithTheProductsPriceThenConsumed()

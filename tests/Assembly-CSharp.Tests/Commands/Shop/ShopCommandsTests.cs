@@ -21,7 +21,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.Shop
 {
     [Collection("Shared model state")]
-    public class ShopCommandsTests : IDisposable
+    public class ShopCommandsTests : IDisposable, IClassFixture<FreshStart>
     {
         public ShopCommandsTests()
         {

@@ -14,7 +14,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.Shop
 {
     [Collection("Shared model state")]
-    public class TechnologiesCommandsTests
+    public class TechnologiesCommandsTests : IClassFixture<FreshStart>
     {
         private const int DrawingTypeId = 9105;
 

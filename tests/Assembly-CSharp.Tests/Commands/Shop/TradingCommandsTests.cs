@@ -11,7 +11,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.Shop
 {
     [Collection("Shared model state")]
-    public class TradingCommandsTests
+    public class TradingCommandsTests : IClassFixture<FreshStart>
     {
         public TradingCommandsTests()
         {

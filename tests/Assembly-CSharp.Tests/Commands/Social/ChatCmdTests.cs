@@ -16,7 +16,7 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	/// auto refresh that carries the chat rooms and the user's revision.
 	/// </summary>
 	[Collection("Shared model state")]
-	public class ChatCmdTests
+	public class ChatCmdTests : IClassFixture<FreshStart>
 	{
 		/// <summary>
 		/// An auto refresh whose answer brings the global room with one line.

@@ -9,7 +9,7 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	/// advertising id), here the auth stand-in's, which answers a call named in its query.
 	/// </summary>
 	[Collection("Shared model state")]
-	public class CrossPromoCmdTests
+	public class CrossPromoCmdTests : IClassFixture<FreshStart>
 	{
 		private static string PromoUrl(string method)
 		{

@@ -20,7 +20,7 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	/// the knowledge base.
 	/// </summary>
 	[Collection("Shared model state")]
-	public class KayakoCmdTests
+	public class KayakoCmdTests : IClassFixture<FreshStart>
 	{
 		private static KayakoSupportManager Support
 		{

@@ -15,7 +15,7 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	/// the push token and the static data.
 	/// </summary>
 	[Collection("Shared model state")]
-	public class LoginCmdTests
+	public class LoginCmdTests : IClassFixture<FreshStart>
 	{
 		[Fact]
 		public void SignInAtTheStartSentTheBundleAndDeviceAndKeptTheSessionAndTheStaticData()

@@ -17,7 +17,7 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	/// the client changes itself and puts back when the server refuses.
 	/// </summary>
 	[Collection("Shared model state")]
-	public class QuestCmdTests
+	public class QuestCmdTests : IClassFixture<FreshStart>
 	{
 		/// <summary>
 		/// An opened quest of the user with its definition, as a sign-in or refresh brings them.

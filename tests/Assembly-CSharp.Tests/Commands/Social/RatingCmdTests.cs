@@ -14,7 +14,7 @@ namespace Assembly_CSharp.Tests.Commands.Social
 	/// it without asking the server.
 	/// </summary>
 	[Collection("Shared model state")]
-	public class RatingCmdTests
+	public class RatingCmdTests : IClassFixture<FreshStart>
 	{
 		private static long[] Entities(RatingPeriod period, RatingType type)
 		{

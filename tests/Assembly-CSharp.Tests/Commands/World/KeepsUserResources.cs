@@ -1,5 +1,7 @@
 using System;
 using Assets.Model.Base.Gameplay.Common;
+using Xunit;
+using Assembly_CSharp.Tests.Session;
 
 namespace Assembly_CSharp.Tests.Commands.World
 {
@@ -8,7 +10,7 @@ namespace Assembly_CSharp.Tests.Commands.World
     /// each test gets them back as they were when it ends, for the tests that count on the
     /// new user's.
     /// </summary>
-    public abstract class KeepsUserResources : IDisposable
+    public abstract class KeepsUserResources : IDisposable, IClassFixture<FreshStart>
     {
         private readonly Resources _resources = World.Read(u => u.Resources.Raw.Clone());
         private readonly Assets.Model.Base.Gameplay.Troops.Troops _troops = World.Read(u => u.Troops.Get().Clone());

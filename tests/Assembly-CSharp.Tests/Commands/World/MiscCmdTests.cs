@@ -13,7 +13,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class MiscCmdTests
+    public class MiscCmdTests : IClassFixture<FreshStart>
     {
         [Fact]
         public void SetUserLocaleTakesTheLocaleOnceTheServerAcceptsIt()

@@ -12,7 +12,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class SectorSceneCmdTests
+    public class SectorSceneCmdTests : IClassFixture<FreshStart>
     {
         [Fact]
         public void SetSectorNameRenamesTheSectorAndItsNoteAndTakesItBackOnAFault()

@@ -10,7 +10,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class TrackingCmdTests
+    public class TrackingCmdTests : IClassFixture<FreshStart>
     {
         [Fact]
         public void TrackUserSignInSendsTheUrlParametersAndTheDevice()

@@ -13,7 +13,7 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Commands.World
 {
     [Collection("Shared model state")]
-    public class UsersCmdTests
+    public class UsersCmdTests : IClassFixture<FreshStart>
     {
         [Fact]
         public void GetNotesStoresTheUserAllianceAndLocationNotesItAskedFor()
