@@ -90,6 +90,17 @@ namespace Servers
         /// <summary>
         /// The answer set for this call of the method, or null.
         /// </summary>
+        /// <summary>
+        /// Drops the answers set for calls that have not come.
+        /// </summary>
+        public void ForgetNextAnswers()
+        {
+            lock (_nextAnswers)
+            {
+                _nextAnswers.Clear();
+            }
+        }
+
         protected string TakeNextAnswer(string method)
         {
             lock (_nextAnswers)

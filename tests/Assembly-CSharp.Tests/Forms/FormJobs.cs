@@ -26,7 +26,7 @@ namespace Assembly_CSharp.Tests.Forms
 
         /// <summary>
         /// The form opens through AppViewModel.Forms on the next frame; its context once it is
-        /// open and has had a frame to refresh.
+        /// open and has refreshed.
         /// </summary>
         protected TContext OpenForm<TContext>(FormType type, object state = null) where TContext : IContext, new()
         {
@@ -42,9 +42,19 @@ namespace Assembly_CSharp.Tests.Forms
             var mark = Mark();
             SignedInSession.Run(open);
             SignedInSession.StepUntil(() => (form = AppViewModel.Forms.CurrentForm) != null && form.Type == type && form.VisualCondition == FormVisualCondition.Opened, type + " to open");
-            SignedInSession.StepFrames(1);
+            StepAndRefresh();
             AssertNoReportedException(mark);
             return ((BaseView<TContext>)form).Context;
+        }
+
+        /// <summary>
+        /// A frame, then the contexts' refreshes that are due, which the view model otherwise runs
+        /// on a later frame.
+        /// </summary>
+        private static void StepAndRefresh()
+        {
+            SignedInSession.StepFrames(1);
+            SignedInSession.Run(() => AppViewModel.RefreshQueue.Refresh());
         }
 
         protected TContext OpenPopup<TContext>(PopupManager popups, PopupType type, object state = null) where TContext : IContext, new()
@@ -71,7 +81,7 @@ namespace Assembly_CSharp.Tests.Forms
             {
                 SignedInSession.Run(() => popups.PopupChanged -= onChanged);
             }
-            SignedInSession.StepFrames(1);
+            StepAndRefresh();
             AssertNoReportedException(mark);
             return ((BaseView<TContext>)popup).Context;
         }

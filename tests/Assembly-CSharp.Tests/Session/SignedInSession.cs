@@ -208,6 +208,14 @@ namespace Assembly_CSharp.Tests.Session
             var mark = ConsoleLog.Instance.Count;
             TestMainThread.Run(() =>
             {
+                // What the program that was up left for its next frame, and the answers set for
+                // calls that it did not make, do not reach the new run.
+                if (up)
+                {
+                    AppModel.MainThread.TryDispatchEventQueuesOnMainThread();
+                }
+                Servers.Game.ForgetNextAnswers();
+                Servers.Auth.ForgetNextAnswers();
                 // The program that was up quits, then starts anew. AppView's Awake sets the main
                 // thread, which the model lets be set once a process: this thread plays a new
                 // process's main thread to it.
