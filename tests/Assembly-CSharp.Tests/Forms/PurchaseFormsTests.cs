@@ -60,8 +60,9 @@ namespace Assembly_CSharp.Tests.Forms
                 Assert.Equal(100, slot.YourCrystals.Value);
                 Assert.True(slot.IsEnoughCrystals.Value);
 
+                var before = SignedInSession.LastCall("BuyActiveSlot");
                 SignedInSession.Run(() => slot.OnOpenClicked());
-                SignedInSession.StepUntil(() => SignedInSession.LastCall("BuyActiveSlot") != null, "the slot to be bought");
+                SignedInSession.StepUntil(() => SignedInSession.LastCall("BuyActiveSlot") != before, "the slot to be bought");
                 Assert.Equal(2, (int)Sent("BuyActiveSlot")["i"]);
                 Assert.Equal(30, (double)Sent("BuyActiveSlot")["p"]["g"]);
             }

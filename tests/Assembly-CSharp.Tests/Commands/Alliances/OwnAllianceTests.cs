@@ -7,6 +7,7 @@ using Assets.Model.Base.Common.Settings;
 using Assets.Model.Base.Gameplay.Achievements;
 using Assets.Model.Base.Gameplay.Alliances.Commands;
 using Assets.Model.Base.Gameplay.Alliances.Data;
+using Assets.Model.Base.Gameplay.Chat;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
@@ -330,6 +331,21 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
 
             Assert.Equal(8252, (long)Sent("Alliance.CancelTerminateRelationship")["o"]);
             Assert.True(Read(u => u.Alliance.KnownAlliances[8252].TerminatingState.Cancelling));
+        }
+
+        [Fact]
+        public void AMessageGoesToTheChosenRanksAndKeepsTheServersDailyCounts()
+        {
+            Edit(u => u.Alliance.Message = null);
+            Answer("Alliance.SendMessage", "{'l':2,'d':1}");
+
+            Assert.True(SignedInSession.Execute(() => new SendAllianceMessageCmd("gather", new List<int> { 10, 20 })));
+
+            var sent = Sent("Alliance.SendMessage");
+            Assert.Equal(OwnAlliance.Id, (long)sent["i"]);
+            Assert.Equal("gather", (string)sent["o"]["t"]);
+            Assert.Equal(new[] { 10, 20 }, sent["o"]["r"].Select(r => (int)r));
+            Assert.Equal(new[] { 2, 1 }, Read(u => new[] { u.Alliance.Message.LeaderDailyMessagesSent, u.Alliance.Message.DeputiesDailyMessagesSent }));
         }
 
         [Fact]
