@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Trading.Commands;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.TradeGateway;
@@ -73,6 +75,57 @@ namespace Assembly_CSharp.Tests.Forms
             // Seven money offered for four uranium.
             Assert.Equal(7, (double)offer.SelectToken("$..o.r.m"));
             Assert.Equal(4, (double)offer.SelectToken("$..s.r.u"));
+        }
+
+        [Fact]
+        public void ADrawingsOfferStartsWithTheSearchedPartsAndSendsThem()
+        {
+            // Technologies 9611 and 9612 with drawings of four parts; the user holds part 3 of the first.
+            var types = new List<SceneObjectType>
+            {
+                "{\"i\":9611,\"n\":{\"c\":\"Radar\"}}".FromJsonStr<SceneObjectType>(false),
+                "{\"i\":9612,\"n\":{\"c\":\"Sonar\"}}".FromJsonStr<SceneObjectType>(false),
+                "{\"i\":9711,\"di\":{\"p\":4,\"b\":false}}".FromJsonStr<SceneObjectType>(false),
+                "{\"i\":9712,\"di\":{\"p\":4,\"b\":false}}".FromJsonStr<SceneObjectType>(false)
+            };
+            EditStatic(s =>
+            {
+                s.SceneObjectTypes.AddRange(types);
+                s.ConstructionData.MaxCaravanCapacity = 1000;
+                s.ConstructionData.MaxCaravanQuantity = 10;
+            });
+            EditUser(u =>
+            {
+                u.Drawings.AddDrawingPart(new DrawingPart { TypeId = 9711, Part = 2 });
+                u.RawGameData.ConstructionData.CaravanQuantity = 3;
+                u.RawGameData.ConstructionData.CaravanCapacity = 500;
+            });
+            try
+            {
+                var make = OpenForm<MakeDrawingsOfferContext>(FormType.MakeDrawingsOfferForm, new MakeDrawingsOfferContext.State
+                {
+                    GetOffersRequest = new GetOffersDto
+                    {
+                        DrawingPartsOfferedFilter = new List<DrawingPart> { new DrawingPart { TypeId = 9712, Part = 1 } },
+                        DrawingPartsSearchedFilter = new List<DrawingPart> { new DrawingPart { TypeId = 9711, Part = 2 } }
+                    }
+                });
+
+                Assert.Equal("Radar", make.DrawingsSelection.MyTechnology.CurrValue.Value);
+                Assert.Equal("Sonar", make.DrawingsSelection.AlienTechnology.CurrValue.Value);
+                Assert.True(make.ButtonEnabled.Value);
+
+                var offer = JObject.Parse(Sent("TradingOffers.AddOffer", Click(make, "OnMakeOfferClick")).Body);
+                Assert.Equal(9711, (int)offer.SelectToken("$..o.d.t"));
+                Assert.Equal(2, (int)offer.SelectToken("$..o.d.p"));
+                Assert.Equal(9712, (int)offer.SelectToken("$..s.d.t"));
+                Assert.Equal(1, (int)offer.SelectToken("$..s.d.p"));
+            }
+            finally
+            {
+                EditUser(u => u.RawGameData.DrawingArchive.Drawings.RemoveAll(d => d.TypeId == 9711));
+                EditStatic(s => types.ForEach(t => s.SceneObjectTypes.Remove(t)));
+            }
         }
     }
 }
