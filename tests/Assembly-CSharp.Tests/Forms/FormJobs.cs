@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.Views.Base.Common;
 using Xunit.Sdk;
+using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
 {
@@ -19,7 +20,7 @@ namespace Assembly_CSharp.Tests.Forms
     /// them to Crashlytics and go on) while a test ran fails the test.
     /// </summary>
     [Xunit.Collection("Shared model state")]
-    public abstract class FormJobs : IDisposable
+    public abstract class FormJobs : IDisposable, IClassFixture<FreshStart>
     {
         private long? _mark;
 
@@ -29,9 +30,17 @@ namespace Assembly_CSharp.Tests.Forms
         /// </summary>
         protected TContext OpenForm<TContext>(FormType type, object state = null) where TContext : IContext, new()
         {
+            return OpenFormBy<TContext>(type, () => AppViewModel.Forms.Open(type, state));
+        }
+
+        /// <summary>
+        /// The form of that type that the program's own opener (run on the main thread) opens.
+        /// </summary>
+        protected TContext OpenFormBy<TContext>(FormType type, Action open) where TContext : IContext, new()
+        {
             IFormState form = null;
             var mark = Mark();
-            SignedInSession.Run(() => AppViewModel.Forms.Open(type, state));
+            SignedInSession.Run(open);
             SignedInSession.StepUntil(() => (form = AppViewModel.Forms.CurrentForm) != null && form.Type == type && form.VisualCondition == FormVisualCondition.Opened, type + " to open");
             SignedInSession.StepFrames(1);
             AssertNoReportedException(mark);
