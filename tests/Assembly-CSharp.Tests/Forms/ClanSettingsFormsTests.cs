@@ -27,12 +27,26 @@ namespace Assembly_CSharp.Tests.Forms
             // the user left, so that the user's own is fetched anew rather than refreshed.
             EditUser(u =>
             {
-                typeof(AllianceWrapper).GetField("_allianceRefreshTimeMs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(u.Alliance, int.MaxValue);
+                ForgetLastFetch(u.Alliance);
                 if (u.Alliance.UserAllianceId == null)
                 {
                     u.Alliance.RefreshAlliance();
                 }
             });
+        }
+
+        /// <summary>
+        /// The fetch of this test's alliance does not hold back the next test's.
+        /// </summary>
+        public override void Dispose()
+        {
+            base.Dispose();
+            EditUser(u => ForgetLastFetch(u.Alliance));
+        }
+
+        private static void ForgetLastFetch(AllianceWrapper alliance)
+        {
+            typeof(AllianceWrapper).GetField("_allianceRefreshTimeMs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(alliance, int.MaxValue);
         }
 
         [Fact]
