@@ -39,9 +39,11 @@ namespace Start
                 }
             }
 
-            // The engine's scenes are not written here either: the UI scene gets only the blank
-            // root object with its UIRoot that the layers look for in it when it loads.
+            // The engine's scenes are not written here either: the UI scene and the loading scene
+            // get only the blank root object with its UIRoot that the layers look for in them when
+            // they load.
             SceneManager.SetSceneContent(AppView.UiSceneName, () => new GameObject("UI Root").AddComponent<UIRoot>());
+            SceneManager.SetSceneContent(AppView.LoadingSceneName, () => new GameObject("UI Root").AddComponent<UIRoot>());
 
             SceneManager.LoadScene(AppView.LoadingSceneName);
             EngineLoop.Step();

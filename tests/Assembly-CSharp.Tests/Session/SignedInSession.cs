@@ -33,6 +33,7 @@ namespace Assembly_CSharp.Tests.Session
     internal static class SignedInSession
     {
         private const int StartTimeoutMs = 30000;
+        private const int RestartTimeoutMs = 10000;
         private const int WaitTimeoutMs = 10000;
 
         private static readonly FieldInfo MainThreadField = typeof(MainThreadManager).GetField("_mainThread", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -205,39 +206,49 @@ namespace Assembly_CSharp.Tests.Session
                 throw new XunitException("The program did not start signed in: " + _failedStart.Message);
             }
 
+            // A restart that a late answer to the program before it upsets gets one more start.
             var mark = ConsoleLog.Instance.Count;
-            TestMainThread.Run(() =>
+            for (var attempt = 1; ; attempt++)
             {
-                // What the program that was up left for its next frame, and the answers set for
-                // calls that it did not make, do not reach the new run.
-                if (up)
+                var dispatchLeftovers = up && attempt == 1;
+                TestMainThread.Run(() =>
                 {
-                    AppModel.MainThread.TryDispatchEventQueuesOnMainThread();
+                    // What the program that was up left for its next frame, and the answers set
+                    // for calls that it did not make, do not reach the new run.
+                    if (dispatchLeftovers)
+                    {
+                        AppModel.MainThread.TryDispatchEventQueuesOnMainThread();
+                    }
+                    Servers.Game.ForgetNextAnswers();
+                    Servers.Auth.ForgetNextAnswers();
+                    // The program that was up quits, then starts anew. AppView's Awake sets the
+                    // main thread, which the model lets be set once a process: this thread plays a
+                    // new process's main thread to it.
+                    EngineLoop.Quit();
+                    ResetAsNewProcess();
+                    MainThreadField.SetValue(AppModel.MainThread, null);
+                    // Nor has it a localizer yet: AppView sets its own, with the settings' culture.
+                    Localizer.Init(null);
+                    BuildSettings.AuthServers.Url = Servers.Auth.Url;
+                    _sectorReached = false;
+                    AppViewModel.OnSceneSwitched -= OnSceneSwitched;
+                    AppViewModel.OnSceneSwitched += OnSceneSwitched;
+                    _appView = FirstScene.Load();
+                });
+                var retry = up && attempt == 1;
+                try
+                {
+                    StepUntilHolds(() => IsUp, "the sector scene signed in", retry ? RestartTimeoutMs : StartTimeoutMs, mark);
+                    return;
                 }
-                Servers.Game.ForgetNextAnswers();
-                Servers.Auth.ForgetNextAnswers();
-                // The program that was up quits, then starts anew. AppView's Awake sets the main
-                // thread, which the model lets be set once a process: this thread plays a new
-                // process's main thread to it.
-                EngineLoop.Quit();
-                ResetAsNewProcess();
-                MainThreadField.SetValue(AppModel.MainThread, null);
-                // Nor has it a localizer yet: AppView sets its own, with the settings' culture.
-                Localizer.Init(null);
-                BuildSettings.AuthServers.Url = Servers.Auth.Url;
-                _sectorReached = false;
-                AppViewModel.OnSceneSwitched -= OnSceneSwitched;
-                AppViewModel.OnSceneSwitched += OnSceneSwitched;
-                _appView = FirstScene.Load();
-            });
-            try
-            {
-                StepUntilHolds(() => IsUp, "the sector scene signed in", StartTimeoutMs, mark);
-            }
-            catch (XunitException e)
-            {
-                _failedStart = e;
-                throw;
+                catch (XunitException e)
+                {
+                    if (!retry)
+                    {
+                        _failedStart = e;
+                        throw;
+                    }
+                }
             }
         }
 
