@@ -1,0 +1,78 @@
+using System.Linq;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Popups;
+using Xunit;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// The popups that tell the user of a reward: a new level's crystals and the daily loyalty
+    /// bonus, on static data that gives 5 crystals a level and 10 to 50 a loyalty day.
+    /// </summary>
+    public class RewardPopupsTests : FormJobs
+    {
+        private int _savedCrystalsForLevel;
+        private int[] _savedLoyaltyBonuses;
+        private int _savedLoyaltyDays;
+
+        public RewardPopupsTests()
+        {
+            EditStatic(data =>
+            {
+                _savedCrystalsForLevel = data.UserLevelData.GoldMoneyForLevelUp;
+                _savedLoyaltyBonuses = data.LoyaltyEveryDayBonuses;
+                _savedLoyaltyDays = data.LoaltyProgramDays;
+                data.UserLevelData.GoldMoneyForLevelUp = 5;
+                data.LoyaltyEveryDayBonuses = new[] { 10, 20, 30, 40, 50 };
+                data.LoaltyProgramDays = 5;
+            });
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            SignedInSession.Run(() => AppModel.LoyaltyManager.Init(0, null));
+            EditStatic(data =>
+            {
+                data.UserLevelData.GoldMoneyForLevelUp = _savedCrystalsForLevel;
+                data.LoyaltyEveryDayBonuses = _savedLoyaltyBonuses;
+                data.LoaltyProgramDays = _savedLoyaltyDays;
+            });
+        }
+
+        [Fact]
+        public void ANewLevelGivesTheCrystalsOfEveryLevelGainedAndRunsItsCallbackOnClose()
+        {
+            var called = false;
+            // The state LevelUpManagerContext opens the popup with when the level rises.
+            var levelUp = OpenPopup<LevelUpContext>(AppViewModel.Alerts, PopupType.LevelUpPopup, new LevelUpContext.State
+            {
+                OldLevel = 4, NewLevel = 7, Experience = 900, Callback = () => called = true
+            });
+
+            Assert.Equal("15", levelUp.Gifts.Single().Count.Value);
+            Assert.EndsWith(" 7", levelUp.Level.Value);
+            SignedInSession.Run(levelUp.ClosePopup);
+
+            Assert.True(called);
+            SignedInSession.StepUntil(() => AppViewModel.Alerts.OpenedPopupType == null, "the level-up popup to close");
+        }
+
+        [Fact]
+        public void TheLoyaltyBonusShowsTheDayAfterTheSignInsIndexWithItsBonusAndTheDaysRewards()
+        {
+            // The sign-in hands the manager the bonus and the zero-based day index.
+            var loyalty = FormSteps.OpenedPopup<LoyaltyPopupContext>(AppViewModel.OverlayForms, PopupType.LoyaltyPopup, () =>
+            {
+                AppModel.LoyaltyManager.Init(35, 2);
+                AppModel.LoyaltyManager.TryShow();
+            });
+
+            Assert.Equal(3, loyalty.CurrentDay.Value);
+            Assert.Equal(35, loyalty.CurrentDayReward.Value);
+            Assert.Equal(new[] { 10, 20, 30, 40, 50 }, new[] { loyalty.Day1Reward, loyalty.Day2Reward, loyalty.Day3Reward, loyalty.Day4Reward, loyalty.Day5Reward }.Select(d => d.Value));
+        }
+    }
+}
