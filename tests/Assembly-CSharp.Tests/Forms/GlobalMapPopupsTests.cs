@@ -1,3 +1,4 @@
+using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Map;
@@ -5,6 +6,9 @@ using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.GlobalMapMenu;
 using Assets.ViewModel.Base.Forms.Mail;
+using Assets.ViewModel.Base.Forms.SendTroops;
+using Assets.ViewModel.Base.Popups;
+using Assets.Model.Base.Gameplay.Troops;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
@@ -28,6 +32,38 @@ namespace Assembly_CSharp.Tests.Forms
 
             var dialog = FormSteps.OpenedForm<MailDialogFormContext>(FormType.MailDialogForm, menu.OnOpenDialogClick);
             Assert.Equal(880088, dialog.CurrentState.DialogUserId);
+        }
+
+        [Fact]
+        public void SpyingOnAShieldedPlayerFromUnderTheNoviceShieldListsBothWarningsAndGoesOnOnOk()
+        {
+            var skilledDays = 0;
+            EditStatic(data =>
+            {
+                skilledDays = data.SkilledUserDays;
+                data.SkilledUserDays = 30;
+            });
+            // The user signed up yesterday, so the novice shield still covers him; his sector is
+            // on the map.
+            EditUser(u => u.RawGameData.MapPos = new MapPos(10, 10));
+            var registered = SignedInSession.Run(() => AppModel.UserNotes[AppModel.UserId].RegistrationTime);
+            SignedInSession.Run(() => AppModel.UserNotes[AppModel.UserId].RegistrationTime = AppModel.ServerTime.UtcNow.AddDays(-1));
+            try
+            {
+                SignedInSession.Run(() => AppModel.UserNotes.Update(new UserNote { Id = 880099, Level = 30, UserName = "Warden", MapPos = new MapPos(41, 61), SectorShieldUntil = AppModel.ServerTime.UtcNow.AddDays(1) }));
+                var menu = OpenPopup<GlobalMapSectorMenuContext>(AppViewModel.Popups, PopupType.GlobalMapSectorMenuPopup, SignedInSession.Run(() => AppModel.UserNotes[880099]));
+
+                var warnings = FormSteps.OpenedPopup<UserInteractionWarningsPopupContext>(AppViewModel.Alerts, PopupType.UserInteractionWarningsPopup, menu.OnIntelligence);
+
+                Assert.Equal(new[] { false, true }, warnings.Warnings.Select(w => w.IsLast.Value));
+                var send = FormSteps.OpenedForm<SendTroopsContext>(FormType.SendTroopsForm, warnings.OnOkButton);
+                Assert.Equal(TroopsOrderId.Intelligence, send.CurrentState.OrderId);
+            }
+            finally
+            {
+                EditStatic(data => data.SkilledUserDays = skilledDays);
+                SignedInSession.Run(() => AppModel.UserNotes[AppModel.UserId].RegistrationTime = registered);
+            }
         }
     }
 }
