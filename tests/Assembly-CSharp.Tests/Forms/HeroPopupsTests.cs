@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Hero.Data;
+using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.Hero;
+using Assets.ViewModel.Base.Popups.Hero;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Assembly_CSharp.Tests.Forms
+{
+    /// <summary>
+    /// The hero's popups on a static craft material (scrap) that sells for 2.6 silver a piece
+    /// and a hero who owns 5 pieces of its grade 1.
+    /// </summary>
+    public class HeroPopupsTests : FormJobs
+    {
+        private const int Scrap = 801;
+
+        private List<CraftMaterialType> _savedMaterials;
+        private HeroMaterials _savedHeroMaterials;
+
+        public HeroPopupsTests()
+        {
+            EditStatic(data =>
+            {
+                _savedMaterials = data.HeroData.CraftMaterials;
+                data.HeroData.CraftMaterials = new List<CraftMaterialType>
+                {
+                    new CraftMaterialType { TypeId = Scrap, Name = new LocalizedText { Value = "Scrap" }, Url = "scrap", GradeInfos = Enumerable.Range(0, StaticHeroData.GradesCount).Select(g => new MaterialGradeInfo { SellPrice = Resources.FromSilver(2.6) }).ToArray() }
+                };
+            });
+            EditUser(user =>
+            {
+                _savedHeroMaterials = user.Hero.HeroData.CraftMaterials;
+                var grades = new int[StaticHeroData.GradesCount];
+                grades[1] = 5;
+                user.Hero.HeroData.CraftMaterials = new HeroMaterials { MaterialGradesByType = new Dictionary<int, int[]> { { Scrap, grades } } };
+            });
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            EditUser(user => user.Hero.HeroData.CraftMaterials = _savedHeroMaterials);
+            EditStatic(data => data.HeroData.CraftMaterials = _savedMaterials);
+        }
+
+        [Fact]
+        public void SellingMaterialsPricesThemAtTheRoundedSilverPriceAndSendsTheSale()
+        {
+            var silver = ReadUser(user => user.Resources.Raw.Silver);
+            // The state MaterialInfoContext.OnSellButtonClick opens the popup with.
+            var sale = OpenPopup<SellMaterialPopupContext>(AppViewModel.Popups, PopupType.SellMaterialPopup, new SellMaterialPopupContext.State
+            {
+                MaterialsCountForSell = 4, Data = new MaterialItemData { TypeId = Scrap, Grade = 1, Count = 5 }
+            });
+
+            Assert.Equal(12, sale.Price.Value);
+            SignedInSession.SetNextAnswer("HeroManager.SellMaterial", "{'.s':12}");
+            var sent = JObject.Parse(FormSteps.Sent("HeroManager.SellMaterial", sale.OnSellMaterialClick).Body)["o"];
+
+            Assert.Equal(new[] { Scrap, 1, 4 }, new[] { "m", "g", "c" }.Select(k => (int)sent[k]));
+            SignedInSession.StepUntil(() => AppViewModel.Popups.OpenedPopupType == null, "the sale popup to close");
+            Assert.Equal(1, ReadUser(user => user.Hero.HeroData.CraftMaterials.MaterialGradesByType[Scrap][1]));
+            Assert.Equal(silver + 12, ReadUser(user => user.Resources.Raw.Silver));
+        }
+
+        [Fact]
+        public void MergingMaterialsTurnsFourOfAGradeIntoOneOfTheNext()
+        {
+            // The state MaterialInfoContext.OnMergeButtonClick opens the popup with.
+            var merge = OpenPopup<MergeMaterialsPopupContext>(AppViewModel.Popups, PopupType.MergeMaterialsPopup, new MergeMaterialsPopupContext.State
+            {
+                Data = new MaterialItemData { TypeId = Scrap, Grade = 1, Count = 5 }
+            });
+
+            Assert.Equal("Scrap", merge.MaterialName.Value);
+            Assert.Equal(new[] { 1, 1, 1, 1, 2 }, new[] { merge.Material1, merge.Material2, merge.Material3, merge.Material4, merge.MainMaterial }.Select(m => m.Grade.Value));
+            SignedInSession.SetNextAnswer("HeroManager.UpgradeMaterial", "7");
+            var sent = JObject.Parse(FormSteps.Sent("HeroManager.UpgradeMaterial", merge.OnMergeButtonClick).Body)["o"];
+
+            Assert.Equal(new[] { Scrap, 1, 4 }, new[] { "m", "g", "c" }.Select(k => (int)sent[k]));
+            SignedInSession.StepUntil(() => merge.SourceCountLabel.Value == "1", "the merge to be done");
+            Assert.Equal(new[] { 1, 1 }, ReadUser(user => user.Hero.HeroData.CraftMaterials.MaterialGradesByType[Scrap].Skip(1).Take(2).ToArray()));
+        }
+    }
+}
