@@ -11,6 +11,8 @@ using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits;
 using Assets.ViewModel.Base.Forms.SendTroops;
 using Assets.ViewModel.Base.Forms.Radar;
+using Assets.ViewModel.Base.Forms.Bank;
+using Assets.Model.Base.Gameplay.Payments;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Json;
@@ -126,6 +128,44 @@ namespace Assembly_CSharp.Tests.Forms
                     data.MineData = mines;
                     data.MonsterData = monsters;
                 });
+            }
+        }
+
+        [Fact]
+        public void TheBankListsTheStoresVisibleProductsByWeightWithTheirTitlesAndPrices()
+        {
+            List<IapProduct> products = null;
+            Dictionary<string, string> titles = null;
+            SignedInSession.Run(() =>
+            {
+                products = AppModel.Payments.Products;
+                AppModel.Payments.Products = new List<IapProduct>
+                {
+                    "{'i':'pack.1','g':100,'a':4.99,'p':1,'.w':2}".Replace('\'', '"').FromJsonStr<IapProduct>(false),
+                    "{'i':'pack.2','g':500,'a':9.99,'p':2,'.w':1}".Replace('\'', '"').FromJsonStr<IapProduct>(false),
+                    "{'i':'pack.3','g':900,'a':19.99,'p':3,'.w':0,'h':true}".Replace('\'', '"').FromJsonStr<IapProduct>(false)
+                };
+            });
+            EditStatic(data =>
+            {
+                titles = data.IapTitles;
+                data.IapTitles = new Dictionary<string, string> { { "pack.1", "Handful" }, { "pack.2", "Chest" }, { "pack.3", "Vault" } };
+            });
+            try
+            {
+                var bank = OpenForm<BankContext>(FormType.BankFormTDR);
+
+                Assert.Equal(new[] { "Chest", "Handful" }, bank.SimpleOffers.Select(offer => offer.OfferTitle.Value));
+                var chest = bank.SimpleOffers.First();
+                Assert.Equal(500, chest.Amount.Value);
+                Assert.Equal("9.99 USD", chest.Price.Value);
+                Assert.Equal(1, chest.Tier.Value);
+            }
+            finally
+            {
+                Dispose();
+                SignedInSession.Run(() => AppModel.Payments.Products = products);
+                EditStatic(data => data.IapTitles = titles);
             }
         }
     }
