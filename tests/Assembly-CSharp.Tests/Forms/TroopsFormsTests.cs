@@ -24,6 +24,9 @@ using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
 {
+    /// <summary>
+    /// Sending and moving troops, the radar and the bank.
+    /// </summary>
     public class TroopsFormsTests : FormJobs
     {
         public TroopsFormsTests()
