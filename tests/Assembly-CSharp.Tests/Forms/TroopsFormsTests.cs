@@ -10,11 +10,23 @@ using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits;
 using Assets.ViewModel.Base.Forms.SendTroops;
+using Assets.ViewModel.Base.Forms.Radar;
+using Assets.ViewModel.Base.Forms.Bank;
+using Assets.Model.Base.Gameplay.Payments;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Json;
+using Assets.Model.Base.Gameplay.Map;
+using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Common;
 using Assets.Views.Base.Forms;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
 {
+    /// <summary>
+    /// Sending and moving troops, the radar and the bank.
+    /// </summary>
     public class TroopsFormsTests : FormJobs
     {
         public TroopsFormsTests()
@@ -71,6 +83,93 @@ namespace Assembly_CSharp.Tests.Forms
             var cell = moving.Troops.TroopsGroups.Single().AttackTroopCells.Single();
             Assert.Equal(10, cell.TotalCount.Value);
             Assert.InRange(moving.MoveProgress.LeftSeconds.Value, 3500, 3600);
+        }
+
+        [Fact]
+        public void TheRadarListsTheMinesTheServerFindsWithinItsRadius()
+        {
+            // A radar of level 1 in the sector, searching mines 12 fields around.
+            var radarType = "{\"i\":138,\"n\":{\"c\":\"Radar\"},\"gi\":{\"li\":{\"1\":{\"u\":\"radar\"}},\"x\":2,\"y\":2},\"bi\":{\"lc\":[{\"rr\":12}]},\"si\":{\"ro\":[],\"l\":1,\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false);
+            var radar = "{\"i\":5002,\"t\":138,\"c\":{\"l\":1},\"gi\":{\"x\":30,\"y\":30},\"bi\":{}}".FromJsonStr<SceneObject>(false);
+            StaticMineData mines = null;
+            StaticMonsterData monsters = null;
+            EditStatic(data =>
+            {
+                data.SceneObjectTypes.Add(radarType);
+                mines = data.MineData;
+                monsters = data.MonsterData;
+                // The monsters tab's filter, which the form asks the server with on opening.
+                data.MonsterData = new StaticMonsterData { RadarFilterItems = new List<StaticMonsterData.RadarFileterItem> { new StaticMonsterData.RadarFileterItem { MonsterLevels = new[] { 1 } } } };
+                data.MineData = new StaticMineData { MineTypes = new[] { new MineType { TypeId = 5, ResourceType = ResourceTypeId.Uranium } } };
+            });
+            EditUser(user => user.Sector.Buildings.Add(radar));
+            try
+            {
+                // The user stands at 100,100; the server finds a uranium mine 3 fields away and one
+                // 20 fields away, outside the radius.
+                var at = new MapPos(100, 100);
+                EditUser(user => user.RawGameData.MapPos = at);
+                var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
+                SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
+                    + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
+                    + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
+
+                var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
+
+                Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
+                SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
+                Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
+                Assert.False(form.Mines.NoLocations.Value);
+            }
+            finally
+            {
+                Dispose();
+                EditUser(user => user.Sector.Buildings.Remove(radar));
+                EditStatic(data =>
+                {
+                    data.SceneObjectTypes.Remove(radarType);
+                    data.MineData = mines;
+                    data.MonsterData = monsters;
+                });
+            }
+        }
+
+        [Fact]
+        public void TheBankListsTheStoresVisibleProductsByWeightWithTheirTitlesAndPrices()
+        {
+            List<IapProduct> products = null;
+            Dictionary<string, string> titles = null;
+            SignedInSession.Run(() =>
+            {
+                products = AppModel.Payments.Products;
+                AppModel.Payments.Products = new List<IapProduct>
+                {
+                    "{'i':'pack.1','g':100,'a':4.99,'p':1,'.w':2}".Replace('\'', '"').FromJsonStr<IapProduct>(false),
+                    "{'i':'pack.2','g':500,'a':9.99,'p':2,'.w':1}".Replace('\'', '"').FromJsonStr<IapProduct>(false),
+                    "{'i':'pack.3','g':900,'a':19.99,'p':3,'.w':0,'h':true}".Replace('\'', '"').FromJsonStr<IapProduct>(false)
+                };
+            });
+            EditStatic(data =>
+            {
+                titles = data.IapTitles;
+                data.IapTitles = new Dictionary<string, string> { { "pack.1", "Handful" }, { "pack.2", "Chest" }, { "pack.3", "Vault" } };
+            });
+            try
+            {
+                var bank = OpenForm<BankContext>(FormType.BankFormTDR);
+
+                Assert.Equal(new[] { "Chest", "Handful" }, bank.SimpleOffers.Select(offer => offer.OfferTitle.Value));
+                var chest = bank.SimpleOffers.First();
+                Assert.Equal(500, chest.Amount.Value);
+                Assert.Equal("9.99 USD", chest.Price.Value);
+                Assert.Equal(1, chest.Tier.Value);
+            }
+            finally
+            {
+                Dispose();
+                SignedInSession.Run(() => AppModel.Payments.Products = products);
+                EditStatic(data => data.IapTitles = titles);
+            }
         }
     }
 }
