@@ -3,8 +3,10 @@ using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Misc;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Misc;
+using Assets.ViewModel.Base.Forms.Chat;
 using Assets.ViewModel.Base.Forms.Mail;
 using Assets.ViewModel.Base.Popups;
 using Xunit;
@@ -12,8 +14,8 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
-    /// The popups opened from a message or its author: the note on a player and the actions on a
-    /// message with a link to coordinates.
+    /// The popups opened from a message or its author: the note on a player, the actions on a
+    /// player's message and on a message with a link to coordinates.
     /// </summary>
     public class MessagePopupsTests : FormJobs
     {
@@ -58,6 +60,25 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(actions.MessageHasLinks.Value);
             Assert.True(actions.MessageHasCoords.Value);
             Assert.EndsWith("(x: 15; y: 40)", actions.GoToCoordsButtonText.Value);
+        }
+
+        [Fact]
+        public void APlayersMessageOffersItsCoordinatesAndRepliesToHimByName()
+        {
+            string replyTo = null;
+            SignedInSession.Run(() => AppModel.UserNotes.Update(new UserNote { Id = Player + 1, UserName = "Scout" }));
+            // The state a chat message's OnClick opens the popup with: its author and text.
+            var actions = OpenPopup<ChatUserInteractionPopupContext>(AppViewModel.Popups, PopupType.ChatUserInteractionPopup, new ChatUserInteractionPopupContext.State
+            {
+                CurrentUserId = Player + 1, Message = "regroup at 22:33", ReplyAction = name => replyTo = name
+            });
+
+            Assert.True(actions.IsMessageHaveCoords.Value);
+            Assert.EndsWith("(x: 22; y: 33)", actions.GoToCoordsButtonText.Value);
+            Assert.False(actions.UserIsModerator.Value);
+            SignedInSession.Run(actions.OnReplyClick);
+
+            Assert.Equal("Scout", replyTo);
         }
     }
 }
