@@ -6,7 +6,9 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.Depository;
 using Assets.ViewModel.Base.Forms.Hero;
+using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.Popups.Hero;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -87,6 +89,18 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(new[] { Scrap, 1, 4 }, new[] { "m", "g", "c" }.Select(k => (int)sent[k]));
             SignedInSession.StepUntil(() => merge.SourceCountLabel.Value == "1", "the merge to be done");
             Assert.Equal(new[] { 1, 1 }, ReadUser(user => user.Hero.HeroData.CraftMaterials.MaterialGradesByType[Scrap].Skip(1).Take(2).ToArray()));
+        }
+
+        [Fact]
+        public void TheMaterialsSourcesLeadToTheDepositorysChests()
+        {
+            // MaterialsFormContext opens the sources with no state.
+            var sources = OpenPopup<HeroGetMaterialsPopupContext>(AppViewModel.Popups, PopupType.HeroGetMaterialsPopup);
+
+            var depository = FormSteps.OpenedForm<DepositoryContext>(FormType.DepositoryForm, sources.OnChestsClick);
+
+            Assert.Equal((int)DepositoryContext.Tab.Others, depository.TabIndex.Value);
+            Assert.Null(AppViewModel.Popups.OpenedPopupType);
         }
     }
 }
