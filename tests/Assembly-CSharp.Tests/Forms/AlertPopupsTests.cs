@@ -18,14 +18,14 @@ namespace Assembly_CSharp.Tests.Forms
         public void TheShortageAlertShowsTheMissingPermitsAndLeadsToTheMarket()
         {
             MarketSells();
-            var alert = OpenedPopup<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, () => AppViewModel.Dialogs.ShowMissingItemsPopup(3, ItemTypeId.ConstractionItem));
+            var alert = OpenPopupBy<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, () => AppViewModel.Dialogs.ShowMissingItemsPopup(3, ItemTypeId.ConstractionItem));
 
             Assert.Equal(2, alert.Buttons.Count);
             Assert.True(alert.Resources.ConstructionItems.Visibility.Value);
             Assert.Equal("3", alert.Resources.ConstructionItems.Value.Value);
             Assert.False(alert.Resources.TechResearchItems.Visibility.Value);
 
-            OpenedForm<Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext>(FormType.BlackMarketForm, () => alert.Buttons[0].OnClick());
+            OpenFormBy<Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext>(FormType.BlackMarketForm, () => alert.Buttons[0].OnClick());
         }
 
         [Fact]
@@ -36,7 +36,7 @@ namespace Assembly_CSharp.Tests.Forms
             var money = ReadUser(u => u.Resources.Raw.Money);
             var claimed = false;
 
-            var capacity = OpenedPopup<CapacityAlertPopupContext>(AppViewModel.Popups, PopupType.CapacityAlertPopup,
+            var capacity = OpenPopupBy<CapacityAlertPopupContext>(AppViewModel.Popups, PopupType.CapacityAlertPopup,
                 () => ResourcesCapacityHelper.CheckResourcesLosses(new Resources { Money = limit - money + 40 }, () => claimed = true));
 
             Assert.Equal("40", capacity.RequiredResources.Money.Value.Value);

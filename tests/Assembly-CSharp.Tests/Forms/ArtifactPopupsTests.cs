@@ -55,7 +55,7 @@ namespace Assembly_CSharp.Tests.Forms
             var cell = new ArtifactItemContext();
             SignedInSession.Run(() => cell.Set(7601));
 
-            var artifact = OpenedPopup<ArtifactNavigationContext>(AppViewModel.OverlayForms, PopupType.ArtifactNavigationPopup, cell.OnArtifactClick);
+            var artifact = OpenPopupBy<ArtifactNavigationContext>(AppViewModel.OverlayForms, PopupType.ArtifactNavigationPopup, cell.OnArtifactClick);
 
             Assert.Equal("Night visor", artifact.ArtifactName.Value);
             Assert.Equal("4", artifact.ArtifactLevel.Value);
@@ -67,7 +67,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.False(artifact.ShowUseButton.Value);
 
             Build(139, "Artifact lab", 1);
-            OpenedForm<ArtifactsContext>(FormType.ArtifactsForm, artifact.OnOpenArsenalClicked);
+            OpenFormBy<ArtifactsContext>(FormType.ArtifactsForm, artifact.OnOpenArsenalClicked);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace Assembly_CSharp.Tests.Forms
         {
             OpenPackQuest(DiscountGraphicsId.Treasure);
 
-            var details = OpenedPopup<BankItemsPackPopupContext>(AppViewModel.Alerts, PopupType.BankItemsPackPopup, () =>
+            var details = OpenPopupBy<BankItemsPackPopupContext>(AppViewModel.Alerts, PopupType.BankItemsPackPopup, () =>
             {
                 var tile = new BankItemsPackContext();
                 using (var user = AppModel.ReadUser())
@@ -123,7 +123,7 @@ namespace Assembly_CSharp.Tests.Forms
         {
             OpenPackQuest(DiscountGraphicsId.FirstDeposit);
 
-            var offer = OpenedPopup<BankItemsPackPopupContext>(AppViewModel.Alerts, PopupType.BankItemsPackAggressivePopup, () =>
+            var offer = OpenPopupBy<BankItemsPackPopupContext>(AppViewModel.Alerts, PopupType.BankItemsPackAggressivePopup, () =>
             {
                 AppModel.IapManager.Init(QuestId);
                 using (var user = AppModel.ReadUser())

@@ -60,7 +60,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.False(clan.IsMyAlliance.Value);
 
             KnownClan("[]");
-            var members = OpenedForm<ClanMembersFormContext>(FormType.ClanMembersForm, () => clan.OnMembersClick());
+            var members = OpenFormBy<ClanMembersFormContext>(FormType.ClanMembersForm, () => clan.OnMembersClick());
             SignedInSession.StepUntil(() => members.DisplayedMembers.Count > 0, "the clan's members");
 
             // The first tab lists the leader: the user.

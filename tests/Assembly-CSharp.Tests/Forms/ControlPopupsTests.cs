@@ -47,7 +47,7 @@ namespace Assembly_CSharp.Tests.Forms
             var finder = new TextCoordinatesFinder();
             finder.SetText("meet at 10:20, then -3:7");
 
-            var list = FormSteps.OpenedPopup<CoordinatesListPopupContext>(AppViewModel.Alerts, PopupType.CoordinatesListPopup, finder.OnCoordsClick);
+            var list = OpenPopupBy<CoordinatesListPopupContext>(AppViewModel.Alerts, PopupType.CoordinatesListPopup, finder.OnCoordsClick);
 
             var rows = list.Coordinates.ToList();
             Assert.Equal(new[] { 10, -3 }, rows.Select(r => r.Coordinates.MapPos.Value.X));

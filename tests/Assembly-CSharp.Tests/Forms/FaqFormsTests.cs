@@ -29,10 +29,10 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => AppViewModel.KayakoSupport.LoadFaq(Lang));
             SignedInSession.StepUntil(() => AppViewModel.KayakoSupport.Faq != null && AppViewModel.KayakoSupport.Faq.Id == 9101, "the knowledge base to load");
 
-            var faq = FormSteps.OpenedForm<FaqFormContext>(FormType.FaqForm, AppViewModel.KayakoSupport.OpenFaqForm);
+            var faq = OpenFormBy<FaqFormContext>(FormType.FaqForm, AppViewModel.KayakoSupport.OpenFaqForm);
 
             Assert.Equal(new[] { "Battles", "Lost troops" }, faq.ItemsCollection.Select(i => i.Name.Value));
-            var article = FormSteps.OpenedForm<FaqArticleFormContext>(FormType.FaqArticleForm, faq.ItemsCollection.Last().OnCategoryClick);
+            var article = OpenFormBy<FaqArticleFormContext>(FormType.FaqArticleForm, faq.ItemsCollection.Last().OnCategoryClick);
             Assert.Equal("Lost troops", article.ArticleTitle.Value);
             Assert.Equal("Troops come back healed.", article.ArticleText.Value);
         }

@@ -59,6 +59,15 @@ namespace Assembly_CSharp.Tests.Forms
 
         protected TContext OpenPopup<TContext>(PopupManager popups, PopupType type, object state = null) where TContext : IContext, new()
         {
+            return OpenPopupBy<TContext>(popups, type, () => popups.Open(type, state));
+        }
+
+        /// <summary>
+        /// The popup of that type that the action (a caller of the program, run on the main
+        /// thread) opens on the manager.
+        /// </summary>
+        protected TContext OpenPopupBy<TContext>(PopupManager popups, PopupType type, Action open) where TContext : IContext, new()
+        {
             IPopupState popup = null;
             Action<IPopupState> onChanged = p =>
             {
@@ -71,7 +80,7 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() =>
             {
                 popups.PopupChanged += onChanged;
-                popups.Open(type, state);
+                open();
             });
             try
             {
@@ -91,13 +100,7 @@ namespace Assembly_CSharp.Tests.Forms
         /// </summary>
         protected static T ReadUser<T>(Func<UserReadContext, T> read)
         {
-            return SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.ReadUser())
-                {
-                    return read(user);
-                }
-            });
+            return SignedInSession.ReadUser(read);
         }
 
         /// <summary>
@@ -105,13 +108,7 @@ namespace Assembly_CSharp.Tests.Forms
         /// </summary>
         protected static void EditUser(Action<UserEditContext> edit)
         {
-            SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.EditUser())
-                {
-                    edit(user);
-                }
-            });
+            SignedInSession.EditUser(edit);
         }
 
         /// <summary>
@@ -119,11 +116,7 @@ namespace Assembly_CSharp.Tests.Forms
         /// </summary>
         protected static void EditStatic(Action<StaticData> change)
         {
-            SignedInSession.Run(() =>
-            {
-                change(StaticData.Current);
-                StaticData.Current = StaticData.Current;
-            });
+            SignedInSession.EditStatic(change);
         }
 
         public virtual void Dispose()

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Linq;
 using System.Reflection;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
@@ -9,19 +8,14 @@ using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
-using Assets.ViewModel.Base.Common;
-using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Common.Localization;
-using Assets.ViewModel.Base.Common.Navigation;
-using Assets.Views.Base.Common;
 using Json;
-using Xunit.Sdk;
 
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
     /// What the user does around a form: a building put in the sector, a button of a view
-    /// pressed, and the form or popup that a caller of the program opened.
+    /// pressed, and the call that a press sent.
     /// </summary>
     internal static class FormSteps
     {
@@ -133,69 +127,6 @@ namespace Assembly_CSharp.Tests.Forms
                 return call != null && call != before;
             }, method + " to be sent");
             return SignedInSession.LastCall(method);
-        }
-
-        /// <summary>
-        /// The context of the form that the action (a caller of the program, run on the main
-        /// thread) opens, once it is open and has had a frame to refresh; an exception that the
-        /// program reported meanwhile fails the test.
-        /// </summary>
-        public static TContext OpenedForm<TContext>(FormType type, Action open) where TContext : IContext, new()
-        {
-            IFormState form = null;
-            var mark = Mark();
-            SignedInSession.Run(open);
-            SignedInSession.StepUntil(() => (form = AppViewModel.Forms.CurrentForm) != null && form.Type == type && form.VisualCondition == FormVisualCondition.Opened, type + " to open");
-            SignedInSession.StepFrames(1);
-            AssertNoReportedException(mark);
-            return ((BaseView<TContext>)form).Context;
-        }
-
-        /// <summary>
-        /// The context of the popup that the action opens on the manager, as OpenedForm.
-        /// </summary>
-        public static TContext OpenedPopup<TContext>(PopupManager popups, PopupType type, Action open) where TContext : IContext, new()
-        {
-            IPopupState popup = null;
-            Action<IPopupState> onChanged = p =>
-            {
-                if (p.Type == type && p.IsOpened)
-                {
-                    popup = p;
-                }
-            };
-            var mark = Mark();
-            SignedInSession.Run(() =>
-            {
-                popups.PopupChanged += onChanged;
-                open();
-            });
-            try
-            {
-                SignedInSession.StepUntil(() => popup != null, type + " to open");
-            }
-            finally
-            {
-                SignedInSession.Run(() => popups.PopupChanged -= onChanged);
-            }
-            SignedInSession.StepFrames(1);
-            AssertNoReportedException(mark);
-            return ((BaseView<TContext>)popup).Context;
-        }
-
-        private static long Mark()
-        {
-            SignedInSession.Run(() => { });
-            return ConsoleLog.Instance.Count;
-        }
-
-        private static void AssertNoReportedException(long mark)
-        {
-            var log = ConsoleLog.Instance.Since(mark, 3000);
-            if (log.Split('\n').Any(line => line.StartsWith("[Crashlytics] exception:")))
-            {
-                throw new XunitException("The program reported an exception. Log:" + Environment.NewLine + log);
-            }
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(60, menu.Coordinates.MapPos.Value.Y);
             Assert.True(menu.IviteToAlliance.Value);
 
-            var dialog = FormSteps.OpenedForm<MailDialogFormContext>(FormType.MailDialogForm, menu.OnOpenDialogClick);
+            var dialog = OpenFormBy<MailDialogFormContext>(FormType.MailDialogForm, menu.OnOpenDialogClick);
             Assert.Equal(880088, dialog.CurrentState.DialogUserId);
         }
 
@@ -53,10 +53,10 @@ namespace Assembly_CSharp.Tests.Forms
                 SignedInSession.Run(() => AppModel.UserNotes.Update(new UserNote { Id = 880099, Level = 30, UserName = "Warden", MapPos = new MapPos(41, 61), SectorShieldUntil = AppModel.ServerTime.UtcNow.AddDays(1) }));
                 var menu = OpenPopup<GlobalMapSectorMenuContext>(AppViewModel.Popups, PopupType.GlobalMapSectorMenuPopup, SignedInSession.Run(() => AppModel.UserNotes[880099]));
 
-                var warnings = FormSteps.OpenedPopup<UserInteractionWarningsPopupContext>(AppViewModel.Alerts, PopupType.UserInteractionWarningsPopup, menu.OnIntelligence);
+                var warnings = OpenPopupBy<UserInteractionWarningsPopupContext>(AppViewModel.Alerts, PopupType.UserInteractionWarningsPopup, menu.OnIntelligence);
 
                 Assert.Equal(new[] { false, true }, warnings.Warnings.Select(w => w.IsLast.Value));
-                var send = FormSteps.OpenedForm<SendTroopsContext>(FormType.SendTroopsForm, warnings.OnOkButton);
+                var send = OpenFormBy<SendTroopsContext>(FormType.SendTroopsForm, warnings.OnOkButton);
                 Assert.Equal(TroopsOrderId.Intelligence, send.CurrentState.OrderId);
             }
             finally

@@ -54,7 +54,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.False(missions.IsNew.Value);
             Assert.Equal("[FF8800]Banner[-]", missions.ItemName.Value);
 
-            var details = OpenedForm<GlobalMissionDetailesContext>(FormType.GlobalMissionDetailesForm, Click(missions, "OnActionButtonPressed"));
+            var details = OpenFormBy<GlobalMissionDetailesContext>(FormType.GlobalMissionDetailesForm, Click(missions, "OnActionButtonPressed"));
 
             Assert.False(details.IsAllianceMission.Value);
             Assert.True(details.Timer.Value > 0);

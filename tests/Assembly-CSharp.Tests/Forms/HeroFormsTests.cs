@@ -95,7 +95,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheHeroFormShowsTheLevelsExperienceAndRepairsTheWornEquipmentForItsSilver()
         {
-            var hero = Refreshed(OpenForm<HeroContext>(FormType.HeroForm, new HeroContext.State()));
+            var hero = OpenForm<HeroContext>(FormType.HeroForm, new HeroContext.State());
 
             var tab = hero.MyHero;
             Assert.Equal(1, tab.LevelValue.Value);
@@ -106,16 +106,16 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(tab.RepairButtonIsAvailable.Value);
 
             // The rifle at half its durability costs half its 200 silver to repair.
-            var alert = PopupOpenedBy<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, tab.OnRepairAllClick);
+            var alert = OpenPopupBy<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, tab.OnRepairAllClick);
             Assert.Equal("100", alert.Resources.Silver.Value.Value);
-            var repair = ServerCalls.SentBy("HeroManager.RepairItems", () => alert.Buttons[0].OnClick());
+            var repair = FormSteps.Sent("HeroManager.RepairItems", () => alert.Buttons[0].OnClick());
             Assert.Contains("[11]", repair.Body);
         }
 
         [Fact]
         public void TheEquipmentFormListsTheSlotsKindFromTheInventoryAndEquipsTheChosenItem()
         {
-            var change = Refreshed(OpenForm<HeroChangeEquipmentContext>(FormType.HeroChangeEquipmentForm, new HeroChangeEquipmentContext.State { Slot = HeroSlot.Weapon }));
+            var change = OpenForm<HeroChangeEquipmentContext>(FormType.HeroChangeEquipmentForm, new HeroChangeEquipmentContext.State { Slot = HeroSlot.Weapon });
 
             Assert.Equal((int)HeroItemKindId.Weapon, change.KindId.Value);
             Assert.Equal(11, change.CurrentItemInfo.SelectedItem.Id);
@@ -124,13 +124,13 @@ namespace Assembly_CSharp.Tests.Forms
 
             SignedInSession.Run(() => change.InventoryItems[1].OnSlotClick());
             Assert.Equal(14, change.SelectedItemInfo.SelectedItem.Id);
-            Assert.Contains("14", ServerCalls.SentBy("HeroManager.ChangeEquipmentItem", change.OnEquipClick).Body);
+            Assert.Contains("14", FormSteps.Sent("HeroManager.ChangeEquipmentItem", change.OnEquipClick).Body);
         }
 
         [Fact]
         public void TheClothesFormShowsTheWeaponsPaddedToTheInventoryLimit()
         {
-            var clothes = Refreshed(OpenForm<ClothesFormContext>(FormType.ClothesForm, new ClothesFormContext.State()));
+            var clothes = OpenForm<ClothesFormContext>(FormType.ClothesForm, new ClothesFormContext.State());
 
             // Empty slots (-1) fill the weapons' inventory limit.
             Assert.Equal(new long[] { 12, 14, -1, -1 }, clothes.WeaponItems.Select(i => i.Id).ToArray());
@@ -145,7 +145,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheMaterialsFormShowsEachOwnedGradeAsASlotBestGradeFirst()
         {
-            var materials = Refreshed(OpenForm<MaterialsFormContext>(FormType.MaterialsForm, new MaterialsFormContext.State()));
+            var materials = OpenForm<MaterialsFormContext>(FormType.MaterialsForm, new MaterialsFormContext.State());
 
             Assert.Equal(10, materials.Materials.Count);
             var filled = materials.Materials.Where(m => m.SlotWithMaterial.Value).ToList();
@@ -156,7 +156,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheRecipesFormListsTheKindsRecipesByRequiredLevel()
         {
-            var recipes = Refreshed(OpenForm<RecipesFormContext>(FormType.RecipesForm, new RecipesFormContext.State { KindId = HeroItemKindId.Weapon }));
+            var recipes = OpenForm<RecipesFormContext>(FormType.RecipesForm, new RecipesFormContext.State { KindId = HeroItemKindId.Weapon });
 
             Assert.Equal("Weapons", recipes.TitleText.Value);
             Assert.Equal(new[] { "Rifle", "Shotgun" }, recipes.RecipesItems.Select(r => r.RecipeName.Value).ToArray());
@@ -171,19 +171,19 @@ namespace Assembly_CSharp.Tests.Forms
         public void TheRecipeCraftingFormPicksTheLowestOwnedGradesAndBeginsTheCraft()
         {
             var recipe = SignedInSession.Run(() => StaticData.Current.HeroData.GetRecipe(702));
-            var crafting = Refreshed(OpenForm<RecipeCraftingFormContext>(FormType.RecipeCraftingForm, new RecipeCraftingFormContext.State { RecipeForCrafting = recipe }));
+            var crafting = OpenForm<RecipeCraftingFormContext>(FormType.RecipeCraftingForm, new RecipeCraftingFormContext.State { RecipeForCrafting = recipe });
 
             Assert.Equal("Rifle", crafting.RecipeName.Value);
             Assert.True(crafting.CanCraft.Value);
             Assert.Equal(StaticHeroData.GradesCount, crafting.ProbabilityItems.Count);
 
-            Assert.Contains("702", ServerCalls.SentBy("HeroManager.BeginItemCraft", crafting.OnCraftClick).Body);
+            Assert.Contains("702", FormSteps.Sent("HeroManager.BeginItemCraft", crafting.OnCraftClick).Body);
         }
 
         [Fact]
         public void TheCustomizationFormListsTheSkinsAndAppliesTheFirstChoiceAtOnce()
         {
-            var customization = Refreshed(OpenForm<HeroCustomizationContext>(FormType.HeroCustomizationForm));
+            var customization = OpenForm<HeroCustomizationContext>(FormType.HeroCustomizationForm);
 
             Assert.Equal(new[] { 1, 2 }, customization.HeroSkins.Select(s => s.SkinId).ToArray());
             Assert.Equal("skin1", customization.SelectedSkinUrl.Value);
@@ -193,13 +193,13 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => customization.OnSelectOther(2));
             Assert.Equal("skin2", customization.SelectedSkinUrl.Value);
             Assert.True(customization.CanBeChanged.Value);
-            Assert.EndsWith("\"o\":2}", ServerCalls.SentBy("HeroManager.ChangeSkin", customization.OnChooseClick).Body);
+            Assert.EndsWith("\"o\":2}", FormSteps.Sent("HeroManager.ChangeSkin", customization.OnChooseClick).Body);
         }
 
         [Fact]
         public void TheSkillsFormShowsThePointsAndRefusesAResetWhenNoneWereSpent()
         {
-            var skills = Refreshed(OpenForm<HeroSkillsContext>(FormType.HeroSkillsForm));
+            var skills = OpenForm<HeroSkillsContext>(FormType.HeroSkillsForm);
 
             Assert.Equal(3, skills.SkillPointsAvailable.Value);
             SignedInSession.Run(() => skills.TabIndex.Set((int)HeroSkillsContext.Tab.Sector));
@@ -229,7 +229,7 @@ namespace Assembly_CSharp.Tests.Forms
                 new BattleResult.HeroBattleInfo { UserId = 70391, HeroLevel = 4, HeroSkinTypeId = 2, IsDeath = true, TroopsInitialCount = 50, TroopsLossesCount = 30 }
             });
             var open = typeof(FormJobs).GetMethod("OpenForm", BindingFlags.Instance | BindingFlags.NonPublic).MakeGenericMethod(contextType);
-            var destroyed = Refreshed(open.Invoke(this, new object[] { FormType.BattleResultDestroyedHeroesForm, state }));
+            var destroyed = open.Invoke(this, new object[] { FormType.BattleResultDestroyedHeroesForm, state });
 
             Assert.Equal(0, Field<IntProperty>(destroyed, "FormTitleIconId").Value);
             Assert.Equal(1, Field<IntProperty>(destroyed, "TotalHeroesDestroyedValue").Value);
@@ -253,7 +253,7 @@ namespace Assembly_CSharp.Tests.Forms
             EditUser(user => user.Sector.Buildings.Add(workshop));
             try
             {
-                var forge = Refreshed(OpenForm<ForgeFormContext>(FormType.ForgeForm, new ForgeFormContext.State { TabToOpen = ForgeFormContext.Tab.Recipes }));
+                var forge = OpenForm<ForgeFormContext>(FormType.ForgeForm, new ForgeFormContext.State { TabToOpen = ForgeFormContext.Tab.Recipes });
 
                 Assert.Equal("Workshop", forge.TitleText.Value);
                 Assert.False(forge.CraftingExists.Value);
@@ -273,7 +273,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheDisassembleResultPopupNamesTheReceivedMaterial()
         {
-            var result = Refreshed(OpenPopup<HeroItemDisassembleResultPopupContext>(AppViewModel.Popups, PopupType.HeroItemDisassembleResultPopup, new HeroItemDisassembleResultPopupContext.State { MaterialId = Wire, MaterialGrade = 3 }));
+            var result = OpenPopup<HeroItemDisassembleResultPopupContext>(AppViewModel.Popups, PopupType.HeroItemDisassembleResultPopup, new HeroItemDisassembleResultPopupContext.State { MaterialId = Wire, MaterialGrade = 3 });
 
             Assert.Equal("Wire", result.ReceivedMaterialName.Value);
             Assert.Equal(3, result.ReceivedMaterialGradeId.Value);
@@ -293,36 +293,6 @@ namespace Assembly_CSharp.Tests.Forms
         {
             SignedInSession.Run(() => AppViewModel.RefreshQueue.Refresh());
             return context;
-        }
-
-        /// <summary>
-        /// The popup's context once the action opened it.
-        /// </summary>
-        private static TContext PopupOpenedBy<TContext>(Assets.ViewModel.Base.Common.PopupManager popups, PopupType type, Action action) where TContext : Assets.ViewModel.Base.Common.Contextes.Core.IContext, new()
-        {
-            Assets.ViewModel.Base.Common.Navigation.IPopupState popup = null;
-            Action<Assets.ViewModel.Base.Common.Navigation.IPopupState> onChanged = p =>
-            {
-                if (p.Type == type && p.IsOpened)
-                {
-                    popup = p;
-                }
-            };
-            SignedInSession.Run(() =>
-            {
-                popups.PopupChanged += onChanged;
-                action();
-            });
-            try
-            {
-                SignedInSession.StepUntil(() => popup != null, type + " to open");
-            }
-            finally
-            {
-                SignedInSession.Run(() => popups.PopupChanged -= onChanged);
-            }
-            SignedInSession.StepFrames(1);
-            return Refreshed(((Assets.Views.Base.Common.BaseView<TContext>)popup).Context);
         }
 
         private static void SetHero(UserHeroData hero)

@@ -97,7 +97,7 @@ namespace Assembly_CSharp.Tests.Forms
             // MaterialsFormContext opens the sources with no state.
             var sources = OpenPopup<HeroGetMaterialsPopupContext>(AppViewModel.Popups, PopupType.HeroGetMaterialsPopup);
 
-            var depository = FormSteps.OpenedForm<DepositoryContext>(FormType.DepositoryForm, sources.OnChestsClick);
+            var depository = OpenFormBy<DepositoryContext>(FormType.DepositoryForm, sources.OnChestsClick);
 
             Assert.Equal((int)DepositoryContext.Tab.Others, depository.TabIndex.Value);
             Assert.Null(AppViewModel.Popups.OpenedPopupType);

@@ -36,7 +36,7 @@ namespace Assembly_CSharp.Tests.Forms
                 Agreements = new List<int> { 3, 7 }
             });
 
-            Assert.Contains("[3,7]", ServerCalls.SentBy("AcceptUserAgreement", popup.OnAccept).Body);
+            Assert.Contains("[3,7]", FormSteps.Sent("AcceptUserAgreement", popup.OnAccept).Body);
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Assembly_CSharp.Tests.Forms
             var bookmark = new BookmarkButtonContext();
             SignedInSession.Run(() => bookmark.Set(Player));
 
-            var note = FormSteps.OpenedPopup<MailNotePopupContext>(AppViewModel.Alerts, PopupType.MailNotePopup, bookmark.OpenNotesPopup);
+            var note = OpenPopupBy<MailNotePopupContext>(AppViewModel.Alerts, PopupType.MailNotePopup, bookmark.OpenNotesPopup);
 
             Assert.True(note.CanCreateNote.Value);
             Assert.False(note.CanDeleteNote.Value);
@@ -53,7 +53,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void ACoordinatesLinkInAMessageOffersItsPositionAndTheMessagesWebLinks()
         {
-            var actions = FormSteps.OpenedPopup<ChatNonUserInteractionPopupContext>(AppViewModel.Popups, PopupType.ChatNonUserInteractionPopup, () =>
+            var actions = OpenPopupBy<ChatNonUserInteractionPopupContext>(AppViewModel.Popups, PopupType.ChatNonUserInteractionPopup, () =>
                 UrlHelper.OpenPopupWithCoordsUrl("coords:15:40", "gather at 15:40, see https://example.org/guide and www.example.net/map"));
 
             Assert.Equal(2, actions.Links.Count);

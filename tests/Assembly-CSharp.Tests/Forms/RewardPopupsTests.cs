@@ -64,7 +64,7 @@ namespace Assembly_CSharp.Tests.Forms
         public void TheLoyaltyBonusShowsTheDayAfterTheSignInsIndexWithItsBonusAndTheDaysRewards()
         {
             // The sign-in hands the manager the bonus and the zero-based day index.
-            var loyalty = FormSteps.OpenedPopup<LoyaltyPopupContext>(AppViewModel.OverlayForms, PopupType.LoyaltyPopup, () =>
+            var loyalty = OpenPopupBy<LoyaltyPopupContext>(AppViewModel.OverlayForms, PopupType.LoyaltyPopup, () =>
             {
                 AppModel.LoyaltyManager.Init(35, 2);
                 AppModel.LoyaltyManager.TryShow();

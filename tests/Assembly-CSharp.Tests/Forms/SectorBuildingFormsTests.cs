@@ -39,9 +39,9 @@ namespace Assembly_CSharp.Tests.Forms
             }
         }
 
-        private static TContext Tap<TContext>(SceneObject building, FormType type) where TContext : IContext, new()
+        private TContext Tap<TContext>(SceneObject building, FormType type) where TContext : IContext, new()
         {
-            return OpenedForm<TContext>(type, () => AppViewModel.Forms.OpenBuilding(building));
+            return OpenFormBy<TContext>(type, () => AppViewModel.Forms.OpenBuilding(building));
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => gateway.ResourcesTab.UpperSliderValue.Set(25000));
             SignedInSession.SetNextAnswer("TradingOffers.GetOffers", "{\"c\":0,\"o\":[],\"n\":[]}");
             var before = SignedInSession.LastCall("TradingOffers.GetOffers");
-            var offers = OpenedForm<TradingOffersContext>(FormType.TradingOffersForm, Click(gateway.ResourcesTab, "OnSearchResourcesClick"));
+            var offers = OpenFormBy<TradingOffersContext>(FormType.TradingOffersForm, Click(gateway.ResourcesTab, "OnSearchResourcesClick"));
             SignedInSession.StepUntil(() => SignedInSession.LastCall("TradingOffers.GetOffers") != before, "the search to be sent");
 
             var request = JObject.Parse(SignedInSession.LastCall("TradingOffers.GetOffers").Body);

@@ -29,7 +29,7 @@ namespace Assembly_CSharp.Tests.Forms
             var required = new RelatedObjItemContext();
             SignedInSession.Run(() => required.Set(StaticData.GetObjectType(161), 3, false));
 
-            var info = FormSteps.OpenedPopup<ShortBuildingInfoPopupContext>(AppViewModel.Alerts, PopupType.ShortBuildingInfoPopup, required.OnOpenRequired);
+            var info = OpenPopupBy<ShortBuildingInfoPopupContext>(AppViewModel.Alerts, PopupType.ShortBuildingInfoPopup, required.OnOpenRequired);
 
             Assert.Equal(161, info.BuildingTypeId.Value);
             Assert.Equal(3, info.Level.Value);

@@ -49,14 +49,14 @@ namespace Assembly_CSharp.Tests.Forms
             var tickets = OpenForm<SupportSelectionGroupContext>(FormType.SupportsTicketForm);
 
             var item = tickets.Items.Single(i => i.Title.Value == title);
-            var create = FormSteps.OpenedForm<SupportCreateTicketContext>(FormType.SupportCreateTicketForm, item.OnClick);
+            var create = OpenFormBy<SupportCreateTicketContext>(FormType.SupportCreateTicketForm, item.OnClick);
             Assert.Equal(7101, create.CurrentState.Type);
         }
 
         [Fact]
         public void SupportFormSendsAFeedbackTicketWithTheThemeAndDescription()
         {
-            var create = FormSteps.OpenedForm<SupportCreateTicketContext>(FormType.SupportCreateTicketForm, () => Support.OpenSupportForm());
+            var create = OpenFormBy<SupportCreateTicketContext>(FormType.SupportCreateTicketForm, () => Support.OpenSupportForm());
             SignedInSession.StepUntil(() => Support.IsInited, "the desk user to load");
             var subject = "Lost troops " + System.Guid.NewGuid();
 

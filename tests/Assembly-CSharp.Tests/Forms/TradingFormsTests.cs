@@ -38,7 +38,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(offers.ItemsCollection[0].IsMyOffer.Value);
             Assert.Equal((int)TradingOffersContext.OfferType.Resources, offers.ItemsCollection[0].Type.Value);
 
-            var make = OpenedForm<MakeResourcesOfferContext>(FormType.MakeResourcesOfferForm, Click(offers, "OnGotoMakeOfferClick"));
+            var make = OpenFormBy<MakeResourcesOfferContext>(FormType.MakeResourcesOfferForm, Click(offers, "OnGotoMakeOfferClick"));
 
             // The user offers what the found offers ask for, and asks what they offer.
             Assert.Equal((int)OfferTypeFilter.Titanite, make.ResourcesSelection.MyResourceId.Value);

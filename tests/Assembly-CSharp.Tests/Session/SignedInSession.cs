@@ -11,6 +11,8 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Threads;
+using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Network.GameServer.Utils;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common;
@@ -74,6 +76,46 @@ namespace Assembly_CSharp.Tests.Session
             var result = default(T);
             Run(() => { result = func(); });
             return result;
+        }
+
+        /// <summary>
+        /// Reads the signed-in user's model on the main thread.
+        /// </summary>
+        public static T ReadUser<T>(Func<UserReadContext, T> read)
+        {
+            return Run(() =>
+            {
+                using (var user = AppModel.ReadUser())
+                {
+                    return read(user);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Changes the signed-in user's model on the main thread, as an edit of the program does.
+        /// </summary>
+        public static void EditUser(Action<UserEditContext> edit)
+        {
+            Run(() =>
+            {
+                using (var user = AppModel.EditUser())
+                {
+                    edit(user);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Changes the static data and caches it again, as a new static data would be.
+        /// </summary>
+        public static void EditStatic(Action<StaticData> change)
+        {
+            Run(() =>
+            {
+                change(StaticData.Current);
+                StaticData.Current = StaticData.Current;
+            });
         }
 
         /// <summary>

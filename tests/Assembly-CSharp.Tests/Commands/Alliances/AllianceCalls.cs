@@ -35,7 +35,7 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
 
         public static T Read<T>(Func<UserReadContext, T> read)
         {
-            return SignedInSession.Run(() => ReadHere(read));
+            return SignedInSession.ReadUser(read);
         }
 
         /// <summary>
@@ -65,13 +65,7 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
 
         public static void Edit(Action<UserEditContext> edit)
         {
-            SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.EditUser())
-                {
-                    edit(user);
-                }
-            });
+            SignedInSession.EditUser(edit);
         }
     }
 }

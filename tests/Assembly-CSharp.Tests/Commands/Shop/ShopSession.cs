@@ -43,11 +43,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         /// </summary>
         public static void EditStaticData(Action<StaticData> edit)
         {
-            SignedInSession.Run(() =>
-            {
-                edit(StaticData.Current);
-                StaticData.Current = StaticData.Current;
-            });
+            SignedInSession.EditStatic(edit);
         }
 
         /// <summary>
@@ -148,13 +144,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         /// </summary>
         public static void Edit(Action<UserEditContext> edit)
         {
-            SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.EditUser())
-                {
-                    edit(user);
-                }
-            });
+            SignedInSession.EditUser(edit);
         }
 
         /// <summary>

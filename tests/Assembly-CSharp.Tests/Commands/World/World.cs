@@ -16,24 +16,12 @@ namespace Assembly_CSharp.Tests.Commands.World
     {
         public static T Read<T>(Func<UserReadContext, T> read)
         {
-            return SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.ReadUser())
-                {
-                    return read(user);
-                }
-            });
+            return SignedInSession.ReadUser(read);
         }
 
         public static void Edit(Action<UserEditContext> edit)
         {
-            SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.EditUser())
-                {
-                    edit(user);
-                }
-            });
+            SignedInSession.EditUser(edit);
         }
 
         /// <summary>
@@ -41,11 +29,7 @@ namespace Assembly_CSharp.Tests.Commands.World
         /// </summary>
         public static void Static(Action<StaticData> change)
         {
-            SignedInSession.Run(() =>
-            {
-                change(StaticData.Current);
-                StaticData.Current = StaticData.Current;
-            });
+            SignedInSession.EditStatic(change);
         }
 
         /// <summary>
