@@ -2,8 +2,8 @@
 // signature, signs its answers, signs the user in with the static data and the user it keeps for
 // the account, shows another account's user to a visitor, and answers every other method with the
 // plain result its command reads (no game rules: the client computes them itself), or with the
-// answer a host set for the method's next call. The static data, the new user and the plain
-// results come from the files in Data/.
+// answer a host set for the method's next call (for a sign-in, the parts of its answer that the
+// host set). The static data, the new user and the plain results come from the files in Data/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,7 +78,7 @@ namespace Servers
 
             Log("{0}: {1}", account.Id, call.Method);
             var next = TakeNextAnswer(call.Method);
-            if (next != null)
+            if (next != null && (call.Method != "SignIn2" || next.StartsWith("e")))
             {
                 return next.StartsWith("e") ? next : Signed(PlainAnswer(call, JToken.Parse(next)), seed);
             }
@@ -88,7 +88,7 @@ namespace Servers
                     // Read by the client without a signature.
                     return _staticDataText;
                 case "SignIn2":
-                    return Signed(SignIn(account, call.Body.FromJsonStr<SignInDto>(false)), seed);
+                    return Signed(SignIn(account, call.Body.FromJsonStr<SignInDto>(false), next), seed);
                 case "VisitUser":
                     var visited = _accounts.BySocialId("pm" + call.Body.FromJsonStr<long>(false));
                     if (visited == null || visited.User == null)
@@ -108,7 +108,11 @@ namespace Servers
             return json + "!" + SignatureUtils.GenerateRequestSignature(json, seed);
         }
 
-        private string SignIn(Account account, SignInDto input)
+        /// <summary>
+        /// The sign-in's answer, with the parts that the host set for it (JSON of the answer's
+        /// shape, or null) in place of the server's own.
+        /// </summary>
+        private string SignIn(Account account, SignInDto input, string parts)
         {
             bool isNewUser;
             User user;
@@ -131,7 +135,7 @@ namespace Servers
             Log("{0}: signed in{1}", account.Id, isNewUser ? " (new user)" : string.Empty);
 
             var knowsStaticData = input.KnownStaticDataHashes != null && input.KnownStaticDataHashes.Contains(_staticDataHash);
-            return new SignInResultDto2
+            var answer = new SignInResultDto2
             {
                 SignInResult = new SignInResultDto
                 {
@@ -159,6 +163,13 @@ namespace Servers
                 },
                 StaticData = knowsStaticData ? null : _staticDataText.FromJsonStr<StaticData>(false)
             }.ToJsonStr(false);
+            if (parts == null)
+            {
+                return answer;
+            }
+            var merged = JObject.Parse(answer);
+            merged.Merge(JObject.Parse(parts));
+            return merged.ToString(Newtonsoft.Json.Formatting.None);
         }
 
         /// <summary>

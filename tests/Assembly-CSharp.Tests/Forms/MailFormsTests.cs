@@ -10,6 +10,7 @@ using Assets.Model.Base.Gameplay.Messages.Data;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Chat;
 using Assets.ViewModel.Base.Forms.Mail;
+using Json;
 using Xunit;
 using static Assembly_CSharp.Tests.Forms.FormSteps;
 
@@ -94,6 +95,18 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             }, "the news to be marked read");
             Assert.False(ReadUser(u => u.Messages.IsRead(older)));
+        }
+
+        [Fact]
+        public void TheNewsThatASignInBringsOpensOnceTheSectorIsUp()
+        {
+            var news = new GlobalMessage { Id = 33, Header = new LocalizedText { Value = "Patch notes" }, FromTime = DateTime.UtcNow };
+            SignedInSession.StartAfresh("{\"l\":{\"lm\":" + new List<GlobalMessage> { news }.ToJsonStr(false) + "}}");
+
+            // The program opens it on its own.
+            var opened = OpenFormBy<NewsDetailsFormContext>(FormType.NewsDetailsForm, () => { });
+
+            Assert.Equal("Patch notes", opened.NewsTitle.Value);
         }
 
         [Fact]

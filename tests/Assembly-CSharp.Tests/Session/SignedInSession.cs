@@ -46,6 +46,7 @@ namespace Assembly_CSharp.Tests.Session
         private static AppView _appView;
         private static bool _sectorReached;
         private static bool _afresh;
+        private static string _signInParts;
         private static Exception _failedStart;
 
         public static readonly StandInServers Servers = new StandInServers();
@@ -187,9 +188,9 @@ namespace Assembly_CSharp.Tests.Session
         /// <summary>
         /// Runs the program anew, as a new run, signed in to a user that the game server makes again
         /// from its new user's data: what earlier tests changed in the user, the model and the
-        /// static data is gone.
+        /// static data is gone. The sign-in's answer takes the parts given (JSON of its shape).
         /// </summary>
-        public static void StartAfresh()
+        public static void StartAfresh(string signInParts = null)
         {
             TestMainThread.Run(() =>
             {
@@ -200,7 +201,15 @@ namespace Assembly_CSharp.Tests.Session
                 }
             });
             _afresh = true;
-            EnsureStarted();
+            _signInParts = signInParts;
+            try
+            {
+                EnsureStarted();
+            }
+            finally
+            {
+                _signInParts = null;
+            }
         }
 
         /// <summary>
@@ -263,6 +272,10 @@ namespace Assembly_CSharp.Tests.Session
                     }
                     Servers.Game.ForgetNextAnswers();
                     Servers.Auth.ForgetNextAnswers();
+                    if (_signInParts != null)
+                    {
+                        Servers.Game.SetNextAnswer("SignIn2", _signInParts);
+                    }
                     // The program that was up quits, then starts anew. AppView's Awake sets the
                     // main thread, which the model lets be set once a process: this thread plays a
                     // new process's main thread to it.
