@@ -1,13 +1,19 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Controls;
+using Assets.ViewModel.Base.Forms.BlackMarket;
 using Assets.ViewModel.Base.Forms.UnitInfo;
 using Assets.ViewModel.Base.Forms.UnitShop;
+using Newtonsoft.Json.Linq;
 using Xunit;
+using static Assembly_CSharp.Tests.Forms.FormSteps;
 
 namespace Assembly_CSharp.Tests.Forms
 {
@@ -37,6 +43,37 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(buying.DefaultContext.IsBuyable.Value);
             Assert.Equal(5, buying.DefaultContext.MaxUnitQuantity.Value);
             Assert.Equal(1, buying.DefaultContext.MinUnitQuantity.Value);
+        }
+
+        [Fact]
+        public void TheHospitalResurrectsLostTroopersFromTheirBuyingForm()
+        {
+            const int trooper = (int)TroopsTypeId.InfantryUnit1;
+            MarketSells();
+            EditUser(user =>
+            {
+                user.Shop.SetRessurectionPrices(new Dictionary<int, double> { { trooper, 2 } });
+                user.Troops.RawLosses = new List<TroopsLosses> { new TroopsLosses { LossesDate = DateTime.UtcNow, ExpirationDate = DateTime.UtcNow.AddDays(1), Losses = new Troops(trooper, 5) } };
+            });
+            var troopers = ReadUser(u => u.Troops.Get().CountByType[trooper]);
+            var market = OpenForm<BlackMarketContext>(FormType.BlackMarketForm, new BlackMarketContext.State { TabToOpen = BlackMarketContext.BMTabs.Hospital });
+
+            var buying = OpenFormBy<UnitInfoContext>(FormType.UnitBuyingForm, market.InfirmaryTab.Units.Single().OnOpenCallback);
+            // The 50 crystals pay for more than the 5 lost at 2 each.
+            Assert.Equal(5, buying.DefaultContext.MaxUnitQuantity.Value);
+            SignedInSession.Run(() => buying.DefaultContext.InputSelectorValue.Set(3));
+            SignedInSession.SetNextAnswer("BuyResurrection", "{\"p\":{\"g\":6},\"t\":{\"t\":{\"1\":3}},\"i\":[]}");
+
+            var sent = JObject.Parse(Sent("BuyResurrection", buying.DefaultContext.OnBuyClick).Body)["o"];
+            Assert.Equal(3, (long)sent["t"]["t"]["1"]);
+            SignedInSession.StepUntil(() =>
+            {
+                using (var user = AppModel.ReadUser())
+                {
+                    return user.Troops.Get().CountByType[trooper] == troopers + 3;
+                }
+            }, "the troopers to be back");
+            EditUser(user => user.Troops.RemoveTroops(new Troops(trooper, 3)));
         }
 
         [Fact]
