@@ -2,8 +2,10 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Dependencies.Build;
 using Assets.Dependencies.Kayako;
+using Assets.Model.Base;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Faq;
+using Assets.ViewModel.Base.Forms.Mail;
 using KayakoRestApi;
 using KayakoRestApi.Core.Tickets;
 using Xunit;
@@ -12,7 +14,7 @@ namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
     /// The help desk forms on the sign-in's support manager and the in-memory help desk: the
-    /// ticket types to choose from, a new ticket and a ticket's dialog.
+    /// ticket types to choose from, a new ticket, a ticket's dialog and the mail form's tickets.
     /// </summary>
     public class SupportFormsTests : FormJobs
     {
@@ -71,6 +73,31 @@ namespace Assembly_CSharp.Tests.Forms
             var ticket = Support.Tickets.Single(t => t.Subject == subject);
             Assert.Equal(KayakoSupportManager.FeedBackTicketTypeId, ticket.TypeId);
             Assert.Equal("They vanished", ticket.LastPost.Contents);
+        }
+
+        [Fact]
+        public void TheMailFormsSupportTabOfANewDeskUserOpensWithNoTicketsAndTheMailFormOpensAgain()
+        {
+            // A device that the desk has not met, whose run has started the support as the sign-in
+            // does and not loaded its desk user yet.
+            SignedInSession.Run(() =>
+            {
+                AppModel.Settings.Cloud.DeleteKey("KayakoDeviceGuid");
+                Support.Client = null;
+                Support.Reset();
+                Support.Init();
+            });
+            var mail = OpenForm<MailFormContext>(FormType.MailForm);
+
+            SignedInSession.Run(() => mail.GlobalTabIndex.Set(3));
+            SignedInSession.StepUntil(() => Support.IsInited, "the desk user to load");
+            SignedInSession.StepFrames(1);
+
+            Assert.Empty(Support.Tickets);
+            Assert.False(mail.SupportTab.HaveTickets.Value);
+            SignedInSession.Run(() => AppViewModel.Forms.Close());
+            SignedInSession.StepUntil(() => AppViewModel.Forms.FormsCount == 0, "the mail form to close");
+            OpenForm<MailFormContext>(FormType.MailForm);
         }
 
         [Fact]

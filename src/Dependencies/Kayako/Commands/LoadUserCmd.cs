@@ -1,7 +1,8 @@
 namespace Assets.Dependencies.Kayako.Commands
 {
     /// <summary>
-    /// Finds, or makes on first use, the help desk user of this device and hands it to the support.
+    /// Finds, or makes on first use, the help desk user of this device and hands it to the support
+    /// with the user's tickets (an empty list for a user who has none).
     /// </summary>
     public class LoadUserCmd : BaseKayakoCmd
     {
@@ -25,6 +26,7 @@ namespace Assets.Dependencies.Kayako.Commands
         {
             var user = _support.Client.Extensions.GetUser(_appId, _lang, _deviceGuid, _userName);
             _support.UpdateUser(user);
+            _support.UpdateTickets(_support.Client.Extensions.GetTickets(user.UserId, user.DepartmentId));
         }
     }
 }
