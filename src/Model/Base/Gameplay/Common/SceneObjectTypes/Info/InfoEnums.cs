@@ -136,16 +136,23 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         Hero = 21,
 
         /// <summary>
-        /// Groups the unit shop tabs and the troop sending groups ask for.
+        /// The unit shop's names of the groups its tabs list: human (cybernetic) units on the
+        /// infantry tab, androids on the artillery tab, light vehicles on the armoured tab, unit
+        /// carriers on the aerospace tab.
         /// </summary>
-        Human = 22,
-        Android = 23,
-        Light = 24,
-        Carriers = 25,
-        OwnArmy = 26,
-        OwnEquipment = 27,
-        Gear = 28,
-        AbandonedArmy = 29,
+        Human = Infantry,
+        Android = Artillery,
+        Light = Armoured,
+        Carriers = Aerospace,
+
+        /// <summary>
+        /// The troop forms' names of the groups they list around the robots, in the order the
+        /// reports and the shop list them: infantry, armoured, artillery, aerospace.
+        /// </summary>
+        OwnArmy = Infantry,
+        OwnEquipment = Armoured,
+        Gear = Artillery,
+        AbandonedArmy = Aerospace,
     }
 
     /// <summary>
