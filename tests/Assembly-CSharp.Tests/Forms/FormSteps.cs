@@ -6,7 +6,9 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Localization;
 using Json;
@@ -48,6 +50,22 @@ namespace Assembly_CSharp.Tests.Forms
                     data.SceneObjectTypes.Add(("{\"i\":" + typeId + ",\"n\":{\"c\":\"" + name + "\"},\"bi\":{\"g\":4,\"lc\":[{},{},{}]},\"si\":{\"lc\":[{\"p\":{}},{\"p\":{}},{\"p\":{}}]}}").FromJsonStr<SceneObjectType>(false));
                     StaticData.Current = data;
                 }
+            });
+        }
+
+        /// <summary>
+        /// Until the stand-in's static data carries them ("g": 0 and ".g": 1 in type 1's "ti"):
+        /// the trooper in the infantry group, which the unit shop's first tab and the troop forms
+        /// list, trained in the infantry queue. The data has group 22, the unit shop's number for
+        /// the infantry before it was the infantry's value, and no queue.
+        /// </summary>
+        public static void TrooperInInfantry()
+        {
+            SignedInSession.EditStatic(data =>
+            {
+                var trooper = StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1).TroopsInfo;
+                trooper.GroupId = TroopsGroupId.Infantry;
+                trooper.TroopsQueueType = TroopsQueueTypeId.Infantry;
             });
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units.Payloads;
@@ -12,6 +11,9 @@ using Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits;
 using Assets.ViewModel.Base.Forms.SendTroops;
 using Assets.ViewModel.Base.Forms.Radar;
 using Assets.ViewModel.Base.Forms.Bank;
+using Assets.ViewModel.Base.Forms.UnitInfo;
+using Assets.ViewModel.Base.Forms.UnitShop;
+using Assembly_CSharp.Tests.Commands.Alliances;
 using Assets.Model.Base.Gameplay.Payments;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
@@ -31,11 +33,14 @@ namespace Assembly_CSharp.Tests.Forms
     {
         public TroopsFormsTests()
         {
-            // The troop forms list only the groups OwnArmy, Robots, OwnEquipment, Gear and
-            // AbandonedArmy, while the stand-in's only troop, the trooper, is of the unit shop's
-            // group Human: the trooper is put in the own army group for these forms.
-            EditStatic(data => StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1).TroopsInfo.GroupId = TroopsGroupId.OwnArmy);
-            EditUser(user => user.Troops.Get().CountByType[(int)TroopsTypeId.InfantryUnit1] = 25);
+            FormSteps.TrooperInInfantry();
+            // 25 troopers in the sector and no units: the stand-in's plain answer to a send
+            // leaves the unit it made without troops.
+            EditUser(user =>
+            {
+                user.Troops.Get().CountByType[(int)TroopsTypeId.InfantryUnit1] = 25;
+                user.RawGameData.WorldData.Units.Clear();
+            });
         }
 
         [Fact]
@@ -57,6 +62,34 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.StepUntil(() => SignedInSession.LastCall("SendUnit") != before, "the troops to be sent");
 
             Assert.Contains("\"ti\":{\"o\":" + (int)TroopsOrderId.Bunker + ",\"t\":{\"t\":{\"1\":25}}", SignedInSession.LastCall("SendUnit").Body);
+        }
+
+        [Fact]
+        public void UnitsOrderedInTheUnitShopFinishTrainingAndAreSent()
+        {
+            // Trained in a second each rather than the data's minute; until the new user's data
+            // carries it ("t": {} in "cd"), the troops' training bonuses, which an order sets.
+            EditStatic(data => StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1).SaleableInfo.LevelInfos[0].ConstructionSeconds = 1);
+            EditUser(user => user.ConstructionData.TroopsAcceleration = new Dictionary<int, double>());
+            var shop = OpenForm<UnitShopContext>(FormType.UnitShopForm, new UnitShopContext.State { TabToOpen = UnitShopContext.Tab.Cybernetic });
+            var buying = OpenFormBy<UnitInfoContext>(FormType.UnitBuyingForm, shop.Infantry.Collection.Single().OnOpenCallback);
+            FormSteps.Sent("Buy", () =>
+            {
+                buying.DefaultContext.InputSelectorValue.Set(2);
+                buying.DefaultContext.OnBuyClick();
+            });
+
+            SignedInSession.StepUntil(() => AllianceCalls.ReadHere(user => user.Troops.Factory.OrdersCount) == 0, "the order to end");
+            Assert.Equal(27, ReadUser(user => user.Troops.Get().CountByType[(int)TroopsTypeId.InfantryUnit1]));
+
+            var send = OpenFormBy<SendTroopsContext>(FormType.SendTroopsForm, SendTroopsForm.ToBunker);
+            Assert.Equal(27, send.TroopsInfo.SectorTroops.TroopsGroups.Single().AttackTroopCells.Single().TotalCount.Value);
+            var sent = FormSteps.Sent("SendUnit", () =>
+            {
+                send.OnAttackCheck();
+                send.OnSendTroopsClick();
+            });
+            Assert.Contains("\"t\":{\"t\":{\"1\":27}}", sent.Body);
         }
 
         [Fact]

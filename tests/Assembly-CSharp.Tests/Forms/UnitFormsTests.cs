@@ -13,6 +13,11 @@ namespace Assembly_CSharp.Tests.Forms
 {
     public class UnitFormsTests : FormJobs
     {
+        public UnitFormsTests()
+        {
+            FormSteps.TrooperInInfantry();
+        }
+
         [Fact]
         public void TheUnitShopListsTheTabsUnitsWithTheCountTheUserHasAndCanPayFor()
         {
