@@ -38,6 +38,8 @@ namespace Assets.ViewModel.Base.Forms.Radar
 		{
 			MineTypes.OnItemSelected += OnMinesTypeClick;
 			Subscriber.Enable(user.Locations.LocationsChanged);
+			// The radar's answer, which the form asks for as it opens, brings the mines.
+			Subscriber.Enable(user.Locations.RadarLocationLoaded);
 			Subscriber.Enable(user.Experience.OnLevelChanged);
 		}
 
