@@ -108,6 +108,9 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(send.SendingIsAvailable.Value);
             SignedInSession.StepUntil(() => !string.IsNullOrEmpty(send.DeliveryTime.Value), "the delivery time");
 
+            // The server keeps no unit of the call (a blank one would leave the HUD's action panel
+            // a moving unit with no payload): only the call is read.
+            SignedInSession.SetNextAnswer("SendUnit", "null");
             var sent = (JObject)JObject.Parse(Sent("SendUnit", send.SendResources).Body).SelectToken("$..di").Parent.Parent;
             Assert.Equal(target, (long)sent["t"]);
             Assert.Equal(31, (long)sent[".r"]);
@@ -153,6 +156,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(send.SendingIsAvailable.Value);
             SignedInSession.StepUntil(() => !string.IsNullOrEmpty(send.DeliveryTime.Value), "the delivery time");
 
+            SignedInSession.SetNextAnswer("SendUnit", "null");
             var sent = (JObject)JObject.Parse(Sent("SendUnit", send.SendDrawing).Body).SelectToken("$..di").Parent.Parent;
             Assert.Equal(target, (long)sent["t"]);
             Assert.Equal(41, (long)sent[".r"]);

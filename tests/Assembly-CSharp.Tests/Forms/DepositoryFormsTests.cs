@@ -20,7 +20,7 @@ namespace Assembly_CSharp.Tests.Forms
                 kept = s.ItemsData;
                 s.ItemsData = "{\"i\":[{\"i\":9701,\"v\":1,\"e\":5,\"g\":{\"n\":{\"c\":\"Crate\"}},\"r\":{\"m\":100}}]}".FromJsonStr<StaticItemsData>(false);
             });
-            EditUser(u => u.RawGameData.ItemsData.Items.Add(new ItemObject(9701, 3)));
+            EditUser(u => u.RawGameData.ItemsData.AddItem(new ItemObject(9701, 3)));
             try
             {
                 var depository = OpenForm<DepositoryContext>(FormType.DepositoryForm, new DepositoryContext.State { TabToOpen = DepositoryContext.Tab.Resources });

@@ -28,7 +28,7 @@ namespace Assembly_CSharp.Tests.Forms
                 kept = s.ItemsData;
                 s.ItemsData = "{'i':[{'i':9702,'v':1,'g':{'n':{'c':'Med kit'}},'s':{'sp':{'m':40}}}]}".Replace('\'', '"').FromJsonStr<StaticItemsData>(false);
             });
-            EditUser(u => u.RawGameData.ItemsData.Items.Add(new ItemObject(MedKit, 3)));
+            EditUser(u => u.RawGameData.ItemsData.AddItem(new ItemObject(MedKit, 3)));
             try
             {
                 var money = ReadUser(u => u.Resources.Raw.Money);

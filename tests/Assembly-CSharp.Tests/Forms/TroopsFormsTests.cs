@@ -48,6 +48,9 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(25, cell.TotalCount.Value);
             Assert.Equal(0, send.AttackFilter.Value);
 
+            // The server keeps no unit of the call (a blank one would leave the HUD's action panel
+            // a moving unit with no payload): only the call is read.
+            SignedInSession.SetNextAnswer("SendUnit", "null");
             var before = SignedInSession.LastCall("SendUnit");
             SignedInSession.Run(() =>
             {
