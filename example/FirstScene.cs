@@ -1,16 +1,34 @@
 // The start example's first scene: what the engine builds from the game's build and first scene
-// before its first frame: the string tables and prefabs of its Resources, and the loading scene
-// with the `_AppView` object, whose AppView gets the settings and the serialized fields (its
-// bundle and web texture managers, on child objects) that the scene gives it before it wakes.
+// before its first frame: the string tables, the sector passability grid and the prefabs of its
+// Resources, the content of the scenes that AppView loads (each the game's own scene views on
+// blank objects), and the loading scene with the `_AppView` object, whose AppView gets the
+// settings and the serialized fields (its bundle and web texture managers, on child objects)
+// that the scene gives it before it wakes.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Settings;
 using Assets.ViewModel.Base.Common.Config;
 using Assets.ViewModel.Base.Common.Navigation;
+using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using Assets.Views.Base;
 using Assets.Views.Base.Common.Bundles;
+using Assets.Views.Base.Common.Cameras;
 using Assets.Views.Base.Common.WebTexture;
+using Assets.Views.Base.Controls;
+using Assets.Views.Base.Controls.LoadingScene;
+using Assets.Views.Base.Controls.MainScene.Navigation;
+using Assets.Views.Base.Controls.MainScene.Notification;
+using Assets.Views.Base.Controls.MainScene.Sector;
+using Assets.Views.Base.Controls.MainScene.Sector.Building;
+using Assets.Views.Base.Controls.MapScene;
+using Assets.Views.Base.Controls.UIScene;
+using Assets.Views.Base.Wizard2;
+using Assets.Views.Common.Buttons;
+using Assets.Views.Common.Cameras;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -18,6 +36,16 @@ namespace Start
 {
     public static class FirstScene
     {
+        /// <summary>
+        /// The grid's file, from src/Resources, beside the example's build.
+        /// </summary>
+        private const string PassabilityFile = "Config/sector_passability.txt";
+
+        /// <summary>
+        /// How many notices the HUD shows at once.
+        /// </summary>
+        private const int NoticesShown = 3;
+
         public static AppView Load()
         {
             // The game's string tables (Resources/Strings/<language>) do not ship: empty ones.
@@ -39,15 +67,35 @@ namespace Start
                 }
             }
 
-            // The engine's scenes are not written here either: the UI scene and the loading scene
-            // get only the blank root object with its UIRoot that the layers look for in them when
-            // they load.
-            SceneManager.SetSceneContent(AppView.UiSceneName, () => new GameObject("UI Root").AddComponent<UIRoot>());
-            SceneManager.SetSceneContent(AppView.LoadingSceneName, () => new GameObject("UI Root").AddComponent<UIRoot>());
+            // The sector's passability grid ships with the game's code, as the text asset that the
+            // sector reads from Resources.
+            EngineLoop.AddResource(Constants.SectorPassabilityRelativeFilePath, new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, PassabilityFile))) { name = "sector_passability" });
+
+            // The engine's scenes are not written here either: each scene that AppView loads gets
+            // the game's own scene views on blank objects, as its scene file would hold them. The
+            // loading scene, the first, holds the `_AppView` object before its views; the object
+            // stays through the later loads of the scene (it is not destroyed on load), which bring
+            // the views alone.
+            AppView appView = null;
+            SceneManager.SetSceneContent(AppView.LoadingSceneName, () =>
+            {
+                if (appView == null)
+                {
+                    appView = CreateAppView();
+                }
+                LoadingScene();
+            });
+            SceneManager.SetSceneContent(AppView.MainSceneName, MainScene);
+            SceneManager.SetSceneContent(AppView.UiSceneName, UiScene);
+            SceneManager.SetSceneContent(AppView.MapSceneName, MapScene);
 
             SceneManager.LoadScene(AppView.LoadingSceneName);
             EngineLoop.Step();
+            return appView;
+        }
 
+        private static AppView CreateAppView()
+        {
             var appObject = new GameObject(AppView.ObjectName);
             appObject.SetActive(false);
 
@@ -58,6 +106,166 @@ namespace Start
 
             appObject.SetActive(true);
             return appView;
+        }
+
+        /// <summary>
+        /// The loading scene: the root with its UIRoot, which the layers look for while loading,
+        /// the loading state and the bundles' loading progress.
+        /// </summary>
+        private static void LoadingScene()
+        {
+            var root = Root("UI Root");
+            root.AddComponent<UIRoot>();
+            Child<LoadingStateView>(root);
+            Child<LoadingProgress>(root);
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The main scene: its view, which opens the sector, the sector's view with its cameras
+        /// and the binding that places the buildings, and the wizards' manager, with no wizards
+        /// (their steps are scene data, which is not written).
+        /// </summary>
+        private static void MainScene()
+        {
+            var root = Root("MainScene");
+            root.AddComponent<MainSceneView>();
+            var templates = Templates(root);
+
+            var sectorObject = Blank("Sector", root);
+            var sector = sectorObject.AddComponent<SectorView>();
+            var camera = Blank("SectorCamera", sectorObject);
+            camera.AddComponent<Camera>();
+            var draggable = camera.AddComponent<DraggableCamera>();
+            var zoom = camera.AddComponent<ZoomCameraOrthogonal>();
+            zoom.DragToUpdate = draggable;
+            sector.SectorCameraZoom = zoom;
+            sector.DragCamera = Child<DragCamera>(sectorObject);
+            sector.DragCamera.draggableCamera = draggable;
+            sector.CameraConstrainControl = Child<SectorCameraDynamicConstrain>(sectorObject);
+            sector.CameraConstrainControl.TargetCamera = draggable;
+
+            var binding = Child<SectorBinding>(sectorObject);
+            binding.View = sector;
+            binding.SectorWidget = Child<UIWidget>(sectorObject);
+            binding.SectorDragCamera = sector.DragCamera;
+            binding.SectorZoomCamera = zoom;
+            binding.BuildingsContainer = Blank("Buildings", sectorObject);
+            binding.TreasureContainer = Blank("Treasures", sectorObject);
+            binding.SectorBuildingPrefab = BuildingTemplate(templates);
+            binding.SectorTreasurePrefab = Child<SectorTreasureView>(templates).gameObject;
+            // A building's details (its selection frame), one for each kind of building context.
+            binding.BuildingDetailsTemplates = new List<GameObject>();
+            foreach (var kind in Enum.GetValues(typeof(SectorBuildingContext.SectorBuildingContextType)))
+            {
+                binding.BuildingDetailsTemplates.Add(DetailsTemplate(templates));
+            }
+            sector.Sector = binding;
+            root.SetActive(true);
+
+            Root("WizardManager").AddComponent<WizardManager>().gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// A building on the sector: its view, with the building's image (a sprite and the
+        /// handler of presses and drags on its collider).
+        /// </summary>
+        private static GameObject BuildingTemplate(GameObject templates)
+        {
+            var view = Child<SectorBuildingView>(templates);
+            var image = Child<SectorBuildingImage>(view.gameObject);
+            SetSerializedField(image, "StaticSprite", Child<UISprite>(image.gameObject));
+            var handler = Child<DragHandler>(image.gameObject);
+            handler.gameObject.AddComponent<BoxCollider>();
+            SetSerializedField(image, "ClickHandler", handler);
+            view.Building = image;
+            return view.gameObject;
+        }
+
+        /// <summary>
+        /// A building's details, with the frame it shows while the building is moved (the frame
+        /// holds its arrows where the details look for them).
+        /// </summary>
+        private static GameObject DetailsTemplate(GameObject templates)
+        {
+            var details = Child<SectorBuildingDetailsComponent>(templates);
+            var frame = Child<UIWidget>(templates);
+            Blank("ArrowsContainer", Blank("SelectionContainer", frame.gameObject));
+            details.SelectionContainerPrefab = frame;
+            return details.gameObject;
+        }
+
+        /// <summary>
+        /// The UI scene over the sector and the map: the root with its UIRoot, under which the
+        /// layers are made, the scene's view, and the HUD's views.
+        /// </summary>
+        private static void UiScene()
+        {
+            var root = Root("UI Root");
+            root.AddComponent<UIRoot>();
+            root.AddComponent<UISceneView>();
+            Child<TopMenuView>(root);
+            Child<HeaderResourcesView>(root);
+            Child<SectorTopPanelView>(root);
+            Child<MapTopPanelView>(root);
+            Child<MapNavigationView>(root);
+            Child<MapPosView>(root);
+            Child<BottomMenuView>(root);
+            Child<BuildingMenuView>(root);
+            Child<ActionPanelView>(root);
+            Child<NavigationCalculatorView>(root);
+
+            // The notices rise in their container, each a copy of the notice template.
+            var notifications = Child<NotificationView>(root);
+            Blank("Container", notifications.gameObject);
+            var notice = Child<Notification>(Templates(root)).gameObject;
+            notice.AddComponent<UIWidget>();
+            notice.AddComponent<TweenPosition>();
+            notice.AddComponent<TweenAlpha>();
+            notifications.Template = notice;
+            notifications.NotificationCount = NoticesShown;
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The map scene: its view, which enables the map's context and the global map, and the
+        /// map's navigation view. The scene's root is saved inactive: AppView activates it when it
+        /// switches to the map (and deactivates the main scene's), so the map wakes only then.
+        /// </summary>
+        private static void MapScene()
+        {
+            var root = Root("MapScene");
+            root.AddComponent<MapSceneView>();
+            Child<GlobalMapNavigationView>(root);
+        }
+
+        /// <summary>
+        /// An inactive root object of the scene being built: its components wake when the scene
+        /// activates it, once all of them are there.
+        /// </summary>
+        private static GameObject Root(string name)
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            return root;
+        }
+
+        private static GameObject Blank(string name, GameObject parent)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform);
+            return child;
+        }
+
+        /// <summary>
+        /// The scene's inactive holder of templates: they do not wake there, while their copies,
+        /// active as the templates are, wake where their owners put them.
+        /// </summary>
+        private static GameObject Templates(GameObject root)
+        {
+            var templates = Blank("Templates", root);
+            templates.SetActive(false);
+            return templates;
         }
 
         private static void AddViewPrefab(Type viewType)
