@@ -263,6 +263,13 @@ namespace Assembly_CSharp.Tests.Session
                     }
                     Servers.Game.ForgetNextAnswers();
                     Servers.Auth.ForgetNextAnswers();
+                    // The contexts that its scenes enabled and no view disables (the sector's and
+                    // the global map's) end with the program before, as with its process.
+                    if (_appView && AppViewModel.SceneManager != null)
+                    {
+                        AppViewModel.SceneManager.Sector.Disable();
+                        AppViewModel.SceneManager.GlobalMap.Disable();
+                    }
                     // The program that was up quits, then starts anew. AppView's Awake sets the
                     // main thread, which the model lets be set once a process: this thread plays a
                     // new process's main thread to it.
