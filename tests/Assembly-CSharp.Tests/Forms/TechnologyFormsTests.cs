@@ -56,5 +56,16 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => info.OnBuyClick());
             SignedInSession.StepUntil(() => SignedInSession.LastCall("Buy") != null && SignedInSession.LastCall("Buy").Body.Contains(Optics.ToString()), "the research to be sent");
         }
+
+        [Fact]
+        public void TheTechnologyInfoListsTheTechnologyItRequires()
+        {
+            // Lenses require Optics, which the user has not researched.
+            EditStatic(s => s.SceneObjectTypes.Add("{\"i\":9602,\"n\":{\"c\":\"Lenses\"},\"gi\":{\"li\":{\"1\":{\"u\":\"tech_lenses\"}}},\"ci\":{\"lc\":[{}]},\"si\":{\"ro\":[{\"t\":9601,\"l\":1}],\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false)));
+
+            var info = OpenForm<TechInfoContext>(FormType.TechnologyInfoForm, SignedInSession.Run(() => new TechInfoContext.State(9602)));
+
+            Assert.Equal(Optics, info.RequiredObjects.Single().TypeId.Value);
+        }
     }
 }

@@ -328,7 +328,7 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
                     if (objectType.DrawingInfo != null)
                         continue;
 
-                    itemContext.Set(objectType, item.Level);
+                    itemContext.Set(objectType, item.Level, false);
                     items.Add(itemContext);
                 }
                 if (items.Count > 0)
