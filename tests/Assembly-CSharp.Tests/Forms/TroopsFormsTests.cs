@@ -85,41 +85,25 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.InRange(moving.MoveProgress.LeftSeconds.Value, 3500, 3600);
         }
 
-        [Fact]
-        public void TheRadarListsTheMinesTheServerFindsWithinItsRadius()
+        /// <summary>
+        /// The test run with a radar of level 1 in the sector, searching mines 12 fields around,
+        /// and the monsters tab's filter, which the form asks the server with on opening.
+        /// </summary>
+        private void WithRadar(Action test)
         {
-            // A radar of level 1 in the sector, searching mines 12 fields around.
             var radarType = "{\"i\":138,\"n\":{\"c\":\"Radar\"},\"gi\":{\"li\":{\"1\":{\"u\":\"radar\"}},\"x\":2,\"y\":2},\"bi\":{\"lc\":[{\"rr\":12}]},\"si\":{\"ro\":[],\"l\":1,\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false);
             var radar = "{\"i\":5002,\"t\":138,\"c\":{\"l\":1},\"gi\":{\"x\":30,\"y\":30},\"bi\":{}}".FromJsonStr<SceneObject>(false);
-            StaticMineData mines = null;
             StaticMonsterData monsters = null;
             EditStatic(data =>
             {
                 data.SceneObjectTypes.Add(radarType);
-                mines = data.MineData;
                 monsters = data.MonsterData;
-                // The monsters tab's filter, which the form asks the server with on opening.
                 data.MonsterData = new StaticMonsterData { RadarFilterItems = new List<StaticMonsterData.RadarFileterItem> { new StaticMonsterData.RadarFileterItem { MonsterLevels = new[] { 1 } } } };
-                data.MineData = new StaticMineData { MineTypes = new[] { new MineType { TypeId = 5, ResourceType = ResourceTypeId.Uranium } } };
             });
             EditUser(user => user.Sector.Buildings.Add(radar));
             try
             {
-                // The user stands at 100,100; the server finds a uranium mine 3 fields away and one
-                // 20 fields away, outside the radius.
-                var at = new MapPos(100, 100);
-                EditUser(user => user.RawGameData.MapPos = at);
-                var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
-                SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
-                    + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
-                    + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
-
-                var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
-
-                Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
-                SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
-                Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
-                Assert.False(form.Mines.NoLocations.Value);
+                test();
             }
             finally
             {
@@ -128,10 +112,56 @@ namespace Assembly_CSharp.Tests.Forms
                 EditStatic(data =>
                 {
                     data.SceneObjectTypes.Remove(radarType);
-                    data.MineData = mines;
                     data.MonsterData = monsters;
                 });
             }
+        }
+
+        [Fact]
+        public void TheRadarListsTheMinesTheServerFindsWithinItsRadius()
+        {
+            StaticMineData mines = null;
+            EditStatic(data =>
+            {
+                mines = data.MineData;
+                data.MineData = new StaticMineData { MineTypes = new[] { new MineType { TypeId = 5, ResourceType = ResourceTypeId.Uranium } } };
+            });
+            try
+            {
+                WithRadar(() =>
+                {
+                    // The user stands at 100,100; the server finds a uranium mine 3 fields away and
+                    // one 20 fields away, outside the radius.
+                    var at = new MapPos(100, 100);
+                    EditUser(user => user.RawGameData.MapPos = at);
+                    var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
+                    SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
+                        + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
+                        + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
+
+                    var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
+
+                    Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
+                    SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
+                    Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
+                    Assert.False(form.Mines.NoLocations.Value);
+                });
+            }
+            finally
+            {
+                EditStatic(data => data.MineData = mines);
+            }
+        }
+
+        [Fact]
+        public void TheMapsRadarButtonOpensTheRadarOnItsLocationsTab()
+        {
+            WithRadar(() =>
+            {
+                var form = OpenFormBy<RadarContext>(FormType.RadarForm, AppViewModel.SceneManager.GlobalMap.OnRadarButtonClick);
+
+                Assert.Equal((int)RadarContext.Tab.RadarLocations, form.TabIndex.Value);
+            });
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace Assets.ViewModel.Base.Forms.Radar
 
 		protected override void Initialize(UserReadContext user)
 		{
+			CheckEmptyState();
 			// Type 138 is the radar building this form depends on, so opening the form without one
 			// fails at once.
 			SceneObject building = user.Sector.GetBuildingByType(138, 0);
