@@ -70,6 +70,43 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void ANewBattleReportOpensByItself()
+        {
+            long id = 0;
+            // The UI scene's view (UISceneView) enables its context, whose AutoReportOpening
+            // watches the new messages; the start example's UI scene has no such view.
+            var scene = AppViewModel.SceneManager.UiSceneContext;
+            var enabled = SignedInSession.Run(() => scene.Enabled);
+            SignedInSession.Run(scene.Enable);
+            SignedInSession.StepFrames(1);
+            try
+            {
+                var report = OpenFormBy<BattleResultContext>(FormType.BattleResultReportForm, () =>
+                {
+                    using (var u = AppModel.EditUser())
+                    {
+                        id = u.RawGameData.MessageData.NextMesssageId;
+                        u.Messages.AddMessage(new Message
+                        {
+                            Header = new MessageHeader(),
+                            Body = new MessageBody { TypeId = MessageTypeId.BattleResult, Time = DateTime.UtcNow, UserIdFrom = 901, BattleResult = new BattleResult { Time = DateTime.UtcNow, AttackerUserId = 901, DefenderUserId = AppModel.UserId, SectorUserId = AppModel.UserId, AttackerTroopsOrder = TroopsOrderId.Robbery } }
+                        });
+                    }
+                });
+
+                Assert.Equal(id, report.CurrentState.MessageId);
+            }
+            finally
+            {
+                EditUser(u => u.RawGameData.MessageData.Messages.RemoveAll(m => m.Header.Id == id));
+                if (!enabled)
+                {
+                    SignedInSession.Run(scene.Disable);
+                }
+            }
+        }
+
+        [Fact]
         public void TheRatingsFormListsTheServersTopByPointsWithTheirPlaces()
         {
             SignedInSession.SetNextAnswer("Rating.GetTop", "{\"t\":[{\"u\":902,\"p\":3},{\"u\":901,\"p\":50}],\"u\":[{\"i\":901,\"n\":\"First\"},{\"i\":902,\"n\":\"Second\"}]}");

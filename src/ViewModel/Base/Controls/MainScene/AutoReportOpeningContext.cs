@@ -12,7 +12,7 @@ using Assets.Model.Base.Gameplay.Troops;
 namespace Assets.ViewModel.Base.Controls.MainScene
 {
     /// <summary>
-    /// Watches newly added messages and checks the latest battle report for players at level 20 or
+    /// Watches newly added messages and opens the latest battle report for players at level 20 or
     /// below.
     /// </summary>
     public class AutoReportOpeningContext : RefreshableContext
@@ -59,6 +59,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene
             {
                 return;
             }
+
+            OpenReport(report.Header.Id);
         }
 
         private static bool CheckIfUserLevelSuitsRange(Model.Base.Gameplay.UserReadContext user)
