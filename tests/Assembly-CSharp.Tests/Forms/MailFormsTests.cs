@@ -6,8 +6,10 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Chat;
+using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Messages.Data;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Forms.Chat;
 using Assets.ViewModel.Base.Forms.Mail;
 using Xunit;
@@ -94,6 +96,31 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             }, "the news to be marked read");
             Assert.False(ReadUser(u => u.Messages.IsRead(older)));
+        }
+
+        [Fact]
+        public void TheNewsMapButtonOpensTheMapAtTheNewsCoordinates()
+        {
+            var news = new GlobalMessage { Id = 33, Header = new LocalizedText { Value = "Rally" }, FromTime = DateTime.UtcNow, ActionOnRead = new ClientAction { Type = ClientActionType.OpenMap, ArgInt = 40, ArgInt2 = 60 } };
+            EditUser(user =>
+            {
+                // The user's sector stands on the map at 10,10.
+                user.RawGameData.MapPos = new MapPos(10, 10);
+                AppModel.UserNotes[AppModel.UserId].MapPos = user.RawGameData.MapPos;
+                user.Messages.UpdateGlobalMessages(new List<GlobalMessage> { news });
+            });
+            var form = OpenForm<NewsDetailsFormContext>(FormType.NewsDetailsForm, new NewsDetailsFormContext.State { Message = news });
+
+            var at = SignedInSession.Run(() =>
+            {
+                form.OnGotoButtonClick();
+                var shown = AppViewModel.SceneManager.GlobalMap.CurrentNormalPosition.Value;
+                // The map's own button goes back to the sector, where the session stays signed in.
+                AppViewModel.SceneManager.GlobalMap.OnGoToSectorClick();
+                return shown;
+            });
+
+            Assert.Equal((40, 60), (at.X, at.Y));
         }
 
         [Fact]

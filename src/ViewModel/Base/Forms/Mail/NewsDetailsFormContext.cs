@@ -202,14 +202,17 @@ namespace Assets.ViewModel.Base.Forms.Mail
                             AppViewModel.Forms.Open(FormType.BuildingShopForm);
                             break;
                         case ClientActionType.OpenMap:
-                            // The coordinates are used only when both are present; then the form
-                            // closes and the map opens again with no position.
+                            // The coordinates are used only when both are present; otherwise the
+                            // map opens with no position.
                             if (action.ArgInt != null && action.ArgInt2 != null)
                             {
                                 AppViewModel.SceneManager.OpenMap(new MapPos(action.ArgInt.Value, action.ArgInt2.Value), GlobalMapContext.GlobalMapStates.Normal, true);
                             }
+                            else
+                            {
+                                AppViewModel.SceneManager.OpenMap(GlobalMapContext.GlobalMapStates.Normal, true);
+                            }
                             AppViewModel.Forms.Close();
-                            AppViewModel.SceneManager.OpenMap(GlobalMapContext.GlobalMapStates.Normal, true);
                             break;
                         case ClientActionType.OpenTechnologyTree:
                             break;
