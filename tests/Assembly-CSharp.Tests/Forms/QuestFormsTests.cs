@@ -4,10 +4,12 @@ using System.Linq;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.DailyQuests;
 using Assets.ViewModel.Base.Forms.PromoQuests;
 using Assets.ViewModel.Base.Forms.Quests;
+using Assets.ViewModel.Base.Popups;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
@@ -63,6 +65,19 @@ namespace Assembly_CSharp.Tests.Forms
 
             Assert.Equal("Train", details.Title.Value);
             Assert.False(details.IsCompleted.Value);
+        }
+
+        [Fact]
+        public void ARewardOfTroopsAloneIsClaimedOnTheTroopsAlertsYes()
+        {
+            var state = OpenQuest(new Quest { Id = 8105, PrototypeId = 8105, Name = new LocalizedText { Value = "Recruit" }, Group = QuestGroup.Military }, QuestStateId.Completed);
+            EditUser(u => state.Bonuses = new QuestBonuses { Troops = new Troops { CountByType = new Dictionary<int, long> { { (int)TroopsTypeId.InfantryUnit1, 5 } } } });
+            var details = OpenForm<QuestDetailsContext>(FormType.QuestDetailsForm, new QuestDetailsContext.State(state, 8105));
+
+            var alert = OpenPopupBy<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, FormSteps.Click(details, "OnClaimRewards"));
+
+            // Yes is the alert's first button.
+            Assert.Contains("8105", FormSteps.Sent("CloseQuest", alert.Buttons.First().OnClick).Body);
         }
 
         [Fact]

@@ -318,13 +318,15 @@ namespace Assets.ViewModel.Base.Forms.Quests
 		/// </summary>
 		public static void ClaimReward(QuestBonuses bonuses, System.Action claimAction)
 		{
-			// When there are troops but no resources, this callback does nothing, so claimAction
-			// is never run in that case.
 			System.Action callbackAction = delegate
 			{
 				if (bonuses.Resources != null)
 				{
 					UsersHelper.ShowAlertAddResourcesNotSave(bonuses.Resources, claimAction, null);
+				}
+				else
+				{
+					claimAction.Invoke();
 				}
 			};
 			if (bonuses.Troops != null)
