@@ -6,8 +6,10 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Chat;
+using Assets.Model.Base.Gameplay.AutoRefresh;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Messages.Data;
+using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Forms.Chat;
@@ -135,6 +137,21 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => chat.MessageText.Set("Hi all"));
             Assert.True(chat.CanSend.Value);
             Assert.Contains("Hi all", Sent("ChatSendMessage", chat.OnSendClick).Body);
+        }
+
+        [Fact]
+        public void TheChatsPlayerPopupRepliesWithThePlayersName()
+        {
+            // The auto refresh brings the global room with a line of another player's.
+            SignedInSession.Run(() => AppModel.UserNotes.Update(new UserNote { Id = Writer + 2, UserName = "Scout" }));
+            SignedInSession.SetNextAnswer("AutoRefresh", "{\"chat\":{\"s\":78,\"i\":6,\"r\":[{\"r\":\"m\",\"m\":[{\"i\":6,\"u\":" + (Writer + 2) + ",\"n\":\"Scout\",\"m\":\"Anyone?\"}]}]}}");
+            Assert.True(SignedInSession.Execute(() => new AutoRefreshCmd()));
+            var chat = OpenForm<ChatFormContext>(FormType.ChatForm);
+            var popup = OpenPopupBy<ChatUserInteractionPopupContext>(AppViewModel.Popups, PopupType.ChatUserInteractionPopup, chat.Messages.Last().OnClick);
+
+            SignedInSession.Run(popup.OnReplyClick);
+
+            Assert.StartsWith("Scout", chat.MessageText.Value);
         }
     }
 }

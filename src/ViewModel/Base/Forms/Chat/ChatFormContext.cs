@@ -18,7 +18,7 @@ namespace Assets.ViewModel.Base.Forms.Chat
     public class ChatFormContext : FormContext
     {
         public readonly Collection<ChatBriefControlContext> Rooms = new Collection<ChatBriefControlContext>();
-        public readonly Collection<ChatMessageItemContext> Messages = new Collection<ChatMessageItemContext>();
+        public readonly Collection<ChatMessageItemContext> Messages;
         public readonly IntProperty ActiveRoom = new IntProperty();
         public readonly StringProperty MessageText = new StringProperty();
         public readonly BoolProperty CanSend = new BoolProperty();
@@ -26,6 +26,8 @@ namespace Assets.ViewModel.Base.Forms.Chat
 
         public ChatFormContext()
         {
+            // A reply from a line's player popup puts the player's name into the line being typed.
+            Messages = new Collection<ChatMessageItemContext>(false, item => item.ReplyAction = name => MessageText.Set(name + ", " + MessageText.Value));
             ActiveRoom.OnChange += () =>
             {
                 // The model clears the unread count of the room it switches to.
@@ -92,6 +94,8 @@ namespace Assets.ViewModel.Base.Forms.Chat
     {
         private long _userId;
 
+        public System.Action<string> ReplyAction;
+
         public readonly StringProperty UserName = new StringProperty();
         public readonly StringProperty Text = new StringProperty();
         public readonly StringProperty Time = new StringProperty();
@@ -122,6 +126,7 @@ namespace Assets.ViewModel.Base.Forms.Chat
             {
                 CurrentUserId = _userId,
                 Message = Text.Value,
+                ReplyAction = ReplyAction,
                 MapPos = StringUtils.SearchForCoordsInMessageText(new System.Text.StringBuilder(Text.Value)).FirstOrDefault()
             });
         }
