@@ -6,6 +6,7 @@ using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
+using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits;
@@ -83,6 +84,63 @@ namespace Assembly_CSharp.Tests.Forms
             var cell = moving.Troops.TroopsGroups.Single().AttackTroopCells.Single();
             Assert.Equal(10, cell.TotalCount.Value);
             Assert.InRange(moving.MoveProgress.LeftSeconds.Value, 3500, 3600);
+        }
+
+        [Fact]
+        public void TheMapListsASentUnitOnceWhenTheServerGivesItsId()
+        {
+            // The map scene's view (MapSceneView) enables the map's context, which shows the
+            // user's sector on the static data's grid; the start example's map scene has no such
+            // view.
+            StaticMapData grid = null;
+            Dictionary<int, string> skins = null;
+            EditStatic(data =>
+            {
+                grid = data.MapData;
+                skins = data.DefaultSectorSkinTypes;
+                data.MapData = new StaticMapData { GridStep = 10 };
+                data.DefaultSectorSkinTypes = new Dictionary<int, string> { { 0, "sector" } };
+            });
+            EditUser(user => AppModel.UserNotes[user.Id].MapPos = user.RawGameData.MapPos = new MapPos(100, 100));
+            var map = AppViewModel.SceneManager.GlobalMap;
+            var enabled = SignedInSession.Run(() => map.Enabled);
+            SignedInSession.Run(map.Enable);
+            SignedInSession.StepFrames(1);
+            var listed = SignedInSession.Run(() => map.Units.Count);
+            // The unit goes out under the client's own id; the server's answer gives it its id.
+            var me = SignedInSession.Run(() => AppModel.UserId);
+            var payload = new TroopsPayload { Order = TroopsOrderId.Occupation, Troops = new Troops { CountByType = new Dictionary<int, long> { { (int)TroopsTypeId.InfantryUnit1, 10 } } } };
+            var answer = new Unit { UnitId = 4242, OwnerUserId = me, TargetUserId = -5, TroopsPayload = payload };
+            answer.MoveForward(DateTime.UtcNow, TimeSpan.FromHours(1));
+            try
+            {
+                SignedInSession.SetNextAnswer("SendUnit", answer.ToJsonStr(false));
+                var done = false;
+                SignedInSession.Run(() =>
+                {
+                    new UnitSendCmd(me, -5, null, payload).IfOk(c => done = true).Execute();
+                    // The frame after the send lists the unit under the client's id, before the
+                    // answer comes.
+                    UnityEngine.EngineLoop.Step();
+                });
+                SignedInSession.StepUntil(() => done, "the unit to be sent");
+                SignedInSession.StepFrames(1);
+
+                Assert.Equal(listed + 1, SignedInSession.Run(() => map.Units.Count));
+            }
+            finally
+            {
+                EditUser(user => user.Units.GetUnits().Where(u => u.UnitId == 4242).ToList().ForEach(user.Units.Remove));
+                if (!enabled)
+                {
+                    SignedInSession.Run(map.Disable);
+                }
+                EditStatic(data =>
+                {
+                    data.MapData = grid;
+                    data.DefaultSectorSkinTypes = skins;
+                });
+            }
         }
 
         /// <summary>

@@ -9,7 +9,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 	
 	/// <summary>
 	/// A moving unit on the global map: where it flies from and to, how long the flight takes and
-	/// how much of it is done. Keyed by the unit's combined id.
+	/// how much of it is done. Keyed by the unit's combined id as it was when set, the key its set
+	/// keeps it under, though the id changes once the server gives the unit its id.
 	/// </summary>
 	public class GlobalMapUnitContext : global::Assets.ViewModel.Base.Controls.MainScene.Map.GlobalMapItemContext, IKeyAdapter, ISettableContext<Unit>
 	{
@@ -26,12 +27,13 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		public readonly Property<GlobalMapUnitType> UnitType = new Property<GlobalMapUnitType>();
 		
 		private Unit _unit;
+		private long _key = -1;
 		
 		public long Key
 		{
 			get
 			{
-				return this._unit != null ? this._unit.GetCombinedId() : -1;
+				return this._key;
 			}
 		}
 		
@@ -41,6 +43,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		public void Set(Unit value)
 		{
 			this._unit = value;
+			this._key = value != null ? value.GetCombinedId() : -1;
 			this.MarkAsDirty();
 		}
 		
