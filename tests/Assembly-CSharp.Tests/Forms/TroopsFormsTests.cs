@@ -18,6 +18,8 @@ using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Json;
 using Assets.Model.Base.Gameplay.Map;
+using Assets.Model.Base.Gameplay.Users.Notes;
+using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Views.Base.Forms;
@@ -166,7 +168,13 @@ namespace Assembly_CSharp.Tests.Forms
             finally
             {
                 Dispose();
-                EditUser(user => user.Sector.Buildings.Remove(radar));
+                EditUser(user =>
+                {
+                    user.Sector.Buildings.Remove(radar);
+                    // The locations that the form's opening found with the radar, kept for its
+                    // level, go with it.
+                    user.Locations.UpdateRadarLocations(0, new MapOutput { LocationNotes = new List<LocationNote>(), UserNotes = new List<UserNote>() });
+                });
                 EditStatic(data =>
                 {
                     data.SceneObjectTypes.Remove(radarType);
@@ -196,6 +204,9 @@ namespace Assembly_CSharp.Tests.Forms
                     SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
                         + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
                         + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
+                    // The radar's search, which the map asks for too; the form's opening finds it
+                    // kept for the radar's level.
+                    Assert.True(SignedInSession.Execute(() => new GetRadarLocationsCmd()));
 
                     var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
 
