@@ -6,8 +6,12 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Chat;
+using Assets.Model.Base.Gameplay.AutoRefresh;
+using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Messages.Data;
+using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Forms.Chat;
 using Assets.ViewModel.Base.Forms.Mail;
 using Json;
@@ -110,6 +114,31 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheNewsMapButtonOpensTheMapAtTheNewsCoordinates()
+        {
+            var news = new GlobalMessage { Id = 33, Header = new LocalizedText { Value = "Rally" }, FromTime = DateTime.UtcNow, ActionOnRead = new ClientAction { Type = ClientActionType.OpenMap, ArgInt = 40, ArgInt2 = 60 } };
+            EditUser(user =>
+            {
+                // The user's sector stands on the map at 10,10.
+                user.RawGameData.MapPos = new MapPos(10, 10);
+                AppModel.UserNotes[AppModel.UserId].MapPos = user.RawGameData.MapPos;
+                user.Messages.UpdateGlobalMessages(new List<GlobalMessage> { news });
+            });
+            var form = OpenForm<NewsDetailsFormContext>(FormType.NewsDetailsForm, new NewsDetailsFormContext.State { Message = news });
+
+            var at = SignedInSession.Run(() =>
+            {
+                form.OnGotoButtonClick();
+                var shown = AppViewModel.SceneManager.GlobalMap.CurrentNormalPosition.Value;
+                // The map's own button goes back to the sector, where the session stays signed in.
+                AppViewModel.SceneManager.GlobalMap.OnGoToSectorClick();
+                return shown;
+            });
+
+            Assert.Equal((40, 60), (at.X, at.Y));
+        }
+
+        [Fact]
         public void TheChatListsTheRoomsAndSendsTheTypedLine()
         {
             var chat = OpenForm<ChatFormContext>(FormType.ChatForm);
@@ -121,6 +150,21 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => chat.MessageText.Set("Hi all"));
             Assert.True(chat.CanSend.Value);
             Assert.Contains("Hi all", Sent("ChatSendMessage", chat.OnSendClick).Body);
+        }
+
+        [Fact]
+        public void TheChatsPlayerPopupRepliesWithThePlayersName()
+        {
+            // The auto refresh brings the global room with a line of another player's.
+            SignedInSession.Run(() => AppModel.UserNotes.Update(new UserNote { Id = Writer + 2, UserName = "Scout" }));
+            SignedInSession.SetNextAnswer("AutoRefresh", "{\"chat\":{\"s\":78,\"i\":6,\"r\":[{\"r\":\"m\",\"m\":[{\"i\":6,\"u\":" + (Writer + 2) + ",\"n\":\"Scout\",\"m\":\"Anyone?\"}]}]}}");
+            Assert.True(SignedInSession.Execute(() => new AutoRefreshCmd()));
+            var chat = OpenForm<ChatFormContext>(FormType.ChatForm);
+            var popup = OpenPopupBy<ChatUserInteractionPopupContext>(AppViewModel.Popups, PopupType.ChatUserInteractionPopup, chat.Messages.Last().OnClick);
+
+            SignedInSession.Run(popup.OnReplyClick);
+
+            Assert.StartsWith("Scout", chat.MessageText.Value);
         }
     }
 }

@@ -5,6 +5,7 @@ using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Troops;
+using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits;
@@ -19,6 +20,8 @@ using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Json;
 using Assets.Model.Base.Gameplay.Map;
+using Assets.Model.Base.Gameplay.Users.Notes;
+using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Views.Base.Forms;
@@ -122,52 +125,148 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
-        public void TheRadarListsTheMinesTheServerFindsWithinItsRadius()
+        public void TheMapListsASentUnitOnceWhenTheServerGivesItsId()
         {
-            // A radar of level 1 in the sector, searching mines 12 fields around.
+            // The map scene's view (MapSceneView) enables the map's context, which shows the
+            // user's sector on the static data's grid; the start example's map scene has no such
+            // view.
+            StaticMapData grid = null;
+            Dictionary<int, string> skins = null;
+            EditStatic(data =>
+            {
+                grid = data.MapData;
+                skins = data.DefaultSectorSkinTypes;
+                data.MapData = new StaticMapData { GridStep = 10 };
+                data.DefaultSectorSkinTypes = new Dictionary<int, string> { { 0, "sector" } };
+            });
+            EditUser(user => AppModel.UserNotes[user.Id].MapPos = user.RawGameData.MapPos = new MapPos(100, 100));
+            var map = AppViewModel.SceneManager.GlobalMap;
+            var enabled = SignedInSession.Run(() => map.Enabled);
+            SignedInSession.Run(map.Enable);
+            SignedInSession.StepFrames(1);
+            var listed = SignedInSession.Run(() => map.Units.Count);
+            // The unit goes out under the client's own id; the server's answer gives it its id.
+            var me = SignedInSession.Run(() => AppModel.UserId);
+            var payload = new TroopsPayload { Order = TroopsOrderId.Occupation, Troops = new Troops { CountByType = new Dictionary<int, long> { { (int)TroopsTypeId.InfantryUnit1, 10 } } } };
+            var answer = new Unit { UnitId = 4242, OwnerUserId = me, TargetUserId = -5, TroopsPayload = payload };
+            answer.MoveForward(DateTime.UtcNow, TimeSpan.FromHours(1));
+            try
+            {
+                SignedInSession.SetNextAnswer("SendUnit", answer.ToJsonStr(false));
+                var done = false;
+                SignedInSession.Run(() =>
+                {
+                    new UnitSendCmd(me, -5, null, payload).IfOk(c => done = true).Execute();
+                    // The frame after the send lists the unit under the client's id, before the
+                    // answer comes.
+                    UnityEngine.EngineLoop.Step();
+                });
+                SignedInSession.StepUntil(() => done, "the unit to be sent");
+                SignedInSession.StepFrames(1);
+
+                Assert.Equal(listed + 1, SignedInSession.Run(() => map.Units.Count));
+            }
+            finally
+            {
+                EditUser(user => user.Units.GetUnits().Where(u => u.UnitId == 4242).ToList().ForEach(user.Units.Remove));
+                if (!enabled)
+                {
+                    SignedInSession.Run(map.Disable);
+                }
+                EditStatic(data =>
+                {
+                    data.MapData = grid;
+                    data.DefaultSectorSkinTypes = skins;
+                });
+            }
+        }
+
+        /// <summary>
+        /// The test run with a radar of level 1 in the sector, searching mines 12 fields around,
+        /// and the monsters tab's filter, which the form asks the server with on opening.
+        /// </summary>
+        private void WithRadar(Action test)
+        {
             var radarType = "{\"i\":138,\"n\":{\"c\":\"Radar\"},\"gi\":{\"li\":{\"1\":{\"u\":\"radar\"}},\"x\":2,\"y\":2},\"bi\":{\"lc\":[{\"rr\":12}]},\"si\":{\"ro\":[],\"l\":1,\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false);
             var radar = "{\"i\":5002,\"t\":138,\"c\":{\"l\":1},\"gi\":{\"x\":30,\"y\":30},\"bi\":{}}".FromJsonStr<SceneObject>(false);
-            StaticMineData mines = null;
             StaticMonsterData monsters = null;
             EditStatic(data =>
             {
                 data.SceneObjectTypes.Add(radarType);
-                mines = data.MineData;
                 monsters = data.MonsterData;
-                // The monsters tab's filter, which the form asks the server with on opening.
                 data.MonsterData = new StaticMonsterData { RadarFilterItems = new List<StaticMonsterData.RadarFileterItem> { new StaticMonsterData.RadarFileterItem { MonsterLevels = new[] { 1 } } } };
-                data.MineData = new StaticMineData { MineTypes = new[] { new MineType { TypeId = 5, ResourceType = ResourceTypeId.Uranium } } };
             });
             EditUser(user => user.Sector.Buildings.Add(radar));
             try
             {
-                // The user stands at 100,100; the server finds a uranium mine 3 fields away and one
-                // 20 fields away, outside the radius.
-                var at = new MapPos(100, 100);
-                EditUser(user => user.RawGameData.MapPos = at);
-                var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
-                SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
-                    + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
-                    + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
-
-                var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
-
-                Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
-                SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
-                Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
-                Assert.False(form.Mines.NoLocations.Value);
+                test();
             }
             finally
             {
                 Dispose();
-                EditUser(user => user.Sector.Buildings.Remove(radar));
+                EditUser(user =>
+                {
+                    user.Sector.Buildings.Remove(radar);
+                    // The locations that the form's opening found with the radar, kept for its
+                    // level, go with it.
+                    user.Locations.UpdateRadarLocations(0, new MapOutput { LocationNotes = new List<LocationNote>(), UserNotes = new List<UserNote>() });
+                });
                 EditStatic(data =>
                 {
                     data.SceneObjectTypes.Remove(radarType);
-                    data.MineData = mines;
                     data.MonsterData = monsters;
                 });
             }
+        }
+
+        [Fact]
+        public void TheRadarListsTheMinesTheServerFindsWithinItsRadius()
+        {
+            StaticMineData mines = null;
+            EditStatic(data =>
+            {
+                mines = data.MineData;
+                data.MineData = new StaticMineData { MineTypes = new[] { new MineType { TypeId = 5, ResourceType = ResourceTypeId.Uranium } } };
+            });
+            try
+            {
+                WithRadar(() =>
+                {
+                    // The user stands at 100,100; the server finds a uranium mine 3 fields away and
+                    // one 20 fields away, outside the radius.
+                    var at = new MapPos(100, 100);
+                    EditUser(user => user.RawGameData.MapPos = at);
+                    var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
+                    SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
+                        + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
+                        + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
+                    // The radar's search, which the map asks for too; the form's opening finds it
+                    // kept for the radar's level.
+                    Assert.True(SignedInSession.Execute(() => new GetRadarLocationsCmd()));
+
+                    var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
+
+                    Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
+                    SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
+                    Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
+                    Assert.False(form.Mines.NoLocations.Value);
+                });
+            }
+            finally
+            {
+                EditStatic(data => data.MineData = mines);
+            }
+        }
+
+        [Fact]
+        public void TheMapsRadarButtonOpensTheRadarOnItsLocationsTab()
+        {
+            WithRadar(() =>
+            {
+                var form = OpenFormBy<RadarContext>(FormType.RadarForm, AppViewModel.SceneManager.GlobalMap.OnRadarButtonClick);
+
+                Assert.Equal((int)RadarContext.Tab.RadarLocations, form.TabIndex.Value);
+            });
         }
 
         [Fact]
