@@ -1,6 +1,7 @@
-// Stand-in for the payments device plug-in (Assets.Dependencies.Payments). Off a device there is
-// no store to reach: loading the store fails and a purchase answers unpaid. Only a purchase that a
-// test sets through SetPurchase is bought, reported and then consumed.
+// Stand-in for the payments device plug-in (Assets.Dependencies.Payments). Off a device the store
+// has no catalogue of its own: loading it lists each product the game asks for under its id, with
+// no price of the store's (the game then shows its own), and a purchase answers unpaid. Only a
+// purchase that a test sets through SetPurchase is bought, reported and then consumed.
 using System;
 using System.Collections.Generic;
 using Assets.Model.Base.Common.Errors;
@@ -41,7 +42,15 @@ namespace Assets.Dependencies.Payments
 
         public static void LoadStore(string[] productIds)
         {
-            Fail(Receiver.OnStoreLoadFailedEvent, ErrorCode.InAppBillingUnavailable, "The store is not available off a device");
+            var products = new List<Product>();
+            foreach (var id in productIds)
+            {
+                products.Add(new Product { Sku = id, Title = id });
+            }
+            if (Receiver.OnStoreProductsLoadSuccessEvent != null)
+            {
+                Receiver.OnStoreProductsLoadSuccessEvent(products);
+            }
         }
 
         public static void PurchaseItem(string productId, string payload)

@@ -84,7 +84,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             SignedInSession.SetNextAnswer(method, AccountAnswer(gold));
             SignedInSession.Run(() =>
             {
-                AppModel.Payments.LoadStore(new List<IapProduct> { product });
+                AppModel.Payments.Products = new List<IapProduct> { product };
                 AppModel.Payments.TryPurchaseItem(product, null, null);
             });
             SignedInSession.StepUntil(() => ShopSession.Read(user => user.Resources.Raw.GoldMoney) == gold && !AppModel.Payments.IsBusy, "the purchase to be validated and consumed");
