@@ -1,9 +1,9 @@
 // Stand-in for the game's game server (one segment): checks each call's user, key, session and
 // signature, signs its answers, signs the user in with the static data and the user it keeps for
-// the account, shows another account's user to a visitor, and answers every other method with the
-// plain result its command reads (no game rules: the client computes them itself), or with the
-// answer a host set for the method's next call. The static data, the new user and the plain
-// results come from the files in Data/.
+// the account, shows another account's user to a visitor, takes a purchase as the call offers it,
+// and answers every other method with the plain result its command reads (no game rules: the
+// client computes them itself), or with the answer a host set for the method's next call. The
+// static data, the new user and the plain results come from the files in Data/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,7 +80,7 @@ namespace Servers
             var next = TakeNextAnswer(call.Method);
             if (next != null)
             {
-                return next.StartsWith("e") ? next : Signed(PlainAnswer(call, JToken.Parse(next)), seed);
+                return next.StartsWith("e") ? next : Signed(PlainAnswer(account, call, JToken.Parse(next)), seed);
             }
             switch (call.Method)
             {
@@ -99,8 +99,37 @@ namespace Servers
                     {
                         return Signed(visited.User.ToJsonStr(false), seed);
                     }
+                case "Buy":
+                    return Signed(PlainAnswer(account, call, Bought(account, JObject.Parse(call.Body)["o"])), seed);
             }
-            return Signed(PlainAnswer(call, _plainResults[call.Method] ?? new JObject()), seed);
+            return Signed(PlainAnswer(account, call, _plainResults[call.Method] ?? new JObject()), seed);
+        }
+
+        /// <summary>
+        /// A purchase as the call offers it: the object bought keeps its id (a new one, sent
+        /// without, gets the account's next), with the construction times that the client
+        /// reckoned for it, at the price that the call names (a building or a technology names
+        /// none: the stand-in takes nothing for it).
+        /// </summary>
+        private static JObject Bought(Account account, JToken input)
+        {
+            var bought = input["o"];
+            var id = (long)bought["i"];
+            if (id <= 0)
+            {
+                lock (account)
+                {
+                    id = ++account.LastObjectId;
+                }
+            }
+            var construction = bought["c"] as JObject;
+            return new JObject
+            {
+                ["i"] = id,
+                ["p"] = input["p"] as JObject ?? new JObject(),
+                ["t"] = construction == null ? null : construction["s"],
+                ["f"] = construction == null ? null : construction["f"]
+            };
         }
 
         private static string Signed(string json, string seed)
@@ -120,6 +149,8 @@ namespace Servers
                     account.User = _newUserText.FromJsonStr<User>(false);
                     account.User.Id = account.Id;
                     account.User.GameData.NormalizationTime = DateTime.UtcNow;
+                    // Its daily quests are as refreshed when it is made.
+                    account.User.GameData.QuestData.DailyData.LastRefreshTime = account.User.GameData.NormalizationTime;
                 }
                 if (input.UserSocialData != null)
                 {
@@ -143,6 +174,7 @@ namespace Servers
                     ServerTime = DateTime.UtcNow,
                     RefreshTimeoutMs = RefreshTimeoutMs,
                     ChatMaxMessagesPerRoom = ChatMaxMessagesPerRoom,
+                    AutoRefreshEnabled = true,
                     IsNewUser = isNewUser,
                     User = user,
                     UserFriendIds = new List<long>(),
@@ -155,7 +187,11 @@ namespace Servers
                     ResurrectionPrices = new Dictionary<int, double>(),
                     Quests = new List<Quest>(),
                     UnityProducts = new List<IapProduct>(),
-                    MobilePrices = new List<IapProduct>()
+                    // The store products that the game offers, which it then asks the store for.
+                    MobilePrices = new List<IapProduct>
+                    {
+                        new IapProduct { PaymentBundleId = 1, ProductId = "crystals.1", GoldMoney = 100, Amount = 0.99, PurchaseTier = 1, Weight = 1, CurrencyCode = "USD" }
+                    }
                 },
                 StaticData = knowsStaticData ? null : _staticDataText.FromJsonStr<StaticData>(false)
             }.ToJsonStr(false);
@@ -165,20 +201,27 @@ namespace Servers
         /// The method's result (the plain one comes from Data/plain-results.json, which names
         /// those that are not an empty object), in the envelope of a user or an alliance call when
         /// the call came in one; a user call's envelope says that the user is now one revision on
-        /// from the one the call knew, as after an edit. The auto refresh's own parts stand at the
-        /// envelope's top level.
+        /// from the latest that the call knew or the account answered with, as after an edit, so
+        /// that calls that crossed (an auto refresh and an edit) each move the user on. The auto
+        /// refresh's own parts stand at the envelope's top level.
         /// </summary>
-        private string PlainAnswer(Call call, JToken value)
+        private string PlainAnswer(Account account, Call call, JToken value)
         {
             var body = string.IsNullOrEmpty(call.Body) || !call.Body.StartsWith("{") ? null : JObject.Parse(call.Body);
             if (body != null && body["r"] != null && body["t"] != null && body["j"] != null)
             {
+                long revision;
+                lock (account)
+                {
+                    account.UserRevision = Math.Max(account.UserRevision, (long)body["r"]) + 1;
+                    revision = account.UserRevision;
+                }
                 var envelope = new ResponseDto<JToken>
                 {
                     ServerTime = DateTime.UtcNow,
                     RefreshTimeoutMs = RefreshTimeoutMs,
                     RefreshUserNoteTimeoutMs = RefreshUserNoteTimeoutMs,
-                    UserRevision = (long)body["r"] + 1,
+                    UserRevision = revision,
                     UserNormalizationTime = DateTime.UtcNow,
                     Value = value
                 }.ToJsonStr(false);

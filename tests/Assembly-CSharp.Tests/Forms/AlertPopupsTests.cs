@@ -5,7 +5,6 @@ using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Questinfo;
 using Assets.ViewModel.Base.Popups;
 using Xunit;
-using static Assembly_CSharp.Tests.Forms.FormSteps;
 
 namespace Assembly_CSharp.Tests.Forms
 {
@@ -17,7 +16,6 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheShortageAlertShowsTheMissingPermitsAndLeadsToTheMarket()
         {
-            MarketSells();
             var alert = OpenPopupBy<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, () => AppViewModel.Dialogs.ShowMissingItemsPopup(3, ItemTypeId.ConstractionItem));
 
             Assert.Equal(2, alert.Buttons.Count);
@@ -31,7 +29,6 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheCapacityAlertCountsTheLostMoneyAndClaimsOnOk()
         {
-            BuildingType(109, "Storage");
             var limit = ReadUser(u => u.Resources.ResourcesLimit.Money);
             var money = ReadUser(u => u.Resources.Raw.Money);
             var claimed = false;

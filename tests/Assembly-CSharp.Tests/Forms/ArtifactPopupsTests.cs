@@ -6,7 +6,6 @@ using Assets.ViewModel.Base.Forms.Artifacts;
 using Assets.ViewModel.Base.Popups;
 using Json;
 using Xunit;
-using static Assembly_CSharp.Tests.Forms.FormSteps;
 
 namespace Assembly_CSharp.Tests.Forms
 {
@@ -66,7 +65,6 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.True(artifact.ShowOpenInArsenalButton.Value);
             Assert.False(artifact.ShowUseButton.Value);
 
-            Build(139, "Artifact lab", 1);
             OpenFormBy<ArtifactsContext>(FormType.ArtifactsForm, artifact.OnOpenArsenalClicked);
         }
     }

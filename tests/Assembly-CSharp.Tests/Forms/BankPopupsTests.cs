@@ -47,7 +47,7 @@ namespace Assembly_CSharp.Tests.Forms
                 _questData = s.QuestData;
                 s.ItemsData = new StaticItemsData
                 {
-                    Items = (_items?.Items ?? new List<ItemType>()).Concat(new[]
+                    Items = _items.Items.Concat(new[]
                     {
                         "{'i':9641,'v':17,'g':{'n':{'c':'Shield'}}}".Replace('\'', '"').FromJsonStr<ItemType>(false),
                         "{'i':9642,'v':1,'r':{'g':120}}".Replace('\'', '"').FromJsonStr<ItemType>(false)

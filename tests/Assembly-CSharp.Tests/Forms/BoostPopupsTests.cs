@@ -37,7 +37,7 @@ namespace Assembly_CSharp.Tests.Forms
                     new ResourceMiningBoostType { BoostTypeId = BoostTypeId.ResourcesMoney, Percentage = 25, ItemId = 9631 },
                     new ResourceMiningBoostType { BoostTypeId = BoostTypeId.ResourcesUranium, Percentage = 25, ItemId = 9632 }
                 };
-                s.ItemsData = new StaticItemsData { Items = (itemsData?.Items ?? new List<ItemType>()).Concat(items).ToList() };
+                s.ItemsData = new StaticItemsData { Items = itemsData.Items.Concat(items).ToList() };
             });
             EditUser(u =>
             {

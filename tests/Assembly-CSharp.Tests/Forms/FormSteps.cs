@@ -2,20 +2,15 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using Assembly_CSharp.Tests.Session;
-using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Static;
-using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Localization;
-using Json;
 
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
-    /// What the user does around a form: a building put in the sector, a button of a view
-    /// pressed, and the call that a press sent.
+    /// What the user does around a form: a building of the sector, a button of a view pressed,
+    /// and the call that a press sent.
     /// </summary>
     internal static class FormSteps
     {
@@ -36,73 +31,11 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         /// <summary>
-        /// The building type in the static data, as a new static data would bring it.
+        /// The user's building of that type, of the sector that the new user gets.
         /// </summary>
-        public static void BuildingType(int typeId, string name)
+        public static SceneObject Building(int typeId)
         {
-            SignedInSession.Run(() =>
-            {
-                var data = StaticData.Current;
-                if (!data.SceneObjectTypes.Exists(t => t.Id == typeId))
-                {
-                    data.SceneObjectTypes.Add(("{\"i\":" + typeId + ",\"n\":{\"c\":\"" + name + "\"},\"bi\":{\"g\":4,\"lc\":[{},{},{}]},\"si\":{\"lc\":[{\"p\":{}},{\"p\":{}},{\"p\":{}}]}}").FromJsonStr<SceneObjectType>(false));
-                    StaticData.Current = data;
-                }
-            });
-        }
-
-        /// <summary>
-        /// The building, of that type and at that level, in the user's sector.
-        /// </summary>
-        public static SceneObject Build(int typeId, string name, int level)
-        {
-            BuildingType(typeId, name);
-            return SignedInSession.Run(() =>
-            {
-                using (var user = AppModel.EditUser())
-                {
-                    var building = user.Sector.GetBuildingByType(typeId);
-                    if (building == null)
-                    {
-                        building = ("{\"i\":" + (5000 + typeId) + ",\"t\":" + typeId + ",\"c\":{\"l\":" + level + "},\"bi\":{},\"gi\":{\"x\":1,\"y\":1}}").FromJsonStr<SceneObject>(false);
-                        user.RawGameData.Sector.SectorScene.SceneObjects.Add(building);
-                    }
-                    return building;
-                }
-            });
-        }
-
-        /// <summary>
-        /// The market's static data with the ids of the items it sells, where the static data
-        /// has none.
-        /// </summary>
-        public static void MarketSells(params int[] itemIds)
-        {
-            SignedInSession.Run(() =>
-            {
-                var data = StaticData.Current;
-                if (data.BlackMarketData == null)
-                {
-                    data.BlackMarketData = "{\"a\":[],\"i\":[],\".as\":[]}".FromJsonStr<Assets.Model.Base.Gameplay.Static.Data.StaticBlackMarketData>(false);
-                }
-                if (data.BlackMarketData.ResourcesPerGoldPrice == null)
-                {
-                    data.BlackMarketData.ResourcesPerGoldPrice = new System.Collections.Generic.Dictionary<Assets.Model.Base.Gameplay.Common.ResourceTypeId, double>
-                    {
-                        { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Money, 100 }, { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Uranium, 100 }, { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Titanite, 100 }, { Assets.Model.Base.Gameplay.Common.ResourceTypeId.Silver, 100 }
-                    };
-                }
-                if (data.SectorSkinTypes == null)
-                {
-                    data.SectorSkinTypes = new Assets.Model.Base.Gameplay.SectorScene.SectorSkinType[0];
-                }
-                if (data.ResurrectionData == null)
-                {
-                    data.ResurrectionData = new Assets.Model.Base.Gameplay.Static.Data.StaticResurrectionData();
-                }
-                data.BlackMarketData.ItemsForSale = itemIds;
-                StaticData.Current = data;
-            });
+            return SignedInSession.ReadUser(user => user.Sector.GetBuildingByType(typeId));
         }
 
         /// <summary>

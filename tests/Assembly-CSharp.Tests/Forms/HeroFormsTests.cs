@@ -6,8 +6,6 @@ using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
@@ -20,7 +18,6 @@ using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.Hero;
 using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.Popups.Hero;
-using Json;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
@@ -29,7 +26,7 @@ namespace Assembly_CSharp.Tests.Forms
     /// The hero's forms on a hero of level 1 with a half-worn rifle in hand, a shotgun, a spare
     /// rifle and a helmet in the inventory, two kinds of craft materials, 3 skill points, no skin
     /// chosen yet and 500 silver; the static hero data has its levels, skins, items, recipes and
-    /// materials (the stand-in's new user and static data have none of these).
+    /// materials, in place of the stand-in's one of each.
     /// </summary>
     public class HeroFormsTests : FormJobs, IDisposable
     {
@@ -246,28 +243,16 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheForgeListsTheRecipeKindsWithTheRecipesTheMaterialsAllow()
         {
-            // The hero's workshop in the sector.
-            var workshopType = "{\"i\":156,\"n\":{\"c\":\"Workshop\"},\"bi\":{\"lc\":[{}]}}".FromJsonStr<SceneObjectType>(false);
-            var workshop = "{\"i\":5001,\"t\":156,\"c\":{\"l\":1}}".FromJsonStr<SceneObject>(false);
-            EditStatic(data => data.SceneObjectTypes.Add(workshopType));
-            EditUser(user => user.Sector.Buildings.Add(workshop));
-            try
-            {
-                var forge = OpenForm<ForgeFormContext>(FormType.ForgeForm, new ForgeFormContext.State { TabToOpen = ForgeFormContext.Tab.Recipes });
+            // The hero's workshop is in the new user's sector.
+            var forge = OpenForm<ForgeFormContext>(FormType.ForgeForm, new ForgeFormContext.State { TabToOpen = ForgeFormContext.Tab.Recipes });
 
-                Assert.Equal("Workshop", forge.TitleText.Value);
-                Assert.False(forge.CraftingExists.Value);
-                var weapons = Refreshed(forge.RecipesTab).RecipesList.Single();
-                Assert.Equal("Weapons", weapons.KindName.Value);
-                Assert.Equal("2", weapons.AllKindRecipesCount.Value);
-                // The three scraps and three wires make either recipe.
-                Assert.Equal("2", weapons.RecipesReadyToCreateCount.Value);
-            }
-            finally
-            {
-                EditUser(user => user.Sector.Buildings.Remove(workshop));
-                EditStatic(data => data.SceneObjectTypes.Remove(workshopType));
-            }
+            Assert.Equal("Workshop", forge.TitleText.Value);
+            Assert.False(forge.CraftingExists.Value);
+            var weapons = Refreshed(forge.RecipesTab).RecipesList.Single();
+            Assert.Equal("Weapons", weapons.KindName.Value);
+            Assert.Equal("2", weapons.AllKindRecipesCount.Value);
+            // The three scraps and three wires make either recipe.
+            Assert.Equal("2", weapons.RecipesReadyToCreateCount.Value);
         }
 
         [Fact]

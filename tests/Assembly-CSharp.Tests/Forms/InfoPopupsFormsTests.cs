@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
-using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Popups;
-using Json;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
@@ -42,34 +39,16 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheTwoColumnBonusPopupListsTheSenatesBuildingSpeedByLevel()
         {
-            var types = SignedInSession.Run(() => StaticData.Current.SceneObjectTypes);
-            var senate = "{\"i\":100,\"n\":{\"c\":\"Senate\"},\"bi\":{\"lc\":[{\"c\":5},{\"c\":10},{\"c\":15}]}}".FromJsonStr<SceneObjectType>(false);
-            SignedInSession.Run(() =>
+            var bonuses = OpenPopup<BonusesPopupContext>(AppViewModel.Alerts, PopupType.TwoColumnBonusPopup, new BonusesPopupContext.State
             {
-                types.Add(senate);
-                StaticData.Current = StaticData.Current;
+                BuildTypeId = 100,
+                PopupType = PopupType.TwoColumnBonusPopup
             });
-            try
-            {
-                var bonuses = OpenPopup<BonusesPopupContext>(AppViewModel.Alerts, PopupType.TwoColumnBonusPopup, new BonusesPopupContext.State
-                {
-                    BuildTypeId = 100,
-                    PopupType = PopupType.TwoColumnBonusPopup
-                });
 
-                Assert.EndsWith("Senate", bonuses.BuildingName.Value);
-                Assert.Equal(new[] { 1, 2, 3 }, bonuses.TwoColumnBonuses.Select(b => b.BonusLevel.Value).ToArray());
-                Assert.Equal(new[] { "-5%", "-10%", "-15%" }, bonuses.TwoColumnBonuses.Select(b => b.FirstBonus.Value).ToArray());
-                Assert.Empty(bonuses.OneColumnBonuses);
-            }
-            finally
-            {
-                SignedInSession.Run(() =>
-                {
-                    types.Remove(senate);
-                    StaticData.Current = StaticData.Current;
-                });
-            }
+            Assert.EndsWith("Senate", bonuses.BuildingName.Value);
+            Assert.Equal(new[] { 1, 2 }, bonuses.TwoColumnBonuses.Select(b => b.BonusLevel.Value).ToArray());
+            Assert.Equal(new[] { "-5%", "-10%" }, bonuses.TwoColumnBonuses.Select(b => b.FirstBonus.Value).ToArray());
+            Assert.Empty(bonuses.OneColumnBonuses);
         }
     }
 }

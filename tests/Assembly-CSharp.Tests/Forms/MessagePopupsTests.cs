@@ -2,7 +2,6 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Misc;
-using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Misc;
@@ -24,11 +23,6 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheNoteOnAPlayerKeepsTheChosenTypeAndTheTrimmedCommentAndRedrawsItsBookmark()
         {
-            EditStatic(data =>
-            {
-                data.KnownUsersData = data.KnownUsersData ?? new StaticKnownUsersData();
-                data.KnownUsersData.FavoriteUsersLimit = 10;
-            });
             var bookmark = new BookmarkButtonContext();
             SignedInSession.Run(() => bookmark.Set(Player));
 

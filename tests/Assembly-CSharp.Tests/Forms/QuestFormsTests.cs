@@ -82,6 +82,7 @@ namespace Assembly_CSharp.Tests.Forms
         public void TheDailyQuestsFormListsThePersonalDailiesAndCountsTheCompletedOnes()
         {
             double[] hours = null, prices = null;
+            StaticDailyQuestData daily = null;
             EditStatic(s =>
             {
                 hours = s.InstantObjectHours;
@@ -89,6 +90,7 @@ namespace Assembly_CSharp.Tests.Forms
                 // An hour of a boost costs 10 gold.
                 s.InstantObjectHours = new double[] { 0, 10 };
                 s.InstantObjectPricePerHour = new double[] { 10, 10 };
+                daily = s.DailyQuestData;
                 s.DailyQuestData = new StaticDailyQuestData
                 {
                 RefreshesNumberPerDay = 3,
@@ -97,7 +99,6 @@ namespace Assembly_CSharp.Tests.Forms
                 QuestDescriptions = new List<DailyQuestDescription> { new DailyQuestDescription { QuestId = 5, Kind = DailyQuestKind.Daily }, new DailyQuestDescription { QuestId = 6, Kind = DailyQuestKind.Daily } }
                 };
             });
-            EditUser(u => u.RawGameData.QuestData.DailyData = new UserQuestDataDaily { LastRefreshTime = DateTime.UtcNow });
             try
             {
                 OpenQuest(new Quest { Id = 180005, PrototypeId = 180005, CategoryId = QuestCategoryId.Daily }, QuestStateId.InProgress, DateTime.UtcNow);
@@ -112,10 +113,9 @@ namespace Assembly_CSharp.Tests.Forms
             }
             finally
             {
-                EditUser(u => u.RawGameData.QuestData.DailyData = null);
                 EditStatic(s =>
                 {
-                    s.DailyQuestData = null;
+                    s.DailyQuestData = daily;
                     s.InstantObjectHours = hours;
                     s.InstantObjectPricePerHour = prices;
                 });

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Assembly_CSharp.Tests.Session;
-using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Artifacts;
 using Assets.ViewModel.Base.Forms.Bunker;
@@ -15,7 +11,6 @@ using Assets.ViewModel.Base.Forms.CommandCenter;
 using Assets.ViewModel.Base.Forms.Cyberlab;
 using Assets.ViewModel.Base.Forms.Embassy;
 using Assets.ViewModel.Base.Forms.TradeGateway;
-using Json;
 using Newtonsoft.Json.Linq;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Xunit;
@@ -47,7 +42,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheTradeGatewaySearchesTheSelectedRangeOfResources()
         {
-            var gateway = Tap<TradeGatewayContext>(Build(124, "Trade gateway", 1), FormType.TradeGatewayForm);
+            var gateway = Tap<TradeGatewayContext>(Building(124), FormType.TradeGatewayForm);
 
             // A tap opens the delivery tab, with the saved range of its sliders.
             Assert.Equal((int)TradeGatewayContext.Tab.Resources, gateway.TabIndex.Value);
@@ -70,31 +65,21 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheEmbassyShowsTheConsulateOnItsBuildingTab()
         {
-            // The market's rates price the building's instant upgrade.
-            MarketSells();
-            var embassy = Tap<EmbassyContext>(Build(101, "Consulate", 2), FormType.EmbassyForm);
+            var embassy = Tap<EmbassyContext>(Building(101), FormType.EmbassyForm);
 
             Assert.Equal("Consulate", embassy.TitleText.Value);
             Assert.Equal((int)EmbassyContext.Tab.BuildingInfo, embassy.TabIndex.Value);
-            Assert.Equal(2, embassy.BuildingInfo.Level.Value);
+            Assert.Equal(1, embassy.BuildingInfo.Level.Value);
         }
 
         [Fact]
         public void TheCyberlabCountsTheFriendsAndCyborgs()
         {
-            EditStatic(s =>
-            {
-                if (s.CyborgData == null)
-                {
-                    s.CyborgData = new StaticCyborgData { CyborgsLimit = 10, CyborgsCreatedDailyLimit = 3 };
-                }
-            });
-
             var cyborgs = ReadUser(u => u.CyborgData.CyborgsCount);
             var madeToday = ReadUser(u => u.CyborgData.TodayCyborgsCreatedByMe);
             var limits = SignedInSession.Run(() => StaticData.Current.CyborgData);
 
-            var lab = Tap<CyberlabContext>(Build(600, "Cyberlab", 1), FormType.CyberlabForm);
+            var lab = Tap<CyberlabContext>(Building(600), FormType.CyberlabForm);
 
             Assert.Equal(0f, lab.FriendsTab.FriendsCount.Value);
             Assert.Equal(cyborgs, lab.FriendsTab.CyborgsCount.Value);
@@ -123,7 +108,7 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             });
 
-            var center = Tap<CommandCenterContext>(Build(110, "Command center", 1), FormType.CommandCenterForm);
+            var center = Tap<CommandCenterContext>(Building(110), FormType.CommandCenterForm);
 
             var rows = center.TroopsInSector.TroopsInSectorList;
             Assert.Equal(2, rows.Count);
@@ -135,8 +120,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheBunkerIsEmptyOfTroops()
         {
-            MarketSells();
-            var bunker = Tap<BunkerContext>(Build(150, "Bunker", 1), FormType.BunkerForm);
+            var bunker = Tap<BunkerContext>(Building(150), FormType.BunkerForm);
 
             Assert.True(bunker.IsEmpty.Value);
             Assert.Equal(1, bunker.BuildingInfoTab.Level.Value);
@@ -145,12 +129,9 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheArtifactsFormLaysOutItsCells()
         {
-            // Two active slots a kind; the user's layout, as the server keeps it: the storage
-            // beyond its first ten slots locked.
-            EditStatic(s => s.ArtifactData.ActiveArtifactsNumberByKind = 2);
-            EditUser(u => u.RawGameData.ArtifactData.ArtifactsLayout = Enumerable.Range(0, 66).Select(i => i >= 26 ? -1L : 0L).ToList());
-
-            var artifacts = Tap<ArtifactsContext>(Build(139, "Artifact lab", 1), FormType.ArtifactsForm);
+            // Two active slots a kind; the new user's layout: the storage beyond its first ten
+            // slots locked.
+            var artifacts = Tap<ArtifactsContext>(Building(139), FormType.ArtifactsForm);
 
             Assert.Equal(6, artifacts.ActiveCells.Count);
             Assert.Equal(10, artifacts.QuarantineCells.Count);
@@ -160,9 +141,9 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheMarketLaysOutItsItemsThreeToARow()
         {
-            MarketSells(1, 2, 3, 4);
+            EditStatic(s => s.BlackMarketData.ItemsForSale = new[] { 1, 2, 3, 4 });
 
-            var market = Tap<Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext>(Build(120, "Market", 1), FormType.BlackMarketForm);
+            var market = Tap<Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext>(Building(120), FormType.BlackMarketForm);
 
             Assert.Equal((int)Assets.ViewModel.Base.Forms.BlackMarket.BlackMarketContext.BMTabs.Items, market.GlobalTabIndex.Value);
             Assert.Equal(2, market.Items.Rows.Count);

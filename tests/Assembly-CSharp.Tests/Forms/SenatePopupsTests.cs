@@ -1,7 +1,6 @@
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
-using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.SelectAvatar;
@@ -37,11 +36,6 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheEnemiesStatisticListsTheKnownEnemiesNewestFirst()
         {
-            EditStatic(data =>
-            {
-                data.KnownUsersData = data.KnownUsersData ?? new StaticKnownUsersData();
-                data.KnownUsersData.EnemiesLimit = 10;
-            });
             SignedInSession.Run(() =>
             {
                 AppModel.UserNotes.Update(new UserNote { Id = 990001, UserName = "Wolf" });

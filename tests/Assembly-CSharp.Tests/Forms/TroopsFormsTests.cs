@@ -13,12 +13,7 @@ using Assets.ViewModel.Base.Forms.SendTroops;
 using Assets.ViewModel.Base.Forms.Radar;
 using Assets.ViewModel.Base.Forms.Bank;
 using Assets.Model.Base.Gameplay.Payments;
-using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Json;
-using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.Static.Data;
-using Assets.Model.Base.Gameplay.Common;
 using Assets.Views.Base.Forms;
 using Xunit;
 
@@ -32,8 +27,8 @@ namespace Assembly_CSharp.Tests.Forms
         public TroopsFormsTests()
         {
             // The troop forms list only the groups OwnArmy, Robots, OwnEquipment, Gear and
-            // AbandonedArmy, while the stand-in's only troop, the trooper, is of the unit shop's
-            // group Human: the trooper is put in the own army group for these forms.
+            // AbandonedArmy, while the stand-in's units are of the unit shop's groups (the
+            // trooper of Human): the trooper is put in the own army group for these forms.
             EditStatic(data => StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1).TroopsInfo.GroupId = TroopsGroupId.OwnArmy);
             EditUser(user => user.Troops.Get().CountByType[(int)TroopsTypeId.InfantryUnit1] = 25);
         }
@@ -88,50 +83,20 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheRadarListsTheMinesTheServerFindsWithinItsRadius()
         {
-            // A radar of level 1 in the sector, searching mines 12 fields around.
-            var radarType = "{\"i\":138,\"n\":{\"c\":\"Radar\"},\"gi\":{\"li\":{\"1\":{\"u\":\"radar\"}},\"x\":2,\"y\":2},\"bi\":{\"lc\":[{\"rr\":12}]},\"si\":{\"ro\":[],\"l\":1,\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false);
-            var radar = "{\"i\":5002,\"t\":138,\"c\":{\"l\":1},\"gi\":{\"x\":30,\"y\":30},\"bi\":{}}".FromJsonStr<SceneObject>(false);
-            StaticMineData mines = null;
-            StaticMonsterData monsters = null;
-            EditStatic(data =>
-            {
-                data.SceneObjectTypes.Add(radarType);
-                mines = data.MineData;
-                monsters = data.MonsterData;
-                // The monsters tab's filter, which the form asks the server with on opening.
-                data.MonsterData = new StaticMonsterData { RadarFilterItems = new List<StaticMonsterData.RadarFileterItem> { new StaticMonsterData.RadarFileterItem { MonsterLevels = new[] { 1 } } } };
-                data.MineData = new StaticMineData { MineTypes = new[] { new MineType { TypeId = 5, ResourceType = ResourceTypeId.Uranium } } };
-            });
-            EditUser(user => user.Sector.Buildings.Add(radar));
-            try
-            {
-                // The user stands at 100,100; the server finds a uranium mine 3 fields away and one
-                // 20 fields away, outside the radius.
-                var at = new MapPos(100, 100);
-                EditUser(user => user.RawGameData.MapPos = at);
-                var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
-                SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
-                    + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
-                    + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
+            // The user's radar of level 1 searches mines 10 fields around its sector at 100,100;
+            // the server finds a uranium mine 3 fields away and one 20 fields away, outside the
+            // radius.
+            var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
+            SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
+                + "{\"i\":-9001,\"m\":{\"x\":103,\"y\":100},\"n\":{\"t\":1,\"f\":\"" + found + "\",\"l\":2}},"
+                + "{\"i\":-9002,\"m\":{\"x\":120,\"y\":100},\"n\":{\"t\":1,\"f\":\"" + found + "\",\"l\":2}}]}");
 
-                var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
+            var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
 
-                Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
-                SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
-                Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
-                Assert.False(form.Mines.NoLocations.Value);
-            }
-            finally
-            {
-                Dispose();
-                EditUser(user => user.Sector.Buildings.Remove(radar));
-                EditStatic(data =>
-                {
-                    data.SceneObjectTypes.Remove(radarType);
-                    data.MineData = mines;
-                    data.MonsterData = monsters;
-                });
-            }
+            Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
+            SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
+            Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
+            Assert.False(form.Mines.NoLocations.Value);
         }
 
         [Fact]

@@ -18,11 +18,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
     [Collection("Shared model state")]
     public class BlackMarketCommandsTests : IClassFixture<FreshStart>
     {
-        public BlackMarketCommandsTests()
-        {
-            ShopSession.CompleteUser();
-        }
-
         [Fact]
         public void BuyResourcesChargesTheServersPriceForTheServersResources()
         {
@@ -44,12 +39,10 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         {
             ShopSession.EditStaticData(data =>
             {
-                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData { Items = new List<BlackMarketItem>() };
                 data.BlackMarketData.CaravansCapacityBoosts = new List<CaravansCapacityBoostType>
                 {
                     new CaravansCapacityBoostType { TypeId = CaravansCapacityBoostTypeId.BoostValue2, Price = Resources.FromGoldMoney(15), BoostValue = 20 }
                 };
-                data.KnownUsersData = data.KnownUsersData ?? new StaticKnownUsersData();
                 data.KnownUsersData.MaxCaravansCapacityBoost = 50;
             });
             ShopSession.SetResources(Resources.FromGoldMoney(40));
@@ -67,12 +60,10 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         {
             ShopSession.EditStaticData(data =>
             {
-                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData { Items = new List<BlackMarketItem>() };
                 data.BlackMarketData.ExtraFavoriteUsersBoosts = new List<ExtraFavoriteUsersBoostType>
                 {
                     new ExtraFavoriteUsersBoostType { TypeId = ExtraFavoriteUsersBoostTypeId.BoostValue1, Price = Resources.FromGoldMoney(10), BoostValue = 5 }
                 };
-                data.KnownUsersData = data.KnownUsersData ?? new StaticKnownUsersData();
                 data.KnownUsersData.MaxExtraFavoriteUsersLimit = 10;
             });
             ShopSession.SetResources(Resources.FromGoldMoney(30));
@@ -139,7 +130,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         public void BuyResurrectionChargesTheGoldPriceAndRefundsTheServersDiscount()
         {
             ShopSession.EnsureTypes(new SceneObjectType { Id = 9801, TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } } });
-            ShopSession.EditStaticData(data => data.ResurrectionData = data.ResurrectionData ?? new StaticResurrectionData());
             ShopSession.SetResources(new Resources(10, 1000));
             ShopSession.Edit(user =>
             {
@@ -163,7 +153,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             ShopSession.EnsureTypes(new SceneObjectType { Id = 9804, TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } } });
             ShopSession.EditStaticData(data =>
             {
-                data.BlackMarketData = data.BlackMarketData ?? new StaticBlackMarketData { Items = new List<BlackMarketItem>() };
                 data.BlackMarketData.TroopTypes = new[] { new BlackMarketTroopsType { TroopsTypeId = (TroopsTypeId)9804, MinCount = 1, MaxCount = 10, Price = Resources.FromGoldMoney(2) } };
             });
             ShopSession.SetResources(new Resources(20, 1000));
@@ -186,7 +175,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             var skin = new SectorSkinType { Id = id, Price = Resources.FromGoldMoney(30), DateExpires = DateTime.UtcNow.AddDays(1), Status = SectorSkinTypeStatuses.Normal };
             ShopSession.EditStaticData(data =>
             {
-                var skins = new List<SectorSkinType>(data.SectorSkinTypes ?? new SectorSkinType[0]);
+                var skins = new List<SectorSkinType>(data.SectorSkinTypes);
                 skins.RemoveAll(s => s.Id == id);
                 skins.Add(skin);
                 data.SectorSkinTypes = skins.ToArray();

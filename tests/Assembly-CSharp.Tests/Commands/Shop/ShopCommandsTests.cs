@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
@@ -23,11 +22,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
     [Collection("Shared model state")]
     public class ShopCommandsTests : IDisposable, IClassFixture<FreshStart>
     {
-        public ShopCommandsTests()
-        {
-            ShopSession.CompleteUser();
-        }
-
         public void Dispose()
         {
             ShopSession.RemoveTestBuildings();
@@ -155,7 +149,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         {
             ShopSession.EditStaticData(data =>
             {
-                data.ItemsData = data.ItemsData ?? new StaticItemsData { Items = new List<ItemType>() };
                 data.ItemsData.Items.RemoveAll(i => i.Id == 9805);
                 data.ItemsData.Items.Add(new ItemType { Id = 9805, BoostData = new ItemBoostData(), GraphicsInfo = new ItemGraphicsInfo { ActivationMessage = new LocalizedText { Value = "boost" } } });
             });
@@ -186,7 +179,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         public void BuyBoostTdrFinishesABuildingUnderConstructionAtOnce()
         {
             var building = ShopSession.PlaceBuilding(ShopSession.BuildingType(8807), 5007, 60, level: 0);
-            ShopSession.EditStaticData(data => data.UserLevelData = data.UserLevelData ?? new StaticUserLevelData { PointsForLevel = Enumerable.Repeat(int.MaxValue, 100).ToArray() });
             ShopSession.Edit(user => user.ConstructionData.SetConstructionPeriod(building, user.Normalization.Time));
             ShopSession.SetResources(Resources.FromGoldMoney(100));
             var price = SignedInSession.Run(() => ShopSession.Read(user => user.Shop.GetInstantObjectPrice(BoostTypeId.InstantBuilding, 5007)));

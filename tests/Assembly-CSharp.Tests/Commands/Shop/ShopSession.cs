@@ -8,7 +8,6 @@ using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
-using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.ResourcesConversion.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Newtonsoft.Json.Linq;
@@ -44,19 +43,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         public static void EditStaticData(Action<StaticData> edit)
         {
             SignedInSession.EditStatic(edit);
-        }
-
-        /// <summary>
-        /// Gives the user the hero's craft factory and the resources conversion part, which the
-        /// stand-in's new user lacks and which the normalizer reads when the user's effects change.
-        /// </summary>
-        public static void CompleteUser()
-        {
-            Edit(user =>
-            {
-                user.RawGameData.HeroData.CraftFactory = user.RawGameData.HeroData.CraftFactory ?? new HeroCraftFactory();
-                user.RawGameData.ResourcesConversionData = user.RawGameData.ResourcesConversionData ?? new UserResourcesConversionData { NextJobId = 1 };
-            });
         }
 
         /// <summary>

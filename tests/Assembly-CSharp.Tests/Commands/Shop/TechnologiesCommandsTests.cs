@@ -39,7 +39,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         [Fact]
         public void BuyTechnologyStartsItsResearchUnderTheServersIdAndTimes()
         {
-            ShopSession.CompleteUser();
             ShopSession.EnsureTypes(new SceneObjectType
             {
                 Id = 9803,

@@ -15,7 +15,6 @@ namespace Assembly_CSharp.Tests.Commands.Shop
     {
         public TradingCommandsTests()
         {
-            ShopSession.CompleteUser();
             ShopSession.Edit(user =>
             {
                 user.ConstructionData.CaravanQuantity = 3;

@@ -46,7 +46,7 @@ namespace Assembly_CSharp.Tests.Commands.World
         [Fact]
         public void SellArtifactTakesItOutOfItsSlotAndCreditsTheServerPrice()
         {
-            Layout(new Dictionary<long, string> { { 6, "{\"i\":41,\"t\":9300,\"c\":{},\"a\":{\"d\":30}}" } });
+            Layout(new Dictionary<long, string> { { 6, "{\"i\":41,\"t\":3001,\"c\":{},\"a\":{\"d\":30}}" } });
             SignedInSession.SetNextAnswer("SellArtifact", "{\"g\":4}");
 
             Assert.True(SignedInSession.Execute(() => new SellArtifactCmd(41)));
@@ -60,11 +60,11 @@ namespace Assembly_CSharp.Tests.Commands.World
         [Fact]
         public void UpdateArtifactsTakesTheNewLayoutAndTheServersArtifacts()
         {
-            Layout(new Dictionary<long, string> { { 6, "{\"i\":42,\"t\":9300,\"c\":{},\"a\":{\"d\":30}}" } });
+            Layout(new Dictionary<long, string> { { 6, "{\"i\":42,\"t\":3001,\"c\":{},\"a\":{\"d\":30}}" } });
             var layout = World.Read(u => u.ArtifactData.ArtifactsLayout.ToList());
             layout[6] = 0;
             layout[16] = 42;
-            SignedInSession.SetNextAnswer("UpdateArtifacts", "{\"a\":[{\"i\":42,\"t\":9300,\"c\":{},\"a\":{\"s\":2,\"d\":30}}]}");
+            SignedInSession.SetNextAnswer("UpdateArtifacts", "{\"a\":[{\"i\":42,\"t\":3001,\"c\":{},\"a\":{\"s\":2,\"d\":30}}]}");
 
             Assert.True(SignedInSession.Execute(() => new UpdateArtifactsCmd(layout)));
 

@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
-using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Hero.Commands;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
-using Assets.Model.Base.Gameplay.Troops;
 using Json;
 using Xunit;
 
@@ -68,16 +65,16 @@ namespace Assembly_CSharp.Tests.Commands.World
         [Fact]
         public void ResurrectHeroForGoldBringsTheHeroBackToTheTroops()
         {
+            // A dead hero is not among the troops.
             Setup(u => u.State = HeroState.Dead);
-            World.Edit(u => u.RawGameData.TroopsData.Troops = u.RawGameData.TroopsData.Troops ?? new Troops());
-            var heroes = World.Read(u => u.Troops.Get().CountByType.TryGetValue(9300, out var count) ? count : 0);
+            World.Edit(u => u.Troops.Get().CountByType.Remove(9300));
 
             Assert.True(SignedInSession.Execute(() => new ResurrectHeroCmd(Resources.FromGoldMoney(30), null, true)));
 
             Assert.True((bool)World.Sent("HeroManager.ResurrectHero")["ig"]);
             Assert.Equal(HeroState.InSector, World.Read(u => u.Hero.State));
             Assert.Equal(70, World.Read(u => u.Resources.Raw.GoldMoney));
-            Assert.Equal(heroes + 1, World.Read(u => u.Troops.Get().CountByType[9300]));
+            Assert.Equal(1, World.Read(u => u.Troops.Get().CountByType[9300]));
         }
 
         [Fact]
@@ -134,13 +131,6 @@ namespace Assembly_CSharp.Tests.Commands.World
                 hero.Equipment = new HeroEquipment { EquipmentSlots = new List<HeroEquipmentSlot> { new HeroEquipmentSlot { SupportedItemKind = HeroItemKindId.Helmet, IsActive = true } } };
                 hero.Skins = new HeroSkinData();
                 hero.CraftMaterials = new HeroMaterials { MaterialGradesByType = new Dictionary<int, int[]>() };
-                if (hero.Skills == null)
-                {
-                    // A real user has the skills part from sign-in on, when the hero's wrapper
-                    // takes it; the stand-in's new user lacks it (asked of the lead).
-                    hero.Skills = new HeroSkills { UpgradedSkills = new List<Assets.Model.Base.Gameplay.Common.SceneObjects.SceneObject>() };
-                    typeof(HeroSkillsWrapperReadonly).GetField("Data", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(u.Hero.Skills, hero.Skills);
-                }
                 hero.Skills.UpgradedSkills.Clear();
                 hero.Skills.SkillPoints = 0;
                 edit(hero);

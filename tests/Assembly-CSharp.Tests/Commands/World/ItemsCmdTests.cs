@@ -3,7 +3,6 @@ using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Items.Commands;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Static.Data;
 using Json;
 using Xunit;
 
@@ -71,8 +70,6 @@ namespace Assembly_CSharp.Tests.Commands.World
             var type = json.FromJsonStr<ItemType>(false);
             World.Static(s =>
             {
-                if (s.ItemsData == null)
-                    s.ItemsData = new StaticItemsData { Items = new System.Collections.Generic.List<ItemType>() };
                 s.ItemsData.Items.RemoveAll(t => t.Id == type.Id);
                 s.ItemsData.Items.Add(type);
             });

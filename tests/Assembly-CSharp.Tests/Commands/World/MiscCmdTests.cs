@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
-using Assets.Model.Base.Gameplay.Common.SceneObjects;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Misc;
-using Assets.Model.Base.Gameplay.Static.Data;
-using Assets.Model.Base.Gameplay.Troops;
-using Json;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Commands.World
@@ -75,12 +70,7 @@ namespace Assembly_CSharp.Tests.Commands.World
         [Fact]
         public void CreateAllCyborgsTakesTheFriendsWithoutACyborgUpToTheMutagenLeft()
         {
-            World.Static(s =>
-            {
-                s.CyborgData = new StaticCyborgData { CyborgsCreatedDailyLimit = 2, CyborgsLimit = 10 };
-                if (!s.SceneObjectTypes.Exists(t => t.Id == 600))
-                    s.SceneObjectTypes.Add("{\"i\":600,\"bi\":{\"g\":1,\"lc\":[{}]}}".FromJsonStr<SceneObjectType>(false));
-            });
+            // Two cyborgs a day; four friends, one of them with a cyborg already.
             World.Edit(u =>
             {
                 u.RawGameData.CyborgData.TodayCyborgsCreatedByMe = 0;
@@ -88,7 +78,6 @@ namespace Assembly_CSharp.Tests.Commands.World
                 u.RawGameData.CyborgData.CyborgUserIds.Add(5301);
                 u.RawGameData.KnownUsersData.FriendUserIds = new List<long> { 5301, 5302, 5303, 5304 };
                 u.FriendIds.AddRange(new long[] { 5301, 5302, 5303, 5304 });
-                u.RawGameData.Sector.SectorScene.SceneObjects.Add("{\"i\":804,\"t\":600,\"c\":{\"l\":1},\"bi\":{},\"gi\":{}}".FromJsonStr<SceneObject>(false));
             });
             var troops = CyborgTroops();
             try
@@ -103,7 +92,6 @@ namespace Assembly_CSharp.Tests.Commands.World
             {
                 World.Edit(u =>
                 {
-                    u.RawGameData.Sector.SectorScene.SceneObjects.RemoveAll(b => b.Id == 804);
                     u.RawGameData.KnownUsersData.FriendUserIds.Clear();
                     u.FriendIds.Clear();
                 });
@@ -112,11 +100,6 @@ namespace Assembly_CSharp.Tests.Commands.World
 
         private static long CyborgTroops()
         {
-            World.Edit(u =>
-            {
-                if (u.RawGameData.TroopsData.Troops == null)
-                    u.RawGameData.TroopsData.Troops = new Troops();
-            });
             return World.Read(u => u.Troops.Get().CountByType.TryGetValue(33, out var count) ? count : 0);
         }
     }

@@ -5,7 +5,6 @@ using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Items.Data;
-using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
@@ -95,7 +94,6 @@ namespace Assembly_CSharp.Tests.Commands.World
             {
                 if (!s.SceneObjectTypes.Exists(t => t.Id == 9302))
                     s.SceneObjectTypes.Add("{\"i\":9302,\"ti\":{\"g\":1,\"k\":1,\"lc\":[{\"r\":{},\"b\":{\"d\":[{\"g\":0},{\"g\":4},{\"g\":2},{\"g\":6}]}}]}}".FromJsonStr<SceneObjectType>(false));
-                s.KnownUsersData = s.KnownUsersData ?? new StaticKnownUsersData { MatesLimit = 10, EnemiesLimit = 10 };
             });
             var me = SignedInSession.Run(() => AppModel.UserId);
             World.Edit(u =>
