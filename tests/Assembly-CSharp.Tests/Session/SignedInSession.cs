@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using Assembly_CSharp.Tests.ModelCore;
@@ -49,6 +50,15 @@ namespace Assembly_CSharp.Tests.Session
         private static Exception _failedStart;
 
         public static readonly StandInServers Servers = new StandInServers();
+
+        static SignedInSession()
+        {
+            // The program's calls (HttpWebRequest) may hold two connections to a host at once, by
+            // default; the runs of the program before, which the tests ended, can leave theirs to
+            // a stand-in taken, and a new run's calls to it then wait for good (the start stops
+            // at authenticating). This process plays many runs: a host gets all it needs.
+            ServicePointManager.DefaultConnectionLimit = int.MaxValue;
+        }
 
         /// <summary>
         /// The signed-in user's account, as the servers keep it.
