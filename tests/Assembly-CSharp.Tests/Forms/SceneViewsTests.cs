@@ -56,16 +56,6 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             });
             EditUser(u => u.Buying.TryAddToShopTabs(StaticData.GetObjectType(Mine)));
-            // The buildings that every sector has (the command center, senate, gate, bunker,
-            // research center, hero's and craft buildings), which a place is checked against and
-            // which the sector takes in as it is opened again.
-            var fixedTypes = new[] { 110, 100, 202, 150, 127, 155, 156 };
-            EditStatic(s => s.SceneObjectTypes.AddRange(fixedTypes.Where(id => !s.SceneObjectTypes.Exists(t => t.Id == id)).Select(id => ("{\"i\":" + id + ",\"gi\":{\"li\":{\"1\":{}}},\"bi\":{\"lc\":[{}]},\"si\":{\"lc\":[{}]}}").FromJsonStr<SceneObjectType>(false))));
-            foreach (var id in fixedTypes)
-            {
-                Build(id, null, 1);
-            }
-            SignedInSession.Run(AppViewModel.SceneManager.ReloadSector);
             var shop = OpenForm<BuildingShopContext>(FormType.BuildingShopForm);
             var info = OpenFormBy<BuildingInfoContext>(FormType.BuildingInfoForm, shop.ResourceBuildings.Single(b => b.BuildingTypeId.Value == Mine).OnOpenCallback);
 

@@ -36,7 +36,6 @@ namespace Assembly_CSharp.Tests.Forms
     {
         public TroopsFormsTests()
         {
-            FormSteps.TrooperInInfantry();
             // 25 troopers in the sector and no units: the stand-in's plain answer to a send
             // leaves the unit it made without troops.
             EditUser(user =>
@@ -127,19 +126,8 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheMapListsASentUnitOnceWhenTheServerGivesItsId()
         {
-            // The map scene's view (MapSceneView) enables the map's context, which shows the
-            // user's sector on the static data's grid; the start example's map scene has no such
-            // view.
-            StaticMapData grid = null;
-            Dictionary<int, string> skins = null;
-            EditStatic(data =>
-            {
-                grid = data.MapData;
-                skins = data.DefaultSectorSkinTypes;
-                data.MapData = new StaticMapData { GridStep = 10 };
-                data.DefaultSectorSkinTypes = new Dictionary<int, string> { { 0, "sector" } };
-            });
-            EditUser(user => AppModel.UserNotes[user.Id].MapPos = user.RawGameData.MapPos = new MapPos(100, 100));
+            // The map's context, which the map scene's view (MapSceneView) enables once the map is
+            // up; the session stays on the sector.
             var map = AppViewModel.SceneManager.GlobalMap;
             var enabled = SignedInSession.Run(() => map.Enabled);
             SignedInSession.Run(map.Enable);
@@ -173,30 +161,15 @@ namespace Assembly_CSharp.Tests.Forms
                 {
                     SignedInSession.Run(map.Disable);
                 }
-                EditStatic(data =>
-                {
-                    data.MapData = grid;
-                    data.DefaultSectorSkinTypes = skins;
-                });
             }
         }
 
         /// <summary>
-        /// The test run with a radar of level 1 in the sector, searching mines 12 fields around,
-        /// and the monsters tab's filter, which the form asks the server with on opening.
+        /// The test run with the user's radar; the locations that it found, which the model keeps
+        /// for the radar's level, are forgotten after it.
         /// </summary>
         private void WithRadar(Action test)
         {
-            var radarType = "{\"i\":138,\"n\":{\"c\":\"Radar\"},\"gi\":{\"li\":{\"1\":{\"u\":\"radar\"}},\"x\":2,\"y\":2},\"bi\":{\"lc\":[{\"rr\":12}]},\"si\":{\"ro\":[],\"l\":1,\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false);
-            var radar = "{\"i\":5002,\"t\":138,\"c\":{\"l\":1},\"gi\":{\"x\":30,\"y\":30},\"bi\":{}}".FromJsonStr<SceneObject>(false);
-            StaticMonsterData monsters = null;
-            EditStatic(data =>
-            {
-                data.SceneObjectTypes.Add(radarType);
-                monsters = data.MonsterData;
-                data.MonsterData = new StaticMonsterData { RadarFilterItems = new List<StaticMonsterData.RadarFileterItem> { new StaticMonsterData.RadarFileterItem { MonsterLevels = new[] { 1 } } } };
-            });
-            EditUser(user => user.Sector.Buildings.Add(radar));
             try
             {
                 test();
@@ -204,58 +177,33 @@ namespace Assembly_CSharp.Tests.Forms
             finally
             {
                 Dispose();
-                EditUser(user =>
-                {
-                    user.Sector.Buildings.Remove(radar);
-                    // The locations that the form's opening found with the radar, kept for its
-                    // level, go with it.
-                    user.Locations.UpdateRadarLocations(0, new MapOutput { LocationNotes = new List<LocationNote>(), UserNotes = new List<UserNote>() });
-                });
-                EditStatic(data =>
-                {
-                    data.SceneObjectTypes.Remove(radarType);
-                    data.MonsterData = monsters;
-                });
+                EditUser(user => user.Locations.UpdateRadarLocations(0, new MapOutput { LocationNotes = new List<LocationNote>(), UserNotes = new List<UserNote>() }));
             }
         }
 
         [Fact]
         public void TheRadarListsTheMinesTheServerFindsWithinItsRadius()
         {
-            StaticMineData mines = null;
-            EditStatic(data =>
+            WithRadar(() =>
             {
-                mines = data.MineData;
-                data.MineData = new StaticMineData { MineTypes = new[] { new MineType { TypeId = 5, ResourceType = ResourceTypeId.Uranium } } };
+                // The user's radar of level 1 searches mines 10 fields around its sector at
+                // 100,100; the server finds a uranium mine 3 fields away and one 20 fields away,
+                // outside the radius.
+                var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
+                SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
+                    + "{\"i\":-9001,\"m\":{\"x\":103,\"y\":100},\"n\":{\"t\":1,\"f\":\"" + found + "\",\"l\":2}},"
+                    + "{\"i\":-9002,\"m\":{\"x\":120,\"y\":100},\"n\":{\"t\":1,\"f\":\"" + found + "\",\"l\":2}}]}");
+                // The radar's search, which the map asks for too; the form's opening finds it
+                // kept for the radar's level.
+                Assert.True(SignedInSession.Execute(() => new GetRadarLocationsCmd()));
+
+                var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
+
+                Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
+                SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
+                Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
+                Assert.False(form.Mines.NoLocations.Value);
             });
-            try
-            {
-                WithRadar(() =>
-                {
-                    // The user stands at 100,100; the server finds a uranium mine 3 fields away and
-                    // one 20 fields away, outside the radius.
-                    var at = new MapPos(100, 100);
-                    EditUser(user => user.RawGameData.MapPos = at);
-                    var found = SignedInSession.Run(() => AppModel.ServerTime.UtcNow).ToString("o");
-                    SignedInSession.SetNextAnswer("GetRadarLocations", "{\"l\":["
-                        + "{\"i\":-9001,\"m\":{\"x\":" + (at.X + 3) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}},"
-                        + "{\"i\":-9002,\"m\":{\"x\":" + (at.X + 20) + ",\"y\":" + at.Y + "},\"n\":{\"t\":5,\"f\":\"" + found + "\",\"l\":2}}]}");
-                    // The radar's search, which the map asks for too; the form's opening finds it
-                    // kept for the radar's level.
-                    Assert.True(SignedInSession.Execute(() => new GetRadarLocationsCmd()));
-
-                    var form = OpenForm<RadarContext>(FormType.RadarForm, new RadarContext.State { TabToOpen = RadarContext.Tab.RadarMines });
-
-                    Assert.Equal((int)RadarContext.Tab.RadarMines, form.TabIndex.Value);
-                    SignedInSession.StepUntil(() => form.Mines.FoundCount.Value > 0, "the mines around");
-                    Assert.Equal(-9001, form.Mines.Collection.Single().LocationId.Value);
-                    Assert.False(form.Mines.NoLocations.Value);
-                });
-            }
-            finally
-            {
-                EditStatic(data => data.MineData = mines);
-            }
         }
 
         [Fact]
