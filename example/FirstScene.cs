@@ -27,6 +27,7 @@ using Assets.Views.Base.Controls.MainScene.Sector.Building;
 using Assets.Views.Base.Controls.MapScene;
 using Assets.Views.Base.Controls.UIScene;
 using Assets.Views.Base.Wizard2;
+using Assets.Views.Base.Wizard2.UI;
 using Assets.Views.Common.Buttons;
 using Assets.Views.Common.Cameras;
 using UnityEngine;
@@ -154,6 +155,9 @@ namespace Start
             binding.TreasureContainer = Blank("Treasures", sectorObject);
             binding.SectorBuildingPrefab = BuildingTemplate(templates);
             binding.SectorTreasurePrefab = Child<SectorTreasureView>(templates).gameObject;
+            // The tutorial's marker, which the binding puts on the buildings that the tutorial
+            // points at (its root marks it as there).
+            binding.SectorBuildingTutorialPrefab = Child<WizardViewActivity>(templates).gameObject;
             // A building's details (its selection frame), one for each kind of building context.
             binding.BuildingDetailsTemplates = new List<GameObject>();
             foreach (var kind in Enum.GetValues(typeof(SectorBuildingContext.SectorBuildingContextType)))
