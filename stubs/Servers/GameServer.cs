@@ -109,8 +109,9 @@ namespace Servers
         /// <summary>
         /// A purchase as the call offers it: the object bought keeps its id (a new one, sent
         /// without, gets the account's next), with the construction times that the client
-        /// reckoned for it, at the price that the call names (a building or a technology names
-        /// none: the stand-in takes nothing for it).
+        /// reckoned for it (troops are sent with none: their order keeps the client's own), at
+        /// the price that the call names (a building or a technology names none: the stand-in
+        /// takes nothing for it).
         /// </summary>
         private static JObject Bought(Account account, JToken input)
         {

@@ -72,10 +72,8 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void UnitsOrderedInTheUnitShopFinishTrainingAndAreSent()
         {
-            // Trained in a second each rather than the data's minute; until the new user's data
-            // carries it ("t": {} in "cd"), the troops' training bonuses, which an order sets.
+            // Trained in a second each rather than the data's minute.
             EditStatic(data => StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1).SaleableInfo.LevelInfos[0].ConstructionSeconds = 1);
-            EditUser(user => user.ConstructionData.TroopsAcceleration = new Dictionary<int, double>());
             var shop = OpenForm<UnitShopContext>(FormType.UnitShopForm, new UnitShopContext.State { TabToOpen = UnitShopContext.Tab.Cybernetic });
             var buying = OpenFormBy<UnitInfoContext>(FormType.UnitBuyingForm, shop.Infantry.Collection.Single().OnOpenCallback);
             FormSteps.Sent("Buy", () =>
