@@ -18,6 +18,7 @@ using Assets.ViewModel.Base.Forms.Rating;
 using Assets.ViewModel.Base.Forms.ScientificCenter;
 using Assets.ViewModel.Base.Forms.Settings;
 using Assets.ViewModel.Base.Forms.UnitShop;
+using Assets.Views.Base.Controls.MainScene.Navigation;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -31,47 +32,31 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void ANewUsersBottomMenuOpensEachOfItsFormsAndItsShopBuildsAMine()
         {
-            // The bottom menu and the building menu of the HUD, as its views enable them.
-            var menu = SignedInSession.Run(() => new BottomMenuContext());
-            var buildingMenu = SignedInSession.Run(() => new BuildingMenuContext());
-            SignedInSession.Run(() =>
-            {
-                menu.Enable();
-                buildingMenu.Enable();
-            });
-            try
-            {
-                OpenFormBy<RadarContext>(FormType.RadarForm, menu.OnShowRadarClick);
-                OpenFormBy<RatingsContext>(FormType.RatingsForm, menu.OnShowRatingClick);
-                OpenFormBy<BlackMarketContext>(FormType.BlackMarketForm, menu.OnShowBlackMarketClick);
-                OpenFormBy<DepositoryContext>(FormType.DepositoryForm, menu.OnShowDepositoryClick);
-                OpenFormBy<ClanContext>(FormType.ClanForm, menu.OnShowClansClick);
-                OpenFormBy<UnitShopContext>(FormType.UnitShopForm, menu.OnShowUnitShopClick);
-                OpenFormBy<TechnologyFormContextTdr>(FormType.TechnologyFormTdr, menu.OnShowTechnologiesClick);
-                OpenFormBy<CommandCenterContext>(FormType.CommandCenterForm, menu.OnShowCommandCenterClick);
-                OpenFormBy<SettingsContext>(FormType.SettingsForm, menu.OnShowSettingsClick);
-                OpenFormBy<ChatFormContext>(FormType.ChatForm, menu.OnShowChatClick);
-                OpenFormBy<DailyQuestsContext>(FormType.DailyQuestsForm, menu.OnDailiesClick);
-                OpenFormBy<QuestsContextTdr>(FormType.QuestForm, menu.OnQuestsClick);
-                OpenFormBy<PromoQuestsContext>(FormType.PromoQuestsForm, menu.OnPromoQuestsClick);
-                OpenFormBy<GlobalMissionContext>(FormType.GlobalMissionForm, menu.OnGlobalMissionsClick);
+            // The bottom menu and the building menu of the HUD, as the UI scene holds them.
+            var menu = (BottomMenuContext)FormSteps.SceneContext<BottomMenuView>();
+            var buildingMenu = (BuildingMenuContext)FormSteps.SceneContext<BuildingMenuView>();
+            OpenFormBy<RadarContext>(FormType.RadarForm, menu.OnShowRadarClick);
+            OpenFormBy<RatingsContext>(FormType.RatingsForm, menu.OnShowRatingClick);
+            OpenFormBy<BlackMarketContext>(FormType.BlackMarketForm, menu.OnShowBlackMarketClick);
+            OpenFormBy<DepositoryContext>(FormType.DepositoryForm, menu.OnShowDepositoryClick);
+            OpenFormBy<ClanContext>(FormType.ClanForm, menu.OnShowClansClick);
+            OpenFormBy<UnitShopContext>(FormType.UnitShopForm, menu.OnShowUnitShopClick);
+            OpenFormBy<TechnologyFormContextTdr>(FormType.TechnologyFormTdr, menu.OnShowTechnologiesClick);
+            OpenFormBy<CommandCenterContext>(FormType.CommandCenterForm, menu.OnShowCommandCenterClick);
+            OpenFormBy<SettingsContext>(FormType.SettingsForm, menu.OnShowSettingsClick);
+            OpenFormBy<ChatFormContext>(FormType.ChatForm, menu.OnShowChatClick);
+            OpenFormBy<DailyQuestsContext>(FormType.DailyQuestsForm, menu.OnDailiesClick);
+            OpenFormBy<QuestsContextTdr>(FormType.QuestForm, menu.OnQuestsClick);
+            OpenFormBy<PromoQuestsContext>(FormType.PromoQuestsForm, menu.OnPromoQuestsClick);
+            OpenFormBy<GlobalMissionContext>(FormType.GlobalMissionForm, menu.OnGlobalMissionsClick);
 
-                // The shop's uranium mine, put on the sector's uranium ore and saved.
-                var shop = OpenFormBy<BuildingShopContext>(FormType.BuildingShopForm, menu.OnShowBuildingShopClick);
-                var mine = shop.ResourceBuildings.Single(b => b.BuildingTypeId.Value == 102);
-                var info = OpenFormBy<BuildingInfoContext>(FormType.BuildingInfoForm, mine.OnOpenCallback);
-                SignedInSession.Run(info.BuildingInfo.UpgradeObject.OnActionClick);
-                var bought = JObject.Parse(FormSteps.Sent("Buy", buildingMenu.OnSaveBuildingClick).Body)["o"]["o"];
-                Assert.Equal(198, (int)bought["t"]);
-            }
-            finally
-            {
-                SignedInSession.Run(() =>
-                {
-                    menu.Disable();
-                    buildingMenu.Disable();
-                });
-            }
+            // The shop's uranium mine, put on the sector's uranium ore and saved.
+            var shop = OpenFormBy<BuildingShopContext>(FormType.BuildingShopForm, menu.OnShowBuildingShopClick);
+            var mine = shop.ResourceBuildings.Single(b => b.BuildingTypeId.Value == 102);
+            var info = OpenFormBy<BuildingInfoContext>(FormType.BuildingInfoForm, mine.OnOpenCallback);
+            SignedInSession.Run(info.BuildingInfo.UpgradeObject.OnActionClick);
+            var bought = JObject.Parse(FormSteps.Sent("Buy", buildingMenu.OnSaveBuildingClick).Body)["o"]["o"];
+            Assert.Equal(198, (int)bought["t"]);
         }
     }
 }

@@ -5,12 +5,13 @@ using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.ViewModel.Base.Common.Localization;
+using Assets.Views.Base.Common;
 
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
-    /// What the user does around a form: a building of the sector, a button of a view pressed,
-    /// and the call that a press sent.
+    /// What the user does around a form: a building of the sector, a scene's view, a button of a
+    /// view pressed, and the call that a press sent.
     /// </summary>
     internal static class FormSteps
     {
@@ -36,6 +37,14 @@ namespace Assembly_CSharp.Tests.Forms
         public static SceneObject Building(int typeId)
         {
             return SignedInSession.ReadUser(user => user.Sector.GetBuildingByType(typeId));
+        }
+
+        /// <summary>
+        /// The context of the scene's view of that type.
+        /// </summary>
+        public static object SceneContext<TView>() where TView : BaseView
+        {
+            return SignedInSession.Run(() => UnityEngine.Object.FindObjectOfType<TView>().Context);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.BuildingShop;
-using Assets.Views.Base.Common;
 using Assets.Views.Base.Controls.MainScene.Navigation;
 using Json;
 using Newtonsoft.Json.Linq;
@@ -21,14 +20,6 @@ namespace Assembly_CSharp.Tests.Forms
     public class SceneViewsTests : FormJobs
     {
         private const int Mine = 9501;
-
-        /// <summary>
-        /// The context of the scene's view of that type.
-        /// </summary>
-        private static object SceneContext<TView>() where TView : BaseView
-        {
-            return SignedInSession.Run(() => UnityEngine.Object.FindObjectOfType<TView>().Context);
-        }
 
         [Fact]
         public void TheBottomMenusMapButtonSwitchesToTheMapWithTheGlobalMapEnabled()
