@@ -37,6 +37,7 @@ namespace Servers
 
         private readonly Accounts _accounts;
         private readonly string _staticDataText;
+        private readonly StaticData _staticData;
         private readonly string _staticDataHash;
         private readonly string _newUserText;
         private readonly JObject _plainResults;
@@ -46,6 +47,7 @@ namespace Servers
         {
             _accounts = accounts;
             _staticDataText = File.ReadAllText(Path.Combine(dataFolder, "static-data.json"));
+            _staticData = _staticDataText.FromJsonStr<StaticData>(false);
             _staticDataHash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(_staticDataText))).ToLowerInvariant();
             _newUserText = File.ReadAllText(Path.Combine(dataFolder, "new-user.json"));
             _plainResults = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "plain-results.json")));
@@ -109,11 +111,11 @@ namespace Servers
         /// <summary>
         /// A purchase as the call offers it: the object bought keeps its id (a new one, sent
         /// without, gets the account's next), with the construction times that the client
-        /// reckoned for it (troops are sent with none: their order keeps the client's own), at
-        /// the price that the call names (a building or a technology names none: the stand-in
-        /// takes nothing for it).
+        /// reckoned for it (troops are sent with none: a new order's first unit is trained in the
+        /// static data's time of one), at the price that the call names (a building or a
+        /// technology names none: the stand-in takes nothing for it).
         /// </summary>
-        private static JObject Bought(Account account, JToken input)
+        private JObject Bought(Account account, JToken input)
         {
             var bought = input["o"];
             var id = (long)bought["i"];
@@ -125,6 +127,12 @@ namespace Servers
                 }
             }
             var construction = bought["c"] as JObject;
+            if (bought["ti"] != null)
+            {
+                var start = DateTime.UtcNow;
+                var seconds = _staticData.SceneObjectTypes.Find(t => t.Id == (int)bought["t"]).SaleableInfo.LevelInfos[0].ConstructionSeconds;
+                construction = new JObject { ["s"] = JToken.Parse(start.ToJsonStr(false)), ["f"] = JToken.Parse(start.AddSeconds(seconds).ToJsonStr(false)) };
+            }
             return new JObject
             {
                 ["i"] = id,

@@ -72,8 +72,6 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void UnitsOrderedInTheUnitShopFinishTrainingAndAreSent()
         {
-            // Trained in a second each rather than the data's minute.
-            EditStatic(data => StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1).SaleableInfo.LevelInfos[0].ConstructionSeconds = 1);
             var shop = OpenForm<UnitShopContext>(FormType.UnitShopForm, new UnitShopContext.State { TabToOpen = UnitShopContext.Tab.Cybernetic });
             var buying = OpenFormBy<UnitInfoContext>(FormType.UnitBuyingForm, shop.Infantry.Collection.Single().OnOpenCallback);
             FormSteps.Sent("Buy", () =>

@@ -140,9 +140,8 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
 			else
 			{
 				// The server finish time is applied only when this command created the first order
-				// in the queue, and only when the server gives one (as ScheduleFinishNotification
-				// reads it): without, the order keeps the finish time that AddOrder reckoned.
-				if ( _firstOrderAdded && output.FinishTime.HasValue )
+				// in the queue.
+				if ( _firstOrderAdded )
 				{
 					firstOrder.ConstructionInfo.ConstructionFinishTime = output.FinishTime;
 				}
