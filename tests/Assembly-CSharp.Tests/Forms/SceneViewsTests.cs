@@ -5,7 +5,6 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.BuildingShop;
-using Assets.Views.Base.Common;
 using Assets.Views.Base.Controls.MainScene.Navigation;
 using Json;
 using Newtonsoft.Json.Linq;
@@ -21,14 +20,6 @@ namespace Assembly_CSharp.Tests.Forms
     public class SceneViewsTests : FormJobs
     {
         private const int Mine = 9501;
-
-        /// <summary>
-        /// The context of the scene's view of that type.
-        /// </summary>
-        private static object SceneContext<TView>() where TView : BaseView
-        {
-            return SignedInSession.Run(() => UnityEngine.Object.FindObjectOfType<TView>().Context);
-        }
 
         [Fact]
         public void TheBottomMenusMapButtonSwitchesToTheMapWithTheGlobalMapEnabled()
@@ -56,16 +47,6 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             });
             EditUser(u => u.Buying.TryAddToShopTabs(StaticData.GetObjectType(Mine)));
-            // The buildings that every sector has (the command center, senate, gate, bunker,
-            // research center, hero's and craft buildings), which a place is checked against and
-            // which the sector takes in as it is opened again.
-            var fixedTypes = new[] { 110, 100, 202, 150, 127, 155, 156 };
-            EditStatic(s => s.SceneObjectTypes.AddRange(fixedTypes.Where(id => !s.SceneObjectTypes.Exists(t => t.Id == id)).Select(id => ("{\"i\":" + id + ",\"gi\":{\"li\":{\"1\":{}}},\"bi\":{\"lc\":[{}]},\"si\":{\"lc\":[{}]}}").FromJsonStr<SceneObjectType>(false))));
-            foreach (var id in fixedTypes)
-            {
-                Build(id, null, 1);
-            }
-            SignedInSession.Run(AppViewModel.SceneManager.ReloadSector);
             var shop = OpenForm<BuildingShopContext>(FormType.BuildingShopForm);
             var info = OpenFormBy<BuildingInfoContext>(FormType.BuildingInfoForm, shop.ResourceBuildings.Single(b => b.BuildingTypeId.Value == Mine).OnOpenCallback);
 

@@ -19,11 +19,6 @@ namespace Assembly_CSharp.Tests.Forms
 {
     public class UnitFormsTests : FormJobs
     {
-        public UnitFormsTests()
-        {
-            FormSteps.TrooperInInfantry();
-        }
-
         [Fact]
         public void TheUnitShopListsTheTabsUnitsWithTheCountTheUserHasAndCanPayFor()
         {
@@ -54,7 +49,6 @@ namespace Assembly_CSharp.Tests.Forms
         public void TheHospitalResurrectsLostTroopersFromTheirBuyingForm()
         {
             const int trooper = (int)TroopsTypeId.InfantryUnit1;
-            MarketSells();
             EditUser(user =>
             {
                 user.Shop.SetRessurectionPrices(new Dictionary<int, double> { { trooper, 2 } });
