@@ -73,12 +73,8 @@ namespace Assembly_CSharp.Tests.Forms
         public void ANewBattleReportOpensByItself()
         {
             long id = 0;
-            // The UI scene's view (UISceneView) enables its context, whose AutoReportOpening
-            // watches the new messages; the start example's UI scene has no such view.
-            var scene = AppViewModel.SceneManager.UiSceneContext;
-            var enabled = SignedInSession.Run(() => scene.Enabled);
-            SignedInSession.Run(scene.Enable);
-            SignedInSession.StepFrames(1);
+            // The UI scene's context, which its view (UISceneView) enables, watches the new
+            // messages through its AutoReportOpening.
             try
             {
                 var report = OpenFormBy<BattleResultContext>(FormType.BattleResultReportForm, () =>
@@ -99,10 +95,6 @@ namespace Assembly_CSharp.Tests.Forms
             finally
             {
                 EditUser(u => u.RawGameData.MessageData.Messages.RemoveAll(m => m.Header.Id == id));
-                if (!enabled)
-                {
-                    SignedInSession.Run(scene.Disable);
-                }
             }
         }
 
