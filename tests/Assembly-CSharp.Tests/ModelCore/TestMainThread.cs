@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Assets.Model.Base;
@@ -21,6 +22,10 @@ namespace Assembly_CSharp.Tests.ModelCore
 
 		static TestMainThread()
 		{
+			// The test process is a device of its own: the program's data folder (its PlayerPrefs,
+			// with the account it signs in with) is not the one that other test runs on the machine
+			// write meanwhile, whose accounts the stand-in servers here do not know.
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("Assembly-CSharp.Tests.").FullName);
 			// The loop holds its own reference: a static field read would wait for this constructor.
 			var work = Work;
 			var thread = new Thread(() =>
