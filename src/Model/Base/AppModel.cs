@@ -249,6 +249,8 @@ namespace Assets.Model.Base
 				_userThread = null;
 			}
 			GameCmdCoordinator.AbortCommands();
+			// The aborted commands never finish, so none of them holds the edit queue any more.
+			UserEditCmdQueue.CancelPendingCommands();
             MainThread.UserEventQueue.Reset();
             MainThread.EventQueue.Reset();
 			// ResetUser runs after the queue resets, so the context-change event it enqueues is
