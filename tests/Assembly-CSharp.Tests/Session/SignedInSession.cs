@@ -20,6 +20,8 @@ using Assets.Views.Base;
 using Servers;
 using Start;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using Xunit.Sdk;
 
 namespace Assembly_CSharp.Tests.Session
@@ -278,10 +280,19 @@ namespace Assembly_CSharp.Tests.Session
                     }
                     // The program that was up quits, then starts anew. AppView's Awake sets the
                     // main thread, which the model lets be set once a process: this thread plays a
-                    // new process's main thread to it.
+                    // new process's main thread to it. It is unset only once the first scene has
+                    // loaded, just before AppView wakes: a timer that the program before it left
+                    // and that fires while it is unset throws on its pool thread, which ends the
+                    // test process.
                     EngineLoop.Quit();
                     ResetAsNewProcess();
-                    MainThreadField.SetValue(AppModel.MainThread, null);
+                    UnityAction<Scene, LoadSceneMode> unset = null;
+                    unset = (scene, mode) =>
+                    {
+                        SceneManager.sceneLoaded -= unset;
+                        MainThreadField.SetValue(AppModel.MainThread, null);
+                    };
+                    SceneManager.sceneLoaded += unset;
                     // Nor has it a localizer yet: AppView sets its own, with the settings' culture.
                     Localizer.Init(null);
                     BuildSettings.AuthServers.Url = Servers.Auth.Url;
