@@ -38,6 +38,7 @@ namespace Assets.ViewModel.Base.Forms.Radar
 		{
 			MineTypes.OnItemSelected += OnMinesTypeClick;
 			Subscriber.Enable(user.Locations.LocationsChanged);
+			Subscriber.Enable(user.Locations.RadarLocationLoaded);
 			Subscriber.Enable(user.Experience.OnLevelChanged);
 		}
 
