@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Commands.Alliances;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
@@ -33,7 +34,7 @@ namespace Assembly_CSharp.Tests.Forms
                 using (new OwnAlliance())
                 {
                     var me = ReadUser(u => u.Id);
-                    var now = DateTime.UtcNow;
+                    var now = SignedInSession.Run(() => AppModel.ServerTime.UtcNow);
                     EditUser(u =>
                     {
                         u.Alliance.Wall.AddMessage(new AllianceWallMessage { Id = 42, CreatorId = me, GroupId = WallMessageGroupId.GlobalEvents, TypeId = WallMessageTypeId.GlobalEvent, Title = "Siege", Description = "Meet by the wonder", EventTime = now.AddHours(5) }, false);
