@@ -248,7 +248,7 @@ namespace Assembly_CSharp.Tests.Forms
         {
             // The hero's workshop in the sector.
             var workshopType = "{\"i\":156,\"n\":{\"c\":\"Workshop\"},\"bi\":{\"lc\":[{}]}}".FromJsonStr<SceneObjectType>(false);
-            var workshop = "{\"i\":5001,\"t\":156,\"c\":{\"l\":1}}".FromJsonStr<SceneObject>(false);
+            var workshop = "{\"i\":5001,\"t\":156,\"c\":{\"l\":1},\"bi\":{}}".FromJsonStr<SceneObject>(false);
             EditStatic(data => data.SceneObjectTypes.Add(workshopType));
             EditUser(user => user.Sector.Buildings.Add(workshop));
             try
