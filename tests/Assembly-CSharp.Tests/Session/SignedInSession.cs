@@ -110,14 +110,19 @@ namespace Assembly_CSharp.Tests.Session
         }
 
         /// <summary>
-        /// Changes the static data and caches it again, as a new static data would be.
+        /// Changes the static data and caches it again, as a new static data would be. The user
+        /// thread, whose normalization reads it, waits for the user meanwhile: the program sets a
+        /// new static data only before its model starts.
         /// </summary>
         public static void EditStatic(Action<StaticData> change)
         {
             Run(() =>
             {
-                change(StaticData.Current);
-                StaticData.Current = StaticData.Current;
+                using (AppModel.ReadUser())
+                {
+                    change(StaticData.Current);
+                    StaticData.Current = StaticData.Current;
+                }
             });
         }
 
