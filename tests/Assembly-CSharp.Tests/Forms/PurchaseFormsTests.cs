@@ -38,6 +38,8 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal((int)TreasureContext.ChestState.ChestOpen, treasure.ChestState2.Value);
             Assert.Equal((int)TreasureContext.ChestState.ChestDisable, treasure.ChestState1.Value);
             Assert.Equal((int)TreasureContext.ChestState.ChestDisable, treasure.ChestState3.Value);
+            // The opening's animation ends on its timer, which then reaches the main thread.
+            SignedInSession.StepUntil(() => treasure.AnimationDone.Value, "the chest's animation to end");
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Threading;
 using Assembly_CSharp.Tests.ModelCore;
@@ -51,15 +50,6 @@ namespace Assembly_CSharp.Tests.Session
         private static Exception _failedStart;
 
         public static readonly StandInServers Servers = new StandInServers();
-
-        static SignedInSession()
-        {
-            // The program's calls (HttpWebRequest) may hold two connections to a host at once, by
-            // default; the runs of the program before, which the tests ended, can leave theirs to
-            // a stand-in taken, and a new run's calls to it then wait for good (the start stops
-            // at authenticating). This process plays many runs: a host gets all it needs.
-            ServicePointManager.DefaultConnectionLimit = int.MaxValue;
-        }
 
         /// <summary>
         /// The signed-in user's account, as the servers keep it.
@@ -118,14 +108,19 @@ namespace Assembly_CSharp.Tests.Session
         }
 
         /// <summary>
-        /// Changes the static data and caches it again, as a new static data would be.
+        /// Changes the static data and caches it again, as a new static data would be. The user
+        /// thread, whose normalization reads it, waits for the user meanwhile: the program sets a
+        /// new static data only before its model starts.
         /// </summary>
         public static void EditStatic(Action<StaticData> change)
         {
             Run(() =>
             {
-                change(StaticData.Current);
-                StaticData.Current = StaticData.Current;
+                using (AppModel.ReadUser())
+                {
+                    change(StaticData.Current);
+                    StaticData.Current = StaticData.Current;
+                }
             });
         }
 
