@@ -207,7 +207,7 @@ namespace Servers
                         new IapProduct { PaymentBundleId = 1, ProductId = "crystals.1", GoldMoney = 100, Amount = 0.99, PurchaseTier = 1, Weight = 1, CurrencyCode = "USD" }
                     }
                 },
-                StaticData = knowsStaticData ? null : _staticDataText.FromJsonStr<StaticData>(false)
+                StaticData = knowsStaticData ? null : _staticData
             }.ToJsonStr(false);
             if (parts == null)
             {
