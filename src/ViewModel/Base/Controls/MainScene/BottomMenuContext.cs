@@ -665,8 +665,25 @@ namespace Assets.ViewModel.Base.Controls.MainScene
             AppViewModel.Forms.Open(FormType.ChatForm, null);
         }
 
+        public void OnShowMailClick()
+        {
+            Log.Debug("OnShowMailClick");
+
+            AppViewModel.Forms.Open(FormType.MailForm, null);
+        }
+
+        public void OnShowAdvisersClick()
+        {
+            Log.Debug("OnShowAdvisersClick");
+
+            AppViewModel.Forms.Open(FormType.AdvisersForm, null);
+        }
+
         public void OnLoyaltyClick()
         {
+            Log.Debug("OnLoyaltyClick");
+
+            AppModel.LoyaltyManager.TryShow();
         }
 
         public void OnDailiesClick()
