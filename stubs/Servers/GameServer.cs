@@ -1,10 +1,10 @@
 // Stand-in for the game's game server (one segment): checks each call's user, key, session and
 // signature, signs its answers, signs the user in with the static data and the user it keeps for
-// the account, shows another account's user to a visitor, takes a purchase as the call offers it,
-// and answers every other method with the plain result its command reads (no game rules: the
-// client computes them itself), or with the answer a host set for the method's next call (for a
-// sign-in, the parts of its answer that the host set). The static data, the new user and the plain
-// results come from the files in Data/.
+// the account, shows another account's user to a visitor, takes a purchase as the call offers it
+// and a boost at the price it names, and answers every other method with the plain result its
+// command reads (no game rules: the client computes them itself), or with the answer a host set
+// for the method's next call (for a sign-in, the parts of its answer that the host set). The
+// static data, the new user and the plain results come from the files in Data/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -104,6 +104,9 @@ namespace Servers
                     }
                 case "Buy":
                     return Signed(PlainAnswer(account, call, Bought(account, JObject.Parse(call.Body)["o"])), seed);
+                case "BuyBoost":
+                    // The price that the call names, which the client compares with its own.
+                    return Signed(PlainAnswer(account, call, new JObject { ["r"] = JObject.Parse(call.Body)["o"]["p"] }), seed);
             }
             return Signed(PlainAnswer(account, call, _plainResults[call.Method] ?? new JObject()), seed);
         }
@@ -127,7 +130,7 @@ namespace Servers
                 }
             }
             var construction = bought["c"] as JObject;
-            if (bought["ti"] != null)
+            if (bought["ti"] is JObject)
             {
                 var start = DateTime.UtcNow;
                 var seconds = _staticData.SceneObjectTypes.Find(t => t.Id == (int)bought["t"]).SaleableInfo.LevelInfos[0].ConstructionSeconds;

@@ -1,0 +1,29 @@
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Shop.Commands;
+using Xunit;
+using static Assembly_CSharp.Tests.Forms.FormSteps;
+
+namespace Assembly_CSharp.Tests.Commands
+{
+    /// <summary>
+    /// Purchases that the game server stand-in answers itself, on the shipped data.
+    /// </summary>
+    [Collection("Shared model state")]
+    public class StandInPurchasesTests : IClassFixture<FreshStart>
+    {
+        [Fact]
+        public void TheGatesUpgradeTakesItsOwnTimeAndItsFreeBoostFinishesIt()
+        {
+            var gate = Building(202);
+            Assert.True(SignedInSession.Execute(() => new UpgradeBuildingCmd(gate)));
+
+            // The gate's level 2 is built in its own 120 s, not in a troop's training time.
+            var times = SignedInSession.Run(() => gate.ConstructionInfo.ConstructionFinishTime.Value - gate.ConstructionInfo.ConstructionStartTime.Value);
+            Assert.Equal(120, times.TotalSeconds);
+
+            Assert.True(SignedInSession.Execute(() => new BuyBoostTdrCmd(BoostTypeId.InstantBuilding, gate)));
+            SignedInSession.StepUntil(() => gate.Level == 2 && !gate.InProgress, "the gate to reach level 2");
+        }
+    }
+}
