@@ -20,12 +20,14 @@ using Assets.Views.Base.Common.Cameras;
 using Assets.Views.Base.Common.WebTexture;
 using Assets.Views.Base.Controls;
 using Assets.Views.Base.Controls.LoadingScene;
+using Assets.Views.Base.Controls.MainScene.Map.Towers;
 using Assets.Views.Base.Controls.MainScene.Navigation;
 using Assets.Views.Base.Controls.MainScene.Notification;
 using Assets.Views.Base.Controls.MainScene.Sector;
 using Assets.Views.Base.Controls.MainScene.Sector.Building;
 using Assets.Views.Base.Controls.MapScene;
 using Assets.Views.Base.Controls.UIScene;
+using Assets.Views.Base.GlobalMap;
 using Assets.Views.Base.Wizard2;
 using Assets.Views.Base.Wizard2.UI;
 using Assets.Views.Common.Buttons;
@@ -67,6 +69,11 @@ namespace Start
                     AddViewPrefab(type);
                 }
             }
+
+            // The map's chunks draw each tile of the static map with the prefab of its id (which
+            // the prefab's tile view holds): a blank one for the tile that the shipped static map
+            // uses.
+            AddTilePrefab(0);
 
             // The sector's passability grid ships with the game's code, as the text asset that the
             // sector reads from Resources.
@@ -222,25 +229,86 @@ namespace Start
             // The notices rise in their container, each a copy of the notice template.
             var notifications = Child<NotificationView>(root);
             Blank("Container", notifications.gameObject);
-            var notice = Child<Notification>(Templates(root)).gameObject;
-            notice.AddComponent<UIWidget>();
-            notice.AddComponent<TweenPosition>();
-            notice.AddComponent<TweenAlpha>();
-            notifications.Template = notice;
+            var notice = Child<Notification>(Templates(root));
+            notice.gameObject.AddComponent<UIWidget>();
+            // The notice's rise and fade, idle until it moves or hides, tell it when they end, as
+            // its scene's tweens do.
+            var rise = notice.gameObject.AddComponent<TweenPosition>();
+            rise.onFinished.Add(new EventDelegate(notice, "OnMovingFinished"));
+            rise.enabled = false;
+            var fade = notice.gameObject.AddComponent<TweenAlpha>();
+            fade.onFinished.Add(new EventDelegate(notice, "OnHidingFinished"));
+            fade.enabled = false;
+            notifications.Template = notice.gameObject;
             notifications.NotificationCount = NoticesShown;
             root.SetActive(true);
         }
 
         /// <summary>
-        /// The map scene: its view, which enables the map's context and the global map, and the
-        /// map's navigation view. The scene's root is saved inactive: AppView activates it when it
-        /// switches to the map (and deactivates the main scene's), so the map wakes only then.
+        /// The map scene: its view, which enables the map's context and the global map, the map's
+        /// navigation view, and the global map's view, which moves the map to the context's place
+        /// and asks the server for the map around it. The scene's root is saved inactive: AppView
+        /// activates it when it switches to the map (and deactivates the main scene's), so the map
+        /// wakes only then.
         /// </summary>
         private static void MapScene()
         {
             var root = Root("MapScene");
             root.AddComponent<MapSceneView>();
             Child<GlobalMapNavigationView>(root);
+            var templates = Templates(root);
+
+            // The map camera (orthographic, a unit a pixel of the screen) is dragged by the drag
+            // camera on it; the chunks' controller moves it to the map's place and tells the view
+            // the rect it sees. The towers map's tiles wait on an inactive object: nothing here
+            // switches to it.
+            var map = Child<GlobalMapViewTdr>(root);
+            var camera = Child<Camera>(map.gameObject);
+            camera.orthographic = true;
+            camera.orthographicSize = Screen.height / 2f;
+            camera.gameObject.AddComponent<UICamera>();
+            var drag = camera.gameObject.AddComponent<DragCamera>();
+            drag.draggableCamera = camera.gameObject.AddComponent<DraggableCamera>();
+            drag.SectorCamera = camera;
+            map.MapCamera = camera;
+
+            map.ChunksController = Child<MapChunksController>(map.gameObject);
+            map.ChunksController.View = drag;
+            var chunk = Child<ChunkControlView>(templates);
+            chunk.DevelopmentMode = new ChunkControlView.DevelopmentModeParams();
+            chunk.gameObject.AddComponent<UIWidget>();
+            map.ChunksController.ChunkTemplate = chunk.gameObject;
+            var towers = Blank("TowersMap", map.gameObject);
+            towers.SetActive(false);
+            map.EmitterTilesController = Child<MapTilesController>(towers);
+            map.EmitterTilesController.View = drag;
+
+            // The layers copy a blank element for each sector, location, tower, unit and wonder;
+            // the towers' pins lie on the towers map.
+            map.Sectors = Layer<GlobalMapSectorsLayer>(map, templates, typeof(GlobalMapSectorElementView), map.ChunksController);
+            map.Raids = Layer<GlobalMapRaidsLayer>(map, templates, typeof(GlobalMapRaidElementView), map.ChunksController);
+            map.Mines = Layer<GlobalMapMinesLayer>(map, templates, typeof(GlobalMapMineElementView), map.ChunksController);
+            map.Monsters = Layer<GlobalMapMonstersLayer>(map, templates, typeof(GlobalMapMonsterElementView), map.ChunksController);
+            map.Emitters = Layer<GlobalMapEmittersLayer>(map, templates, typeof(GlobalMapEmitterElementView), map.ChunksController);
+            map.EmittersX3 = Layer<GlobalMapEmittersLayer>(map, templates, typeof(GlobalMapEmitterElementView), map.EmitterTilesController);
+            map.Units = Layer<GlobalMapUnitsLayer>(map, templates, typeof(GlobalMapUnitElementView), map.ChunksController);
+            map.Wonder = Layer<GlobalMapWonderLayer>(map, templates, typeof(GlobalMapWonderElementView), map.ChunksController);
+            map.TowerLocationsArea = Child<GlobalMapTowerLocationsAreaController>(map.gameObject);
+        }
+
+        /// <summary>
+        /// A layer of the global map, placing copies of a blank element of its view on its
+        /// controller's map.
+        /// </summary>
+        private static T Layer<T>(GlobalMapViewTdr map, GameObject templates, Type elementView, MapBaseController controller) where T : MonoBehaviour
+        {
+            var layer = Child<T>(map.gameObject);
+            var element = Blank(elementView.Name, templates);
+            element.AddComponent(elementView);
+            SetSerializedField(layer, "ElementTemplate", element);
+            SetSerializedField(layer, "ChunksController", controller);
+            SetSerializedField(layer, "GlobalMapCamera", map.MapCamera);
+            return layer;
         }
 
         /// <summary>
@@ -281,6 +349,13 @@ namespace Start
             var path = form != null ? "Prefabs/Forms/" + form.Type : "Prefabs/Popups/" + ((IPopup)view).Type;
             EngineLoop.AddResource(path.Replace("_", "/"), prefab);
             prefab.SetActive(true);
+        }
+
+        private static void AddTilePrefab(int id)
+        {
+            var prefab = new GameObject("MapX1_plane" + id.ToString("D2"));
+            prefab.AddComponent<ChunkTileView>().DefaultId = id;
+            EngineLoop.AddResource("3dModels/MapX1/" + prefab.name, prefab);
         }
 
         private static T Child<T>(GameObject parent) where T : Component

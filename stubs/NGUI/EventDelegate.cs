@@ -1,26 +1,54 @@
 // Stand-in for the NGUI interface kit: EventDelegate, a callback kept in a list of listeners
-// (button clicks, tween ends, input changes).
+// (button clicks, tween ends, input changes). One that a scene sets names a component and its
+// method, and is saved with its object, so a copy calls the copy's component.
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
-    private readonly Callback mCallback;
+    [SerializeField]
+    private MonoBehaviour mTarget;
+
+    [SerializeField]
+    private string mMethodName;
+
+    private Callback mCallback;
 
     public EventDelegate(Callback call)
     {
         mCallback = call;
     }
 
+    public EventDelegate(MonoBehaviour target, string methodName)
+    {
+        mTarget = target;
+        mMethodName = methodName;
+    }
+
+    private Callback callback
+    {
+        get
+        {
+            if (mCallback == null && mTarget != null && !string.IsNullOrEmpty(mMethodName))
+            {
+                mCallback = (Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName);
+            }
+            return mCallback;
+        }
+    }
+
     public bool isValid
     {
-        get { return mCallback != null; }
+        get { return callback != null; }
     }
 
     public bool Execute()
     {
-        if (mCallback == null)
+        if (callback == null)
         {
             return false;
         }
@@ -33,15 +61,15 @@ public class EventDelegate
         var other = obj as EventDelegate;
         if (other != null)
         {
-            return Equals(mCallback, other.mCallback);
+            return Equals(callback, other.callback);
         }
-        var callback = obj as Callback;
-        return callback != null && Equals(mCallback, callback);
+        var call = obj as Callback;
+        return call != null && Equals(callback, call);
     }
 
     public override int GetHashCode()
     {
-        return mCallback == null ? 0 : mCallback.GetHashCode();
+        return callback == null ? 0 : callback.GetHashCode();
     }
 
     /// <summary>

@@ -1,13 +1,23 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Controls.NotificationPopup;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.BuildingShop;
+using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Base.Controls.MainScene.Navigation;
+using Assets.Views.Base.Controls.MainScene.Notification;
+using Assets.Views.Base.GlobalMap;
 using Json;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 using static Assembly_CSharp.Tests.Forms.FormSteps;
 
@@ -33,6 +43,53 @@ namespace Assembly_CSharp.Tests.Forms
                 press();
                 return AppViewModel.CurrentScene == SceneId.Map && AppViewModel.SceneManager.MapSceneContext.GlobalMap.Enabled;
             }));
+        }
+
+        [Fact]
+        public void TheMapOpenedFromTheBottomMenuAsksTheServerForItsRectAndListsALocationOfTheAnswer()
+        {
+            var press = Click(SceneContext<BottomMenuView>(), "OnGoToMapClick");
+            var before = SignedInSession.LastCall("GetMap");
+            var mark = ConsoleLog.Instance.Count;
+            SignedInSession.SetNextAnswer("GetMap", "{\"l\":[{\"i\":7040,\"a\":\"Quarry\",\"m\":{\"x\":101,\"y\":102},\"n\":{\"t\":1}}]}");
+
+            // Frames are stepped in the same run, as the session counts a program off the sector
+            // as down and starts it anew.
+            var listed = SignedInSession.Run(() =>
+            {
+                press();
+                var clock = Stopwatch.StartNew();
+                Func<bool> isListed = () => UnityEngine.Object.FindObjectOfType<GlobalMapMinesLayer>()?.FindView(l => l.NoteId == 7040) != null;
+                while (!isListed() && clock.ElapsedMilliseconds < 10000)
+                {
+                    EngineLoop.Step();
+                    Thread.Sleep(1);
+                }
+                return isListed();
+            });
+
+            var sent = SignedInSession.LastCall("GetMap");
+            Assert.NotSame(before, sent);
+            Assert.NotEmpty(JObject.Parse(sent.Body)["b"]);
+            Assert.True(listed);
+            Assert.DoesNotContain(ConsoleLog.Instance.Since(mark, 3000).Split('\n'), line => line.StartsWith("Exception:") || line.StartsWith("[Crashlytics] exception:"));
+        }
+
+        [Fact]
+        public void MoreNoticesThanTheHudShowsAtOnceAreAllShownInTurn()
+        {
+            var last = SignedInSession.Run(() =>
+            {
+                var count = UnityEngine.Object.FindObjectOfType<NotificationView>().NotificationCount + 1;
+                for (var i = 1; i <= count; i++)
+                {
+                    AppModel.Notifications.PushLocalizedNotification("Notice " + i, default(NotificationGroupId));
+                }
+                return "Notice " + count;
+            });
+
+            // Each notice rises and fades, and its object goes back to the view's pool for the next.
+            SignedInSession.StepUntil(() => UnityEngine.Object.FindObjectOfType<NotificationView>().GetComponentsInChildren<NguiItemDataContext>().Any(n => n.Context is NotificationContext c && c.Text.Value == last), "the last notice to be shown");
         }
 
         [Fact]
