@@ -16,36 +16,15 @@ namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
     /// The bottom menu's loyalty, mail and advisers buttons, for a user whose sign-in gave a
-    /// loyalty bonus, on static data with a five-day loyalty program, which the stand-in's lacks.
+    /// loyalty bonus.
     /// </summary>
     public class BottomMenuButtonsTests : FormJobs
     {
-        private int[] _savedLoyaltyBonuses;
-        private int _savedLoyaltyDays;
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            EditStatic(data =>
-            {
-                data.LoyaltyEveryDayBonuses = _savedLoyaltyBonuses;
-                data.LoaltyProgramDays = _savedLoyaltyDays;
-            });
-        }
-
         [Fact]
         public void TheLoyaltyMailAndAdvisersButtonsOpenTheirPopupAndForms()
         {
             SignedInSession.StartAfresh("{\"l\":{\"lb\":35,\".li\":2}}");
-            // Before the next frame, which opens the popup of the sign-in's bonus.
-            EditStatic(data =>
-            {
-                _savedLoyaltyBonuses = data.LoyaltyEveryDayBonuses;
-                _savedLoyaltyDays = data.LoaltyProgramDays;
-                data.LoyaltyEveryDayBonuses = new[] { 10, 20, 30, 40, 50 };
-                data.LoaltyProgramDays = 5;
-            });
-            // That popup is closed first.
+            // The popup of the sign-in's bonus is closed first.
             SignedInSession.StepUntil(() => AppViewModel.OverlayForms.OpenedPopupType == PopupType.LoyaltyPopup, "the sign-in's loyalty popup");
             SignedInSession.Run(() => AppViewModel.OverlayForms.CloseSync(PopupType.LoyaltyPopup));
             var menu = (BottomMenuContext)FormSteps.SceneContext<BottomMenuView>();

@@ -4,8 +4,6 @@ using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.Map;
-using Assets.Model.Base.Gameplay.Static;
-using Assets.Model.Base.Gameplay.Achievements;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Clans;
 using Json;
@@ -33,14 +31,7 @@ namespace Assembly_CSharp.Tests.Forms
                 u.RawGameData.MapPos = new MapPos { X = 10, Y = 10 };
                 AppModel.UserNotes[u.Id].MapPos = u.RawGameData.MapPos;
             });
-            SignedInSession.Run(() =>
-            {
-                AppModel.AllianceNotes.Update(("{\"i\":" + Clan + ",\"a\":\"Wolves\",\"f\":\"bg:1,img:2,col:3\",\"m\":3,\"l\":50,\"e\":2,\"c\":[]}").FromJsonStr<AllianceNote>(false));
-                if (StaticData.Current.AllianceData.AchievementTypes == null)
-                {
-                    StaticData.Current.AllianceData.AchievementTypes = new AllianceAchievementType[0];
-                }
-            });
+            SignedInSession.Run(() => AppModel.AllianceNotes.Update(("{\"i\":" + Clan + ",\"a\":\"Wolves\",\"f\":\"bg:1,img:2,col:3\",\"m\":3,\"l\":50,\"e\":2,\"c\":[0]}").FromJsonStr<AllianceNote>(false)));
             SignedInSession.SetNextAnswer("VisitAlliance", "{\"i\":" + Clan + ",\"n\":\"Wolves\",\"p\":4,\"v\":1,\"d\":{\"a\":{\"e\":\"We hunt\"},\"m\":{\"m\":[{\"u\":" + AppModel.UserId + ",\"r\":" + (int)AllianceMemberRankId.Leader + ",\"l\":\"" + DateTime.UtcNow.ToString("o") + "\"}]},\"t\":{\"t\":" + towers + "}}}");
         }
 
