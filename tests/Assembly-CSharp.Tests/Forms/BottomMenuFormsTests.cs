@@ -13,7 +13,6 @@ using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Stats;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
-using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Controls.MainScene;
 using Assets.ViewModel.Base.Forms.Artifacts;
@@ -61,15 +60,6 @@ namespace Assembly_CSharp.Tests.Forms
     /// </summary>
     public class BottomMenuFormsTests : FormJobs
     {
-        /// <summary>
-        /// The form that a tap on the sector's building of that type opens.
-        /// </summary>
-        private TContext Tap<TContext>(int typeId, FormType type) where TContext : IContext, new()
-        {
-            var building = Building(typeId);
-            return OpenFormBy<TContext>(type, () => AppViewModel.Forms.OpenBuilding(building));
-        }
-
         private static BottomMenuContext Menu
         {
             get { return (BottomMenuContext)SceneContext<BottomMenuView>(); }
@@ -83,7 +73,8 @@ namespace Assembly_CSharp.Tests.Forms
             var buildingMenu = (BuildingMenuContext)SceneContext<BuildingMenuView>();
             OpenFormBy<RadarContext>(FormType.RadarForm, menu.OnShowRadarClick);
             OpenFormBy<RatingsContext>(FormType.RatingsForm, menu.OnShowRatingClick);
-            OpenFormBy<BlackMarketContext>(FormType.BlackMarketForm, menu.OnShowBlackMarketClick);
+            var market = OpenFormBy<BlackMarketContext>(FormType.BlackMarketForm, menu.OnShowBlackMarketClick);
+            Assert.True(market.Items.Rows.First().First.HasContent.Value);
             OpenFormBy<DepositoryContext>(FormType.DepositoryForm, menu.OnShowDepositoryClick);
             OpenFormBy<ClanContext>(FormType.ClanForm, menu.OnShowClansClick);
             OpenFormBy<UnitShopContext>(FormType.UnitShopForm, menu.OnShowUnitShopClick);
@@ -133,11 +124,6 @@ namespace Assembly_CSharp.Tests.Forms
                     }
                 });
             },
-            ["black market"] = t =>
-            {
-                var market = t.OpenFormBy<BlackMarketContext>(FormType.BlackMarketForm, Menu.OnShowBlackMarketClick);
-                Assert.True(market.Items.Rows.First().First.HasContent.Value);
-            },
             ["monster strike"] = t =>
             {
                 AllianceCalls.Answer("GetLocationNotes", "[{'i':9501,'m':{'x':101,'y':101},'.m':{'t':1,'s':1,'hp':100,'f':'" + DateTime.UtcNow.ToString("o") + "'}}]");
@@ -173,7 +159,7 @@ namespace Assembly_CSharp.Tests.Forms
                     u.RawGameData.ArtifactData.Artifacts[1] = AllianceCalls.Json("{'i':1,'t':3001,'c':{'l':1},'a':{'s':2,'d':7}}").FromJsonStr<SceneObject>(false);
                     u.RawGameData.ArtifactData.ArtifactsLayout[16] = 1;
                 });
-                var arsenal = t.Tap<ArtifactsContext>(139, FormType.ArtifactsForm);
+                var arsenal = t.Tap<ArtifactsContext>(Building(139), FormType.ArtifactsForm);
                 t.OpenPopupBy<ArtifactNavigationContext>(AppViewModel.OverlayForms, PopupType.ArtifactNavigationPopup, () => arsenal.OnSlotClicked(16));
             },
             ["send resources"] = t =>
@@ -208,7 +194,7 @@ namespace Assembly_CSharp.Tests.Forms
             },
             ["bioreactor units"] = t =>
             {
-                var bioreactor = t.Tap<BioreactorContext>(149, FormType.BioreactorForm);
+                var bioreactor = t.Tap<BioreactorContext>(Building(149), FormType.BioreactorForm);
                 SignedInSession.Run(() => bioreactor.TabIndex.Set((int)BioreactorContext.Tab.UnitTab));
                 SignedInSession.Run(() => AppViewModel.RefreshQueue.Refresh());
                 Assert.Equal(2, bioreactor.UpgradableUnitTabContext.Units.Count);
@@ -216,13 +202,13 @@ namespace Assembly_CSharp.Tests.Forms
             },
             ["bioreactor conversions"] = t =>
             {
-                var bioreactor = t.Tap<BioreactorContext>(149, FormType.BioreactorForm);
+                var bioreactor = t.Tap<BioreactorContext>(Building(149), FormType.BioreactorForm);
                 Assert.NotEmpty(bioreactor.BioplasmProductionTab.ProductionTypes);
                 t.OpenFormBy<BioreactorImmediateContext>(FormType.BioreactorImmediateForm, bioreactor.BioplasmProductionTab.OnImmediateClick);
             },
             ["trading drawings"] = t =>
             {
-                var gateway = t.Tap<TradeGatewayContext>(124, FormType.TradeGatewayForm);
+                var gateway = t.Tap<TradeGatewayContext>(Building(124), FormType.TradeGatewayForm);
                 SignedInSession.Run(() => gateway.TabIndex.Set((int)TradeGatewayContext.Tab.Technologies));
                 SignedInSession.Run(() => AppViewModel.RefreshQueue.Refresh());
                 var drawings = gateway.DrawingsTab.DrawingsSelection;
@@ -237,7 +223,7 @@ namespace Assembly_CSharp.Tests.Forms
             },
             ["avatar popup"] = t =>
             {
-                var senate = t.Tap<SenateContext>(100, FormType.SenateForm);
+                var senate = t.Tap<SenateContext>(Building(100), FormType.SenateForm);
                 t.OpenPopupBy<SelectAvatarContext>(AppViewModel.OverlayForms, PopupType.SelectAvatarPopup, senate.SectorInfoTab.OnSelectAvatar);
             },
             ["help form"] = t =>

@@ -3,6 +3,7 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common;
@@ -55,6 +56,14 @@ namespace Assembly_CSharp.Tests.Forms
         {
             SignedInSession.StepFrames(1);
             SignedInSession.Run(() => AppViewModel.RefreshQueue.Refresh());
+        }
+
+        /// <summary>
+        /// The form that a tap on the sector's building opens.
+        /// </summary>
+        protected TContext Tap<TContext>(SceneObject building, FormType type) where TContext : IContext, new()
+        {
+            return OpenFormBy<TContext>(type, () => AppViewModel.Forms.OpenBuilding(building));
         }
 
         protected TContext OpenPopup<TContext>(PopupManager popups, PopupType type, object state = null) where TContext : IContext, new()

@@ -32,20 +32,6 @@ namespace Assembly_CSharp.Tests.Forms
         private const int Mine = 9501;
 
         [Fact]
-        public void TheBottomMenusMapButtonSwitchesToTheMapWithTheGlobalMapEnabled()
-        {
-            var press = Click(SceneContext<BottomMenuView>(), "OnGoToMapClick");
-
-            // The loaded map scene comes up at once; it is read in the same run, as the session
-            // counts a program off the sector as down and starts it anew.
-            Assert.True(SignedInSession.Run(() =>
-            {
-                press();
-                return AppViewModel.CurrentScene == SceneId.Map && AppViewModel.SceneManager.MapSceneContext.GlobalMap.Enabled;
-            }));
-        }
-
-        [Fact]
         public void TheMapOpenedFromTheBottomMenuAsksTheServerForItsRectAndListsALocationOfTheAnswer()
         {
             var press = Click(SceneContext<BottomMenuView>(), "OnGoToMapClick");
@@ -55,9 +41,12 @@ namespace Assembly_CSharp.Tests.Forms
 
             // Frames are stepped in the same run, as the session counts a program off the sector
             // as down and starts it anew.
+            var switched = false;
             var listed = SignedInSession.Run(() =>
             {
                 press();
+                // The loaded map scene comes up at once, with the global map enabled.
+                switched = AppViewModel.CurrentScene == SceneId.Map && AppViewModel.SceneManager.MapSceneContext.GlobalMap.Enabled;
                 var clock = Stopwatch.StartNew();
                 Func<bool> isListed = () => UnityEngine.Object.FindObjectOfType<GlobalMapMinesLayer>()?.FindView(l => l.NoteId == 7040) != null;
                 while (!isListed() && clock.ElapsedMilliseconds < 10000)
@@ -68,6 +57,7 @@ namespace Assembly_CSharp.Tests.Forms
                 return isListed();
             });
 
+            Assert.True(switched);
             var sent = SignedInSession.LastCall("GetMap");
             Assert.NotSame(before, sent);
             Assert.NotEmpty(JObject.Parse(sent.Body)["b"]);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Assembly_CSharp.Tests.Session;
-using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Artifacts;
@@ -12,7 +11,6 @@ using Assets.ViewModel.Base.Forms.Cyberlab;
 using Assets.ViewModel.Base.Forms.Embassy;
 using Assets.ViewModel.Base.Forms.TradeGateway;
 using Newtonsoft.Json.Linq;
-using Assets.ViewModel.Base.Common.Contextes.Core;
 using Xunit;
 using static Assembly_CSharp.Tests.Forms.FormSteps;
 
@@ -32,11 +30,6 @@ namespace Assembly_CSharp.Tests.Forms
             {
                 _restore();
             }
-        }
-
-        private TContext Tap<TContext>(SceneObject building, FormType type) where TContext : IContext, new()
-        {
-            return OpenFormBy<TContext>(type, () => AppViewModel.Forms.OpenBuilding(building));
         }
 
         [Fact]
