@@ -15,11 +15,14 @@ using Assets.ViewModel.Base.Common.Config;
 using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using Assets.Views.Base;
+using Assets.Views.Base.Common.Binding.Core;
+using Assets.Views.Base.Common.Binding.UI.Activity;
 using Assets.Views.Base.Common.Bundles;
 using Assets.Views.Base.Common.Cameras;
 using Assets.Views.Base.Common.WebTexture;
 using Assets.Views.Base.Controls;
 using Assets.Views.Base.Controls.LoadingScene;
+using Assets.Views.Base.Controls.MainScene.Map.Controls;
 using Assets.Views.Base.Controls.MainScene.Map.Towers;
 using Assets.Views.Base.Controls.MainScene.Navigation;
 using Assets.Views.Base.Controls.MainScene.Notification;
@@ -259,9 +262,9 @@ namespace Start
             var templates = Templates(root);
 
             // The map camera (orthographic, a unit a pixel of the screen) is dragged by the drag
-            // camera on it; the chunks' controller moves it to the map's place and tells the view
-            // the rect it sees. The towers map's tiles wait on an inactive object: nothing here
-            // switches to it.
+            // camera on it; the shown map's controller moves it to the map's place and tells the
+            // view the rect it sees: the chunks' controller in the normal mode, the towers map's
+            // tiles in the towers mode.
             var map = Child<GlobalMapViewTdr>(root);
             var camera = Child<Camera>(map.gameObject);
             camera.orthographic = true;
@@ -279,12 +282,25 @@ namespace Start
             chunk.gameObject.AddComponent<UIWidget>();
             map.ChunksController.ChunkTemplate = chunk.gameObject;
             var towers = Blank("TowersMap", map.gameObject);
-            towers.SetActive(false);
             map.EmitterTilesController = Child<MapTilesController>(towers);
             map.EmitterTilesController.View = drag;
+            // The towers map's tiles: copies of a blank tile view with its sprite renderer, and a
+            // blank sprite for each of the two tiles of its checker pattern.
+            var tile = Child<GlobalMapTileView>(templates);
+            tile.SpriteTarget = Child<SpriteRenderer>(tile.gameObject);
+            map.EmitterTilesController.TileTemplate = tile.gameObject;
+            map.EmitterTilesController.TileSprites = new List<Sprite> { BlankSprite(), BlankSprite() };
 
-            // The layers copy a blank element for each sector, location, tower, unit and wonder;
-            // the towers' pins lie on the towers map.
+            // The map's mode shows one of its maps, the other hidden as the scene wakes: the
+            // chunks' (with their layers) in the normal mode, the towers map in the towers mode.
+#pragma warning disable CS0612 // the scene's binding, which the game's code marks obsolete
+            var mode = Child<ActivityManagerBinding>(map.gameObject);
+#pragma warning restore CS0612
+            mode.Path = new BindingPath("GlobalMapMode");
+            mode.Targets = new List<GameObject> { map.ChunksController.gameObject, towers };
+
+            // The layers, each on its controller's map, copy a blank element for each sector,
+            // location, tower, unit and wonder; the towers' pins lie on the towers map.
             map.Sectors = Layer<GlobalMapSectorsLayer>(map, templates, typeof(GlobalMapSectorElementView), map.ChunksController);
             map.Raids = Layer<GlobalMapRaidsLayer>(map, templates, typeof(GlobalMapRaidElementView), map.ChunksController);
             map.Mines = Layer<GlobalMapMinesLayer>(map, templates, typeof(GlobalMapMineElementView), map.ChunksController);
@@ -302,7 +318,7 @@ namespace Start
         /// </summary>
         private static T Layer<T>(GlobalMapViewTdr map, GameObject templates, Type elementView, MapBaseController controller) where T : MonoBehaviour
         {
-            var layer = Child<T>(map.gameObject);
+            var layer = Child<T>(controller.gameObject);
             var element = Blank(elementView.Name, templates);
             element.AddComponent(elementView);
             SetSerializedField(layer, "ElementTemplate", element);
@@ -356,6 +372,11 @@ namespace Start
             var prefab = new GameObject("MapX1_plane" + id.ToString("D2"));
             prefab.AddComponent<ChunkTileView>().DefaultId = id;
             EngineLoop.AddResource("3dModels/MapX1/" + prefab.name, prefab);
+        }
+
+        private static Sprite BlankSprite()
+        {
+            return Sprite.Create(new Texture2D(1, 1, TextureFormat.RGB24, false), new Rect(0, 0, 1, 1), Vector2.zero);
         }
 
         private static T Child<T>(GameObject parent) where T : Component

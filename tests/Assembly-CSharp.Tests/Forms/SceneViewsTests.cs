@@ -47,14 +47,7 @@ namespace Assembly_CSharp.Tests.Forms
                 press();
                 // The loaded map scene comes up at once, with the global map enabled.
                 switched = AppViewModel.CurrentScene == SceneId.Map && AppViewModel.SceneManager.MapSceneContext.GlobalMap.Enabled;
-                var clock = Stopwatch.StartNew();
-                Func<bool> isListed = () => UnityEngine.Object.FindObjectOfType<GlobalMapMinesLayer>()?.FindView(l => l.NoteId == 7040) != null;
-                while (!isListed() && clock.ElapsedMilliseconds < 10000)
-                {
-                    EngineLoop.Step();
-                    Thread.Sleep(1);
-                }
-                return isListed();
+                return Stepped(() => UnityEngine.Object.FindObjectOfType<GlobalMapMinesLayer>()?.FindView(l => l.NoteId == 7040) != null);
             });
 
             Assert.True(switched);
@@ -62,6 +55,38 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.NotSame(before, sent);
             Assert.NotEmpty(JObject.Parse(sent.Body)["b"]);
             Assert.True(listed);
+            Assert.DoesNotContain(ConsoleLog.Instance.Since(mark, 3000).Split('\n'), line => line.StartsWith("Exception:") || line.StartsWith("[Crashlytics] exception:"));
+        }
+
+        [Fact]
+        public void TheMapsSwitchAsksForTheTowersMapsRectListsATowerHeldByAnAllianceAndSwitchesBack()
+        {
+            var press = Click(SceneContext<BottomMenuView>(), "OnGoToMapClick");
+            var home = ReadUser(u => u.MapPos);
+            var normal = SignedInSession.LastCall("GetMap");
+            var before = SignedInSession.LastCall("GetTowersMap");
+            var mark = ConsoleLog.Instance.Count;
+            SignedInSession.SetNextAnswer("GetTowersMap", "{\"l\":[{\"i\":7050,\"m\":{\"x\":" + home.X + ",\"y\":" + home.Y + "},\"c\":77,\"t\":{}}],\"a\":[{\"i\":77,\"a\":\"Clan\",\"f\":\"bg:1,img:1,col:1\"}]}");
+
+            bool listed = false, back = false;
+            SignedInSession.Run(() =>
+            {
+                press();
+                var view = UnityEngine.Object.FindObjectOfType<GlobalMapViewTdr>();
+                var toggle = Click(view.Context, "OnSwitchModeClick");
+                // The map sends one request at a time: the normal map's ends first.
+                Stepped(() => SignedInSession.LastCall("GetMap") != normal && !view.Context.CommandExecuting.Value);
+                toggle();
+                listed = Stepped(() => view.EmittersX3.FindView(p => p.NoteId == 7050) != null && view.Context.TowerLocationsArea.Contexts.Any(a => a.LocationNote.Id == 7050));
+                toggle();
+                back = view.ChunksController.gameObject.activeInHierarchy && !view.EmitterTilesController.gameObject.activeInHierarchy;
+            });
+
+            var sent = SignedInSession.LastCall("GetTowersMap");
+            Assert.NotSame(before, sent);
+            Assert.NotEmpty(JObject.Parse(sent.Body)["b"]);
+            Assert.True(listed);
+            Assert.True(back);
             Assert.DoesNotContain(ConsoleLog.Instance.Since(mark, 3000).Split('\n'), line => line.StartsWith("Exception:") || line.StartsWith("[Crashlytics] exception:"));
         }
 
@@ -104,6 +129,20 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(Mine, (int)bought["t"]);
             Assert.Equal(146, (int)bought["gi"]["x"]);
             Assert.Equal(147, (int)bought["gi"]["y"]);
+        }
+
+        /// <summary>
+        /// Steps frames in the run that called it (up to ten seconds) until the condition holds.
+        /// </summary>
+        private static bool Stepped(Func<bool> holds)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!holds() && clock.ElapsedMilliseconds < 10000)
+            {
+                EngineLoop.Step();
+                Thread.Sleep(1);
+            }
+            return holds();
         }
     }
 }
