@@ -3,7 +3,8 @@
 // the account, shows another account's user to a visitor, takes a purchase as the call offers it
 // and a boost at the price it names, and answers every other method with the plain result its
 // command reads (no game rules: the client computes them itself), or with the answer a host set
-// for the method's next call (for a sign-in, the parts of its answer that the host set). The
+// for the method's next call (for a sign-in, the parts of its answer that the host set; for a user
+// call, with the user's data that the host set, as a full refresh of the user). The
 // static data, the new user and the plain results come from the files in Data/.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,7 @@ using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Quests.GlobalMissions;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users;
+using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.Model.Base.Network.GameServer.Dto;
 using Assets.Model.Base.Network.GameServer.Utils.Signature;
@@ -80,10 +82,11 @@ namespace Servers
             }
 
             Log("{0}: {1}", account.Id, call.Method);
-            var next = TakeNextAnswer(call.Method);
+            string userData;
+            var next = TakeNextAnswer(call.Method, out userData);
             if (next != null && (call.Method != "SignIn2" || next.StartsWith("e")))
             {
-                return next.StartsWith("e") ? next : Signed(PlainAnswer(account, call, JToken.Parse(next)), seed);
+                return next.StartsWith("e") ? next : Signed(PlainAnswer(account, call, JToken.Parse(next), userData), seed);
             }
             switch (call.Method)
             {
@@ -227,9 +230,10 @@ namespace Servers
         /// the call came in one; a user call's envelope says that the user is now one revision on
         /// from the latest that the call knew or the account answered with, as after an edit, so
         /// that calls that crossed (an auto refresh and an edit) each move the user on. The auto
-        /// refresh's own parts stand at the envelope's top level.
+        /// refresh's own parts stand at the envelope's top level. The user's data, when given, goes
+        /// in the user call's envelope, as a full refresh of the user.
         /// </summary>
-        private string PlainAnswer(Account account, Call call, JToken value)
+        private string PlainAnswer(Account account, Call call, JToken value, string userData = null)
         {
             var body = string.IsNullOrEmpty(call.Body) || !call.Body.StartsWith("{") ? null : JObject.Parse(call.Body);
             if (body != null && body["r"] != null && body["t"] != null && body["j"] != null)
@@ -247,6 +251,7 @@ namespace Servers
                     RefreshUserNoteTimeoutMs = RefreshUserNoteTimeoutMs,
                     UserRevision = revision,
                     UserNormalizationTime = DateTime.UtcNow,
+                    UserGameData = userData == null ? null : userData.FromJsonStr<UserGameData>(false),
                     Value = value
                 }.ToJsonStr(false);
                 // The auto refresh's answer is the envelope itself, with its parts beside the user's.

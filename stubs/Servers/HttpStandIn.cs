@@ -18,7 +18,7 @@ namespace Servers
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly List<Call> _calls = new List<Call>();
-        private readonly Dictionary<string, Queue<string>> _nextAnswers = new Dictionary<string, Queue<string>>();
+        private readonly Dictionary<string, Queue<string[]>> _nextAnswers = new Dictionary<string, Queue<string[]>>();
 
         /// <summary>
         /// Port 0 takes a free one.
@@ -55,19 +55,20 @@ namespace Servers
 
         /// <summary>
         /// The answer to the next call of the method, in place of the one the server makes: the
-        /// JSON value its command reads, or a fault (Faults.Text). Several wait in turn.
+        /// JSON value its command reads, or a fault (Faults.Text), with the user's data (JSON) that
+        /// the answer carries as a full refresh of the user, or none. Several wait in turn.
         /// </summary>
-        public void SetNextAnswer(string method, string text)
+        public void SetNextAnswer(string method, string text, string userData = null)
         {
             lock (_nextAnswers)
             {
-                Queue<string> answers;
+                Queue<string[]> answers;
                 if (!_nextAnswers.TryGetValue(method, out answers))
                 {
-                    answers = new Queue<string>();
+                    answers = new Queue<string[]>();
                     _nextAnswers.Add(method, answers);
                 }
-                answers.Enqueue(text);
+                answers.Enqueue(new[] { text, userData });
             }
         }
 
@@ -103,10 +104,18 @@ namespace Servers
 
         protected string TakeNextAnswer(string method)
         {
+            string userData;
+            return TakeNextAnswer(method, out userData);
+        }
+
+        protected string TakeNextAnswer(string method, out string userData)
+        {
             lock (_nextAnswers)
             {
-                Queue<string> answers;
-                return method != null && _nextAnswers.TryGetValue(method, out answers) && answers.Count > 0 ? answers.Dequeue() : null;
+                Queue<string[]> answers;
+                var next = method != null && _nextAnswers.TryGetValue(method, out answers) && answers.Count > 0 ? answers.Dequeue() : new string[2];
+                userData = next[1];
+                return next[0];
             }
         }
 

@@ -1,15 +1,20 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Hero.Data;
+using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Forms.Depository;
 using Assets.ViewModel.Base.Forms.Hero;
 using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.Popups.Hero;
+using Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -25,6 +30,7 @@ namespace Assembly_CSharp.Tests.Forms
 
         private List<CraftMaterialType> _savedMaterials;
         private HeroMaterials _savedHeroMaterials;
+        private int[] _savedHero;
 
         public HeroPopupsTests()
         {
@@ -39,6 +45,7 @@ namespace Assembly_CSharp.Tests.Forms
             EditUser(user =>
             {
                 _savedHeroMaterials = user.Hero.HeroData.CraftMaterials;
+                _savedHero = new[] { user.Hero.Level, user.Hero.HeroData.Experience, (int)user.Hero.State };
                 var grades = new int[StaticHeroData.GradesCount];
                 grades[1] = 5;
                 user.Hero.HeroData.CraftMaterials = new HeroMaterials { MaterialGradesByType = new Dictionary<int, int[]> { { Scrap, grades } } };
@@ -48,7 +55,14 @@ namespace Assembly_CSharp.Tests.Forms
         public override void Dispose()
         {
             base.Dispose();
-            EditUser(user => user.Hero.HeroData.CraftMaterials = _savedHeroMaterials);
+            EditUser(user =>
+            {
+                user.Hero.HeroData.CraftMaterials = _savedHeroMaterials;
+                user.Hero.HeroData.Level = _savedHero[0];
+                user.Hero.HeroData.Experience = _savedHero[1];
+                user.Hero.ChangeStatus((HeroState)_savedHero[2]);
+                user.Hero.OnLevelChanged.Enqueue();
+            });
             EditStatic(data => data.HeroData.CraftMaterials = _savedMaterials);
         }
 
@@ -101,6 +115,43 @@ namespace Assembly_CSharp.Tests.Forms
 
             Assert.Equal((int)DepositoryContext.Tab.Others, depository.TabIndex.Value);
             Assert.Null(AppViewModel.Popups.OpenedPopupType);
+        }
+
+        [Fact]
+        public void TheHerosExperienceRaisedPastItsLevelOpensTheLevelUpPopupOnce()
+        {
+            var opens = 0;
+            Action<IPopupState> count = p => opens += p.Type == PopupType.HeroLevelUpPopup && p.IsOpened ? 1 : 0;
+            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged += count);
+            var levelUp = OpenPopupBy<HeroLevelUpContext>(AppViewModel.Alerts, PopupType.HeroLevelUpPopup, () =>
+            {
+                using (var user = AppModel.EditUser())
+                {
+                    user.Hero.ChangeExperience(StaticData.Current.HeroData.HeroLevelInfoByLevel[user.Hero.Level].ExperiencePointsTotal - user.Hero.HeroData.Experience, user.EntityEffects);
+                }
+            });
+
+            SignedInSession.StepFrames(3);
+            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged -= count);
+            Assert.Equal(1, opens);
+            Assert.EndsWith(" 2", levelUp.Level.Value);
+        }
+
+        [Fact]
+        public void ASilverResurrectionAnsweredWithAFullRefreshOpensTheLossesPopupListingThem()
+        {
+            EditUser(user => user.Hero.ChangeStatus(HeroState.Dead));
+            // MyHeroTabContext.OnResurrectClick opens it with no state.
+            var resurrect = OpenPopup<HeroResurrectPopupContext>(AppViewModel.Popups, PopupType.HeroResurrectPopup);
+            // The game server sends the user back whole, as it keeps it: the hero alive.
+            SignedInSession.Servers.Game.SetNextAnswer("HeroManager.ResurrectHero", "{'sp':1,'xp':40}", SignedInSession.Account.User.GameData.ToJsonStr(false));
+
+            var losses = OpenPopupBy<HeroResurrectionLossesContext>(AppViewModel.Popups, PopupType.HeroResurrectionLossesPopup, FormSteps.Click(resurrect, "ResurrectBySilver"));
+
+            Assert.False((bool)JObject.Parse(SignedInSession.LastCall("HeroManager.ResurrectHero").Body)["o"]["ig"]);
+            // A line for the lost experience and one for the lost skill points.
+            Assert.Equal(new[] { HeroResurrectionLossesItemContext.LossType.Experience, HeroResurrectionLossesItemContext.LossType.SkillPoints }, losses.ExperienceLosses.Concat(losses.SkillsLosses).Select(l => (HeroResurrectionLossesItemContext.LossType)l.Type.Value));
+            Assert.Equal(HeroState.InSector, ReadUser(user => user.Hero.State));
         }
     }
 }

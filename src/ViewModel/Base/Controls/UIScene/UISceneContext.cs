@@ -3,6 +3,7 @@ using Assets.Model.Base.Gameplay;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls.MainScene;
+using Assets.ViewModel.Base.Popups.Hero;
 
 namespace Assets.ViewModel.Base.Controls.UIScene
 {
@@ -17,6 +18,8 @@ namespace Assets.ViewModel.Base.Controls.UIScene
         public readonly TriggerManagerContext TriggerManager = new TriggerManagerContext();
         public readonly LevelUpManagerContext LevelUpManager = new LevelUpManagerContext();
         public readonly AutoReportOpeningContext AutoReportOpening = new AutoReportOpeningContext();
+        public readonly HeroLevelUpManagerContext HeroLevelUpManager = new HeroLevelUpManagerContext();
+        public readonly HeroResurrectionLossesViewerContext HeroResurrectionLossesViewer = new HeroResurrectionLossesViewerContext();
 
         public readonly BoolProperty SectorActive = new BoolProperty(true);
         public readonly BoolProperty MapActive = new BoolProperty();
