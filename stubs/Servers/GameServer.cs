@@ -115,8 +115,8 @@ namespace Servers
         /// A purchase as the call offers it: the object bought keeps its id (a new one, sent
         /// without, gets the account's next), with the construction times that the client
         /// reckoned for it (troops are sent with none: a new order's first unit is trained in the
-        /// static data's time of one), at the price that the call names (a building or a
-        /// technology names none: the stand-in takes nothing for it).
+        /// static data's time of one), at the price that the call names, or, when it names none
+        /// (a building or a technology), at the static data's price of the level bought.
         /// </summary>
         private JObject Bought(Account account, JToken input)
         {
@@ -130,16 +130,19 @@ namespace Servers
                 }
             }
             var construction = bought["c"] as JObject;
+            // The level bought is the next one, at the index of the object's level in the static data.
+            var level = construction == null ? 0 : (int?)construction["l"] ?? 0;
+            var saleable = _staticData.SceneObjectTypes.Find(t => t.Id == (int)bought["t"]).SaleableInfo;
             if (bought["ti"] is JObject)
             {
                 var start = DateTime.UtcNow;
-                var seconds = _staticData.SceneObjectTypes.Find(t => t.Id == (int)bought["t"]).SaleableInfo.LevelInfos[0].ConstructionSeconds;
+                var seconds = saleable.LevelInfos[0].ConstructionSeconds;
                 construction = new JObject { ["s"] = JToken.Parse(start.ToJsonStr(false)), ["f"] = JToken.Parse(start.AddSeconds(seconds).ToJsonStr(false)) };
             }
             return new JObject
             {
                 ["i"] = id,
-                ["p"] = input["p"] as JObject ?? new JObject(),
+                ["p"] = input["p"] as JObject ?? JObject.Parse(saleable.LevelInfos[level].Price.ToJsonStr(false)),
                 ["t"] = construction == null ? null : construction["s"],
                 ["f"] = construction == null ? null : construction["f"]
             };

@@ -13,6 +13,18 @@ namespace Assembly_CSharp.Tests.Commands
     public class StandInPurchasesTests : IClassFixture<FreshStart>
     {
         [Fact]
+        public void AMineBuiltOnTheOreLeavesItsStaticPriceSpentOnceItsAnswerIsIn()
+        {
+            var ore = Building(198);
+            var money = SignedInSession.ReadUser(u => u.Resources.Raw.Money);
+            var price = SignedInSession.Run(() => ore.SaleableInfo.Price.Money);
+
+            Assert.True(SignedInSession.Execute(() => new UpgradeBuildingCmd(ore)));
+
+            Assert.Equal(money - price, SignedInSession.ReadUser(u => u.Resources.Raw.Money));
+        }
+
+        [Fact]
         public void TheGatesUpgradeTakesItsOwnTimeAndItsFreeBoostFinishesIt()
         {
             var gate = Building(202);
