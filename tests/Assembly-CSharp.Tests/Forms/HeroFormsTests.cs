@@ -196,11 +196,16 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheSkillsFormShowsThePointsAndRefusesAResetWhenNoneWereSpent()
         {
+            // The shipped skill tree: its one squad skill.
+            EditStatic(data => data.HeroData.HeroSkillTreeData = _savedStatic.HeroSkillTreeData);
             var skills = OpenForm<HeroSkillsContext>(FormType.HeroSkillsForm);
 
             Assert.Equal(3, skills.SkillPointsAvailable.Value);
-            SignedInSession.Run(() => skills.TabIndex.Set((int)HeroSkillsContext.Tab.Sector));
-            Assert.Equal(HeroSkillsContext.Tab.Sector, skills.CurrentState.TabToOpen);
+            SignedInSession.Run(() => skills.TabIndex.Set((int)HeroSkillsContext.Tab.HeroSquad));
+            Assert.Equal(HeroSkillsContext.Tab.HeroSquad, skills.CurrentState.TabToOpen);
+            SignedInSession.StepFrames(1);
+            var skill = skills.SkillTreeHeroSquad.SkillTreeRows.Single().Collection[0];
+            Assert.Equal(new object[] { 7101, "Drill", 0, 2 }, new object[] { skill.SkillTypeId.Value, skill.Name.Value, skill.Level.Value, skill.MaxLevel.Value });
 
             var notices = SignedInSession.Run(() =>
             {

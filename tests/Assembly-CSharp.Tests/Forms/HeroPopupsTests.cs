@@ -144,13 +144,13 @@ namespace Assembly_CSharp.Tests.Forms
             // MyHeroTabContext.OnResurrectClick opens it with no state.
             var resurrect = OpenPopup<HeroResurrectPopupContext>(AppViewModel.Popups, PopupType.HeroResurrectPopup);
             // The game server sends the user back whole, as it keeps it: the hero alive.
-            SignedInSession.Servers.Game.SetNextAnswer("HeroManager.ResurrectHero", "{'sp':1,'xp':40}", SignedInSession.Account.User.GameData.ToJsonStr(false));
+            SignedInSession.Servers.Game.SetNextAnswer("HeroManager.ResurrectHero", "{'ll':{'7101':1},'sp':1,'xp':40}", SignedInSession.Account.User.GameData.ToJsonStr(false));
 
             var losses = OpenPopupBy<HeroResurrectionLossesContext>(AppViewModel.Popups, PopupType.HeroResurrectionLossesPopup, FormSteps.Click(resurrect, "ResurrectBySilver"));
 
             Assert.False((bool)JObject.Parse(SignedInSession.LastCall("HeroManager.ResurrectHero").Body)["o"]["ig"]);
-            // A line for the lost experience and one for the lost skill points.
-            Assert.Equal(new[] { HeroResurrectionLossesItemContext.LossType.Experience, HeroResurrectionLossesItemContext.LossType.SkillPoints }, losses.ExperienceLosses.Concat(losses.SkillsLosses).Select(l => (HeroResurrectionLossesItemContext.LossType)l.Type.Value));
+            // A line for the lost experience, one for the lost skill points and one for the lost skill.
+            Assert.Equal(new[] { HeroResurrectionLossesItemContext.LossType.Experience, HeroResurrectionLossesItemContext.LossType.SkillPoints, HeroResurrectionLossesItemContext.LossType.SkillPoints }, losses.ExperienceLosses.Concat(losses.SkillsLosses).Select(l => (HeroResurrectionLossesItemContext.LossType)l.Type.Value));
             Assert.Equal(HeroState.InSector, ReadUser(user => user.Hero.State));
         }
     }

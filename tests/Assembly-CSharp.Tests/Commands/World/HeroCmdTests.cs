@@ -4,12 +4,10 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common;
-using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Hero.Commands;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
-using Json;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Commands.World
@@ -80,18 +78,13 @@ namespace Assembly_CSharp.Tests.Commands.World
         [Fact]
         public void UpgradeHeroSkillTakesTheLevelTheServerGaveForAPoint()
         {
-            World.Static(s =>
-            {
-                if (!s.SceneObjectTypes.Exists(t => t.Id == 9631))
-                    s.SceneObjectTypes.Add("{\"i\":9631,\"si\":{\"lc\":[{},{}]},\".hi\":{\"t\":1,\"lc\":[{\"b\":[]},{\"b\":[]}]}}".FromJsonStr<SceneObjectType>(false));
-            });
             Setup(u => u.Skills.SkillPoints = 1);
             SignedInSession.SetNextAnswer("HeroManager.UpgradeSkill", "1");
 
-            Assert.True(SignedInSession.Execute(() => new UpgradeHeroSkillCmd(9631)));
+            Assert.True(SignedInSession.Execute(() => new UpgradeHeroSkillCmd(7101)));
 
-            Assert.Equal(9631, (int)World.Sent("HeroManager.UpgradeSkill"));
-            Assert.Equal(1, World.Read(u => u.Hero.Skills.GetSkillLevel(9631)));
+            Assert.Equal(7101, (int)World.Sent("HeroManager.UpgradeSkill"));
+            Assert.Equal(1, World.Read(u => u.Hero.Skills.GetSkillLevel(7101)));
             Assert.Equal(0, World.Read(u => u.Hero.Skills.SkillPoints));
         }
 
