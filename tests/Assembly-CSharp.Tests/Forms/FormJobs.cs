@@ -18,7 +18,7 @@ namespace Assembly_CSharp.Tests.Forms
     /// <summary>
     /// Opens forms and popups in the signed-in program as their callers do, and closes what a
     /// test left open. An exception that the program caught and reported (its refreshes report
-    /// them to Crashlytics and go on) while a test ran fails the test.
+    /// them to Crashlytics and go on), or that the engine logged, while a test ran fails the test.
     /// </summary>
     [Xunit.Collection("Shared model state")]
     public abstract class FormJobs : IDisposable, IClassFixture<FreshStart>
@@ -160,10 +160,10 @@ namespace Assembly_CSharp.Tests.Forms
             return mark;
         }
 
-        private static void AssertNoReportedException(long mark)
+        protected static void AssertNoReportedException(long mark)
         {
             var log = ConsoleLog.Instance.Since(mark, 3000);
-            if (log.Split('\n').Any(line => line.StartsWith("[Crashlytics] exception:")))
+            if (log.Split('\n').Any(line => line.StartsWith("Exception:") || line.StartsWith("[Crashlytics] exception:")))
             {
                 throw new XunitException("The program reported an exception. Log:" + Environment.NewLine + log);
             }

@@ -55,7 +55,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.NotSame(before, sent);
             Assert.NotEmpty(JObject.Parse(sent.Body)["b"]);
             Assert.True(listed);
-            Assert.DoesNotContain(ConsoleLog.Instance.Since(mark, 3000).Split('\n'), line => line.StartsWith("Exception:") || line.StartsWith("[Crashlytics] exception:"));
+            AssertNoReportedException(mark);
         }
 
         [Fact]
@@ -87,7 +87,7 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.NotEmpty(JObject.Parse(sent.Body)["b"]);
             Assert.True(listed);
             Assert.True(back);
-            Assert.DoesNotContain(ConsoleLog.Instance.Since(mark, 3000).Split('\n'), line => line.StartsWith("Exception:") || line.StartsWith("[Crashlytics] exception:"));
+            AssertNoReportedException(mark);
         }
 
         [Fact]
