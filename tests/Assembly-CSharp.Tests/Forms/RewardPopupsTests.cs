@@ -1,7 +1,11 @@
+using System;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Quests;
+using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Popups;
 using Xunit;
 
@@ -58,6 +62,26 @@ namespace Assembly_CSharp.Tests.Forms
 
             Assert.True(called);
             SignedInSession.StepUntil(() => AppViewModel.Alerts.OpenedPopupType == null, "the level-up popup to close");
+        }
+
+        [Fact]
+        public void ExperienceReachingTheSecondLevelRaisesTheUsersLevelAndOpensTheLevelUpPopupOnce()
+        {
+            var opens = 0;
+            Action<IPopupState> count = p => opens += p.Type == PopupType.LevelUpPopup && p.IsOpened ? 1 : 0;
+            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged += count);
+            var levelUp = OpenPopupBy<LevelUpContext>(AppViewModel.Alerts, PopupType.LevelUpPopup, () =>
+            {
+                using (var user = AppModel.EditUser())
+                {
+                    user.Experience.AddPoints(new RewardUndoState(), StaticData.Current.UserLevelData.PointsForLevel[1] - user.Experience.Experience);
+                }
+            });
+
+            SignedInSession.StepFrames(3);
+            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged -= count);
+            Assert.Equal(1, opens);
+            Assert.EndsWith(" 2", levelUp.Level.Value);
         }
 
         [Fact]

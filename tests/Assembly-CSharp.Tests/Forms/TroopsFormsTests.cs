@@ -36,11 +36,13 @@ namespace Assembly_CSharp.Tests.Forms
     {
         public TroopsFormsTests()
         {
-            // 25 troopers in the sector and no units: the stand-in's plain answer to a send
-            // leaves the unit it made without troops.
+            // 25 troopers in the sector, no hounds or wolves, and no units: the stand-in's plain
+            // answer to a send leaves the unit it made without troops.
             EditUser(user =>
             {
                 user.Troops.Get().CountByType[(int)TroopsTypeId.InfantryUnit1] = 25;
+                user.Troops.Get().CountByType.Remove(9200);
+                user.Troops.Get().CountByType.Remove(9201);
                 user.RawGameData.WorldData.Units.Clear();
             });
         }
@@ -48,11 +50,16 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheSendTroopsFormListsTheUsersTroopsAndSendsThePicked()
         {
+            // Three hounds (9200) and two wolves (9201) beside the troopers, in their group.
+            EditUser(user =>
+            {
+                user.Troops.Get().CountByType[9200] = 3;
+                user.Troops.Get().CountByType[9201] = 2;
+            });
             var send = OpenFormBy<SendTroopsContext>(FormType.SendTroopsForm, SendTroopsForm.ToBunker);
 
-            var cell = send.TroopsInfo.SectorTroops.TroopsGroups.Single().AttackTroopCells.Single();
-            Assert.Equal((int)TroopsTypeId.InfantryUnit1, cell.Type.Value);
-            Assert.Equal(25, cell.TotalCount.Value);
+            var cells = send.TroopsInfo.SectorTroops.TroopsGroups.Single().AttackTroopCells;
+            Assert.Equal(new[] { "1x25", "9200x3", "9201x2" }, cells.Select(c => c.Type.Value + "x" + c.TotalCount.Value));
             Assert.Equal(0, send.AttackFilter.Value);
 
             // The server keeps no unit of the call (a blank one would leave the HUD's action panel
@@ -66,14 +73,14 @@ namespace Assembly_CSharp.Tests.Forms
             });
             SignedInSession.StepUntil(() => SignedInSession.LastCall("SendUnit") != before, "the troops to be sent");
 
-            Assert.Contains("\"ti\":{\"o\":" + (int)TroopsOrderId.Bunker + ",\"t\":{\"t\":{\"1\":25}}", SignedInSession.LastCall("SendUnit").Body);
+            Assert.Contains("\"ti\":{\"o\":" + (int)TroopsOrderId.Bunker + ",\"t\":{\"t\":{\"1\":25,\"9200\":3,\"9201\":2}}", SignedInSession.LastCall("SendUnit").Body);
         }
 
         [Fact]
         public void UnitsOrderedInTheUnitShopFinishTrainingAndAreSent()
         {
             var shop = OpenForm<UnitShopContext>(FormType.UnitShopForm, new UnitShopContext.State { TabToOpen = UnitShopContext.Tab.Cybernetic });
-            var buying = OpenFormBy<UnitInfoContext>(FormType.UnitBuyingForm, shop.Infantry.Collection.Single().OnOpenCallback);
+            var buying = OpenFormBy<UnitInfoContext>(FormType.UnitBuyingForm, shop.Infantry.Collection.First().OnOpenCallback);
             FormSteps.Sent("Buy", () =>
             {
                 buying.DefaultContext.InputSelectorValue.Set(2);

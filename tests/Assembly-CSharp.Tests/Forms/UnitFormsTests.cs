@@ -24,7 +24,7 @@ namespace Assembly_CSharp.Tests.Forms
         {
             var shop = OpenForm<UnitShopContext>(FormType.UnitShopForm, new UnitShopContext.State { TabToOpen = UnitShopContext.Tab.Cybernetic });
 
-            var trooper = shop.Infantry.Collection.Single();
+            var trooper = shop.Infantry.Collection.First();
             Assert.Equal((int)TroopsTypeId.InfantryUnit1, trooper.TypeId.Value);
             Assert.Equal("Trooper", trooper.Name.Value);
             Assert.Equal(25, trooper.HasCount.Value);
