@@ -63,6 +63,8 @@ namespace Assembly_CSharp.Tests.Forms
                 user.Hero.ChangeStatus((HeroState)_savedHero[2]);
                 user.Hero.OnLevelChanged.Enqueue();
             });
+            // A frame, so the level-up watcher takes the restored level before a next test raises it.
+            SignedInSession.StepFrames(1);
             EditStatic(data => data.HeroData.CraftMaterials = _savedMaterials);
         }
 
@@ -120,10 +122,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheHerosExperienceRaisedPastItsLevelOpensTheLevelUpPopupOnce()
         {
-            var opens = 0;
-            Action<IPopupState> count = p => opens += p.Type == PopupType.HeroLevelUpPopup && p.IsOpened ? 1 : 0;
-            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged += count);
-            var levelUp = OpenPopupBy<HeroLevelUpContext>(AppViewModel.Alerts, PopupType.HeroLevelUpPopup, () =>
+            var levelUp = LevelUpOpenedOnceBy(() =>
             {
                 using (var user = AppModel.EditUser())
                 {
@@ -131,10 +130,38 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             });
 
+            Assert.EndsWith(" 2", levelUp.Level.Value);
+        }
+
+        [Fact]
+        public void AMergeAnsweredWithExperiencePastTheLastLevelsTotalStopsTheHeroAtTheLastLevel()
+        {
+            var merge = OpenPopup<MergeMaterialsPopupContext>(AppViewModel.Popups, PopupType.MergeMaterialsPopup, new MergeMaterialsPopupContext.State
+            {
+                Data = new MaterialItemData { TypeId = Scrap, Grade = 1, Count = 5 }
+            });
+            var last = SignedInSession.Run(() => StaticData.Current.HeroData.HeroLevelInfoByLevel.Values.Last());
+            SignedInSession.SetNextAnswer("HeroManager.UpgradeMaterial", (last.ExperiencePointsTotal + 50).ToString());
+
+            LevelUpOpenedOnceBy(merge.OnMergeButtonClick);
+
+            Assert.Equal(last.Level, ReadUser(user => user.Hero.Level));
+        }
+
+        /// <summary>
+        /// The level-up popup that the action opens, checking that it opened once.
+        /// </summary>
+        private HeroLevelUpContext LevelUpOpenedOnceBy(Action raise)
+        {
+            var opens = 0;
+            Action<IPopupState> count = p => opens += p.Type == PopupType.HeroLevelUpPopup && p.IsOpened ? 1 : 0;
+            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged += count);
+            var levelUp = OpenPopupBy<HeroLevelUpContext>(AppViewModel.Alerts, PopupType.HeroLevelUpPopup, raise);
+
             SignedInSession.StepFrames(3);
             SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged -= count);
             Assert.Equal(1, opens);
-            Assert.EndsWith(" 2", levelUp.Level.Value);
+            return levelUp;
         }
 
         [Fact]

@@ -122,14 +122,12 @@ namespace Assets.Model.Base.Gameplay.Hero
             HeroData.Experience += value;
             // No level-up is tried once the hero is at the last row of the level table, so
             // experience keeps growing without bound there.
-            if (HeroData.Level + 1 < StaticData.Current.HeroData.HeroLevelInfoByLevel.Count)
+            // A single large gain can cross several thresholds; the loop applies each level in
+            // turn, re-reading the last row and the threshold from the new Level.
+            while (HeroData.Level + 1 < StaticData.Current.HeroData.HeroLevelInfoByLevel.Count
+                   && HeroData.Experience >= StaticData.Current.HeroData.HeroLevelInfoByLevel[Level].ExperiencePointsTotal)
             {
-                // A single large gain can cross several thresholds; the loop applies each level in
-                // turn, re-reading the threshold from the new Level.
-                while (HeroData.Experience >= StaticData.Current.HeroData.HeroLevelInfoByLevel[Level].ExperiencePointsTotal)
-                {
-                    ChangeLevel(1, entityEffects);
-                }
+                ChangeLevel(1, entityEffects);
             }
             HeroExperienceChanged.Enqueue();
             OnChanged.Enqueue();
