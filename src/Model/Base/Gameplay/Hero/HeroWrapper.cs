@@ -122,12 +122,15 @@ namespace Assets.Model.Base.Gameplay.Hero
             HeroData.Experience += value;
             // No level-up is tried once the hero is at the last row of the level table, so
             // experience keeps growing without bound there.
-            // A single large gain can cross several thresholds; the loop applies each level in
-            // turn, re-reading the last row and the threshold from the new Level.
-            while (HeroData.Level + 1 < StaticData.Current.HeroData.HeroLevelInfoByLevel.Count
-                   && HeroData.Experience >= StaticData.Current.HeroData.HeroLevelInfoByLevel[Level].ExperiencePointsTotal)
+            if (HeroData.Level + 1 < StaticData.Current.HeroData.HeroLevelInfoByLevel.Count)
             {
-                ChangeLevel(1, entityEffects);
+                // A single large gain can cross several thresholds; the loop applies each level in
+                // turn, re-reading the last row and the threshold from the new Level.
+                while (HeroData.Level + 1 < StaticData.Current.HeroData.HeroLevelInfoByLevel.Count
+                       && HeroData.Experience >= StaticData.Current.HeroData.HeroLevelInfoByLevel[Level].ExperiencePointsTotal)
+                {
+                    ChangeLevel(1, entityEffects);
+                }
             }
             HeroExperienceChanged.Enqueue();
             OnChanged.Enqueue();
