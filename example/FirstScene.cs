@@ -13,6 +13,7 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Settings;
 using Assets.ViewModel.Base.Common.Config;
 using Assets.ViewModel.Base.Common.Navigation;
+using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using Assets.Views.Base;
 using Assets.Views.Base.Common.Binding.Core;
@@ -310,6 +311,17 @@ namespace Start
             map.Units = Layer<GlobalMapUnitsLayer>(map, templates, typeof(GlobalMapUnitElementView), map.ChunksController);
             map.Wonder = Layer<GlobalMapWonderLayer>(map, templates, typeof(GlobalMapWonderElementView), map.ChunksController);
             map.TowerLocationsArea = Child<GlobalMapTowerLocationsAreaController>(map.gameObject);
+
+            // The tower areas are painted on the towers map as one mesh of hexagons (copies of a
+            // blank template) with its border (a blank material), the alliances taking the colours
+            // in turn.
+            var areas = Child<HexagonMap>(map.EmitterTilesController.gameObject);
+            areas.Template = Child<Hexagon>(templates);
+            areas.BorderRender = Child<BorderRender>(areas.gameObject);
+            areas.BorderRender.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            map.TowerLocationsArea.Map = areas;
+            map.TowerLocationsArea.AllianceColors = map.TowerLocationsArea.gameObject.AddComponent<ColorList>();
+            map.TowerLocationsArea.AllianceColors.Colors.AddRange(new[] { Color.red, Color.green });
         }
 
         /// <summary>

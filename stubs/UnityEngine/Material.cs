@@ -10,6 +10,11 @@ namespace UnityEngine
 
 		private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+		}
+
 		public Material(Material source)
 		{
 			shader = source.shader;

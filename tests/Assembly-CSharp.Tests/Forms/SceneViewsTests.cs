@@ -74,9 +74,7 @@ namespace Assembly_CSharp.Tests.Forms
                 press();
                 var view = UnityEngine.Object.FindObjectOfType<GlobalMapViewTdr>();
                 var toggle = Click(view.Context, "OnSwitchModeClick");
-                // The map sends one request at a time: the normal map's ends first.
-                Stepped(() => SignedInSession.LastCall("GetMap") != normal && !view.Context.CommandExecuting.Value);
-                toggle();
+                SwitchAfter(view, normal);
                 listed = Stepped(() => view.EmittersX3.FindView(p => p.NoteId == 7050) != null && view.Context.TowerLocationsArea.Contexts.Any(a => a.LocationNote.Id == 7050));
                 toggle();
                 back = view.ChunksController.gameObject.activeInHierarchy && !view.EmitterTilesController.gameObject.activeInHierarchy;
@@ -87,6 +85,46 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.NotEmpty(JObject.Parse(sent.Body)["b"]);
             Assert.True(listed);
             Assert.True(back);
+            AssertNoReportedException(mark);
+        }
+
+        [Fact]
+        public void TheTowersMapPaintsACellForEachAreaInItsAlliancesColourAnewForEachAnswer()
+        {
+            var press = Click(SceneContext<BottomMenuView>(), "OnGoToMapClick");
+            var normal = SignedInSession.LastCall("GetMap");
+            var mark = ConsoleLog.Instance.Count;
+            SignedInSession.SetNextAnswer("GetTowersMap", "{\"l\":[" + Tower(6301, 99, 98, 7702) + "," + Tower(6303, 900, -800, 7703) + "]}");
+            SignedInSession.SetNextAnswer("GetTowersMap", "{\"l\":[" + Tower(6305, 4500, 500, 7703) + "," + Tower(6307, 5500, -300, 7702) + "]}");
+
+            bool painted = false, repainted = false;
+            var cells = 0;
+            SignedInSession.Run(() =>
+            {
+                press();
+                var view = UnityEngine.Object.FindObjectOfType<GlobalMapViewTdr>();
+                SwitchAfter(view, normal);
+                var mesh = view.TowerLocationsArea.Map.GetComponent<MeshFilter>().mesh;
+                var colors = view.TowerLocationsArea.AllianceColors.Colors;
+                // A cell is the hexagon's centre and six corners, all in its colour.
+                Func<int[], bool> painting = allies => mesh.colors.Where((c, i) => i % 7 == 0 && c.a > 0).SequenceEqual(allies.Select(a => colors[a % colors.Count]));
+                painted = Stepped(() => painting(new[] { 7702, 7703 }));
+                cells = mesh.vertices.Length / 7;
+                // The map's position input moves the towers map to 5000:0, on blocks it has not
+                // asked for yet.
+                var input = view.Context.MapPosInputContext;
+                foreach (var digit in "5000")
+                {
+                    Click(input, "OnClick" + digit)();
+                }
+                input.OnApply();
+                repainted = Stepped(() => painting(new[] { 7703, 7702 }));
+            });
+
+            Assert.True(painted);
+            // The towers lie 9 cells of the towers map apart across and 8 down.
+            Assert.Equal(10 * 9, cells);
+            Assert.True(repainted);
             AssertNoReportedException(mark);
         }
 
@@ -129,6 +167,24 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(Mine, (int)bought["t"]);
             Assert.Equal(146, (int)bought["gi"]["x"]);
             Assert.Equal(147, (int)bought["gi"]["y"]);
+        }
+
+        /// <summary>
+        /// A tower of the towers map's answer, held by the alliance.
+        /// </summary>
+        private static string Tower(int id, int x, int y, int alliance)
+        {
+            return "{\"i\":" + id + ",\"m\":{\"x\":" + x + ",\"y\":" + y + "},\"c\":" + alliance + ",\"t\":{}}";
+        }
+
+        /// <summary>
+        /// Switches the map to the towers map in the run that called it, once the normal map's
+        /// request after the given one has ended: the map sends one request at a time.
+        /// </summary>
+        private static void SwitchAfter(GlobalMapViewTdr view, Servers.Call normal)
+        {
+            Stepped(() => SignedInSession.LastCall("GetMap") != normal && !view.Context.CommandExecuting.Value);
+            view.Context.OnSwitchModeClick();
         }
 
         /// <summary>

@@ -1,14 +1,16 @@
-using System.Collections.Generic;
 using System.Linq;
+using Assets.Model.Base.Gameplay.Map;
 using Assets.ViewModel.Base.Controls.MainScene.Map;
+using Assets.Views.Base.GlobalMap;
 using UnityEngine;
 
 namespace Assets.Views.Base.Controls.MainScene.Map.Towers
 {
     /// <summary>
-    /// Paints the areas of the tower locations on a hexagon map: one cell per area, at the area's
-    /// map position counted from the lowest one, coloured by the alliance that holds the tower.
-    /// Cells without an area, or with a tower no alliance holds, stay clear.
+    /// Paints the areas of the tower locations on a hexagon map on the towers map, anew for each
+    /// answer of the towers map: one cell per area, at the towers map's grid cell of the tower
+    /// counted from the lowest one, coloured by the alliance that holds the tower. Cells without an
+    /// area, or with a tower no alliance holds, stay clear.
     /// </summary>
     public class GlobalMapTowerLocationsAreaController : MonoBehaviour
     {
@@ -28,20 +30,20 @@ namespace Assets.Views.Base.Controls.MainScene.Map.Towers
         public void Bind(GlobalMapContext context)
         {
             _context = context;
-            _context.TowerLocationsArea.Changed += OnAreasChanged;
+            _context.TowersLocationUpdated += OnTowersLocationUpdated;
             Redraw();
         }
 
         public void Unbind(GlobalMapContext context)
         {
-            context.TowerLocationsArea.Changed -= OnAreasChanged;
+            context.TowersLocationUpdated -= OnTowersLocationUpdated;
             if (_context == context)
             {
                 _context = null;
             }
         }
 
-        private void OnAreasChanged(IEnumerable<GlobalMapTowerLocationAreaContext> added, IEnumerable<GlobalMapTowerLocationAreaContext> removed)
+        private void OnTowersLocationUpdated(GetTowersMapCmd cmd)
         {
             Redraw();
         }
@@ -59,25 +61,31 @@ namespace Assets.Views.Base.Controls.MainScene.Map.Towers
                 return;
             }
 
-            var minX = areas.Min(a => a.LocationNote.MapPos.X);
-            var minY = areas.Min(a => a.LocationNote.MapPos.Y);
-            var width = areas.Max(a => a.LocationNote.MapPos.X) - minX + 1;
-            var height = areas.Max(a => a.LocationNote.MapPos.Y) - minY + 1;
+            var tiles = Map.GetComponentInParent<MapBaseController>();
+            var step = tiles.GridStepValue;
+            var cells = areas.Select(a => new ElementPosition(new MapPosStruct(a.LocationNote.MapPos), step).GridPosition).ToList();
+            var minX = cells.Min(c => c.X);
+            var minY = cells.Min(c => c.Y);
+            var width = cells.Max(c => c.X) - minX + 1;
+            var height = cells.Max(c => c.Y) - minY + 1;
 
             _cells.Clear();
             for (var i = 0; i < width * height; i++)
             {
                 _cells.Add(0);
             }
-            foreach (var area in areas)
+            for (var i = 0; i < areas.Count; i++)
             {
-                var pos = area.LocationNote.MapPos;
-                _cells[(pos.X - minX) * height + (pos.Y - minY)] = area.LocationNote.OccupantAllianceId ?? 0;
+                _cells[(cells[i].X - minX) * height + (cells[i].Y - minY)] = areas[i].LocationNote.OccupantAllianceId ?? 0;
             }
 
             Map.SetColorConvertFunc(AllianceColor);
             Map.CalculateGeometry(_geometry, _cells, width, height);
             Map.FlushGeometry(_geometry);
+            // The hexagons lie a grid cell apart: the even rows on their cells' middles, the odd
+            // rows half a cell to the left.
+            tiles.PositionElement(Map.gameObject, new MapPosStruct(minX * step, minY * step + step / 2));
+            Map.transform.localScale = new Vector3(tiles.CellSizeValue / Map.Template.Width, tiles.CellSizeValue / Map.Template.Height, 1f);
         }
 
         private Color AllianceColor(long allianceId)
