@@ -5,7 +5,9 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.PromoQuests;
+using Assets.ViewModel.Base.Popups;
 using Assets.ViewModel.Base.TDR.Popups;
 using Json;
 using Newtonsoft.Json.Linq;
@@ -14,7 +16,8 @@ using Xunit;
 namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
-    /// The treasure chests of a discount quest and the artifact slot purchase.
+    /// The treasure chests of a discount quest, the artifact slot purchase and a building upgrade
+    /// that buys its missing resources for crystals.
     /// </summary>
     public class PurchaseFormsTests : FormJobs
     {
@@ -72,6 +75,28 @@ namespace Assembly_CSharp.Tests.Forms
             {
                 SignedInSession.Run(() => StaticData.Current.ArtifactData = artifactData);
             }
+        }
+
+        [Fact]
+        public void AnUpgradeBuysOnlyTheMissingResourcesForCrystals()
+        {
+            // 100 of the hospital's 200 money for level 2, and 50 crystals beside.
+            EditUser(u => u.Resources.Add(new Resources(50 - u.Resources.Raw.GoldMoney, 100 - u.Resources.Raw.Money)));
+            var hospital = FormSteps.Building(152);
+            var info = Tap<BuildingInfoContext>(hospital, FormType.BuildingInfoForm);
+            var box = OpenPopupBy<AlertPopupContext>(AppViewModel.Alerts, PopupType.AlertPopup, info.BuildingInfo.UpgradeObject.OnActionClick);
+
+            Assert.Equal(new Resources(0, 100), box.Resources.Resources);
+            Assert.Equal("1", box.Buttons[0].GoldMoney.Value.Value);
+            // The server takes what the box bought: the other 100 money, for 1 crystal.
+            var finish = DateTime.UtcNow.AddMinutes(3);
+            SignedInSession.SetNextAnswer("Buy", "{\"i\":13,\"p\":{\"g\":1,\"m\":100},\"t\":\"" + DateTime.UtcNow.ToString("o") + "\",\"f\":\"" + finish.ToString("o") + "\"}");
+            SignedInSession.Run(box.Buttons[0].OnClick);
+            Assert.Equal(new Resources(49, 0), ReadUser(u => new Resources(u.Resources.Raw.GoldMoney, u.Resources.Raw.Money)));
+            SignedInSession.StepUntil(() => hospital.ConstructionInfo.ConstructionFinishTime.Value.ToUniversalTime() == finish, "the server's answer");
+            Assert.Equal(new Resources(0, 100), Sent("Buy")[".m"].ToString().FromJsonStr<Resources>(false));
+            // At no money, the answer's normalization disbands a trooper for 50 money; 49 crystals stay.
+            Assert.Equal(49, ReadUser(u => u.Resources.Raw.GoldMoney));
         }
     }
 }
