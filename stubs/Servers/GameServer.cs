@@ -14,6 +14,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
+using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Login;
 using Assets.Model.Base.Gameplay.Messages.Data;
@@ -119,7 +120,9 @@ namespace Servers
         /// without, gets the account's next), with the construction times that the client
         /// reckoned for it (troops are sent with none: a new order's first unit is trained in the
         /// static data's time of one), at the price that the call names, or, when it names none
-        /// (a building or a technology), at the static data's price of the level bought.
+        /// (a building or a technology), at the static data's price of the level bought, less the
+        /// resources that the call buys for crystals (`.m`), at a crystal for each started lot of
+        /// the black market's rate.
         /// </summary>
         private JObject Bought(Account account, JToken input)
         {
@@ -145,10 +148,22 @@ namespace Servers
             return new JObject
             {
                 ["i"] = id,
-                ["p"] = input["p"] as JObject ?? JObject.Parse(saleable.LevelInfos[level].Price.ToJsonStr(false)),
+                ["p"] = input["p"] as JObject ?? JObject.Parse(LessBought(saleable.LevelInfos[level].Price, input[".m"] as JObject).ToJsonStr(false)),
                 ["t"] = construction == null ? null : construction["s"],
                 ["f"] = construction == null ? null : construction["f"]
             };
+        }
+
+        private Resources LessBought(Resources price, JObject bought)
+        {
+            if (bought == null)
+            {
+                return price;
+            }
+            var resources = bought.ToString().FromJsonStr<Resources>(false);
+            var crystals = _staticData.BlackMarketData.ResourcesPerGoldPrice
+                .Sum(rate => Math.Ceiling(resources.Get(rate.Key) / rate.Value));
+            return price.Clone().Substract(resources).Add(Resources.FromGoldMoney(crystals));
         }
 
         private static string Signed(string json, string seed)

@@ -88,12 +88,10 @@ namespace Assembly_CSharp.Tests.Forms
 
             Assert.Equal(new Resources(0, 100), box.Resources.Resources);
             Assert.Equal("1", box.Buttons[0].GoldMoney.Value.Value);
-            // The server takes what the box bought: the other 100 money, for 1 crystal.
-            var finish = DateTime.UtcNow.AddMinutes(3);
-            SignedInSession.SetNextAnswer("Buy", "{\"i\":13,\"p\":{\"g\":1,\"m\":100},\"t\":\"" + DateTime.UtcNow.ToString("o") + "\",\"f\":\"" + finish.ToString("o") + "\"}");
+            var before = SignedInSession.LastCall("Buy");
             SignedInSession.Run(box.Buttons[0].OnClick);
             Assert.Equal(new Resources(49, 0), ReadUser(u => new Resources(u.Resources.Raw.GoldMoney, u.Resources.Raw.Money)));
-            SignedInSession.StepUntil(() => hospital.ConstructionInfo.ConstructionFinishTime.Value.ToUniversalTime() == finish, "the server's answer");
+            SignedInSession.StepUntil(() => SignedInSession.LastCall("Buy") != before && AppModel.BackgroundGameCmdAllowed, "the server's answer");
             Assert.Equal(new Resources(0, 100), Sent("Buy")[".m"].ToString().FromJsonStr<Resources>(false));
             // At no money, the answer's normalization disbands a trooper for 50 money; 49 crystals stay.
             Assert.Equal(49, ReadUser(u => u.Resources.Raw.GoldMoney));

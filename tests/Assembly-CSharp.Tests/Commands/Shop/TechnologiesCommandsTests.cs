@@ -39,13 +39,7 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         [Fact]
         public void BuyTechnologyStartsItsResearchUnderTheServersIdAndTimes()
         {
-            ShopSession.EnsureTypes(new SceneObjectType
-            {
-                Id = 9803,
-                TechnologyInfo = new TechnologyTypeInfo { LevelInfos = new[] { new TechnologyLevelInfo() } },
-                SaleableInfo = new SaleableTypeInfo { LevelInfos = new[] { new SaleableLevelInfo { Price = Resources.FromMoney(30), ConstructionSeconds = 600 } } }
-            });
-            var technology = SignedInSession.Run(() => SceneObjectFactory.MakeBuyingTechnology(StaticData.GetObjectType(9803)));
+            var technology = Technology();
             ShopSession.SetResources(Resources.FromMoney(100));
             var finish = DateTime.UtcNow.AddMinutes(10);
             SignedInSession.SetNextAnswer("Buy", "{\"i\":6001,\"p\":{\"m\":30},\"f\":\"" + finish.ToString("o") + "\"}");
@@ -58,6 +52,37 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.Equal(6001, researched.Id);
             Assert.Equal(finish, researched.ConstructionInfo.ConstructionFinishTime.Value.ToUniversalTime());
             ShopSession.Edit(user => user.Technologies.Remove(researched));
+        }
+
+        [Fact]
+        public void BuyTechnologyTakesTheCrystalsPriceOfTheResourcesItBuys()
+        {
+            var technology = Technology();
+            ShopSession.SetResources(new Resources(5, 10));
+            SignedInSession.SetNextAnswer("Buy", "{\"i\":6002,\"p\":{\"g\":1,\"m\":10}}");
+            var finished = false;
+
+            // 20 of the 30 money bought for a crystal: the research takes 10 money and the crystal.
+            var taken = SignedInSession.Run(() =>
+            {
+                new BuyTechnologyCmd(technology, Resources.FromMoney(20), Resources.FromGoldMoney(1)).IfFinished(c => finished = true).Execute();
+                return ShopSession.Read(user => user.Resources.Raw.Clone());
+            });
+
+            Assert.Equal(new Resources(4, 0), taken);
+            SignedInSession.StepUntil(() => finished, "the research's answer");
+            ShopSession.Edit(user => user.Technologies.Remove(user.Technologies[9803]));
+        }
+
+        private static SceneObject Technology()
+        {
+            ShopSession.EnsureTypes(new SceneObjectType
+            {
+                Id = 9803,
+                TechnologyInfo = new TechnologyTypeInfo { LevelInfos = new[] { new TechnologyLevelInfo() } },
+                SaleableInfo = new SaleableTypeInfo { LevelInfos = new[] { new SaleableLevelInfo { Price = Resources.FromMoney(30), ConstructionSeconds = 600 } } }
+            });
+            return SignedInSession.Run(() => SceneObjectFactory.MakeBuyingTechnology(StaticData.GetObjectType(9803)));
         }
     }
 }

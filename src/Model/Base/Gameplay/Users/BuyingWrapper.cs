@@ -422,7 +422,7 @@ namespace Assets.Model.Base.Gameplay.Users
 
 			// здесь возвращаем точное количество недостающих, без округления
 			// т.к. при округлении в плюс могут возникать критические баги для оффлайн-покупок
-			return price.Substract(_user.Resources.Raw).GetRealMissingResources();
+			return price.Substract(_user.Resources.Raw);
 		}
 
 		private Dictionary<int, int> GetMissingConstructionItems(SceneObject so)

@@ -62,8 +62,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
 
             _price = input.IsInstantBuy ? user.Shop.GetInstantPrice(sceneObject.Type, nextLvl) : user.Shop.GetPrice(sceneObject.Type, nextLvl);
             // With missing resources, the price becomes a clone minus what is missing plus
-            // _resourcesPrice. _resourcesPrice is always a new empty Resources, because the
-            // constructor never stores its resourcesPrice argument.
+            // _resourcesPrice, the price of the missing resources.
             _price = input.MissingResources != null
                          ? _price.Clone().Substract(input.MissingResources).Add(_resourcesPrice)
                          : _price;
@@ -172,7 +171,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
             bool isInstantBuy = false
         )
         {
-            _resourcesPrice = new Resources();
+            _resourcesPrice = resourcesPrice ?? new Resources();
             if (!sceneObject.IsTechnology)
             {
                 throw new ArgumentException("!IsTechnology");

@@ -98,12 +98,14 @@ namespace Assets.ViewModel.Base.Common.Navigation.Dialogs
         }
 
         /// <summary>
-        /// Offers the missing resources for crystals at the black market rate. On agreement the
+        /// Offers the missing resources for crystals at the black market rate: only what is really
+        /// missing, as a resource held beyond the price comes in negative. On agreement the
         /// crystals are checked again and the callback gets the missing resources and their price,
         /// or the crystals prompt comes up instead.
         /// </summary>
         public void ShowMissingResourcesPopup(Resources missingResources, Action<Resources, Resources> callback)
         {
+            missingResources = missingResources.GetRealMissingResources();
             Resources price;
             using (var user = AppModel.ReadUserOrUseCurrent())
             {
