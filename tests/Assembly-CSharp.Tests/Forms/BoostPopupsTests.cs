@@ -5,7 +5,10 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Controls.MainScene.ActionPanel;
 using Assets.ViewModel.Base.Forms.Boost;
+using Assets.ViewModel.Base.Forms.BuildingInfo;
+using Assets.Views.Base.Controls.MainScene.Navigation;
 using Json;
 using Xunit;
 using static Assembly_CSharp.Tests.Forms.FormSteps;
@@ -64,6 +67,37 @@ namespace Assembly_CSharp.Tests.Forms
                     s.ResourceMiningBoostTypes = boostTypes;
                     s.ItemsData = itemsData;
                 });
+            }
+        }
+
+        [Fact]
+        public void AConstructionRowPastTheFreeBoostOpensTheBoostPopup()
+        {
+            // The gate's upgrade (two minutes) is boosted free from the action panel's row; the
+            // hospital's, made four hours long, is past the free boost's five minutes.
+            EditStatic(s => s.SceneObjectTypes.Single(t => t.Id == 152).SaleableInfo.LevelInfos[1].ConstructionSeconds = 14400);
+            try
+            {
+                var row = ((ActionPanelContext)SceneContext<ActionPanelView>()).ConstructionAction;
+                SignedInSession.Run(OpenForm<BuildingInfoContext>(FormType.BuildingInfoForm, new BuildingInfoContext.State(Building(202))).BuildingInfo.UpgradeObject.OnActionClick);
+                SignedInSession.StepUntil(() => row.BoostKind.Value == 2, "the gate's free boost");
+                Sent("BuyBoost", row.OnBoostPressed);
+                SignedInSession.StepUntil(() =>
+                {
+                    AppViewModel.Forms.CloseSync();
+                    return AppViewModel.Forms.FormsCount == 0 && Commands.Alliances.AllianceCalls.ReadHere(u => u.Sector.GetBuildingByType(202).Level == 2);
+                }, "the gate to be built and its form closed");
+                SignedInSession.Run(OpenForm<BuildingInfoContext>(FormType.BuildingInfoForm, new BuildingInfoContext.State(Building(152))).BuildingInfo.UpgradeObject.OnActionClick);
+                SignedInSession.StepUntil(() => row.ProgressText.Value.StartsWith("Hospital"), "the hospital's row");
+
+                var boost = SignedInSession.LastCall("BuyBoost");
+                OpenPopupBy<BoostContext>(AppViewModel.OverlayForms, PopupType.BoostPopup, row.OnBoostPressed);
+                Assert.Same(boost, SignedInSession.LastCall("BuyBoost"));
+                Assert.Equal(50, ReadUser(u => u.Resources.Raw.GoldMoney));
+            }
+            finally
+            {
+                EditStatic(s => s.SceneObjectTypes.Single(t => t.Id == 152).SaleableInfo.LevelInfos[1].ConstructionSeconds = 120);
             }
         }
     }

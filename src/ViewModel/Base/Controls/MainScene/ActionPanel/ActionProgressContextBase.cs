@@ -254,10 +254,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
 			ConstructionHelper.RefreshState(user, refToModel, out _state);
             CancelVisibility.Set(_state == ConstructionHelper.State.InProgressCancelable);
 
-            // A free boost replaces whatever kind was set earlier. Nothing here sets the kind back
-            // when the free boost is no longer available.
-            if (user.Shop.IsFreeBoosAvailable(refToModel))
-				BoostKind.Set((int) BoostKindId.FreeBoost);
+            // The row goes back to its first kind, the item boost, once no free boost is available.
+            BoostKind.Set((int) (user.Shop.IsFreeBoosAvailable(refToModel) ? BoostKindId.FreeBoost : BoostKindId.ItemBoost));
 
 			// Buildings hide the boost only in the non-cancelable, non-boostable state.
 			// Technologies always show it.
