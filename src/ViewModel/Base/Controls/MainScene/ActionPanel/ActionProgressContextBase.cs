@@ -254,8 +254,12 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
 			ConstructionHelper.RefreshState(user, refToModel, out _state);
             CancelVisibility.Set(_state == ConstructionHelper.State.InProgressCancelable);
 
-            // The row goes back to its first kind, the item boost, once no free boost is available.
-            BoostKind.Set((int) (user.Shop.IsFreeBoosAvailable(refToModel) ? BoostKindId.FreeBoost : BoostKindId.ItemBoost));
+            // A free boost replaces whatever kind was set earlier; without one the row goes back to
+            // its first kind, the item boost.
+            if (user.Shop.IsFreeBoosAvailable(refToModel))
+				BoostKind.Set((int) BoostKindId.FreeBoost);
+            else
+				BoostKind.Set((int) BoostKindId.ItemBoost);
 
 			// Buildings hide the boost only in the non-cancelable, non-boostable state.
 			// Technologies always show it.
