@@ -105,6 +105,23 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         /// <summary>
+        /// The popup of that type that the action opens on the manager, checking that it opened
+        /// once, also in the frames after it.
+        /// </summary>
+        protected TContext OpenPopupOnceBy<TContext>(PopupManager popups, PopupType type, Action open) where TContext : IContext, new()
+        {
+            var opens = 0;
+            Action<IPopupState> count = p => opens += p.Type == type && p.IsOpened ? 1 : 0;
+            SignedInSession.Run(() => popups.PopupChanged += count);
+            var popup = OpenPopupBy<TContext>(popups, type, open);
+
+            SignedInSession.StepFrames(3);
+            SignedInSession.Run(() => popups.PopupChanged -= count);
+            Assert.Equal(1, opens);
+            return popup;
+        }
+
+        /// <summary>
         /// Reads the signed-in user's model on the main thread.
         /// </summary>
         protected static T ReadUser<T>(Func<UserReadContext, T> read)

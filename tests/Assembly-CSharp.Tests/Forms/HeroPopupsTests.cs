@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
@@ -122,7 +121,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void TheHerosExperienceRaisedPastItsLevelOpensTheLevelUpPopupOnce()
         {
-            var levelUp = LevelUpOpenedOnceBy(() =>
+            var levelUp = OpenPopupOnceBy<HeroLevelUpContext>(AppViewModel.Alerts, PopupType.HeroLevelUpPopup, () =>
             {
                 using (var user = AppModel.EditUser())
                 {
@@ -143,25 +142,9 @@ namespace Assembly_CSharp.Tests.Forms
             var last = SignedInSession.Run(() => StaticData.Current.HeroData.HeroLevelInfoByLevel.Values.Last());
             SignedInSession.SetNextAnswer("HeroManager.UpgradeMaterial", (last.ExperiencePointsTotal + 50).ToString());
 
-            LevelUpOpenedOnceBy(merge.OnMergeButtonClick);
+            OpenPopupOnceBy<HeroLevelUpContext>(AppViewModel.Alerts, PopupType.HeroLevelUpPopup, merge.OnMergeButtonClick);
 
             Assert.Equal(last.Level, ReadUser(user => user.Hero.Level));
-        }
-
-        /// <summary>
-        /// The level-up popup that the action opens, checking that it opened once.
-        /// </summary>
-        private HeroLevelUpContext LevelUpOpenedOnceBy(Action raise)
-        {
-            var opens = 0;
-            Action<IPopupState> count = p => opens += p.Type == PopupType.HeroLevelUpPopup && p.IsOpened ? 1 : 0;
-            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged += count);
-            var levelUp = OpenPopupBy<HeroLevelUpContext>(AppViewModel.Alerts, PopupType.HeroLevelUpPopup, raise);
-
-            SignedInSession.StepFrames(3);
-            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged -= count);
-            Assert.Equal(1, opens);
-            return levelUp;
         }
 
         [Fact]

@@ -1,11 +1,9 @@
-using System;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
-using Assets.ViewModel.Base.Common.Navigation;
 using Assets.ViewModel.Base.Popups;
 using Xunit;
 
@@ -67,10 +65,7 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void ExperienceReachingTheSecondLevelRaisesTheUsersLevelAndOpensTheLevelUpPopupOnce()
         {
-            var opens = 0;
-            Action<IPopupState> count = p => opens += p.Type == PopupType.LevelUpPopup && p.IsOpened ? 1 : 0;
-            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged += count);
-            var levelUp = OpenPopupBy<LevelUpContext>(AppViewModel.Alerts, PopupType.LevelUpPopup, () =>
+            var levelUp = OpenPopupOnceBy<LevelUpContext>(AppViewModel.Alerts, PopupType.LevelUpPopup, () =>
             {
                 using (var user = AppModel.EditUser())
                 {
@@ -78,9 +73,6 @@ namespace Assembly_CSharp.Tests.Forms
                 }
             });
 
-            SignedInSession.StepFrames(3);
-            SignedInSession.Run(() => AppViewModel.Alerts.PopupChanged -= count);
-            Assert.Equal(1, opens);
             Assert.EndsWith(" 2", levelUp.Level.Value);
         }
 
