@@ -66,7 +66,7 @@ namespace Assembly_CSharp.Tests.Forms
             var normal = SignedInSession.LastCall("GetMap");
             var before = SignedInSession.LastCall("GetTowersMap");
             var mark = ConsoleLog.Instance.Count;
-            SignedInSession.SetNextAnswer("GetTowersMap", "{\"l\":[{\"i\":7050,\"m\":{\"x\":" + home.X + ",\"y\":" + home.Y + "},\"c\":77,\"t\":{}}],\"a\":[{\"i\":77,\"a\":\"Clan\",\"f\":\"bg:1,img:1,col:1\"}]}");
+            SignedInSession.SetNextAnswer("GetTowersMap", "{\"l\":[" + Tower(7050, home.X, home.Y, 77) + "],\"a\":[{\"i\":77,\"a\":\"Clan\",\"f\":\"bg:1,img:1,col:1\"}]}");
 
             bool listed = false, back = false;
             SignedInSession.Run(() =>
