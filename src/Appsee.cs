@@ -121,12 +121,35 @@ public class Appsee: MonoBehaviour
 			{
 				// The Java overload is chosen from the argument types, so eventName and properties
 				// must map to a matching Java signature.
-				pluginClass.CallStatic("addEvent", eventName, properties);
+				using (AndroidJavaObject map = new AndroidJavaObject("java.util.HashMap"))
+				{
+					if (properties != null)
+					{
+						foreach (KeyValuePair<string, object> entry in properties)
+						{
+							using (AndroidJavaObject value = entry.Value == null ? null : ToJavaObject(entry.Value))
+							{
+								map.Call<AndroidJavaObject>("put", entry.Key, value);
+							}
+						}
+					}
+					pluginClass.CallStatic("addEvent", eventName, map);
+				}
 				Debug.Log(string.Format("APPSEE: AddEvent with eventName {0}, {1}", eventName, properties));
 			}
 		} catch (System.Exception ex) {
 			Debug.Log(string.Format("APPSEE: AddEvent exception {0}", ex.Message));
 		}
+	}
+
+	private static AndroidJavaObject ToJavaObject(object value)
+	{
+		if (value is bool) return new AndroidJavaObject("java.lang.Boolean", (bool)value);
+		if (value is int) return new AndroidJavaObject("java.lang.Integer", (int)value);
+		if (value is long) return new AndroidJavaObject("java.lang.Long", (long)value);
+		if (value is float) return new AndroidJavaObject("java.lang.Float", (float)value);
+		if (value is double) return new AndroidJavaObject("java.lang.Double", (double)value);
+		return new AndroidJavaObject("java.lang.String", value.ToString());
 	}
 	
 	/**
