@@ -34,6 +34,9 @@ namespace Assets.Dependencies.Helpers
         public void OnInstallInfoReceived(string installInfo)
         {
 			Log.InfoFormat ("Install info received {0}", installInfo ?? "<NULL>");
+
+            if (InstallInfoReceived != null)
+                InstallInfoReceived(installInfo);
         }
         #endregion
 
