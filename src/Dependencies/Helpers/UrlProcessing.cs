@@ -22,7 +22,7 @@ namespace Assets.Dependencies.Helpers
                 s = s.Substring(s.IndexOf('?') + 1);
             foreach (var pair in s.Split('&'))
             {
-                var parts = pair.Split('=');
+                var parts = pair.Split(new[] { '=' }, 2);
                 nvc.Add(parts[0], parts.Length == 2 ? parts[1] : string.Empty);
             }
             return nvc;
