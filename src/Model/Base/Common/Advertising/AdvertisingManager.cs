@@ -456,6 +456,12 @@ namespace Assets.Model.Base.Common.Advertising
             }
 
             var isTracked = false;
+            var lastLaunchDate = DateTime.FromBinary(launchDateKeyValue);
+
+            if ((DateTime.Now - lastLaunchDate).TotalDays > days)
+            {
+                isTracked = TrackEvent(eventName, false);
+            }
 
             // Every path past the argument check rewrites the stored date to now, so the next call
             // measures from this launch.
