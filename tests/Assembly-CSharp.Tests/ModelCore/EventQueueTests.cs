@@ -43,5 +43,29 @@ namespace Assembly_CSharp.Tests.ModelCore
 			TestMainThread.DispatchQueues();
 			Assert.Equal(new[] { "once", "chain", "next", "late" }, calls);
 		}
+
+		[Fact]
+		public void ADispatchFromAHandlerLetsTheOuterOneEndAndAHandlerAddedAndRemovedInItStaysOut()
+		{
+			var calls = new List<string>();
+			var changed = new EventNoExcept("nested");
+			Action late = () => calls.Add("late");
+			var dispatches = 0;
+			changed.Subscribe(() =>
+			{
+				if (dispatches++ == 0)
+				{
+					changed.Dispatch();
+					changed.Subscribe(late);
+					changed.Unsubscribe(late);
+				}
+			});
+			changed.Subscribe(() => calls.Add("second"));
+
+			changed.Dispatch();
+			changed.Dispatch();
+
+			Assert.Equal(new[] { "second", "second", "second" }, calls);
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Common.Misc;
 
@@ -16,6 +17,7 @@ namespace Assets.Model.Base.Common.Events
         private readonly HashSet<THandler> _removed;
         private IDispatcher _dispatcher = NormalDispatcherInstance;
         private IModifier _modifier = DirectModifierInstance;
+        private int _dispatchDepth;
         private static readonly NormalDispatcher NormalDispatcherInstance = new NormalDispatcher();
         private static readonly EmptyDispatcher EmptyDispatcherInstance = new EmptyDispatcher();
         private static readonly DirectModifier DirectModifierInstance = new DirectModifier();
@@ -33,18 +35,29 @@ namespace Assets.Model.Base.Common.Events
         {
             // While dispatching, Add and Remove go to _added and _removed instead of _handlers.
             _modifier = DeferredModifierInstance;
+            Interlocked.Increment(ref _dispatchDepth);
 
-            DispatchHandlers(action);
+            try
+            {
+                DispatchHandlers(action);
+            }
+            finally
+            {
+                // Only the last dispatch to end applies the changes, so one started from inside a
+                // handler leaves the outer loop's set untouched.
+                if (Interlocked.Decrement(ref _dispatchDepth) == 0)
+                {
+                    // Adds run before removes, but DeferredModifier keeps the two sets disjoint, so
+                    // the order gives the same result.
+                    AddDeferredHandlers();
+                    RemoveDeferredHandlers();
 
-            // Adds run before removes, but DeferredModifier keeps the two sets disjoint, so the
-            // order gives the same result.
-            AddDeferredHandlers();
-            RemoveDeferredHandlers();
-
-            _modifier = DirectModifierInstance;
-            // Resetting the dispatcher here undoes the switch a deferred change made, so the next
-            // Dispatch starts on the plain path.
-            _dispatcher = NormalDispatcherInstance;
+                    _modifier = DirectModifierInstance;
+                    // Resetting the dispatcher here undoes the switch a deferred change made, so the
+                    // next Dispatch starts on the plain path.
+                    _dispatcher = NormalDispatcherInstance;
+                }
+            }
         }
 
         private void DispatchHandlers(Action<THandler> action)
@@ -92,12 +105,11 @@ namespace Assets.Model.Base.Common.Events
         }
 
         /// <summary>
-        /// Skipped when the handler is not yet in _handlers, so a handler added during this
-        /// dispatch cannot be removed until the dispatch ends.
+        /// Skipped when the handler is neither in _handlers nor pending addition.
         /// </summary>
         public void Remove(THandler handler)
         {
-            if (_handlers.Contains(handler))
+            if (_handlers.Contains(handler) || _added.Contains(handler))
             {
                 _modifier.Remove(this, handler);
             }
