@@ -352,7 +352,7 @@ namespace Assets.Model.Base.Common.Logging
             }
             sb.Append(") - [").Append(Name).AppendLine("]");
 
-            sb.AppendLine(message.ToString());
+            sb.AppendLine(message == null ? string.Empty : message.ToString());
 
             if (ex != null)
             {
