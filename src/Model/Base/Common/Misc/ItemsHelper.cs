@@ -17,10 +17,12 @@ namespace Assets.Model.Base.Common.Misc
             var mapping = GetItemTypeToCountMapping(bonuses);
 
             var items = new List<TrophyItemContext>();
-            // One trophy per entry in bonuses.Items, each showing the total for its type. Two
-            // entries of the same type give two trophies with the same total. mapping is indexed
-            // by item.Type, while its keys come from ItemsData.GetItemType(item.Id).
-            items.AddRange(bonuses.Items.Select(item => new TrophyItemContext().SetItem(item.Type, mapping[item.Type])));
+            // One trophy per entry in bonuses.Items whose type has a total, each showing the total
+            // for its type. Two entries of the same type give two trophies with the same total.
+            // mapping is indexed by item.Type, while its keys come from ItemsData.GetItemType(item.Id).
+            items.AddRange(bonuses.Items
+                .Where(item => item.Type != null && mapping.ContainsKey(item.Type))
+                .Select(item => new TrophyItemContext().SetItem(item.Type, mapping[item.Type])));
             return items;
         }
 
