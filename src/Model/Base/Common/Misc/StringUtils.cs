@@ -175,15 +175,14 @@ namespace Assets.Model.Base.Common.Misc
 			{
 				return sourceString;
 			}
-			for (int i = 0; i < matchCollection.Count; i++)
+			for (int i = matchCollection.Count - 1; i >= 0; i--)
 			{
 				Match match = matchCollection[i];
 				if (!(ConvertCoordsTextToMapPos(match.Value) == null))
 				{
-					// Replace swaps every occurrence of the text, so a repeated coordinate is
-					// wrapped again on each of its matches. Text already inside a link is matched
-					// as well.
-					sourceString = sourceString.Replace(match.Value, $"[u][url=coords:{match.Value}]{match.Value}[/url][/u]");
+					// Each match is wrapped at its own position, going from the last match back to
+					// the first, so the indexes of earlier matches stay valid.
+					sourceString = sourceString.Remove(match.Index, match.Length).Insert(match.Index, $"[u][url=coords:{match.Value}]{match.Value}[/url][/u]");
 				}
 			}
 			return sourceString;
