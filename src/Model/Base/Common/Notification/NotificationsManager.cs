@@ -86,10 +86,10 @@ namespace Assets.Model.Base.Common.Notification
 		{
 			lock (_synchObject)
 			{
-				// When nothing is pending the current list is returned without swapping it out.
+				// When nothing is pending a new empty list is returned and the current one is kept.
 				if (_notifications.Count == 0)
 				{
-					return _notifications;
+					return new List<Assets.Model.Base.Gameplay.Misc.Notification>();
 				}
 
 				var result = _notifications;
