@@ -126,8 +126,7 @@ namespace Assets.Model.Base.Common.Settings
         }
 
         /// <summary>
-        /// This can return null when nothing is stored or the JSON is invalid. Callers that
-        /// dereference the result, such as UserId and ReadQuestIds, assume it exists.
+        /// This can return null when nothing is stored or the JSON is invalid.
         /// </summary>
         public UserSettingsByServer UserSettings
         {
@@ -160,26 +159,33 @@ namespace Assets.Model.Base.Common.Settings
 
         public long? UserId
         {
-            get { return UserSettings.UserId; }
+            get { var userSettings = UserSettings; return userSettings == null ? (long?)null : userSettings.UserId; }
         }
 
         private List<int> _readQuestIdsLocal;
 
         /// <summary>
         /// The first read is cached for the lifetime of this object, and later reads return the
-        /// same list instance. The setter updates both the cache and the stored JSON.
+        /// same list instance. The setter updates the cache and, when user settings are stored,
+        /// the stored JSON.
         /// </summary>
         public List<int> ReadQuestIds
         {
             get
             {
-                return _readQuestIdsLocal ?? (_readQuestIdsLocal = UserSettings.ReadQuestIds);
+                if (_readQuestIdsLocal == null)
+                {
+                    var userSettings = UserSettings;
+                    _readQuestIdsLocal = userSettings != null ? userSettings.ReadQuestIds : new List<int>();
+                }
+                return _readQuestIdsLocal;
             }
             set
             {
                 var userSettings = UserSettings;
-                userSettings.ReadQuestIds = value;
                 _readQuestIdsLocal = value;
+                if (userSettings == null) return;
+                userSettings.ReadQuestIds = value;
                 UserSettings = userSettings;
             }
         }
