@@ -20,12 +20,12 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
         public const long Id = 8201;
 
         // Members 8911, 8912; requests from 8921 to 8923; invitations of 8931, 8932; relations
-        // with 8251 (being proposed), 8252 (being ended by it), 8253 (allied), whose requests
-        // come from 8251 and 8254; wall posts 4 and 5.
+        // with 8251 and 8256 (being proposed), 8252 (being ended by it), 8253 (allied), whose
+        // requests come from 8251, 8254 and 8256; wall posts 4 and 5.
         private const string Alliance = "{'i':8201,'n':'Wolves','d':{'r':3,'a':{'s':'WLF','f':'1_2_3'},"
             + "'m':{'m':[{'u':ME,'r':10,'d':true},{'u':8911,'r':80},{'u':8912,'r':80}],'l':50,'n':true,"
             + "'c':[{'i':8921},{'i':8922},{'i':8923}],'i':[{'u':8931,'i':ME},{'u':8932,'i':ME}]},"
-            + "'w':{'k':[{'a':8251,'i':{'t':3}},{'a':8252,'c':{'t':3},'d':{'t':8252}},{'a':8253,'c':{'t':3}}],'r':[{'a':8251,'t':3},{'a':8254,'t':4}]},"
+            + "'w':{'k':[{'a':8251,'i':{'t':3}},{'a':8252,'c':{'t':3},'d':{'t':8252}},{'a':8253,'c':{'t':3}},{'a':8256,'i':{'t':4}}],'r':[{'a':8251,'t':3},{'a':8254,'t':4},{'a':8256,'t':4}]},"
             + "'t':{'t':[],'p':[]},'n':{'e':false},'p':{'p':{}},"
             + "'.w':{'l':5,'m':[{'i':4,'g':1,'d':'Muster'},{'i':5,'g':1,'d':'Raid'}]}},"
             + "'u':[{'i':ME,'g':0,'n':'Me'},{'i':8911,'g':0,'n':'Ann'},{'i':8912,'g':0,'n':'Bob'}]}";

@@ -311,6 +311,15 @@ namespace Assembly_CSharp.Tests.Commands.Alliances
         }
 
         [Fact]
+        public void AnAcceptedRequestFromAnAllianceBeingProposedBecomesActiveToo()
+        {
+            Assert.True(SignedInSession.Execute(() => new AllianceRelationshipAcceptCmd(8256)));
+
+            Assert.Null(Read(u => u.Alliance.KnownAlliances.GetRequest(8256)));
+            Assert.Equal(KnownAllianceType.NonAggressionPact, Read(u => u.Alliance.KnownAlliances[8256].ActiveState.Type));
+        }
+
+        [Fact]
         public void AnEndedRelationEndsOnTheServersDateOrAtOnce()
         {
             Answer("Alliance.TerminateRelationship", "'2030-01-01T00:00:00Z'");

@@ -29,6 +29,10 @@ namespace Assets.Model.Base.Gameplay.Alliances.Commands
                     {
                         // An existing entry keeps its other states; only the active state is
                         // replaced.
+                        if (knownAlliance.ActiveState == null)
+                        {
+                            knownAlliance.ActiveState = new KnownAllianceStateActive();
+                        }
                         knownAlliance.ActiveState.Type = request.Type;
                         knownAlliance.ActiveState.ActivatedDate = AppModel.ServerTime.UtcNow;
                     }
