@@ -83,9 +83,8 @@ namespace Assets.Model.Base.Gameplay.Alliances.Data
 			DeletionCannotBeCancelled = other.DeletionCannotBeCancelled;
 			CreationTime = other.CreationTime;
 			DeletionTime = other.DeletionTime;
-			// AppearanceData is assigned here and then merged again below. After this assignment
-			// the merge works on the other object.
-			AppearanceData = other.AppearanceData;
+			LastTimeRenamed = other.LastTimeRenamed;
+			// AppearanceData is not assigned here; it is merged below into the existing object.
 			DiplomacyData = other.DiplomacyData;
 			AchievementData = other.AchievementData;
 			MessageData = other.MessageData;
