@@ -49,7 +49,17 @@ namespace Assets.Model.Base.Gameplay.Alliances
 
 			if (KnownData == null)
 			{
-				// First load stores the dto as it is, with no diplomat filtering.
+				// First load stores the dto, filtered for non-diplomats as on later refreshes.
+				if (!isDiplomat)
+				{
+					dto.KnownAllianceData.KnownAllianceRequests = new List<KnownAllianceRequest>();
+					dto.KnownAllianceData.KnownAlliances = dto.KnownAllianceData.KnownAlliances.FindAll(ka => ka.ActiveState != null);
+					foreach (var knownAlliance in dto.KnownAllianceData.KnownAlliances)
+					{
+						knownAlliance.InitiatingState = null;
+						knownAlliance.TerminatingState = null;
+					}
+				}
 				user.Alliance.SetKnownAllianceData(dto.KnownAllianceData);
 			}
 			else
