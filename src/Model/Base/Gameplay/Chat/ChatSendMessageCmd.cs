@@ -77,9 +77,8 @@ namespace Assets.Model.Base.Gameplay.Chat
                 return;
             }
 
-            // If the message is exactly the prefix, Substring runs past the end of the string and
-            // throws.
-            var cmdKind = message.Substring(AppModel.Settings.Features.DebugConsoleCommand.Length + 1);
+            // If the message is exactly the prefix, the command word is empty.
+            var cmdKind = message.Substring(System.Math.Min(AppModel.Settings.Features.DebugConsoleCommand.Length + 1, message.Length));
             switch (cmdKind)
             {
                 case "reset":
