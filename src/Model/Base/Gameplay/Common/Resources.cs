@@ -468,7 +468,7 @@ namespace Assets.Model.Base.Gameplay.Common {
         }
 
         public static Resources GetMaxValue() {
-            return new Resources(double.MaxValue, double.MaxValue, double.MaxValue, double.MaxValue, double.MaxValue, double.MaxValue);
+            return new Resources(double.MaxValue, double.MaxValue, double.MaxValue, double.MaxValue, double.MaxValue, double.MaxValue, double.MaxValue);
         }
 
         public static Resources Round(Resources r) {
