@@ -43,9 +43,8 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
 
         public Dictionary<int, int> GetRequiredItems(int level)
         {
-            // Mixes a 0-based bound check with 1-based indexing. Level 0 throws, and the last
-            // level returns null.
-            return level >= LevelsCount ? null : LevelInfos[level - 1].RequiredItemsCountByTypeId;
+            // Level is 1-based; a level outside 1..LevelsCount returns null.
+            return level < 1 || level > LevelsCount ? null : LevelInfos[level - 1].RequiredItemsCountByTypeId;
         }
 
         [JsonAttribute("m")]
