@@ -99,8 +99,11 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 
 		private double GetBonusFromEffectsActive(bool correctEffects)
 		{
-			// The sum is cached with the correctEffects flag of the first call only. A later call
-			// with the other flag gets the same cached total.
+			// Only the corrected sum is cached. An uncorrected read is summed on every call.
+			if (!correctEffects)
+			{
+				return AppliedEffects.Sum(e => e.IsActive ? GetEffectValue(e, false) : 0);
+			}
 			if (_bonusFromEffectsActive == null)
 			{
 				_bonusFromEffectsActive = AppliedEffects.Sum(e => e.IsActive ? GetEffectValue(e, correctEffects) : 0);
@@ -110,6 +113,10 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 
 		private double GetBonusFromEffectsInactive(bool correctEffects)
 		{
+			if (!correctEffects)
+			{
+				return AppliedEffects.Sum(e => e.IsActive ? 0 : GetEffectValue(e, false));
+			}
 			if (_bonusFromEffectsInactive == null)
 			{
 				_bonusFromEffectsInactive = AppliedEffects.Sum(e => e.IsActive ? 0 : GetEffectValue(e, correctEffects));
@@ -123,12 +130,12 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 			{
 				return entityStatEffect.ValueInPercent;
 			}
-			// Defense effects from hero sources are multiplied by 100 here. This undoes the
+			// Defense effects from hero sources use the stored Value here. This skips any
 			// division by 100 in ValueInPercent, so a Value of 5 counts as 5 percent, not 0.05.
 			if ((entityStatEffect.Stat == EntityStatKindId.SectorDefense || entityStatEffect.Stat == EntityStatKindId.SectorIntelligenceDefense)
 				&& (entityStatEffect.Source == EffectSourceKindId.HeroSkill || entityStatEffect.Source == EffectSourceKindId.HeroItem))
 			{
-				return entityStatEffect.ValueInPercent * 100;
+				return entityStatEffect.Value;
 			}
 			return entityStatEffect.ValueInPercent;
 		}
