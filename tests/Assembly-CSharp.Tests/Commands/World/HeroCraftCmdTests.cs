@@ -48,6 +48,23 @@ namespace Assembly_CSharp.Tests.Commands.World
         }
 
         [Fact]
+        public void ARefusedCancelKeepsTheOrderAndTheMaterialsTheUserHas()
+        {
+            HeroCmdTests.Setup(h =>
+            {
+                h.CraftMaterials.MaterialGradesByType[9621] = new[] { 1, 0, 0, 0, 0, 0 };
+                h.CraftFactory.CurrentCraftOrder = Order(DateTime.UtcNow.AddMinutes(10), 10).FromJsonStr<CraftOrder>(false);
+            });
+            SignedInSession.SetNextFault("HeroManager.CancelItemCraft", ErrorCode.Unknown, "no");
+
+            Assert.False(SignedInSession.Execute(() => new CancelItemCraftCmd()));
+
+            Assert.NotNull(World.Read(u => u.Hero.CurrentCraftOrder));
+            Assert.Equal(100, World.Read(u => u.Resources.Raw.GoldMoney));
+            Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, World.Read(u => u.Hero.CraftMaterials.MaterialGradesByType[9621]));
+        }
+
+        [Fact]
         public void TakeCraftedItemPutsTheItemInTheInventoryAndEndsTheOrder()
         {
             HeroCmdTests.Setup(h => h.CraftFactory.CurrentCraftOrder = Order(DateTime.UtcNow.AddMinutes(-1), 10).FromJsonStr<CraftOrder>(false));

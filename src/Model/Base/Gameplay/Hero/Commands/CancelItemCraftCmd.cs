@@ -22,6 +22,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
 
         CraftOrder _order;
         Resources _price;
+        bool _materialsAdded;
          
         public CancelItemCraftCmd()
         {
@@ -65,16 +66,20 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
                 user.Resources.Add( output.Price.Substract( _price ) );
 
             if( output.MaterialGradesByType != null )
+            {
                 user.Hero.AddMaterials( output.MaterialGradesByType );
+                _materialsAdded = true;
+            }
         }
 
         /// <summary>
-        /// Reverses PreEdit: takes back the refund and the materials, then puts the order back.
+        /// Reverses PreEdit: takes back the refund and any materials Edit returned, then puts the order back.
         /// </summary>
         protected override bool Undo(UserEditContext user )
         {
             user.Resources.Substract( _price );
-            user.Hero.RemoveMaterials( _order.SelectedMaterialGradesByType );
+            if( _materialsAdded )
+                user.Hero.RemoveMaterials( _order.SelectedMaterialGradesByType );
             user.Hero.CurrentCraftOrder = _order;
             return false;
         }
