@@ -41,9 +41,9 @@ namespace Assets.Model.Base.Gameplay.Invitation
         }
 
         /// <summary>
-        /// True when there is no invitation data.
+        /// True when there is invitation data.
         /// </summary>
-        public bool HasData { get { return GameData.InvitationData == null; } }
+        public bool HasData { get { return GameData.InvitationData != null; } }
 
         public int InvitedUserCount
         {
