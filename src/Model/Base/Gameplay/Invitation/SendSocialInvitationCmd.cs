@@ -34,9 +34,9 @@ namespace Assets.Model.Base.Gameplay.Invitation
             {
                 SocialInvitation tmpSentInvitation = sentInvitation;
 
-                // A previous invite matches by name or by social id, so either one being reused
-                // counts as the same person.
-                var invitation = user.Invitation.SentInvitations.FirstOrDefault(f => f.Name == tmpSentInvitation.Name || f.UserSocialId == tmpSentInvitation.UserSocialId);
+                // A previous invite matches by social id, so only the same person counts as
+                // already invited.
+                var invitation = user.Invitation.SentInvitations.FirstOrDefault(f => f.UserSocialId == tmpSentInvitation.UserSocialId);
                 if (invitation != null)
                 {
                     var dt = invitation.Date;
@@ -64,7 +64,7 @@ namespace Assets.Model.Base.Gameplay.Invitation
         {
             foreach (var info in _sentInvites)
             {
-                var existing = user.Invitation.SentInvitations.Find(f => f.Name == info.Invitation.Name || f.UserSocialId == info.Invitation.UserSocialId);
+                var existing = user.Invitation.SentInvitations.Find(f => f.UserSocialId == info.Invitation.UserSocialId);
                 if (existing == null)
                 {
                     user.Invitation.SentInvitations.Add(info.Invitation);
@@ -94,7 +94,7 @@ namespace Assets.Model.Base.Gameplay.Invitation
                     continue;
                 }
 
-                var existing = user.Invitation.SentInvitations.Find(f => f.Name == info.Invitation.Name || f.UserSocialId == info.Invitation.UserSocialId);
+                var existing = user.Invitation.SentInvitations.Find(f => f.UserSocialId == info.Invitation.UserSocialId);
 
                 if (existing != null)
                     existing.Date = info.OldTime;
