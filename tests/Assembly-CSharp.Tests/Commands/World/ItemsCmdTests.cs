@@ -32,6 +32,22 @@ namespace Assembly_CSharp.Tests.Commands.World
         }
 
         [Fact]
+        public void BuyingAndActivatingAnItemWithoutAnActivationTextEndsAtTheServerPrice()
+        {
+            // A construction pack for 10 gold whose graphics give no activation text.
+            AddItemType("{\"i\":9504,\"v\":17,\"g\":{},\".cp\":2,\"s\":{\"p\":{\"g\":10}}}");
+            AddItemType("{\"i\":2300,\"v\":1}");
+            World.Edit(u => u.Resources.Raw.GoldMoney = 100);
+            var boosts = World.Read(u => u.Items.GetItemsCount(2300));
+            SignedInSession.SetNextAnswer("ItemsManager.BuyItem", "{\"p\":{\"g\":8}}");
+
+            Assert.True(SignedInSession.Execute(() => new BuyItemCmd(9504, true)));
+
+            Assert.Equal(92, World.Read(u => u.Resources.Raw.GoldMoney));
+            Assert.Equal(boosts + 2, World.Read(u => u.Items.GetItemsCount(2300)));
+        }
+
+        [Fact]
         public void SellItemTakesTheItemAndCreditsWhatTheServerPaid()
         {
             AddItemType("{\"i\":9502,\"v\":17,\"s\":{\"p\":{\"g\":10},\"sp\":{\"g\":4}}}");

@@ -83,7 +83,7 @@ namespace Assets.Model.Base.Gameplay.Items.Commands
             if (ShouldActivate(input, item))
             {
                 user.Items.ActivateItem(item, output.ActivateResult);
-                if(_showNotification)
+                if(_showNotification && item.GraphicsInfo.ActivationMessage != null)
                     AppModel.Notifications.PushLocalizedNotification(item.GraphicsInfo.ActivationMessage.Value, NotificationGroupId.ItemsUse);
             }
             else if (_showNotification)

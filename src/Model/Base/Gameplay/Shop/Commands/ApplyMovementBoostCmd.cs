@@ -74,7 +74,8 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
             unit.StateMovingForward.ArrivalTime = output.ArrivalTime;
             user.Units.OnUnitStateChanged.Enqueue(unit);
 
-            AppModel.Notifications.PushLocalizedNotification(_item.GraphicsInfo.ActivationMessage.Value, NotificationGroupId.ItemsUse);
+            if (_item.GraphicsInfo.ActivationMessage != null)
+                AppModel.Notifications.PushLocalizedNotification(_item.GraphicsInfo.ActivationMessage.Value, NotificationGroupId.ItemsUse);
         }
 
         public class Input

@@ -237,7 +237,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
             }
 
             // Shown whenever an item was involved, whether it was bought or used.
-            if(_item != null)
+            if(_item != null && _item.GraphicsInfo.ActivationMessage != null)
             {
                 AppModel.Notifications.PushLocalizedNotification
                     (_item.GraphicsInfo.ActivationMessage.Value, NotificationGroupId.ItemsUse);
@@ -265,7 +265,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
         protected override void EditOnFullUserRefresh(UserEditContext user, Input input, Output output)
         {
             //in case of full reply we will not make right calculations, there for we need to resend activation message.
-            if(_item != null)
+            if(_item != null && _item.GraphicsInfo.ActivationMessage != null)
             {
                 AppModel.Notifications.PushLocalizedNotification
                     (_item.GraphicsInfo.ActivationMessage.Value, NotificationGroupId.ItemsUse);
