@@ -170,6 +170,7 @@ namespace Assets.Model.Base.Gameplay.Items {
                     break;
 
                 case ItemKindId.Technology:
+                case ItemKindId.RandomTechnology:
                     ActivateTechology(item, state, dto);
                     break;
             }
@@ -366,6 +367,7 @@ namespace Assets.Model.Base.Gameplay.Items {
                     break;
 
                 case ItemKindId.Technology:
+                case ItemKindId.RandomTechnology:
                     User.Drawings.RemoveDrawingPart(state.RecievedDrawningPart);
                     break;
             }
