@@ -57,7 +57,10 @@ namespace Assets.Model.Base.Gameplay.Locations
 
         public Unit FindInSectorUnit(long locationId, long ownerId, long targetId, bool isHeroSquad = false)
         {
-            return FindInSectorUnit(this[locationId], ownerId, targetId, isHeroSquad);
+            Location location = this[locationId];
+            if (location == null)
+                return null;
+            return FindInSectorUnit(location, ownerId, targetId, isHeroSquad);
         }
 
         public Unit FindInSectorUnit(Location location, long ownerId, long targetId, bool isHeroSquad = false)
@@ -161,7 +164,7 @@ namespace Assets.Model.Base.Gameplay.Locations
 
         public double GetMineResourceFilledPercent(Location location)
         {
-            var percent = GetMineResourceCollected(location) * 100 / GetMineCollectionPeriodHours(location);
+            var percent = GetMineHoursAfterLastCollection(location) * 100 / GetMineCollectionPeriodHours(location);
             // Capped at 100; a zero collection period gives an infinite or undefined value before
             // the cap.
             return percent > 100 ? 100 : percent;
