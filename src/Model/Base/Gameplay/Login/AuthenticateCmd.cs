@@ -475,7 +475,7 @@ namespace Assets.Model.Base.Gameplay.Login
 					{
 						case DialogResult.None:
 						case DialogResult.Continue:
-							_onFinished.NullSafeInvoke(QueueActionStatus.Finish);
+							_onFinished.NullSafeInvoke(isMandatory ? QueueActionStatus.ShouldRestart : QueueActionStatus.Finish);
 							break;
 						// Opening the store page ends this session, and the caller is asked to
 						// restart.
