@@ -198,6 +198,7 @@ namespace Assets.Model.Base.Gameplay.LoyalityProgram.Data
 			// HeroExperience is added unconditionally, unlike Experience, so negative values do
 			// reduce it.
 			res.HeroExperience += prize.HeroExperience;
+			res.VipPoints += prize.VipPoints;
 			
 			return res;
 		}
