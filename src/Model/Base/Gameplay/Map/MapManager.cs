@@ -256,7 +256,7 @@ namespace Assets.Model.Base.Gameplay.Map
             int blockSize,
             IEnumerable<MapPos> blocks) {
             var now = AppModel.ServerTime.UtcNow;
-            lock (items) {
+            lock (items) lock (_cacheLock) {
                 foreach (var block in blocks) {
                     // Replaces any cached entry for this id, including its data and revisions,
                     // with a bare entry stamped with the current server time.
@@ -273,7 +273,7 @@ namespace Assets.Model.Base.Gameplay.Map
             lock (items) {
                 var expired = new List<long>();
                 foreach (var item in items) {
-                    if (now - item.Value.AddedTime > new TimeSpan(0, 0, (int) AppModel.ServerRequestResponse.KnownUserNotesRefreshTimeoutMs))
+                    if (now - item.Value.AddedTime > TimeSpan.FromMilliseconds((int) AppModel.ServerRequestResponse.KnownUserNotesRefreshTimeoutMs))
                         expired.Add(item.Key);
                 }
                 // Removed after the scan because a Dictionary cannot be changed while it is
@@ -639,7 +639,7 @@ namespace Assets.Model.Base.Gameplay.Map
             var old = VisibleUnits ?? new List<Unit>();
             var res = units
                 .OrderByDescending(u => old.Any(ou => ou.EntityId == u.EntityId)) // old units in green has maximum priority
-                .ThenBy(u => GetUnitPriority(user, u))
+                .ThenByDescending(u => GetUnitPriority(user, u))
                 .Take(maxCount);
             return res.ToList();
         }
