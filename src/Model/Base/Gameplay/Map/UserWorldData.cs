@@ -102,16 +102,21 @@ namespace Assets.Model.Base.Gameplay.Map
 			ResourcesRobbed = other.ResourcesRobbed;
 			LastResourcesRobbedDate = other.LastResourcesRobbedDate;
 			ResourcesFlow = other.ResourcesFlow;
+			MissileStrikesCounter = other.MissileStrikesCounter;
+			NextAvailableMissileStrikeDate = other.NextAvailableMissileStrikeDate;
+			LastSectorMissileStrikeDate = other.LastSectorMissileStrikeDate;
+			AddRaidItemsTodayTime = other.AddRaidItemsTodayTime;
+			TodayAddRaidItemsUsed = other.TodayAddRaidItemsUsed;
 			
 			// The previous Units must be read before UpdatableUtils.Update replaces them at the
 			// end; moving that call earlier would hide every released occupation.
 			var prevOccupatedLocationIds = FindOccupatedLocationIds(Units);
 			var curOccupatedLocationIds = FindOccupatedLocationIds(other.Units);
 			
-			// Only locations that are no longer occupied are invalidated; newly occupied ones are
-			// not removed from the cache here.
+			// Locations that are no longer occupied and newly occupied ones are both removed
+			// from the cache here.
 			var changedLocations = new HashSet<long>(prevOccupatedLocationIds);
-			changedLocations.ExceptWith(curOccupatedLocationIds);
+			changedLocations.SymmetricExceptWith(curOccupatedLocationIds);
 			
 			if (changedLocations.Any())
 			{
