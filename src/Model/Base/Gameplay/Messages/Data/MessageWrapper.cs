@@ -441,7 +441,7 @@ namespace Assets.Model.Base.Gameplay.Messages.Data {
 		public void UpdateGlobalMessages(List<GlobalMessage> gMessages) {
 			// Sorts the caller's list in place, newest FromTime first, and keeps that same list
 			// instance.
-			gMessages.Sort((a, b) => (a.FromTime.HasValue && b.FromTime.HasValue && a.FromTime.Value > b.FromTime.Value ? -1 : 1));
+			gMessages.Sort((a, b) => Nullable.Compare(b.FromTime, a.FromTime));
 			GlobalMessages = gMessages;
 		}
 
