@@ -166,6 +166,10 @@ namespace Assets.Model.Base.Gameplay.Messages
 			{
 				extensionMessages = new List<Message>();
 			}
+			if (_messages == null)
+			{
+				_messages = Messages ?? new List<Message>();
+			}
 			// Walks backwards so that removing the current entry does not shift the ones still to
 			// be visited.
 			for (int num = _messages.Count - 1; num >= 0; num--)
