@@ -192,6 +192,8 @@ namespace Assets.Model.Base.Gameplay.Misc
 			List<long> ids;
 			lock (_requestDelayLock)
 			{
+				if (_userIdsToRequest == null)
+					return;
 				// Ids that arrived meanwhile are skipped; duplicates within the batch are kept.
 				ids = _userIdsToRequest.Where(id => !Contains(id)).ToList();
 				_userIdsToRequest = null;
