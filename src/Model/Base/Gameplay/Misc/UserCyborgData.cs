@@ -23,7 +23,7 @@ namespace Assets.Model.Base.Gameplay.Misc
 		{
 			if ((CyborgUserIds ?? new List<long>()).IsDifferent(other.CyborgUserIds ?? new List<long>()))
 			{
-				CyborgUserIds = other.CyborgUserIds;
+				CyborgUserIds = other.CyborgUserIds ?? new List<long>();
 				user.CyborgData.DataChanged.Enqueue();
 			}
 		}
