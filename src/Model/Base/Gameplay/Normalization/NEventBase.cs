@@ -81,8 +81,8 @@ namespace Assets.Model.Base.Gameplay.Normalization
                              (1 +
                               user.EntityEffects.GetSectorStat(EntityStatKindId.HeroEnergyCapacityLimit)
                                   .BonusValueActiveEffects/100) - user.Hero.Energy;
-            // The hero is already at capacity, so nothing is added.
-            if (Math.Abs(energyLeft) < 0.0001)
+            // The hero is already at or above capacity, so nothing is added.
+            if (energyLeft < 0.0001)
             {
                 return;
             }
