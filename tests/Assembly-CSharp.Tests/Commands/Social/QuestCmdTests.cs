@@ -8,6 +8,7 @@ using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Quests.GlobalMissions;
+using Assets.Model.Base.Gameplay.Troops;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Commands.Social
@@ -110,6 +111,20 @@ namespace Assembly_CSharp.Tests.Commands.Social
 			Assert.False(SignedInSession.Execute(() => new TryCompleteQuestWithCounterCmd(state, QuestCompletionByClientCode.OpenRatings, 17)));
 			Assert.Equal(calls + 1, Sent.Count("TryCompleteQuest"));
 			Assert.Equal(1, state.Attempts);
+		}
+
+		[Fact]
+		public void TroopsBuiltInBatchesTryTheQuestOnceTheirSumReachesTheCount()
+		{
+			var state = OpenQuest(9226);
+			state.Completions = new List<QuestCompletion> { new QuestCompletion { StateId = QuestCompletionStateId.InProgress, ByTroops = new QuestCompletionByTroops { TroopsTypeId = TroopsTypeId.InfantryUnit1, CountRequired = 5, CountBuilt = 3, StrictTypeMatch = true } } };
+			SignedInSession.SetNextAnswer("TryCompleteQuest", "true");
+			var calls = Sent.Count("TryCompleteQuest");
+
+			SignedInSession.Run(() => { using (var user = AppModel.EditUser()) QuestCompletionByTroops.TryComplete(user, TroopsTypeId.InfantryUnit1, 2); });
+
+			SignedInSession.StepUntil(() => Sent.Count("TryCompleteQuest") == calls + 1, "the quest to be tried");
+			Assert.Equal(5, state.Completions[0].ByTroops.CountBuilt);
 		}
 
 		[Fact]

@@ -221,10 +221,11 @@ namespace Assets.Model.Base.Gameplay.Quests.Completions
 
 		public static void TryComplete(UserEditContext user, int drawingId, int part, int level)
 		{
-			// The predicate ignores the completion passed to it and the level argument. The
-			// technology check uses drawingId minus 100 at level 1.
-			user.Quests.TryCompleteQuestCompletions(completion => user.Drawings.HasDrawingPart(new DrawingPart { TypeId = drawingId, Part = part }) ||
-				user.Technologies.HasActiveTechnology(drawingId - 100, 1));
+			// The predicate only checks that the completion is a drawing-or-technology one and
+			// ignores the level argument. The technology check uses drawingId minus 100 at level 1.
+			user.Quests.TryCompleteQuestCompletions(completion => completion.ByDrawingOrTechnology != null &&
+				(user.Drawings.HasDrawingPart(new DrawingPart { TypeId = drawingId, Part = part }) ||
+				user.Technologies.HasActiveTechnology(drawingId - 100, 1)));
 		}
 	}
 
@@ -308,27 +309,29 @@ namespace Assets.Model.Base.Gameplay.Quests.Completions
 					return false;
 				}
 
-				// Here countBuilt stays the batch size rather than the new total, so the
-				// comparison below uses this batch, not the accumulated count.
+				// The comparison below uses the accumulated count; countBuilt itself stays the
+				// batch size for the next completion.
+				long count;
 				if (troop.CountBuilt >= 0L)
 				{
 					troop.CountBuilt += countBuilt;
+					count = troop.CountBuilt;
 				}
 				else
 				{
 					var calculatedTroops = user.Troops.Get();
 
-					if (!troop.StrictTypeMatch)
+					if (troop.StrictTypeMatch)
 					{
-						countBuilt = calculatedTroops.Get(type);
+						count = calculatedTroops.Get(type);
 					}
 					else
 					{
-						countBuilt = calculatedTroops.Get(type.ToRegular()) + calculatedTroops.Get(type.ToGold());
+						count = calculatedTroops.Get(type.ToRegular()) + calculatedTroops.Get(type.ToGold());
 					}
 				}
 				
-				return countBuilt >= troop.CountRequired;
+				return count >= troop.CountRequired;
 			});
 		}
 
