@@ -209,7 +209,7 @@ namespace Assets.Model.Base.Gameplay.Quests.Data {
 
         /// <summary>
         /// Deep-copies lists, resources, troops and items, but copies only the fields listed here;
-        /// the multiplier, worker count, non-item bonuses, mini-game coin, bunker flag, hero
+        /// the multiplier, non-item bonuses, mini-game coin, bunker flag, hero
         /// experience and materials take their defaults in the clone.
         /// </summary>
         public QuestBonuses Clone() {
@@ -220,6 +220,7 @@ namespace Assets.Model.Base.Gameplay.Quests.Data {
                 Troops = Troops == null ? null : new Troops.Troops(Troops),
                 Experience = Experience,
                 SkillPoints = SkillPoints,
+                ConstructionWorkers = ConstructionWorkers,
                 ArtifactTypes = ArtifactTypes == null ? null : new List<int>(ArtifactTypes),
                 Items = this.Items == null ? null : this.Items.Select(i => i.Clone()).ToList(),
                 VipPoints = VipPoints,
