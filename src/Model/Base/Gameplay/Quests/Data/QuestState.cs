@@ -70,13 +70,15 @@ namespace Assets.Model.Base.Gameplay.Quests.Data {
             TimeWindowOpened = other.TimeWindowOpened;
             TimeStarted = other.TimeStarted;
             TimeDeadline = other.TimeDeadline;
+            UpcomingStartTime = other.UpcomingStartTime;
+            DepositDiscount = other.DepositDiscount;
             Bonuses = other.Bonuses; IsWindowOpened = other.IsWindowOpened; IsRead = other.IsRead;
             // Read before Completions is replaced so the old progress can be compared with the
-            // server's; this assumes the server state also carries a global mission completion.
+            // server's; a server state without a global mission completion counts as a change.
             QuestCompletionGlobalMission myGlobalCompletion = GlobalMissionComplition;
             if (myGlobalCompletion != null) {
                 var serverCompletion = other.GlobalMissionComplition;
-                changes = changes || myGlobalCompletion.BonusUserCurrent != serverCompletion.BonusUserCurrent || myGlobalCompletion.UserLeague != serverCompletion.UserLeague;
+                changes = changes || serverCompletion == null || myGlobalCompletion.BonusUserCurrent != serverCompletion.BonusUserCurrent || myGlobalCompletion.UserLeague != serverCompletion.UserLeague;
             }  
             Completions = other.Completions;
             DiscountItems = other.DiscountItems; SelectableBonuses = other.SelectableBonuses;
