@@ -95,6 +95,21 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		}
 
 		[Fact]
+		public void RefusedClosesPutTheQuestsAndTheirRewardsBack()
+		{
+			var state = OpenQuest(9213, 30);
+			var gold = Gold();
+			var context = new CloseQuestContext();
+			SignedInSession.Run(() => context.AddQuest(state));
+			Assert.Equal(gold + 30, Gold());
+
+			SignedInSession.SetNextFault("CloseQuests", ErrorCode.Generic_ObjectNotFound, "refused");
+			SignedInSession.Run(() => context.Flush());
+			SignedInSession.StepUntil(() => Alliances.AllianceCalls.ReadHere(u => u.Quests.HasOpenState(9213)), "the refused close to be undone");
+			Assert.Equal(gold, Gold());
+		}
+
+		[Fact]
 		public void TryingToCompleteAQuestCountsAnAttemptAndWaitsBeforeTheNext()
 		{
 			var state = OpenQuest(9221);

@@ -27,6 +27,7 @@ namespace Assets.Model.Base.Gameplay.Quests
         public class QuestContainer
         {
             public QuestStateFinder State = new QuestStateFinder();
+            public QuestState RemovedState;
             public Quest Quest;
             public RewardUndoState RewardState;
         }
@@ -92,7 +93,7 @@ namespace Assets.Model.Base.Gameplay.Quests
             user.Quests.RemoveState(stateRef);
 
             _closedQuests.Add(stateRef.QuestId, 
-                new QuestContainer {Quest = quest, State = finder, RewardState = undo});
+                new QuestContainer {Quest = quest, State = finder, RemovedState = stateRef, RewardState = undo});
         }
 
 
@@ -101,12 +102,12 @@ namespace Assets.Model.Base.Gameplay.Quests
             user.Experience.Experience = _userExperience;
 
             // Restores each quest's state before removing its reward, the reverse of AddState.
-            // Quests whose state can no longer be found are skipped.
+            // Quests whose state a refresh has opened again are skipped.
             foreach (var questToClose in input.Quests)
             {
                 var container = _closedQuests[questToClose.QuestId];
-                var state = container.State.GetCorrespondingObject(user);
-                if (state == null) continue;
+                if (container.State.GetCorrespondingObject(user) != null) continue;
+                var state = container.RemovedState;
 
                 var quest = container.Quest;
                 var undo = container.RewardState;

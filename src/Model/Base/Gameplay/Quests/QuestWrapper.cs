@@ -393,6 +393,7 @@ namespace Assets.Model.Base.Gameplay.Quests
                 if (bonuses.Items != null && bonuses.Items.Count > 0)
                 {
                     User.Items.AddItems(bonuses.Items);
+                    rewardState.AddedItems.AddRange(bonuses.Items);
                 }
 
                 if (bonuses.ArtifactTypes != null)
