@@ -271,7 +271,7 @@ namespace Assets.Model.Base.Gameplay.Quests
                 }
             }
 
-            // Places a earlier only when both deadlines exist and a's is sooner. Every other pair
+            // Orders by deadline when both deadlines exist, sooner first. Every other pair
             // compares as equal, so states without a deadline keep no fixed position, and
             // List.Sort is not stable.
             promotionQuests.Sort((a, b) =>
@@ -280,6 +280,11 @@ namespace Assets.Model.Base.Gameplay.Quests
                         a.TimeDeadline.Value < b.TimeDeadline.Value)
                     {
                         return -1;
+                    }
+                    if (a.TimeDeadline.HasValue && b.TimeDeadline.HasValue &&
+                        a.TimeDeadline.Value > b.TimeDeadline.Value)
+                    {
+                        return 1;
                     }
                     return 0;
                 });
@@ -305,8 +310,7 @@ namespace Assets.Model.Base.Gameplay.Quests
             }
 
             // Upcoming missions are ranked by time until they start, and running ones by time
-            // until their deadline. The comparer never returns 1, so ties and larger values are
-            // left as List.Sort places them.
+            // until their deadline. Ties are left as List.Sort places them.
             globalMissionQuests.Sort((a, b) =>
                 {
                     double timeA = a.IsUpcoming ? a.TimeToStart : a.TimeToDeadLine;
@@ -314,6 +318,10 @@ namespace Assets.Model.Base.Gameplay.Quests
                     if (timeA < timeB)
                     {
                         return -1;
+                    }
+                    if (timeA > timeB)
+                    {
+                        return 1;
                     }
                     return 0;
                 });
@@ -363,6 +371,11 @@ namespace Assets.Model.Base.Gameplay.Quests
                         a.TimeDeadline.Value < b.TimeDeadline.Value)
                     {
                         return -1;
+                    }
+                    if (a.TimeDeadline.HasValue && b.TimeDeadline.HasValue &&
+                        a.TimeDeadline.Value > b.TimeDeadline.Value)
+                    {
+                        return 1;
                     }
                     return 0;
                 });
@@ -461,9 +474,10 @@ namespace Assets.Model.Base.Gameplay.Quests
             for (int i = 0; i < discounts.Count; i++)
             {
                 var data = discounts[i];
-                // Keeps only first-deposit-styled item discounts. DepositDiscount is dereferenced
-                // here, so every bank discount quest is assumed to carry one.
-                if (data == null || data.DepositDiscount.GraphicsId != DiscountGraphicsId.FirstDeposit ||
+                // Keeps only first-deposit-styled item discounts. Discounts without a
+                // DepositDiscount are skipped.
+                if (data == null || data.DepositDiscount == null ||
+                    data.DepositDiscount.GraphicsId != DiscountGraphicsId.FirstDeposit ||
                     data.DepositDiscount.KindId != DiscountKindId.ItemsDiscount)
                 {
                     continue;
@@ -749,8 +763,8 @@ namespace Assets.Model.Base.Gameplay.Quests
             }
             else
             {
-                // Reaching the end of this loop still returns true, so this branch returns true
-                // even when no completion is completed.
+                // Reaching the end of this loop returns false, so this branch returns true only
+                // when some completion is completed.
                 foreach(var completion in state.Completions)
                 {
                     if (completion.StateId == QuestCompletionStateId.Completed)
@@ -758,6 +772,7 @@ namespace Assets.Model.Base.Gameplay.Quests
                         return true;
                     }
                 }
+                return false;
             }
             
             return true;
