@@ -131,7 +131,7 @@ namespace Assets.Model.Base.Gameplay.Raids
                 
                 // Skip if a location for this exact step already exists, so the same step is not
                 // offered twice.
-                if (GameData.RaidData.Locations.Any(l => l.StoryInfo != null && l.StoryInfo.StoryId == storyType.StoryId
+                if (GameData.RaidData.Locations != null && GameData.RaidData.Locations.Any(l => l.StoryInfo != null && l.StoryInfo.StoryId == storyType.StoryId
                     && l.StoryInfo.StepId == nextStep.StepId))
                     continue;
 
