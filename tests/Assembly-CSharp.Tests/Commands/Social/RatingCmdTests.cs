@@ -179,6 +179,17 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		}
 
 		[Fact]
+		public void GlobalMissionRatingWithNoTopsEndsWithoutARating()
+		{
+			SignedInSession.SetNextAnswer("Rating.GetGlobalMissionRating", "{\"t\":{}}");
+
+			GetGlobalMissionRatingCmd cmd = null;
+			Assert.True(SignedInSession.Execute(() => cmd = new GetGlobalMissionRatingCmd(RatingType.GlobalMission, 7004, 1)));
+
+			Assert.Null(cmd.Dto);
+		}
+
+		[Fact]
 		public void GlobalMissionUserTopTakesTheFirstTopAndNoPrizesWithoutACachedRating()
 		{
 			SignedInSession.SetNextAnswer("Rating.GetGlobalMissionUserTopRating", "{\"t\":{\"5\":{\"t\":[{\"u\":981,\"p\":2}]}}}");

@@ -47,7 +47,7 @@ namespace Assets.Views.Base.Common.Misc
 
                                         // A missing response, top or item list still invokes the
                                         // callback, with an empty list.
-                                        if (cmdAsGet != null && cmdAsGet.Dto.Top != null && cmdAsGet.Dto.Top.Items != null)
+                                        if (cmdAsGet != null && cmdAsGet.Dto != null && cmdAsGet.Dto.Top != null && cmdAsGet.Dto.Top.Items != null)
                                         {
                                             for (int i = 0; i < cmdAsGet.Dto.Top.Items.Count; i++)
                                             {

@@ -54,8 +54,9 @@ namespace Assets.Model.Base.Gameplay.Ratings.GlobalMission
               {
                 // Reads the cache again because the rating command has just replaced it, and the
                 // prize request needs its server rating id.
-                if (_refreshPrizes)
-                  RequestPrizes(CurrentRating.ServerRatingId);
+                var rating = CurrentRating;
+                if (_refreshPrizes && rating != null)
+                  RequestPrizes(rating.ServerRatingId);
                 else
                   CompleteRequest();
               })
