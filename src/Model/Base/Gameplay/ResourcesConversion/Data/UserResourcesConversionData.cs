@@ -26,7 +26,7 @@ namespace Assets.Model.Base.Gameplay.ResourcesConversion.Data
 		public int CalcHash()
 		{
 			var hash = NextJobId.GetHashCode();
-			hash = (hash * 397) ^ (CurrentJob != null ? CurrentJob.GetHashCode() : 0);
+			hash = (hash * 397) ^ (CurrentJob != null ? CurrentJob.CalcHash() : 0);
 			return hash;
 		}
 	}
