@@ -28,7 +28,7 @@ namespace Assets.Model.Base.Gameplay.ResourcesConversion
 
         /// <summary>
         /// Returns a finish event once the current job's finish time is at or before the given
-        /// time. A job with a null finish time also falls through, and .Value then throws.
+        /// time. A job with a null finish time yields no event.
         /// </summary>
         public INEvent GetNextEvent(UserEditContext user, System.DateTime time)
         {
@@ -36,7 +36,7 @@ namespace Assets.Model.Base.Gameplay.ResourcesConversion
                 return null;
 
             var job = user.ResourcesConversion.CurrentJob;
-            if (job == null || job.ConversionFinishTime > time)
+            if (job == null || !job.ConversionFinishTime.HasValue || job.ConversionFinishTime > time)
                 return null;
 
             return new NEventResourcesConversionFinished(job, job.ConversionFinishTime.Value);
