@@ -3,6 +3,7 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Errors;
+using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.SectorScene;
@@ -54,6 +55,34 @@ namespace Assembly_CSharp.Tests.Commands.World
             Assert.Equal("Dana", SignedInSession.Run(() => AppModel.UserNotes[AppModel.UserId].UserName));
         }
     
+        [Fact]
+        public void TappingAResourceBuildingTakesFromItsStorageOnlyWhatFitsUnderTheLimit()
+        {
+            var storage = SignedInSession.Run(() =>
+            {
+                using (var u = AppModel.EditUser())
+                {
+                    var building = u.Sector.Buildings.Find(b => b.Id == 1);
+                    var limit = u.Resources.ResourcesLimit;
+                    u.Resources.ResourcesLimit = u.Resources.Raw.Clone();
+                    u.Resources.ResourcesLimit.Money += 100;
+                    building.BuildingInfo.LocalStorage = Resources.FromMoney(40);
+
+                    u.Sector.ClickResourceBuilding(building);
+
+                    var left = building.BuildingInfo.LocalStorage;
+                    building.BuildingInfo.LocalStorage = null;
+                    u.Sector.PurgeClickedBuildings();
+                    building.BuildingInfo.LastTimeCollected = null;
+                    u.Resources.ResourcesLimit = limit;
+                    u.Resources.Raw.Money -= 40;
+                    return left;
+                }
+            });
+
+            Assert.Equal(0, storage.Money);
+        }
+
         [Fact]
         public void SaveSceneDropsTheDeletedDecorKeepsTheMovedOneAndCreditsTheCompensation()
         {

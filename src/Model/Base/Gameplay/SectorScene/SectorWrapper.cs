@@ -121,8 +121,8 @@ public class SectorWrapper : SectorWrapperReadOnly {
 		if (res.Capacity() <= 0) {
 			return null;
 		}
-		// Subtracts the whole free room, not the clamped amount, from the building's storage.
-		so.BuildingInfo.LocalStorage.Substract(resLimit);
+		// Subtracts the clamped amount from the building's storage.
+		so.BuildingInfo.LocalStorage.Substract(res);
 		User.Resources.Add(res);
 		return res;
 	}
@@ -190,15 +190,14 @@ public class SectorWrapper : SectorWrapperReadOnly {
 				}
 			}
 
-			// Stamps the collection time before the batch is removed, so a failed send must go
-			// through UndoPurgeClickedBuildings.
-			building.BuildingInfo.LastTimeCollected = User.Normalization.Time;
-
 			(clickedBuildings ?? (clickedBuildings = new List<ClickedBuildingInfo>())).Add(info);
 		}
 
 		if (clickedBuildings != null) {
 			foreach (var info in clickedBuildings) {
+				// Stamps the collection time before the batch is removed, so a failed send must go
+				// through UndoPurgeClickedBuildings.
+				info.Building.BuildingInfo.LastTimeCollected = User.Normalization.Time;
 				ClickedBuildings.Remove(info.BuildingId);
 			}
 			// Orders entries by click id so the server receives taps in the order they were made;
