@@ -248,16 +248,15 @@ namespace Assets.Model.Base.Gameplay.SectorScene
 
         public SceneObject GetBuildingWithMaxLevel(int typeId,int minLevel = 0,int? maxLevel = null)
         {
-            var buildings = GetBuildings(typeId,minLevel).ToList();
+            var buildings = GetBuildings(typeId,minLevel).Where(b => !maxLevel.HasValue || b.Level < maxLevel.Value).ToList();
             if (!buildings.AotAny())
                 return null;
 
             SceneObject[] result= {buildings.First()};
 
-            // This picks the highest level strictly below maxLevel. The first element is kept even
-            // if its own level is at or above maxLevel, because it is only replaced, never
-            // checked. With no maxLevel the highest level wins, and ties keep the earliest
-            // building.
+            // This picks the highest level strictly below maxLevel. Buildings at or above
+            // maxLevel are dropped before the first element is taken. With no maxLevel the
+            // highest level wins, and ties keep the earliest building.
             foreach (var b in buildings.Where(b => b.Level> result[0].Level && ((maxLevel.HasValue && b.Level<maxLevel.Value)||!maxLevel.HasValue)))
             {
                 result[0] = b;
@@ -389,7 +388,12 @@ namespace Assets.Model.Base.Gameplay.SectorScene
             // example, a limit of 100 with 40 stored and 20 per hour gives 3 hours.
             double capacity = building.Limit.GetAny();
             double freeSpace = capacity - building.Building.BuildingInfo.LocalStorage.GetAny();
-            return TimeSpan.FromHours(freeSpace / building.MiningPerHour.GetAny());
+            double miningRate = building.MiningPerHour.GetAny();
+            if (miningRate == 0)
+            {
+                return freeSpace > 0 ? TimeSpan.MaxValue : default(TimeSpan);
+            }
+            return TimeSpan.FromHours(freeSpace / miningRate);
         }
 
         public SceneObject GetQuestRequiredBuildingInProgress(QuestCompletion completion)
