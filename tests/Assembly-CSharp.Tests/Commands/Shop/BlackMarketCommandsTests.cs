@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
+using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
@@ -124,6 +125,27 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.Equal(3, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.Get().CountByType[9801])));
             Assert.Equal(1, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.RawFreeLosses.Single().Losses.CountByType[9801])));
             ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9801));
+        }
+
+        [Fact]
+        public void RefusedSuperHospitalResurrectionPutsTheLossesBack()
+        {
+            ShopSession.EnsureTypes(new SceneObjectType { Id = 9801, TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } } });
+            var wonderLosses = new WonderTroopsLosses { TroopsLosses = new TroopsLosses { LossesDate = DateTime.UtcNow, ExpirationDate = DateTime.UtcNow.AddDays(1), Losses = new Troops(9801, 5) } };
+            WonderTroopsLosses saved = null;
+            ShopSession.Edit(user =>
+            {
+                saved = user.Troops.WonderBattleLosses;
+                user.Troops.WonderBattleLosses = wonderLosses;
+                user.Troops.Get().CountByType.Remove(9801);
+            });
+            SignedInSession.SetNextFault("BuyFreeResurrection", ErrorCode.Generic_NotEnoughResources, "refused");
+
+            Assert.False(SignedInSession.Execute(() => new BuyFreeResurrectionCmd(new Troops(9801, 3), true)));
+
+            Assert.Equal(5, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.WonderBattleLosses.TroopsLosses.Losses.CountByType[9801])));
+            Assert.False(SignedInSession.Run(() => ShopSession.Read(user => user.Troops.Get().CountByType.ContainsKey(9801))));
+            ShopSession.Edit(user => user.Troops.WonderBattleLosses = saved);
         }
 
         [Fact]

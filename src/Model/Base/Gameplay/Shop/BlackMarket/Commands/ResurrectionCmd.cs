@@ -15,6 +15,7 @@ namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
     {
         private List<TroopsLosses> _prevLosses;
         private WonderTroopsLosses _prevWonderBattleLosses;
+        private List<KeyValuePair<TroopsLosses, Dictionary<int, long>>> _prevCounts;
 
         protected abstract List<TroopsLosses> GetLosses(UserReadContext user);
         protected abstract List<TroopsLosses> GetRawLosses(UserReadContext user);
@@ -31,8 +32,8 @@ namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
 
         protected override void PreEdit(UserEditContext user, Input input)
         {
-            // The previous lists are kept as references and not copied, while the loop below
-            // changes the loss entries in place.
+            // The previous lists are kept as references; the loss counts, which the loop below
+            // changes in place, are copied for Undo.
             _prevLosses = GetRawLosses(user);
             _prevWonderBattleLosses = GetWonderLosses(user);
 
@@ -54,6 +55,12 @@ namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
                 }
 
                 newLosses = GetLosses(user);
+            }
+
+            _prevCounts = new List<KeyValuePair<TroopsLosses, Dictionary<int, long>>>();
+            foreach (TroopsLosses entry in newLosses)
+            {
+                _prevCounts.Add(new KeyValuePair<TroopsLosses, Dictionary<int, long>>(entry, new Dictionary<int, long>(entry.Losses.CountByType)));
             }
 
             // For each type, losses are used from the last entry backwards until the requested
@@ -139,6 +146,15 @@ namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
         protected override bool Undo(UserEditContext user, Input input)
         {
             user.Troops.RemoveTroops(input.Troops);
+
+            foreach (KeyValuePair<TroopsLosses, Dictionary<int, long>> saved in _prevCounts)
+            {
+                saved.Key.Losses.CountByType.Clear();
+                foreach (KeyValuePair<int, long> pair in saved.Value)
+                {
+                    saved.Key.Losses.CountByType[pair.Key] = pair.Value;
+                }
+            }
 
             SetWonderBattleLosses(user, _prevWonderBattleLosses);
             SetRawLosses(user, _prevLosses);
