@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
+using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
@@ -11,6 +12,7 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.ResourcesConversion;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.States;
 using Assets.Model.Base.Gameplay.Shop.Commands;
@@ -121,6 +123,28 @@ namespace Assembly_CSharp.Tests.Commands.Shop
             Assert.Equal(60, ShopSession.GetResources().Money);
             Assert.Equal(4, SignedInSession.Run(() => ShopSession.Read(user => user.Troops.Get().CountByType[9802])));
             ShopSession.Edit(user => user.Troops.Get().CountByType.Remove(9802));
+        }
+
+        [Fact]
+        public void RefusedBuyOfTroopsWithoutConstructionTimeLeavesTheQueuedOrderOfTheType()
+        {
+            ShopSession.EnsureTypes(new SceneObjectType
+            {
+                Id = 9802,
+                TroopsInfo = new TroopsTypeInfo { LevelInfos = new[] { new TroopsLevelInfo() } },
+                SaleableInfo = new SaleableTypeInfo { LevelInfos = new[] { new SaleableLevelInfo { Price = Resources.FromMoney(10) } } }
+            });
+            var type = SignedInSession.Run(() => StaticData.GetObjectType(9802));
+            var order = new TroopsOrder(9901, 9802, 6);
+            ShopSession.SetResources(Resources.FromMoney(100));
+            ShopSession.Edit(user => user.RawGameData.TroopsData.TroopsFactory.Orders.Add(order));
+            SignedInSession.SetNextFault("Buy", ErrorCode.Unknown, "no");
+
+            Assert.False(SignedInSession.Execute(() => new BuyTroopsCmd(SceneObjectFactory.MakeBuyingTroops(type, 4))));
+
+            Assert.Equal(100, ShopSession.GetResources().Money);
+            Assert.Equal(6, order.TotalCount);
+            ShopSession.Edit(user => user.RawGameData.TroopsData.TroopsFactory.Orders.Remove(order));
         }
 
         [Fact]

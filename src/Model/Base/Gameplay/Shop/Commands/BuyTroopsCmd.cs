@@ -152,7 +152,10 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
 		protected override bool Undo(UserEditContext user, Input input)
 		{
 			SceneObject o = input.SceneObject;
-			user.Troops.Factory.RemoveOrder(o.Type, o.TroopsInfo.Count);
+			if (!_instantBuild)
+			{
+				user.Troops.Factory.RemoveOrder(o.Type, o.TroopsInfo.Count);
+			}
 			user.Resources.Add(_price);
 			if (_itemsPrice != null)
 				user.Items.AddItems(_itemsPrice);
