@@ -664,7 +664,7 @@ namespace Assets.Model.Base.Gameplay.Static
                             });
                     }
                 }
-                else if (sceneObjectType.SaleableInfo.RequiredObjects.Where((RequiredObject ro) => ro.TypeId == type.Id).AotAny())
+                else if (sceneObjectType.SaleableInfo.RequiredObjects != null && sceneObjectType.SaleableInfo.RequiredObjects.Where((RequiredObject ro) => ro.TypeId == type.Id).AotAny())
                     list.Add(new RequiredObject()
                     {
                         Level = 1,
@@ -703,7 +703,7 @@ namespace Assets.Model.Base.Gameplay.Static
                }
                return false;
            }
-           // A null type-wide list means no dependency, unlike GetDepenedRequireds.
+           // A null type-wide list means no dependency, as in GetDepenedRequireds.
            RequiredObject[] requiredObjects = sot.SaleableInfo.RequiredObjects;
            return requiredObjects != null && ((IEnumerable<RequiredObject>)requiredObjects).FirstOrDefault<RequiredObject>((Func<RequiredObject, bool>)(ro => ro.TypeId == type.Id)) != null;
        }));
