@@ -107,6 +107,10 @@ namespace Assets.Model.Base.Gameplay.Stats
             ReconTroopsBuilt = other.ReconTroopsBuilt;
             SuccessfulIntelligenceCount = other.SuccessfulIntelligenceCount;
             FriendsInvitedCount = other.FriendsInvitedCount;
+            InvitationSent = other.InvitationSent;
+            RegisteredFriends = other.RegisteredFriends;
+            FriendsReached15 = other.FriendsReached15;
+            SuccessfulAttackCount = other.SuccessfulAttackCount;
             OwnOffersAccepted = other.OwnOffersAccepted;
             CyborgsCreated = other.CyborgsCreated;
             DailyQuestCompleted = other.DailyQuestCompleted;
