@@ -30,7 +30,7 @@ namespace Assets.Model.Base.Gameplay.Technologies
 			// to its finish date.
 			foreach (
 				var tech in
-					ReasearchedTechnologies.Where(t => t.ConstructionInfo.ConstructionStartTime != null))
+					ReasearchedTechnologies.Where(t => t.ConstructionInfo != null && t.ConstructionInfo.ConstructionStartTime != null))
 			{
 				var tech1 = tech;
 				var finishDate = tech1.ConstructionInfo.ConstructionFinishTime;
