@@ -179,9 +179,9 @@ namespace Assets.Model.Base.Gameplay.Troops
                         }
 
                         // FirstOrDefault yields null when the owner shared no troops in this
-                        // message. The next line then dereferences it.
+                        // message. The result is then null as well.
                         var troops = message.State.SharedTroopsData.FirstOrDefault(i => i.UserId == settings.OwnerId.Value);
-                        return troops.Troops.CountByType;
+                        return troops == null ? null : troops.Troops.CountByType;
                     }
 
                 case TroopsFilterCategories.TroopsReviewAllUnits:
