@@ -332,6 +332,8 @@ namespace Assets.Model.Base.Gameplay.Troops
             var keys = CountByType.Keys.ToList();
             foreach (var key in keys)
             {
+                if (key == 9300)
+                    continue;
                 // Rounds to nearest with Math.Round's default banker's rounding, e.g. 5 × 0.5 =
                 // 2.5 becomes 2; results of zero drop the type.
                 long newCount = (long)Math.Round(CountByType[key] * coef);
@@ -357,6 +359,8 @@ namespace Assets.Model.Base.Gameplay.Troops
             var keys = CountByType.Keys.ToList();
             foreach (var key in keys)
             {
+                if (key == 9300)
+                    continue;
                 // Truncates toward zero, e.g. 7 × 0.5 = 3.5 becomes 3, so scaling down never
                 // overstates a count.
                 long newCount = (long)(CountByType[key] * coef);
