@@ -427,13 +427,13 @@ namespace Assets.Model.Base.Gameplay.Troops
 
                 if (order != null)
                 {
-                    var removeCount = Math.Min(order.TotalCount, count);
+                    var removeCount = Math.Min(order.PendingCount, count);
 
                     if (order.TypeId == sot.Id)
                     {
                         order.TotalCount -= removeCount;
-                        // Pending units are reduced by the same amount; it can go negative if
-                        // units were already built.
+                        // Pending units are reduced by the same amount; units already built are
+                        // never removed.
                         order.PendingCount -= removeCount;
                     }
                     else
@@ -443,10 +443,13 @@ namespace Assets.Model.Base.Gameplay.Troops
                             count);
                     }
 
-                    if (order.TotalCount == 0)
+                    if (removeCount <= 0)
+                        break;
+
+                    if (order.PendingCount == 0)
                         Factory.Orders.Remove(order);
 
-                    // Raised even after removal, so listeners see an order with TotalCount 0.
+                    // Raised even after removal, so listeners see an order with no pending units.
                     OnTroopsOrderChanged.Enqueue(order);
 
                     count -= removeCount;
