@@ -73,6 +73,7 @@ namespace Assets.Model.Base.Gameplay.Units
 		/// </summary>
 		public void MoveWonderLossesToLosses()
 		{
+			if (WonderBattleLosses.TroopsLosses == null) return;
 			var resurrectPaid = CalculateResurrectionTroops(WonderBattleLosses.TroopsLosses.Losses, false);
 			if (resurrectPaid == null) return;
 			AddLosses(WonderBattleLosses.TroopsLosses.LossesDate, resurrectPaid);
