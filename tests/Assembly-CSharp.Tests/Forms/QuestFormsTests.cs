@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
@@ -54,6 +55,38 @@ namespace Assembly_CSharp.Tests.Forms
             // The lightest one in progress is the recommended one, out of its group.
             Assert.Equal("Build", quests.RecommendedQuest.Title.Value);
             Assert.DoesNotContain(8101, groups[2].QuestItems.Select(q => q.Prototype.Value));
+        }
+
+        [Fact]
+        public void ATroopsQuestThatIsNotStrictCountsTheGoldTroopsOfItsTypeToo()
+        {
+            EditUser(u =>
+            {
+                u.Troops.AddTroops((int)TroopsTypeId.InfantryUnit1, 3);
+                u.Troops.AddTroops((int)TroopsTypeId.InfantryUnit1Gold, 2);
+            });
+            try
+            {
+                var shown = ReadUser(u =>
+                {
+                    float progress;
+                    string text;
+                    double? left;
+                    var quest = new QuestCompletion { ByTroops = new QuestCompletionByTroops { TroopsTypeId = TroopsTypeId.InfantryUnit1, CountRequired = 1000, CountBuilt = -1 } };
+                    u.Troops.GetTroopsQuestImplProgress(quest, out progress, out text, out left);
+                    return new[] { (u.Troops.Get().Get(TroopsTypeId.InfantryUnit1) + u.Troops.Get().Get(TroopsTypeId.InfantryUnit1Gold)) + " / 1000", text };
+                });
+
+                Assert.Equal(shown[0], shown[1]);
+            }
+            finally
+            {
+                EditUser(u =>
+                {
+                    u.Troops.RemoveTroops(new Troops(TroopsTypeId.InfantryUnit1, 3));
+                    u.Troops.RemoveTroops(new Troops(TroopsTypeId.InfantryUnit1Gold, 2));
+                });
+            }
         }
 
         [Fact]

@@ -665,7 +665,7 @@ namespace Assets.Model.Base.Gameplay.Units
             {
                 if (byTroops.CountBuilt < 0)
                 {
-                    if (!byTroops.StrictTypeMatch)
+                    if (byTroops.StrictTypeMatch)
                     {
                         // Fills CountBuilt once, the first time it is negative, and stores it on
                         // the completion; later calls reuse that stored value and do not re-read
