@@ -229,7 +229,8 @@ namespace Assets.Model.Base.Gameplay.Units
 			StateMovingForward = new UnitStateMoving
 			{
 				DepartureTime = departureTime,
-				ArrivalTime = departureTime + timespan
+				ArrivalTime = departureTime + timespan,
+				OriginalTravelTime = timespan
 			};
 		}
 
