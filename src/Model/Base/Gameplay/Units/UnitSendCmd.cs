@@ -269,14 +269,14 @@ namespace Assets.Model.Base.Gameplay.Units
       }
       else
             {
-        // Non-owner (target) side: the old in-sector entry is replaced by the server unit. The
+        // Non-owner (target) side: the old in-sector entry is replaced by the server unit. A troops
         // unit is kept only while it still carries troops or a hero squad.
         Unit unitFs = user.Units.FindInSectorUnit(unit.OwnerUserId, unit.TargetUserId);
                 if (unitFs != null)
                 {
                     user.Units.Remove(unitFs);
                 }
-        if (!unit.TroopsPayload.Troops.IsEmpty || !unit.TroopsPayload.HeroSquadIsNullOrEmpty)
+        if (unit.TroopsPayload == null || !unit.TroopsPayload.Troops.IsEmpty || !unit.TroopsPayload.HeroSquadIsNullOrEmpty)
                 {
           user.Units.Add(unit);
         }
@@ -284,7 +284,7 @@ namespace Assets.Model.Base.Gameplay.Units
 
         // The hero leaves the sector if this user owns the unit or supports it, and the unit
         // carries the hero.
-        if (user.Id == unit.OwnerUserId || unit.TroopsPayload.IsSupportedBy(user.Id))
+        if (user.Id == unit.OwnerUserId || (unit.TroopsPayload != null && unit.TroopsPayload.IsSupportedBy(user.Id)))
         {
             if (unit.ContainsHero)
             {
