@@ -39,6 +39,19 @@ namespace Assembly_CSharp.Tests.Commands.World
         }
 
         [Fact]
+        public void UnitSendOfACaravanCountsItAgainstTheDailyCaravanLimits()
+        {
+            var me = Setup(null);
+            World.Edit(u => u.Resources.Raw.Uranium = 100);
+            var sentToday = World.Read(u => u.RawGameData.WorldData.ResourceCaravansSentToday);
+            SignedInSession.SetNextAnswer("SendUnit", "{\"i\":9501,\"o\":" + me + ",\"t\":5401,\"u\":0,\"pd\":{\"r\":{\"u\":100}},\"sf\":{\"d\":" + Date(0) + ",\"a\":" + Date(60) + "}}");
+
+            Assert.True(SignedInSession.Execute(() => new UnitSendCmd(me, 5401, new TradingPayload { Resources = new Resources(0, 0, 100) }, null)));
+
+            Assert.Equal(sentToday + 1, World.Read(u => u.RawGameData.WorldData.ResourceCaravansSentToday));
+        }
+
+        [Fact]
         public void UnitCancelBringsTheTroopsBackToTheSector()
         {
             var me = Setup("\"sf\":{\"d\":" + Date(0) + ",\"a\":" + Date(60) + "}");

@@ -309,23 +309,20 @@ namespace Assets.Model.Base.Gameplay.Units
 		}
 
 		/// <summary>
-		/// Handles only the current user's own return units that are pending departure back. The
+		/// For the current user's own return units that are pending departure back, the
 		/// troops they carry are taken out of the first matching in-sector unit, and that unit is
 		/// removed once both troops and hero squad are empty.
 		/// </summary>
 		public void Sent(Unit unit)
 		{
-			if (unit.OwnerUserId != AppModel.UserId ||
-				unit.StatePendingDepartureBack == null ||
-				unit.TroopsPayload == null ||
-				unit.TroopsPayload.Order != TroopsOrderId.Return)
-			{
-				return;
-			}
+			var isPendingReturn = unit.OwnerUserId == AppModel.UserId &&
+				unit.StatePendingDepartureBack != null &&
+				unit.TroopsPayload != null &&
+				unit.TroopsPayload.Order == TroopsOrderId.Return;
 
 			var sectorUnits = FindInSectorUnits();
 
-			foreach (var sectorUnit in sectorUnits.Where(sectorUnit => sectorUnit.TargetUserId == unit.TargetUserId && sectorUnit.OwnerUserId == unit.OwnerUserId))
+			foreach (var sectorUnit in sectorUnits.Where(sectorUnit => isPendingReturn && sectorUnit.TargetUserId == unit.TargetUserId && sectorUnit.OwnerUserId == unit.OwnerUserId))
 			{
 				// Remove troops
 				if (unit.TroopsPayload.Troops != null && !unit.TroopsPayload.Troops.IsEmpty)
