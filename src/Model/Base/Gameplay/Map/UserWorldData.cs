@@ -257,6 +257,7 @@ namespace Assets.Model.Base.Gameplay.Map
 			{
 				if (   u.OwnerUserId == AppModel.UserId
 				    && u.StateInTargetSector != null
+				    && u.TroopsPayload != null
 				    && u.TroopsPayload.Order == TroopsOrderId.Occupation
 				    && u.TargetIsLocation)
 				{
@@ -276,6 +277,7 @@ namespace Assets.Model.Base.Gameplay.Map
 			{
 				if (   u.OwnerUserId == AppModel.UserId
 					&& u.StateInTargetSector != null
+					&& u.TroopsPayload != null
 					&& u.TroopsPayload.Order == TroopsOrderId.Occupation
 					&& !u.TargetIsLocation)
 				{

@@ -203,6 +203,7 @@ namespace Assets.Model.Base.Gameplay.Units {
             foreach (var unit in WorldData.Units) {
                 if (unit.OwnerUserId != AppModel.UserId ||
                    unit.StateInTargetSector == null ||
+                   unit.TroopsPayload == null ||
                    unit.TroopsPayload.Order != TroopsOrderId.Occupation ||
                    !unit.TargetIsLocation) {
                     continue;
@@ -223,6 +224,7 @@ namespace Assets.Model.Base.Gameplay.Units {
             {
                 if (unit.OwnerUserId != AppModel.UserId ||
                    unit.StateInTargetSector == null ||
+                   unit.TroopsPayload == null ||
                    unit.TroopsPayload.Order != TroopsOrderId.Occupation ||
                    !unit.TargetIsLocation || AppModel.LocationNotes[-unit.TargetUserId].IsTower)
                 {
@@ -260,6 +262,7 @@ namespace Assets.Model.Base.Gameplay.Units {
             foreach(var unit in WorldData.Units) {
                 if(unit.OwnerUserId != AppModel.UserId ||
                    unit.StateInTargetSector == null ||
+                   unit.TroopsPayload == null ||
                    unit.TroopsPayload.Order != TroopsOrderId.Occupation ||
                    !unit.TargetIsLocation) {
                     continue;
@@ -434,10 +437,19 @@ namespace Assets.Model.Base.Gameplay.Units {
                                   UnitFilterOwnerId.Any,
                                   TroopsOrderId.All);
 
-            result.Sort((left, right) => left != null && right != null && left.ArrivalTime != null &&
-                                        right.ArrivalTime != null
-                ? left.ArrivalTime.Value.CompareTo(right.ArrivalTime.Value)
-                : -1);
+            result.Sort((left, right) => {
+                if(ReferenceEquals(left, right)) {
+                    return 0;
+                }
+
+                bool leftHas = left != null && left.ArrivalTime != null;
+                bool rightHas = right != null && right.ArrivalTime != null;
+                if(leftHas && rightHas) {
+                    return left.ArrivalTime.Value.CompareTo(right.ArrivalTime.Value);
+                }
+
+                return leftHas == rightHas ? 0 : (leftHas ? -1 : 1);
+            });
 
             return result;
         }
