@@ -95,9 +95,8 @@ namespace Assets.Model.Base.Gameplay
                 {
                     if (onRemove != null)
                         onRemove(user, thisElement);
-                    // Remove deletes the first element equal to this one, which may differ from
-                    // index i if duplicates exist.
-                    data.Remove(thisElement);
+                    // RemoveAt deletes exactly the element at index i, even if duplicates exist.
+                    data.RemoveAt(i);
                 }
                 else
                     thisElement.Update(user, otherElement);
@@ -183,10 +182,9 @@ namespace Assets.Model.Base.Gameplay
 
             // Compares element hashes, not elements, so a hash collision can hide a change; equal
             // counts are already ensured by the early check.
-            var dataHashSet = new HashSet<int>(data.Select(m => m.GetHashCode()));
-            var otherHashSet = new HashSet<int>(other.Select(m => m.GetHashCode()));
-            dataHashSet.ExceptWith(otherHashSet);
-            return dataHashSet.Count > 0;
+            var dataHashes = data.Select(m => m.GetHashCode()).OrderBy(h => h);
+            var otherHashes = other.Select(m => m.GetHashCode()).OrderBy(h => h);
+            return !dataHashes.SequenceEqual(otherHashes);
         }
 
         public static bool IsDifferent<TKey, TValue>(Dictionary<TKey, TValue> data, Dictionary<TKey, TValue> other)
@@ -195,8 +193,8 @@ namespace Assets.Model.Base.Gameplay
             if (earlyResult != null)
                 return earlyResult.Value;
 
-            var dataHashSet = new HashSet<int>(data.Select(m => m.GetHashCode()));
-            var otherHashSet = new HashSet<int>(other.Select(m => m.GetHashCode()));
+            var dataHashSet = new HashSet<int>(data.Select(m => m.Key.GetHashCode() * 397 ^ EqualityComparer<TValue>.Default.GetHashCode(m.Value)));
+            var otherHashSet = new HashSet<int>(other.Select(m => m.Key.GetHashCode() * 397 ^ EqualityComparer<TValue>.Default.GetHashCode(m.Value)));
             dataHashSet.ExceptWith(otherHashSet);
             return dataHashSet.Count > 0;
         }
