@@ -59,6 +59,7 @@ namespace Assets.Model.Base.Gameplay
         [ThreadStatic]
         private static UserReadContext _current;
         private readonly Stopwatch _swWaiting;
+        private UserReadContext _previous;
         /// <summary>
         /// Shared across all threads and only reset in Dispose, so timings from overlapping
         /// contexts on different threads can mix into one reading.
@@ -170,6 +171,7 @@ namespace Assets.Model.Base.Gameplay
 
                 // Set only after the lock is taken, so Current always refers to a context that
                 // owns the lock.
+                _previous = _current;
                 _current = this;
             }
             Wrapper = wrapper;
@@ -196,7 +198,8 @@ namespace Assets.Model.Base.Gameplay
             // just drop their references.
             if (_current == this)
             {
-                _current = null;
+                _current = _previous;
+                _previous = null;
 
                 var waiting = _swWaiting.ElapsedMilliseconds;
                 var processing = _swProcessing.ElapsedMilliseconds;
