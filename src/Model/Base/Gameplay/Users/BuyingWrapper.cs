@@ -277,7 +277,8 @@ namespace Assets.Model.Base.Gameplay.Users
 				NormalizationTime = _user.Normalization.Time,
 				IsInstant = isInstant,
 				MissingResources = GetMissingResources(so, isInstant),
-				MissingObjects = GetMissingObjects(so.RequiredObjects)
+				MissingObjects = GetMissingObjects(so.RequiredObjects),
+				MissingItems = GetMissingConstructionItems(so)
 			};
 
 			buyable.Status = GetBuyStatus(so, buyable);
