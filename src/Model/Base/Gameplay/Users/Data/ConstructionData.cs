@@ -165,6 +165,7 @@ namespace Assets.Model.Base.Gameplay.Users.Data
             BuildTrooperFaster = other.BuildTrooperFaster;
             BuildDogFaster = other.BuildDogFaster;
             BuildReconFaster = other.BuildReconFaster;
+            BuildRobotWithDiscount = other.BuildRobotWithDiscount;
             ConstructionWorkersCount = other.ConstructionWorkersCount;
             RegularResearchersCount = other.RegularResearchersCount;
             ActiveRepairingRobotsCount = other.ActiveRepairingRobotsCount;
@@ -469,6 +470,7 @@ namespace Assets.Model.Base.Gameplay.Users.Data
         private void UpdateTroopsOrders(UserEditContext user, DateTime fromTime)
         {
             var orders = user.Troops.Factory.GetOrdersInProgress();
+            var oldTroopsAcceleration = new Dictionary<int, double>(TroopsAcceleration);
             foreach (var order in orders)
             {
                 double taAcc;
@@ -476,7 +478,7 @@ namespace Assets.Model.Base.Gameplay.Users.Data
                 // treated as having been timed with no bonus. The new value is stored before
                 // rescaling. Orders are only corrected and stored when the bonus actually changed
                 // by more than 0.0001.
-                TroopsAcceleration.TryGetValue(order.TypeId, out taAcc);
+                oldTroopsAcceleration.TryGetValue(order.TypeId, out taAcc);
 
                 var newTaAcc = GetTroopAcceleration(user, order.TypeId);
                 if (Math.Abs(taAcc - newTaAcc) < 0.0001)
