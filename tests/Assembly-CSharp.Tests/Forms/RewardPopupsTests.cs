@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
@@ -11,13 +12,15 @@ namespace Assembly_CSharp.Tests.Forms
 {
     /// <summary>
     /// The popups that tell the user of a reward: a new level's crystals and the daily loyalty
-    /// bonus, on static data that gives 5 crystals a level and 10 to 50 a loyalty day.
+    /// bonus, on static data that gives 5 crystals and 2 mobilizers a level and 10 to 50 a
+    /// loyalty day.
     /// </summary>
     public class RewardPopupsTests : FormJobs
     {
         private int _savedCrystalsForLevel;
         private int[] _savedLoyaltyBonuses;
         private int _savedLoyaltyDays;
+        private Dictionary<int, int> _savedMobilizers;
 
         public RewardPopupsTests()
         {
@@ -26,9 +29,11 @@ namespace Assembly_CSharp.Tests.Forms
                 _savedCrystalsForLevel = data.UserLevelData.GoldMoneyForLevelUp;
                 _savedLoyaltyBonuses = data.LoyaltyEveryDayBonuses;
                 _savedLoyaltyDays = data.LoaltyProgramDays;
+                _savedMobilizers = data.UserLevelData.MobilizersForLevel;
                 data.UserLevelData.GoldMoneyForLevelUp = 5;
                 data.LoyaltyEveryDayBonuses = new[] { 10, 20, 30, 40, 50 };
                 data.LoaltyProgramDays = 5;
+                data.UserLevelData.MobilizersForLevel = new Dictionary<int, int> { { 1, 2 }, { 2, 2 }, { 3, 2 }, { 4, 2 } };
             });
         }
 
@@ -41,6 +46,7 @@ namespace Assembly_CSharp.Tests.Forms
                 data.UserLevelData.GoldMoneyForLevelUp = _savedCrystalsForLevel;
                 data.LoyaltyEveryDayBonuses = _savedLoyaltyBonuses;
                 data.LoaltyProgramDays = _savedLoyaltyDays;
+                data.UserLevelData.MobilizersForLevel = _savedMobilizers;
             });
         }
 
@@ -74,6 +80,26 @@ namespace Assembly_CSharp.Tests.Forms
             });
 
             Assert.EndsWith(" 2", levelUp.Level.Value);
+        }
+
+        [Fact]
+        public void ALevelGainedAndTakenBackAddsAndRemovesTheMobilizersOfThatLevelOnly()
+        {
+            var changes = SignedInSession.Run(() =>
+            {
+                using (var user = AppModel.EditUser())
+                {
+                    var before = user.RawGameData.AllianceData.MobilizersCount;
+                    var undo = new RewardUndoState();
+                    var points = StaticData.Current.UserLevelData.PointsForLevel[user.Experience.Level] - user.Experience.Experience;
+                    user.Experience.AddPoints(undo, points);
+                    var gained = user.RawGameData.AllianceData.MobilizersCount - before;
+                    user.Experience.RemovePoints(undo, points);
+                    return new[] { gained, user.RawGameData.AllianceData.MobilizersCount - before };
+                }
+            });
+
+            Assert.Equal(new[] { 2, 0 }, changes);
         }
 
         [Fact]

@@ -240,8 +240,8 @@ namespace Assets.Model.Base.Gameplay.Users {
 			
 			OnSkillsLevelUp(OldLevel.Value);
 			var mobilizers = StaticData.Current.UserLevelData.MobilizersForLevel;
-			// The range includes both the old and the new level.
-			for (var i = OldLevel.Value; i <= Level; i++) {
+			// The range runs from the level after the old one up to the new level, included.
+			for (var i = OldLevel.Value + 1; i <= Level; i++) {
 				if (mobilizers.ContainsKey(i)) {
 					AllianceData.MobilizersCount += mobilizers[i];
 				}
@@ -265,9 +265,9 @@ namespace Assets.Model.Base.Gameplay.Users {
 			OnSkillsLevelDown(oldLevel);
 
 			var mobilizers = StaticData.Current.UserLevelData.MobilizersForLevel;
-			// Level is already lowered here, so the range runs from the new level to the old one,
-			// both included.
-			for (var i = Level; i <= oldLevel; i++) {
+			// Level is already lowered here, so the range runs from the level after the new one
+			// up to the old one, included.
+			for (var i = Level + 1; i <= oldLevel; i++) {
 				if (mobilizers.ContainsKey(i)) {
 					AllianceData.MobilizersCount -= mobilizers[i];
 				}
