@@ -166,8 +166,8 @@ namespace Assets.Model.Base.Gameplay.Users
         {
           BuildingTypeInfo building = sceneObject.Type.BuildingInfo;
 
-          // A building with no defensive kind is treated as a wall.
-          DefensiveKind defenseType = building.DefensiveKind ?? DefensiveKind.Wall;
+          // A building with no defensive kind is not a defensive structure.
+          DefensiveKind? defenseType = building.DefensiveKind;
 
           Resources resources = this.User.Shop.GetPrice(sceneObject.Type, level);
           if (defenseType == DefensiveKind.Gate
