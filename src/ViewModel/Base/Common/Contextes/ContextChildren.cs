@@ -68,7 +68,7 @@ namespace Assets.ViewModel.Base.Common.Contextes
 			if (!TypeToFields.TryGetValue(contextType, out fields))
 			TypeToFields.Add(contextType, fields = EnumFields().ToArray());
 
-			var list = new IContext[fields.Length];
+			var list = new List<IContext>(fields.Length);
 
 			for (var i = 0; i < fields.Length; i++)
 			{
@@ -77,17 +77,16 @@ namespace Assets.ViewModel.Base.Common.Contextes
 				var child = (IContext) field.GetValue(Context);
 				if (child != null)
 				{
-					list[i] = child;
+					list.Add(child);
 				}
 				else
 				{
-					// A null field leaves a null slot in the array, and Enable/Disable would then
-					// throw on that slot.
+					// A null field is left out of the array, so it is not enabled or disabled.
 					Log.ErrorFormat("{0}.{1}: child context is null", contextType.Name, field.Name);
 				}				
 			}
 
-			return list;
+			return list.ToArray();
 		}
 		
 		private IEnumerable<FieldInfo> EnumFields()
