@@ -403,7 +403,7 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 		}
 
 		/// <summary>
-		/// Clear leaves the selection and placeholders as they are; Set does reset both.
+		/// Clear resets the selection and placeholders, as Set does.
 		/// </summary>
 		public void Clear()
 		{
@@ -415,7 +415,9 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 				}
 			}
 			InvokeOnItemsClear();
+			SelectedIndex = -1;
 			_items.Clear();
+			UpdatePlaceholders();
 			InvokeOnItemsChanged();
 		}
 
@@ -557,9 +559,8 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 					}
 				}
 				_items.AddRange(newItemsToAdd);
-				// The range-insert event is raised with position 0 even though the items are
-				// appended after the existing ones.
-				InvokeOnItemsRangeInsert(0, newItemsToAdd);
+				// The range-insert event is raised with the position the items are appended at.
+				InvokeOnItemsRangeInsert(existingUpdateCount, newItemsToAdd);
 				UpdatePlaceholders();
 				InvokeOnItemsChanged();
 			}
@@ -569,7 +570,7 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 				{
 					// Remove events are raised only while the collection is enabled; when
 					// disabled, the items are dropped silently.
-					for (var i = existingUpdateCount; i < hadItems; i++)
+					for (var i = hadItems - 1; i >= existingUpdateCount; i--)
 					{
 						_items[i].Disable();
 						InvokeOnItemRemove(i);
@@ -577,6 +578,10 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 				}
 				_items.RemoveRange(existingUpdateCount, hadItems - existingUpdateCount);
 				UpdatePlaceholders();
+				if (SelectedIndex >= _items.Count)
+				{
+					SelectedIndex = _autoSelect ? _items.Count - 1 : -1;
+				}
 				InvokeOnItemsChanged();
 			}
 		}
@@ -603,10 +608,11 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 			else
 			{
 				_items.AddRange(newItems);
-				// On an empty list the items are enabled here even if the collection itself is
-				// disabled.
-				for (int i = 0, iMax = newItems.Count; i < iMax; i++)
-					newItems[i].Enable();
+				// On an empty list the items are enabled here only if the collection itself is
+				// enabled.
+				if (_enabled)
+					for (int i = 0, iMax = newItems.Count; i < iMax; i++)
+						newItems[i].Enable();
 				InvokeOnItemsRangeInsert(0, newItems.Cast<IContext>());
 			}
 
@@ -659,9 +665,8 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 				}
 				item.Enable();
 				_items.Add(item);
-				// The event carries the item's position in newItems, which can differ from where
-				// it is appended in _items.
-				InvokeOnItemInsert(i, item);
+				// The event carries the position where the item is appended in _items.
+				InvokeOnItemInsert(_items.Count - 1, item);
 			}
 		}
 	}
