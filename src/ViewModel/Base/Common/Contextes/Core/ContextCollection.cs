@@ -145,50 +145,51 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core {
 		private void InternalSet<TData>(IEnumerable<TData> datas, UpdaterDelegate<TContext, TData> updater, CreatorDelegate creator) {
 			if (_running) return;
 			_running = true;
+			try {
+				// Null data clears the list, whereas an empty sequence removes items one by one from
+				// the end.
+				if (datas == null) {
+					Clear();
+					return;
+				}
 
-			// Null data clears the list, whereas an empty sequence removes items one by one from
-			// the end.
-			if (datas == null) {
-				Clear();
+				var ctr = 0;
+				foreach (var data in datas) {
+					// Items beyond the current length come from the cache or the creator and are
+					// appended before the updater runs.
+					if (ctr >= _list.Count) {
+						var cx = GetTContext(creator);
+						AddToList(ref _adding, cx);
+						_list.Add(cx);
+						updater(cx, data);
+					}
+					else {
+						var cx = _list[ctr];
+						AddToList(ref _updating, cx);
+						updater(cx, data);
+					}
+
+					ctr++;
+				}
+				int count;
+				// Removes surplus items from the tail so the first items keep their positions; for
+				// example 5 items with 3 data leaves items 0 to 2.
+				while ((count = _list.Count) > ctr) {
+					AddToList(ref _removing, _list[count - 1]);
+					_list.RemoveAt(count - 1);
+				}
+
+				// Updated is raised first, then added items are enabled and announced, then removed
+				// items are disabled and announced.
+				PurgeUpdating();
+				PurgeAdding();
+				PurgeRemoving();
+
 				CountProperty.Set(_list.Count);
+			}
+			finally {
 				_running = false;
-				return;
 			}
-
-			var ctr = 0;
-			foreach (var data in datas) {
-				// Items beyond the current length come from the cache or the creator and are
-				// appended before the updater runs.
-				if (ctr >= _list.Count) {
-					var cx = GetTContext(creator);
-					AddToList(ref _adding, cx);
-					_list.Add(cx);
-					updater(cx, data);
-				}
-				else {
-					var cx = _list[ctr];
-					AddToList(ref _updating, cx);
-					updater(cx, data);
-				}
-
-				ctr++;
-			}
-			int count;
-			// Removes surplus items from the tail so the first items keep their positions; for
-			// example 5 items with 3 data leaves items 0 to 2.
-			while ((count = _list.Count) > ctr) {
-				AddToList(ref _removing, _list[count - 1]);
-				_list.RemoveAt(count - 1);
-			}
-
-			// Updated is raised first, then added items are enabled and announced, then removed
-			// items are disabled and announced.
-			PurgeUpdating();
-			PurgeAdding();
-			PurgeRemoving();
-
-			CountProperty.Set(_list.Count);
-			_running = false;
 		}
 
 		public void Clear() {
@@ -196,6 +197,7 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core {
 			AddToList(ref _removing, _list);
 			_list.Clear();
 			PurgeRemoving();
+			CountProperty.Set(_list.Count);
 		}
 
 		protected void RaiseUpdatedT(SmartIEnumerable<TContext> updated) {
@@ -264,7 +266,7 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core {
 			if (_adding.Count == 0) return;
 
 			foreach (var cx in _adding) {
-				cx.Enable();
+				if (Enabled) cx.Enable();
 			}
 
 			RaiseAddedT(_adding.Make());
