@@ -60,15 +60,15 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core {
                 var field = fieldsInfo[i];
                 var cx = (IContext)field.GetValue(Context);
                 if (cx != null) {
-                    // A null field leaves a null slot in the array, which EnableChildren and
-                    // DisableChildren would then dereference.
+                    // Null fields leave empty slots, which are dropped before the array is
+                    // returned.
                     arr[i] = cx;
                 }
                 else {
                     Log.ErrorFormat("{0}.{1}: child context is null", type.Name, field.Name);
                 }
             }
-            return arr;
+            return arr.Where(c => c != null).ToArray();
         }
 
         private IEnumerable<System.Reflection.FieldInfo> EnumFields() {
