@@ -134,18 +134,24 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 
             _changing = true;
 
-            var changed = IsValue
-                ? IsValueDifferent(value)
-                : IsClassDifferent(value);
-
-            if (changed)
+            try
             {
-                _value = value;
-                OnValueChanged();
-            }
+                var changed = IsValue
+                    ? IsValueDifferent(value)
+                    : IsClassDifferent(value);
 
-            _changing = false;
-            return changed;
+                if (changed)
+                {
+                    _value = value;
+                    OnValueChanged();
+                }
+
+                return changed;
+            }
+            finally
+            {
+                _changing = false;
+            }
         }
 
         public virtual bool IsValueDifferent(T value)
