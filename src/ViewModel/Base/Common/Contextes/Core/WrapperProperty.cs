@@ -35,8 +35,10 @@ namespace Assets.ViewModel.Base.Common.Contextes.Core
 
         public override Type GetNestedType()
         {
-            // Reports the runtime type of the current value, which may be a subtype of T.
-            return Value.GetType();
+            // Reports the runtime type of the current value, which may be a subtype of T, or T
+            // when the value is null.
+            var value = Value;
+            return value == null ? typeof(T) : value.GetType();
         }
 
         /// <summary>
