@@ -474,6 +474,7 @@ namespace Assets.ViewModel.Base.Common.Navigation
 
             // Only the references are dropped; the instances belonged to the unloaded scene.
             _forms.Clear();
+            _secondaryForms.Clear();
             OpenFromQueue();
             UpdateFormChainOpened();
         }
