@@ -305,6 +305,11 @@ namespace Assets.ViewModel.Base.Common.Navigation
                 GameObject root = GameObject.Find(name);
                 if (root == null)
                 {
+                    Transform inactiveRoot = MainRoot.transform.Find(name);
+                    root = inactiveRoot != null ? inactiveRoot.gameObject : null;
+                }
+                if (root == null)
+                {
                     root = NGUITools.AddChild(MainRoot.gameObject);
                     root.name = name;
                     RaiseChanged(id, root != null);
