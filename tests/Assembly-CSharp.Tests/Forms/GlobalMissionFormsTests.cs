@@ -6,6 +6,7 @@ using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Quests.GlobalMissions;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Forms.GlobalMission;
 using Xunit;
 using static Assembly_CSharp.Tests.Forms.FormSteps;
@@ -58,6 +59,16 @@ namespace Assembly_CSharp.Tests.Forms
 
             Assert.False(details.IsAllianceMission.Value);
             Assert.True(details.Timer.Value > 0);
+        }
+
+        [Fact]
+        public void AMissionWithAnEmptyBonusScaleShowsNoProgress()
+        {
+            var quest = new Quest { GlobalMissionColor = new GlobalMissionColor(), PositiveComplitionBonus = new Dictionary<long, double>() };
+
+            var progress = SignedInSession.Run(() => new ScaledProgressContext().Set(quest, new QuestState()));
+
+            Assert.Equal("NO PROGRESS", progress.Progress.Value);
         }
     }
 }

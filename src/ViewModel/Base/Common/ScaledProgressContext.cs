@@ -27,9 +27,8 @@ namespace Assets.ViewModel.Base.Common
 
             var skales = new List<SkaleData>();
 
-            // A null bonus map counts as max 0 and shows the no-progress state. An empty, non-null
-            // map would make Max throw.
-            var max = quest.PositiveComplitionBonus != null ? quest.PositiveComplitionBonus.Keys.Max() : 0;
+            // A null or empty bonus map counts as max 0 and shows the no-progress state.
+            var max = quest.PositiveComplitionBonus != null ? quest.PositiveComplitionBonus.Keys.DefaultIfEmpty().Max() : 0;
            
             if (max <= 0)
             {
