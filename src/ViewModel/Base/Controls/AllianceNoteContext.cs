@@ -102,7 +102,7 @@ namespace Assets.ViewModel.Base.Controls
 
 		public void LockSendRequestButton()
 		{
-			this.SendRequestButtonLocked.Set(false);
+			this.SendRequestButtonLocked.Set(true);
 		}
 
 		public void OnNoteAddClick()
