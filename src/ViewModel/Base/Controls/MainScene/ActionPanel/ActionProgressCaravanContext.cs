@@ -59,6 +59,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
 				? caravan.TradingPayload.Resources.ToResourcesType()
 				: ResourceTypeId.Undefined)); // set invalid resource type
 			IsReturnOrder.Set(caravan.IsGoingToMySector);
+			IsTechnology.Set(false);
+			TechnologyIconUrl.Set(null);
 
 			if (caravan.TradingPayload != null && caravan.TradingPayload.DrawingPart != null)
 			{
