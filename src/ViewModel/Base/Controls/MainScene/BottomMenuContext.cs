@@ -528,13 +528,14 @@ namespace Assets.ViewModel.Base.Controls.MainScene
 
             using (var user = AppModel.ReadUser())
             {
+                // A note that is not loaded yet offers neither option; the panel still toggles.
                 UserNote userNote = AppModel.UserNotes[currentUser.Id];
 
                 var currentUserStatus = AppModel.UserNotes.GetUserNoteStatus(userNote, user);
 
                 // Same clan-invite rule as in Refresh, re-evaluated on click so the panel reflects
                 // current alliance membership.
-                CanBeInvitedToClan.Set(user.Alliance.HasAlliance
+                CanBeInvitedToClan.Set(userNote != null && user.Alliance.HasAlliance
                                        && user.Alliance.CurrentMember.RankId <= AllianceMemberRankId.Deputy
                                        && user.Alliance.Membership.Members.Count(m => m.RankId != AllianceMemberRankId.Trainee)
                                        < user.Alliance.Membership.MembersLimit
@@ -543,7 +544,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
                 // Unlike Refresh, this also hides the consul option for targets whose note status
                 // is Friend.
                 ConsulCanBeSent.Set(
-                    currentUserStatus != UserNote.UserNoteStatus.Friend
+                    userNote != null && currentUserStatus != UserNote.UserNoteStatus.Friend
                     && user.Sector.HasActiveBuilding(ConsulateBuildingId, ConsulateBuildingLevel)
                     &&
                     user.Clan.Members.Where(member => member.UserId == userNote.Id).FirstOrDefault() == null);
@@ -801,6 +802,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene
 
             if (residentUser == null || !residentUser.IsResident)
                 return;
+            // The id is captured now: leaving the base disposes residentUser before the callback.
+            long targetId = residentUser.Id;
             using (var user = AppModel.ReadUser())
             {
                 AppViewModel.UserInteractions.CheckAction(user, MapObjectTypeId.UserOrLocation, residentUser.Id,
@@ -821,10 +824,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene
                                 }
 
                             }
-                            // The target is read from ResidentUserContext at callback time, not
-                            // from the captured residentUser.
                             AppViewModel.Forms.Open(FormType.SendDrawingsForm,
-                                new SendDrawingsFormContext.State { TargetUserId = AppModel.ResidentUserContext.Id });
+                                new SendDrawingsFormContext.State { TargetUserId = targetId });
                         });
             }
         }
@@ -835,6 +836,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
 
             if (residentUser == null || !residentUser.IsResident)
                 return;
+            long targetId = residentUser.Id;
             using (var user = AppModel.ReadUser())
             {
                 AppViewModel.UserInteractions.CheckAction(user, MapObjectTypeId.UserOrLocation, residentUser.Id, TroopsOrderId.Reinforcement, result =>
@@ -852,7 +854,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
                             }
                         }
                         AppViewModel.Forms.Open(FormType.SendResourcesForm,
-                            new SendResourcesFormContext.State { TargetUserId = AppModel.ResidentUserContext.Id });
+                            new SendResourcesFormContext.State { TargetUserId = targetId });
                     });
             }
         }
