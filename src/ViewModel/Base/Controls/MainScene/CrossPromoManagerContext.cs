@@ -14,12 +14,15 @@ namespace Assets.ViewModel.Base.Controls.MainScene
     {
         public readonly BoolProperty PromoAvailable = new BoolProperty(false);
 
+        private int _loadVersion;
+
         public CrossPromoManagerContext()
         {
         }
 
         public void HidePromo()
         {
+            _loadVersion++;
             PromoAvailable.Set(false);
         }
 
@@ -31,6 +34,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
         protected override void Refresh(Model.Base.Gameplay.UserReadContext user)
         {
             var current = AppModel.CrossPromos.Current;
+            var version = ++_loadVersion;
 
             // A missing or unavailable promo hides the banner at once, without waiting on any
             // load.
@@ -41,8 +45,12 @@ namespace Assets.ViewModel.Base.Controls.MainScene
             }
 
             // The flag is raised only from the load callback, so it stays at its old value while
-            // the texture loads.
-            AppView.WebTextures.GetOrLoad(current.TextureUrl, texture => OnTextureLoaded());
+            // the texture loads. A load overtaken by a later Refresh or HidePromo is ignored.
+            AppView.WebTextures.GetOrLoad(current.TextureUrl, texture =>
+            {
+                if (version == _loadVersion)
+                    OnTextureLoaded();
+            });
         }
 
         private void OnTextureLoaded()
