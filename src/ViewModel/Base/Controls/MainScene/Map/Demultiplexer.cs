@@ -56,7 +56,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
             if (value >= 0 && value < Objects.Count)
             {
                 Selected = Objects[value];
-                Selected.SetActive(true);
+                if (Selected != null)
+                    Selected.SetActive(true);
             }
 
             // The event fires after the switch, so handlers see the new active object.
