@@ -329,7 +329,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		private void OnVisibilityCheckerOnChange()
 		{
 			if(VisibilityChecker.Value != null)
-				UpdateVisibleItems();
+				UpdateVisibleItems(true);
 		}
 
 		public void OnGoHomeClick()
@@ -487,7 +487,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 			// The fixed -40 is passed as the height to GridPositionToLocalPosition.
 			var pos = MapChunksController.GridPositionToLocalPosition(_positionCache, _positionCache.SectorOffset, StaticData.Current.MapData.TileSize, -40.0f);
 			
-			pos = matrix * new Vector4(pos.x, pos.y, pos.z);
+			pos = matrix * new Vector4(pos.x, pos.y, pos.z, 1f);
 			// The rect extends 0.1 past each edge of the unit square, so sectors just outside the
 			// view still count as visible and appear before they scroll in.
 			bool result = VisibilityChecker.Value.IsVisible(pos, new Rect(-0.1f, -0.1f, 1.2f, 1.2f));
