@@ -92,7 +92,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 			// it. The refresh then follows from NoteAdded.
 			if (this.Note.OccupantUserId.HasValue && AppModel.UserNotes.Contains(this.Note.OccupantUserId.Value) == false)
 			{
-				base.Subscriber.Enable<long>(AppModel.UserNotes.NoteAdded, (long id) => id == this.Note.OccupantUserId.Value);
+				base.Subscriber.Enable<long>(AppModel.UserNotes.NoteAdded, (long id) => this.Note.OccupantUserId == id);
 				AppModel.UserNotes.DelayedRequest(this.Note.OccupantUserId.Value);
 			}
 			
