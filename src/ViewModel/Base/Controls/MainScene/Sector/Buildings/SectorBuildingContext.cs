@@ -69,9 +69,9 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
                 // being viewed and may not be the signed-in user's.
                 var so = AppModel.ResidentUserContext.Sector.GetBuilding(_building);
 
-                if (so == null) return;
-
-                TypeId = so.TypeId;
+                if (so != null) {
+                    TypeId = so.TypeId;
+                }
             }
 
             ContextType = GetCurrentNeededContextType(TypeId);
@@ -125,9 +125,16 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
             // the viewed sector.
             user = AppModel.ResidentUserContext;
 
-            // An existing context is reused, so a type change that needs another context class
-            // keeps the old one.
-            var curContext = Context.Value ?? CreateNewContext();
+            // An existing context is reused only while its class still matches the needed type.
+            var so = user.Sector.GetBuilding(_building);
+            if (so != null)
+            {
+                TypeId = so.TypeId;
+            }
+            ContextType = GetCurrentNeededContextType(TypeId);
+            var curContext = Context.Value != null && Context.Value.GetType() == GetContextClass(ContextType)
+                ? Context.Value
+                : CreateNewContext();
             
             curContext.Set(_building);
             Context.SetValue(curContext);
@@ -161,6 +168,19 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
             }
             
             return SectorBuildingContextType.WithClicker;
+        }
+
+        private System.Type GetContextClass(SectorBuildingContextType type)
+        {
+            switch (type)
+            {
+                case SectorBuildingContextType.WithClicker:
+                    return typeof(SectorBuildingClickerContext);
+                case SectorBuildingContextType.LeveledDecor:
+                    return typeof(SectorBuildingLeveledContext);
+                default:
+                    return typeof(SectorBuildingInfoContext);
+            }
         }
 
         SectorBuildingInfoContext CreateNewContext()
