@@ -432,7 +432,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
             // SingleOrDefault throws if two contexts share the same building id.
             SectorBuildingContext targetBuilding = Buildings
                 .Union(_presetBuildingsTypeIds.Values)
-                .SingleOrDefault(b => b.Context.Value.Building.Value != null && b.Context.Value.Building.Value.BuildingId == soId);
+                .SingleOrDefault(b => b.Context.Value != null && b.Context.Value.Building.Value != null && b.Context.Value.Building.Value.BuildingId == soId);
             return targetBuilding;
         }
 
@@ -527,9 +527,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
             {
                 List<SceneObject> walls = readUser.Sector.Buildings
                     .Where(b => BuildingTypeId.BuildingIdsWalls.Contains(b.TypeId)).ToList();
-                // This removes every entry the line above kept, so the list of walls is always
-                // empty and every wall slot counts as free.
-                walls.RemoveAll(b => BuildingTypeId.BuildingIdsWalls.Contains(b.TypeId));
+                // The wall being moved does not hold its own slot, so it can be put back there.
+                walls.RemoveAll(b => _activeBuilding != null && _activeBuilding.TypeId != -1 && _activeBuilding.Context.Value.Building.Value.BuildingId == b.Id);
 
                 var freeSlots = new List<SectorBuildingPos>();
 
