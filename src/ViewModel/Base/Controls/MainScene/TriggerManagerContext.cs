@@ -167,7 +167,7 @@ public class TriggerManagerContext : RefreshableContext
 
 	public bool HasReadTrigger(UserReadContext user)
 	{
-		return _activePack != null && _activePack.GetDiscountData(user).DepositDiscount.PromotionOffer.State == TriggerPromotionStateId.IsRead;
+		return _activePack != null && _activePack.GetDiscountData(user)?.DepositDiscount.PromotionOffer.State == TriggerPromotionStateId.IsRead;
 	}
 
 	public bool IsTriggerAlive(UserReadContext user, int questId)
