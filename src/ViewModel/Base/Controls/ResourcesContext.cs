@@ -7,7 +7,7 @@ namespace Assets.ViewModel.Base.Controls
 {
     /// <summary>
     /// Panel of per-resource display contexts; Visible mirrors whether any of them is currently
-    /// visible and is refreshed by Set and most of the single-resource setters.
+    /// visible and is refreshed by Set and each of the single-resource setters.
     /// </summary>
     public class ResourcesContext : SimpleContext
     {
@@ -153,12 +153,12 @@ namespace Assets.ViewModel.Base.Controls
         }
 
         /// <summary>
-        /// Unlike the other setters this one does not refresh Visible, so a change here shows only
-        /// after the next call that does.
+        /// Like the other setters this one refreshes Visible, so a change here shows at once.
         /// </summary>
         public void SetConstructionBlocks(double quantity, bool isEnough, string postValue = "")
         {
             ConstructionBlocks.SetValue(quantity, isEnough, postValue);
+            Visible.Set(IsVisible);
         }
 
         public void SetConstructionItems(double quantity, bool isEnough, string postValue ="")
