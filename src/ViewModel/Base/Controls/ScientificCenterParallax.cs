@@ -45,8 +45,7 @@ namespace Assets.ViewModel.Base.Controls
             TechCountObject = (TechTreeElementCount)FindObjectOfType(typeof(TechTreeElementCount));
 
             // Range height is element count times ElementSize, e.g. 10 elements at 349 give 3490.
-            // ElementCount is read only once here, so it must already be filled in when this Start
-            // runs.
+            // ElementCount is read again in every Update, so a count filled in later is picked up.
             _positionRange = ParallaxHelper.CalculateRange(new Vector2(900, TechCountObject.ElementCount * ElementSize), 1f);
             _gameObjectTransform = gameObject.transform;
                 _originalOffset = _gameObjectTransform.localPosition;
@@ -56,6 +55,7 @@ namespace Assets.ViewModel.Base.Controls
         protected void Update()
         {
             _prevTargetPos.y = TechCountObject.CurrentOffset;
+            _positionRange = ParallaxHelper.CalculateRange(new Vector2(900, TechCountObject.ElementCount * ElementSize), 1f);
 
             var shiftObject = ParallaxHelper.MoveObject(ref _prevTargetPos,_positionRange, 1, 1,
                 _gameObjectTransform.localScale.x, SideOffset, _originalOffset, Min, Max);
