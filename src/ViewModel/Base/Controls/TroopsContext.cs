@@ -50,6 +50,10 @@ namespace Assets.ViewModel.Base.Controls
                 // run before Set.
                 SetEmptyMessage(Localizer.Instance.Localize(TroopsInfoHelper.GetTroopslistEmptyText(_troopsUsageType, filter, isIntelligence)));
             }
+            else
+            {
+                IsEmpty.Set(false);
+            }
         }
 
         public void SetBattleResultFirstSide(UserReadContext user, BattleResult br, long messageId)
