@@ -223,6 +223,11 @@ namespace Assets.ViewModel.Base.Controls
 				return;
 			}
 			var sceneObject = _soFinder.GetCorrespondingObject(user);
+			if (sceneObject == null)
+			{
+				Subscriber.Unsubscribe();
+				return;
+			}
 			ConstructionHelper.RefreshState(user, sceneObject, out _state);
 			RefreshFull(user, sceneObject);
 			// When nothing is starting, running or timed, per-tick refreshes are left to
