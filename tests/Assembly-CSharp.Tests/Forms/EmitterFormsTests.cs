@@ -80,5 +80,18 @@ namespace Assembly_CSharp.Tests.Forms
                 EditStatic(data => data.TowerData = before);
             }
         }
+
+        [Fact]
+        public void AHistoryRowOfAPlayerWithoutANoteCanBeShownAgain()
+        {
+            var row = new EmitterHistoryItemContext();
+            var state = new EmitterHistoryItemContext.State { ResourceTransfer = new ResourceTransfer { UserId = 880991, Date = System.DateTime.UtcNow, Resources = new Resources() } };
+
+            // As the history list sets its reused rows again on the next refresh.
+            SignedInSession.Run(() => row.Set(state));
+            SignedInSession.Run(() => row.Set(state));
+
+            Assert.Equal(-1, row.User.UserId);
+        }
     }
 }

@@ -89,8 +89,10 @@ namespace Assets.ViewModel.Base.Controls
             if (note == null && !ResubscribeOnNoteSet.Value)
                 return;
 
-            // If a null note reaches this line, note.Id throws; a null note that gets here with
-            // ResubscribeOnNoteSet true has _userId already -1.
+            // A null note that gets here has _userId already -1.
+            if (note == null)
+                return;
+
             if (_userId == note.Id)
                 return;
 
@@ -151,6 +153,11 @@ namespace Assets.ViewModel.Base.Controls
                 RefreshMapPos(null);
                 IsCurrentUser.Set(false);
                 IsFavoriteUser.Set(false);
+                CanAttackThisUser.Set(false);
+                CanRobThisUser.Set(false);
+                KingData.IsKing.Set(false);
+                Level.Set(0);
+                RefreshAllianceName(null);
                 AvatarContext.SetLapidus();
                 return;
             }
@@ -220,14 +227,18 @@ namespace Assets.ViewModel.Base.Controls
             IsCurrentUser.Set(_userId == AppModel.UserId);
 
             FavoriteUser v = user.KnownUsers.GetFavoriteUser(UserId);
-            // A missing favorite entry leaves IsFavoriteUser and FavUserTypeId at their previous
-            // values; an icon id of -1 means not a favorite.
+            // A missing favorite entry clears IsFavoriteUser; an icon id of -1 means not a
+            // favorite.
             if (v != null)
             {
                 int tId = UsersHelper.GetFavoriteUserIconTypeId(v.TypeId);
                 IsFavoriteUser.Set(tId != -1);
                 if (IsFavoriteUser.Value)
                     FavUserTypeId.Set(tId);
+            }
+            else
+            {
+                IsFavoriteUser.Set(false);
             }
 
             if (IsCurrentUser.Value)
