@@ -42,6 +42,28 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheAdvisersMilitaryTabListsATextMessageThatHasNoText()
+        {
+            EditUser(u => u.RawGameData.MessageData.Messages.Add(new Message
+            {
+                Header = new MessageHeader { Id = 7103, Revision = 1 },
+                Body = new MessageBody { TypeId = MessageTypeId.MilitaryTextMessage, Time = DateTime.UtcNow }
+            }));
+            try
+            {
+                var advisers = OpenForm<AdvisersContext>(FormType.AdvisersForm, new AdvisersContext.State { Tab = AdvisersContext.Tabs.MilitaryReports });
+
+                var report = advisers.MilitaryReports.Reports.Single();
+                Assert.Equal(7103, report.MessageId.Value);
+                Assert.Equal(string.Empty, report.Message.Value);
+            }
+            finally
+            {
+                EditUser(u => u.RawGameData.MessageData.Messages.RemoveAll(m => m.Header.Id == 7103));
+            }
+        }
+
+        [Fact]
         public void TheBattleReportShowsTheUsersVictoryWithItsExperienceAndLoot()
         {
             EditUser(u => u.RawGameData.MessageData.Messages.Add(new Message

@@ -215,7 +215,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
                 case MessageTypeId.TradeTextMessage:
                 case MessageTypeId.DiplomaticTextMessage:
                 case MessageTypeId.ScientificTextMessage:
-                    reportLocText = GetCustomMessage(message);
+                    reportLocText = GetCustomMessage(message) ?? string.Empty;
                     break;
             }
 
