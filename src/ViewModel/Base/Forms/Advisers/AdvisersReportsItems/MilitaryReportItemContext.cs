@@ -96,6 +96,8 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
 
             // Reset on every Set because only the MonsterAttack order turns it on.
             _isMonsterBattleReport = false;
+            // Reset on every Set because only a monster report turns it on.
+            IsMonster.Set(false);
 
             switch (message.Body.TypeId)
             {
@@ -157,8 +159,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
                     AvatarContext.Set(message.Body.LocationInfo);
                 }
 
-                // IsMonster is never reset to false here, so a reused item keeps it from an
-                // earlier monster report.
+                // IsMonster is reset at the start of Set, so only this message turns it on.
                 if (IsMonster && message.Body.BattleResult != null && message.Body.BattleResult.MonsterAttackResult != null)
                 {
                     MonsterType monsterType = StaticData.Current.MonsterData.GetMonsterType(message.Body.BattleResult.MonsterAttackResult.MonsterTypeId);
@@ -294,8 +295,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
             if (messageId == -1 || NavigationButtonClick == null)
                 return;
 
-            // This compares a message id with _previouslyOpened, which is assigned a list index
-            // below, so showReport is true only when the two numbers happen to match.
+            // showReport is true when the neighbour is the report that was open before this one.
             bool showReport = _previouslyOpened == _nearestReports[index];
             using (UserReadContext user = AppModel.ReadUser())
             {
@@ -305,10 +305,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
                 if (message == null)
                     return;
 
-                IEnumerable<Message> military = MailHelper.GetMilitaryReports(user, MailHelper.MilitaryReportsTypes.All);
-                var longs = military.Select(report => report.Header.Id).ToList();
-                int curIndex = longs.IndexOf(MessageId.Value);
-                _previouslyOpened = curIndex;
+                _previouslyOpened = MessageId.Value;
             }
 
             NavigationButtonClick(messageId, showReport);
