@@ -3,12 +3,14 @@ using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Messages.Data;
+using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Advisers;
 using Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems;
 using Assets.ViewModel.Base.Forms.Rating;
+using Assets.ViewModel.Base.Forms.TechInfo;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
@@ -60,6 +62,28 @@ namespace Assembly_CSharp.Tests.Forms
             finally
             {
                 EditUser(u => u.RawGameData.MessageData.Messages.RemoveAll(m => m.Header.Id == 7103));
+            }
+        }
+
+        [Fact]
+        public void ADrawingPartFromAnotherUserOpensItsTechnologyFromTheScientificTab()
+        {
+            EditUser(u => u.RawGameData.MessageData.Messages.Add(new Message
+            {
+                Header = new MessageHeader { Id = 7104, Revision = 1 },
+                Body = new MessageBody { TypeId = MessageTypeId.DrawingPartArrived, Time = DateTime.UtcNow, UserIdFrom = 901, UserIdTo = AppModel.UserId, DrawingPart = new DrawingPart { TypeId = 1150, Part = 1 } }
+            }));
+            try
+            {
+                var advisers = OpenForm<AdvisersContext>(FormType.AdvisersForm, new AdvisersContext.State { Tab = AdvisersContext.Tabs.ScientificReports });
+                var report = advisers.ScientificReports.Reports.Single();
+
+                var info = OpenFormBy<TechInfoContext>(FormType.TechnologyInfoForm, report.ShowDetails);
+                Assert.Equal("Tactics", info.TitleText.Value);
+            }
+            finally
+            {
+                EditUser(u => u.RawGameData.MessageData.Messages.RemoveAll(m => m.Header.Id == 7104));
             }
         }
 

@@ -60,10 +60,13 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
             // opens the map for a simple report.
             IsSimple.Set(message.Body.TypeId != MessageTypeId.RaidLocationAdded);
             //Если пришел чертеж не от нас, то мы можем осуществить переход на технологию.
-            CanNavigate.Set(message.Body.TypeId != MessageTypeId.DrawingPartArrived
-                            || message.Body.UserIdFrom != AppModel.ReadUserOrUseCurrent().Id
-                            || !message.Body.UserIdFrom.HasValue
-                            || message.Body.CanNavigate.GetValueOrDefault());
+            using (var currentUser = AppModel.ReadUserOrUseCurrent())
+            {
+                CanNavigate.Set(message.Body.TypeId != MessageTypeId.DrawingPartArrived
+                                || message.Body.UserIdFrom != currentUser.Id
+                                || !message.Body.UserIdFrom.HasValue
+                                || message.Body.CanNavigate.GetValueOrDefault());
+            }
             switch (message.Body.TypeId)
             {
                 case MessageTypeId.TechnologyResearched:
@@ -132,6 +135,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
             {
                 case (int)Type.TechnologyResearched:
                 case (int)Type.DrawingPartResearched:
+                case (int)Type.DrawingPartArrived:
                     using (UserReadContext model = AppModel.ReadUser())
                     {
                         // Opening a technology from the adviser counts toward the OpenAdviser
