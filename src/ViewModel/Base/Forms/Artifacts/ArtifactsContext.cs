@@ -653,6 +653,7 @@ namespace Assets.ViewModel.Base.Forms.Artifacts
                 catch (ClientLogicException e)
                 {
                     Log.ErrorFormat("ArtifactsContext.OnPopupToStorage : {0}",e.Message);
+                    ApplyLocalMovements(false, false);
                     return;
                 }
 
