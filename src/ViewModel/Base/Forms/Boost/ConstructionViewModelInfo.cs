@@ -82,8 +82,12 @@ namespace Assets.ViewModel.Base.Forms.Boost
             double leftSec = (ConstructionFinishTime.Value - now).TotalSeconds;
             double fullSec = (ConstructionFinishTime.Value - ConstructionStartTime.Value).TotalSeconds;
             // For example, start 10:00, finish 10:10 and now 10:04 give leftSec 360 and fullSec
-            // 600, so progress is 40. When start equals finish, fullSec is zero and the division
-            // yields infinity or NaN before the cast.
+            // 600, so progress is 40. When start equals finish, fullSec is zero and progress is
+            // reported as 100.
+            if (fullSec == 0)
+            {
+                return 100;
+            }
             return (int)(100 * (1 - leftSec / fullSec));
         }
     }
