@@ -20,6 +20,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         public readonly Property<List<int>> TroopKindsIndexes = new Property<List<int>>(new List<int>());
         public readonly BoolProperty IsVisible = new BoolProperty();
         private List<TroopsKindId> _troopKindsIds;
+        private bool _isSubscribed;
 
         private readonly List<TroopsKindId> _baseTroopKindsIds = new List<TroopsKindId>
         {
@@ -33,11 +34,13 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         protected override void OnEnabled()
         {
             TroopKindsIndexes.OnChange += UpdateSettings;
+            _isSubscribed = true;
         }
 
         protected override void OnDisabled()
         {
             TroopKindsIndexes.OnChange -= UpdateSettings;
+            _isSubscribed = false;
         }
 
         public void Set(UserReadContext user, SceneObject sceneObject)
@@ -66,6 +69,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         {
             // The change handler is detached while setting the value. Without this, a programmatic
             // set would fire UpdateSettings and send a command back to the server.
+            var wasSubscribed = _isSubscribed;
             OnDisabled();
 
             var troopKindsIndexes = new List<int>();
@@ -79,7 +83,8 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                 }
             }
             TroopKindsIndexes.Set(troopKindsIndexes);
-            OnEnabled();
+            if (wasSubscribed)
+                OnEnabled();
         }
 
         List<TroopsKindId> GetNotSelectedTroopKinds(List<int> indexes)
