@@ -294,6 +294,12 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                 case BuildingInfoHelper.BuildingStateType.Locked:
                     {
                         RequiredObjects.Set( sceneObject );
+                        AchievementProgressVisibility.Set( false );
+                        break;
+                    }
+                default:
+                    {
+                        AchievementProgressVisibility.Set( false );
                         break;
                     }
                 case BuildingInfoHelper.BuildingStateType.LockedRequireAchievement:
