@@ -77,6 +77,10 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
             {
                 RequiredUserLevel.Set( levelInfo.RequiredUserLevel.Value );
             }
+            else
+            {
+                RequiredUserLevel.Set( default( int ) );
+            }
 
             // A repair is shown as free even when this level's price has resources in it.
             IsFree.Set( levelInfo.Price.IsEmpty() || sceneObject.BuildingInfo.Broken );
