@@ -37,5 +37,27 @@ namespace Assembly_CSharp.Tests.Forms
                 SignedInSession.Run(() => StaticData.Current.AllianceData.AchievementTypes = types);
             }
         }
+
+        [Fact]
+        public void TheAchievementInfoOfALevelPastTheKnownOnesShowsTheLastGoal()
+        {
+            var types = SignedInSession.Run(() => StaticData.Current.AllianceData.AchievementTypes);
+            SignedInSession.Run(() => StaticData.Current.AllianceData.AchievementTypes =
+                "[{\"i\":1,\"n\":{\"c\":\"Steel\"},\"g\":{\"c\":\"Win {0} battles\"},\"li\":[{\"v\":10,\"b\":{\"o\":5}},{\"v\":50,\"b\":{\"o\":10}}],\"gi\":{\"b\":\"none\",\"l\":[{\"i\":\"one\"},{\"i\":\"two\"}]}}]"
+                    .FromJsonStr<AllianceAchievementType[]>());
+            try
+            {
+                var info = OpenPopup<AllianceAchievementInfoPopupContext>(AppViewModel.Popups, PopupType.AllianceAchievementInfoPopup,
+                    new AllianceAchievementInfoPopupContext.State(AllianceAchievementTypeId.BrotherhoodOfSteel, 3, 90));
+
+                Assert.Equal("two", info.SpriteName.Value);
+                Assert.Equal("Win [82BDF9]50[-] battles", info.GoalText.Value);
+                Assert.True(info.IsMaxLevel.Value);
+            }
+            finally
+            {
+                SignedInSession.Run(() => StaticData.Current.AllianceData.AchievementTypes = types);
+            }
+        }
     }
 }

@@ -50,19 +50,20 @@ namespace Assets.ViewModel.Base.Forms.Clans
                     // Level - 1 is the reached level and entry Level the next one.
                     this.MaxLevel.Set(achievementType.LevelInfos.Count<AllianceAchievementLevelInfo>());
                     this.NoLevel.Set(Localizer.Instance.Localize("controls-clan_achievement_not_gained", new object[] { achievementType.TextName }));
+                    int reachedLevel = Math.Min(this.Level.Value, this.MaxLevel.Value);
                     if (achievementType.GraphicsInfo != null)
                     {
                         // Level 0 shows the background sprite, otherwise the icon of the reached
                         // level, e.g. Level 2 uses LevelInfo[1].
-                        this.SpriteName.Set((((ReadProperty<int>) this.Level) > 0) ? achievementType.GraphicsInfo.LevelInfo[((ReadProperty<int>) this.Level) - 1].Icon : achievementType.GraphicsInfo.Background);
+                        this.SpriteName.Set((reachedLevel > 0) ? achievementType.GraphicsInfo.LevelInfo[reachedLevel - 1].Icon : achievementType.GraphicsInfo.Background);
                     }
                     this.LevelFromMax.Set(this.Level.Value.ToString() + '/' + this.MaxLevel.Value);
                     // Goal and bonus summary apply only once a level is gained; at level 0 they
                     // keep whatever was set before.
-                    if (((ReadProperty<int>) this.Level) > 0)
+                    if (reachedLevel > 0)
                     {
-                        this.GoalText.Set(string.Format(achievementType.TextGoal, string.Format("{0}{1}[-]", "[82BDF9]", achievementType.LevelInfos[((ReadProperty<int>) this.Level) - 1].Value)));
-                        this.AllianceBonusText.Set(this.GetAllianceBonusesSummary(achievementType.LevelInfos, ((ReadProperty<int>) this.Level) - 1));
+                        this.GoalText.Set(string.Format(achievementType.TextGoal, string.Format("{0}{1}[-]", "[82BDF9]", achievementType.LevelInfos[reachedLevel - 1].Value)));
+                        this.AllianceBonusText.Set(this.GetAllianceBonusesSummary(achievementType.LevelInfos, reachedLevel - 1));
                     }
                     // Uses <= so a level above the configured count still counts as maxed, which
                     // keeps the index at Level from going out of range below.
