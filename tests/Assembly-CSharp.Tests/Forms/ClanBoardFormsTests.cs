@@ -5,11 +5,13 @@ using Assembly_CSharp.Tests.Commands.Alliances;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Alliances.Data;
+using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Navigation;
+using Assets.ViewModel.Base.Forms.Clans;
 using Assets.ViewModel.Base.Forms.Clans.ClanBoard;
 using Assets.Views.Base.Common;
 using Xunit;
@@ -63,6 +65,29 @@ namespace Assembly_CSharp.Tests.Forms
             finally
             {
                 EditStatic(s => s.AllianceData.AllianceWallSettings = wallSettings);
+            }
+        }
+
+        [Fact]
+        public void TheHelpTabShowsHowMuchOfAResourceRequestWasSent()
+        {
+            using (new OwnAlliance())
+            {
+                EditUser(u => u.Alliance.Wall.AddMessage(new AllianceWallMessage
+                {
+                    Id = 61,
+                    CreatorId = 8911,
+                    GroupId = WallMessageGroupId.Resources,
+                    TypeId = WallMessageTypeId.ResourceRequest,
+                    RequestedResources = Resources.FromMoney(1000),
+                    State = new WallMessageState { SentResources = Resources.FromMoney(300) }
+                }, false));
+
+                var clan = OpenForm<ClanContext>(FormType.ClanForm, new ClanContext.State { TabToOpen = ClanContext.Tab.HelpEvents });
+
+                var request = clan.HelpEvents.ResourceRequests.Single();
+                Assert.Equal("300", request.AlreadySent.Value);
+                Assert.Equal("1000", request.Requested.Value);
             }
         }
 

@@ -48,11 +48,10 @@ namespace Assets.ViewModel.Base.Forms.Clans.ClanBoard
 
             IconIndex.Set((int) value.RequestedResources.ToResourcesType());
 
-            // With no state or no sent record, the full requested amount is used. Otherwise the
-            // request is cloned first so that subtracting does not change the message's own
-            // resources.
-            Resources sentResources = value.State == null || value.State.SentResources == null ? value.RequestedResources : value.RequestedResources.Clone().Substract(value.State.SentResources);
-            var alreadySent = sentResources.GetAny();
+            // With no state or no sent record, nothing has been sent yet. Otherwise the sent record
+            // of the message's state is shown.
+            Resources sentResources = value.State == null ? null : value.State.SentResources;
+            var alreadySent = sentResources == null ? 0 : sentResources.GetAny();
             // Rounded half away from zero, so a value of 2.5 shows as 3 rather than 2.
             AlreadySent.Set(Math.Round(alreadySent, MidpointRounding.AwayFromZero));
 
