@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Alliances.Data;
@@ -57,6 +58,18 @@ namespace Assembly_CSharp.Tests.Forms
             // The first tab lists the leader: the user.
             Assert.Equal(1, members.AllMembers.Count);
             Assert.True(members.DisplayedMembers[0].IsMe.Value);
+        }
+
+        [Fact]
+        public void TheMembersFormListsTheClanWithAMemberWhoseNoteIsNotLoaded()
+        {
+            SignedInSession.SetNextAnswer("VisitAlliance", "{\"i\":" + Clan + ",\"n\":\"Wolves\",\"d\":{\"m\":{\"m\":[{\"u\":" + AppModel.UserId + ",\"r\":" + (int)AllianceMemberRankId.Leader + ",\"l\":\"" + DateTime.UtcNow.ToString("o") + "\"},{\"u\":903,\"r\":" + (int)AllianceMemberRankId.Recruit + "}]}}}");
+
+            var members = OpenForm<ClanMembersFormContext>(FormType.ClanMembersForm, new ClanMembersFormContext.State { AllianceId = Clan });
+            SignedInSession.StepUntil(() => members.AllMembers.Count == 2, "the clan's members");
+            SignedInSession.Run(() => AppViewModel.RefreshQueue.Refresh());
+
+            Assert.True(members.DisplayedMembers.Single().IsMe.Value);
         }
 
         [Fact]

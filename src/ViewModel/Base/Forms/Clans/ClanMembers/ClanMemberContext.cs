@@ -90,12 +90,15 @@ namespace Assets.ViewModel.Base.Forms.Clans.ClanMembers
         }
 
         /// <summary>
-        /// Unlike Set, this reads the note without a null check, so it relies on the note still
-        /// being present for _userId.
+        /// Like Set, this returns early and leaves the properties as they are when no note is
+        /// present for _userId.
         /// </summary>
         protected override void Refresh (UserReadContext user)
         {
             UserNote userNote = AppModel.UserNotes [_userId];
+            if (userNote == null) {
+                return;
+            }
 
             Avatar.Set (userNote);
             Coords.Set (userNote);

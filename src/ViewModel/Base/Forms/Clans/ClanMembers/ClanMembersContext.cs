@@ -113,7 +113,8 @@ namespace Assets.ViewModel.Base.Forms.Clans.ClanMembers
                 foreach (var member in alliances) {
                     ClanMemberContext contextMember = new ClanMemberContext ();
                     contextMember.Set (member, member.UserId == user.Id, IsEditModeOn);
-                    if (StringUtils.Contains (contextMember.UserName.Value, SearchText.Value, System.StringComparison.InvariantCultureIgnoreCase)) {
+                    // A member without a loaded note has no name and cannot match.
+                    if (contextMember.UserName.Value != null && StringUtils.Contains (contextMember.UserName.Value, SearchText.Value, System.StringComparison.InvariantCultureIgnoreCase)) {
                         result.Add(contextMember);
                     }
                 }
