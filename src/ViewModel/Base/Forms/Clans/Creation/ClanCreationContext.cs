@@ -90,14 +90,15 @@ namespace Assets.ViewModel.Base.Forms.Clans.Creation
         protected override void Subscribe(UserReadContext user)
         {
             Subscriber.Enable(user.Alliance.OnChanged);
+            Subscriber.EnableOnNormalized(user);
         }
 
         protected override void Refresh(UserReadContext user)
         {
             long price = StaticData.Current.AllianceData.AllianceCreationGoldMoneyPrice;
             Price.Set(price);
-            // Recomputed on each alliance change so the create button follows the player's current
-            // balance.
+            // Recomputed on each alliance change and each normalization so the create button
+            // follows the player's current balance.
             EnoughCrystals.Set(user.Resources.Raw.CanSubstract(Resources.FromGoldMoney(price)));
         }
 
