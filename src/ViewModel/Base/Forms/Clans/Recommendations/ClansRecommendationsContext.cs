@@ -85,6 +85,9 @@ namespace Assets.ViewModel.Base.Forms.Clans.Recommendations
 
         protected override void Subscribe(UserReadContext user)
         {
+            if (user.Alliance == null)
+                return;
+
             Subscriber.Enable(user.Alliance.OnChanged);
             Subscriber.Enable(user.Alliance.OnInvitationsChanged);
         }
