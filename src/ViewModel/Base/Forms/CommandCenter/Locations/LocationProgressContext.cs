@@ -141,16 +141,18 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.Locations
                 _state = State.Full;
             }
 
-            if (CheckDuration(user.Locations.GetLeftMineStopTime(location)))
+            else if (!CheckDuration(user.Locations.GetLeftMineStopTime(location)))
             {
                 _state = State.Empty;
             }
-
-            // This assignment always runs last, so the final state is always one of the two
-            // InProgress values, whatever was set above.
-            _state = !CheckDuration(user.Locations.GetMineLeftNextCollectionTime(location))
-                ? State.InProgressAvailable
-                : State.InProgressUnavailable;
+            else
+            {
+                // Only when neither case above applies is the state one of the two
+                // InProgress values.
+                _state = !CheckDuration(user.Locations.GetMineLeftNextCollectionTime(location))
+                    ? State.InProgressAvailable
+                    : State.InProgressUnavailable;
+            }
             Log.Info("New State = " + _state);
         }
 
