@@ -8,6 +8,7 @@ using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Forms.CommandCenter;
 using Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits;
 using Assets.ViewModel.Base.Forms.SendTroops;
 using Assets.ViewModel.Base.Forms.Radar;
@@ -124,6 +125,23 @@ namespace Assembly_CSharp.Tests.Forms
             var cell = moving.Troops.TroopsGroups.Single().AttackTroopCells.Single();
             Assert.Equal(10, cell.TotalCount.Value);
             Assert.InRange(moving.MoveProgress.LeftSeconds.Value, 3500, 3600);
+        }
+
+        [Fact]
+        public void TheCommandCenterListsAMonsterHuntWhoseLocationIsNotLoaded()
+        {
+            EditUser(user =>
+            {
+                var unit = user.Units.CreateUnit(user.Id, -7);
+                unit.TroopsPayload = new TroopsPayload { Order = TroopsOrderId.MonsterAttack, Troops = new Troops { CountByType = new Dictionary<int, long> { { (int)TroopsTypeId.InfantryUnit1, 10 } } } };
+                unit.DisplayType = UnitDisplayType.MonsterSlayer;
+                unit.MoveForward(AppModel.ServerTime.UtcNow, TimeSpan.FromHours(1));
+                user.Units.Add(unit);
+            });
+
+            var center = OpenForm<CommandCenterContext>(FormType.CommandCenterForm, new CommandCenterContext.State { TabToOpen = CommandCenterContext.Tab.MovingUnits });
+
+            Assert.True(center.MovingUnits.MyMovingUnitsList.Single().IsMonster.Value);
         }
 
         [Fact]

@@ -115,12 +115,15 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits
 			if (IsMonster.Value)
 			{
 				// A monster target is stored as a negative TargetUserId, so the absolute value is
-				// the location key. The location note and its MonsterInfo must be present here.
+				// the location key. The monster fields are set only once the location note is loaded.
 				var locationNote = AppModel.LocationNotes[Math.Abs(unit.TargetUserId)];
 				
-				StaticMonsterData monsterData = StaticData.Current.MonsterData;
-				MonsterLevel.Set(monsterData.GetMonsterType(locationNote.MonsterInfo.MonsterTypeId).Level);
-				MonsterSpriteUrl.Set(monsterData.GetMonsterSkinType(locationNote.MonsterInfo.MonsterSkinTypeId).SmallUrl);
+				if (locationNote != null)
+				{
+					StaticMonsterData monsterData = StaticData.Current.MonsterData;
+					MonsterLevel.Set(monsterData.GetMonsterType(locationNote.MonsterInfo.MonsterTypeId).Level);
+					MonsterSpriteUrl.Set(monsterData.GetMonsterSkinType(locationNote.MonsterInfo.MonsterSkinTypeId).SmallUrl);
+				}
 			}
 
 			ContainsHeroSquad.Set(unit.ContainsHero);
