@@ -82,7 +82,7 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits
 			// kept.
 			if (unit.StatePendingArrival != null || unit.StatePendingDepartureBack != null) return;
 
-			if (!unit.LeftTime.HasValue || unit.LeftTime.Equals(TimeSpan.Zero))
+			if (!unit.LeftTime.HasValue || unit.LeftTime.Value <= TimeSpan.Zero)
 			{
 				UpdateState(unit);
 				SimpleUpdate(unit);
