@@ -127,7 +127,7 @@ namespace Assets.ViewModel.Base.Forms.DailyQuests
 		{
 			if (!user.Alliance.HasAlliance)
 			{
-				SetDailiesDescriptionOrEnterClan(needToResetContent);
+				SetDailiesDescriptionOrEnterClan(false);
 				return;
 			}
 
