@@ -62,7 +62,7 @@ namespace Assets.ViewModel.Base.Forms.Embassy.EmbassyItems
         {
             int curLvl = level;
 
-            do
+            while (curLvl <= type.LevelInfos.Count())
             {
                 AlianceAchievementBonusInfo bonus = type.GetLevelInfo(curLvl).BonusInfo;
                 if ((bonus.BonusUserSkillPoints != 0) || (bonus.BonusUserTroops != null))
@@ -70,7 +70,7 @@ namespace Assets.ViewModel.Base.Forms.Embassy.EmbassyItems
                     return bonus;
                 }
                 curLvl++;
-            } while (curLvl <= type.LevelInfos.Count());
+            }
 
             return null;
         }
