@@ -73,9 +73,9 @@ namespace Assets.ViewModel.Base.Forms.Emitters
 
         protected override void Refresh(UserReadContext user)
         {
-            // Find returning no location would throw here. Only a null TowerData is handled by the
-            // empty checks below.
-            LocationTowerData towerData = user.Locations.CachedLocations.Find(location => _locId == location.Id).GameData.TowerData;
+            // Find returning no location gives a null TowerData, which the empty checks below
+            // handle.
+            LocationTowerData towerData = user.Locations.CachedLocations.Find(location => _locId == location.Id)?.GameData.TowerData;
 
             // TabIndex is cast straight to the enum, so its values must match the declaration
             // order: 0 for resources, 1 for antigen usage, 2 for antigen transfer. Any other value
@@ -88,15 +88,15 @@ namespace Assets.ViewModel.Base.Forms.Emitters
             AntigenUsageHistoryIsEmpty.Set(tab == Tab.AntigenUsage && (towerData == null || towerData.AntigenMutationHistory == null || towerData.AntigenMutationHistory.Count == 0));
 
             // Switching tabs clears the collection first, so rows built for the old tab's item
-            // type are not reused for the new one.
-            if (tab != _currentState.Tab)
+            // type are not reused for the new one. An empty selected history also clears it.
+            if (tab != _currentState.Tab || (bool)ResourceTransferHistoryIsEmpty || (bool)AntigenTransferHistoryIsEmpty || (bool)AntigenUsageHistoryIsEmpty)
                 Collection.Set(null);
 
             switch (tab)
             {
                 case Tab.ResourcesTransfering:
-                    // On an empty history the collection is left untouched. After a tab switch it
-                    // is already cleared; on the same tab it keeps whatever rows it had before.
+                    // On an empty history the collection is left untouched here, as it is already
+                    // cleared above.
                     if (!(bool)ResourceTransferHistoryIsEmpty)
                     {
                         Collection.Set2(towerData.ResourceTransferHistory.Select((transfer) => new EmitterHistoryItemContext.State() { ResourceTransfer = transfer }));

@@ -73,6 +73,9 @@ namespace Assets.ViewModel.Base.Forms.Emitters
         protected override void Refresh(UserReadContext user)
         {
             var location = user.Locations.CachedLocations.Find(x => _id == x.Id);
+            // A tower missing from the cache, e.g. lost or not yet loaded, keeps the last values.
+            if (location == null)
+                return;
             var towerData = location.GameData.TowerData;
             var staticTowerData = StaticData.Current.TowerData;
 
