@@ -109,7 +109,7 @@ namespace Assets.ViewModel.Base.Forms.Emitters
                 // tower; the loss uses the source distance.
                 Distance.Set(Localizer.Instance.Localize("forms-formRadar_itemRenderer_radarItemRendererView_distance", 
                     System.Math.Round(UnitWrapperReadOnly.GetDistance(user.MapPos, mapPos), 2)));
-                if (IsOwnEmitter)
+                if (IsOwnEmitter.Value && loc != null)
                 {
                     var towerData = StaticData.Current.TowerData;
                     // At the top level there is no further upgrade price, so progress is shown as
@@ -129,7 +129,8 @@ namespace Assets.ViewModel.Base.Forms.Emitters
                 {
                     // The loss depends on amount, distance and both towers' levels and is
                     // subtracted as an absolute amount.
-                    var penaltyPercentage = user.Locations.GetAntigenTransferPenalty(AntigenCount.Value, distance, src.GameData.TowerData.Level, loc.GameData.TowerData.Level);
+                    var srcLevel = src != null ? src.GameData.TowerData.Level : srcNote != null ? srcNote.TowerInfo.Level : 0;
+                    var penaltyPercentage = user.Locations.GetAntigenTransferPenalty(AntigenCount.Value, distance, srcLevel, level);
                     // Rounded down, so 99.6 arriving shows as 99.
                     WillBeDelivered.Set((int)System.Math.Floor((AntigenCount.Value - penaltyPercentage)));
                     AntigenWithPenalty = WillBeDelivered.Value;
