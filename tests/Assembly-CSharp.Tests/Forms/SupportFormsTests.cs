@@ -122,5 +122,22 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal("thanks", dialog.Posts[2].MessageText.Value);
             Assert.Equal("", dialog.Message.Value);
         }
+
+        [Fact]
+        public void DialogFormKeepsItsTicketsPostsWhenAnotherTicketsReplyLoads()
+        {
+            InitConversion();
+            var ticket = NewTicket("Dialog " + System.Guid.NewGuid(), "my words");
+            var other = NewTicket("Other " + System.Guid.NewGuid(), "other words");
+            HelpDesk.At(BuildSettings.KayakoUrl).Reply(other.Id, "About the other one");
+            var dialog = OpenForm<SupportDialogFormContext>(FormType.SupportDialogForm, ticket);
+            SignedInSession.StepUntil(() => dialog.Posts.Count == 1, "the posts to load");
+
+            SignedInSession.Run(() => Support.TryLoadPosts(other));
+            SignedInSession.StepUntil(() => Support.GetPostsByTicketId(other.Id)?.Count == 2, "the other ticket's reply to load");
+            SignedInSession.StepFrames(2);
+
+            Assert.Equal(new[] { "my words" }, dialog.Posts.Select(p => p.MessageText.Value));
+        }
     }
 }

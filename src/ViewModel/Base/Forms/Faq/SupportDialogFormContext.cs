@@ -72,7 +72,7 @@ namespace Assets.ViewModel.Base.Forms.Faq
 		/// </summary>
 		private void RefreshPosts(int id)
 		{
-			if (base.CurrentState != null)
+			if (base.CurrentState != null && base.CurrentState.Id == id)
 			{
 				System.Collections.Generic.List<TicketPost> postsByTicketId = AppViewModel.KayakoSupport.GetPostsByTicketId(id);
 				if (postsByTicketId != null)
