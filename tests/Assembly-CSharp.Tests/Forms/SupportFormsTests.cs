@@ -110,7 +110,7 @@ namespace Assembly_CSharp.Tests.Forms
             var dialog = OpenForm<SupportDialogFormContext>(FormType.SupportDialogForm, ticket);
             SignedInSession.StepUntil(() => dialog.Posts.Count == 2, "the reply to load");
             Assert.Equal(new[] { "first words", "We looked into it" }, dialog.Posts.Select(p => p.MessageText.Value));
-            Assert.False(dialog.Posts[1].IsNpcMessage.Value);
+            Assert.True(dialog.Posts[1].IsNpcMessage.Value);
 
             SignedInSession.Run(() =>
             {

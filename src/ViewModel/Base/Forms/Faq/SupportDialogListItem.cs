@@ -30,7 +30,7 @@ namespace Assets.ViewModel.Base.Forms.Faq
 			{
 				_post = post;
 				// Posts not written by an administrator are shown as the player's own side.
-				IsNpcMessage.Set(!post.IsAdministrator);
+				IsNpcMessage.Set(post.IsAdministrator);
 				MessageTime.Set(Localizer.GetLocalDateTimeString(post.DateTime));
 				MessageText.Set(StringUtils.MakeCoordsLinks(post.Contents));
 				HasAttachments.Set(post.HasAttachments);
