@@ -254,7 +254,7 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 			IsOccupied.Set(userNote != null);
 			IsMy.Set(userNote != null && userNote.Id == user.Id);
 			IsOccupiedByOtherPlayer.Set(IsOccupied.Value && !IsMy.Value);
-			// When the mine is free both deprecation flags keep whatever value they had before.
+			// When the mine is free both deprecation flags are cleared.
 			if (IsOccupied.Value)
 			{
 				UserNote.UserNoteStatus userNoteStatus = AppModel.UserNotes.GetUserNoteStatus(userNote.Id);
@@ -262,6 +262,11 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 				// embassy friend.
 				IsOccupationDeprecated.Set(userNoteStatus == UserNote.UserNoteStatus.Ally || userNoteStatus == UserNote.UserNoteStatus.EmbassyFriend || IsMy.Value);
 				IsReconDeprecated.Set(userNoteStatus == UserNote.UserNoteStatus.Ally || userNoteStatus == UserNote.UserNoteStatus.EmbassyFriend || IsMy.Value);
+			}
+			else
+			{
+				IsOccupationDeprecated.Set(false);
+				IsReconDeprecated.Set(false);
 			}
 			this.Avatar.Set(userNote);
 			this.LocationName.Set(base.Note.Name);
