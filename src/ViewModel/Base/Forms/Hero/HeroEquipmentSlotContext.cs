@@ -68,6 +68,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 				return;
 			}
 
+			IsHidden.Set(false);
 			SlotState.Set(HeroItemContext.HeroItemSlotState.Full);
 			ItemUrl.Set(item.Type.GetImageUrlByGrade(item.CurrentGrade));
 			Grade.Set((int) item.CurrentGrade);
