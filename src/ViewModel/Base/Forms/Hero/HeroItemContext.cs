@@ -83,6 +83,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 			// Only one click callback is kept, whichever Set was called last.
 			ClearCallbacks();
 			_onClickCallback = callback;
+			_isResidentUserHero = false;
 			if (residentUser != null)
 			{
 				_isResidentUserHero = true;
@@ -99,7 +100,8 @@ namespace Assets.ViewModel.Base.Forms.Hero
 			Id = itemId;
 			ClearCallbacks();
 			_onClickContextCallback = callback;
-			MarkAsDirty();
+			_isResidentUserHero = false;
+			MarkAsDirtyAndResubscribe();
 		}
 
 		public void SetEmpty(Action<long> callback = null)
