@@ -61,6 +61,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 			CheckEmptyState();
 			// Called directly so the tab from the opening state is enabled before any TabIndex
 			// change arrives.
+			TabIndex.Set((int) CurrentState.TabToOpen);
 			TabIndexOnChange();
 			if (!AppModel.IsActive)
 			{
