@@ -102,6 +102,19 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheNewsFormShowsANewsItemThatTheListNoLongerHolds()
+        {
+            var kept = new GlobalMessage { Id = 34, Header = new LocalizedText { Value = "Kept" }, FromTime = DateTime.UtcNow };
+            var gone = new GlobalMessage { Id = 35, Header = new LocalizedText { Value = "Gone" }, FromTime = DateTime.UtcNow };
+            EditUser(user => user.Messages.UpdateGlobalMessages(new List<GlobalMessage> { kept }));
+
+            var news = OpenForm<NewsDetailsFormContext>(FormType.NewsDetailsForm, new NewsDetailsFormContext.State { Message = gone });
+
+            Assert.Equal("Gone", news.NewsTitle.Value);
+            Assert.False(news.IsPrevButtonEnabled.Value);
+        }
+
+        [Fact]
         public void TheNewsThatASignInBringsOpensOnceTheSectorIsUp()
         {
             var news = new GlobalMessage { Id = 33, Header = new LocalizedText { Value = "Patch notes" }, FromTime = DateTime.UtcNow };

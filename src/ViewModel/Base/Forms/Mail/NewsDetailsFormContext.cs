@@ -110,8 +110,8 @@ namespace Assets.ViewModel.Base.Forms.Mail
             GlobalMessage msg = null;
             // Backward paging ignores the unread-only flag and always takes the previous message.
             var idx = user.Messages.GlobalMessages.IndexOf(CurrentState.Message);
-            // Index 0 has no previous; a missing message gives -1, which is not 0.
-            if (idx == 0)
+            // Index 0 has no previous; a missing message gives -1 and also has none.
+            if (idx <= 0)
                 return null;
             msg = user.Messages.GlobalMessages[idx - 1];
             return msg;
@@ -160,10 +160,12 @@ namespace Assets.ViewModel.Base.Forms.Mail
         {
             var action = CurrentState.Message.ActionOnRead;
 
-            // With no action the form closes before the read scope; the later else branch closes
-            // again.
+            // With no action the form closes before the read scope and the method returns.
             if (action == null)
+            {
                 AppViewModel.Forms.Close();
+                return;
+            }
 
             using (var usr = AppModel.ReadUser())
             {
@@ -173,10 +175,13 @@ namespace Assets.ViewModel.Base.Forms.Mail
                     {
                         case ClientActionType.OpenBuilding:
                             if (action.ArgInt == null) return;
-                            // For the black market its form opens, then the building lookup still
-                            // runs.
+                            // For the black market its form opens and the building lookup is
+                            // skipped.
                             if (action.ArgInt == (int)SceneObjectTypeId.BlackMarket)
+                            {
                                 AppViewModel.Forms.Open(FormType.BlackMarketForm);
+                                break;
+                            }
                             var bld = usr.Sector.GetBuildingByType(action.ArgInt.Value);
                             if (bld == null)
                             {
