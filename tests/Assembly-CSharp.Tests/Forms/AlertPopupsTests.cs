@@ -43,5 +43,18 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.Run(() => capacity.OnOkClick());
             Assert.True(claimed);
         }
+
+        [Fact]
+        public void TheCapacityAlertCountsNoLossForARewardThatFits()
+        {
+            var moneyRoom = ReadUser(u => u.Resources.ResourcesLimit.Money - u.Resources.Raw.Money);
+
+            // 40 money too many; 1 uranium fits.
+            var capacity = OpenPopupBy<CapacityAlertPopupContext>(AppViewModel.Popups, PopupType.CapacityAlertPopup,
+                () => ResourcesCapacityHelper.CheckResourcesLosses(new Resources { Money = moneyRoom + 40, Uranium = 1 }, () => { }));
+
+            Assert.Equal("40", capacity.RequiredResources.Money.Value.Value);
+            Assert.False(capacity.RequiredResources.Uranium.Visibility.Value);
+        }
     }
 }

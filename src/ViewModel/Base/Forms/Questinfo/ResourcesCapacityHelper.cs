@@ -107,8 +107,8 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
 			{
 				if (rewardResources.Money > 0)
 				{
-					// Each resource overwrites sob, so the building offered comes from the last
-					// resource checked that has a positive reward.
+					// Each resource that finds a building overwrites sob, so the building offered
+					// comes from the last resource checked that overflows.
 					sob = CalculateLosses(user, out resourcesWillLost.Money, user.Resources.ResourcesLimit.Money, user.Resources.Raw.Money,
 						rewardResources.Money, out moneyOk);
 					if (sob != null)
@@ -118,7 +118,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
 				if (rewardResources.Uranium > 0)
 				{
 					sob = CalculateLosses(user, out resourcesWillLost.Uranium, user.Resources.ResourcesLimit.Uranium, user.Resources.Raw.Uranium,
-						rewardResources.Uranium, out resOk);
+						rewardResources.Uranium, out resOk) ?? sob;
 					if (sob != null)
 						building = UserRef.Make(user, sob);
 				}
@@ -126,13 +126,12 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
 				if (rewardResources.Titanite > 0)
 				{
 					sob = CalculateLosses(user, out resourcesWillLost.Titanite, user.Resources.ResourcesLimit.Titanite, user.Resources.Raw.Titanite,
-						rewardResources.Titanite, out titaniteOk);
+						rewardResources.Titanite, out titaniteOk) ?? sob;
 					if (sob != null)
 						building = UserRef.Make(user, sob);
 				}
 
-				// Uses sob from the last check that ran, which can be null even when an earlier
-				// resource found a building.
+				// Uses sob from the last check that found a building.
 				if (!moneyOk || !titaniteOk || !resOk)
 				{
 					capacityOk = false;
@@ -204,10 +203,12 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
 		{
 			SceneObject sob = null;
 			// Example: limit 100, raw 80, reward 30 gives -10, reported as 10 lost. When the
-			// reward fits, losses stay as the positive free space left over.
+			// reward fits, losses are 0.
 			losses = limit - rawValue - rewardValue;
 			if (losses < 0)
 				losses = Math.Abs(losses);
+			else
+				losses = 0;
 			resourceCapacityEnough = limit - rawValue >= rewardValue;
 			if (!resourceCapacityEnough)
 				sob = CheckResourceStoreBuildings(user, 109);
