@@ -50,7 +50,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
                 if (quest1 == null || quest2 == null)
                     return 0;
                 if (quest1.Group != QuestGroup.Hero)
-                    return 1;
+                    return quest2.Group != QuestGroup.Hero ? 0 : 1;
                 if (quest2.Group != QuestGroup.Hero)
                     return -1;
                 if (quest1.Weight > quest2.Weight)
