@@ -55,6 +55,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			// Lets the next UpdateProgress push progress and time left once more; it is cleared
 			// once a time value is known.
 			_restarted = true;
+			_troopConstructionInProgress = false;
 			_questStateRef = questStateRef;
 			_requiredUserRef.Reset();
 			
@@ -181,8 +182,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
 				_requiredAmount = (int) completionByTroops.CountRequired;
 				user.Troops.GetTroopsQuestImplProgress(questCompletion, out progress, out text, out timeLeft);
 				_doneAmount = (int) completionByTroops.CountBuilt;
-				// Stays true once set; nothing here resets it, even after Set switches to another
-				// quest.
+				// Stays true once set, until Set switches to another quest.
 				if (_requiredAmount == 1)
 					_troopConstructionInProgress = true;
 			}
@@ -309,10 +309,10 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			{
 				var sceneObject = _requiredUserRef.Get(ctx);
 				requiredObject = sceneObject;
-				// Returns when the required object is missing, even if a troop order is set.
-				if (sceneObject == null)
+				// Returns when neither the required object nor a troop order is set.
+				if (sceneObject == null && _requiredTroopOrderRef.IsNull)
 					return;
-				boostTypeId = GetBoostTypeId(sceneObject);
+				boostTypeId = sceneObject != null ? GetBoostTypeId(sceneObject) : BoostTypeId.InstantTroopsOrder;
 				if(!_requiredTroopOrderRef.IsNull)
 				{
 					requiredTroopOrder = _requiredTroopOrderRef.Get(ctx);
