@@ -44,6 +44,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
 		string _searchString = string.Empty;
 		int _moveStep;
 		int _receivedCount;
+		bool _searchResultsShown;
 
 		protected override void OnEnabled()
 		{
@@ -83,11 +84,12 @@ namespace Assets.ViewModel.Base.Forms.Rating
 			    || (bool)OwnAllianceShown
 			    || (!string.IsNullOrEmpty(SearchText.Value) && _searchInProgress))
 				return;
-			// The cursor is the AllianceId of the last loaded row, and 0 for the first page. If
-			// trailing rows are invitations, their AllianceId becomes the cursor.
-			var cursor = TopRatingItems.Count <= 0
+			// The cursor is the AllianceId of the last loaded rating row, and 0 for the first page.
+			// Invitation rows are never used as the cursor.
+			var lastRatingItem = TopRatingItems.LastOrDefault(a => !(bool)a.IsInvitation);
+			var cursor = lastRatingItem == null
 				? 0
-				: TopRatingItems[TopRatingItems.Count - 1].AllianceId;
+				: lastRatingItem.AllianceId;
 			long? allianceId;
 			using (var user = AppModel.ReadUser())
 				allianceId = user.Alliance.UserAllianceId;
@@ -109,9 +111,8 @@ namespace Assets.ViewModel.Base.Forms.Rating
 								var sameItem = items.FirstOrDefault(r => r.EntityId == i.EntityId);
 								long? ownAllianceTerritory = sameItem == null ? 0 : sameItem.Points;
 								var currentUserAlliace = new AllaincesListItemContext();
-								// Places continue from _place, which is Count + 1 after the
-								// previous page. Invitation rows therefore shift the numbering:
-								// two invitations make the first alliance place 3.
+								// Places continue from _place, which is one past the rows
+								// received from the server on the previous pages.
 								currentUserAlliace.Set(i, _place + index, false, ownAllianceTerritory);
 								currentUserAlliace.IsCurrentUserAllianse(currentUserAlliace.AllianceId.Equals(allianceId));
 								currentUserAlliace.AllianceNote.OnJoinCmdInited += () =>
@@ -122,7 +123,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
 								};
 								return currentUserAlliace;
 							}));
-							_place = TopRatingItems.Count + 1;
+							_place = _receivedCount + 1;
 							// The list header goes on the first non-invitation row, and only when
 							// invitations were loaded first. The invitations group already carries
 							// its own header.
@@ -270,12 +271,14 @@ namespace Assets.ViewModel.Base.Forms.Rating
 					           var top = findAlliancesRatingCmd.Response.Dto.Tops.ContainsKey((int)RatingType.AllianceTerritory)
 						           ? findAlliancesRatingCmd.Response.Dto.Tops[(int)RatingType.AllianceTerritory]
 						           : null;
-					           // An empty search keeps the current list and only clears the search
-					           // state, so the same text can be searched again.
+					           // An empty search keeps the current list and forgets the searched
+					           // text, so the same text can be searched again; search results
+					           // still listed stay marked as shown.
 					           if (top == null || top.Items.Count == 0)
 					           {
 						           AppViewModel.Dialogs.OpenMessageBox(Localizer.SafeLocalize("forms-formConsulate_allianceList_emptySearchResult"), DialogResult.Ok, true);
 						           ResetSearchFlags();
+						           _searchInProgress = _searchResultsShown;
 						           return;
 					           }
 					           ResetCommonFlags();
@@ -285,6 +288,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
 					           // While this flag is set, LoadRatingsImpl ignores scroll paging,
 					           // because search results arrive as one batch.
 					           _searchInProgress = true;
+					           _searchResultsShown = true;
 					           TopRatingItems.AddRange(items.Select((i, index) =>
 						           {
 							           long? ownAllianceTerritory = null;
@@ -358,6 +362,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
 			SelectedIndex.Set(0);
 			_place = 1;
 			_moveStep = 0;
+			_searchResultsShown = false;
 		}
 
 		void ResetSearchFlags()
