@@ -86,8 +86,8 @@ namespace Assets.ViewModel.Base.Forms.Rating
         }
 
         /// <summary>
-        /// For a clan whose note is not in AppModel.AllianceNotes, this returns early, so points
-        /// and place are never set for that row.
+        /// For a clan whose note is not in AppModel.AllianceNotes, the emblem is left as it was,
+        /// while points and place are still set for that row.
         /// </summary>
         public void Set(RatingItem item, int place, bool isPlayer, long? territory)
         {
@@ -104,11 +104,10 @@ namespace Assets.ViewModel.Base.Forms.Rating
                 using (var user = AppModel.ReadUser())
                     AllianceNote.Set(user, AllianceId, hideButtons: false);
                 var note = AppModel.AllianceNotes[AllianceId];
-                if (note == null)
+                if (note != null)
                 {
-                    return;
+                    EmblemContext.Set(note);
                 }
-                EmblemContext.Set(note);
             }
 
             SetCorrectPointsValue(territory, item.Points, isPlayer);
@@ -187,6 +186,7 @@ namespace Assets.ViewModel.Base.Forms.Rating
                     ShowCup.Set(true);
                     break;
                 default:
+                    ShowCup.Set(false);
                     if (place <= 0)
                     {
                         PlaceNumber.Set("??");
