@@ -160,7 +160,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 			{
 				throw new InvalidOperationException("Squad creation state isn't possible without finishing callback");
 			}
-			if (CurrentState.ModeConfigurator.GetModeType == BaseSTModeConfigurator.ModeType.SquadCreation && user.Hero.State == HeroState.Dead && user.Hero.State == HeroState.OutOfSector)
+			if (CurrentState.ModeConfigurator.GetModeType == BaseSTModeConfigurator.ModeType.SquadCreation && (user.Hero.State == HeroState.Dead || user.Hero.State == HeroState.OutOfSector))
 			{
 				OnBackClick();
 				return;
