@@ -637,7 +637,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
         protected void SliderSelectorChanged()
         {
             var selectedCount = (int) Math.Round(SliderSelectorValue.Value);
-            if (selectedCount > MaxCount.Value)
+            if (selectedCount > MaxCount.Value || selectedCount < 0)
             {
                 return;
             }
