@@ -1,6 +1,7 @@
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Technologies;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.ScientificCenter;
 using Assets.ViewModel.Base.Forms.TechInfo;
@@ -47,6 +48,22 @@ namespace Assembly_CSharp.Tests.Forms
             var info = OpenForm<TechInfoContext>(FormType.TechnologyInfoForm, SignedInSession.Run(() => new TechInfoContext.State(9602)));
 
             Assert.Equal(Tactics, info.RequiredObjects.Single().TypeId.Value);
+        }
+
+        [Fact]
+        public void TheTechnologyInfoOfATechnologyWithNoDrawingStaysUpWhenADrawingPartComes()
+        {
+            // Optics, which has no drawing, and a drawing of two parts of another technology.
+            EditStatic(s =>
+            {
+                s.SceneObjectTypes.Add("{\"i\":9603,\"n\":{\"c\":\"Optics\"},\"gi\":{\"li\":{\"1\":{\"u\":\"tech_optics\"}}},\"ci\":{\"lc\":[{}]},\"si\":{\"ro\":[],\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false));
+                s.SceneObjectTypes.Add("{\"i\":9704,\"di\":{\"p\":2,\"b\":false}}".FromJsonStr<SceneObjectType>(false));
+            });
+            OpenForm<TechInfoContext>(FormType.TechnologyInfoForm, SignedInSession.Run(() => new TechInfoContext.State(9603)));
+
+            // FormJobs fails the test on the exception that the form's drawing filter reports.
+            EditUser(u => u.Drawings.AddDrawingPart(new DrawingPart { TypeId = 9704, Part = 0 }));
+            SignedInSession.StepFrames(3);
         }
     }
 }

@@ -166,8 +166,8 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
             Subscriber.Enable(so.ConstructionInfo.Constructable.OnConstructionStarted);
             // Only drawings belonging to this technology trigger a refresh. TechId is read when
             // the event fires, so it must already have been set by SetCommonData.
-            Subscriber.Enable(user.Drawings.OnAdded, o => o.TypeId == StaticData.GetDrawingForTechnology(TechId).Id);
-            Subscriber.Enable(user.Drawings.OnRemoved, o => o.TypeId == StaticData.GetDrawingForTechnology(TechId).Id);
+            Subscriber.Enable(user.Drawings.OnAdded, o => { SceneObjectType drawingType = StaticData.GetDrawingForTechnology(TechId); return drawingType != null && o.TypeId == drawingType.Id; });
+            Subscriber.Enable(user.Drawings.OnRemoved, o => { SceneObjectType drawingType = StaticData.GetDrawingForTechnology(TechId); return drawingType != null && o.TypeId == drawingType.Id; });
             Subscriber.Enable(so.ConstructionInfo.Constructable.OnLevelChanged);
             Subscriber.Enable(user.Buying.OnBuyingUpdated);
             Subscriber.Enable(so.BuyableOnChanged);
@@ -545,7 +545,7 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
                             SceneObjectType itemContextType = itemContext.Type;
                             if (contextType.IsBuilding)
                             {
-                                return 1;
+                                return itemContextType.IsBuilding ? 0 : 1;
                             }
 
                             if (itemContextType.IsBuilding)
@@ -555,7 +555,7 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
 
                             if (contextType.IsTroop)
                             {
-                                return 1;
+                                return itemContextType.IsTroop ? 0 : 1;
                             }
 
                             if (itemContextType.IsTroop)
