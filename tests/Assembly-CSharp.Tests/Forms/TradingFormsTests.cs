@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
+using Assets.Model.Base.Common.Errors;
+using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Trading.Commands;
@@ -75,6 +77,34 @@ namespace Assembly_CSharp.Tests.Forms
             // Seven money offered for four uranium.
             Assert.Equal(7, (double)offer.SelectToken("$..o.r.m"));
             Assert.Equal(4, (double)offer.SelectToken("$..s.r.u"));
+        }
+
+        [Fact]
+        public void AnOfferSentAgainAfterAFaultSellsOnlyTheResourceNowChosen()
+        {
+            EditStatic(s =>
+            {
+                s.ConstructionData.MaxCaravanCapacity = 1000;
+                s.ConstructionData.MaxCaravanQuantity = 10;
+            });
+            EditUser(u =>
+            {
+                u.RawGameData.ConstructionData.CaravanQuantity = 3;
+                u.RawGameData.ConstructionData.CaravanCapacity = 500;
+                u.Resources.Add(new Resources(0, 0, 0, 100, 0, 0, 0));
+            });
+            var make = OpenForm<MakeResourcesOfferContext>(FormType.MakeResourcesOfferForm, new MakeResourcesOfferContext.State { MySelected = OfferTypeFilter.Money, AlienSelected = OfferTypeFilter.Uranium });
+            SignedInSession.Run(() => make.SellInputSelector.Set(7));
+            SignedInSession.SetNextFault("TradingOffers.AddOffer", ErrorCode.Generic_ObjectNotFound, "refused");
+            Sent("TradingOffers.AddOffer", Click(make, "OnMakeOfferClick"));
+            SignedInSession.StepUntil(() => make.SellInputSelector.Value == 0, "the fault to end the call");
+
+            // Titanite is sold in place of money.
+            SignedInSession.Run(Click(make.ResourcesSelection, "OnMyTitaniteClick"));
+            SignedInSession.Run(() => make.SellInputSelector.Set(8));
+            var offer = JObject.Parse(Sent("TradingOffers.AddOffer", Click(make, "OnMakeOfferClick")).Body);
+            Assert.Equal(8, (double)offer.SelectToken("$..o.r.t"));
+            Assert.Equal(0, (double)offer.SelectToken("$..o.r.m"));
         }
 
         [Fact]

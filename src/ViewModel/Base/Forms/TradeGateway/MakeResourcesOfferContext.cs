@@ -151,6 +151,8 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
     /// </summary>
     private void OnMakeOfferClick()
     {
+      this._offer.OfferInfo.Resources = new Resources();
+      this._offer.SearchInfo.Resources = new Resources();
       switch ((OfferTypeFilter)this.ResourcesSelection.MyResourceId.Value)
       {
         case OfferTypeFilter.Uranium:
