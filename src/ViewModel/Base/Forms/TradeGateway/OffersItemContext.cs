@@ -110,8 +110,8 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
 
             if (Type == (int) TradingOffersContext.OfferType.Resources)
             {
-                GainResources.Set(_offer.SearchInfo.Resources);
-                SellResources.Set(_offer.OfferInfo.Resources);
+                GainResources.Set(_offer.OfferInfo.Resources);
+                SellResources.Set(_offer.SearchInfo.Resources);
                 ApplyAdvantage();
 
                 if (!IsMyOffer)
