@@ -6,6 +6,8 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Technologies;
+using Assets.Model.Base.Gameplay.Trading;
+using Assets.Model.Base.Gameplay.Units.Payloads;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
@@ -162,6 +164,22 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(41, (long)sent[".r"]);
             Assert.Equal(7501, (int)sent["di"]["d"]["t"]);
             Assert.Equal(1, (int)sent["di"]["d"]["p"]);
+        }
+
+        [Fact]
+        public void SendingADrawingIsNoLongerBlockedOnceTheCaravansOfAnOfferAreFreeAgain()
+        {
+            var target = FreeCaravansAndTarget("send-drawings-caravans-target-forms3");
+            // The user's own offer holds the three caravans while the form opens.
+            EditUser(u => u.Trading.AddOffer(new TradingOffer { Id = 9301, UserId = u.Id, OfferInfo = new TradingPayload { NumberOfCaravans = 3 }, SearchInfo = new TradingPayload() }));
+            _putBack.Add(() => EditUser(u => u.Trading.RemoveOffer(9301)));
+            var send = OpenForm<SendDrawingsFormContext>(FormType.SendDrawingsForm, new SendDrawingsFormContext.State { TargetUserId = target });
+            Assert.True(send.NotEnoughCaravans.Value);
+
+            // The offer is taken back, and the user picks the technology again.
+            EditUser(u => u.Trading.RemoveOffer(9301));
+            SignedInSession.Run(() => send.TechnologySelector.OnSelectItem(0));
+            Assert.False(send.NotEnoughCaravans.Value);
         }
     }
 }

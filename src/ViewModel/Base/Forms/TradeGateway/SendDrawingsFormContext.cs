@@ -178,12 +178,8 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
             using (var user = AppModel.ReadUser())
             {
                 CaravansAvailable.Set("[82BDF9]" + user.Units.GetFreeCaravansCount(user) + "[-] " + Localizer.Instance.Localize("forms-formChangeDraws_selectDrawControl_free"));
-                // NotEnoughCaravans is only ever set to true here and never reset in this method,
-                // so it stays true until something else clears it.
-                if (user.Units.GetFreeCaravansCount(user) == 0)
-                {
-                    NotEnoughCaravans.Set(TruePredicate);
-                }
+                // NotEnoughCaravans follows the current free caravan count each time this runs.
+                NotEnoughCaravans.Set(user.Units.GetFreeCaravansCount(user) == 0);
 
                 // Sending is blocked once today's drawing caravans reach the shared daily limit
                 // from static data.
