@@ -51,7 +51,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
         protected override void Initialize(UserReadContext user)
         {
             // Back navigation is offered unless the target is the resident user.
-            CanGoBack.Set(CurrentState.TargetUserId != AppModel.ResidentUserContext.Id);
+            CanGoBack.Set(CurrentState != null && CurrentState.TargetUserId != AppModel.ResidentUserContext.Id);
         }
 
         protected override void Refresh(UserReadContext user)
@@ -113,9 +113,10 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
 
         private void UpdateResources()
         {
-            // Clamping to 0..1 turns a previously scaled amount back into the selection marker
-            // before rescaling.
+            // Clamping to 0..1 and raising positive parts to 1 turns a previously scaled amount
+            // back into the selection marker before rescaling.
             _resourceTypeSelected.Threshold(new Resources(), new Resources(1, 1, 1, 1, 0, 0, 0));
+            _resourceTypeSelected = new Resources(0, _resourceTypeSelected.Money > 0 ? 1 : 0, _resourceTypeSelected.Uranium > 0 ? 1 : 0, _resourceTypeSelected.Titanite > 0 ? 1 : 0, 0, 0, 0);
             if (SliderSelector.Value > 0)
             {
                 _resourceTypeSelected.Scale(SliderSelector.Value);
