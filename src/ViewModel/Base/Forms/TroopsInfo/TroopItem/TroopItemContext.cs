@@ -73,8 +73,7 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopItem
                 return;
 
             // Must run before SetTexture. SetTexture shows the building found here in place of the
-            // troop. The building fields are never reset, so an item once matched to a building
-            // keeps it across later Set calls.
+            // troop. The building fields are reset on every call, so each Set decides them afresh.
             CheckIfThisIsBuilding(data);
 
             ColorIndex.Set((int)data.Sot.TroopsInfo.KindId);
@@ -106,6 +105,8 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopItem
         private void CheckIfThisIsBuilding(Params data)
         {
             KeyValuePair<int, int> buildType;
+            _buildingSot = null;
+            _buildingLevel = 0;
             if (data.GroupId == TroopsGroupId.Robots &&
                 StaticData.Current.TroopIdToBuildingId.TryGetValue(data.Sot.Id, out buildType))
             {
