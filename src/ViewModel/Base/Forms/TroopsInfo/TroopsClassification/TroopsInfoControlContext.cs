@@ -68,6 +68,8 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification
         public event Action<int> OnFinishRefresh;
         private bool _isShadow;
         private MapPos _ownerMapPos;
+        private bool _locationsRequestRunning;
+        private bool _locationsLoaded;
 
         #region Data part
 
@@ -88,6 +90,7 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification
             // The owner position is cloned so that later changes to the caller's filter settings
             // do not move this context's position.
             _ownerMapPos = _filterSettings.OwnerMapPos.Clone();
+            _locationsLoaded = false;
 
             MarkAsDirty();
         }
@@ -95,6 +98,7 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification
         public void Set(TroopsFilterHelper.Filter filter)
         {
             _filter = filter;
+            Troops.SetFilter(_filter.KindIdfilter, _troopsUsageType);
             MarkAsDirty();
         }
 
@@ -203,14 +207,18 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification
                 })
                 .IfOk(cmd =>
                 {
+                    _locationsLoaded = true;
                     MarkAsDirty();
                 })
                 .IfFinished(cmd =>
                 {
+                    _locationsRequestRunning = false;
                     IsLoading.Set(false);
                     return;
-                })
-                .Execute();
+                });
+
+            _locationsRequestRunning = true;
+            locationsAction.Execute();
         }
 
         /// <summary>
@@ -250,7 +258,10 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification
                         if (locPosInfo == null)
                         {
                             //Request locations.
-                            LoadLocations();
+                            if (_locationsRequestRunning)
+                                IsLoading.Set(true);
+                            else if (!_locationsLoaded)
+                                LoadLocations();
                             return;
                         }
 
