@@ -327,6 +327,8 @@ namespace Assets.ViewModel.Base.Forms.UnitShop
         private void TabIndexOnChange()
         {
             var tab = (Tab)TabIndex.Value;
+            if (tab != CurrentState.TabToOpen)
+                CurrentState.ScrollToSceneObjectTypeId = null;
             CurrentState.TabToOpen = tab;
             // The previous tab is disabled before the new one is enabled, so at most one tab is
             // active at a time.
