@@ -135,6 +135,31 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheAlliancePickerAnswersThePickAfterTheListIsScrolled()
+        {
+            Answer("GetAllianceNotes", "[{'i':8294,'g':0,'f':'1_2_3','a':'Cranes','e':1}]");
+            Assert.True(SignedInSession.Execute(() => new AllianceGetNotesCmd(new List<long> { 8294 })));
+            Answer("Rating.GetTop", "{'t':[{'u':8294,'p':60}]}");
+            var answers = new List<(int, long)>();
+            var select = OpenForm<WonderAllianceSelectContext>(FormType.WonderAllianceSelectForm, new WonderAllianceSelectContext.State
+            {
+                AllianceInUse = new List<long>(),
+                OnAnswer = (position, id) => answers.Add((position, id)),
+                Position = 1
+            });
+            SignedInSession.StepUntil(() => !select.ShowOverlay.Value && select.Items.Count > 0, "the ranking");
+
+            // The player picks the alliance, scrolls to the end of the one-page ranking and chooses.
+            SignedInSession.Run(() =>
+            {
+                select.Items.Single().OnClickCallback();
+                select.LastScrollPosition.Set(1);
+                select.OnСhooseButtonClicked();
+            });
+            Assert.Equal(new[] { (1, 8294L) }, answers);
+        }
+
+        [Fact]
         public void TheLogoPickerListsTheAvailableLogosAndSendsThePickedOne()
         {
             // An alliance is fetched at most once in 30 s: the wrapper forgets the last fetch of

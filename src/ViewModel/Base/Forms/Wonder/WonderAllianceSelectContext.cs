@@ -28,7 +28,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
         public readonly WonderTournamentTimerContext WonderTimer = new WonderTournamentTimerContext();
 
         /// <summary>
-        /// Changes to this value reload the list through LoadAlliances while the form is enabled.
+        /// Changes to this value load the next page through LoadAlliancesImpl while the form is enabled.
         /// </summary>
         public readonly IntProperty LastScrollPosition = new IntProperty();
         public readonly IntProperty SelectedIndex = new IntProperty();
@@ -60,12 +60,12 @@ namespace Assets.ViewModel.Base.Forms.Wonder
 
         protected override void OnEnabled()
         {
-            LastScrollPosition.OnChange += LoadAlliances;
+            LastScrollPosition.OnChange += LoadAlliancesImpl;
         }
 
         protected override void OnDisabled()
         {
-            LastScrollPosition.OnChange -= LoadAlliances;
+            LastScrollPosition.OnChange -= LoadAlliancesImpl;
 
             // When the form closes during a search, the search results and state are dropped so
             // the ranking is shown the next time it opens.
