@@ -11,6 +11,7 @@ using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Wonder;
 using Xunit;
@@ -157,6 +158,37 @@ namespace Assembly_CSharp.Tests.Forms
                 select.OnСhooseButtonClicked();
             });
             Assert.Equal(new[] { (1, 8294L) }, answers);
+        }
+
+        [Fact]
+        public void TheSuperHospitalsAttackingTabListsTheAttackingUnitsLostAtTheWonder()
+        {
+            // Troopers (attacking) and scouts (recon) lost at the wonder, revivable for an hour more
+            // at a crystal each.
+            var losses = new Troops();
+            losses.CountByType[1] = 5;
+            losses.CountByType[6] = 2;
+            Dictionary<int, double> prices = null;
+            EditUser(u =>
+            {
+                prices = u.Shop.GetResurrectionPrices();
+                u.Shop.SetRessurectionPrices(new Dictionary<int, double> { { 1, 1 }, { 6, 1 } });
+                u.Troops.WonderBattleLosses = new WonderTroopsLosses { TroopsLosses = new TroopsLosses { ExpirationDate = DateTime.UtcNow.AddHours(1), Losses = losses } };
+            });
+            try
+            {
+                var wonder = OpenForm<WonderInfoContext>(FormType.WonderInfoForm, new WonderInfoContext.State { TabToOpen = WonderInfoContext.Tab.SuperHospital, WonderId = 7090 });
+
+                Assert.Equal(new[] { 1 }, wonder.SuperHospitalTab.Units.Select(i => i.Sot.Id));
+            }
+            finally
+            {
+                EditUser(u =>
+                {
+                    u.Shop.SetRessurectionPrices(prices);
+                    u.Troops.WonderBattleLosses = null;
+                });
+            }
         }
 
         [Fact]

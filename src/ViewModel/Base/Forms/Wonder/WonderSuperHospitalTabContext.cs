@@ -130,7 +130,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
 
                     if (sot.TroopsInfo != null)
                     {
-                        if (kindId == TroopsKindId.Default
+                        if (kindId == TroopsKindId.Attacking
                             ? sot.TroopsInfo.KindId == TroopsKindId.Attacking
                             : sot.TroopsInfo.KindId == TroopsKindId.Defensive || sot.TroopsInfo.KindId == TroopsKindId.Recon)
                         {
