@@ -90,7 +90,8 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal("1", box.Buttons[0].GoldMoney.Value.Value);
             var before = SignedInSession.LastCall("Buy");
             SignedInSession.Run(box.Buttons[0].OnClick);
-            Assert.Equal(new Resources(49, 0), ReadUser(u => new Resources(u.Resources.Raw.GoldMoney, u.Resources.Raw.Money)));
+            // Money is not read here: at no money, a normalization tick may already disband a trooper.
+            Assert.Equal(49, ReadUser(u => u.Resources.Raw.GoldMoney));
             SignedInSession.StepUntil(() => SignedInSession.LastCall("Buy") != before && AppModel.BackgroundGameCmdAllowed, "the server's answer");
             Assert.Equal(new Resources(0, 100), Sent("Buy")[".m"].ToString().FromJsonStr<Resources>(false));
             // At no money, the answer's normalization disbands a trooper for 50 money; 49 crystals stay.
