@@ -15,7 +15,7 @@ namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
     {
         private List<TroopsLosses> _prevLosses;
         private WonderTroopsLosses _prevWonderBattleLosses;
-        private List<KeyValuePair<TroopsLosses, Dictionary<int, long>>> _prevCounts;
+        private List<KeyValuePair<TroopsLosses, TroopsLosses>> _prevCounts;
 
         protected abstract List<TroopsLosses> GetLosses(UserReadContext user);
         protected abstract List<TroopsLosses> GetRawLosses(UserReadContext user);
@@ -57,10 +57,10 @@ namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
                 newLosses = GetLosses(user);
             }
 
-            _prevCounts = new List<KeyValuePair<TroopsLosses, Dictionary<int, long>>>();
+            _prevCounts = new List<KeyValuePair<TroopsLosses, TroopsLosses>>();
             foreach (TroopsLosses entry in newLosses)
             {
-                _prevCounts.Add(new KeyValuePair<TroopsLosses, Dictionary<int, long>>(entry, new Dictionary<int, long>(entry.Losses.CountByType)));
+                _prevCounts.Add(new KeyValuePair<TroopsLosses, TroopsLosses>(entry, entry.Clone()));
             }
 
             // For each type, losses are used from the last entry backwards until the requested
@@ -147,13 +147,9 @@ namespace Assets.Model.Base.Gameplay.Shop.BlackMarket.Commands
         {
             user.Troops.RemoveTroops(input.Troops);
 
-            foreach (KeyValuePair<TroopsLosses, Dictionary<int, long>> saved in _prevCounts)
+            foreach (KeyValuePair<TroopsLosses, TroopsLosses> saved in _prevCounts)
             {
-                saved.Key.Losses.CountByType.Clear();
-                foreach (KeyValuePair<int, long> pair in saved.Value)
-                {
-                    saved.Key.Losses.CountByType[pair.Key] = pair.Value;
-                }
+                saved.Key.Losses = saved.Value.Losses;
             }
 
             SetWonderBattleLosses(user, _prevWonderBattleLosses);
