@@ -320,9 +320,9 @@ namespace Assets.Model.Base.Gameplay.Units
 				unit.TroopsPayload != null &&
 				unit.TroopsPayload.Order == TroopsOrderId.Return;
 
-			var sectorUnits = FindInSectorUnits();
+			var sectorUnits = isPendingReturn ? FindInSectorUnits() : new List<Unit>();
 
-			foreach (var sectorUnit in sectorUnits.Where(sectorUnit => isPendingReturn && sectorUnit.TargetUserId == unit.TargetUserId && sectorUnit.OwnerUserId == unit.OwnerUserId))
+			foreach (var sectorUnit in sectorUnits.Where(sectorUnit => sectorUnit.TargetUserId == unit.TargetUserId && sectorUnit.OwnerUserId == unit.OwnerUserId))
 			{
 				// Remove troops
 				if (unit.TroopsPayload.Troops != null && !unit.TroopsPayload.Troops.IsEmpty)
