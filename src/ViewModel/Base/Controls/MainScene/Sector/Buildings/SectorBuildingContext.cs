@@ -126,10 +126,10 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
             user = AppModel.ResidentUserContext;
 
             // An existing context is reused only while its class still matches the needed type.
-            var so = user.Sector.GetBuilding(_building);
-            if (so != null)
+            var building = user.Sector.GetBuilding(_building);
+            if (building != null)
             {
-                TypeId = so.TypeId;
+                TypeId = building.TypeId;
             }
             ContextType = GetCurrentNeededContextType(TypeId);
             var curContext = Context.Value != null && Context.Value.GetType() == GetContextClass(ContextType)
@@ -139,7 +139,6 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
             curContext.Set(_building);
             Context.SetValue(curContext);
 
-            var building = user.Sector.GetBuilding(_building);
             if (building != null)
             {
                 var isDefence = BuildingTypeId.BuildingIdsDefence.Contains(building.TypeId);
