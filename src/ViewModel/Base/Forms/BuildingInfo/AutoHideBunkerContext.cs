@@ -20,7 +20,6 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         public readonly Property<List<int>> TroopKindsIndexes = new Property<List<int>>(new List<int>());
         public readonly BoolProperty IsVisible = new BoolProperty();
         private List<TroopsKindId> _troopKindsIds;
-        private bool _isSubscribed;
 
         private readonly List<TroopsKindId> _baseTroopKindsIds = new List<TroopsKindId>
         {
@@ -34,13 +33,11 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         protected override void OnEnabled()
         {
             TroopKindsIndexes.OnChange += UpdateSettings;
-            _isSubscribed = true;
         }
 
         protected override void OnDisabled()
         {
             TroopKindsIndexes.OnChange -= UpdateSettings;
-            _isSubscribed = false;
         }
 
         public void Set(UserReadContext user, SceneObject sceneObject)
@@ -69,7 +66,6 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         {
             // The change handler is detached while setting the value. Without this, a programmatic
             // set would fire UpdateSettings and send a command back to the server.
-            var wasSubscribed = _isSubscribed;
             OnDisabled();
 
             var troopKindsIndexes = new List<int>();
@@ -83,7 +79,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                 }
             }
             TroopKindsIndexes.Set(troopKindsIndexes);
-            if (wasSubscribed)
+            if (Enabled)
                 OnEnabled();
         }
 
