@@ -166,8 +166,13 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
             Subscriber.Enable(so.ConstructionInfo.Constructable.OnConstructionStarted);
             // Only drawings belonging to this technology trigger a refresh. TechId is read when
             // the event fires, so it must already have been set by SetCommonData.
-            Subscriber.Enable(user.Drawings.OnAdded, o => { SceneObjectType drawingType = StaticData.GetDrawingForTechnology(TechId); return drawingType != null && o.TypeId == drawingType.Id; });
-            Subscriber.Enable(user.Drawings.OnRemoved, o => { SceneObjectType drawingType = StaticData.GetDrawingForTechnology(TechId); return drawingType != null && o.TypeId == drawingType.Id; });
+            Func<SceneObject, bool> isOwnDrawing = o =>
+            {
+                SceneObjectType drawingType = StaticData.GetDrawingForTechnology(TechId);
+                return drawingType != null && o.TypeId == drawingType.Id;
+            };
+            Subscriber.Enable(user.Drawings.OnAdded, isOwnDrawing);
+            Subscriber.Enable(user.Drawings.OnRemoved, isOwnDrawing);
             Subscriber.Enable(so.ConstructionInfo.Constructable.OnLevelChanged);
             Subscriber.Enable(user.Buying.OnBuyingUpdated);
             Subscriber.Enable(so.BuyableOnChanged);
