@@ -113,9 +113,8 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
 
         private void UpdateResources()
         {
-            // Clamping to 0..1 and raising positive parts to 1 turns a previously scaled amount
+            // Raising the positive parts to 1 and the rest to 0 turns a previously scaled amount
             // back into the selection marker before rescaling.
-            _resourceTypeSelected.Threshold(new Resources(), new Resources(1, 1, 1, 1, 0, 0, 0));
             _resourceTypeSelected = new Resources(0, _resourceTypeSelected.Money > 0 ? 1 : 0, _resourceTypeSelected.Uranium > 0 ? 1 : 0, _resourceTypeSelected.Titanite > 0 ? 1 : 0, 0, 0, 0);
             if (SliderSelector.Value > 0)
             {
