@@ -47,21 +47,28 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal((int)OfferTypeFilter.Uranium, make.ResourcesSelection.AlienResourceId.Value);
         }
 
-        [Fact]
-        public void ANewOfferAsksBetweenHalfAndTwiceWhatItSellsAndSendsIt()
+        /// <summary>
+        /// Ten caravans of a thousand at most, and three of five hundred, as the server counts them
+        /// for the user.
+        /// </summary>
+        private static void ThreeCaravans()
         {
-            // Ten caravans of a thousand at most.
             EditStatic(s =>
             {
                 s.ConstructionData.MaxCaravanCapacity = 1000;
                 s.ConstructionData.MaxCaravanQuantity = 10;
             });
-            // Three caravans of five hundred, as the server counts them for the user.
             EditUser(u =>
             {
                 u.RawGameData.ConstructionData.CaravanQuantity = 3;
                 u.RawGameData.ConstructionData.CaravanCapacity = 500;
             });
+        }
+
+        [Fact]
+        public void ANewOfferAsksBetweenHalfAndTwiceWhatItSellsAndSendsIt()
+        {
+            ThreeCaravans();
             var make = OpenForm<MakeResourcesOfferContext>(FormType.MakeResourcesOfferForm, new MakeResourcesOfferContext.State { MySelected = OfferTypeFilter.Money, AlienSelected = OfferTypeFilter.Uranium });
 
             SignedInSession.Run(() => make.SellInputSelector.Set(7));
@@ -82,17 +89,8 @@ namespace Assembly_CSharp.Tests.Forms
         [Fact]
         public void AnOfferSentAgainAfterAFaultSellsOnlyTheResourceNowChosen()
         {
-            EditStatic(s =>
-            {
-                s.ConstructionData.MaxCaravanCapacity = 1000;
-                s.ConstructionData.MaxCaravanQuantity = 10;
-            });
-            EditUser(u =>
-            {
-                u.RawGameData.ConstructionData.CaravanQuantity = 3;
-                u.RawGameData.ConstructionData.CaravanCapacity = 500;
-                u.Resources.Add(new Resources(0, 0, 0, 100, 0, 0, 0));
-            });
+            ThreeCaravans();
+            EditUser(u => u.Resources.Add(new Resources(0, 0, 0, 100, 0, 0, 0)));
             var make = OpenForm<MakeResourcesOfferContext>(FormType.MakeResourcesOfferForm, new MakeResourcesOfferContext.State { MySelected = OfferTypeFilter.Money, AlienSelected = OfferTypeFilter.Uranium });
             SignedInSession.Run(() => make.SellInputSelector.Set(7));
             SignedInSession.SetNextFault("TradingOffers.AddOffer", ErrorCode.Generic_ObjectNotFound, "refused");
