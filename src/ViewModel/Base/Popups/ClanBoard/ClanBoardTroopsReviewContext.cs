@@ -47,6 +47,21 @@ namespace Assets.ViewModel.Base.Popups.ClanBoard {
 
             var message = CurrentState.Message;
             RankIndexes.Set(message.AvailableForRanks.Select(i => AllianceMemberRankHelper.GetUIRankIndex(i)).ToList());
+            var storedKinds = new List<int>();
+            if ((message.RequestedTroopsKind & TroopsKindToReview.Attacking) != 0) {
+                storedKinds.Add(0);
+            }
+            if ((message.RequestedTroopsKind & TroopsKindToReview.Defensive) != 0) {
+                storedKinds.Add(1);
+            }
+            if ((message.RequestedTroopsKind & TroopsKindToReview.Recon) != 0) {
+                storedKinds.Add(2);
+            }
+            // A message without requested kinds (a global event) keeps the default; a lifted null
+            // would pass every check above.
+            if (message.RequestedTroopsKind.HasValue) {
+                TroopKindsIndexes.Set(storedKinds);
+            }
             if (message.EventTime.HasValue) {
                 // The stored absolute event time turns into an offset from current server time; an
                 // event already past gives a negative span.
