@@ -167,6 +167,11 @@ namespace Assets.ViewModel.Base.Popups
         {
             Resources boostCost = user.Shop.GetInstantObjectBoostPrice(so);
 
+            if (boostCost == null)
+            {
+                return;
+            }
+
             // The price is a floating amount, so anything within epsilon of zero counts as free.
             _isFree = boostCost.GoldMoney <= Constants.DoubleEpsilon;
 
