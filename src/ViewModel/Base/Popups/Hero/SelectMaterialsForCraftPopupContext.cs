@@ -47,6 +47,7 @@ namespace Assets.ViewModel.Base.Popups.Hero
             CraftMaterialType sceneObject = StaticData.Current.HeroData.GetCraftMaterialType(typeId);
             MaterialName.Set(sceneObject.Name);
             var userMaterialGrades = user.Hero.HeroData.CraftMaterials.MaterialGradesByType[typeId];
+            Materials.Clear();
             for (int i = 0; i < CurrentState.AvailableMaterialGrades.Length; i++)
             {
                 var materialData = new MaterialItemData
