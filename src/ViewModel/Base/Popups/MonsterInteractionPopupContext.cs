@@ -161,10 +161,13 @@ namespace Assets.ViewModel.Base.Popups
         }
 
         /// <summary>
-        /// Relies on Refresh having set _type and _monsterTimeFound beforehand.
+        /// Does nothing until Refresh has set _type and _monsterTimeFound.
         /// </summary>
         protected override void RefreshOnNormalized(UserReadContext user)
         {
+            if (_type == null)
+                return;
+
             TimeSpan monsterLife = AppModel.ServerTime.UtcNow - _monsterTimeFound;
             bool isMonsterEscaped = monsterLife.TotalMinutes >= _type.TimeToEscapeMinutes;
             if (isMonsterEscaped)
@@ -237,7 +240,7 @@ namespace Assets.ViewModel.Base.Popups
             bool heroInBunker;
             using (UserReadContext user = AppModel.ReadUser())
             {
-                if (!CanSendHero(user, BatchStrikesEnergyCost.Value))
+                if (_type == null || !CanSendHero(user, BatchStrikesEnergyCost.Value))
                     return;
 
                 heroInBunker = user.Hero.State == Assets.Model.Base.Gameplay.Hero.Data.HeroState.InBunker;
