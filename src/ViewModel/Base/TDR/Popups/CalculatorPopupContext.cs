@@ -103,14 +103,13 @@ namespace Assets.ViewModel.Base.TDR.Popups
 
 			string newValue = textField.Value + callerName;
 
-			// Parsing removes leading zeros, so typing 5 after "0" gives "5". Clamping keeps a
-			// value inside the int range only while the maximum has fewer digits than
-			// int.MaxValue.
-			int newInt = int.Parse(newValue);
+			// Parsing removes leading zeros, so typing 5 after "0" gives "5". Values below the
+			// int range are clamped to the minimum even while it is ignored during input.
+			long newInt = long.Parse(newValue);
 
 			if (newInt > _maxValue)
 				newInt = _maxValue;
-			else if ((!_ignoreMinDuringInput) && (newInt < _minValue))
+			else if ((!_ignoreMinDuringInput || newInt < int.MinValue) && (newInt < _minValue))
 				newInt = _minValue;
 
 			textField.Set(newInt.ToString());
@@ -118,11 +117,15 @@ namespace Assets.ViewModel.Base.TDR.Popups
 
 		private void ApplyData()
 		{
-			// Only the minimum is enforced here, because AddSymbol already capped the maximum.
+			// Both bounds are enforced here, because a sign change can leave a value out of range.
 			if (int.Parse(TargetXPos.Value) < _minValue)
 				TargetXPos.Set(_minValue);
+			else if (int.Parse(TargetXPos.Value) > _maxValue)
+				TargetXPos.Set(_maxValue);
 			if (int.Parse(TargetYPos.Value) < _minValue)
 				TargetYPos.Set(_minValue);
+			else if (int.Parse(TargetYPos.Value) > _maxValue)
+				TargetYPos.Set(_maxValue);
 
 			if (CurrentState.OnOkClickAction != null)
 				CurrentState.OnOkClickAction(new CalculatorDataFields { FirstField = TargetXPos.Value, SecondField = TargetYPos.Value });
