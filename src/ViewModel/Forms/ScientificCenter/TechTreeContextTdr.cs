@@ -156,7 +156,15 @@ namespace Assets.ViewModel.Forms.ScientificCenter
         {
             if (context.Type != null)
             {
-                RefreshTechnology(user, user.Technologies[context.Type.Id]);
+                var so = user.Technologies[context.Type.Id];
+                if (so != null)
+                {
+                    RefreshTechnology(user, so);
+                }
+                else
+                {
+                    context.SetLevelParams(user);
+                }
             }
         }
 
