@@ -59,16 +59,11 @@ namespace Assets.Views.Base.Common.Binding
                     CameraZoomerScript.enabled = string.Equals(_property.GetRawValue().ToString(), CompareWith);
                     break;
                 case ComparatorType.Greater:
-                    // Greater and Less compare as ordinal strings, not numbers, so "10" is less
-                    // than "9".
-                    CameraZoomerScript.enabled = String.CompareOrdinal(_property.GetRawValue().ToString(),
-                        CompareWith)
-                                                 > 0;
+                    // Greater and Less compare as numbers when both sides parse, else as ordinal strings.
+                    CameraZoomerScript.enabled = ZoomCamera.CompareValue(_property.GetRawValue(), CompareWith) > 0;
                     break;
                 case ComparatorType.Less:
-                    CameraZoomerScript.enabled = String.CompareOrdinal(_property.GetRawValue().ToString(),
-                        CompareWith)
-                                                 < 0;
+                    CameraZoomerScript.enabled = ZoomCamera.CompareValue(_property.GetRawValue(), CompareWith) < 0;
                     break;
             }
             base.OnChange();

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using Assets.Views.Base.Common.Binding2.SynchBlock;
 using UnityEngine;
 
@@ -103,16 +105,25 @@ namespace Assets.Views.Base.Common.Cameras
                     enabled = string.Equals(propValue.ToString(), comporeWith);
                     break;
                 case CameraZoomDisableBindingSynchBlock.ComparatorType.Greater:
-                    // This is an ordinal string comparison, not a numeric one: "10" sorts below
-                    // "9".
-                    enabled = string.CompareOrdinal(propValue.ToString(), comporeWith) > 0;
+                    // Numbers compare as numbers when both sides parse, else as ordinal strings.
+                    enabled = CompareValue(propValue, comporeWith) > 0;
                     break;
                 case CameraZoomDisableBindingSynchBlock.ComparatorType.Less:
-                    enabled = string.CompareOrdinal(propValue.ToString(), comporeWith) < 0;
+                    enabled = CompareValue(propValue, comporeWith) < 0;
                     break;
                 default:
                     break;
             }
+        }
+
+        internal static int CompareValue(object value, string compareWith)
+        {
+            double left, right;
+            if (double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float,
+                    CultureInfo.InvariantCulture, out left) &&
+                double.TryParse(compareWith, NumberStyles.Float, CultureInfo.InvariantCulture, out right))
+                return left.CompareTo(right);
+            return string.CompareOrdinal(value.ToString(), compareWith);
         }
 
         public abstract void PerformZoomChange(Vector2? target, float wheelValue);
