@@ -186,19 +186,20 @@ namespace Assets.Views.Base.Common.Binding.Collections
 
         protected virtual void OnItemsRangeInsert(int position, IEnumerable<IContext> insertedItems)
         {
+            var items = insertedItems.ToList();
             for (int i = 0; i < _currentGameObjects.Count; i++)
             {
                 var go = _currentGameObjects[i];
 
                 int goIndex;
-                // Existing items shift up only once even though several items are inserted;
+                // Existing items shift up by the number of inserted items;
                 // insertedItems then take consecutive positions from position.
                 if (int.TryParse(go.name, out goIndex) && (goIndex >= position))
                 {
-                    go.name = string.Format("{0}", goIndex + 1);
+                    go.name = string.Format("{0}", goIndex + items.Count);
                 }
             }
-            foreach (var item in insertedItems)
+            foreach (var item in items)
             {
                 InstantiateAndInsert(item, position++);
             }
@@ -271,8 +272,8 @@ namespace Assets.Views.Base.Common.Binding.Collections
                     InitItem(instance, itemContext, index);
                 }, false);
 
-            // The list is in creation order, not index order, so GetItemByIndex returns the n-th
-            // object added, which can differ from collection index n.
+            // The list is in creation order, not index order, so GetItemByIndex looks items up
+            // by name rather than by list position.
             _currentGameObjects.Add(go);
 
             return go;
@@ -383,12 +384,14 @@ namespace Assets.Views.Base.Common.Binding.Collections
 
         public GameObject GetItemByIndex(int index)
         {
-            return _currentGameObjects.ElementAtOrDefault(index);
+            var name = index.ToString(CultureInfo.InvariantCulture);
+            return _currentGameObjects.FirstOrDefault(go => go && go.name == name);
         }
 
         public int GetIndexByItem(GameObject item)
         {
-            return _currentGameObjects.FindIndex(child => child == item);
+            int index;
+            return _currentGameObjects.Contains(item) && int.TryParse(item.name, out index) ? index : -1;
         }
     }
 }
