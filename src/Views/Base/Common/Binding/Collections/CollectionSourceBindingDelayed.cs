@@ -11,11 +11,23 @@ namespace Assets.Views.Base.Common.Binding.Collections
     {
         private bool _running;
 
-        private readonly Stack<Context> _items = new Stack<Context>();
+        private readonly Queue<Context> _items = new Queue<Context>();
+
+        private void OnDisable()
+        {
+            // Unity stops coroutines on disable, so the drain loop no longer runs.
+            _running = false;
+        }
+
+        protected override void OnEnabled()
+        {
+            if (_items.Count > 0)
+                StartCoroutine(AddItemsCoroutine());
+        }
 
         private IEnumerator AddItemsCoroutine()
         {
-            // Only one coroutine drains the stack; later calls just add to it.
+            // Only one coroutine drains the queue; later calls just add to it.
             if (_running)
                 yield break;
             _running = true;
@@ -23,11 +35,10 @@ namespace Assets.Views.Base.Common.Binding.Collections
             while (_items.Count > 0)
             {
                 yield return null;
-                // The stack hands back the last pushed item first, so a range comes out in reverse
-                // order.
-                var item = _items.Pop();
-                // Each item goes at Collection.Count - 1, whatever the position given.
-                base.OnItemInsert(Collection.Count - 1, item);
+                // Items come out in the order they were inserted. Inserts always append, so the
+                // pending items are the collection's tail and this one goes just before them.
+                var item = _items.Dequeue();
+                base.OnItemInsert(Collection.Count - _items.Count - 1, item);
             }
             
             _running = false;
@@ -37,15 +48,22 @@ namespace Assets.Views.Base.Common.Binding.Collections
         {
             foreach (var item in insertedItems)
             {
-                _items.Push((Context) item);
+                _items.Enqueue((Context) item);
             }
             StartCoroutine(AddItemsCoroutine());
         }
 
         protected override void OnItemInsert(int position, Context item)
         {
-            _items.Push(item);
+            _items.Enqueue(item);
             StartCoroutine(AddItemsCoroutine());
+        }
+
+        protected override void OnItemsClear()
+        {
+            // Items not shown yet belong to the cleared list; a rebind queues them again.
+            _items.Clear();
+            base.OnItemsClear();
         }
     }
 }
