@@ -355,6 +355,7 @@ namespace Assets.Views.Base.Common.Binding.Core
             int ignoreCount = ignoreMasterPath == null ? -1 : ignoreMasterPath.IgnoreCount;
 
             Transform currentGo = gameObject.transform;
+            _dataContexts.Clear();
             // j counts contexts found so far. The walk stops after depth+1 contexts or at the
             // root.
             for (int j = 0; currentGo != null && j <= depth; currentGo = currentGo.parent)
