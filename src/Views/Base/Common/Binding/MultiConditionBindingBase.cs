@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using UnityEngine;
@@ -155,7 +156,7 @@ namespace Assets.Views.Base.Common.Binding {
 			// CompareWith must be numeric text or double.Parse throws, and an empty one counts as
 			// 0. Boolean means the value is non-zero. For Equal, 2.00005 matches 2 because the gap
 			// is under 0.0001. Empty has no case here and gives false.
-			double compareWith = !string.IsNullOrEmpty(data.CompareWith) ? double.Parse(data.CompareWith) : 0;
+			double compareWith = !string.IsNullOrEmpty(data.CompareWith) ? double.Parse(data.CompareWith, CultureInfo.InvariantCulture) : 0;
 			switch (data.Comparator) {
 				case PropertyData.ComparatorType.Boolean:
 					changed = Math.Abs(value) > 0.0001;
@@ -182,7 +183,7 @@ namespace Assets.Views.Base.Common.Binding {
 			bool result = false;
 			if (data.Collection != null) {
 				if (data.Comparator == PropertyData.ComparatorType.Empty) {
-					result = data.Collection.Count > 0;
+					result = data.Collection.Count == 0;
 				} else {
 					// Other comparators treat the item count as a number, so Greater with
 					// CompareWith "3" is true for 4 items.
