@@ -91,6 +91,7 @@ namespace Assets.Views.Base.Common.Binding.UI
             SetWidgetWidth();
             UpdateWidgets();
             ResetLayout();
+            _createdGo.SetActive(_active);
         }
 
         private void UpdateWidgets()
