@@ -128,7 +128,7 @@ namespace Assets.Views.Base.Common.Binding.UI
 		private void MoveSmoothly ()
 		{
 			_offsetYTween += _moveVelocity;
-			StartCoroutine ("MoveSmoothlyStart", _moveVelocity);
+			StartCoroutine ("MoveSmoothlyStart", Mathf.RoundToInt (_moveVelocity));
 		}
 
 		private IEnumerator MoveSmoothlyStart (int offsetY)
