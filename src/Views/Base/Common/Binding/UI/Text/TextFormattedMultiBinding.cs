@@ -45,7 +45,7 @@ namespace Assets.Views.Base.Common.Binding.UI.Text
             if (firstValue == null)
                 return;
 
-            var parameters = new object[FormatsList.Count - 1];
+            var parameters = new object[Values.Length - 1];
 
             var firstFormat = FormatsList[0].Formats[0];
 
