@@ -348,6 +348,7 @@ namespace Assets.Views.Base.Common.Binding2
             return;
 
          _controllersUpdated = true;
+         _dataContexts.Clear();
 
          var maxDepth = 0;
 
