@@ -18,6 +18,11 @@ public class EventDelegate
 
     private Callback mCallback;
 
+    /// <summary>
+    /// Removed from its list once it has run.
+    /// </summary>
+    public bool oneShot;
+
     public EventDelegate(Callback call)
     {
         mCallback = call;
@@ -86,6 +91,10 @@ public class EventDelegate
             if (del != null)
             {
                 del.Execute();
+                if (del.oneShot)
+                {
+                    list.Remove(del);
+                }
             }
         }
     }
@@ -126,6 +135,14 @@ public class EventDelegate
     /// </summary>
     public static EventDelegate Add(List<EventDelegate> list, Callback callback)
     {
+        return Add(list, callback, false);
+    }
+
+    /// <summary>
+    /// Adds the callback unless the list already holds it; a one-shot one leaves the list once it has run.
+    /// </summary>
+    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+    {
         if (list == null)
         {
             return null;
@@ -138,6 +155,7 @@ public class EventDelegate
             }
         }
         var del = new EventDelegate(callback);
+        del.oneShot = oneShot;
         list.Add(del);
         return del;
     }

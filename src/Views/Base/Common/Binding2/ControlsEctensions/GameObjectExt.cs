@@ -37,7 +37,7 @@ namespace Assets.Views.Base.Common.Binding2.ControlsEctensions
                }
                else
                {
-                  tweener.AddOnFinished(() => { @this.SetActive(false); });
+                  EventDelegate.Add(tweener.onFinished, () => { @this.SetActive(false); }, true);
                }
                break;
             case
@@ -56,7 +56,7 @@ namespace Assets.Views.Base.Common.Binding2.ControlsEctensions
                }
                else
                {
-                  tweener.AddOnFinished(method);
+                  EventDelegate.Add(tweener.onFinished, method, true);
                }
                break;
          }
