@@ -225,6 +225,8 @@ namespace Assets.Views.Base.Common.Binding2.Core
 		{
 			_target = target;
 			_name = methodName;
+			_property = null;
+			_field = null;
 		}
 
 		public override string ToString()
