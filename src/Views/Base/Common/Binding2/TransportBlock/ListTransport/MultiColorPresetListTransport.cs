@@ -20,8 +20,8 @@ namespace Assets.Views.Base.Common.Binding2.TransportBlock.ListTransport
             {
                 case GlobalColorsList.ColorsListType.ResourcesText:
                 case GlobalColorsList.ColorsListType.ColorPreset:
-                    // Appends on every call, so Items grows each update; indexes still land on the
-                    // first copy.
+                    // Refills Items from the global list on every call.
+                    Items.Clear();
                     Items.AddRange(GlobalColorsList.GetColors(ColorsType));
                     break;
                 default:
