@@ -123,6 +123,27 @@ namespace Assets.Views.Base.Common.BindingListeners
 			}
 		}
 
+		protected void OnDestroy()
+		{
+			if (Binding)
+			{
+				Binding.OnBindingValueProcessed -= OnChange;
+			}
+			if (Localizer)
+			{
+				Localizer.OnLocalized -= OnChange;
+			}
+			if (Layout)
+			{
+				Layout.OnRepostion -= OnChange;
+			}
+			if (Widget)
+			{
+				Widget.OnSizeChanged -= OnChange;
+				Widget.OnPositionChanged -= OnChange;
+			}
+		}
+
 		protected virtual void OnStart()
 		{
 		}
