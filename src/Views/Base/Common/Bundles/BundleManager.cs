@@ -29,6 +29,7 @@ namespace Assets.Views.Base.Common.Bundles
         private readonly List<BundleProcessingItem> _loadingBundles = new List<BundleProcessingItem>();
         private readonly List<BundleProcessingItem> _loadedBundles = new List<BundleProcessingItem>();
         private readonly Dictionary<BundleProcessingItem, AssetBundle> _cachedAssetBundles = new Dictionary<BundleProcessingItem, AssetBundle>();
+        private readonly List<AssetBundle> _openParentAssetBundles = new List<AssetBundle>();
 
         private Manifest _manifest;
         private string _localePrefix;
@@ -144,6 +145,7 @@ namespace Assets.Views.Base.Common.Bundles
 
             // Clean up cached bundles.
             _cachedAssetBundles.Clear();
+            UnloadOpenParentAssetBundles();
 
             if (ClearedUp != null)
             {
@@ -211,6 +213,19 @@ namespace Assets.Views.Base.Common.Bundles
 
             // Clean up cached bundles.
             _cachedAssetBundles.Clear();
+            UnloadOpenParentAssetBundles();
+        }
+
+        private void UnloadOpenParentAssetBundles()
+        {
+            foreach (var parentBundle in _openParentAssetBundles)
+            {
+                if (parentBundle)
+                {
+                    parentBundle.Unload(true);
+                }
+            }
+            _openParentAssetBundles.Clear();
         }
 
         public void SetLocale(CultureInfo cultureInfo)
@@ -423,6 +438,7 @@ namespace Assets.Views.Base.Common.Bundles
 
             if (loadedProcessing != null && loadedProcessing.IsWaitng())
             {
+                loadedProcessing.AddReference(bundleItem);
                 return null;
             }
 
@@ -1139,6 +1155,10 @@ namespace Assets.Views.Base.Common.Bundles
             {
                 // All assets were loaded, unloading AssetBundle, but save all asset objects
                 assetBundle.Unload(false);
+            }
+            else if (!_openParentAssetBundles.Contains(assetBundle))
+            {
+                _openParentAssetBundles.Add(assetBundle);
             }
             return true;
         }
