@@ -35,6 +35,8 @@ namespace Assets.Views.Base.Common.Buttons
             if (Target == null)
                 return;
 
+            _baseAlpha = Target.alpha;
+
             if (OnClickBinding == null)
                 OnClickBinding = Target.transform.GetComponent<NguiOnClickBinding>();
 
@@ -98,7 +100,7 @@ namespace Assets.Views.Base.Common.Buttons
                 Tweener.enabled = false;
                 Target.alpha = _baseAlpha;
             }
-            else if (Math.Abs(_baseAlpha) > 0.0001f)
+            else if (!Tweener.enabled && Math.Abs(_baseAlpha) > 0.0001f)
             {
                 _baseAlpha = Target.alpha;
                 Tweener.from = _baseAlpha;
