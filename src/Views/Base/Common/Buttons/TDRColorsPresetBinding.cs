@@ -105,8 +105,8 @@ namespace Assets.Views.Base.Common.Buttons
         
         private static bool StringComparer(string value, ColorData colorData)
         {
-            // String matching is exact and case-sensitive; a null property value throws here.
-            return value.Equals(colorData.PropertyValue);
+            // String matching is exact and case-sensitive; a null property value matches only a null entry.
+            return string.Equals(value, colorData.PropertyValue);
         }
 
         private int SearchIndexFor<T>(object rawValue, List<ColorData> colors, Func<T,ColorData, bool> comparer)
