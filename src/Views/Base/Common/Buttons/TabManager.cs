@@ -259,6 +259,7 @@ namespace Assets.Views.Base.Common.Buttons
 						else
 						{
 							_selectedTabs[0].Target = Tabs[index];
+							_selectedTabs[0].IsLocked = IsItemLocked(index);
 						}
 						_selectedTabs[0].Target.SetActive(true);
 					}
@@ -277,8 +278,9 @@ namespace Assets.Views.Base.Common.Buttons
 						else
 						{
 							_selectedButtons[0].Target = Buttons[index].GetComponent<TabButton>();
+							_selectedButtons[0].IsLocked = IsItemLocked(index);
 						}
-						if (_selectedButtons[0] != null)
+						if (_selectedButtons[0].Target != null)
 						{
 							_selectedButtons[0].Target.IsSelected = true;
 						}
@@ -323,6 +325,10 @@ namespace Assets.Views.Base.Common.Buttons
 			{
 				foreach (var selectedButton in _selectedButtons)
 				{
+					if (selectedButton.Target == null)
+					{
+						continue;
+					}
 					selectedButton.Target.IsSelected = selectedButton.IsLocked
 														&& LockedItemsState == LockedState.Enabled;
 				}
@@ -388,15 +394,15 @@ namespace Assets.Views.Base.Common.Buttons
 			else
 			{
 				// Removal needs the index to be selected and not locked; with RadioButtonBehavior,
-				// unlocked selections must not drop below one. Otherwise the index is added again,
-				// even if already present.
+				// unlocked selections must not drop below one. Otherwise the index is added when it
+				// is not already present.
 				if (_selectedIndexes.Contains(index)
 						&& (_selectedIndexes.Count - _lockedIndexes.Count != 1 || !RadioButtonBehavior)
 						&& !_lockedIndexes.Contains(index))
 				{
 					_selectedIndexes.Remove(index);
 				}
-				else
+				else if (!_selectedIndexes.Contains(index))
 				{
 					_selectedIndexes.Add(index);
 				}
