@@ -116,7 +116,7 @@ namespace Assets.Views.Base.Common.Cameras
             ConvertBoundsWorldToScreen(bounds, cam);
             var pos = new Vector2(bounds[0].x, bounds[0].y);
            
-            var rect = new Rect(pos, _selfWidget.localSize);
+            var rect = new Rect(pos, new Vector2(bounds[2].x - bounds[0].x, bounds[2].y - bounds[0].y));
             
             // The touch is scaled by the same pixel adjustment as the corners, so both are in one
             // coordinate space.
