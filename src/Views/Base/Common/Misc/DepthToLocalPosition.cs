@@ -14,9 +14,9 @@ namespace Assets.Views.Base.Common.Misc
         {
             get
             {
-                // The getter reads local Y, but the setter writes local Z. The two are scaled by
-                // Factor, so a Factor of zero makes the getter divide by zero.
-                return (int)(transform.localPosition.y / Factor);
+                // The getter and the setter both use local Z, as sector depth does. The two are
+                // scaled by Factor, so a Factor of zero makes the getter divide by zero.
+                return (int)(transform.localPosition.z / Factor);
             }
             set
             {
