@@ -102,6 +102,9 @@ namespace Assets.Views.Base.Controls.Bindings
             {
                 AnimationEnabledProperty.OnChange -= OnAnimationStateChanged;
             }
+
+            if (Tweener != null)
+                Tweener.OnStateChanged -= OnStateChanged;
         }
 
         /// <summary>
