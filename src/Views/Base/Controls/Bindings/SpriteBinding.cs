@@ -39,6 +39,9 @@ namespace Assets.Views.Base.Controls.Bindings
 
 			Unsubscribe( ref _stringProperty );
 			Unsubscribe(ref _spriteDataProperty);
+			Unsubscribe( ref _contentIdInt );
+			Unsubscribe( ref _contentIdLong );
+			Unsubscribe( ref _sceneObjectType );
 		}
 		
 		protected override void Bind()
@@ -111,7 +114,7 @@ namespace Assets.Views.Base.Controls.Bindings
 			{
 				foreach( UIAtlas atlas in Atlases )
 				{
-					sprite = atlas.GetSprite( frameName );
+					sprite = atlas.GetSprite( SpriteReceiver.spriteName );
 					if( sprite != null )
 					{
 						SpriteReceiver.atlas = atlas;
