@@ -93,6 +93,10 @@ namespace Assets.Views.Base.Controls.Bindings
 		protected override void Unbind()
 		{
 			Unsubscribe( ref _tabIndex );
+			Unsubscribe( ref _multiselectEnabled );
+			Unsubscribe( ref _tabIndexes );
+			Unsubscribe( ref _lockedTabIndexes );
+			base.Unbind();
 		}
 		
 		protected override void OnChange()
