@@ -55,6 +55,11 @@ namespace Assets.Views.Base.Controls.Bindings
 			Unsubscribe( ref _seconds );
 			Unsubscribe( ref _simulateTime );
 			Unsubscribe( ref _isVisible );
+
+			if( TimerReceiver != null )
+			{
+				TimerReceiver.TimeoutCallback -= OnTimeout;
+			}
 		}
 
 		protected override void Bind()
