@@ -136,7 +136,7 @@ namespace Assets.Views.Base.Controls.MainScene.Map.Rulers
                     break;
             }
 
-            int currentWidthStep = _draggableScale > ZoomRangeFringe ? (int)_cellSize * ZoomRangeSmall : (int) _cellSize * ZoomRangeLarge;
+            float currentWidthStep = _draggableScale > ZoomRangeFringe ? _cellSize * ZoomRangeSmall : _cellSize * ZoomRangeLarge;
 
             // The remainder of the pan inside one tick step shifts the ticks smoothly between
             // relabels.
