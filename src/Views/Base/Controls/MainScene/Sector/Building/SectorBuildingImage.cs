@@ -86,6 +86,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector.Building
             // Old content is destroyed first, so a new target never keeps showing the previous
             // model.
             RemoveContent();
+            _loadingTargetName = null;
 
             _targetName = targetName;
             _targetPath = targetPath;
@@ -159,6 +160,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector.Building
                 return;
 
             _content = NGUITools.AddChild(gameObject, contentTemplate);
+            _content.transform.localPosition = new Vector3(_offsetX, _offsetY, 0);
             _contentWidget = _content.GetComponent<UIWidget>();
             _content.name = targetName;
 
@@ -190,7 +192,8 @@ namespace Assets.Views.Base.Controls.MainScene.Sector.Building
             _loadingTargetName = contentName;
 
             Log.InfoFormat("SectorBuildingImage: Starting load content = {0}", _loadingTargetName);
-            var obj = AppView.Bundles.GetOrWaitGameObject(contentName, false, OnObjectLoaded, null);
+            // A load that a later target replaced is ignored when it ends.
+            var obj = AppView.Bundles.GetOrWaitGameObject(contentName, false, loaded => { if (_loadingTargetName == contentName) OnObjectLoaded(loaded); }, null);
             // The object may already be available. In that case the callback is run here directly.
             if (obj) OnObjectLoaded(obj);
         }
