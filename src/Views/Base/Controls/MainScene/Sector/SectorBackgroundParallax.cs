@@ -62,9 +62,9 @@ namespace Assets.Views.Base.Controls.MainScene.Sector {
 
         private void CheckCameraScale() {
             // Zoom is mapped linearly onto the scale, with Zoom equal to MaxZoom giving MaxScale
-            // and Zoom 0 giving 1. For example, with MaxScale 2 and MaxZoom 3, a Zoom of 1 gives
-            // 1/2 × 1 + 1 = 1.5.
-            _currentScale = (MaxScale - 1f) / (_targetZoom.MaxZoom - 1f) * _targetZoom.Zoom + 1f;
+            // and Zoom equal to MinZoom giving 1. For example, with MaxScale 2, MinZoom 1 and
+            // MaxZoom 3, a Zoom of 2 gives 1/2 × 1 + 1 = 1.5.
+            _currentScale = (MaxScale - 1f) / (_targetZoom.MaxZoom - _targetZoom.MinZoom) * (_targetZoom.Zoom - _targetZoom.MinZoom) + 1f;
             _gameObjectTransform.localScale = new Vector3(_currentScale, _currentScale, _currentScale);
         }
     }
