@@ -230,6 +230,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
 			_context = null;
 
             BuildingsOnItemsClear();
+            TreasuresOnItemsClear();
             StaticEvent.Unsubscribe<AppView.MemoryWarningData>(OnMemoryWarningReceived);
 		}
 
@@ -464,6 +465,15 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
 
 		private void BuildingsOnItemRemove(int position)
 		{
+			// Pending inserts are built now, so _views is aligned with the collection again.
+			StopCoroutine("CreateViewsAsync");
+			while (_viewsToAdd.Count != 0)
+			{
+				var first = _viewsToAdd.First();
+				_views.Insert(first.Key, CreateElement(first.Value));
+				_viewsToAdd.Remove(first.Key);
+			}
+
 			var view = _views[position];
 			DestroyElement(view);
 			_views.RemoveAt(position);
