@@ -146,14 +146,17 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
 
             if (position.Flipped) { int tmp = width; width = height; height = tmp; }
             // Every covered cell must hold exactly the wanted passability. Coordinates outside the
-            // grid are clamped to the nearest edge cell, so they take that cell's value rather
-            // than failing.
+            // grid fail the check.
             for (int x = position.X; x < position.X + width; x++)
             {
                 for (int y = position.Y; y < position.Y + height; y++)
                 {
-                    int cx = Mathf.Clamp(x, 0, cellsSizeX - 1);
-                    int cy = Mathf.Clamp(y, 0, cellsSizeY - 1);
+                    if (x < 0 || x >= cellsSizeX || y < 0 || y >= cellsSizeY)
+                    {
+                        return false;
+                    }
+                    int cx = x;
+                    int cy = y;
                     if (cells[cx, cy] != passabilityType)
                     {
                         return false;
