@@ -107,7 +107,9 @@ namespace Assets.Views.Base.Controls
                 var outStr2 = DateFormatHelper.GetDateTimeStringPreAllocated(_timeData, _formatterData);
                 if (outStr2 != null)
                 {
-                    _label.text = outStr2;
+                    // An empty format shows the bare time string.
+                    var format = LocalizedFormat;
+                    _label.text = string.IsNullOrEmpty(format) ? outStr2 : string.Format(format, outStr2);
                 }
             }
 
