@@ -27,8 +27,7 @@ namespace Assets.Views.Controls
             base.Refresh();
             foreach (var widget in DependentWidgets.Where(widget => widget != null))
             {
-                // The z scale is set to 0.
-                widget.transform.localScale = new Vector3(ScaleValue, ScaleValue, 0);
+                widget.transform.localScale = new Vector3(ScaleValue, ScaleValue, 1f);
             }
         }
     }

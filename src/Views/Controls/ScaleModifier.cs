@@ -69,7 +69,7 @@ namespace Assets.Views.Controls
                 // Clamped so the target only shrinks: container 800, target 400 gives 2, kept at
                 // 1.
                 if (ScaleValue > 1f) { ScaleValue = 1f; }
-                Target.transform.localScale = new Vector3(ScaleValue, ScaleValue, 0f);
+                Target.transform.localScale = new Vector3(ScaleValue, ScaleValue, 1f);
                 Target.Invalidate(true);
             }
         }

@@ -52,7 +52,7 @@ namespace Assets.Views.Base.Controls
             if (Slave != null)
             {
                 // Without a Master the last ScaleValue is reused, initially 0.
-                Slave.transform.localScale = new Vector3(ScaleValue, ScaleValue, 0f);
+                Slave.transform.localScale = new Vector3(ScaleValue, ScaleValue, 1f);
                 Slave.Invalidate(true);
             }
         }
