@@ -167,7 +167,7 @@ namespace Assets.Views.Base.GlobalMap
             var slotHeight = -1;
             var res = staticChunk.Slots.TryGetValue(gridId, out slotHeight);
 
-            height = slotHeight;
+            height = res ? slotHeight : -1;
 
             return res;
         }
@@ -811,6 +811,7 @@ namespace Assets.Views.Base.GlobalMap
 					// chunkData.Tiles has fixed size
 					// void tiles are presented by null
 					this.Tiles[k].Row.Add(null);
+					c++;
 					i++;
 					continue;
 				}
