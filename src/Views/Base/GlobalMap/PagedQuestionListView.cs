@@ -237,8 +237,8 @@ namespace Assets.Views.Base.GlobalMap {
 
 		/// <summary>
 		/// Positions immediately only when the context is already initialized; otherwise the first
-		/// change event places it. Subscribing here as well as in OnEnable relies on the += of a
-		/// handler already removed by UnsubscribePosChanged in SetContext.
+		/// change event places it. A handler OnEnable attached when the object was switched on is
+		/// removed before subscribing, so only one remains.
 		/// </summary>
 		private void Activate()
 		{
@@ -252,6 +252,7 @@ namespace Assets.Views.Base.GlobalMap {
 				OnMapPosChanged();
 			}
 
+			UnsubscribePosChanged();
 			SubscribePosChanged();
 		}
 
