@@ -57,15 +57,9 @@ namespace Assets.Views.Base.GlobalMap.Troops
                 _flyingTime = 1;
             }
 
-            // Time already spent in the start phase is taken off the totals so the start wait
-            // restarts at zero.
-            if (AlreadyMoved < StartTime)
-            {
-                MovingTime -= AlreadyMoved;
-                _flyingTime -= AlreadyMoved;
-                AlreadyMoved = 0;
-            }
-            else if (AlreadyMoved > StartTime + _flyingTime)
+            // Time already spent in the start phase stays counted, so only the rest of the start
+            // wait remains and the flight keeps its full length.
+            if (AlreadyMoved > StartTime + _flyingTime)
             {
                 // Beyond the flight phase, the troop is treated as having arrived by pushing past
                 // MovingTime.
@@ -179,7 +173,7 @@ namespace Assets.Views.Base.GlobalMap.Troops
             {
                 _state = GlobalMapTroopState.ToFlying;
             }
-            else if (AlreadyMoved >= finishStart)
+            else if (AlreadyMoved >= finishStart && AlreadyMoved < finishStart + FinishTime)
             {
                 _state = GlobalMapTroopState.ToFinish;
             }
