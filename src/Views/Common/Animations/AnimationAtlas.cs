@@ -60,9 +60,9 @@ namespace Assets.Views.Common.Animations
 
                 if (_material == null)
                 {
-                    // Assigning the first material marks it non-premultiplied without checking the
-                    // shader; only a replacement resets the flag so it is recomputed.
-                    _pma = 0;
+                    // Assigning the first material resets the flag so it is recomputed from the
+                    // shader.
+                    _pma = -1;
                     _material = value;
                 }
                 else
