@@ -246,16 +246,16 @@ namespace Assets.Views.Common.Animations
             _isMoving = false;
             FPSManager.RemoveScrollAccelerationEvent(gameObject.GetHashCode());
 
-            // Callbacks run before the list is cleared, so any callback added while it runs is
-            // cleared too.
-            foreach (var methodToCall in _listOnFinished)
+            // The list is taken and cleared before the callbacks run, so a callback added while
+            // they run waits for the next finished move.
+            var finished = _listOnFinished.ToArray();
+            _listOnFinished.Clear();
+            foreach (var methodToCall in finished)
                 if (methodToCall != null)
                     methodToCall();
 
             if (OnMovingCompleted != null)
                 OnMovingCompleted();
-
-            _listOnFinished.Clear();
         }
     }
 }
