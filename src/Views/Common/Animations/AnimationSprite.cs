@@ -260,8 +260,8 @@ namespace Assets.Views.Common.Animations
 
         public void ClearAnimations()
         {
-            // The Atlas setter calls this with a null atlas too; ResetFrame then dereferences
-            // _atlas whenever any name is still listed.
+            // The Atlas setter calls this with a null atlas too; the list is emptied first, so
+            // ResetFrame has no name to look up.
             AnimationsNames.Clear();
             _framesCount = 0;
             NGUITools.SetDirty(this);
@@ -364,7 +364,7 @@ namespace Assets.Views.Common.Animations
         {
             foreach (var a in AnimationsNames)
             {
-                a.ReferencedAnimation = _atlas.GetAnimation(a.Name);
+                a.ReferencedAnimation = _atlas != null ? _atlas.GetAnimation(a.Name) : null;
             }
 
             // Frame period in seconds: 30 frames per second gives about 0.033.
