@@ -18,6 +18,7 @@ namespace Assets.Views.Common.Animations
         private float _endValue;
         private Vector2 _startPosition;
         private Action _endAction;
+        private Coroutine _moving;
 
         /// <summary>
         /// Restores the zoom and the position captured in Initialize.
@@ -36,13 +37,14 @@ namespace Assets.Views.Common.Animations
         public void Move(MoveDirections direction, float time, Action endAction = null)
         {
             _endAction = endAction;
-            StartCoroutine(Moving(direction, time));
+            _moving = StartCoroutine(Moving(direction, time));
         }
 
         public void ForceStop()
         {
             _endAction = null;
-            StopCoroutine(Moving(MoveDirections.Down, 0.0f));
+            if (_moving != null)
+                StopCoroutine(_moving);
             ChangeViewportRect(0.0f, _endValue);
             CurrentCamera.orthographicSize = 1.0f;
         }
