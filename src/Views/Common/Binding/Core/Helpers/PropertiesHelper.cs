@@ -48,7 +48,7 @@ namespace Assets.Views.Common.Binding.Core.Helpers
         /// </summary>
         protected static bool TryCreateGetter<TParam>(Property p, out Func<TParam> getter)
         {
-            if (p.GetNestedType() == typeof (TParam))
+            if (p != null && p.GetNestedType() == typeof (TParam))
             {
                 var notFoundProperty = p as NotFoundProperty;
                 var pT = (notFoundProperty == null ? p as Property<TParam> : notFoundProperty.Convert<TParam>());
