@@ -56,9 +56,9 @@ namespace Assets.Views.Common.Binding.Core.Helpers
                               {
                                   var v2 = res2();
                                   // Texture size is exposed as (width, height, 0), for example a
-                                  // 256x128 texture gives (256, 128, 0). There is no null check
-                                  // here, unlike the other object branches.
-                                  return new Vector3(v2.width, v2.height, 0);
+                                  // 256x128 texture gives (256, 128, 0). A destroyed or missing
+                                  // texture reads as Vector3.zero, like the other object branches.
+                                  return v2 != null ? new Vector3(v2.width, v2.height, 0) : Vector3.zero;
                               };
                 return true;
             }
