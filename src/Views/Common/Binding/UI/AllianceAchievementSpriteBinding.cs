@@ -70,8 +70,7 @@ namespace Assets.Views.Common.Binding.UI
                 Debug.LogError("AllianceAchievementSpriteBinding: TypeId Property is not found", gameObject);
                 return;
             }
-            // Only a type change triggers a redraw; a later level change alone does not update the
-            // sprite.
+            // A type change or a level change triggers a redraw.
             _typeIdProperty.OnChange += OnChange;
 
             this._achievementLevel = this.FindProperty<int>(this.Level);
@@ -80,6 +79,10 @@ namespace Assets.Views.Common.Binding.UI
             {
                 // A missing level is logged but not fatal; OnChange then uses level 0.
                 Debug.LogError("AllianceAchievementSpriteBinding: Level Property is not found", gameObject);
+            }
+            else
+            {
+                this._achievementLevel.OnChange += OnChange;
             }
         }
 
