@@ -52,6 +52,7 @@ namespace Assets.Views.Common.Binding.UI
 
             foreach (var widget in Object.GetComponentsInChildren<UIWidget>())
             {
+                if (widget.gameObject == Object) continue;
                 SetHsv(widget.gameObject, isDisabled);
             }
 
@@ -86,8 +87,8 @@ namespace Assets.Views.Common.Binding.UI
                     }
                 }
                 if ((isDisabled == false) && _lableColors.ContainsKey(lable) == false) return;
-                // Black labels are left as they are in both directions.
-                if (lable.color == Color.black) return;
+                // Black labels are left as they are when disabling.
+                if (isDisabled && lable.color == Color.black) return;
 
                 var color = isDisabled ? DisabledLableColor : _lableColors[lable];
 
