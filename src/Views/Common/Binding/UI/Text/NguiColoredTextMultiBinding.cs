@@ -36,6 +36,12 @@ namespace Assets.Views.Common.Binding.UI.Text
                 _colorIndexProperty.OnChange += OnChange;
         }
 
+        protected override void Unbind()
+        {
+            base.Unbind();
+            Unsubscribe(ref _colorIndexProperty);
+        }
+
         /// <summary>
         /// Recomputes the color before the base handler runs, so any text it builds already uses
         /// the new index.
