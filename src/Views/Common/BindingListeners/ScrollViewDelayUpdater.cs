@@ -52,6 +52,8 @@ namespace Assets.Views.Common.BindingListeners
 
 		protected void OnDisable()
 		{
+			_coroutineInited = false;
+
 			if (Container != null && EmptyWidget != null && SubscibeOnContainerChanges)
 			{
 				Container.OnSizeChanged -= InitCoroutine;
@@ -80,8 +82,8 @@ namespace Assets.Views.Common.BindingListeners
 
 			ScrollView.ResetPosition();
 
-			// Without an empty widget the flag stays set, so later container changes do not start
-			// the update again.
+			// Without an empty widget the flag stays set until OnDisable, so the update runs once
+			// per enable.
 			if (EmptyWidget == null)
 			{
 				yield break;
