@@ -20,6 +20,7 @@ namespace Assets.Views.Common.BindingListeners
             // Alpha is zeroed first so the fade always starts from invisible; Tween must be
             // assigned or this throws.
             TargetObject.alpha = 0;
+            Tween.ResetToBeginning();
             Tween.PlayForward();
         }
     }
