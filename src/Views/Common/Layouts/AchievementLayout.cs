@@ -54,7 +54,7 @@ namespace Assets.Views.Common.Layouts
                 lines = 0;
             }
             else
-                if (list.Count%_maxPerLine != 0)
+                if ((list.Count - com)%_maxPerLine != 0)
                 {
                     lines++;
                 }
