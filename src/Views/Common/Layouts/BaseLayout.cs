@@ -43,6 +43,7 @@ namespace Assets.Views.Common.Layouts
         }
 
         readonly List<LayoutTarget> _children = new List<LayoutTarget>();
+        readonly List<UIWidget> _skippedWidgets = new List<UIWidget>();
         private bool _childrenValidated;
 
         public event Action OnRepostion;
@@ -160,7 +161,11 @@ namespace Assets.Views.Common.Layouts
                 // Skipped children still get size handlers so their changes trigger relayout, but
                 // they are never positioned.
                 var skipLayout = child.GetComponent<SkipLayout>();
-                if (skipLayout) continue;
+                if (skipLayout)
+                {
+                    _skippedWidgets.Add(w);
+                    continue;
+                }
 
                 target.Layout = child.GetComponent<BaseLayout>();
                 _children.Add(target);
@@ -184,6 +189,13 @@ namespace Assets.Views.Common.Layouts
                 // changed since collection.
                 c.Widget.FinalAlphaChanged -= OnChildChanged;
             }
+            foreach (var s in _skippedWidgets)
+            {
+                if (!s) continue;
+                s.OnSizeChanged -= OnChildChanged;
+                s.FinalAlphaChanged -= OnChildChanged;
+            }
+            _skippedWidgets.Clear();
             _children.Clear();
             _childrenValidated = false;
         }
