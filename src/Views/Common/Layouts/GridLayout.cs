@@ -90,6 +90,7 @@ namespace Assets.Views.Common.Layouts
                 // Wrapping on width only happens when MaxPerLine is zero and the layout already
                 // has a width; a zero width would otherwise push every child onto its own row.
                 var isForceToNextLine = MaxPerLine == 0 && LayoutWidget.localSize.x > 0 && nextHorizontalSize >= LayoutWidget.localSize.x;
+                var lastRowWidth = currentHorizontalSize - Gap.x;
                 
                 if (isForceToNextLine)
                 {
@@ -119,7 +120,7 @@ namespace Assets.Views.Common.Layouts
 
                     if (isForceToNextLine)
                     {
-                        _repositionDict[EnumerationIndex - 1] = totalWidth - Gap.x;
+                        _repositionDict[EnumerationIndex - 1] = lastRowWidth;
                     }
 
                     _repositionDict[EnumerationIndex] = currentHorizontalSize;
@@ -138,12 +139,13 @@ namespace Assets.Views.Common.Layouts
 
                     if (!isForceToNextLine)
                     {
+                        _repositionDict[EnumerationIndex] = currentHorizontalSize;
                         totalHeight += currentVerticalSize + Gap.y;
                         currentHorizontalSize = 0;
                     }
                     else
                     {
-                        _repositionDict[EnumerationIndex - 1] = totalWidth - Gap.x;
+                        _repositionDict[EnumerationIndex - 1] = lastRowWidth;
                     }
                 }
 
@@ -291,7 +293,7 @@ namespace Assets.Views.Common.Layouts
                 // one line.
                 horizontalFillCount = GetElementsInThisLine(maxElementsInLine, 0);
                 verticalFillCount = GetElementsInDependentLine(maxElementsInLine);
-                horizontalFillSize = maxElementsInLine * elementSize.x;
+                horizontalFillSize = horizontalFillCount * elementSize.x;
                 // Example: 7 children, 3 per line, 50 high cells gives ceil(7/3) = 3 lines, 150
                 // before gaps.
                 verticalFillSize = Mathf.CeilToInt((float) ChildrenCount / maxElementsInLine) * elementSize.y;
@@ -301,7 +303,7 @@ namespace Assets.Views.Common.Layouts
                 horizontalFillCount = GetElementsInDependentLine(maxElementsInLine);
                 verticalFillCount = GetElementsInThisLine(maxElementsInLine, 0);
                 horizontalFillSize = Mathf.CeilToInt((float) ChildrenCount / maxElementsInLine) * elementSize.x;
-                verticalFillSize = maxElementsInLine * elementSize.y;
+                verticalFillSize = verticalFillCount * elementSize.y;
             }
 
             // Gaps sit only between cells, so n cells need n - 1 gaps and an empty count gives
@@ -445,12 +447,12 @@ namespace Assets.Views.Common.Layouts
                 // A zero cell size returns 0, which the caller raises to one cell per line.
                 return Mathf.Approximately(elementSize.x, 0f)
                            ? 0
-                           : Mathf.FloorToInt(LayoutWidget.width/elementSize.x);
+                           : Mathf.FloorToInt((LayoutWidget.width + Gap.x)/(elementSize.x + Gap.x));
             }
 
             return Mathf.Approximately(elementSize.y, 0f)
                        ? 0
-                       : Mathf.FloorToInt(LayoutWidget.height/elementSize.y);
+                       : Mathf.FloorToInt((LayoutWidget.height + Gap.y)/(elementSize.y + Gap.y));
         }
 
         /// <summary>
