@@ -58,7 +58,7 @@ namespace Assets.Views.Common.Layouts
             // + 1 steps leave space at both ends. Example: 300 wide, 2 children, no borders gives
             // a step of 100, at 100 and 200.
             var additionalOffset = IncludeBorders ? -1 : 1;
-            var fixedGap = sizableSideLength/(widgetsCount + additionalOffset);
+            var fixedGap = sizableSideLength/Mathf.Max(widgetsCount + additionalOffset, 1);
 
             if (isVerticalLayout)
             {
