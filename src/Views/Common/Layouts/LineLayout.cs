@@ -104,9 +104,9 @@ namespace Assets.Views.Common.Layouts
             // and an offset of 1, so the first becomes 51.
             var childSize = (int) ((sizableSideLength - differentBorders - borderGaps) / widgetsCount);
 
-            // Start and end offsets are left out here, so the offset also includes them, shared as
-            // extra size on the first and last child.
-            var offset = (int) (sizableSideLength - borderGaps - (childSize*widgetsCount));
+            // Start and end offsets are taken out here too, so the offset holds only the remainder,
+            // shared as extra size on the first and last child.
+            var offset = (int) (sizableSideLength - differentBorders - borderGaps - (childSize*widgetsCount));
 
             var index = 0;
 
@@ -117,8 +117,8 @@ namespace Assets.Views.Common.Layouts
                     continue;
                 }
 
-                // The index counts only active children while widgetsCount counts them all, so
-                // with inactive children the last active one may miss its share.
+                // GetChildren already leaves out inactive children, so the index and widgetsCount
+                // count the same children and the last one gets its share.
                 var firstOrLastChildSize = childSize;
 
                 if (index == 0)
@@ -169,12 +169,14 @@ namespace Assets.Views.Common.Layouts
                 maxWidth = Math.Max(maxWidth, isVerticalLayout ? widget.localSize.x : widget.localSize.y);
                 totalLength += isVerticalLayout ? widget.localSize.y : widget.localSize.x;
 
-                // A LayoutGap replaces both the shared Gap and, on the first child, StartOffset in
-                // the length total.
+                // A LayoutGap replaces the shared Gap in the length total; StartOffset is still
+                // added on the first child.
                 var gap = widget.GetComponent<LayoutGap>();
                 if (gap != null)
                 {
                     totalLength += isVerticalLayout ? gap.Gap.y : gap.Gap.x;
+                    if (index == 0)
+                        totalLength += isVerticalLayout ? StartOffset.y : StartOffset.x;
                 }
                 else
                 {
