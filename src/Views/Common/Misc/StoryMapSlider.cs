@@ -229,9 +229,9 @@ namespace Assets.Views.Common.Misc
                 _loadedObjects = new List<GameObject>();
             }
 
-            // _loadedObjects is filled in order, so a cached entry is returned only when the list
-            // is already longer than index.
-            if (_loadedObjects.Count > index)
+            // _loadedObjects is kept aligned with prefab indexes, so a cached entry is returned
+            // only when the slot at index is already filled.
+            if (_loadedObjects.Count > index && _loadedObjects[index] != null)
             {
                 return _loadedObjects[index];
             }
@@ -245,7 +245,11 @@ namespace Assets.Views.Common.Misc
             var prefabObject = ItemsPartsPrefabs[index];
             if (prefabObject != null)
             {
-                _loadedObjects.Add(prefabObject);
+                while (_loadedObjects.Count <= index)
+                {
+                    _loadedObjects.Add(null);
+                }
+                _loadedObjects[index] = prefabObject;
                 return prefabObject;
             }
 
