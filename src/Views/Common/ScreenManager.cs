@@ -119,6 +119,8 @@ namespace Assets.Views.Common
                 Log.InfoFormat("HD Mode settings is {0}", hdModeSetting);
             }
 
+            IsHdModeEnabled = isHdModeEnabled;
+
             int width, height;
             GetActiveSizePt(root, out width, out height);
             var imageScale = (double)w / width / ImagePxPerPt;
