@@ -259,6 +259,15 @@ namespace Assets.Views.Controls.Bindings
             {
                 contentId = ContentIdLong.Value;
             }
+            if (ContentIdInt != null || ContentIdLong != null)
+            {
+                var type = StaticData.Current.SceneObjectTypes.Find(x => x.Id == contentId);
+                SceneObjectType = type != null ? new Property<SceneObjectType>(type) : null;
+                var sectorSkinType = type == null
+                    ? StaticData.Current.SectorSkinTypes.FirstOrDefault(x => x.Id == contentId)
+                    : null;
+                SectorSkinType = sectorSkinType != null ? new Property<SectorSkinType>(sectorSkinType) : null;
+            }
             // A fixed Type wins over the type detected from data. A scene object that is neither
             // technology, building nor troop leaves CurrentContentType at its previous value.
             if (Type != ContentType.Auto)
@@ -391,9 +400,13 @@ namespace Assets.Views.Controls.Bindings
             {
                 return;
             }
-            // Auto is not a key in the templates, so the type must already be resolved when this
-            // runs.
-            var template = _templates[(int)CurrentContentType];
+            // Auto is not a key in the templates, so the sprite is left as it is while the type
+            // is unresolved.
+            string template;
+            if (!_templates.TryGetValue((int)CurrentContentType, out template))
+            {
+                return;
+            }
             // Troops with support parameters use the "_p" icon variant, for example "u_7_p".
             // SceneObjectType must be set for the troop case.
             if (CurrentContentType == ContentType.Troop && SceneObjectType.Value.TroopsInfo.SupportParameters != null)
