@@ -40,6 +40,15 @@ namespace Assets.Views.Controls.Bindings
 			propertyValue.OnChange += OnChange;
 		}
 
+		protected override void Unbind()
+		{
+			base.Unbind();
+			if (FollowToIndex != null)
+				FollowToIndex.OnChange -= OnChange;
+			if (FollowToFlag != null)
+				FollowToFlag.OnChange -= OnChange;
+		}
+
 		protected override void OnChange()
 		{
 			// The target is cleared first, so an empty list or invalid index stops following
