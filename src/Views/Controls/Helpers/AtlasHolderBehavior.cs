@@ -86,9 +86,10 @@ namespace Assets.Views.Controls.Helpers
 
         protected void OnDestroy()
         {
-            // Removes whatever holder is registered for this type, even if it is a different
-            // instance that replaced this one.
-            if (Holders.ContainsKey((int) AtlasesType))
+            // Removes the holder registered for this type only if it is this instance, so a
+            // different instance that replaced this one stays registered.
+            AtlasHolderBehavior holder;
+            if (Holders.TryGetValue((int) AtlasesType, out holder) && ReferenceEquals(holder, this))
             {
                 Holders.Remove((int) AtlasesType);
             }
