@@ -62,7 +62,8 @@ namespace Assets.Views.Controls
         protected override void ProcessText(bool legacyMode, bool full)
         {
             // The _currText guard applies the size switch only once per distinct text.
-            if (_resctrictHorizontalSize && width > MaxWidth && _currText != text)
+            bool isNewText = _currText != text;
+            if (_resctrictHorizontalSize && width > MaxWidth && isNewText)
             {
                 _currText = text;
                 SetDimensions(MaxWidth, (int) localSize.y);
@@ -78,10 +79,10 @@ namespace Assets.Views.Controls
                 mOverflow = UILabel.Overflow.ResizeFreely;
             }
 
-            if (_resctrictVerticalSize && height > MaxHeight && _currText != text)
+            if (_resctrictVerticalSize && height > MaxHeight && isNewText)
             {
                 _currText = text;
-                SetDimensions((int) localSize.y, MaxHeight);
+                SetDimensions((int) localSize.x, MaxHeight);
                 mOverflow = UILabel.Overflow.ShrinkContent;
             }
 
