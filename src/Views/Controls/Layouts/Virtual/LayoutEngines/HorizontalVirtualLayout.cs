@@ -265,7 +265,7 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
             foreach (var item in _addedElements)
             {
                 var pos = Provider.GetControlPosition(item);
-                pos.x -= controlWidth;
+                pos.x += controlWidth;
                 Provider.SetControlPosition(item, pos);
             }
             SetEndIndex(_addedElementsIndexes.Count > 0 ? _addedElementsIndexes.Last.Value : 0);
