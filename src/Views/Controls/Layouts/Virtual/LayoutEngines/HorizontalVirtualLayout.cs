@@ -305,11 +305,11 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
                 if (firstNodeIsVisible)
                 {
                     // A new item is appended only while the first control is still visible. Its
-                    // width is returned so the caller can adjust the scroll.
+                    // width plus the gap is returned so the caller can adjust the scroll.
                     var temp = AddControl(_addedElementsIndexes.Last.Value + _nextIndex, true);
                     if (temp != null)
                     {
-                        itemmMinSizePart = Provider.GetControlSize(temp).x;
+                        itemmMinSizePart = Provider.GetControlSize(temp).x + Provider.GetGap().x;
                     }
                 }
                 while (extraNodes > 1)

@@ -294,7 +294,7 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
                     var temp = AddControl(_addedElementsIndexes.First.Value + _nextIndex, true);
                     if (temp != null)
                     {
-                        itemmMinSizePart = -Provider.GetControlSize(temp).y;
+                        itemmMinSizePart = -(Provider.GetControlSize(temp).y + Provider.GetGap().y);
                     }
                 }
                 while (extraNodes > 1)
