@@ -25,6 +25,9 @@ namespace Assets.Views.Controls
         protected override void Refresh()
         {
             base.Refresh();
+            // Without a Target no scale is computed, so the dependent widgets are left as they are.
+            if (Target == null)
+                return;
             foreach (var widget in DependentWidgets.Where(widget => widget != null))
             {
                 widget.transform.localScale = new Vector3(ScaleValue, ScaleValue, 1f);

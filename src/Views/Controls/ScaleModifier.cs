@@ -56,7 +56,7 @@ namespace Assets.Views.Controls
 
         protected virtual void Refresh()
         {
-            if (Container != null)
+            if (Container != null && Target != null)
             {
                 var containerSize = Direction == Directions.Vertical ? Container.height : Container.width;
                 var targetSize = Direction == Directions.Vertical ? Target.height : Target.width;

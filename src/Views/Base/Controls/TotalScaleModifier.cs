@@ -42,7 +42,7 @@ namespace Assets.Views.Base.Controls
 
         protected void Refresh()
         {
-            if (Master != null)
+            if (Master != null && Slave != null)
             {
                 var containerSize = Direction == Directions.Vertical ? Master.height : Master.width;
                 var targetSize = Direction == Directions.Vertical ? Slave.height : Slave.width;
