@@ -26,9 +26,11 @@ namespace Assets.Views.Controls
 
     protected void OnDestroy()
     {
-      // Removes by key only, so destroying an older duplicate also drops the newer instance
-      // registered under that Type.
-      Groups.Remove((int)Type);
+      // Removes the entry only while it still points at this instance, so a newer instance
+      // registered under that Type stays.
+      UnitAnimationsGroups registered;
+      if (Groups.TryGetValue((int)Type, out registered) && ReferenceEquals(registered, this))
+        Groups.Remove((int)Type);
     }
 
     #endregion
