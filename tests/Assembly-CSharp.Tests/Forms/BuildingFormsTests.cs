@@ -4,6 +4,9 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.BuildingShop;
+using Assets.Views.Base.Common.Binding.Core;
+using Assets.Views.Controls.Bindings;
+using UnityEngine;
 using Xunit;
 
 namespace Assembly_CSharp.Tests.Forms
@@ -34,6 +37,38 @@ namespace Assembly_CSharp.Tests.Forms
             var info = OpenForm<BuildingInfoContext>(FormType.BuildingInfoForm, SignedInSession.Run(() => new BuildingInfoContext.State(StaticData.GetObjectType(Mine), null)));
 
             Assert.Equal("Uranium mine", info.TitleText.Value);
+        }
+
+        [Fact]
+        public void AShopEntrysBuildingIconFollowsItsBuildingId()
+        {
+            var other = 0;
+            var names = SignedInSession.Run(() =>
+            {
+                var entry = new BuildingShopItemContext();
+                entry.BuildingTypeId.Set(Mine);
+                var item = new GameObject("Entry");
+                var view = item.AddComponent<NguiVariableDataContext>();
+                var icon = new GameObject("Icon");
+                icon.transform.parent = item.transform;
+                var sprite = icon.AddComponent<UISprite>();
+                var binding = icon.AddComponent<ContentIconBinding>();
+                binding.Path = new BindingPath("BuildingTypeId");
+                binding.AtlasesParams = new ContentIconBinding.Atlases();
+                binding.AnchorTargetsObjects = new ContentIconBinding.AnchorTargets();
+                view.SetContext(entry);
+                EngineLoop.Step();
+                var first = sprite.spriteName;
+
+                // The entry is reused for another building.
+                other = StaticData.Current.SceneObjectTypes.First(t => t.IsBuilding && t.Id != Mine).Id;
+                entry.BuildingTypeId.Set(other);
+                var shown = new[] { first, sprite.spriteName };
+                Object.Destroy(item);
+                return shown;
+            });
+
+            Assert.Equal(new[] { "b_" + Mine, "b_" + other }, names);
         }
     }
 }

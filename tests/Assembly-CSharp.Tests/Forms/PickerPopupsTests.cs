@@ -40,6 +40,28 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheCalculatorStopsATenDigitAmountAtALargeMaximum()
+        {
+            CalculatorDataFields? result = null;
+            var calculator = OpenPopup<CalculatorPopupContext>(AppViewModel.Popups, PopupType.CalculatorPopup, new CalculatorPopupContext.State
+            {
+                SimpleValue = true,
+                MinValue = 0,
+                MaxValue = 500000000,
+                OnOkClickAction = data => result = data
+            });
+
+            SignedInSession.Run(() =>
+            {
+                foreach (var key in "6000000000")
+                    calculator.OnClick(key.ToString());
+                calculator.OnClick(CalculatorPopupContext.KeyOK);
+            });
+
+            Assert.Equal("500000000", result.Value.FirstField);
+        }
+
+        [Fact]
         public void TheRanksPickerKeepsTheTopRanksAndDropsTheTraineesWithoutAnAcademy()
         {
             List<AllianceMemberRankId> chosen = null;

@@ -8,12 +8,16 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Controls.MainScene.Sector;
+using Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings;
 using Assets.ViewModel.Base.Controls.NotificationPopup;
 using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.BuildingShop;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Base.Controls.MainScene.Navigation;
 using Assets.Views.Base.Controls.MainScene.Notification;
+using Assets.Views.Base.Controls.MainScene.Sector;
+using Assets.Views.Base.Controls.MainScene.Sector.Building;
 using Assets.Views.Base.GlobalMap;
 using Json;
 using Newtonsoft.Json.Linq;
@@ -167,6 +171,55 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(Mine, (int)bought["t"]);
             Assert.Equal(146, (int)bought["gi"]["x"]);
             Assert.Equal(147, (int)bought["gi"]["y"]);
+        }
+
+        [Fact]
+        public void ABuildingMovedPastTheEdgeOfTheSectorsGridCannotBeSaved()
+        {
+            EditStatic(s =>
+            {
+                if (!s.SceneObjectTypes.Exists(t => t.Id == Mine))
+                {
+                    s.SceneObjectTypes.Add("{\"i\":9501,\"n\":{\"c\":\"Mine\"},\"gi\":{\"li\":{\"1\":{\"u\":\"mine\"}},\"sx\":2,\"sy\":2},\"bi\":{\"g\":3,\"lc\":[{}]},\"si\":{\"ro\":[],\"l\":1,\"lc\":[{\"p\":{\"m\":50},\"c\":60}]}}".FromJsonStr<SceneObjectType>(false));
+                }
+            });
+
+            bool fits = true, savable = true;
+            SignedInSession.Run(() =>
+            {
+                var sector = AppViewModel.SceneManager.MainSceneContext.Sector;
+                sector.CreateNewBuilding(Mine);
+                // The grid's last column of 294: the mine's second column lies past the grid.
+                var building = sector.ActiveBuildingContext.Context.Value;
+                building.Building.Value.TemporaryPosition = new SectorBuildingPos(293, 147);
+                sector.MoveBuilding(-1);
+                fits = building.FitsPassability.Value;
+                savable = sector.SectorCanBeSaved.Value;
+                sector.CancelSectorEditing();
+            });
+
+            Assert.False(fits);
+            Assert.False(savable);
+        }
+
+        [Fact]
+        public void ABuildingThatLeavesTheSectorInTheFrameItCameLeavesTheOtherBuildingsShown()
+        {
+            Func<int> shown = () => UnityEngine.Object.FindObjectOfType<SectorBinding>().BuildingsContainer.GetComponentsInChildren<SectorBuildingView>().Length;
+            var before = SignedInSession.Run(shown);
+
+            // Its view is still to be made on a later frame when it leaves.
+            SignedInSession.Run(() =>
+            {
+                var buildings = AppViewModel.SceneManager.MainSceneContext.Sector.Buildings;
+                var storage = new SectorBuildingContext();
+                storage.Set(109, new SectorBuildingPos(18, 10));
+                buildings.Add(storage);
+                buildings.Remove(buildings.Count - 1);
+            });
+            SignedInSession.StepFrames(3);
+
+            Assert.Equal(before, SignedInSession.Run(shown));
         }
 
         /// <summary>
