@@ -165,7 +165,8 @@ namespace Assets.Views.Controls.Bindings
                 return;
             }
             // The order of these checks sets the priority. A property that matches as a typed
-            // object is used directly, and a raw id is only looked up when no typed match exists.
+            // object is used directly, and a raw id is only looked up (in OnChange) when no typed
+            // match exists.
             if (baseProperty.TryGetProperty(out SceneObjectType))
             {
             }
@@ -174,38 +175,9 @@ namespace Assets.Views.Controls.Bindings
             }
             else if (baseProperty.TryGetProperty(out ContentIdInt))
             {
-                // Scene object types are searched before sector skins, so an id present in both
-                // resolves as a scene object.
-                var type = StaticData.Current.SceneObjectTypes.Find(x => x.Id == ContentIdInt);
-                if (type != null)
-                {
-                    SceneObjectType = new Property<SceneObjectType>(type);
-                }
-                else
-                {
-                    var sectorSkinType =
-                        StaticData.Current.SectorSkinTypes.FirstOrDefault(x => x.Id == ContentIdInt);
-                    if (sectorSkinType != null)
-                    {
-                        SectorSkinType = new Property<SectorSkinType>(sectorSkinType);
-                    }
-                }
             }
             else if (baseProperty.TryGetProperty(out ContentIdLong))
             {
-                var type = StaticData.Current.SceneObjectTypes.Find(x => x.Id == ContentIdLong);
-                if (type != null)
-                {
-                    SceneObjectType = new Property<SceneObjectType>(type);
-                }
-                else
-                {
-                    var sectorSkinType = StaticData.Current.SectorSkinTypes.FirstOrDefault(x => x.Id == ContentIdLong);
-                    if (sectorSkinType != null)
-                    {
-                        SectorSkinType = new Property<SectorSkinType>(sectorSkinType);
-                    }
-                }
             }
             else
             {
@@ -259,6 +231,8 @@ namespace Assets.Views.Controls.Bindings
             {
                 contentId = ContentIdLong.Value;
             }
+            // Scene object types are searched before sector skins, so an id present in both
+            // resolves as a scene object.
             if (ContentIdInt != null || ContentIdLong != null)
             {
                 var type = StaticData.Current.SceneObjectTypes.Find(x => x.Id == contentId);
