@@ -47,19 +47,19 @@ namespace Assets.ViewModel.Base.Popups.ClanBoard {
 
             var message = CurrentState.Message;
             RankIndexes.Set(message.AvailableForRanks.Select(i => AllianceMemberRankHelper.GetUIRankIndex(i)).ToList());
-            var storedKinds = new List<int>();
-            if ((message.RequestedTroopsKind & TroopsKindToReview.Attacking) != 0) {
-                storedKinds.Add(0);
-            }
-            if ((message.RequestedTroopsKind & TroopsKindToReview.Defensive) != 0) {
-                storedKinds.Add(1);
-            }
-            if ((message.RequestedTroopsKind & TroopsKindToReview.Recon) != 0) {
-                storedKinds.Add(2);
-            }
-            // A message without requested kinds (a global event) keeps the default; a lifted null
-            // would pass every check above.
+            // A message without requested kinds (a global event) keeps the default.
             if (message.RequestedTroopsKind.HasValue) {
+                var requested = message.RequestedTroopsKind.Value;
+                var storedKinds = new List<int>();
+                if ((requested & TroopsKindToReview.Attacking) != 0) {
+                    storedKinds.Add(0);
+                }
+                if ((requested & TroopsKindToReview.Defensive) != 0) {
+                    storedKinds.Add(1);
+                }
+                if ((requested & TroopsKindToReview.Recon) != 0) {
+                    storedKinds.Add(2);
+                }
                 TroopKindsIndexes.Set(storedKinds);
             }
             if (message.EventTime.HasValue) {
