@@ -469,9 +469,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
 			StopCoroutine("CreateViewsAsync");
 			while (_viewsToAdd.Count != 0)
 			{
-				var first = _viewsToAdd.First();
-				_views.Insert(first.Key, CreateElement(first.Value));
-				_viewsToAdd.Remove(first.Key);
+				CreateFirstPendingView();
 			}
 
 			var view = _views[position];
@@ -673,23 +671,24 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
 
             while (_viewsToAdd.Count != 0)
             {
-                {
-                    // Each entry is removed only after its view has been inserted, so a stop
-                    // partway through leaves the rest still pending.
-                    var first = _viewsToAdd.First();
-                    _views.Insert(first.Key, CreateElement(first.Value));
-                    _viewsToAdd.Remove(first.Key);
-                }
+                CreateFirstPendingView();
 
                 if (_viewsToAdd.Count != 0)
                 {
-                    var first = _viewsToAdd.First();
-                    _views.Insert(first.Key, CreateElement(first.Value));
-                    _viewsToAdd.Remove(first.Key);
+                    CreateFirstPendingView();
                 }
 
                 yield return null;
             }
+        }
+
+        private void CreateFirstPendingView()
+        {
+            // Each entry is removed only after its view has been inserted, so a stop partway
+            // through leaves the rest still pending.
+            var first = _viewsToAdd.First();
+            _views.Insert(first.Key, CreateElement(first.Value));
+            _viewsToAdd.Remove(first.Key);
         }
 
         #endregion
