@@ -43,7 +43,7 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes
         public const int BuildingIdGunTurrets = 122;
         public const int BuildingIdMissileTurrets = 123;
         public const int BuildingIdTradeGate = 124;
-        public const int BuildingIdСhamberOfCommerce = 125;
+        public const int BuildingIdChamberOfCommerce = 125;
         public const int BuildingIdTransportService = 126;
         public const int BuildingIdResearchCenter = 127;
         public const int BuildingIdDetectors2 = 128;
