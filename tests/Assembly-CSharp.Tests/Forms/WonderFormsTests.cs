@@ -90,7 +90,7 @@ namespace Assembly_CSharp.Tests.Forms
                 SignedInSession.Run(() =>
                 {
                     select.Items.Last().OnClickCallback();
-                    select.OnСhooseButtonClicked();
+                    select.OnChooseButtonClicked();
                 });
 
                 Assert.Equal(new[] { (2, 4) }, answers);
@@ -128,9 +128,9 @@ namespace Assembly_CSharp.Tests.Forms
             Assert.Equal(new[] { 8291L }, select.Items.Select(i => i.AllianceId.Value));
             SignedInSession.Run(() =>
             {
-                select.OnСhooseButtonClicked();
+                select.OnChooseButtonClicked();
                 select.Items.Single().OnClickCallback();
-                select.OnСhooseButtonClicked();
+                select.OnChooseButtonClicked();
             });
             Assert.Equal(new[] { (3, 8291L) }, answers);
         }
@@ -155,7 +155,7 @@ namespace Assembly_CSharp.Tests.Forms
             {
                 select.Items.Single().OnClickCallback();
                 select.LastScrollPosition.Set(1);
-                select.OnСhooseButtonClicked();
+                select.OnChooseButtonClicked();
             });
             Assert.Equal(new[] { (1, 8294L) }, answers);
         }
@@ -209,7 +209,7 @@ namespace Assembly_CSharp.Tests.Forms
                 SignedInSession.Run(() =>
                 {
                     logos.Items[1].OnClick();
-                    logos.OnСhooseButtonClicked();
+                    logos.OnChooseButtonClicked();
                 });
                 SignedInSession.StepUntil(() => SignedInSession.LastCall("Alliance.UpdateSettings") != sent, "the settings to be sent");
                 Assert.Equal("heron", (string)Sent("Alliance.UpdateSettings")["o"][".f"]);

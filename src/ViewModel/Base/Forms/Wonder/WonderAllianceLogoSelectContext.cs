@@ -73,7 +73,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             }
         }
 
-        public void OnСhooseButtonClicked()
+        public void OnChooseButtonClicked()
         {
             // Nothing is sent until a logo has been clicked, so the first highlighted item alone
             // is not enough to confirm.

@@ -326,7 +326,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
         /// <summary>
         /// Without a selection, Choose neither answers nor closes the form.
         /// </summary>
-        public void OnСhooseButtonClicked()
+        public void OnChooseButtonClicked()
         {
             if (!_selectedAllyId.HasValue)
             {

@@ -99,7 +99,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             }
         }
 
-        public void OnСhooseButtonClicked()
+        public void OnChooseButtonClicked()
         {
             // Unlike the alliance picker there is no selection guard here. With an empty list, the
             // answer sends whatever id is left in _selectedId.
