@@ -8,7 +8,6 @@ namespace Assets.Dependencies.Payments
         public string Title;
         public string Price;
         public string FormatedPrice;
-        // The name is spelt with Cyrillic "С" letters, as its caller spells it.
-        public string СurrencyСode;
+        public string CurrencyCode;
     }
 }

@@ -250,7 +250,7 @@ namespace Assets.Model.Base.Gameplay.Payments
                     {
                         iap.ReferenceName = details.Title;
                         iap.Price = details.FormatedPrice;
-                        iap.CurrencyCode = details.СurrencyСode;
+                        iap.CurrencyCode = details.CurrencyCode;
                         // A price the store gives in a form that will not parse falls back to 0
                         // rather than failing the whole load.
                         if (!Double.TryParse(details.Price, out iap.PriceAmount))
