@@ -243,7 +243,7 @@ namespace Assets.Views.Common.Layouts
                     break;
             }
 
-            var isfír = true;
+            var isFirst = true;
             foreach (var widget in GetChildren())
             {
                 if (widget == null || widget.gameObject.activeSelf == false)
@@ -251,7 +251,7 @@ namespace Assets.Views.Common.Layouts
                     continue;
                 }
 
-                if (isfír)
+                if (isFirst)
                 {
                     // StartOffset is added even when the first child has a LayoutGap, which then
                     // also adds its own gap.
@@ -265,10 +265,10 @@ namespace Assets.Views.Common.Layouts
                 }
                 else
                 {
-                    if(!isfír)
+                    if(!isFirst)
                         offset += Gap.x;
                 }
-                isfír = false;
+                isFirst = false;
 
                 var widgetPivot = NGUIMath.GetPivotOffset(widget.pivot);
 
@@ -308,7 +308,7 @@ namespace Assets.Views.Common.Layouts
                     break;
             }
 
-            var isfír = true;
+            var isFirst = true;
 
             foreach (var widget in GetChildren())
             {
@@ -317,7 +317,7 @@ namespace Assets.Views.Common.Layouts
                     continue;
                 }
 
-                if (isfír)
+                if (isFirst)
                 {
                     offset += StartOffset.y;
                 }
@@ -329,10 +329,10 @@ namespace Assets.Views.Common.Layouts
                 }
                 else
                 {
-                    if (!isfír)
+                    if (!isFirst)
                         offset += Gap.y;
                 }
-                isfír = false;
+                isFirst = false;
                 var widgetPivot = NGUIMath.GetPivotOffset(widget.pivot);
 
                 var widgetSize = widget.localSize;
