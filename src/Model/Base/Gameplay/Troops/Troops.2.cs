@@ -21,7 +21,7 @@ namespace Assets.Model.Base.Gameplay.Troops
 
     public class TroopsKit
     {
-        #region Фields
+        #region Fields
 
         [Json("i")]
         public int Id;
