@@ -7,7 +7,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 	/// Base for every map item view-model. Initialized turns true on the first refresh and never
 	/// goes back to false.
 	/// </summary>
-	public abstract partial class GlobalMapItemContext : RefreshableContext
+	public abstract class GlobalMapItemContext : RefreshableContext
 	{
 		protected override void Refresh(UserReadContext user)
 		{

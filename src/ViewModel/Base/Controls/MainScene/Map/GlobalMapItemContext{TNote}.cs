@@ -8,7 +8,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 	/// <summary>
 	/// Binds one note of type TNote to a map item. Key is the note id, or -1 when no note is set.
 	/// </summary>
-	public abstract partial class GlobalMapItemContext<TNote> : global::Assets.ViewModel.Base.Controls.MainScene.Map.GlobalMapItemContext, IKeyAdapter, ISettableContext<TNote> where TNote : class, INote
+	public abstract class GlobalMapItemContext<TNote> : global::Assets.ViewModel.Base.Controls.MainScene.Map.GlobalMapItemContext, IKeyAdapter, ISettableContext<TNote> where TNote : class, INote
 	{
 		protected TNote Note;
 		
