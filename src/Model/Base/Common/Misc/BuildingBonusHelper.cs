@@ -142,7 +142,7 @@ namespace Assets.Model.Base.Common.Misc
             
             var li = bi.GetLevelInfo(level);
 
-            var field1 = li.Resources;
+            var resources = li.Resources;
             var localStorageLimit = li.LocalStorageLimit;
             var storageLimit = li.StorageLimit;
             var miningAcceleration = li.MiningAcceleration;
@@ -158,14 +158,14 @@ namespace Assets.Model.Base.Common.Misc
             }
             // A value equal to Resources.GetMaxValue() is skipped, as it is for the other limits
             // below. Production is also only listed when one of the four currencies is positive.
-            if (field1 != null && !field1.Equals(Resources.GetMaxValue()))
+            if (resources != null && !resources.Equals(Resources.GetMaxValue()))
             {
-                if (field1.Money > 0 || field1.Uranium > 0 || field1.Titanite > 0 || field1.Silver > 0)
+                if (resources.Money > 0 || resources.Uranium > 0 || resources.Titanite > 0 || resources.Silver > 0)
                 {
                     // Headquarters production is never listed here, even when it is positive.
                     if (type.Id != SceneObjectType.Headquarters)
                     {
-                        destBonuses.Add(new BuildingBonus { Name = "model-data-scenes-types-info-buildingTypeInfo-produces", Resources = field1, IsResourcesProduction = true });    
+                        destBonuses.Add(new BuildingBonus { Name = "model-data-scenes-types-info-buildingTypeInfo-produces", Resources = resources, IsResourcesProduction = true });    
                     }                    
                 }
             }
