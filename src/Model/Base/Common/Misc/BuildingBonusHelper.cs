@@ -113,13 +113,13 @@ namespace Assets.Model.Base.Common.Misc
         {
             switch (typeId)
             {
-                case 100:
-                case 101:
-                case 102:
-                case 104:
-                case 127:
-                case 138:
-                case 156:
+                case BuildingTypeId.BuildingIdSenate:
+                case BuildingTypeId.BuildingIdConsulate:
+                case BuildingTypeId.BuildingIdUraniumMine:
+                case BuildingTypeId.BuildingIdTitaniumShaft:
+                case BuildingTypeId.BuildingIdResearchCenter:
+                case BuildingTypeId.BuildingIdIndustrialRadar:
+                case BuildingTypeId.BuildingIdHeroCraftWorkshop:
                 case SceneObjectType.ExtractorRig:
                     return "%";
 
