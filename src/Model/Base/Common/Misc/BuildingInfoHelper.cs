@@ -4,6 +4,7 @@ namespace Assets.Model.Base.Common.Misc
     using System.Linq;
     using Gameplay;
     using Gameplay.Common.SceneObjects;
+    using Gameplay.Common.SceneObjectTypes;
     using Gameplay.Common.SceneObjectTypes.Info;
     using Localization;
     using ViewModel.Base.Forms.BuildingInfo;
@@ -157,14 +158,14 @@ namespace Assets.Model.Base.Common.Misc
         public static string GetResourceBuildingDescription(SceneObject sceneObject)
         {
             // Type ids 150 and 850 get their own text even when they are not resource clickers.
-            if (sceneObject.TypeId != 150 && !IsResourceClicker(sceneObject) && sceneObject.TypeId != 850)
+            if (sceneObject.TypeId != BuildingTypeId.BuildingIdBunker && !IsResourceClicker(sceneObject) && sceneObject.TypeId != BuildingTypeId.BuildingIdLogisticsCenter)
                 return string.Empty;
 
             switch (sceneObject.TypeId)
             {
-                case 150:
+                case BuildingTypeId.BuildingIdBunker:
                     return Localizer.Instance.Localize("forms-buildingInfo-bunkerRecommendation");
-                case 850:
+                case BuildingTypeId.BuildingIdLogisticsCenter:
                     return Localizer.Instance.Localize("forms-buildingInfo-logisticCenterExtraText");
                 default:
                     return Localizer.Instance.Localize("forms-buildingInfo-resourceProduction-description");
