@@ -14,11 +14,11 @@ namespace Assets.Model.Base.Common.Misc
 		/// </summary>
 		public static string FormatNumber(double num)
 		{
-			if (num < 10000.0)
+			if (num < TenThousands)
 			{
 				return num.ToString(CultureInfo.InvariantCulture);
 			}
-			double num2 = num / 1000.0;
+			double num2 = num / Thousands;
 			return $"{num2}K";
 		}
 
