@@ -18,8 +18,7 @@ namespace Assets.Model.Base.Common.Misc
 			{
 				return num.ToString(CultureInfo.InvariantCulture);
 			}
-			double num2 = num / Thousands;
-			return $"{num2}K";
+			return $"{num / Thousands}K";
 		}
 
 		public static string FormatNumber(int num)
