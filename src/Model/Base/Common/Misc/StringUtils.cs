@@ -43,15 +43,15 @@ namespace Assets.Model.Base.Common.Misc
 			{
 				return str;
 			}
-			string[] array = keys.ToArray();
-			string[] array2 = values.ToArray();
-			if (array.Length != array2.Length)
+			string[] keyArray = keys.ToArray();
+			string[] valueArray = values.ToArray();
+			if (keyArray.Length != valueArray.Length)
 			{
 				return str;
 			}
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < keyArray.Length; i++)
 			{
-				str = str.Replace(array[i], array2[i]);
+				str = str.Replace(keyArray[i], valueArray[i]);
 			}
 			return str;
 		}
@@ -69,15 +69,15 @@ namespace Assets.Model.Base.Common.Misc
 		public static string RemoveExtraEmptyLines(string sourceString, int maxLinesCount = 10)
 		{
 			string text = sourceString;
-			string[] array = text.Split('\n');
-			if (array.Length > 1)
+			string[] lines = text.Split('\n');
+			if (lines.Length > 1)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < lines.Length; i++)
 				{
-					array[i] = array[i].Trim();
+					lines[i] = lines[i].Trim();
 				}
 			}
-			text = string.Join("\n", array, 0, (maxLinesCount > 0 && array.Length > maxLinesCount) ? maxLinesCount : array.Length);
+			text = string.Join("\n", lines, 0, (maxLinesCount > 0 && lines.Length > maxLinesCount) ? maxLinesCount : lines.Length);
 			return Regex.Replace(text, "[\\n]{3,}", Environment.NewLine + Environment.NewLine);
 		}
 
@@ -117,9 +117,9 @@ namespace Assets.Model.Base.Common.Misc
 			}
 			// Inserts go from the last match back to the first, so the indexes of earlier matches
 			// stay valid after each insert.
-			for (int num = matches.Count - 1; num >= 0; num--)
+			for (int i = matches.Count - 1; i >= 0; i--)
 			{
-				Match match = matches[num];
+				Match match = matches[i];
 				SelectTextPart(stringBuilder, match.Index, match.Length, selectionBeginString, selectionEndString);
 			}
 		}
@@ -137,16 +137,16 @@ namespace Assets.Model.Base.Common.Misc
 			MapPos mapPos = null;
 			if (!string.IsNullOrEmpty(sourceText) && Constants.CoordinatesSplitters.Length != 0)
 			{
-				string[] array = sourceText.Split(Constants.CoordinatesSplitters);
+				string[] parts = sourceText.Split(Constants.CoordinatesSplitters);
 				// Each part may have at most 5 digits not counting minus signs, which keeps
 				// int.TryParse from overflowing. For example, "123456:1" is rejected.
-				if (array.Length >= 2 && array[0].Replace("-", string.Empty).Length <= 5 && array[1].Replace("-", string.Empty).Length <= 5)
+				if (parts.Length >= 2 && parts[0].Replace("-", string.Empty).Length <= 5 && parts[1].Replace("-", string.Empty).Length <= 5)
 				{
-					bool flag = int.TryParse(array[0], out int result);
-					bool flag2 = int.TryParse(array[1], out int result2);
-					if (flag && flag2)
+					bool isXParsed = int.TryParse(parts[0], out int x);
+					bool isYParsed = int.TryParse(parts[1], out int y);
+					if (isXParsed && isYParsed)
 					{
-						mapPos = new MapPos(result, result2);
+						mapPos = new MapPos(x, y);
 					}
 				}
 			}
