@@ -194,8 +194,7 @@ namespace Assets.Model.Base.Common.Misc
 			{
 				return null;
 			}
-			ExtractLinkValueType extractLinkValueType = type;
-			if (extractLinkValueType == ExtractLinkValueType.Coordinates)
+			if (type == ExtractLinkValueType.Coordinates)
 			{
 				if (!sourceString.StartsWith("coords:"))
 				{
