@@ -43,20 +43,20 @@ namespace Assets.Model.Base.Common.ProfanityFilter
 				return text;
 			}
 
-			var result = FindWords(lowerText, index);
-			var result2 = FindWordStarts(lowerText, index);
-			var result3 = FindWordParts(lowerText, index);
-			var result4 = FindAdditionalMatches(lowerText, index);
-			if (result == null && result2 == null && result3 == null && result4 == null)
+			var wordResults = FindWords(lowerText, index);
+			var wordStartResults = FindWordStarts(lowerText, index);
+			var wordPartResults = FindWordParts(lowerText, index);
+			var additionalMatchResults = FindAdditionalMatches(lowerText, index);
+			if (wordResults == null && wordStartResults == null && wordPartResults == null && additionalMatchResults == null)
 			{
 				return text;
 			}
 
 			var stringBuilder = new StringBuilder(text);
-			HideResults(stringBuilder, result, stubChar);
-			HideResults(stringBuilder, result2, stubChar);
-			HideResults(stringBuilder, result3, stubChar);
-			HideResults(stringBuilder, result4, stubChar);
+			HideResults(stringBuilder, wordResults, stubChar);
+			HideResults(stringBuilder, wordStartResults, stubChar);
+			HideResults(stringBuilder, wordPartResults, stubChar);
+			HideResults(stringBuilder, additionalMatchResults, stubChar);
 			return stringBuilder.ToString();
 		}
 
