@@ -21,11 +21,11 @@ namespace Assets.Model.Base.Common.Misc
 		/// </summary>
 		public bool IsElapsed()
 		{
-			int num = _ticksCounter;
-			if (num != int.MinValue)
+			int storedTicks = _ticksCounter;
+			if (storedTicks != int.MinValue)
 			{
 				int tickCount = Environment.TickCount;
-				if (tickCount >= num && tickCount - num < _compareWith)
+				if (tickCount >= storedTicks && tickCount - storedTicks < _compareWith)
 				{
 					return false;
 				}
