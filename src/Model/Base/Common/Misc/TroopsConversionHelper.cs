@@ -27,19 +27,19 @@ namespace Assets.Model.Base.Common.Misc
 			List<int> source = new List<int>();
 			if (emitterlevel >= 2)
 			{
-				source.Add(0);
+				source.Add((int)TroopsGroupId.Infantry);
 			}
 			if (emitterlevel >= 3)
 			{
-				source.Add(4);
+				source.Add((int)TroopsGroupId.Armoured);
 			}
 			if (emitterlevel >= 4)
 			{
-				source.Add(2);
+				source.Add((int)TroopsGroupId.Artillery);
 			}
 			if (emitterlevel >= 5)
 			{
-				source.Add(6);
+				source.Add((int)TroopsGroupId.Aerospace);
 			}
 			string text = string.Empty;
 			foreach (var item in source.Select((int value, int index) => new
