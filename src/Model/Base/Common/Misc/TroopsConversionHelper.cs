@@ -24,25 +24,25 @@ namespace Assets.Model.Base.Common.Misc
 			{
 				return Localizer.Instance.Localize("controls-max_upgrade_level_reached");
 			}
-			List<int> source = new List<int>();
+			List<int> groupIds = new List<int>();
 			if (emitterlevel >= 2)
 			{
-				source.Add((int)TroopsGroupId.Infantry);
+				groupIds.Add((int)TroopsGroupId.Infantry);
 			}
 			if (emitterlevel >= 3)
 			{
-				source.Add((int)TroopsGroupId.Armoured);
+				groupIds.Add((int)TroopsGroupId.Armoured);
 			}
 			if (emitterlevel >= 4)
 			{
-				source.Add((int)TroopsGroupId.Artillery);
+				groupIds.Add((int)TroopsGroupId.Artillery);
 			}
 			if (emitterlevel >= 5)
 			{
-				source.Add((int)TroopsGroupId.Aerospace);
+				groupIds.Add((int)TroopsGroupId.Aerospace);
 			}
 			string text = string.Empty;
-			foreach (var item in source.Select((int value, int index) => new
+			foreach (var item in groupIds.Select((int value, int index) => new
 			{
 				Index = index,
 				Value = value
