@@ -15,7 +15,7 @@ namespace Assets.Model.Base.Common.Misc
         /// Keys are cast to TroopsFilterCategories when building entries, so a key must be a
         /// defined value of that enum; the value is a localization key used as the entry title.
         /// </summary>
-        public static Dictionary<int, string> TroopsCategories = new Dictionary<int, string> { { 7, "forms-EmitterForm_garrison_emitter_troops" } };
+        public static Dictionary<int, string> TroopsCategories = new Dictionary<int, string> { { (int)TroopsFilterCategories.AllUnitsInEmitter, "forms-EmitterForm_garrison_emitter_troops" } };
 
         /// <summary>
         /// Allied units are those with a StateInTargetSector that belong to someone other than the
