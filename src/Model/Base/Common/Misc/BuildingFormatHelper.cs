@@ -44,14 +44,14 @@ namespace Assets.Model.Base.Common.Misc
         /// </summary>
         public static int GetBuildingPreviewLevel(SceneObjectType sot, int level)
         {
-            var firstType = DefenseBuildings.Contains(sot.Id);
-            var secondType = ResourceBuildings.Contains(sot.Id);
-            var thirdType = ResourceClickerBuildings.Contains(sot.Id);
+            var isDefense = DefenseBuildings.Contains(sot.Id);
+            var isResource = ResourceBuildings.Contains(sot.Id);
+            var isResourceClicker = ResourceClickerBuildings.Contains(sot.Id);
 
-            var isResourceBuilding = firstType || secondType || thirdType;
+            var isResourceBuilding = isDefense || isResource || isResourceClicker;
 
             if (!isResourceBuilding) return 0;
-            return firstType ? level == 0 ? 1 : level : GetResourceBuildingLevel(secondType ? ResourceBuildingsLevels : ResourceClickersBuildingsLevels, level);
+            return isDefense ? level == 0 ? 1 : level : GetResourceBuildingLevel(isResource ? ResourceBuildingsLevels : ResourceClickersBuildingsLevels, level);
         }
 
         /// <summary>
