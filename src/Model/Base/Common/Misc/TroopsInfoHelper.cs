@@ -64,8 +64,8 @@ namespace Assets.Model.Base.Common.Misc
                 return string.Empty;
             }
 
-            var ownerId = userId == AppModel.UserId && userId != null ? "forms-troopsInfo-yoursUnit" : "forms-troopsInfo-alienUnit";
-            return string.Format("({0})", Localizer.Instance.Localize(ownerId));
+            var ownerTextKey = userId == AppModel.UserId && userId != null ? "forms-troopsInfo-yoursUnit" : "forms-troopsInfo-alienUnit";
+            return string.Format("({0})", Localizer.Instance.Localize(ownerTextKey));
         }
 
         public static string GetBattleResultEmptyText(Troops total, Troops looses, bool isIntelligence, bool? isProtectiveShieldActive, Troops heroSquadTroopsInitial, Troops heroSquadTroopsLosses)
