@@ -64,25 +64,25 @@ namespace Assets.Model.Base.Gameplay.Alliances.Commands
 		private bool TryGetNotes(AllianceVisitCmd.RealAllianceVisitCmd allianceCmd)
 		{
 			AllianceVisitCmd.Output dto = allianceCmd.Response.Dto;
-			List<long> list = (from userId in AllianceWrapperReadOnly.GetKnownUserIds(dto.GameData)
+			List<long> userIds = (from userId in AllianceWrapperReadOnly.GetKnownUserIds(dto.GameData)
 			where !AppModel.UserNotes.Contains(userId)
 			select userId).ToList<long>();
-			List<long> list2 = (from allianceId in AllianceWrapperReadOnly.GetKnownAllianceIds(dto.GameData.KnownAllianceData)
+			List<long> allianceIds = (from allianceId in AllianceWrapperReadOnly.GetKnownAllianceIds(dto.GameData.KnownAllianceData)
 			where !AppModel.AllianceNotes.Contains(allianceId)
 			select allianceId).ToList<long>();
-			List<long> list3 = (from towerId in AllianceWrapperReadOnly.GetKnownTowerIds(dto.GameData.TowerData)
+			List<long> locationIds = (from towerId in AllianceWrapperReadOnly.GetKnownTowerIds(dto.GameData.TowerData)
 			where !AppModel.LocationNotes.Contains(towerId)
 			select towerId).ToList<long>();
 			// The occupied wonder is added without checking whether its note is already known.
 			if (dto.GameData.OccupiedWonderId != null)
 			{
-				list3.Add(dto.GameData.OccupiedWonderId.Value);
+				locationIds.Add(dto.GameData.OccupiedWonderId.Value);
 			}
-			if (list.Count <= 0 && list2.Count <= 0 && list3.Count <= 0)
+			if (userIds.Count <= 0 && allianceIds.Count <= 0 && locationIds.Count <= 0)
 			{
 				return false;
 			}
-			new GetNotesCmd(list, list2, list3, true, true, true).SwitchNotifierToSyncMode().IfOk(delegate(IGameCmd cmd)
+			new GetNotesCmd(userIds, allianceIds, locationIds, true, true, true).SwitchNotifierToSyncMode().IfOk(delegate(IGameCmd cmd)
 			{
 				this.OnOk();
 			}).IfError(delegate(IGameCmd cmd)
