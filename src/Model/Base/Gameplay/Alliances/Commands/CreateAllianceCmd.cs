@@ -33,8 +33,8 @@ namespace Assets.Model.Base.Gameplay.Alliances.Commands
 		{
 			// The trimmed name must be 1 to 20 characters; for example "  Wolves " checks as 6.
 			// The untrimmed name is what gets sent.
-			string text = input.Name.Trim();
-			if (string.IsNullOrEmpty(text) || text.Length > 20)
+			string trimmedName = input.Name.Trim();
+			if (string.IsNullOrEmpty(trimmedName) || trimmedName.Length > 20)
 			{
 				throw new ClientLogicException(ErrorCode.Alliance_InvalidName, "Invalid alliance name");
 			}
