@@ -42,7 +42,7 @@ namespace Assets.Model.Base.Gameplay.Alliances.Commands
 		{
 			GetAllianceEventsCmd.Output dto = ((GetAllianceEventsCmd.RealGetAllianceEventsCmd)cmd).Response.Dto;
 			// A set, so an alliance that appears in many events is requested only once.
-			HashSet<long> hashSet = new HashSet<long>();
+			HashSet<long> missingAllianceIds = new HashSet<long>();
 			using (List<AllianceEvent>.Enumerator enumerator = dto.Events.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -50,19 +50,19 @@ namespace Assets.Model.Base.Gameplay.Alliances.Commands
 					AllianceEvent allianceEvent = enumerator.Current;
 					if (!AppModel.AllianceNotes.Contains(allianceEvent.FirstAllianceId))
 					{
-						hashSet.Add(allianceEvent.FirstAllianceId);
+						missingAllianceIds.Add(allianceEvent.FirstAllianceId);
 					}
 					if (!AppModel.AllianceNotes.Contains(allianceEvent.SecondAllianceId))
 					{
-						hashSet.Add(allianceEvent.SecondAllianceId);
+						missingAllianceIds.Add(allianceEvent.SecondAllianceId);
 					}
 				}
 			}
 			// When notes are missing, completion is reported by the note fetch; otherwise the
 			// command finishes now.
-			if (hashSet.Count > 0)
+			if (missingAllianceIds.Count > 0)
 			{
-				new AllianceGetNotesCmd(hashSet.ToList<long>()).SwitchNotifierToSyncMode().IfOk(delegate(IGameCmd c)
+				new AllianceGetNotesCmd(missingAllianceIds.ToList<long>()).SwitchNotifierToSyncMode().IfOk(delegate(IGameCmd c)
 				{
 					this.OnOk();
 				}).IfError(delegate(IGameCmd c)
