@@ -456,7 +456,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 					var item = StaticData.Current.GetItemType(SourceTypeId);
 					return string.Format("{0}", item.GraphicsInfo.Name);
 				case EffectSourceKindId.DailyEvent:
-					Quest quest = user.Quests.GetDailyEventQuest(null, (int)SourceTypeId);
+					Quest quest = user.Quests.GetDailyEventQuest(null, SourceTypeId);
 					return quest == null ? ((DailyEventContentId)SourceTypeId).ToString() : (string)quest.Name;
 				case EffectSourceKindId.Building:
 					var building = StaticData.GetObjectType(SourceTypeId);
