@@ -248,7 +248,7 @@ namespace Assets.Model.Base.Gameplay.Chat
             {
                 if (user.Alliance.UserRankId != null)
                 {
-                    if ((int?) user.Alliance.UserRankId < 1000)
+                    if (user.Alliance.UserRankId < AllianceMemberRankId.Invited)
                     {
                         if (user.Alliance.UserAllianceId != null)
                         {
@@ -256,7 +256,7 @@ namespace Assets.Model.Base.Gameplay.Chat
 
                             result.Add(ChatRoom.EntireAllianceRoomId.ToString());
 
-                            if ((int?) user.Alliance.UserRankId < 90)
+                            if (user.Alliance.UserRankId < AllianceMemberRankId.Trainee)
                             {
                                 result.Add(ChatRoom.TrueAllianceRoomId.ToString());
                             }
@@ -460,7 +460,7 @@ namespace Assets.Model.Base.Gameplay.Chat
         {
             // A rank of 90 or higher hides the true-alliance room, which matches the cut-off in
             // GetRoomsToJoin.
-            return user.Alliance == null || user.Alliance.UserAllianceId < 1 || (int?) user.Alliance.UserRankId >= 90;
+            return user.Alliance == null || user.Alliance.UserAllianceId < 1 || user.Alliance.UserRankId >= AllianceMemberRankId.Trainee;
         }
 
     }
