@@ -413,8 +413,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts
 
         public bool CanBeSold(long id)
         {
-            SceneObject obj = Artifacts[id];
-            return CanBeSold(obj);
+            return CanBeSold(Artifacts[id]);
         }
 
         public static bool CanBeSold(SceneObject obj)
