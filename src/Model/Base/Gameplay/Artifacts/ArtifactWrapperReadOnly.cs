@@ -145,9 +145,9 @@ namespace Assets.Model.Base.Gameplay.Artifacts
         public Resources GetResourceMiningBonus()
         {
             var total = new Resources();
-            foreach (var obj in GetActiveArtifacts())
+            foreach (var artifact in GetActiveArtifacts())
             {
-                var bonus = obj.Type.ArtifactInfo.ResourcesMiningBonus;
+                var bonus = artifact.Type.ArtifactInfo.ResourcesMiningBonus;
                 if (bonus != null)
                 {
                     total.Add(bonus);
@@ -181,9 +181,9 @@ namespace Assets.Model.Base.Gameplay.Artifacts
             double total = 0.0;
 
             var activeArtifacts = GetActiveArtifacts();
-            foreach (var obj in activeArtifacts)
+            foreach (var artifact in activeArtifacts)
             {
-                var bonus = selector(obj.Type.ArtifactInfo);
+                var bonus = selector(artifact.Type.ArtifactInfo);
                 if (bonus.HasValue)
                 {
                     total += bonus.Value;
@@ -416,16 +416,16 @@ namespace Assets.Model.Base.Gameplay.Artifacts
             return CanBeSold(Artifacts[id]);
         }
 
-        public static bool CanBeSold(SceneObject obj)
+        public static bool CanBeSold(SceneObject artifact)
         {
             // Artifacts in temporary storage can never be sold. Anything else can be sold unless
             // it is both time-limited (ActiveDays set) and currently placed in an active slot.
-            if (obj == null || obj.ArtifactInfo.StorageId == ArtifactStorageId.TemporaryStorage)
+            if (artifact == null || artifact.ArtifactInfo.StorageId == ArtifactStorageId.TemporaryStorage)
             {
                 return false;
             }
 
-            return !obj.Type.ArtifactInfo.ActiveDays.HasValue || obj.ArtifactInfo.StorageId != ArtifactStorageId.Active;
+            return !artifact.Type.ArtifactInfo.ActiveDays.HasValue || artifact.ArtifactInfo.StorageId != ArtifactStorageId.Active;
         }
 
         /// <param name="currentLayout"></param>
@@ -503,10 +503,10 @@ namespace Assets.Model.Base.Gameplay.Artifacts
             return LockedArtifactSlot;
         }
 
-        public static int GetArtifactLevel(SceneObject obj)
+        public static int GetArtifactLevel(SceneObject artifact)
         {
             int artLevel = 0;
-            SceneObjectType type = StaticData.GetObjectType(obj.TypeId);
+            SceneObjectType type = StaticData.GetObjectType(artifact.TypeId);
             if (type != null)
             {
                 ArtifactTypeInfo artifactTypeInfo = type.ArtifactInfo;
@@ -586,9 +586,9 @@ namespace Assets.Model.Base.Gameplay.Artifacts
             var returnResults = new List<EntityStatEffect>();
             var activeArtifacts = GetActiveArtifacts();
 
-            foreach (var obj in activeArtifacts)
+            foreach (var artifact in activeArtifacts)
             {
-                var ati = obj.Type.ArtifactInfo;
+                var ati = artifact.Type.ArtifactInfo;
 
                 // With sot null (sector effects), only artifacts that have no AffectedTypes apply.
                 // With a troop type, untargeted artifacts still apply, and targeted ones apply
@@ -603,7 +603,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts
                     continue;
                 }
 
-                var effectiveValue = selector(obj.Type.ArtifactInfo);
+                var effectiveValue = selector(artifact.Type.ArtifactInfo);
 
                 // Zero values are skipped, so an effect is only emitted for a nonzero bonus. Each
                 // artifact yields its own effect instead of a summed one, so each keeps its own
@@ -613,9 +613,9 @@ namespace Assets.Model.Base.Gameplay.Artifacts
                     returnResults.Add(new EntityStatEffect()
                     {
                         Source = EffectSourceKindId.Artifact,
-                        SourceTypeId = obj.TypeId,
+                        SourceTypeId = artifact.TypeId,
                         Value = effectiveValue.Value,
-                        ExpiresOn = obj.ConstructionInfo.ConstructionFinishTime
+                        ExpiresOn = artifact.ConstructionInfo.ConstructionFinishTime
                     });
                 }
             }
