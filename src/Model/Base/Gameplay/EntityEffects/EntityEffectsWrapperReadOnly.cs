@@ -242,36 +242,36 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
         {
             // Base values always come from level 1 of the troop and saleable info; effects from
             // the producers are what change them.
-            TroopsLevelInfo info1 = sot.TroopsInfo.GetLevelInfo(1);
-            BattleParameters info2 = info1.BattleParameters;
+            TroopsLevelInfo troopsLevelInfo = sot.TroopsInfo.GetLevelInfo(1);
+            BattleParameters battleParameters = troopsLevelInfo.BattleParameters;
             SaleableLevelInfo levelInfo = sot.SaleableInfo != null ? sot.SaleableInfo.GetLevelInfo(1) : null;
             Dictionary<EntityStatKindId, EntityStat> stats = new Dictionary<EntityStatKindId, EntityStat>();
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsAttack, info2.Attack);
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsAttack, battleParameters.Attack);
             // The Defense array must hold at least four entries, indexed by class in the order
             // infantry, armoured, artillery, aerospace.
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseInfantry, info2.Defense[0].Defense);
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseArmoured, info2.Defense[1].Defense);
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseArtillery, info2.Defense[2].Defense);
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseAerospace, info2.Defense[3].Defense);
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseInfantry, battleParameters.Defense[0].Defense);
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseArmoured, battleParameters.Defense[1].Defense);
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseArtillery, battleParameters.Defense[2].Defense);
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseAerospace, battleParameters.Defense[3].Defense);
     
-			MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseAvg, info2.GetAverageDefence());
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsSpeed, info1.Speed);
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsResourcesCapacity, info1.ResourcesCapacity);
+			MakeTroopStat(stats, sot, EntityStatKindId.TroopsDefenseAvg, battleParameters.GetAverageDefence());
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsSpeed, troopsLevelInfo.Speed);
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsResourcesCapacity, troopsLevelInfo.ResourcesCapacity);
             // Cost-like stats are marked non-positive so that bonuses are meant to lower them. The
             // money upkeep is stored as an absolute value whatever its sign in the data.
-            MakeTroopStat(stats, sot, EntityStatKindId.TroopsConsumption, Math.Abs(info1.Resources.Money), isPositive: false);
+            MakeTroopStat(stats, sot, EntityStatKindId.TroopsConsumption, Math.Abs(troopsLevelInfo.Resources.Money), isPositive: false);
             MakeTroopStat(stats, sot, EntityStatKindId.TroopsTrainingTime, levelInfo == null ? 0L : levelInfo.ConstructionSeconds, isPositive: false);
             MakeTroopStat(stats, sot, EntityStatKindId.TroopsShopCost, 0.0, baseValueResources: levelInfo == null ? (Resources)null : levelInfo.Price, isPositive: false);
             // Mutation cost exists only when the antigen value is negative, and it is stored as a
             // positive number. For example, -5 becomes 5.
-            if (info1.Antigen < 0.0)
+            if (troopsLevelInfo.Antigen < 0.0)
             {
-                MakeTroopStat(stats, sot, EntityStatKindId.TroopsMutationCost, -info1.Antigen, isPositive: false);
+                MakeTroopStat(stats, sot, EntityStatKindId.TroopsMutationCost, -troopsLevelInfo.Antigen, isPositive: false);
             }
             if (sot.TroopsInfo.KindId == TroopsKindId.Recon)
             {
                 // Recon intelligence reuses the aerospace defence value (index 3) as its base.
-                MakeTroopStat(stats, sot, EntityStatKindId.TroopsIntelligence, info2.Defense[3].Defense);
+                MakeTroopStat(stats, sot, EntityStatKindId.TroopsIntelligence, battleParameters.Defense[3].Defense);
             }
             if (sot.TroopsInfo.SupportParameters != null)
             {
