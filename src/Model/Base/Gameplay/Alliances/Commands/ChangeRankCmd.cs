@@ -27,7 +27,7 @@ namespace Assets.Model.Base.Gameplay.Alliances.Commands
 			using (UserEditContext userEditContext = AppModel.EditUser())
 			{
 				AllianceMember member = userEditContext.Alliance.CurrentMember;
-				AllianceMember member2 = userEditContext.Alliance.Membership.GetMember(this._input.UserId);
+				AllianceMember targetMember = userEditContext.Alliance.Membership.GetMember(this._input.UserId);
 				// Giving Leader away while the current user is Leader demotes that user to Deputy,
 				// so there is only one local leader.
 				if (member.RankId == AllianceMemberRankId.Leader && this._input.RankId == AllianceMemberRankId.Leader)
@@ -36,13 +36,13 @@ namespace Assets.Model.Base.Gameplay.Alliances.Commands
 					userEditContext.Alliance.UserRankId = new AllianceMemberRankId?(AllianceMemberRankId.Deputy);
 				}
 				AppModel.UserNotes[this._input.UserId].AllianceRankId = new AllianceMemberRankId?(this._input.RankId);
-				member2.RankId = this._input.RankId;
-				member2.RankSetDate = new DateTime?(AppModel.ServerTime.UtcNow);
+				targetMember.RankId = this._input.RankId;
+				targetMember.RankSetDate = new DateTime?(AppModel.ServerTime.UtcNow);
 				// Deputy and higher ranks (lower or equal enum values) are granted antigen use;
 				// lower ranks keep their current flag.
 				if (this._input.RankId <= AllianceMemberRankId.Deputy)
 				{
-					member2.CanUseAntigen = true;
+					targetMember.CanUseAntigen = true;
 				}
 				userEditContext.Alliance.Membership.MembersChanged.Enqueue();
 			}
