@@ -1,6 +1,7 @@
 using Assets.Model.Base.Common.Analytics;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Hero.Data;
+using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Network.GameServer;
@@ -29,7 +30,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
                 throw new ClientLogicException( ErrorCode.Hero_Skin_NotFound, "Trying to change to same skin" );
 
             // The same id 5200 is removed in Edit, so both must change together.
-            Assets.Model.Base.Gameplay.Items.Data.ItemObject skinItem = user.Items.Items.Find( itemObj => itemObj.Id == 5200 );
+            Assets.Model.Base.Gameplay.Items.Data.ItemObject skinItem = user.Items.Items.Find( itemObj => itemObj.Id == (int)ItemTypeId.HeroSkinChange );
             if( skinItem == null )
                 throw new ClientLogicException( ErrorCode.BlackMarket_CannotFindItem, "Item \"change hero skin\" was not found" );
         }
@@ -37,7 +38,7 @@ namespace Assets.Model.Base.Gameplay.Hero.Commands
         protected override void Edit( UserEditContext user, int input, Void output )
         {
             // Removes one unit of the item checked in Validate.
-            user.Items.RemoveItem( 5200, 1 );
+            user.Items.RemoveItem( (int)ItemTypeId.HeroSkinChange, 1 );
             user.Hero.ChangeHeroSkin( input );
             AppModel.Notifications.Push( "notification-hero-changed-skin", NotificationGroupId.None );
         }
