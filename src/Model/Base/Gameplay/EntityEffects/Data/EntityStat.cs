@@ -252,7 +252,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 				return DateFormatHelper.GetDateTimeString(TimeSpan.FromSeconds(_baseValue), DateFormatModes.Full, false, false, false);
 			}
 			// The value in parentheses is the base time with no effects applied.
-			var uberEquipString = DateFormatHelper.GetDateTimeString(TimeSpan.FromSeconds(GetConstructionTimeValue(false)), DateFormatModes.Full, false, false, false);
+			var baseValueString = DateFormatHelper.GetDateTimeString(TimeSpan.FromSeconds(GetConstructionTimeValue(false)), DateFormatModes.Full, false, false, false);
 			var valueString = DateFormatHelper.GetDateTimeString(TimeSpan.FromSeconds(GetConstructionTimeValue(true)), DateFormatModes.Full, false, false, false);
 			var bonusEffect = BonusValueActiveEffects;
 			// For the user's own stats, a bonus under 1 in size is not shown. For other users the
@@ -266,7 +266,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects.Data
 			{
 				return string.Format("{0}", valueString);
 			}
-			return string.Format("{0} ({1} {2} {3})", valueString, uberEquipString, operatorText,
+			return string.Format("{0} ({1} {2} {3})", valueString, baseValueString, operatorText,
 				isOwn ? Math.Abs(GetBonusFromEffects(EntityEffectsManager.StatEffectsByActivation.Active)).ToString(CultureInfo.InvariantCulture) + "%" : "??");
 		}
 
