@@ -115,9 +115,9 @@ namespace Assets.Model.Base.Gameplay.Hero.Data
       if (materialGrades.All(g => g == firstGrade))
       {
         // With one shared grade, that grade gets probability 1 and every other grade gets 0.
-        var array = Enumerable.Repeat(0.0, StaticHeroData.GradesCount).ToList();
-        array[firstGrade] = 1;
-        return array; // все ресурсы одинакового уровня, на выходе один артефакт такого же уровня
+        var probabilities = Enumerable.Repeat(0.0, StaticHeroData.GradesCount).ToList();
+        probabilities[firstGrade] = 1;
+        return probabilities; // все ресурсы одинакового уровня, на выходе один артефакт такого же уровня
       }
       int minGrade = materialGrades.Min();
       int maxGrade = materialGrades.Max();
