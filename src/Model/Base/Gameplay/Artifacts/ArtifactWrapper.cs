@@ -74,7 +74,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts {
 			 // is then stored as a new list.
 			 var temporaryStorageItems = artifactData.ArtifactsLayout.ToArray();
 			//Exclude new Artifact (if there is any) from sorting
-			temporaryStorageItems.Skip(6).Take(10).OrderByDescending(aid => aid <= 0 ? 0 : artifactData.Artifacts[aid].ConstructionInfo.ConstructionFinishTime?.Ticks ?? long.MaxValue).ToArray().CopyTo(temporaryStorageItems, 6);
+			temporaryStorageItems.Skip(TempLowerBound).Take(TemporarySlots).OrderByDescending(aid => aid <= 0 ? 0 : artifactData.Artifacts[aid].ConstructionInfo.ConstructionFinishTime?.Ticks ?? long.MaxValue).ToArray().CopyTo(temporaryStorageItems, TempLowerBound);
 			artifactData.ArtifactsLayout = new List<long> (temporaryStorageItems);
 		}
 
@@ -84,11 +84,11 @@ namespace Assets.Model.Base.Gameplay.Artifacts {
 		public void UnlockStorageSlotIfPossible() {
 			// Looks for the first locked slot (-1) from index 16 onward; slots before 16 are never
 			// unlocked here, and with no locked slot the call does nothing.
-			int slotIndex = ArtifactsLayout.IndexOf(-1L, 16);
+			int slotIndex = ArtifactsLayout.IndexOf(LockedArtifactSlot, StorageLowerBound);
 			if(slotIndex == -1)
 				return;
 			// 0 marks an empty but usable slot, as opposed to -1 for a locked one.
-			ArtifactsLayout[slotIndex] = 0;
+			ArtifactsLayout[slotIndex] = OpenArtifactSlot;
 			LayoutChanged.Enqueue();
 		}
 
@@ -114,7 +114,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts {
 			// An occupied insert slot means the storage is full: its artifact is handed back
 			// through replacedArtifact and removed before the new one takes the slot.
 			long replacedArtifactId = ArtifactsLayout[temporaryStorageInsertIndex];
-			if (replacedArtifactId != 0) {
+			if (replacedArtifactId != OpenArtifactSlot) {
 			    replacedArtifact = Artifacts[replacedArtifactId];
                 Remove(replacedArtifactId);
 			}
@@ -141,7 +141,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts {
 				ArtifactsLayout[artifactIndex] = replacedArtifact.Id;
 			} else {
 				Artifacts.Remove(artifactId);
-				ArtifactsLayout[artifactIndex] = 0;
+				ArtifactsLayout[artifactIndex] = OpenArtifactSlot;
 			}
 		}
 
@@ -158,7 +158,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts {
 			// Only the first layout entry holding the id is cleared.
 			for (int i = 0; i < currentLayout.Count; i++)
 				if (currentLayout[i] == kvp.Key) {
-					currentLayout[i] = 0;
+					currentLayout[i] = OpenArtifactSlot;
 					found = true;
 					break;
 				}
