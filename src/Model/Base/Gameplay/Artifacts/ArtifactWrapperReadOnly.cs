@@ -345,7 +345,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts
             for (int i = TempLowerBound; i <= TempUpperBound; i++)
             {
                 // Zero marks an empty slot, the same value as OpenArtifactSlot.
-                if (layout[i] == 0) // Empty slot found
+                if (layout[i] == OpenArtifactSlot) // Empty slot found
                 {
                     return false;
                 }
@@ -381,7 +381,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts
             List<long> layout = data.ArtifactsLayout;
             // An empty first temporary slot is returned at once, so the Issued lookup below only
             // ever runs on an occupied slot.
-            if (layout[TempLowerBound] == 0)
+            if (layout[TempLowerBound] == OpenArtifactSlot)
             {
                 return TempLowerBound;
             }
@@ -394,7 +394,7 @@ namespace Assets.Model.Base.Gameplay.Artifacts
 
             for (int i = TempLowerBound + 1; i <= TempUpperBound; i++)
             {
-                if (layout[i] == 0) // Empty slot found, return it
+                if (layout[i] == OpenArtifactSlot) // Empty slot found, return it
                 {
                     return i;
                 }
