@@ -941,7 +941,7 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
 				// list. A group therefore holds its effects in reverse order.
 				for (int i = effects.Count - 1; i >= 0; i--)
 				{
-					var effectsToUse = false;
+					var alreadyGrouped = false;
 					// There is one group per stat kind and TroopsFilterId. Effects of later stats
 					// whose kind and filter are already grouped are left out, so an effect
 					// repeated across troop types appears once.
@@ -954,11 +954,11 @@ namespace Assets.Model.Base.Gameplay.EntityEffects
 							continue;
 						}
 
-						effectsToUse = true;
+						alreadyGrouped = true;
 						break;
 					}
 
-					if (effectsToUse)
+					if (alreadyGrouped)
 					{
 						continue;
 					}
