@@ -107,7 +107,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
             if (type.BuildingInfo.IsResource)
             {
                 // These resource type ids need YouShallNotPass cells instead of NormalBuildings.
-                if (sotypeId == 102 || sotypeId == 104 || sotypeId == 198 || sotypeId == 199)
+                if (sotypeId == BuildingTypeId.BuildingIdUraniumMine || sotypeId == BuildingTypeId.BuildingIdTitaniumShaft || sotypeId == BuildingTypeId.BuildingIdUraniumOre || sotypeId == BuildingTypeId.BuildingIdTitaniumOre)
                 {
                     return PassabilityType.YouShallNotPass;
                 }
@@ -116,15 +116,15 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
 
             if (type.BuildingInfo.IsDefensive)
             {
-                if (sotypeId == 200)
+                if (sotypeId == BuildingTypeId.BuildingIdWallLevel1)
                 {
                     return PassabilityType.Walls;
                 }
-                if (sotypeId == 122 || sotypeId == 121)
+                if (sotypeId == BuildingTypeId.BuildingIdGunTurrets || sotypeId == BuildingTypeId.BuildingIdDetectors)
                 {
                     return PassabilityType.Turrets;
                 }
-                if (sotypeId == 202)
+                if (sotypeId == BuildingTypeId.BuildingIdWallLevel1Gate)
                 {
                     return PassabilityType.YouShallNotPass;
                 }
