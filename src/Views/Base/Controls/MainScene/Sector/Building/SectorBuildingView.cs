@@ -251,7 +251,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector.Building
                 return;
             Building.Depth = SectorBuildingDepthManager.GetDepthRelativeToSector(ParentView.SectorWidget, transform);
             // These two type ids are drawn one level above their computed depth.
-            if (Context.Building.Value.TypeId == 104 || Context.Building.Value.TypeId == 102)
+            if (Context.Building.Value.TypeId == BuildingTypeId.BuildingIdTitaniumShaft || Context.Building.Value.TypeId == BuildingTypeId.BuildingIdUraniumMine)
             {
                 Building.Depth += 1;
             }
@@ -593,7 +593,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector.Building
         private bool GetIfShouldBeAnimated(int typeId)
         {
             // Only these type ids have animated models; all others keep a static sprite.
-            return typeId == 122 || typeId == 121 || typeId == 800 || typeId == 138 || typeId == 155;
+            return typeId == BuildingTypeId.BuildingIdGunTurrets || typeId == BuildingTypeId.BuildingIdDetectors || typeId == BuildingTypeId.BuildingIdExtractorRig || typeId == BuildingTypeId.BuildingIdIndustrialRadar || typeId == BuildingTypeId.BuildingIdHeroBuilding;
         }
 
         private enum ActiveStates
