@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Events;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls.MainScene.Sector;
@@ -585,11 +586,11 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
         private void AddTutorialObjectIfNeeded(SectorBuildingContext sectorBuildingContext, GameObject result, bool checkExisting)
         {
             int buildingType = sectorBuildingContext.TypeId;
-            if (buildingType != 106 &&
-                buildingType != 104 &&
-                buildingType != 102 &&
-                buildingType != 112 &&
-                buildingType != 155)
+            if (buildingType != BuildingTypeId.BuildingIdHousingEstate &&
+                buildingType != BuildingTypeId.BuildingIdTitaniumShaft &&
+                buildingType != BuildingTypeId.BuildingIdUraniumMine &&
+                buildingType != BuildingTypeId.BuildingIdBarracks &&
+                buildingType != BuildingTypeId.BuildingIdHeroBuilding)
                 return;
 
             if (!checkExisting || (result.GetComponentInChildren<WizardViewActivity>() == null))
