@@ -47,7 +47,7 @@ namespace Assets.Views.Base.Controls
             {
                 // For a countdown the reference time lies value seconds ahead; for a count-up it
                 // lies value seconds behind, so elapsed time starts at value.
-                _etalonTime = System.DateTime.Now + System.TimeSpan.FromSeconds((int)Direction == 0 ? value : value * -1);
+                _etalonTime = System.DateTime.Now + System.TimeSpan.FromSeconds(Direction == TimerType.Decrement ? value : value * -1);
                 _isDone = false;
             }
         }
@@ -90,7 +90,7 @@ namespace Assets.Views.Base.Controls
             // Wall-clock time is read each frame, so frame-rate stalls do not drift the timer.
             var currentTime = DateTime.Now;
             // time is out
-            if (_etalonTime < currentTime && (int)Direction == 0)
+            if (_etalonTime < currentTime && Direction == TimerType.Decrement)
             {
                 _label.text = string.IsNullOrEmpty(DoneStringKey) ? string.Empty : Localization.Get(DoneStringKey);
                 colorType = DoneLabelColor;
@@ -119,7 +119,7 @@ namespace Assets.Views.Base.Controls
             }
 
             // Runs once, because _isDone stops later updates until TimeInSeconds is set again.
-            if (TimeoutCallback != null && (int)Direction == 0 && _isDone)
+            if (TimeoutCallback != null && Direction == TimerType.Decrement && _isDone)
             {
                 TimeoutCallback();
             }
@@ -127,7 +127,7 @@ namespace Assets.Views.Base.Controls
 
         TimeSpan GetTimeValue(DateTime currentTime)
         {
-            return (int)Direction == 0 ? _etalonTime - currentTime : currentTime - _etalonTime;
+            return Direction == TimerType.Decrement ? _etalonTime - currentTime : currentTime - _etalonTime;
         }
     }
 }
