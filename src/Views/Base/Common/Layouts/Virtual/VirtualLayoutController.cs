@@ -292,7 +292,7 @@ namespace Assets.Views.Base.Common.Layouts.Virtual
             {
                 // Layout starts from index 0 for a Top pivot and from the last item for every
                 // other pivot.
-                Layout.StartLayout((int)LayoutPivot == 0 ? 0 : _count - 1);
+                Layout.StartLayout(LayoutPivot == ControlsLayoutPivot.Top ? 0 : _count - 1);
             }
             else
             {
