@@ -93,7 +93,7 @@ namespace Assets.Views.Base.Common.Layouts.Virtual
 
             private void OnSizeChanged()
             {
-                var newSize = (Vector2)_widget.localSize;
+                var newSize = _widget.localSize;
                 // The layout gets only the size delta; the previous size is updated only after the
                 // layout has used it.
                 var shift = _layout.OnItemSizeChanged(_widget, newSize - _prevSize);
