@@ -465,7 +465,7 @@ namespace Assets.Views.Base.Wizard2
             return new List<int>
             {
                 (int) ObjectType,
-                (int) Type,
+                Type,
                 (int) State,
             };
         }
