@@ -54,7 +54,7 @@ namespace Assets.Views.Base.GlobalMap
 
                     if (cachedTile == null)
                     {
-                        var prefab = (GameObject) Instantiate(TileTemplate);
+                        var prefab = Instantiate(TileTemplate);
                         if(prefab != null)
                         {
                             cachedTile = prefab.GetComponent<GlobalMapTileView>();
