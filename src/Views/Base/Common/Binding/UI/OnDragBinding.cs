@@ -65,7 +65,7 @@ namespace Assets.Views.Base.Common.Binding.UI
 		/// <summary>
 		/// The drag vector is ignored; the command is invoked with no arguments.
 		/// </summary>
-		public void DoDragAction (Vector2 vector2)
+		public void DoDragAction (Vector2 delta)
 		{
 			if (DragCommand != null) {
 				DragCommand.DynamicInvoke();
