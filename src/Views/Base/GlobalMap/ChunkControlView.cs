@@ -474,16 +474,16 @@ namespace Assets.Views.Base.GlobalMap
 
 			// Sectors sit on tile corners, so there is one more per side than tiles. ChunkSize 4
 			// gives 25 placeholders.
-			var num = ChunkSize + 1;
-			var count = num * num;
+			var sectorsPerSide = ChunkSize + 1;
+			var count = sectorsPerSide * sectorsPerSide;
 
 			for (int i = 0; i < count; i++)
 			{
 				var go = sectorsContainer.AddChildWithInit(DevelopmentMode.SectorPlaceholder);
 				go.name = "Sector#" + i;
 
-				var remainderW = i % num;
-				var quotient = i / num;
+				var remainderW = i % sectorsPerSide;
+				var quotient = i / sectorsPerSide;
 				// The last corner column and row reuse the height of the neighbouring tile, which
 				// keeps the lookup inside the chunk.
 				var cX = remainderW >= ChunkSize ? remainderW - 1 : remainderW;
