@@ -488,11 +488,11 @@ namespace Assets.Views.Base.GlobalMap
 				// keeps the lookup inside the chunk.
 				var cX = remainderW >= ChunkSize ? remainderW - 1 : remainderW;
 				var cY = quotient >= ChunkSize ? quotient - 1 : quotient;
-				var cE = new ElementPosition(this.GridStep);
-				var ce = new ElementPosition(this.GridStep);
-				cE.SetGridPosition(new MapPosStruct(cX, cY, 0));
+				var sectorPos = new ElementPosition(this.GridStep);
+				var chunkPos = new ElementPosition(this.GridStep);
+				sectorPos.SetGridPosition(new MapPosStruct(cX, cY, 0));
 
-				var height = GetSectorHeight(cE, ce, this.ChunkSize, this._chunkInnerData.Tiles);
+				var height = GetSectorHeight(sectorPos, chunkPos, this.ChunkSize, this._chunkInnerData.Tiles);
 				go.transform.localPosition = new Vector3(remainderW * TileSize, quotient * TileSize, height);
 			}
 		}
