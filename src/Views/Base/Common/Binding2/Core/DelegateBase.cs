@@ -20,7 +20,7 @@ namespace Assets.Views.Base.Common.Binding2.Core
       /// </summary>
       protected object[] GetParameters(params object[] parameters)
       {
-         var num = 0;
+         var index = 0;
 
          var methodParams = new object[MethodParamsCount];
 
@@ -33,7 +33,7 @@ namespace Assets.Views.Base.Common.Binding2.Core
             // arguments.
             if (p.GetType() != typeof (List<object>))
             {
-               methodParams[num++] = p;
+               methodParams[index++] = p;
             }
             else
             {
@@ -41,7 +41,7 @@ namespace Assets.Views.Base.Common.Binding2.Core
 
                foreach (var value in enumParam)
                {
-                  methodParams[num++] = value;
+                  methodParams[index++] = value;
                }
             }
          }
