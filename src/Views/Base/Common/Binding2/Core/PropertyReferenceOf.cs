@@ -241,19 +241,19 @@ namespace Assets.Views.Base.Common.Binding2.Core
 		{
 			if (comp != null)
 			{
-				var temp = comp.GetType().ToString();
-				var dot = temp.LastIndexOf('.');
+				var typeName = comp.GetType().ToString();
+				var dot = typeName.LastIndexOf('.');
 
 				if (dot > 0)
 				{
-					temp = temp.Substring(dot + 1);
+					typeName = typeName.Substring(dot + 1);
 				}
 
 				if (!String.IsNullOrEmpty(property))
 				{
-					return temp + "." + property;
+					return typeName + "." + property;
 				}
-				return temp + ".[property]";
+				return typeName + ".[property]";
 			}
 			return null;
 		}
