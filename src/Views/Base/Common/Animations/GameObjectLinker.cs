@@ -125,23 +125,23 @@ namespace Assets.Views.Base.Common.Animations
 
         private void SetPosition(Transform slave)
         {
-            var temp = GetPosition(slave);
+            var slavePosition = GetPosition(slave);
             // Moves by the master's delta: a master moving from (1,0,0) to (3,0,0) shifts each
             // slave by 2 along X.
-            var newValue = temp + GetPosition(Master) - _oldPosition;
+            var newValue = slavePosition + GetPosition(Master) - _oldPosition;
             if ((Position & PositionMode.X) == 0)
             {
-                newValue.x = temp.x;
+                newValue.x = slavePosition.x;
             }
 
             if ((Position & PositionMode.Y) == 0)
             {
-                newValue.y = temp.y;
+                newValue.y = slavePosition.y;
             }
 
             if ((Position & PositionMode.Z) == 0)
             {
-                newValue.z = temp.z;
+                newValue.z = slavePosition.z;
             }
 
             SetPosition(slave, newValue);
