@@ -104,12 +104,12 @@ namespace Assets.Views.Base.Controls
                 
                 // Preallocated formatter data is reused each frame; a null result leaves the
                 // previous text.
-                var outStr2 = DateFormatHelper.GetDateTimeStringPreAllocated(_timeData, _formatterData);
-                if (outStr2 != null)
+                var timeText = DateFormatHelper.GetDateTimeStringPreAllocated(_timeData, _formatterData);
+                if (timeText != null)
                 {
                     // An empty format shows the bare time string.
                     var format = LocalizedFormat;
-                    _label.text = string.IsNullOrEmpty(format) ? outStr2 : string.Format(format, outStr2);
+                    _label.text = string.IsNullOrEmpty(format) ? timeText : string.Format(format, timeText);
                 }
             }
 
