@@ -435,8 +435,7 @@ namespace Assets.Views.Base.Controls.MainScene.Map
             var cacheIndex = _emptiesCache.FindLastIndex(v => v.EmptinessId == id);
             if (cacheIndex == -1)
             {
-                var obj = NGUITools.AddChild(Container.gameObject, EmptinessTemplate);
-                emptiness = obj.GetComponent<GlobalMapEmptySpaceView>();
+                emptiness = NGUITools.AddChild(Container.gameObject, EmptinessTemplate).GetComponent<GlobalMapEmptySpaceView>();
                 emptiness.Init(id);
             }
             else
