@@ -142,8 +142,7 @@ namespace Assets.Views.Base.GlobalMap
         public static int GetSectorHeight(ElementPosition pos, ElementPosition chunkPos, int chunkSize, List<ChunkTile> tilesList)
         {
             MapPosStruct relativeGridPosition = pos.GridPosition - chunkPos.GridPosition;
-            int widthValue = chunkSize;
-            int tileIndex = relativeGridPosition.Y * widthValue + relativeGridPosition.X;
+            int tileIndex = relativeGridPosition.Y * chunkSize + relativeGridPosition.X;
             // Tiles are stored row-major, so the index is Y * chunkSize + X. With chunkSize 4,
             // grid (1, 2) maps to index 9. Positions outside the chunk fall outside the list and
             // throw.
@@ -526,22 +525,21 @@ namespace Assets.Views.Base.GlobalMap
 
 			// Sizes from an existing file override the component's own values, so the saved chunk
 			// matches the file's grid.
-			var owner = mapChunks;
-			this.TileSize = owner.TileSize;
-			this.GridStep = owner.GridStep;
-			this.ChunkSize = owner.ChunkSize;
+			this.TileSize = mapChunks.TileSize;
+			this.GridStep = mapChunks.GridStep;
+			this.ChunkSize = mapChunks.ChunkSize;
 
 			var chunkData = new ChunkData {Tiles = new List<ChunkTile>()};
 			// A ChunkId past the end appends the chunk. Its stored index is then Chunks.Count, not
 			// ChunkId.
-			var index = this.ChunkId < owner.Chunks.Count ? this.ChunkId : -1;
+			var index = this.ChunkId < mapChunks.Chunks.Count ? this.ChunkId : -1;
 			if (index == -1)
 			{
-				owner.Chunks.Add(chunkData);
+				mapChunks.Chunks.Add(chunkData);
 			}
 			else
 			{
-				owner.Chunks[index] = chunkData;
+				mapChunks.Chunks[index] = chunkData;
 			}
 
 			this.SaveTiles(chunkData);
@@ -557,7 +555,7 @@ namespace Assets.Views.Base.GlobalMap
 			{
 				using (var writer = new StreamWriter(fs))
 				{
-					writer.Write(JsonMain.ToJsonStr(owner, false));
+					writer.Write(JsonMain.ToJsonStr(mapChunks, false));
 				}
 			}
 		}
@@ -710,18 +708,17 @@ namespace Assets.Views.Base.GlobalMap
 				throw new FileNotFoundException("File not found: " + this.SavePath);
 			}
 
-			var owner = mapChunks;
 			// A ChunkId past the end is reported as not found instead of throwing an index error.
-			var chunkData = this.ChunkId < owner.Chunks.Count ? owner.Chunks[this.ChunkId] : null;
+			var chunkData = this.ChunkId < mapChunks.Chunks.Count ? mapChunks.Chunks[this.ChunkId] : null;
 
 			if (chunkData == null)
 			{
 				throw new Exception("Chunk with ChunkId = " + this.ChunkId + "has not been found.");
 			}
 
-			this.TileSize = owner.TileSize;
-			this.GridStep = owner.GridStep;
-			this.ChunkSize = owner.ChunkSize;
+			this.TileSize = mapChunks.TileSize;
+			this.GridStep = mapChunks.GridStep;
+			this.ChunkSize = mapChunks.ChunkSize;
 
 			this.LoadChunk(chunkData);
 		}
