@@ -155,9 +155,7 @@ namespace Assets.Views.Base.Controls.MainScene.Sector
                     {
                         return false;
                     }
-                    int cx = x;
-                    int cy = y;
-                    if (cells[cx, cy] != passabilityType)
+                    if (cells[x, y] != passabilityType)
                     {
                         return false;
                     }
