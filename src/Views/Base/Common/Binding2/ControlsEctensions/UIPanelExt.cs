@@ -13,34 +13,34 @@ namespace Assets.Views.Base.Common.Binding2.ControlsEctensions
          if (panel == null || targetObject == null)
             return;
 
-         UIRect.AnchorPoint anchorBottom = null;
+         UIRect.AnchorPoint anchor = null;
 
          switch (anchorSides)
          {
             case PanelBottomAnchorBindingSynchBlock.AnchorSides.Bottom:
-               anchorBottom = panel.bottomAnchor;
+               anchor = panel.bottomAnchor;
                break;
             case PanelBottomAnchorBindingSynchBlock.AnchorSides.Top:
-               anchorBottom = panel.topAnchor;
+               anchor = panel.topAnchor;
                break;
             case PanelBottomAnchorBindingSynchBlock.AnchorSides.Left:
-               anchorBottom = panel.leftAnchor;
+               anchor = panel.leftAnchor;
                break;
             case PanelBottomAnchorBindingSynchBlock.AnchorSides.Right:
-               anchorBottom = panel.rightAnchor;
+               anchor = panel.rightAnchor;
                break;
          }
 
-         if (anchorBottom == null)
+         if (anchor == null)
             return;
 
          // An existing anchor target is kept; targetObject is used only when none is set.
-         if (anchorBottom.target == null)
-            anchorBottom.target = targetObject.transform;
+         if (anchor.target == null)
+            anchor.target = targetObject.transform;
 
          // The offset becomes the anchor's absolute pixel offset, and the anchors are recalculated
          // immediately.
-         anchorBottom.absolute = offset;
+         anchor.absolute = offset;
          
          panel.UpdateAnchors();
       }
