@@ -70,9 +70,9 @@ namespace Assets.Model.Base.Gameplay.Raids.Data
 			result = result * 397 ^ RBonus.GetHashCode();
 			result = result * 397 ^ TodayTime.GetHashCode();
 			result = result * 397 ^ NextLocationId.GetHashCode();
-			result = result * 397 ^ (int)SkipLocationReports.GetHashCode();
+			result = result * 397 ^ SkipLocationReports.GetHashCode();
 			result = result * 397 ^ (int)LastWonLocationTypeId;
-			result = result * 397 ^ (int)StartAddedLocations;
+			result = result * 397 ^ StartAddedLocations;
 			result = result * 397 ^ TodayBonusRefreshesCount;
 			// A null list or null story data contributes zero, so null and empty are not told
 			// apart by the hash.
