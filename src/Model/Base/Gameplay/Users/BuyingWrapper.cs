@@ -248,8 +248,8 @@ namespace Assets.Model.Base.Gameplay.Users
 				var tab = _tabsData.Find(d => d.Tab == ShopTab.DefenseBuildings);
 				tab.ExcludeIds = new[]
 				{
-					(int)BuildingType.TRIARIA,
-					(int)BuildingType.HELIX_LAUNCHER
+					BuildingType.TRIARIA,
+					BuildingType.HELIX_LAUNCHER
 				};
 			}
 
