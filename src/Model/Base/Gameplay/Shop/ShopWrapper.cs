@@ -172,7 +172,7 @@ namespace Assets.Model.Base.Gameplay.Shop
 
 			// An item with its own event coefficient takes priority over the group and kind
 			// discounts below.
-			if (AppModel.DailyEvents.TryGetCoefForAffectedId((int)item.Id, out coef))
+			if (AppModel.DailyEvents.TryGetCoefForAffectedId(item.Id, out coef))
 			{
 				return AppModel.DailyEvents.ScaleForEvent(DailyEventContentId.BlackMarketCustomConsumablesDiscount, item.SaleableInfo.Price);
 			}
