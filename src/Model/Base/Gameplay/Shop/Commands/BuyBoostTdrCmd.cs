@@ -558,7 +558,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
 
             // The target is looked up again from ObjectId, the same way the constructor resolves
             // it.
-            var so = input.TypeId == BoostTypeId.InstantBuilding ? (SceneObject)user.Sector.GetBuilding(input.ObjectId.Value) : user.Technologies[(int)input.ObjectId.Value];
+            var so = input.TypeId == BoostTypeId.InstantBuilding ? user.Sector.GetBuilding(input.ObjectId.Value) : user.Technologies[(int)input.ObjectId.Value];
 
             var instantFinish = false;
             // Times change only while the object is still going to the requested level. In every
@@ -609,7 +609,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
                 throw new ClientLogicException(ErrorCode.Boost_ObjectIdNotSet, "ObjectId should be supplied for object boost");
             }
 
-            var so = input.TypeId == BoostTypeId.InstantBuilding ? (SceneObject)user.Sector.GetBuilding(input.ObjectId.Value) : user.Technologies[(int)input.ObjectId.Value];
+            var so = input.TypeId == BoostTypeId.InstantBuilding ? user.Sector.GetBuilding(input.ObjectId.Value) : user.Technologies[(int)input.ObjectId.Value];
 
             if(input.RequestedObjectLevel != null && input.RequestedObjectLevel.Value == so.Level + 1)
             {
