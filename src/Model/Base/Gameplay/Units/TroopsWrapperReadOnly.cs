@@ -227,7 +227,7 @@ namespace Assets.Model.Base.Gameplay.Units
                 case TroopsKindId.Attacking:
                     return s.Attack.Select(a =>
                         {
-                            var type = (TroopsTypeId)a.TroopsTypeId;
+                            var type = a.TroopsTypeId;
                             return StaticData.GetObjectType((int)type);
                         })
                         .Where(o => o != null)
@@ -235,7 +235,7 @@ namespace Assets.Model.Base.Gameplay.Units
                 case TroopsKindId.Defensive:
                     return s.Defense.Select(a =>
                         {
-                            var type = (TroopsTypeId)a.TroopsTypeId;
+                            var type = a.TroopsTypeId;
                             return StaticData.GetObjectType((int)type);
                         })
                         .Where(o => o != null)
@@ -243,7 +243,7 @@ namespace Assets.Model.Base.Gameplay.Units
                 case TroopsKindId.Recon:
                     return s.Intelligence.Select(a =>
                         {
-                            var type = (TroopsTypeId)a.TroopsTypeId;
+                            var type = a.TroopsTypeId;
                             return StaticData.GetObjectType((int)type);
                         })
                         .Where(o => o != null)
