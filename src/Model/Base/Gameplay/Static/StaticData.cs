@@ -672,7 +672,7 @@ namespace Assets.Model.Base.Gameplay.Static
                         TypeId = sceneObjectType.Id
                     });
             }
-            return (IEnumerable<RequiredObject>)list;
+            return list;
         }
 
         /// <summary>
@@ -685,28 +685,28 @@ namespace Assets.Model.Base.Gameplay.Static
         {
             if (StaticData.Current == null || StaticData.Current.SceneObjectTypes == null)
                 return null;
-            return StaticData.Current.SceneObjectTypes.Where<SceneObjectType>((Func<SceneObjectType, bool>)(sot =>
+            return StaticData.Current.SceneObjectTypes.Where<SceneObjectType>(sot =>
        {
            if (sot.SaleableInfo == null)
                return false;
-           if (sot.SaleableInfo.LevelInfos.FirstOrDefault<SaleableLevelInfo>((Func<SaleableLevelInfo, bool>)(li => li.RequiredObjects != null)) != null)
+           if (sot.SaleableInfo.LevelInfos.FirstOrDefault<SaleableLevelInfo>(li => li.RequiredObjects != null) != null)
            {
                foreach (SaleableLevelInfo saleableLevelInfo in sot.SaleableInfo.LevelInfos)
                {
-                   if (saleableLevelInfo.RequiredObjects != null && saleableLevelInfo.RequiredObjects.FirstOrDefault<RequiredObject>((Func<RequiredObject, bool>)(ro =>
+                   if (saleableLevelInfo.RequiredObjects != null && saleableLevelInfo.RequiredObjects.FirstOrDefault<RequiredObject>(ro =>
                    {
                        if (ro.TypeId == type.Id)
                            return !level.HasValue || ro.Level == level.Value;
                        return false;
-                   })) != null)
+                   }) != null)
                        return true;
                }
                return false;
            }
            // A null type-wide list means no dependency, as in GetDepenedRequireds.
            RequiredObject[] requiredObjects = sot.SaleableInfo.RequiredObjects;
-           return requiredObjects != null && ((IEnumerable<RequiredObject>)requiredObjects).FirstOrDefault<RequiredObject>((Func<RequiredObject, bool>)(ro => ro.TypeId == type.Id)) != null;
-       }));
+           return requiredObjects != null && requiredObjects.FirstOrDefault<RequiredObject>(ro => ro.TypeId == type.Id) != null;
+       });
         }
 
         public static IEnumerable<SceneObjectType> GetDependentBuildingsAndTech(SceneObjectType type, int level)
@@ -714,12 +714,12 @@ namespace Assets.Model.Base.Gameplay.Static
             if (StaticData.Current == null || StaticData.Current.SceneObjectTypes == null)
                 return null;
             // Keeps buildings and technologies that need exactly the given level.
-            return StaticData.GetDependedTypes(type, new int?(level)).Where<SceneObjectType>((Func<SceneObjectType, bool>)(sot =>
+            return StaticData.GetDependedTypes(type, new int?(level)).Where<SceneObjectType>(sot =>
        {
            if (!sot.IsBuilding)
                return sot.IsTechnology;
            return true;
-       }));
+       });
         }
 
         public static IEnumerable<SceneObjectType> GetDependentTroops(SceneObjectType type, int level)
@@ -728,7 +728,7 @@ namespace Assets.Model.Base.Gameplay.Static
                 return null;
             // The level argument is not applied: troops requiring the type at any level are
             // returned.
-            return StaticData.GetDependedTypes(type).Where<SceneObjectType>((Func<SceneObjectType, bool>)(sot => sot.IsTroop));
+            return StaticData.GetDependedTypes(type).Where<SceneObjectType>(sot => sot.IsTroop);
         }
 
         public static SectorSkinType GetSectorSkinType(int id)
@@ -740,7 +740,7 @@ namespace Assets.Model.Base.Gameplay.Static
                 if (sectorSkinType.Id == id)
                     return sectorSkinType;
             }
-            return (SectorSkinType)null;
+            return null;
         }
 
         public static SceneObjectType GetDrawingForTechnology(int typeId)
