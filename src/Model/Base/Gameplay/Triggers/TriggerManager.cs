@@ -59,8 +59,7 @@ namespace Assets.Model.Base.Gameplay.Triggers
                 case TriggerEventType.OutOfWorkers:
                 case TriggerEventType.NoPurchasesBankVisit:
                 case TriggerEventType.BoostResearch:
-                    var type1 = globalType ?? default(TriggerEventType);
-                    AddEvent(type1);
+                    AddEvent(globalType ?? default(TriggerEventType));
                     break;
             }
         }
