@@ -32,12 +32,11 @@ namespace Assets.Model.Base.Gameplay.Technologies
 				var tech in
 					ReasearchedTechnologies.Where(t => t.ConstructionInfo != null && t.ConstructionInfo.ConstructionStartTime != null))
 			{
-				var tech1 = tech;
-				var finishDate = tech1.ConstructionInfo.ConstructionFinishTime;
+				var finishDate = tech.ConstructionInfo.ConstructionFinishTime;
 				if (finishDate == null || finishDate > time)
 					continue;
 
-				ret = tech1;
+				ret = tech;
 				time = finishDate.Value;
 			}
 
