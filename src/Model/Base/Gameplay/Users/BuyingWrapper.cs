@@ -255,14 +255,10 @@ namespace Assets.Model.Base.Gameplay.Users
 
 			foreach (var data in _tabsData)
 			{
-				// Local copy so each query closes over its own tab data and not the shared loop
-				// variable.
-				var type = data;
-
 				var leveled = StaticData.Current.SceneObjectTypes
 					.Where(sot => sot.IsBuilding && sot.SaleableInfo != null
-						&& type.Groups.Contains((int)sot.BuildingInfo.GroupId)
-						&& (type.ExcludeIds == null || type.ExcludeIds.All(id => id != sot.Id)));
+						&& data.Groups.Contains((int)sot.BuildingInfo.GroupId)
+						&& (data.ExcludeIds == null || data.ExcludeIds.All(id => id != sot.Id)));
 
 				// Types already built up to their limit are left out from the start.
 				ShopTabs.Add((int)data.Tab, leveled.Where(
