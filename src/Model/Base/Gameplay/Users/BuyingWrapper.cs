@@ -240,7 +240,6 @@ namespace Assets.Model.Base.Gameplay.Users
 					Groups = new List<int>{(int)BuildingGroupId.Defensive},
 				},
 			};
-			// BK-18096.
 			if (AppModel.Settings.Features.FilterTopAchievements)
 			{
 				// These two defense types are left out of the defense tab only when that feature
