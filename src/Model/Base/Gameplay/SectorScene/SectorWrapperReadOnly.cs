@@ -242,7 +242,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
 
         public int GetRadarLevel()
         {
-            var radar = GetBuildingsByType(138).FirstOrDefault();
+            var radar = GetBuildingsByType(BuildingTypeId.BuildingIdIndustrialRadar).FirstOrDefault();
             return (radar != null ? radar.Level : 0);
         }
 
@@ -269,7 +269,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
             // For non-building types, non-functional buildings or type 800, no building is
             // returned.
             if (!sot.IsBuilding || (sot.BuildingInfo != null && !sot.BuildingInfo.IsFunctional) ||
-                sot.Id == 800)
+                sot.Id == BuildingTypeId.BuildingIdExtractorRig)
                 return null;
 
             // The result is the functional building with the least time left, excluding type 800.
@@ -278,7 +278,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
                 .Where(so => so.ConstructionInfo.IsInProgress &&
                              so.ConstructionInfo.LeftTime != null &&
                              so.Type.BuildingInfo.IsFunctional &&
-                             so.Type.Id != 800)
+                             so.Type.Id != BuildingTypeId.BuildingIdExtractorRig)
                 .OrderBy(so => so.ConstructionInfo.LeftTime)
                 .FirstOrDefault();
             
@@ -487,7 +487,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
         {
             // Only the first building of type 150 is checked, and its current level's auto-hide
             // groups decide the result.
-            var buildingAuto = GetBuildingByType(150);
+            var buildingAuto = GetBuildingByType(BuildingTypeId.BuildingIdBunker);
             if (buildingAuto == null || !buildingAuto.IsBuilt)
             {
                 // Не построено
@@ -503,7 +503,7 @@ namespace Assets.Model.Base.Gameplay.SectorScene
         public int GetCyborgsTotalLimitBonus()
         {
             // Buildings that are unfinished or missing add no bonus to the limit.
-            var building = GetBuildingByType(101);
+            var building = GetBuildingByType(BuildingTypeId.BuildingIdConsulate);
             if (building == null || !building.IsBuilt)
             {
                 return 0;
