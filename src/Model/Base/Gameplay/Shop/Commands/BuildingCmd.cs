@@ -5,6 +5,7 @@ using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjects.Info;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Items.Data;
 
 namespace Assets.Model.Base.Gameplay.Shop.Commands
@@ -107,7 +108,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
             user.Buying.Update(true, true, true);
 
             // For type 506 the discount flag is spent here and saved so Undo can restore it.
-            if (building.TypeId == 506)
+            if (building.TypeId == BuildingTypeId.BuildingIdRobot1)
             {
                 _buyedWithDiscount = user.ConstructionData.BuildRobotWithDiscount;
                 user.ConstructionData.BuildRobotWithDiscount = false;
@@ -180,7 +181,7 @@ namespace Assets.Model.Base.Gameplay.Shop.Commands
             user.Workers.Update();
             user.Buying.Update(true, true, true);
 
-            if (building.TypeId == 506)
+            if (building.TypeId == BuildingTypeId.BuildingIdRobot1)
             {
                 user.ConstructionData.BuildRobotWithDiscount = _buyedWithDiscount;
             }
