@@ -67,8 +67,8 @@ namespace Assets.Model.Base.Gameplay.Stats {
             bool upgraded = level > 1;
             // For these three type ids, level 2 still counts as a first build, not an upgrade.
             if (level == 2) {
-                if (sceneObject.TypeId == 106 || sceneObject.TypeId == 102 ||
-                    sceneObject.TypeId == 104) {
+                if (sceneObject.TypeId == BuildingTypeId.BuildingIdHousingEstate || sceneObject.TypeId == BuildingTypeId.BuildingIdUraniumMine ||
+                    sceneObject.TypeId == BuildingTypeId.BuildingIdTitaniumShaft) {
                     upgraded = false;
                 }
             }
