@@ -117,8 +117,8 @@ namespace Assets.Model.Base.Gameplay.Users
         var saleableInfo = sceneObject.Type.SaleableInfo;
         // These two type ids always give the functional upgrade points for the next level, before
         // the max-level check.
-        if (sceneObject.TypeId == 198
-            || sceneObject.TypeId == 199)
+        if (sceneObject.TypeId == BuildingTypeId.BuildingIdUraniumOre
+            || sceneObject.TypeId == BuildingTypeId.BuildingIdTitaniumOre)
         {
           return StaticData.Current.UserLevelData.BuildingFunctionalUpgradePoints;
         }
