@@ -3,6 +3,7 @@ using System.Linq;
 using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Items;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.SectorScene;
@@ -186,7 +187,7 @@ namespace Assets.Model.Base.Gameplay.Users {
         /// </summary>
         public static bool IsBuildingNeedWorker(SceneObject b) {
             const bool isBroken = true;
-            return b.Type.BuildingInfo.IsFunctional && b.TypeId != 800 && b.BuildingInfo.Broken != isBroken;
+            return b.Type.BuildingInfo.IsFunctional && b.TypeId != BuildingTypeId.BuildingIdExtractorRig && b.BuildingInfo.Broken != isBroken;
         }
     }
 }
