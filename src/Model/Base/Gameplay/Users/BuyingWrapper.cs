@@ -368,7 +368,7 @@ namespace Assets.Model.Base.Gameplay.Users
 					return false;
 				}
 				// This building id never waits for a free worker.
-				if (sot.Id == 800)
+				if (sot.Id == BuildingTypeId.BuildingIdExtractorRig)
 				{
 					return false;
 				}
