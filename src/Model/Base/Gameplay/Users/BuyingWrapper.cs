@@ -3,6 +3,7 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Invitation;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Technologies;
@@ -427,7 +428,7 @@ namespace Assets.Model.Base.Gameplay.Users
 				return null;
 
 			// Technologies use item 2340 and everything else 2300; only that one item is checked.
-			int id = so.Type.IsTechnology ? 2340 : 2300;
+			int id = so.Type.IsTechnology ? (int)ItemTypeId.TechResearchItem : (int)ItemTypeId.ConstractionItem;
 			var count = _user.Items.GetItemsCount(id);
 			var levelInfo = so.Type.SaleableInfo.GetLevelInfo(so.NextLevel);
 			if (levelInfo != null && levelInfo.RequiredItemsCountByTypeId != null
