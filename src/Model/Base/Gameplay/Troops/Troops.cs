@@ -44,7 +44,7 @@ namespace Assets.Model.Base.Gameplay.Troops
 
         public bool ContainsHeroTroop
         {
-            get { return CountByType.ContainsKey(9300); }
+            get { return CountByType.ContainsKey((int)TroopsTypeId.HeroUnit1); }
         }
 
 
@@ -148,7 +148,7 @@ namespace Assets.Model.Base.Gameplay.Troops
 
             // Type 9300 is set to 1 regardless of the count given or existing, e.g. adding 5 twice
             // leaves 1.
-            if (typeId == 9300)
+            if (typeId == (int)TroopsTypeId.HeroUnit1)
             {
                 CountByType[typeId] = 1;
                 return this;
@@ -332,7 +332,7 @@ namespace Assets.Model.Base.Gameplay.Troops
             var keys = CountByType.Keys.ToList();
             foreach (var key in keys)
             {
-                if (key == 9300)
+                if (key == (int)TroopsTypeId.HeroUnit1)
                     continue;
                 // Rounds to nearest with Math.Round's default banker's rounding, e.g. 5 × 0.5 =
                 // 2.5 becomes 2; results of zero drop the type.
@@ -359,7 +359,7 @@ namespace Assets.Model.Base.Gameplay.Troops
             var keys = CountByType.Keys.ToList();
             foreach (var key in keys)
             {
-                if (key == 9300)
+                if (key == (int)TroopsTypeId.HeroUnit1)
                     continue;
                 // Truncates toward zero, e.g. 7 × 0.5 = 3.5 becomes 3, so scaling down never
                 // overstates a count.
@@ -400,7 +400,7 @@ namespace Assets.Model.Base.Gameplay.Troops
                 capacity += count;
             }
             // The hero type always holds 1, so subtracting one removes exactly its contribution.
-            if (excludeHeroTroop && CountByType.ContainsKey(9300))
+            if (excludeHeroTroop && CountByType.ContainsKey((int)TroopsTypeId.HeroUnit1))
                 capacity--;
 
             return capacity;
