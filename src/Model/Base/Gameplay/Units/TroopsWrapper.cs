@@ -45,7 +45,7 @@ namespace Assets.Model.Base.Gameplay.Units
 		public void AddHero()
 		{
 			// Adds exactly one troop of type 9300; the type id is used as it stands.
-			AddTroops(9300, 1);
+			AddTroops((int)TroopsTypeId.HeroUnit1, 1);
 		}
 
 		public void AddTroops(Troops.Troops troops)
