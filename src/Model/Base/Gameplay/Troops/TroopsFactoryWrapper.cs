@@ -145,17 +145,17 @@ namespace Assets.Model.Base.Gameplay.Troops
         /// </summary>
         public static long GetMaxOrderSize(SceneObjectType sot)
         {
-            if (sot.Id == 45 || sot.Id == 49 || sot.Id == 84)
+            if (sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit1 || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit1Gold || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit1Mutant)
                 return 50;
 
-            if (sot.Id == 46 || sot.Id == 50 || sot.Id == 85)
+            if (sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit2 || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit2Gold || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit2Mutant)
                 return 50;
-            if (sot.Id == 47 || sot.Id == 51 || sot.Id == 86)
+            if (sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit3 || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit3Gold || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit3Mutant)
                 return 25;
-            if (sot.Id == 48 || sot.Id == 52 || sot.Id == 87)
+            if (sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit4 || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit4Gold || sot.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit4Mutant)
                 return 10;
 
-            if (sot.Id == 9003 || sot.Id == 9004)
+            if (sot.Id == (int)TroopsTypeId.IncubatorUnit4 || sot.Id == (int)TroopsTypeId.IncubatorUnit4Gold)
                 return 8;
 
             switch (sot.TroopsInfo.GroupId)
@@ -187,16 +187,16 @@ namespace Assets.Model.Base.Gameplay.Troops
             switch (id)
             {
                 case TroopsGroupId.Infantry:
-                    checkPlasmaReactorData = StaticData.GetObjectType(1);
+                    checkPlasmaReactorData = StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1);
                     break;
                 case TroopsGroupId.Armoured:
-                    checkPlasmaReactorData = StaticData.GetObjectType(5);
+                    checkPlasmaReactorData = StaticData.GetObjectType((int)TroopsTypeId.ArmoredUnit1);
                     break;
                 case TroopsGroupId.Artillery:
-                    checkPlasmaReactorData = StaticData.GetObjectType(9);
+                    checkPlasmaReactorData = StaticData.GetObjectType((int)TroopsTypeId.ArtilleryUnit1);
                     break;
                 case TroopsGroupId.Aerospace:
-                    checkPlasmaReactorData = StaticData.GetObjectType(13);
+                    checkPlasmaReactorData = StaticData.GetObjectType((int)TroopsTypeId.AirUnit1);
                     break;
             }
 
