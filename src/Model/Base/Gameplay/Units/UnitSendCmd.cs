@@ -300,7 +300,7 @@ namespace Assets.Model.Base.Gameplay.Units
     {
         // Code 413 with a target_shield_time parameter: the target's shield end is stored and
         // ConfirmTroopsSending is set so the send can be confirmed again.
-        if (faultDto.Code == 413 && faultDto.MessageKeyParams != null && AotFixes.AotAny(faultDto.MessageKeyParams))
+        if (faultDto.Code == (int)ErrorCode.Sector_TargetUnderShieldNeedForceSend && faultDto.MessageKeyParams != null && AotFixes.AotAny(faultDto.MessageKeyParams))
         {
             if (faultDto.MessageKeyParams.ContainsKey("target_shield_time"))
             {
