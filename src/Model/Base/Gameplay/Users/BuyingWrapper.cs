@@ -70,7 +70,7 @@ namespace Assets.Model.Base.Gameplay.Users
 
 		public SceneObject GetBuyingObject(SceneObjectType type)
 		{
-			// BK-21573. Подарок, сундук, 2 волны плохиша, открываем алмазный сундук, выпадает 3б.
+			// Подарок, сундук, 2 волны плохиша, открываем алмазный сундук, выпадает 3б.
 			if (type == null)
 				return null;
 
