@@ -77,18 +77,18 @@ namespace Assets.Model.Base.Gameplay.Login
 		public string[] GetKnownHashes()
 		{
 			// The counter records how far the method got before an exception, for the error log.
-			int num = -1;
+			int statementNumber = -1;
 			try
 			{
-				string[] array = _info.Items.Select((Item i) => i.Hash).ToArray();
-				num++;
-				Log.InfoFormat("Get known hashes: {0}", array.ToJsonStr(false));
-				num++;
-				return array;
+				string[] hashes = _info.Items.Select((Item i) => i.Hash).ToArray();
+				statementNumber++;
+				Log.InfoFormat("Get known hashes: {0}", hashes.ToJsonStr(false));
+				statementNumber++;
+				return hashes;
 			}
 			catch
 			{
-				Log.ErrorFormat("[TDRU-3050][StaticDataCache::GetKnownHashes], statementNumber = {0}", num);
+				Log.ErrorFormat("[TDRU-3050][StaticDataCache::GetKnownHashes], statementNumber = {0}", statementNumber);
 				return null;
 			}
 		}
@@ -157,8 +157,8 @@ namespace Assets.Model.Base.Gameplay.Login
 			DateTime utcNow = DateTime.UtcNow;
 			// Naming by tick count keeps file names unique for each save, e.g.
 			// "static-638000000000000000.dat".
-			string text = string.Format(DataFileNameFormat, utcNow.Ticks);
-			string path = _path + text;
+			string fileName = string.Format(DataFileNameFormat, utcNow.Ticks);
+			string path = _path + fileName;
 			try
 			{
 				using (FileStream stream = File.Open(path, FileMode.Create))
@@ -167,9 +167,9 @@ namespace Assets.Model.Base.Gameplay.Login
 					{
 						using (StreamWriter streamWriter = new StreamWriter(stream2, Encoding))
 						{
-							string text2 = data.ToJsonStr(false);
-							streamWriter.Write(text2);
-							Log.InfoFormat("Saved static data: {0} ({1:0.##}KCh, \"{2}\")", text, (double)text2.Length / 1024.0, hash);
+							string json = data.ToJsonStr(false);
+							streamWriter.Write(json);
+							Log.InfoFormat("Saved static data: {0} ({1:0.##}KCh, \"{2}\")", fileName, (double)json.Length / 1024.0, hash);
 						}
 					}
 				}
@@ -194,21 +194,21 @@ namespace Assets.Model.Base.Gameplay.Login
 						DeleteFile(_path + item.FileName);
 					}
 				}
-				Item item2 = new Item
+				Item newItem = new Item
 				{
-					FileName = text,
+					FileName = fileName,
 					Hash = hash,
 					CreationTime = utcNow,
 					LastAccessTime = utcNow,
 					ClientVersion = _clientVersion
 				};
-				info.Items.Add(item2);
+				info.Items.Add(newItem);
 				SaveInfo(info);
 				_info = info;
 			}
 			catch (Exception exception)
 			{
-				Log.Error(string.Format("Error on saving static data: {0} (\"{1}\")", text, hash), exception);
+				Log.Error(string.Format("Error on saving static data: {0} (\"{1}\")", fileName, hash), exception);
 				DeleteFile(path);
 			}
 		}
@@ -218,14 +218,14 @@ namespace Assets.Model.Base.Gameplay.Login
 		/// </summary>
 		private void DeleteOldVersions()
 		{
-			int num = -1;
+			int statementNumber = -1;
 			try
 			{
-				for (int num2 = _info.Items.Count - 1; num2 >= 0; num2--)
+				for (int index = _info.Items.Count - 1; index >= 0; index--)
 				{
-					num++;
-					Item item = _info.Items[num2];
-					num++;
+					statementNumber++;
+					Item item = _info.Items[index];
+					statementNumber++;
 					// Entries whose version compares equal to or newer than the current client
 					// version are kept.
 					if (AuthenticateUtils.CompareVersions(item.ClientVersion, _clientVersion) >= 0)
@@ -233,17 +233,17 @@ namespace Assets.Model.Base.Gameplay.Login
 						continue;
 					}
 
-					num++;
-					_info.Items.RemoveAt(num2);
-					num++;
+					statementNumber++;
+					_info.Items.RemoveAt(index);
+					statementNumber++;
 					DeleteFile(_path + item.FileName);
-					num++;
+					statementNumber++;
 					Log.InfoFormat("Deleted file with old version. [Name: {0}, Version: {1}]", item.FileName, item.ClientVersion);
 				}
 			}
 			catch
 			{
-				Log.ErrorFormat("[TDRU-3050][StaticDataCache::DeleteOldVersions], statementNumber = {0}", num);
+				Log.ErrorFormat("[TDRU-3050][StaticDataCache::DeleteOldVersions], statementNumber = {0}", statementNumber);
 			}
 		}
 
