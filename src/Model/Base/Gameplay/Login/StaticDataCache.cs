@@ -113,9 +113,9 @@ namespace Assets.Model.Base.Gameplay.Login
 				string value;
 				using (FileStream stream = File.Open(path, FileMode.Open))
 				{
-					using (GZipStream stream2 = new GZipStream(stream, CompressionMode.Decompress))
+					using (GZipStream decompressingStream = new GZipStream(stream, CompressionMode.Decompress))
 					{
-						using (StreamReader streamReader = new StreamReader(stream2, Encoding))
+						using (StreamReader streamReader = new StreamReader(decompressingStream, Encoding))
 						{
 							value = streamReader.ReadToEnd();
 						}
@@ -163,9 +163,9 @@ namespace Assets.Model.Base.Gameplay.Login
 			{
 				using (FileStream stream = File.Open(path, FileMode.Create))
 				{
-					using (GZipStream stream2 = new GZipStream(stream, CompressionMode.Compress))
+					using (GZipStream compressingStream = new GZipStream(stream, CompressionMode.Compress))
 					{
-						using (StreamWriter streamWriter = new StreamWriter(stream2, Encoding))
+						using (StreamWriter streamWriter = new StreamWriter(compressingStream, Encoding))
 						{
 							string json = data.ToJsonStr(false);
 							streamWriter.Write(json);
