@@ -181,11 +181,11 @@ namespace Assets.Model.Base.Gameplay.Login
 				};
 				// Evicts down to 9 items, least recently accessed first, so that with the new item
 				// there are at most 10.
-				if (info.Items.Count >= 10)
+				if (info.Items.Count >= MaxNumberOfItems)
 				{
-					Log.InfoFormat("Shrinking to {0} items", 10);
+					Log.InfoFormat("Shrinking to {0} items", MaxNumberOfItems);
 					info.Items.Sort((Item l, Item r) => r.LastAccessTime.CompareTo(l.LastAccessTime));
-					while (info.Items.Count >= 10)
+					while (info.Items.Count >= MaxNumberOfItems)
 					{
 						int index = info.Items.Count - 1;
 						Item item = info.Items[index];
