@@ -35,14 +35,14 @@ namespace Assets.Model.Base.Gameplay.Misc
 			{
 				throw new ClientLogicException(ErrorCode.Cyborg_CyborgsCreatedDailyLimitReached, "Cyborgs dialy limit reached");
 			}
-			int num = user.CyborgData.CyborgsLimit - user.CyborgData.CyborgsCount;
-			if (num <= 0)
+			int freeSlots = user.CyborgData.CyborgsLimit - user.CyborgData.CyborgsCount;
+			if (freeSlots <= 0)
 			{
 				throw new ClientLogicException(ErrorCode.Cyborg_TotalCyborgsLimitReached, "Cyborgs limit reached");
 			}
 			// Example: 3 mutagen and 5 free slots allow min(3, 5) = 3 cyborgs.
-			int num2 = System.Math.Min(user.CyborgData.MutagenCount, num);
-			List<long> friendsForCyborg = user.CyborgData.GetFriendsForCyborg(num2);
+			int maxCyborgs = System.Math.Min(user.CyborgData.MutagenCount, freeSlots);
+			List<long> friendsForCyborg = user.CyborgData.GetFriendsForCyborg(maxCyborgs);
 			if (friendsForCyborg.Count == 0)
 			{
 				throw new ClientLogicException(ErrorCode.Cyborg_NeedMoreFriendsToCreateCyborg, "Need more friends to create cyborg");
