@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Assets.Model.Base.Common.Errors;
 using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Network.GameServer;
 using Json;
@@ -55,7 +56,7 @@ namespace Assets.Model.Base.Gameplay.Misc
 		protected override void Edit(UserEditContext user, Input input, Void output)
 		{
 			// Adds one troop of type 33 for each friend that was sent.
-			user.Troops.AddTroops(33, Request.Value.FriendUserIds.Count);
+			user.Troops.AddTroops((int)TroopsTypeId.CyborgUnit1, Request.Value.FriendUserIds.Count);
 			user.CyborgData.CyborgCreated(Request.Value.FriendUserIds.ToArray());
 			AppModel.Notifications.PushLocalizedNotification(Localizer.Instance.Localize("engine-view-objectView-geoSceneObjectView-manyCyborgs", input.FriendUserIds.Count), NotificationGroupId.None);
 		}
