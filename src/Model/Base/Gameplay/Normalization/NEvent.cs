@@ -6,6 +6,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Troops;
 
 namespace Assets.Model.Base.Gameplay.Normalization
 {
@@ -100,7 +101,7 @@ namespace Assets.Model.Base.Gameplay.Normalization
             // Type ids 33 and 9300 are never disbanded.
             var troopsTypes =
                 user.Troops.Get().CountByType.Keys
-                    .Where(sotId => sotId != 33 && sotId != 9300)
+                    .Where(sotId => sotId != (int)TroopsTypeId.CyborgUnit1 && sotId != (int)TroopsTypeId.HeroUnit1)
                     .Select(StaticData.GetObjectType).OrderBy(sot => sot.TroopsInfo.DiePriority).ToList();
             return troopsTypes;
         }
