@@ -118,25 +118,25 @@ namespace Assets.Model.Base.Gameplay.Messages
 		/// </summary>
 		public int CalcHash()
 		{
-			int num = NextMesssageId.GetHashCode();
-			num = (num * 397 ^ MessagesSentToday);
-			num = (num * 397 ^ SentUrlsInMessagesTimes.GetHashCode());
-			num = (num * 397 ^ SentForbiddenWordsTimes.GetHashCode());
-			num = (num * 397 ^ BattleReportOwnSectorLossesThreshold.GetHashCode());
-			num = (num * 397 ^ BattleReportTowerLossesThreshold.GetHashCode());
-			num = (num * 397 ^ BattleReportReinforcementLossesThreshold.GetHashCode());
-			num = (num * 397 ^ IgnoreSuccessIntelligenceDefense.GetHashCode());
-			num = (num * 397 ^ IgnoreSuccesTowerGuardDefense.GetHashCode());
-			num = (num * 397 ^ LastRatingWinnersMessageTime.GetHashCode());
-			num = (num * 397 ^ ConsumptionBonusBoostAutoRenewalMessageSent.GetHashCode());
-			num = (num * 397 ^ ((DiplomaticAdviserBattleReportsTypes == null) ? 0 : UpdatableUtils.CalcHash(DiplomaticAdviserBattleReportsTypes)));
-			num = (num * 397 ^ ((RawMessages == null) ? 0 : UpdatableUtils.CalcHash(RawMessages)));
-			num = (num * 397 ^ ((BlackList == null) ? 0 : UpdatableUtils.CalcHash(BlackList)));
-			num = (num * 397 ^ ((PendingMessages == null) ? 0 : UpdatableUtils.CalcHash(PendingMessages)));
-			num = (num * 397 ^ ((ExtendedHistoryMessages == null) ? 0 : UpdatableUtils.CalcHash(ExtendedHistoryMessages)));
+			int hash = NextMesssageId.GetHashCode();
+			hash = (hash * 397 ^ MessagesSentToday);
+			hash = (hash * 397 ^ SentUrlsInMessagesTimes.GetHashCode());
+			hash = (hash * 397 ^ SentForbiddenWordsTimes.GetHashCode());
+			hash = (hash * 397 ^ BattleReportOwnSectorLossesThreshold.GetHashCode());
+			hash = (hash * 397 ^ BattleReportTowerLossesThreshold.GetHashCode());
+			hash = (hash * 397 ^ BattleReportReinforcementLossesThreshold.GetHashCode());
+			hash = (hash * 397 ^ IgnoreSuccessIntelligenceDefense.GetHashCode());
+			hash = (hash * 397 ^ IgnoreSuccesTowerGuardDefense.GetHashCode());
+			hash = (hash * 397 ^ LastRatingWinnersMessageTime.GetHashCode());
+			hash = (hash * 397 ^ ConsumptionBonusBoostAutoRenewalMessageSent.GetHashCode());
+			hash = (hash * 397 ^ ((DiplomaticAdviserBattleReportsTypes == null) ? 0 : UpdatableUtils.CalcHash(DiplomaticAdviserBattleReportsTypes)));
+			hash = (hash * 397 ^ ((RawMessages == null) ? 0 : UpdatableUtils.CalcHash(RawMessages)));
+			hash = (hash * 397 ^ ((BlackList == null) ? 0 : UpdatableUtils.CalcHash(BlackList)));
+			hash = (hash * 397 ^ ((PendingMessages == null) ? 0 : UpdatableUtils.CalcHash(PendingMessages)));
+			hash = (hash * 397 ^ ((ExtendedHistoryMessages == null) ? 0 : UpdatableUtils.CalcHash(ExtendedHistoryMessages)));
 			// Reading ExtendedHistoryUsers creates an empty list when none is set, so this term is
 			// never skipped as null.
-			return num * 397 ^ ((ExtendedHistoryUsers == null) ? 0 : UpdatableUtils.CalcHash(ExtendedHistoryUsers));
+			return hash * 397 ^ ((ExtendedHistoryUsers == null) ? 0 : UpdatableUtils.CalcHash(ExtendedHistoryUsers));
 		}
 
 		/// <summary>
@@ -172,9 +172,9 @@ namespace Assets.Model.Base.Gameplay.Messages
 			}
 			// Walks backwards so that removing the current entry does not shift the ones still to
 			// be visited.
-			for (int num = _messages.Count - 1; num >= 0; num--)
+			for (int i = _messages.Count - 1; i >= 0; i--)
 			{
-				Message thisElement = _messages[num];
+				Message thisElement = _messages[i];
 				// A message is kept if its id appears in either incoming list; otherwise it is
 				// dropped from the cache.
 				Message message = regularMessages.Find((Message other) => CompareMessages(other, thisElement)) ?? extensionMessages.Find((Message other) => CompareMessages(other, thisElement));
@@ -192,21 +192,21 @@ namespace Assets.Model.Base.Gameplay.Messages
 			// added once, from the regular list.
 			foreach (Message otherMessage in regularMessages)
 			{
-				Message thisMessage2 = _messages.Find((Message thisMessage) => CompareMessages(thisMessage, otherMessage));
-				if (thisMessage2 == null)
+				Message existingMessage = _messages.Find((Message thisMessage) => CompareMessages(thisMessage, otherMessage));
+				if (existingMessage == null)
 				{
 					_messages.Add(otherMessage);
 					OnMessageAdded(user, otherMessage);
 					result = true;
 				}
 			}
-			foreach (Message otherMessage2 in extensionMessages)
+			foreach (Message otherMessage in extensionMessages)
 			{
-				Message thisMessage3 = _messages.Find((Message thisMessage) => CompareMessages(thisMessage, otherMessage2));
-				if (thisMessage3 == null)
+				Message existingMessage = _messages.Find((Message thisMessage) => CompareMessages(thisMessage, otherMessage));
+				if (existingMessage == null)
 				{
-					_messages.Add(otherMessage2);
-					OnMessageAdded(user, otherMessage2);
+					_messages.Add(otherMessage);
+					OnMessageAdded(user, otherMessage);
 					result = true;
 				}
 			}
