@@ -46,12 +46,12 @@ namespace Assets.Model.Base.Gameplay.Misc
 		{
 			// The hash starts from the extra-favourites count. Friends are folded in last, so list
 			// order matters to the result.
-			int num = ExtraFavoriteUsersCount;
-			num = ((num * 397) ^ ((MateUserIds == null) ? 0 : UpdatableUtils.CalcHash(MateUserIds)));
-			num = ((num * 397) ^ ((EnemyUserIds == null) ? 0 : UpdatableUtils.CalcHash(EnemyUserIds)));
-			num = ((num * 397) ^ ((ClanEnemyUserIds == null) ? 0 : UpdatableUtils.CalcHash(ClanEnemyUserIds)));
-			num = ((num * 397) ^ ((FavoriteUsers == null) ? 0 : UpdatableUtils.CalcHash(FavoriteUsers)));
-			return (num * 397) ^ ((FriendUserIds == null) ? 0 : UpdatableUtils.CalcHash(FriendUserIds));
+			int hash = ExtraFavoriteUsersCount;
+			hash = ((hash * 397) ^ ((MateUserIds == null) ? 0 : UpdatableUtils.CalcHash(MateUserIds)));
+			hash = ((hash * 397) ^ ((EnemyUserIds == null) ? 0 : UpdatableUtils.CalcHash(EnemyUserIds)));
+			hash = ((hash * 397) ^ ((ClanEnemyUserIds == null) ? 0 : UpdatableUtils.CalcHash(ClanEnemyUserIds)));
+			hash = ((hash * 397) ^ ((FavoriteUsers == null) ? 0 : UpdatableUtils.CalcHash(FavoriteUsers)));
+			return (hash * 397) ^ ((FriendUserIds == null) ? 0 : UpdatableUtils.CalcHash(FriendUserIds));
 		}
 	}
 }
