@@ -149,27 +149,27 @@ namespace Assets.Model.Base.Gameplay.Map
 		/// </summary>
 		public int CalcHash()
 		{
-			var unchecked32 = LastUnitId.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ RobberyCounter;
-			unchecked32 = unchecked32 * 397 ^ NextAvailableRobberyDate.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ DrawingCaravansSentToday;
-			unchecked32 = unchecked32 * 397 ^ ResourceCaravansSentToday;
-			unchecked32 = unchecked32 * 397 ^ (IncomingResourcesToday != null ? IncomingResourcesToday.GetHashCode() : 0);
-			unchecked32 = unchecked32 * 397 ^ IncomingDrawingsToday;
-			unchecked32 = unchecked32 * 397 ^ LastIncomingCaravansDate.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ TradingOffersToday;
-			unchecked32 = unchecked32 * 397 ^ TradingCapacityToday.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ TradingOfferDate.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ CanNotBeAttacked.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ LastSectorRobberyDate.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ WasUserCheatGrabFixed.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ LastDateVipRobCounterAdded.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ ResourcesRobbed.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ (LastResourcesRobbedDate != null ? LastResourcesRobbedDate.GetHashCode() : 0);
-			unchecked32 = unchecked32 * 397 ^ ChatModeratorMode.GetHashCode();
-			unchecked32 = unchecked32 * 397 ^ (Units != null ? UpdatableUtils.CalcHash(Units, o => o.CalcHash()) : 0);
-			unchecked32 = unchecked32 * 397 ^ (ResourcesFlow != null ? UpdatableUtils.CalcHash(ResourcesFlow, null) : 0);
-			return unchecked32;
+			var hash = LastUnitId.GetHashCode();
+			hash = hash * 397 ^ RobberyCounter;
+			hash = hash * 397 ^ NextAvailableRobberyDate.GetHashCode();
+			hash = hash * 397 ^ DrawingCaravansSentToday;
+			hash = hash * 397 ^ ResourceCaravansSentToday;
+			hash = hash * 397 ^ (IncomingResourcesToday != null ? IncomingResourcesToday.GetHashCode() : 0);
+			hash = hash * 397 ^ IncomingDrawingsToday;
+			hash = hash * 397 ^ LastIncomingCaravansDate.GetHashCode();
+			hash = hash * 397 ^ TradingOffersToday;
+			hash = hash * 397 ^ TradingCapacityToday.GetHashCode();
+			hash = hash * 397 ^ TradingOfferDate.GetHashCode();
+			hash = hash * 397 ^ CanNotBeAttacked.GetHashCode();
+			hash = hash * 397 ^ LastSectorRobberyDate.GetHashCode();
+			hash = hash * 397 ^ WasUserCheatGrabFixed.GetHashCode();
+			hash = hash * 397 ^ LastDateVipRobCounterAdded.GetHashCode();
+			hash = hash * 397 ^ ResourcesRobbed.GetHashCode();
+			hash = hash * 397 ^ (LastResourcesRobbedDate != null ? LastResourcesRobbedDate.GetHashCode() : 0);
+			hash = hash * 397 ^ ChatModeratorMode.GetHashCode();
+			hash = hash * 397 ^ (Units != null ? UpdatableUtils.CalcHash(Units, o => o.CalcHash()) : 0);
+			hash = hash * 397 ^ (ResourcesFlow != null ? UpdatableUtils.CalcHash(ResourcesFlow, null) : 0);
+			return hash;
 		}
 
 		/// <summary>
