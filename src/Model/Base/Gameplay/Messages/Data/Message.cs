@@ -23,9 +23,9 @@ namespace Assets.Model.Base.Gameplay.Messages.Data
 		/// </summary>
 		public int CalcHash()
 		{
-			int unchecked32 = Header != null ? Header.GetHashCode() : 0;
-			unchecked32 = unchecked32 * 397 ^ (Body != null ? Body.GetHashCode() : 0);
-			return unchecked32;
+			int hash = Header != null ? Header.GetHashCode() : 0;
+			hash = hash * 397 ^ (Body != null ? Body.GetHashCode() : 0);
+			return hash;
 		}
 	}
 }
