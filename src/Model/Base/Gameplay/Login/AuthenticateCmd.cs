@@ -240,7 +240,7 @@ namespace Assets.Model.Base.Gameplay.Login
 		public AuthenticateCmd()
 		{
 			AuthServerUserCredentials credentials = AppModel.Settings.AuthServer.Credentials;
-			List<string> list = new List<string>(AppModel.Social.Facebook.FriendsIds);
+			List<string> friendIds = new List<string>(AppModel.Social.Facebook.FriendsIds);
 			Input input = new Input
 			{
 				AppId = BuildSettings.ApplicationId.ToString(CultureInfo.InvariantCulture),
@@ -249,7 +249,7 @@ namespace Assets.Model.Base.Gameplay.Login
 				Locale = AppModel.Settings.GetDeviceCulture().Name,
 				DeviceToken = AppModel.Settings.Device.PushNotificationsToken,
 				TexturesCompression = AppModel.Settings.Device.TexturesCompression,
-				Friends = list
+				Friends = friendIds
 			};
 			// Connection failures from earlier attempts are reported to the server only when they
 			// occurred; otherwise the nullable fields stay null.
@@ -437,10 +437,10 @@ namespace Assets.Model.Base.Gameplay.Login
 		/// </summary>
 		private void OnUpdate(UpdateTexts updateTexts, bool isMandatory)
 		{
-			ButtonContext.AlertButtonData[] array = new ButtonContext.AlertButtonData[(!isMandatory) ? 2 : 1];
+			ButtonContext.AlertButtonData[] buttons = new ButtonContext.AlertButtonData[(!isMandatory) ? 2 : 1];
 			if (isMandatory)
 			{
-				array[0] = new ButtonContext.AlertButtonData
+				buttons[0] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.UpdateButtonText,
 					Type = DialogResult.Download
@@ -448,12 +448,12 @@ namespace Assets.Model.Base.Gameplay.Login
 			}
 			else
 			{
-				array[0] = new ButtonContext.AlertButtonData
+				buttons[0] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.CancelButtonText,
 					Type = DialogResult.Continue
 				};
-				array[1] = new ButtonContext.AlertButtonData
+				buttons[1] = new ButtonContext.AlertButtonData
 				{
 					ButtonCaption = updateTexts.UpdateButtonText,
 					Type = DialogResult.Download
@@ -468,7 +468,7 @@ namespace Assets.Model.Base.Gameplay.Login
 					Caption = ""
 				},
 				NativePopup = true,
-				ButtonsData = array,
+				ButtonsData = buttons,
 				ResultProcessingAction = delegate(DialogResult r)
 				{
 					switch (r)
@@ -545,10 +545,10 @@ namespace Assets.Model.Base.Gameplay.Login
 				StaticEvent.DispatchEnqueue(ev);
 				_onFinished.NullSafeInvoke(QueueActionStatus.FailHandeled);
 			}
-			catch (Exception ex2)
+			catch (Exception handlingException)
 			{
-				Log.Error("Critical error on Authenticate error handling: " + ex2, ex2);
-				AppViewModel.Dialogs.OpenNativeMessageBox("Login", "Critical error on Authenticate:\r\n" + ex2.Message + ((ex != null) ? "\r\n" + ex.Message : string.Empty), DialogResult.None);
+				Log.Error("Critical error on Authenticate error handling: " + handlingException, handlingException);
+				AppViewModel.Dialogs.OpenNativeMessageBox("Login", "Critical error on Authenticate:\r\n" + handlingException.Message + ((ex != null) ? "\r\n" + ex.Message : string.Empty), DialogResult.None);
 			}
 		}
 	}
