@@ -203,10 +203,10 @@ namespace Assets.Model.Base.Gameplay.Map
                     if (updatedNote.LocationNote.IsTower && updatedNote.TowerBlockRev.HasValue) {
                         // Uses the tower block id sent by the server when present, otherwise
                         // derives it with TowerBlockSize.
-                        var blockId2 = updatedNote.TowerBlockId == null
+                        var towerBlockId = updatedNote.TowerBlockId == null
                             ? updatedNote.LocationNote.MapPos.GetGridId(MapManager.TowerBlockSize)
                             : updatedNote.TowerBlockId.Value;
-                        DictionarySetMax(ref towerRevByBlock, blockId2, updatedNote.TowerBlockRev.Value);
+                        DictionarySetMax(ref towerRevByBlock, towerBlockId, updatedNote.TowerBlockRev.Value);
                     }
                 }
             }
