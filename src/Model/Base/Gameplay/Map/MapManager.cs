@@ -431,15 +431,15 @@ namespace Assets.Model.Base.Gameplay.Map
             }
 
 
-            var dx = (int) (x1 - x0);
-            var dy = (int) Math.Abs(y1 - y0);
+            var dx = x1 - x0;
+            var dy = Math.Abs(y1 - y0);
             // The error term starts at half of dx, so y steps once the accumulated dy passes the
             // midpoint of a cell.
-            int error = (int) (long)(new Fixed(dx) / new Fixed(2));
+            int error = (int)(new Fixed(dx) / new Fixed(2));
             int ystep = (y0 < y1) ? 1 : -1;
-            var y = (int) y0;
+            var y = y0;
 
-            for (int x = (int)x0; x <= (int)x1; x++) {
+            for (int x = x0; x <= x1; x++) {
                 var shouldContinue = steep ? plot(y, x) : plot(x, y);
                 // A false result from plot ends the walk early. GetPathBlockIds always returns
                 // true, so its walk covers the whole line.
