@@ -166,7 +166,7 @@ namespace Assets.Model.Base.Gameplay.Items {
                     break;
 
                 case ItemKindId.HeroExperience:
-                    User.Hero.ChangeExperience((int) (item.HeroExperience ?? 0), User.EntityEffects);
+                    User.Hero.ChangeExperience(item.HeroExperience ?? 0, User.EntityEffects);
                     break;
 
                 case ItemKindId.Technology:
