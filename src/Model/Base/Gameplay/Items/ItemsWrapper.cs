@@ -141,19 +141,19 @@ namespace Assets.Model.Base.Gameplay.Items {
                     // The pack items are not used directly. They add a stack of a fixed item type,
                     // one by default, and undo removes the same type and count.
                     User.Items.AddItem(
-                        new ItemObject(2300,
+                        new ItemObject((int)ItemTypeId.ConstractionItem,
                             item.ConstructionItemPack.GetValueOrDefault(1)));
                     break;
 
                 case ItemKindId.UnitUpgradeItemPack:
                     User.Items.AddItem(
-                        new ItemObject(2310,
+                        new ItemObject((int)ItemTypeId.UnitUpgradeItem,
                             item.UnitUpgradeItemPack.GetValueOrDefault(1)));
                     break;
 
                 case ItemKindId.TechResearchItemPack:
                     User.Items.AddItem(
-                        new ItemObject(2340,
+                        new ItemObject((int)ItemTypeId.TechResearchItem,
                             item.TechResearchItemPack.GetValueOrDefault(1)));
                     break;
 
@@ -348,17 +348,17 @@ namespace Assets.Model.Base.Gameplay.Items {
                     break;
 
                 case ItemKindId.ConstructionItemPack:
-                    User.Items.RemoveItem(2300,
+                    User.Items.RemoveItem((int)ItemTypeId.ConstractionItem,
                         state.Item.ConstructionItemPack.GetValueOrDefault(1));
                     break;
 
                 case ItemKindId.UnitUpgradeItemPack:
-                    User.Items.RemoveItem(2310,
+                    User.Items.RemoveItem((int)ItemTypeId.UnitUpgradeItem,
                         state.Item.UnitUpgradeItemPack.GetValueOrDefault(1));
                     break;
 
                 case ItemKindId.TechResearchItemPack:
-                    User.Items.RemoveItem(2340,
+                    User.Items.RemoveItem((int)ItemTypeId.TechResearchItem,
                         state.Item.TechResearchItemPack.GetValueOrDefault(1));
                     break;
 
