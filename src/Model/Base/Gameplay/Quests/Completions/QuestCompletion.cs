@@ -62,7 +62,7 @@ namespace Assets.Model.Base.Gameplay.Quests.Completions
 				required = this.ByServer.CountRequired;
 				// A bar is only worth showing for targets above one; a count of 1 is done or not
 				// done.
-				showProgressBar = required.HasValue && ((double)required.Value > 1.0);
+				showProgressBar = required.HasValue && (required.Value > 1.0);
 
 				return;
 			}
