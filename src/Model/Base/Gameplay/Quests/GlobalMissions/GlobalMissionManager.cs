@@ -316,9 +316,9 @@ namespace Assets.Model.Base.Gameplay.Quests.GlobalMissions
                 
                 // Count times the multiplier divided by the support capacity, rounded down; 30
                 // troops, multiplier 1 and capacity 20 add 1 support unit.
-                int num = (int) Math.Floor(arg.Count * bonuses.StrategicUnitsMultiplier / arg.StrategyTroopType.TroopsInfo.SupportParameters.Capacity);
-                if (num > 0)
-                    troops.AddTroops(((TroopsTypeId) arg.StrategyTroopType.Id), ((long) num));
+                int strategyTroopsCount = (int) Math.Floor(arg.Count * bonuses.StrategicUnitsMultiplier / arg.StrategyTroopType.TroopsInfo.SupportParameters.Capacity);
+                if (strategyTroopsCount > 0)
+                    troops.AddTroops(((TroopsTypeId) arg.StrategyTroopType.Id), ((long) strategyTroopsCount));
             }
         }
 
