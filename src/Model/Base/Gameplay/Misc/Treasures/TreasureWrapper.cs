@@ -28,7 +28,7 @@ namespace Assets.Model.Base.Gameplay.Misc.Treasures
 		/// <summary>
 		/// Hands the queue to the caller and starts a new one; null when empty.
 		/// </summary>
-		public List<OpenTreasureBoxDto> PurgeClickedBuildings()
+		public List<OpenTreasureBoxDto> PurgeClickedBoxes()
 		{
 			if (ClickedBoxes.Count == 0)
 				return null;
@@ -41,7 +41,7 @@ namespace Assets.Model.Base.Gameplay.Misc.Treasures
 		/// <summary>
 		/// Returns unsent boxes and restores id order so replay order stays as clicked.
 		/// </summary>
-		public void UndoPurgeClickedBuildings(List<OpenTreasureBoxDto> notClickedBoxes)
+		public void UndoPurgeClickedBoxes(List<OpenTreasureBoxDto> notClickedBoxes)
 		{
 			ClickedBoxes.AddRange(notClickedBoxes);
 			ClickedBoxes.Sort((lhs, rhs) => (lhs.BoxId == null || rhs.BoxId == null) ? 0 : lhs.BoxId.Value.CompareTo(rhs.BoxId.Value));

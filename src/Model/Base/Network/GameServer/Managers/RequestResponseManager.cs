@@ -69,7 +69,7 @@ namespace Assets.Model.Base.Network.GameServer.Managers
                 dto.IgnoreSuccessIntelligenceDefense = user.Messages.PurgeIgnoreSuccessIntelligenceDefense();
                 dto.IgnoreSuccesTowerGuardDefense = user.Messages.PurgeIgnoreSuccesTowerGuardDefense();
 
-                dto.OpenBoxDtos = user.Treasure.PurgeClickedBuildings();
+                dto.OpenBoxDtos = user.Treasure.PurgeClickedBoxes();
                 dto.ClickedResourceBuildingIds = user.Sector.PurgeClickedBuildings();
 
                 dto.KnownQuestIds = user.Quests.GetKnownQuestsIds();
@@ -236,7 +236,7 @@ namespace Assets.Model.Base.Network.GameServer.Managers
                 }
                 if (dto.OpenBoxDtos != null)
                 {
-                    user.Treasure.UndoPurgeClickedBuildings(dto.OpenBoxDtos);
+                    user.Treasure.UndoPurgeClickedBoxes(dto.OpenBoxDtos);
                 }
                 if (dto.ClickedResourceBuildingIds != null)
                 {
