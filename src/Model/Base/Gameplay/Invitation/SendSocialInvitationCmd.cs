@@ -32,11 +32,9 @@ namespace Assets.Model.Base.Gameplay.Invitation
              // Проверяем доступность заявок на основе таймера
             foreach (var sentInvitation in input)
             {
-                SocialInvitation tmpSentInvitation = sentInvitation;
-
                 // A previous invite matches by social id, so only the same person counts as
                 // already invited.
-                var invitation = user.Invitation.SentInvitations.FirstOrDefault(f => f.UserSocialId == tmpSentInvitation.UserSocialId);
+                var invitation = user.Invitation.SentInvitations.FirstOrDefault(f => f.UserSocialId == sentInvitation.UserSocialId);
                 if (invitation != null)
                 {
                     var dt = invitation.Date;
