@@ -323,10 +323,8 @@ namespace Assets.Model.Base.Gameplay.Quests
                 return;
             }
 
-            foreach (var i in StatesWithDeadline)
+            foreach (var state in StatesWithDeadline)
             {
-                var state = i;
-
                 // Only the first overdue, uncompleted state is retried per Refresh; the counter
                 // command spaces and caps the attempts.
                 if (state.TimeDeadline != null && state.TimeDeadline.Value < User.Normalization.Time && state.StateId != QuestStateId.Completed)
