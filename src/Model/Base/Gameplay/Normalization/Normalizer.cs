@@ -145,10 +145,10 @@ namespace Assets.Model.Base.Gameplay.Normalization
 		private static INEvent GetNextEvent(UserEditContext cx, IEnumerable<INormalizable> objects, DateTime time)
 	    {
 	        INEvent result = null;
-            foreach (var obj in objects)
+            foreach (var normalizable in objects)
             {
-                if (obj == null) continue;
-                var nobjectEvent = obj.GetNextEvent(cx, time);
+                if (normalizable == null) continue;
+                var nobjectEvent = normalizable.GetNextEvent(cx, time);
                 if (nobjectEvent == null) continue;
                 if (nobjectEvent.Time > time) continue;
                 result = nobjectEvent;
