@@ -32,17 +32,17 @@ namespace Assets.Views.Common.Binding.Core.Helpers
             if (TryCreateGetter(p, out _getter))
                 return true;
             
-            Func<float> res;
-            if (TryCreateGetter(p, out res))
+            Func<float> floatGetter;
+            if (TryCreateGetter(p, out floatGetter))
             {
-                _getter = () => res();
+                _getter = () => floatGetter();
                 return true;
             }
 
-            Func<int> res1;
-            if (TryCreateGetter(p, out res1))
+            Func<int> intGetter;
+            if (TryCreateGetter(p, out intGetter))
             {
-                _getter = () => res1();
+                _getter = () => intGetter();
                 return true;
             }
 
@@ -54,52 +54,52 @@ namespace Assets.Views.Common.Binding.Core.Helpers
                 return true;
             }
 
-            Func<long> res2;
-            if (TryCreateGetter(p, out res2))
+            Func<long> longGetter;
+            if (TryCreateGetter(p, out longGetter))
             {
-                _getter = () => res2();
+                _getter = () => longGetter();
                 return true;
             }
 
-            Func<ulong> res3;
-            if (TryCreateGetter(p, out res3))
+            Func<ulong> ulongGetter;
+            if (TryCreateGetter(p, out ulongGetter))
             {
-                _getter = () => res3();
+                _getter = () => ulongGetter();
                 return true;
             }
 
-            Func<uint> res4;
-            if (TryCreateGetter(p, out res4))
+            Func<uint> uintGetter;
+            if (TryCreateGetter(p, out uintGetter))
             {
-                _getter = () => res4();
+                _getter = () => uintGetter();
                 return true;
             }
 
-            Func<short> res5;
-            if (TryCreateGetter(p, out res5))
+            Func<short> shortGetter;
+            if (TryCreateGetter(p, out shortGetter))
             {
-                _getter = () => res5();
+                _getter = () => shortGetter();
                 return true;
             }
 
-            Func<ushort> res6;
-            if (TryCreateGetter(p, out res6))
+            Func<ushort> ushortGetter;
+            if (TryCreateGetter(p, out ushortGetter))
             {
-                _getter = () => res6();
+                _getter = () => ushortGetter();
                 return true;
             }
 
-            Func<sbyte> res7;
-            if (TryCreateGetter(p, out res7))
+            Func<sbyte> sbyteGetter;
+            if (TryCreateGetter(p, out sbyteGetter))
             {
-                _getter = () => res7();
+                _getter = () => sbyteGetter();
                 return true;
             }
 
-            Func<byte> res8;
-            if (TryCreateGetter(p, out res8))
+            Func<byte> byteGetter;
+            if (TryCreateGetter(p, out byteGetter))
             {
-                _getter = () => res8();
+                _getter = () => byteGetter();
                 return true;
             }
 
@@ -121,19 +121,19 @@ namespace Assets.Views.Common.Binding.Core.Helpers
             if (TryCreateSetter(p, out _setter))
                 return true;
 
-            Action<int> res;
-            if (TryCreateSetter(p, out res))
+            Action<int> intSetter;
+            if (TryCreateSetter(p, out intSetter))
             {
                 // Rounds rather than truncates, so 2.6 is written as 3 and -2.5 as -2 (Math.Round
                 // rounds halves to even).
-                _setter = (d) => res((int)Math.Round(d));
+                _setter = (d) => intSetter((int)Math.Round(d));
                 return true;
             }
 
-            Action<float> res1;
-            if (TryCreateSetter(p, out res1))
+            Action<float> floatSetter;
+            if (TryCreateSetter(p, out floatSetter))
             {
-                _setter = (d) => res1((float)d);
+                _setter = (d) => floatSetter((float)d);
                 return true;
             }
 
