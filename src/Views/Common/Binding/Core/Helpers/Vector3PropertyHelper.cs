@@ -28,59 +28,59 @@ namespace Assets.Views.Common.Binding.Core.Helpers
             if (TryCreateGetter(p, out _getter))
                 return true;
 
-            Func<Vector2> res;
-            if (TryCreateGetter(p, out res))
+            Func<Vector2> vector2Getter;
+            if (TryCreateGetter(p, out vector2Getter))
             {
                 // A Vector2 widens with z set to 0; (3, 4) becomes (3, 4, 0).
-                _getter = () => res();
+                _getter = () => vector2Getter();
                 return true;
             }
 
-            Func<Transform> res1;
-            if (TryCreateGetter(p, out res1))
+            Func<Transform> transformGetter;
+            if (TryCreateGetter(p, out transformGetter))
             {
                 _getter = () =>
                               {
-                                  var v2 = res1();
+                                  var transform = transformGetter();
                                   // A destroyed or missing Transform reads as Vector3.zero instead
                                   // of throwing.
-                                  return v2 != null ? v2.position : Vector3.zero;
+                                  return transform != null ? transform.position : Vector3.zero;
                               };
                 return true;
             }
 
-            Func<Texture2D> res2;
-            if (TryCreateGetter(p, out res2))
+            Func<Texture2D> textureGetter;
+            if (TryCreateGetter(p, out textureGetter))
             {
                 _getter = () =>
                               {
-                                  var v2 = res2();
+                                  var texture = textureGetter();
                                   // Texture size is exposed as (width, height, 0), for example a
                                   // 256x128 texture gives (256, 128, 0). A destroyed or missing
                                   // texture reads as Vector3.zero, like the other object branches.
-                                  return v2 != null ? new Vector3(v2.width, v2.height, 0) : Vector3.zero;
+                                  return texture != null ? new Vector3(texture.width, texture.height, 0) : Vector3.zero;
                               };
                 return true;
             }
 
-            Func<Component> res3;
-            if (TryCreateGetter(p, out res3))
+            Func<Component> componentGetter;
+            if (TryCreateGetter(p, out componentGetter))
             {
                 _getter = () =>
                               {
-                                  var v2 = res3();
-                                  return v2 != null ? v2.transform.position : Vector3.zero;
+                                  var component = componentGetter();
+                                  return component != null ? component.transform.position : Vector3.zero;
                               };
                 return true;
             }
 
-            Func<GameObject> res4;
-            if (TryCreateGetter(p, out res4))
+            Func<GameObject> gameObjectGetter;
+            if (TryCreateGetter(p, out gameObjectGetter))
             {
                 _getter = () =>
                               {
-                                  var v2 = res4();
-                                  return v2 != null ? v2.transform.position : Vector3.zero;
+                                  var gameObject = gameObjectGetter();
+                                  return gameObject != null ? gameObject.transform.position : Vector3.zero;
                               };
                 return true;
             }
@@ -93,44 +93,44 @@ namespace Assets.Views.Common.Binding.Core.Helpers
             if (TryCreateSetter(p, out _setter))
                 return true;
 
-            Action<Vector2> res;
-            if (TryCreateSetter(p, out res))
+            Action<Vector2> vector2Setter;
+            if (TryCreateSetter(p, out vector2Setter))
             {
                 // Narrowing to Vector2 drops z, so (1, 2, 5) is stored as (1, 2).
-                _setter = (val) => res(val);
+                _setter = (val) => vector2Setter(val);
                 return true;
             }
 
-            Func<Transform> res1;
+            Func<Transform> transformGetter;
             // For object properties the setter moves the object rather than replacing the property
             // value, so only the getter of the property is needed.
-            if (TryCreateGetter(p, out res1))
+            if (TryCreateGetter(p, out transformGetter))
             {
                 _setter = v =>
                               {
-                                  var val = res1();
+                                  var val = transformGetter();
                                   if (val != null) val.position = v;
                               };
                 return true;
             }
 
-            Func<Component> res3;
-            if (TryCreateGetter(p, out res3))
+            Func<Component> componentGetter;
+            if (TryCreateGetter(p, out componentGetter))
             {
                 _setter = v =>
                               {
-                                  var val = res3();
+                                  var val = componentGetter();
                                   if (val != null) val.transform.position = v;
                               };
                 return true;
             }
 
-            Func<GameObject> res4;
-            if (TryCreateGetter(p, out res4))
+            Func<GameObject> gameObjectGetter;
+            if (TryCreateGetter(p, out gameObjectGetter))
             {
                 _setter = v =>
                               {
-                                  var val = res4();
+                                  var val = gameObjectGetter();
                                   if (val != null) val.transform.position = v;
                               };
                 return true;
