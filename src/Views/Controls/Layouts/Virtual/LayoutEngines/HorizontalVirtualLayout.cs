@@ -227,8 +227,8 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
         {
             // Removal mirrors AddControl: it subtracts the gap, or the offsets if this is the last
             // control, so Width stays equal to the sum that was added.
-            var obj = _addedElements.First.Value;
-            Width -= Provider.GetControlSize(obj).x;            
+            var removedControl = _addedElements.First.Value;
+            Width -= Provider.GetControlSize(removedControl).x;            
             if (_addedElements.Count > 1)
             {
                 Width -= Provider.GetGap().x;
@@ -240,7 +240,7 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
             _addedElements.RemoveFirst();
             _addedElementsIndexes.RemoveFirst();
             SetStartIndex(_addedElementsIndexes.Count > 0 ? _addedElementsIndexes.First.Value : 0);
-            Provider.RemoveControl(obj);
+            Provider.RemoveControl(removedControl);
         }
 
         /// <summary>
@@ -249,8 +249,8 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
         /// </summary>
         private float RemoveBotControl()
         {
-            var obj = _addedElements.Last.Value;
-            var controlWidth = Provider.GetControlSize(obj).x;
+            var removedControl = _addedElements.Last.Value;
+            var controlWidth = Provider.GetControlSize(removedControl).x;
             if (_addedElements.Count > 1)
             {
                 controlWidth += Provider.GetGap().x;
@@ -269,7 +269,7 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
                 Provider.SetControlPosition(item, pos);
             }
             SetEndIndex(_addedElementsIndexes.Count > 0 ? _addedElementsIndexes.Last.Value : 0);
-            Provider.RemoveControl(obj);
+            Provider.RemoveControl(removedControl);
             return controlWidth;
         }
 
@@ -306,10 +306,10 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
                 {
                     // A new item is appended only while the first control is still visible. Its
                     // width plus the gap is returned so the caller can adjust the scroll.
-                    var temp = AddControl(_addedElementsIndexes.Last.Value + _nextIndex, true);
-                    if (temp != null)
+                    var addedControl = AddControl(_addedElementsIndexes.Last.Value + _nextIndex, true);
+                    if (addedControl != null)
                     {
-                        itemmMinSizePart = Provider.GetControlSize(temp).x + Provider.GetGap().x;
+                        itemmMinSizePart = Provider.GetControlSize(addedControl).x + Provider.GetGap().x;
                     }
                 }
                 while (extraNodes > 1)
