@@ -217,8 +217,8 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
         /// </summary>
         private void RemoveTopControl()
         {
-            var obj = _addedElements.Last.Value;
-            Height -= Provider.GetControlSize(obj).y;
+            var removedControl = _addedElements.Last.Value;
+            Height -= Provider.GetControlSize(removedControl).y;
             if (_addedElements.Count > 1)
             {
                 Height -= Provider.GetGap().y;
@@ -230,7 +230,7 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
             _addedElements.RemoveLast();
             _addedElementsIndexes.RemoveLast();
             SetStartIndex(_addedElementsIndexes.Count > 0 ? _addedElementsIndexes.Last.Value : 0);
-            Provider.RemoveControl(obj);
+            Provider.RemoveControl(removedControl);
         }
 
         /// <summary>
@@ -239,8 +239,8 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
         /// </summary>
         private float RemoveBotControl()
         {
-            var obj = _addedElements.First.Value;
-            var controlHeight = Provider.GetControlSize(obj).y;
+            var removedControl = _addedElements.First.Value;
+            var controlHeight = Provider.GetControlSize(removedControl).y;
             if (_addedElements.Count > 1)
             {
                 controlHeight += Provider.GetGap().y;
@@ -259,7 +259,7 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
                 Provider.SetControlPosition(item, pos);
             }
             SetEndIndex(_addedElementsIndexes.Count > 0 ? _addedElementsIndexes.First.Value : 0);
-            Provider.RemoveControl(obj);
+            Provider.RemoveControl(removedControl);
             return controlHeight;
         }
 
@@ -291,10 +291,10 @@ namespace Assets.Views.Controls.Layouts.Virtual.LayoutEngines
                 }
                 if (firstNodeIsVisible)
                 {
-                    var temp = AddControl(_addedElementsIndexes.First.Value + _nextIndex, true);
-                    if (temp != null)
+                    var addedControl = AddControl(_addedElementsIndexes.First.Value + _nextIndex, true);
+                    if (addedControl != null)
                     {
-                        itemmMinSizePart = -(Provider.GetControlSize(temp).y + Provider.GetGap().y);
+                        itemmMinSizePart = -(Provider.GetControlSize(addedControl).y + Provider.GetGap().y);
                     }
                 }
                 while (extraNodes > 1)
