@@ -37,15 +37,15 @@ namespace Assets.Views.Common.Layouts
             List<int> groupsByPerLine = new List<int>();
 
             var com = 0;
-            var perLine1 = 1;
+            var perLine = 1;
 
             // Sums 1 up to maxPerLine-1. Example: for 4 this is 1+2+3, which equals 6.
             do
             {
-                com += perLine1; //common item count
-                perLine1++;
+                com += perLine; //common item count
+                perLine++;
             }
-            while (perLine1 < _maxPerLine);
+            while (perLine < _maxPerLine);
 
             int lines = (list.Count - com)/_maxPerLine;
 
