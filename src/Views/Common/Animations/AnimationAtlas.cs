@@ -180,14 +180,14 @@ namespace Assets.Views.Common.Animations
             {
                 // Keys look like "anim/3" or "prefix/anim/3"; with three or more parts, the second
                 // part is the name and the third the index.
-                string[] arr1 = keyValuePair.Key.Split('/');
-                if (arr1.Length < 2)
+                string[] keyParts = keyValuePair.Key.Split('/');
+                if (keyParts.Length < 2)
                 {
                     throw new Exception("Wrong atlas frame naming");
                 }
-                string animName = arr1.Length == 2 ? arr1[0] : arr1[1];
+                string animName = keyParts.Length == 2 ? keyParts[0] : keyParts[1];
                 // A non-numeric index throws a FormatException.
-                int frameIndex = int.Parse(arr1.Length == 2 ? arr1[1] : arr1[2]);
+                int frameIndex = int.Parse(keyParts.Length == 2 ? keyParts[1] : keyParts[2]);
 
                 Animation anim;
                 if (!animations.TryGetValue(animName, out anim))
