@@ -66,10 +66,10 @@ namespace Assets.Views.Common.Binding.UI
 
         private void SetHsv(GameObject obj, bool isDisabled)
         {
-            var isCollider = obj.GetComponent<BoxCollider>();
-            if (isCollider != null)
+            var collider = obj.GetComponent<BoxCollider>();
+            if (collider != null)
             {
-                isCollider.enabled = !isDisabled;
+                collider.enabled = !isDisabled;
             }
 
             var lable = obj.GetComponent<UILabel>();
