@@ -13,9 +13,9 @@ namespace Assembly_CSharp.Tests.Gameplay2
 		private static string Progress(QuestCompletion completion)
 		{
 			double? collected, required;
-			bool bar;
-			completion.GetAlreadyCollectedAndRequiredCount(out collected, out required, out bar);
-			return collected + "/" + required + (bar ? " bar" : "");
+			bool showProgressBar;
+			completion.GetAlreadyCollectedAndRequiredCount(out collected, out required, out showProgressBar);
+			return collected + "/" + required + (showProgressBar ? " bar" : "");
 		}
 
 		[Fact]
