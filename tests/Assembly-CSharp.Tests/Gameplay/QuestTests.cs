@@ -3,7 +3,7 @@ using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Xunit;
 
-namespace Assembly_CSharp.Tests.Gameplay2
+namespace Assembly_CSharp.Tests.Gameplay
 {
 	/// <summary>
 	/// The quest forms show a condition's progress and the reward of several quests at once.

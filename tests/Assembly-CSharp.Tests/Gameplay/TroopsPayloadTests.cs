@@ -8,7 +8,7 @@ using Json;
 using Xunit;
 using TroopsSet = Assets.Model.Base.Gameplay.Troops.Troops;
 
-namespace Assembly_CSharp.Tests.Gameplay1
+namespace Assembly_CSharp.Tests.Gameplay
 {
 	public class TroopsPayloadTests
 	{

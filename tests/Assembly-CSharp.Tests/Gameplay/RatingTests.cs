@@ -3,7 +3,7 @@ using System.Linq;
 using Assets.Model.Base.Gameplay.Ratings;
 using Xunit;
 
-namespace Assembly_CSharp.Tests.Gameplay2
+namespace Assembly_CSharp.Tests.Gameplay
 {
 	/// <summary>
 	/// The rating forms page through tops that the rating cache merges.

@@ -5,7 +5,7 @@ using Assets.Model.Base.Gameplay.Alliances.Data;
 using Assets.Model.Base.Gameplay.Chat.Data;
 using Xunit;
 
-namespace Assembly_CSharp.Tests.Gameplay2
+namespace Assembly_CSharp.Tests.Gameplay
 {
 	/// <summary>
 	/// The clan board and the bottom menu's badge read the alliance wall; its read marks travel

@@ -1,7 +1,7 @@
 using Assets.Model.Base.Gameplay.Troops;
 using Xunit;
 
-namespace Assembly_CSharp.Tests.Gameplay1
+namespace Assembly_CSharp.Tests.Gameplay
 {
 	public class TroopsTypeIdExtensionsTests
 	{
