@@ -177,7 +177,7 @@ namespace Assets.ViewModel.Base.Forms.Mail
                             if (action.ArgInt == null) return;
                             // For the black market its form opens and the building lookup is
                             // skipped.
-                            if (action.ArgInt == (int)SceneObjectTypeId.BlackMarket)
+                            if (action.ArgInt == SceneObjectTypeId.BlackMarket)
                             {
                                 AppViewModel.Forms.Open(FormType.BlackMarketForm);
                                 break;
