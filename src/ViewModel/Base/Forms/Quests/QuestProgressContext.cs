@@ -213,7 +213,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
 					progress = currCount/(float) (completionByBattle.InitialRobberyCount.Value);
 					text = String.Format("{0}/{1}", currCount,completionByBattle.InitialRobberyCount);
 					_requiredAmount = completionByBattle.InitialRobberyCount;
-					_doneAmount = (int)currCount;
+					_doneAmount = currCount;
 				}
 				if (completionByBattle.TargetResources.HasValue)
 				{
@@ -227,7 +227,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
 					progress = (float) value;
 					text = String.Format("{0}/{1}", currCount,completionByBattle.TargetResources);
 					_requiredAmount = (int) completionByBattle.TargetResources;
-					_doneAmount = (int) currCount;
+					_doneAmount = currCount;
 				}
 			}
 			// True when there is progress text, despite the name.
