@@ -173,13 +173,13 @@ namespace Assets.ViewModel.Base.Forms.ScientificCenter
 		{
 			// Any open info panel is closed by either button; pressing again with nothing open
 			// shows the requested one.
-			var state = (InfoStates) (InfoState.Value != 0 ? InfoStates.ShowNothing : InfoStates.ShowBonusInfo);
+			var state = InfoState.Value != 0 ? InfoStates.ShowNothing : InfoStates.ShowBonusInfo;
 			InfoState.Set((int)state);
 		}
 
 		public void OpenBlackCrystalsInfo()
 		{
-			var state = (InfoStates)(InfoState.Value != 0 ? InfoStates.ShowNothing : InfoStates.ShowBlackCrystalsInfo);
+			var state = InfoState.Value != 0 ? InfoStates.ShowNothing : InfoStates.ShowBlackCrystalsInfo;
 			InfoState.Set((int)state);
 		}
 	}
