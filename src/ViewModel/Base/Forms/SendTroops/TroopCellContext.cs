@@ -106,7 +106,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
             // The event fires on every Set where the selection equals the total. This includes 0
             // of 0.
             if (SelectedCellTroops != null && SelectedCount.Value == TotalCount.Value) {
-                SelectedCellTroops((int)TroopKind.Value);
+                SelectedCellTroops(TroopKind.Value);
             }
             
             StrategyProgressMinValue.Set(0);
@@ -186,7 +186,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
             Count.Set(GetCellCount());
             IsSelectable.Set(CellIsSelectable());
             if (SelectedCellTroops != null && SelectedCount.Value == TotalCount.Value) {
-                SelectedCellTroops((int)TroopKind.Value);
+                SelectedCellTroops(TroopKind.Value);
             }
             if (IsStrategy.Value) {
                 // The limit follows the new selection: capacity times the selected count.
