@@ -234,24 +234,24 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
 		/// </summary>
 		public Dictionary<int, long> GetAllTroops()
 		{
-			var tmp = new Collection<TroopCellContext>();
-			tmp.AddRange(AttackTroopCells);
-			tmp.AddRange(DefenseTroopCells);
-			tmp.AddRange(ReconTroopCells);
+			var cells = new Collection<TroopCellContext>();
+			cells.AddRange(AttackTroopCells);
+			cells.AddRange(DefenseTroopCells);
+			cells.AddRange(ReconTroopCells);
 			if (AttackStrategist.IsStrategy.Value)
 			{
-				tmp.Add(AttackStrategist);
+				cells.Add(AttackStrategist);
 			}
 			if (DefenseStrategist.IsStrategy.Value)
 			{
-				tmp.Add(DefenseStrategist);
+				cells.Add(DefenseStrategist);
 			}
 			if (ReconStrategist.IsStrategy.Value)
 			{
-				tmp.Add(ReconStrategist);
+				cells.Add(ReconStrategist);
 			}
 
-			return CellsToTroops(tmp);
+			return CellsToTroops(cells);
 		}
 
 		public void SetEmitterGarrisonHeroesDataAllUsers(
