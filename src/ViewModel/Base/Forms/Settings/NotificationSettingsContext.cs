@@ -52,13 +52,13 @@ namespace Assets.ViewModel.Base.Forms.Settings
 
 			foreach (var pair in _propertiesByNotifications)
 			{
-				var flag = NotificationGroup.HasFlag(user.GameSettings.NotificationGroups, pair.Key);
+				var enabled = NotificationGroup.HasFlag(user.GameSettings.NotificationGroups, pair.Key);
 
 				// Any cleared group turns off select-all; with no groups it stays on.
-				if (!flag && all)
+				if (!enabled && all)
 					all = false;
 
-				pair.Value.Set(flag);
+				pair.Value.Set(enabled);
 			}
 
 			// The handler is detached while syncing select-all so setting it here does not
