@@ -208,11 +208,11 @@ namespace Assets.ViewModel.Base.Forms.TroopsInfo.TroopsClassification
 				case MapObjectTypeId.Alliance:
 					// The alliance avatar comes from the current user's own alliance, not from
 					// TargetId, and no name or position is set.
-					AllianceNote note2 = AppModel.AllianceNotes[user.Alliance.Id];
-					if (note2 == null)
+					AllianceNote allianceNote = AppModel.AllianceNotes[user.Alliance.Id];
+					if (allianceNote == null)
 						return;
 
-					AvatarContext.Set(note2);
+					AvatarContext.Set(allianceNote);
 					break;
 			}
 
