@@ -417,11 +417,11 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 			// nothing. Empty groups are passed as null rather than empty.
 			if (CurrentState.FilterCategory == TroopsFilterCategories.TroopsReviewCreation)
 			{
-				Troops troopsInBunker2 = (troopsInBunker.CountByType.AotAny() ? troopsInBunker : null);
-				Troops troopsInSector2 = (troopsInSector.CountByType.AotAny() ? troopsInSector : null);
+				Troops bunkerTroopsOrNull = (troopsInBunker.CountByType.AotAny() ? troopsInBunker : null);
+				Troops sectorTroopsOrNull = (troopsInSector.CountByType.AotAny() ? troopsInSector : null);
 				if (CurrentState.RequestId.HasValue)
 				{
-					new AllianceWallShareTroopsInfoCmd(CurrentState.RequestId.Value, troopsInBunker2, troopsInSector2).IfOk(delegate
+					new AllianceWallShareTroopsInfoCmd(CurrentState.RequestId.Value, bunkerTroopsOrNull, sectorTroopsOrNull).IfOk(delegate
 					{
 						OnBackClick();
 					}).Execute();
