@@ -601,8 +601,8 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 				}
 				// Missile strikes are capped by the total unit count across all types, checked
 				// against the configured maximum capacity.
-				long num = selectedTroops.CountByType.Values.Sum((long l) => l);
-				if (num > AppModel.Settings.Features.Unit.MaximumMissileStrikeCapacity)
+				long unitsCount = selectedTroops.CountByType.Values.Sum((long l) => l);
+				if (unitsCount > AppModel.Settings.Features.Unit.MaximumMissileStrikeCapacity)
 				{
 					ShowErrorPopUp(Localizer.Instance.Localize("model-logic-errorManager-missileStrikeSizeLimitReached"));
 					return false;
