@@ -28,7 +28,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
 		/// </summary>
 		public static SceneObjectType FetchTargetSot(QuestState state)
 		{
-			int num = -1;
+			int sotId = -1;
 			// Guards against a null list, an empty list and a null first entry before anything
 			// indexes into it.
 			if (state.Completions == null || !AotFixes.AotAny(state.Completions) || state.Completions[0] == null)
@@ -38,19 +38,19 @@ namespace Assets.ViewModel.Base.Forms.Quests
 			QuestCompletion questCompletion = state.Completions[0];
 			if (questCompletion.ByBuilding != null)
 			{
-				num = questCompletion.ByBuilding.SotId;
+				sotId = questCompletion.ByBuilding.SotId;
 			}
 			else if (questCompletion.ByTechnology != null)
 			{
-				num = questCompletion.ByTechnology.SotId;
+				sotId = questCompletion.ByTechnology.SotId;
 			}
 			else if (questCompletion.ByTroops != null)
 			{
 				// The troops type id doubles as a scene object type id here, so the cast feeds it
 				// straight into the type lookup.
-				num = (int)questCompletion.ByTroops.TroopsTypeId;
+				sotId = (int)questCompletion.ByTroops.TroopsTypeId;
 			}
-			return (num == -1) ? null : StaticData.GetObjectType(num);
+			return (sotId == -1) ? null : StaticData.GetObjectType(sotId);
 		}
 
 		/// <summary>
