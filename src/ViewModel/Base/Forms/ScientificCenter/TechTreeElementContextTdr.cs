@@ -214,13 +214,13 @@ namespace Assets.ViewModel.Base.Forms.ScientificCenter
 
 			//stats
 			SceneObject soDrawing = user.Drawings.GetDrawingForTechnology(so.TypeId);
-			int c = 0;
-			int r = 0;
+			int partsCount = 0;
+			int partsCollected = 0;
 			var drawing = StaticData.GetDrawingForTechnology(so.TypeId);
 			if (drawing != null)
 			{
-				c = drawing.DrawingInfo.PartsCount;
-				r = soDrawing == null ? 0 : soDrawing.DrawingInfo.PartsCollected;
+				partsCount = drawing.DrawingInfo.PartsCount;
+				partsCollected = soDrawing == null ? 0 : soDrawing.DrawingInfo.PartsCollected;
 			}
 			else
 			{
@@ -228,7 +228,7 @@ namespace Assets.ViewModel.Base.Forms.ScientificCenter
 				// fields are updated.
 				return;
 			}
-			DrawingsCount.Set(r + "/" + c);
+			DrawingsCount.Set(partsCollected + "/" + partsCount);
 			Level.Set(string.Format("{0} {1}/{2}", Localizer.Instance.Localize("form-formTechnologyInfo_level"), so.Level, so.MaxLevel));
 			IsDeveloped.Set(so.Level > 0);
 			IsInvented.Set(so.Level > 0);
