@@ -64,18 +64,18 @@ namespace Assets.ViewModel.Base.Forms.Hero
             HeroLevel.Set(user.Hero.Level);
 
             var tuples = new List<MaterialItemData>();
-            var dictionary = user.Hero.HeroData.CraftMaterials.MaterialGradesByType;
+            var materialGradesByType = user.Hero.HeroData.CraftMaterials.MaterialGradesByType;
             var matsCount = 0;
-            for (var i = 0; i < dictionary.Count; i++)
+            for (var i = 0; i < materialGradesByType.Count; i++)
             {
-                for (var j = 0; j < dictionary.ElementAt(i).Value.Length; j++)
+                for (var j = 0; j < materialGradesByType.ElementAt(i).Value.Length; j++)
                 {
-                    var pair = dictionary.ElementAt(i);
+                    var pair = materialGradesByType.ElementAt(i);
                     // Grades with a zero count get no slot.
                     if (pair.Value[j] != 0)
                     {
                         // The array index is the grade, so Grade here is zero-based.
-                        tuples.Add(new MaterialItemData { Grade = j, TypeId = dictionary.ElementAt(i).Key, Count = dictionary.ElementAt(i).Value[j] });
+                        tuples.Add(new MaterialItemData { Grade = j, TypeId = materialGradesByType.ElementAt(i).Key, Count = materialGradesByType.ElementAt(i).Value[j] });
                         matsCount++;
                     }
                 }
