@@ -324,10 +324,10 @@ namespace Assets.ViewModel.Base.Forms.Rating
         /// position to 0 fires LoadRatings through OnChange, so it is called directly only when the
         /// position is already 0.
         /// </summary>
-        private void SetupRatingType(bool type)
+        private void SetupRatingType(bool showOwn)
         {
-            OwnRatingShow.Set(type);
-            if (type)
+            OwnRatingShow.Set(showOwn);
+            if (showOwn)
             {
                 ShowButtonText.Set(Localizer.Instance.Localize("forms-formRating_tabButton_ratings"));
                 LoadMyRatings();         
