@@ -231,13 +231,13 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
             if (myRes > advRes)
             {
                 // Rounded to one decimal with halves away from zero, so 1.25 shows as 1.3.
-                var coef2 = Math.Round(myRes / advRes, 1, MidpointRounding.AwayFromZero);
-                AdvantageString.Set(coef2 + " : 1");
+                var roundedRatio = Math.Round(myRes / advRes, 1, MidpointRounding.AwayFromZero);
+                AdvantageString.Set(roundedRatio + " : 1");
             }
             else if (advRes > myRes)
             {
-                var coef2 = Math.Round(advRes / myRes, 1, MidpointRounding.AwayFromZero);
-                AdvantageString.Set("1 : " + coef2);
+                var roundedRatio = Math.Round(advRes / myRes, 1, MidpointRounding.AwayFromZero);
+                AdvantageString.Set("1 : " + roundedRatio);
             }
             else
             {
