@@ -1,5 +1,6 @@
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Hero.Data;
+using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.ViewModel.Base.Common.Contextes;
@@ -57,7 +58,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
             // Kept as 0 or 1 rather than a bool, presumably to index a view state.
             IsReadyForCraft.Set(recipesReadyForCreateCount > 0 ? 1 : 0);
 
-            var quest = user.Quests.GetByPrototype(154002); // NOTE Hardcode quest id
+            var quest = user.Quests.GetByPrototype(QuestPrototypeId.CreateFirstHeroItem);
             // When the quest or its hero item id is missing, -1 is passed so no wizard recipe
             // should match and ShowWizard stays false.
             var wizardRecepie = StaticData.Current.HeroData.GetRecipe(quest != null && quest.QuestHeroItemId != null ? quest.QuestHeroItemId.Value : -1);
