@@ -34,7 +34,7 @@ namespace Assets.ViewModel.Base.Forms.Hero
 			// Picture and name come from the item's first grade entry.
 			ItemUrl.Set(kind.GradeInfos[0].ImageUrl);
 			RecipeName.Set(kind.Name);
-			var quest = user.Quests.GetByPrototype(154002);
+			var quest = user.Quests.GetByPrototype(QuestPrototypeId.CreateFirstHeroItem);
 			// The wizard is shown only when quest 154002 exists and names this recipe's type as
 			// its hero item.
 			ShowWizard.Set(quest != null && quest.QuestHeroItemId.HasValue && _recipe.TypeId == quest.QuestHeroItemId.Value);
