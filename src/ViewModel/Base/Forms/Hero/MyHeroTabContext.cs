@@ -11,6 +11,7 @@ using Assets.Model.Base.Gameplay.Hero.Commands;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Network.GameServer;
 using Assets.ViewModel.Base.Common.Contextes;
@@ -123,7 +124,7 @@ namespace Assets.ViewModel.Base.Forms.Hero {
             SquadStat.Set((int)user.EntityEffects.HeroGetCharacteristic(EntityStatKindId.HeroSquadSize));
             // Stat characteristics are read from the effects manager. The static type is only used
             // to check that the level is in range.
-            var baseheroType = StaticData.GetObjectType(9300);
+            var baseheroType = StaticData.GetObjectType((int)TroopsTypeId.HeroUnit1);
             // These stats are only updated when the hero type and its troop level info cover the
             // current level. Otherwise OffStat and DefStat keep the values from the last refresh.
             if (baseheroType != null && baseheroType.TroopsInfo != null && LevelValue.Value > 0 && LevelValue.Value <= baseheroType.TroopsInfo.LevelInfos.Length) {
