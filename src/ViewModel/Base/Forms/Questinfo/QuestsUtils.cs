@@ -4,6 +4,7 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static;
@@ -184,23 +185,23 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
             var quest = state.Get(user);
             // These fixed prototype ids route straight to their screens before any completion data
             // is looked at.
-            if (quest.PrototypeId == 215000 || quest.PrototypeId == 215001 || quest.PrototypeId == 70759) {
+            if (quest.PrototypeId == FluentQuestId.CreateBraredexId || quest.PrototypeId == FluentQuestId.CreateFacebookId || quest.PrototypeId == FeatureQuestId.BindAccount) {
                 return QuestTargetType.Profile;
             }
 
-            if (quest.PrototypeId == 200122) {
+            if (quest.PrototypeId == FluentQuestId.JoinAlliance) {
                 return QuestTargetType.Embassy;
             }
 
-            if (quest.PrototypeId == 200184) {
+            if (quest.PrototypeId == FluentQuestId.TutorialQuests) {
                 return QuestTargetType.TutorialQuests;
             }
 
-            if (quest.PrototypeId == 200181) {
+            if (quest.PrototypeId == FluentQuestId.BuyDrawing) {
                 return QuestTargetType.BuyDrawing;
             }
 
-            if (quest.PrototypeId == 200128) {
+            if (quest.PrototypeId == FluentQuestId.OberonReinforcements) {
                 return QuestTargetType.Mail;
             }
 
@@ -214,7 +215,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
                 if (type.IsBuilding) {
                     // Building type id 150 gets the bunker upgrade target instead of the generic
                     // building one.
-                    if (type.Id == 150) {
+                    if (type.Id == BuildingTypeId.BuildingIdBunker) {
                         return QuestTargetType.BunkerUpgrade;
                     }
 
