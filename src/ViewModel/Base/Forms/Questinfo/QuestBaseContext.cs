@@ -393,7 +393,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
                     {
                         // Building type 152 is the one used for the hospital target. If no such
                         // building exists, nothing happens.
-                        var build = userCxt.Sector.GetBuildingByType(152);
+                        var build = userCxt.Sector.GetBuildingByType(BuildingTypeId.BuildingIdHospital);
 
                         if (build != null)
                         {
@@ -582,7 +582,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
         {
             // Prototype 200184 returns to the previous form. Every other quest closes the current
             // form.
-            if (!CurrentQuestState.IsNull && _prototypeId == 200184)
+            if (!CurrentQuestState.IsNull && _prototypeId == FluentQuestId.FinishAllTutorial)
             {
                 AppViewModel.Forms.OpenPrevious();
             }
