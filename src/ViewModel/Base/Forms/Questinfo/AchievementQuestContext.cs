@@ -1,5 +1,6 @@
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -39,7 +40,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
             UpgradeContext.Set(CurrentQuestState);
 
             var completions = cqs.Completions;
-            ShowProgress.Set(completions != null && (completions[0].ByStats != null && completions[0].ByStats.ValueRequired > 1 || (completions[0].ByBattle != null && ((completions[0].ByBattle.TargetResources.HasValue && completions[0].ByBattle.TargetResources.Value > 0) || (completions[0].ByBattle.InitialRobberyCount.HasValue && completions[0].ByBattle.InitialRobberyCount.Value > 0)))) || cqs.PrototypeId == 200184);
+            ShowProgress.Set(completions != null && (completions[0].ByStats != null && completions[0].ByStats.ValueRequired > 1 || (completions[0].ByBattle != null && ((completions[0].ByBattle.TargetResources.HasValue && completions[0].ByBattle.TargetResources.Value > 0) || (completions[0].ByBattle.InitialRobberyCount.HasValue && completions[0].ByBattle.InitialRobberyCount.Value > 0)))) || cqs.PrototypeId == FluentQuestId.FinishAllTutorial);
             if (completions == null) return;
 
             var txt = string.Empty;
