@@ -5,6 +5,7 @@ using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
+using Assets.Model.Base.Gameplay.Quests;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static;
@@ -165,7 +166,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
 				return true;
 			}
 			// These two prototype ids always get the button, whatever their completion type.
-			if (state.PrototypeId == 150148 || state.PrototypeId == 154002)
+			if (state.PrototypeId == (int)QuestPrototypeId.CreateOrAcceptTradingOffer || state.PrototypeId == (int)QuestPrototypeId.CreateFirstHeroItem)
 			{
 				return true;
 			}
@@ -303,7 +304,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
 				AppViewModel.Forms.Close();
 				AppViewModel.SceneManager.OpenMap();
 			}
-			else if (state.PrototypeId == 150148)
+			else if (state.PrototypeId == (int)QuestPrototypeId.CreateOrAcceptTradingOffer)
 			{
 				AppViewModel.Forms.Open(FormType.TradeGatewayForm, new TradeGatewayContext.State
 				{
