@@ -4,6 +4,7 @@ using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.ViewModel.Base.Common.Contextes;
@@ -54,7 +55,7 @@ namespace Assets.ViewModel.Base.Forms.Radar
 			CheckEmptyState();
 			// Type 138 is the radar building this form depends on, so opening the form without one
 			// fails at once.
-			SceneObject building = user.Sector.GetBuildingByType(138, 0);
+			SceneObject building = user.Sector.GetBuildingByType(BuildingTypeId.BuildingIdIndustrialRadar, 0);
 			if (building == null)
 			{
 				throw new NullReferenceException("Radar sceneObject not found");
@@ -154,7 +155,7 @@ namespace Assets.ViewModel.Base.Forms.Radar
 			SceneObject sceneObject;
 			using (UserReadContext userReadContext = AppModel.ReadUser())
 			{
-				sceneObject = userReadContext.Sector.GetBuildings(138).FirstOrDefault();
+				sceneObject = userReadContext.Sector.GetBuildings(BuildingTypeId.BuildingIdIndustrialRadar).FirstOrDefault();
 			}
 			if (sceneObject != null)
 			{
