@@ -48,7 +48,7 @@ namespace Assets.ViewModel.Base.Forms.Senate
 			WorldSelect.Init();
 
 			// The screen needs the player's building of type 100 and fails to open without it.
-			SceneObject building = user.Sector.GetBuildingByType(100, 0);
+			SceneObject building = user.Sector.GetBuildingByType(BuildingTypeId.BuildingIdSenate, 0);
 			if (building == null)
 			{
 				throw new Exception("SceneObject not found");
