@@ -2,6 +2,7 @@ using System;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Map;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -43,7 +44,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
         {
             // Looks up the building by type id 124; the form cannot work without it, so a missing
             // building throws instead of showing an empty form.
-            var so = user.Sector.GetBuildingByType(124, 0);
+            var so = user.Sector.GetBuildingByType(BuildingTypeId.BuildingIdTradeGate, 0);
 
             if (so == null)
             {
