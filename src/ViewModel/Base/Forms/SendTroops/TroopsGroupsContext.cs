@@ -233,8 +233,8 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 
 				// A group holding heroes adds type 9300 once with count 1, even if several groups
 				// hold heroes.
-				if (group.HasHeroes && !resultStorage.ContainsKey(9300))
-					resultStorage.Add(9300, 1);
+				if (group.HasHeroes && !resultStorage.ContainsKey((int)TroopsTypeId.HeroUnit1))
+					resultStorage.Add((int)TroopsTypeId.HeroUnit1, 1);
 			}
 		}
 
@@ -331,7 +331,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 			var heroOnly = _state.TroopsCountByType != null && (_state.IsFormedHeroSquad
 			                                                    	? _state.TroopsCountByType.Count == 0
 			                                                    	: _state.TroopsCountByType.Count == 1) &&
-			                                                    	  _state.TroopsCountByType.ContainsKey(9300);
+			                                                    	  _state.TroopsCountByType.ContainsKey((int)TroopsTypeId.HeroUnit1);
 			var squadOnly = _state.HeroSquadsTroops == null || !_state.HeroSquadsTroops.AotAny() || _state.HideHero;
 
 			// Empty means no troops beyond the hero and no visible hero squads.
