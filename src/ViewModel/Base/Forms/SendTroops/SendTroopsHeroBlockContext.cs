@@ -197,8 +197,8 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
             // The hero goes in as one unit of id 9300, but only into the summary for the place
             // where the hero stands, and only if the squad does not already hold it.
             if (UseHero.Value && _currentHeroState == HeroState.InSector)
-                if (!summary.ContainsKey(9300))
-                    summary.Add(9300, 1);
+                if (!summary.ContainsKey((int)TroopsTypeId.HeroUnit1))
+                    summary.Add((int)TroopsTypeId.HeroUnit1, 1);
 
             return summary;
         }
@@ -208,8 +208,8 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
             var summary = this.SquadBunkerTroops.ToDictionary(s => s.Key, s => s.Value);
 
             if (UseHero.Value && _currentHeroState == HeroState.InBunker)
-                if (!summary.ContainsKey(9300))
-                    summary.Add(9300, 1);
+                if (!summary.ContainsKey((int)TroopsTypeId.HeroUnit1))
+                    summary.Add((int)TroopsTypeId.HeroUnit1, 1);
 
             return summary;
         }
