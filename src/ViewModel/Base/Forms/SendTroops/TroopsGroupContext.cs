@@ -288,10 +288,10 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
 			if (locationId == null) return;
 			// If there is no entry for type 9300, or its count is zero, no squad stats are set.
 			// HeroesCount keeps its previous value unless the entry exists.
-			if (!heroSquadTroops.ContainsKey(9300)) return;
+			if (!heroSquadTroops.ContainsKey((int)TroopsTypeId.HeroUnit1)) return;
 
 			// The count stored under type id 9300 is treated as the number of heroes in the squad.
-			long heroesCount = heroSquadTroops[9300];
+			long heroesCount = heroSquadTroops[(int)TroopsTypeId.HeroUnit1];
 			HeroesCount.Set((int)heroesCount);
 			if (HeroesCount.Value == 0) return;
 
@@ -404,7 +404,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops {
 			HeroesCount.Set(1);
 			// HeroLevel was just set from the note, or left at 1 by the placeholder. Level N reads
 			// LevelInfos[N - 1], so level 1 reads index 0.
-			var lvlInfo = StaticData.GetObjectType(9300).TroopsInfo.LevelInfos[HeroLevel.Value - 1];
+			var lvlInfo = StaticData.GetObjectType((int)TroopsTypeId.HeroUnit1).TroopsInfo.LevelInfos[HeroLevel.Value - 1];
 			HeroSquadsTotalAttack.Set(lvlInfo.AttackPoints);
 			HeroSquadsTotalDefense.Set(lvlInfo.DefensePoints);
 			HeroStateCaption.Set(Localizer.Instance.Localize("forms-BattleResultReport_squadLossesHeroCaption"));
