@@ -531,7 +531,7 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
             if (dependedRequiredObjs.AotAny())
             {
                 // This type shows only its first depended object.
-                if (so.TypeId == 1050)
+                if (so.TypeId == (int)TechnologyTypeId.CommandCenter)
                 {
                     RelatedObjItemContext relatedObjItemContext = new RelatedObjItemContext();
                     relatedObjItemContext.Set(dependedRequiredObjs[0], false);
