@@ -45,7 +45,7 @@ namespace Assets.ViewModel.Base.Forms.TechInfo
             int requiredItemsCount = saleableInfo.GetRequiredItemsCountByTypeId(ItemTypeId.TechResearchItem, resLevel);
             if (requiredItemsCount > 0)
             {
-                int currentItemsCount = user.Items.GetItemsCount(2340);
+                int currentItemsCount = user.Items.GetItemsCount((int)ItemTypeId.TechResearchItem);
                 // The second argument is true when the user already holds at least the required
                 // count.
                 Price.SetTechResearchItems(requiredItemsCount, currentItemsCount >= requiredItemsCount, string.Empty);
