@@ -1,6 +1,7 @@
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.ViewModel.Base.Common.Contextes;
@@ -80,10 +81,10 @@ namespace Assets.ViewModel.Base.Forms.UnitInfo
 
                         // These four type ids go through the level check even with nothing
                         // missing; every other type is buyable outright.
-                        if (type.Id == 45 ||
-                            type.Id == 46 ||
-                            type.Id == 47 ||
-                            type.Id == 48)
+                        if (type.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit1 ||
+                            type.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit2 ||
+                            type.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit3 ||
+                            type.Id == (int)TroopsTypeId.SpecialForcesInfantryUnit4)
                         {
                             SaleableLevelInfo saleableLevelInfo = type.SaleableInfo.LevelInfos[0];
 
