@@ -152,7 +152,7 @@ namespace Assets.ViewModel.Base.Forms.Quests
                 {
                     // Raid prototype ids are taken as 40000 plus the raid level; First throws if
                     // no non-event location has that level.
-                    var level = proto.PrototypeId - 40000;
+                    var level = proto.PrototypeId - QuestDetailsContext.QuestRaidLevelProtorypeId;
                     var location = user.Raids.Locations.First(l => l.Level == level && !l.IsEventLocation);
                     IconUrl.Set(GlobalMapUtils.GetRaidLocationSpriteName(location.Closed, (int) location.Type.Id, false, true));
                 }
