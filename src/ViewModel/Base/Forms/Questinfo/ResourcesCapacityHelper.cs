@@ -211,7 +211,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
 				losses = 0;
 			resourceCapacityEnough = limit - rawValue >= rewardValue;
 			if (!resourceCapacityEnough)
-				sob = CheckResourceStoreBuildings(user, 109);
+				sob = CheckResourceStoreBuildings(user, BuildingTypeId.BuildingIdBank);
 			return sob;
 		}
 	}
