@@ -93,7 +93,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
 				Type = TradingOffersContext.OfferType.Drawings,
 				GetOffersRequest = new GetOffersDto
 				{
-					Count = 100,
+					Count = TradeGatewayContext.GetOffersCount,
 					OfferTypeFilter = OfferTypeFilter.Drawings,
 					SearchTypeFilter = OfferTypeFilter.Drawings,
 					DrawingPartsOfferedFilter = alienDrawings,
