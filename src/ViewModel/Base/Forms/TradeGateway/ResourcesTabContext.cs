@@ -58,7 +58,7 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
         Type = TradingOffersContext.OfferType.Resources,
         GetOffersRequest = new GetOffersDto()
         {
-          Count = 100,
+          Count = TradeGatewayContext.GetOffersCount,
 
           OfferTypeFilter = this.ResourcesSelection.GetAlienSelection(),
           SearchTypeFilter = this.ResourcesSelection.GetMySelection(),
