@@ -638,7 +638,7 @@ namespace Assets.ViewModel.Base.Forms.SendTroops
 		private bool ConsistOfUniversalUnits(Troops troops)
 		{
 			// All returns true for an empty dictionary, but the callers check IsEmpty first.
-			return troops.CountByType.All((KeyValuePair<int, long> cbt) => cbt.Key == 9300 || cbt.Key == 33 || (cbt.Key >= 9200 && cbt.Key <= 9203));
+			return troops.CountByType.All((KeyValuePair<int, long> cbt) => cbt.Key == (int)TroopsTypeId.HeroUnit1 || cbt.Key == (int)TroopsTypeId.CyborgUnit1 || (cbt.Key >= (int)TroopsTypeId.UpgradeableUnit11 && cbt.Key <= (int)TroopsTypeId.UpgradeableUnit14));
 		}
 
 		private bool IsReconUnitsSelected(Troops bunkerTroops)
