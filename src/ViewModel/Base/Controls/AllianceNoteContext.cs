@@ -86,13 +86,13 @@ namespace Assets.ViewModel.Base.Controls
 			// alliance's own required level.
 			this._userLevelIsEnough = (user.Experience.Level >= StaticData.Current.AllianceData.MinimumMemberLevel);
 			this.Emblem.Set(this.Note);
-			bool flag = user.Alliance.UserAllainceRequests.Any((UserAllianceRequest u) => u.AllianceId == allianceId);
+			bool requestSent = user.Alliance.UserAllainceRequests.Any((UserAllianceRequest u) => u.AllianceId == allianceId);
 			// The request button uses the alliance's required level, falling back to the global
 			// minimum when the alliance sets none.
-			int? num = (this.Note.RequiredMemberLevel != null) ? this.Note.RequiredMemberLevel : new int?(StaticData.Current.AllianceData.MinimumMemberLevel);
-			bool flag2 = num != null && user.Experience.Level >= num.Value;
-			this.ShowSuccessfulRequest.Set(flag);
-			this.SendRequestButtonLocked.Set(!flag2);
+			int? requiredLevel = (this.Note.RequiredMemberLevel != null) ? this.Note.RequiredMemberLevel : new int?(StaticData.Current.AllianceData.MinimumMemberLevel);
+			bool levelIsEnoughForRequest = requiredLevel != null && user.Experience.Level >= requiredLevel.Value;
+			this.ShowSuccessfulRequest.Set(requestSent);
+			this.SendRequestButtonLocked.Set(!levelIsEnoughForRequest);
 		}
 
 		public void LockJoinAllianceButton()
