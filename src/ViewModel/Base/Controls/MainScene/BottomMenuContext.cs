@@ -456,11 +456,11 @@ namespace Assets.ViewModel.Base.Controls.MainScene
         private void GetCountOfComplitedDailyQuests(UserReadContext user)
         {
             List<QuestState> dailyQuests = user.Quests.GetDailyQuests().ToList();
-            int num = 0;
+            int completedDailyQuests = 0;
             foreach (QuestState state in dailyQuests)
             {
                 if (state.StateId == QuestStateId.Completed)
-                    num++;
+                    completedDailyQuests++;
             }
             var promoQuestsWithCustomQuests = user.Quests.GetPromotionQuests();
             // Promo counts here use GetPromotionQuests, while the button and timer use
@@ -472,8 +472,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene
             // The animator trigger is 1 when there is something to draw attention to, otherwise 0.
             // The same 1/0 pattern is used for the other quest triggers.
             PromoQuestsAnimTriggerId.Set(IsNewPromoQuestExist || CompletedPromoQuestCount > 0 ? 1 : 0);
-            CompletedPersonalQuestsCount.Set(num);
-            CompletedPersonalQuestsAnimTriggerId.Set(num > 0 ? 1 : 0);
+            CompletedPersonalQuestsCount.Set(completedDailyQuests);
+            CompletedPersonalQuestsAnimTriggerId.Set(completedDailyQuests > 0 ? 1 : 0);
         }
 
         private void UpdateInteractionProperties(UserReadContext user, UserNote userNote)
