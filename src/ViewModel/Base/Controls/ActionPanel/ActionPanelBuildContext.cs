@@ -75,10 +75,10 @@ namespace Assets.ViewModel.Base.Controls.ActionPanel
 		{
 			// Badge counts busy workers against every worker that is not disabled, e.g. 2 busy of
 			// 4 usable gives "2/4".
-			int num = user.Workers.Workers.Count((WorkerInfo info) => info.State == WorkerState.Busy);
-			int num2 = user.Workers.Workers.Count((WorkerInfo info) => info.State != WorkerState.Disabled);
-			this.BuildBadge.Set(string.Format("{0}/{1}", num, num2));
-			if (num > 0)
+			int busyWorkers = user.Workers.Workers.Count((WorkerInfo info) => info.State == WorkerState.Busy);
+			int usableWorkers = user.Workers.Workers.Count((WorkerInfo info) => info.State != WorkerState.Disabled);
+			this.BuildBadge.Set(string.Format("{0}/{1}", busyWorkers, usableWorkers));
+			if (busyWorkers > 0)
 			{
 				float value;
 				SceneObject buildingInProgress = this.GetBuildingInProgress(user, out value);
