@@ -107,7 +107,7 @@ namespace Assets.ViewModel.Base.Controls {
             this.Type = sceneObjectType;
             this.TypeId.Set(sceneObjectType.Id);
             this.ButtonVisibility.Set(true);
-            this.IconUrl.Set(sceneObjectType.GraphicsInfo.GetLevelInfo((int) 0).FrameName);
+            this.IconUrl.Set(sceneObjectType.GraphicsInfo.GetLevelInfo(0).FrameName);
 
             var troopsType = (TroopsTypeId) sceneObjectType.Id;
 
@@ -173,7 +173,7 @@ namespace Assets.ViewModel.Base.Controls {
             }
 
             if (so.IsTechnology || so.IsTroop) {
-                iconUrl = so.GraphicsInfo.GetLevelInfo((int) 0).FrameName;
+                iconUrl = so.GraphicsInfo.GetLevelInfo(0).FrameName;
             }
 
             if (so.IsHeroSkill) {
