@@ -216,14 +216,14 @@ namespace Assets.ViewModel.Base.Controls.MainScene
 
             // The button state changes only when the building exists. Otherwise it keeps its
             // previous value.
-            if (user.Sector.HasAnyBuilding((int)SceneObjectType.Unitshop))
+            if (user.Sector.HasAnyBuilding(SceneObjectType.Unitshop))
             {
-                ShowUnitShopButton.Set(user.Sector.GetBuildingByType((int)SceneObjectType.Unitshop).IsBuilt);
+                ShowUnitShopButton.Set(user.Sector.GetBuildingByType(SceneObjectType.Unitshop).IsBuilt);
             }
 
-            if (user.Sector.HasAnyBuilding((int)SceneObjectType.Radar))
+            if (user.Sector.HasAnyBuilding(SceneObjectType.Radar))
             {
-                ShowRadarButton.Set(user.Sector.GetBuildingByType((int)SceneObjectType.Radar).IsBuilt);
+                ShowRadarButton.Set(user.Sector.GetBuildingByType(SceneObjectType.Radar).IsBuilt);
             }
 
             UpdateChatRooms(user);
@@ -815,7 +815,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
                             // leads to the building shop instead of the form.
                             using (var readOnlyUser = AppModel.ReadUser())
                             {
-                                if (!readOnlyUser.Sector.HasAnyBuilding((int)SceneObjectType.GatewayTrade))
+                                if (!readOnlyUser.Sector.HasAnyBuilding(SceneObjectType.GatewayTrade))
                                 {
                                     AppModel.Notifications.Push("forms-formBlackMarket-specialOfferItemRendererView-tradeGateRequieredText",
                                         NotificationGroupId.Building, NotificationTransitionType.BuildingShopFormCommandTab);
@@ -846,7 +846,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene
                         // Same trade gateway requirement as for sending drawings.
                         using (var readOnlyUser = AppModel.ReadUser())
                         {
-                            if (!readOnlyUser.Sector.HasAnyBuilding((int)SceneObjectType.GatewayTrade))
+                            if (!readOnlyUser.Sector.HasAnyBuilding(SceneObjectType.GatewayTrade))
                             {
                                 AppModel.Notifications.Push("forms-formBlackMarket-specialOfferItemRendererView-tradeGateRequieredText",
                                     NotificationGroupId.Building, NotificationTransitionType.BuildingShopFormCommandTab);
