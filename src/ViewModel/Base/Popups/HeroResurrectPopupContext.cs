@@ -39,8 +39,8 @@ namespace Assets.ViewModel.Base.Popups
         }
         // Argument order: the gold price goes in the first slot and the silver price in the last.
         // The Level key must exist in HeroLevelInfoByLevel.
-        Price.Set(new Resources((int)StaticData.Current.HeroData.HeroLevelInfoByLevel[user.Hero.Level].ResurrectionGoldPrice, 0, 0, 0, 0, 0, 
-          (int)StaticData.Current.HeroData.HeroLevelInfoByLevel[user.Hero.Level].ResurrectionSilverPrice));
+        Price.Set(new Resources(StaticData.Current.HeroData.HeroLevelInfoByLevel[user.Hero.Level].ResurrectionGoldPrice, 0, 0, 0, 0, 0, 
+          StaticData.Current.HeroData.HeroLevelInfoByLevel[user.Hero.Level].ResurrectionSilverPrice));
       }
     }
 
