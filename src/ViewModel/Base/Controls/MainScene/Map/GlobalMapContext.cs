@@ -401,7 +401,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		public void HideAllMenus()
 		{
 			foreach(var type in PopupTypesHelper.GlobalMapPopupTypes)
-				AppViewModel.Popups.Close((PopupType)type);
+				AppViewModel.Popups.Close(type);
 		}
 
 		private void GoToPosition(int x, int y)
