@@ -164,7 +164,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
             if (!so.IsBuilding) return ClickerType.None;
 
             
-            switch ((int)so.TypeId) {
+            switch (so.TypeId) {
                 case 102:
                     return ClickerType.ResourceUranium;
                 case 104:
