@@ -138,11 +138,8 @@ namespace Assets.ViewModel.Base.Controls.ActionPanel.Items
 							// after it.
 							if (instantObjectBoostPrice.GoldMoney <= 0.0001)
 							{
-								IntProperty actionType = this.ActionType;
-								ActionPanelBuildItemContext actionPanelBuildItemContext = this;
-								ActionPanelBuildItemContext.ActionTypes actionTypes = ActionPanelBuildItemContext.ActionTypes.FreeBoost;
-								actionPanelBuildItemContext._actionType = ActionPanelBuildItemContext.ActionTypes.FreeBoost;
-								actionType.Set((int)actionTypes);
+								this._actionType = ActionPanelBuildItemContext.ActionTypes.FreeBoost;
+								this.ActionType.Set((int)ActionPanelBuildItemContext.ActionTypes.FreeBoost);
 								this.ActionText.SetLocalizedValue("controls-actionPanel-build-freeBoostAction");
 							}
 						}
