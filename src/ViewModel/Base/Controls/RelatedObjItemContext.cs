@@ -258,25 +258,25 @@ namespace Assets.ViewModel.Base.Controls {
                 // These type ids open dedicated forms on a set tab. Any other building opens
                 // through OpenBuilding.
                 switch (this.Type.Id) {
-                    case 150:
+                    case BuildingTypeId.BuildingIdBunker:
                         AppViewModel.Forms.Open(FormType.BunkerForm,
                             new BunkerContext.State {
                                 TabToOpen = BunkerContext.Tab.BuildingInfo
                             });
                         break;
-                    case 138:
+                    case BuildingTypeId.BuildingIdIndustrialRadar:
                         AppViewModel.Forms.Open(FormType.RadarForm,
                             new RadarContext.State {
                                 TabToOpen = RadarContext.Tab.RadarInfo
                             });
                         break;
-                    case 101:
+                    case BuildingTypeId.BuildingIdConsulate:
                         AppViewModel.Forms.Open(FormType.EmbassyForm,
                             new EmbassyContext.State {
                                 TabToOpen = EmbassyContext.Tab.BuildingInfo
                             });
                         break;
-                    case 110:
+                    case BuildingTypeId.BuildingIdCommandCenter:
                         AppViewModel.Forms.Open(FormType.CommandCenterForm,
                             new CommandCenterContext.State());
                         break;
