@@ -301,7 +301,7 @@ namespace Assets.ViewModel.Base.Controls
 			                           (_isBroken || sceneObject.Level < sceneObject.MaxLevel));
 			// Instant build is offered only for non-broken, non-defensive, non-decor objects and
 			// never for type 800.
-			InstantBuildVisibility.Set(!_isBroken && sceneObject.TypeId != 800 &&
+			InstantBuildVisibility.Set(!_isBroken && sceneObject.TypeId != BuildingTypeId.BuildingIdExtractorRig &&
 									  !sceneObject.Type.BuildingInfo.IsDefensive && !sceneObject.Type.BuildingInfo.IsDecor);
 
 			if (_state == ConstructionHelper.State.Idle)
@@ -381,7 +381,7 @@ namespace Assets.ViewModel.Base.Controls
 				ActionButtonText.SetLocalizedValue("forms-buildingInfo-construction-replace");
 				return;
 			}
-			if (sceneObject.TypeId == 800)
+			if (sceneObject.TypeId == BuildingTypeId.BuildingIdExtractorRig)
 			{
 				ActionButtonText.SetLocalizedValue("forms-formBuildingShop_buildingItemRenderer_build");
 				return;
