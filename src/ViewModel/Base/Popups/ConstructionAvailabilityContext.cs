@@ -183,7 +183,7 @@ namespace Assets.ViewModel.Base.Popups
         private WorkerInfo GetDisabledWorker(UserReadContext user, SceneObjectType sot)
         {
             // Technologies, non-functional buildings and type 800 never get a worker offer.
-            if (!sot.IsBuilding || (sot.BuildingInfo != null && !sot.BuildingInfo.IsFunctional) || sot.Id == 800)
+            if (!sot.IsBuilding || (sot.BuildingInfo != null && !sot.BuildingInfo.IsFunctional) || sot.Id == BuildingTypeId.BuildingIdExtractorRig)
             {
                 return null;
             }
