@@ -2,6 +2,7 @@ using System.Linq;
 
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Shop.Commands;
@@ -165,19 +166,19 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
 
             
             switch (so.TypeId) {
-                case 102:
+                case BuildingTypeId.BuildingIdUraniumMine:
                     return ClickerType.ResourceUranium;
-                case 104:
+                case BuildingTypeId.BuildingIdTitaniumShaft:
                     return ClickerType.ResourceTitanimum;
                 
-                case 122:
-                case 123:
+                case BuildingTypeId.BuildingIdGunTurrets:
+                case BuildingTypeId.BuildingIdMissileTurrets:
                     return ClickerType.RepairTurrel;
 
-				case 800:
+				case BuildingTypeId.BuildingIdExtractorRig:
 					return ClickerType.RepairRobot;
 
-				case 600:
+				case BuildingTypeId.BuildingIdCyborgLaboratory:
 					return ClickerType.Cyborg;
 
                 // Any other type that can break falls back to the robot repair action.
