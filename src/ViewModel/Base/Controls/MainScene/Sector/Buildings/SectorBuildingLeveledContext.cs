@@ -1,5 +1,6 @@
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 
@@ -43,8 +44,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
             bool levelChanged;
             // Types 101, 152 and 144 always show a level badge, even when they have only one
             // level. Example: level 3 gives "LevelBack_3".
-            if (so.Type.SaleableInfo.LevelsCount == 1 && so.TypeId != 101 && so.TypeId != 152 &&
-                so.TypeId != 144)
+            if (so.Type.SaleableInfo.LevelsCount == 1 && so.TypeId != BuildingTypeId.BuildingIdConsulate && so.TypeId != BuildingTypeId.BuildingIdHospital &&
+                so.TypeId != BuildingTypeId.BuildingIdSkillPointCenter)
             {
                 // Сбрасываем значение если здание имеет только 1 уровень
                 levelChanged = Level.Set(null);
