@@ -41,8 +41,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings {
         /// Type ids 198 and 199 are treated as ore.
         /// </summary>
         public bool IsOre() {
-            return TypeId == 198 ||
-                   TypeId == 199;
+            return TypeId == BuildingTypeId.BuildingIdUraniumOre ||
+                   TypeId == BuildingTypeId.BuildingIdTitaniumOre;
         }
 
         public bool HasInfoContext {
