@@ -1,5 +1,6 @@
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -40,12 +41,12 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
             {
                 switch (so.TypeId)
                 {
-                    case 127:
+                    case BuildingTypeId.BuildingIdResearchCenter:
                     {
                             Subscriber.Enable<SceneObject>(user.Technologies.OnChanged);
                         break;
                     }
-                    case 138:
+                    case BuildingTypeId.BuildingIdIndustrialRadar:
                         Subscriber.Enable(user.Raids.LocationsChanged);
                         break;
                 }
@@ -94,16 +95,16 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
 
             switch (so.TypeId)
             {
-                case 138:
+                case BuildingTypeId.BuildingIdIndustrialRadar:
                     currentType = SpecialClickerType.Radar;
                     break;
-                case 144:
+                case BuildingTypeId.BuildingIdSkillPointCenter:
                     currentType = SpecialClickerType.SkillPointCenter;
                     break;
-                case 850:
+                case BuildingTypeId.BuildingIdLogisticsCenter:
                     currentType = SpecialClickerType.LogisticCenter;
                     break;
-                case 149:
+                case BuildingTypeId.BuildingIdBioreactor:
                     currentType = SpecialClickerType.Altar;
                     break;
             }
@@ -127,7 +128,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
             int mineAmount = GetMineCount(user);
             // The badge needs raid locations or a mine count other than 0. It is shown only once
             // the building is built, but the text is still updated while it is under construction.
-            bool visible = so.TypeId == 138 && (user.Raids.Locations != null || mineAmount != 0);
+            bool visible = so.TypeId == BuildingTypeId.BuildingIdIndustrialRadar && (user.Raids.Locations != null || mineAmount != 0);
             if (visible && user.Raids.Locations != null)
             {
                 roadsAmount = user.Raids.Locations.Where(l => !l.Closed).AotCount();
