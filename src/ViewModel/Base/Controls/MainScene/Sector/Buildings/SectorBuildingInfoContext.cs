@@ -127,7 +127,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
             base.OnDisabled();
             // This unhooks only what Subscribe hooks for type 155. The check must use the same
             // type id, or the handler stays attached.
-            if (_buildingTypeId == 155)
+            if (_buildingTypeId == BuildingTypeId.BuildingIdHeroBuilding)
             {
                 AppViewModel.SceneManager.UiSceneContext.IsAnimationEnabled.OnChange -= AnimationEnabledChanged;
             }
@@ -137,7 +137,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
         {
             // Trigger 1 is set only while the hero is out of the sector. For a non-resident view
             // it also needs the hero not to be heading to the bunker.
-            if (_buildingTypeId == 155 && resident.Hero.State == Model.Base.Gameplay.Hero.Data.HeroState.OutOfSector)
+            if (_buildingTypeId == BuildingTypeId.BuildingIdHeroBuilding && resident.Hero.State == Model.Base.Gameplay.Hero.Data.HeroState.OutOfSector)
             {
                 if (resident.IsResident || !resident.IsResident && !resident.Units.IsHeroMovesToBunker())
                 {
@@ -169,13 +169,13 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
             if (!AppModel.ResidentUserContext.IsResident)
             {
                 SubscribeBuilding(user);
-                if (_buildingTypeId == 155)
+                if (_buildingTypeId == BuildingTypeId.BuildingIdHeroBuilding)
                 {
                     Subscriber.Enable(AppModel.ResidentUserContext.Hero.OnChanged);
                 }
             }
 
-            if (_buildingTypeId == 155)
+            if (_buildingTypeId == BuildingTypeId.BuildingIdHeroBuilding)
             {
                 // A matching removal is in OnDisabled. Hooking twice without disabling in between
                 // would run the handler twice.
@@ -244,7 +244,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
 
             // The plane animation refresh runs before the user is replaced by the resident context
             // below, so it still sees the user that was passed in.
-            if (_buildingTypeId == 155)
+            if (_buildingTypeId == BuildingTypeId.BuildingIdHeroBuilding)
             {
                 RefreshHeroPlaneAnimation(user);
             }
@@ -339,7 +339,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector.Buildings
                 state = BuildingState.Normal;
             }
 
-            if (so.TypeId == 110 || so.TypeId == 138 || so.TypeId == 155)
+            if (so.TypeId == BuildingTypeId.BuildingIdCommandCenter || so.TypeId == BuildingTypeId.BuildingIdIndustrialRadar || so.TypeId == BuildingTypeId.BuildingIdHeroBuilding)
             {
                 bool isOccupationGoing = AppViewModel.SceneManager.MainSceneContext.Sector.YourSectorOccupator.OccupationIsGoing;
                 if (isOccupationGoing)
