@@ -1,5 +1,6 @@
 using Assets.Model.Base;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using System.Linq;
@@ -22,7 +23,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
 		protected override void Refresh(UserReadContext user)
 		{
 			// The farm sound plays only while at least one building matches these arguments.
-			FarmSoundEnabled.Set(user.Sector.GetBuildings(106, 2).FirstOrDefault() != null);
+			FarmSoundEnabled.Set(user.Sector.GetBuildings(BuildingTypeId.BuildingIdHousingEstate, 2).FirstOrDefault() != null);
 		}
 	}
 }
