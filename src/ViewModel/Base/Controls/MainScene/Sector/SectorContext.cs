@@ -417,11 +417,11 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
 
             switch (typeId)
             {
-                case 102:
-                case 104:
-                case 198:
-                case 199:
-                case 154:
+                case BuildingTypeId.BuildingIdUraniumMine:
+                case BuildingTypeId.BuildingIdTitaniumShaft:
+                case BuildingTypeId.BuildingIdUraniumOre:
+                case BuildingTypeId.BuildingIdTitaniumOre:
+                case BuildingTypeId.BuildingIdSilverMine:
                     return true;
                 default: return false;
             }
@@ -495,23 +495,23 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
                 List<long> ids = readUser.Sector.GetBuildingInConstructionProgress().ToList().Select(b => b.Id).ToList();
                 switch (typeId)
                 {
-                    case 102:
+                    case BuildingTypeId.BuildingIdUraniumMine:
                         {
-                            var uraniumMines = readUser.Sector.GetBuildings(102, 1).ToList();
+                            var uraniumMines = readUser.Sector.GetBuildings(BuildingTypeId.BuildingIdUraniumMine, 1).ToList();
                             // Keeps only raw ore tiles (198) that are not under construction and
                             // have no uranium mine (102) at the same X,Y. The first such tile
                             // becomes the slot, or (0,0) if there is none.
-                            var rawUranium = readUser.Sector.GetBuildings(198, 1).ToList()
+                            var rawUranium = readUser.Sector.GetBuildings(BuildingTypeId.BuildingIdUraniumOre, 1).ToList()
                                 .Where(ore => ids.Contains(ore.Id) == false && uraniumMines.Any(mine => mine.GraphicsInfo.X == ore.GraphicsInfo.X && mine.GraphicsInfo.Y == ore.GraphicsInfo.Y) == false);
                             var findOre = rawUranium.FirstOrDefault();
                             return findOre != null ? new SectorBuildingPos(findOre.GraphicsInfo.X, findOre.GraphicsInfo.Y, findOre.GraphicsInfo.IsMirrored) : new SectorBuildingPos(0, 0);
                         }
-                    case 104:
+                    case BuildingTypeId.BuildingIdTitaniumShaft:
                         {
-                            var titaniteMines = readUser.Sector.GetBuildings(104, 1).ToList();
+                            var titaniteMines = readUser.Sector.GetBuildings(BuildingTypeId.BuildingIdTitaniumShaft, 1).ToList();
                             // Same as above for titanite: raw ore 199 with no titanite mine 104 at
                             // the same X,Y.
-                            var rawTitanite = readUser.Sector.GetBuildings(199, 1).ToList()
+                            var rawTitanite = readUser.Sector.GetBuildings(BuildingTypeId.BuildingIdTitaniumOre, 1).ToList()
                                 .Where(ore => ids.Contains(ore.Id) == false && titaniteMines.Any(mine => mine.GraphicsInfo.X == ore.GraphicsInfo.X && mine.GraphicsInfo.Y == ore.GraphicsInfo.Y) == false);
                             var findOre = rawTitanite.FirstOrDefault();
                             return findOre != null ? new SectorBuildingPos(findOre.GraphicsInfo.X, findOre.GraphicsInfo.Y, findOre.GraphicsInfo.IsMirrored) : new SectorBuildingPos(0, 0);
@@ -629,7 +629,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
             using (var readUser = AppModel.ReadUser())
             {
                 List<SceneObject> walls =
-                    readUser.Sector.GetBuildingsByType(200)
+                    readUser.Sector.GetBuildingsByType(BuildingTypeId.BuildingIdWallLevel1)
                         .ToList();
 
                 foreach (SectorBuildingPos slot in _wallsSlots)
@@ -734,7 +734,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
                 // and collision checks are skipped for it.
                 List<SectorBuildingContext> intersects =
                     Buildings.Where(b => b != sc && b.Context.Value.Building.Value.TemporaryPosition.Equals(sc.Context.Value.Building.Value.TemporaryPosition)).ToList();
-                return intersects.Count == 1 && (intersects[0].TypeId == 198 || intersects[0].TypeId == 199);
+                return intersects.Count == 1 && (intersects[0].TypeId == BuildingTypeId.BuildingIdUraniumOre || intersects[0].TypeId == BuildingTypeId.BuildingIdTitaniumOre);
             }
             
             // Checks the footprint against the passability grid first, before any
@@ -1176,7 +1176,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
                     {
                         // In wizard mode, the building form is not opened after a uranium or
                         // titanite mine is built.
-                        bool showBuildingInfo = !(WizardMode.Value && (_newBuilding.TypeId == 102 || _newBuilding.TypeId == 104));
+                        bool showBuildingInfo = !(WizardMode.Value && (_newBuilding.TypeId == BuildingTypeId.BuildingIdUraniumMine || _newBuilding.TypeId == BuildingTypeId.BuildingIdTitaniumShaft));
 
                         new UpgradeBuildingCmd(soOre, missingResources, resourcesPrice, _isInstantBuild).IfOk(
                             c =>
@@ -1327,7 +1327,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Sector
                     SceneObject so = readUser.Sector.GetBuilding(cmd.Response.Value.Id);
                     // Types above 280 count as PvP, except 600 and 800. PvP and defence buildings
                     // do not open the building form after purchase.
-                    bool isPvP = so.TypeId > 280 && so.TypeId != 600 && so.TypeId != 800;
+                    bool isPvP = so.TypeId > 280 && so.TypeId != BuildingTypeId.BuildingIdCyborgLaboratory && so.TypeId != BuildingTypeId.BuildingIdExtractorRig;
                     bool isDefenceBuildingPvP = BuildingTypeId.BuildingIdsDefence.Contains(so.TypeId);
 
                     if (!isPvP && !isDefenceBuildingPvP)
