@@ -166,7 +166,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		{
 			// Before any map data arrives, the set starts with the player's own sector only.
 			Sectors.Set(new List<UserNote> { AppModel.UserNotes[AppModel.UserId] });
-			SceneObjectType type = StaticData.GetObjectType(138); 
+			SceneObjectType type = StaticData.GetObjectType(BuildingTypeId.BuildingIdIndustrialRadar); 
 			if (type != null)
 			{
 			    string str = type.Name;
