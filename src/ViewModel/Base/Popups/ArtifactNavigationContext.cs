@@ -156,7 +156,7 @@ namespace Assets.ViewModel.Base.Popups
 				System.Collections.Generic.IEnumerable<SceneObject> buildings = userContext.Sector.GetActiveBuildings();
 				foreach (SceneObject building in buildings)
 				{
-					if (building.TypeId != 139L)
+					if (building.TypeId != BuildingTypeId.BuildingIdArsenal)
 						continue;
 					hasAcrsenal = true;
 					break;
