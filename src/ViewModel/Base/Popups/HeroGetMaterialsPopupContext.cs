@@ -1,4 +1,5 @@
 using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Forms.Depository;
@@ -26,7 +27,7 @@ namespace Assets.ViewModel.Base.Popups
       {
         // Opening the monster tab needs an active building of type 138 at level 1 or higher.
         // Without one, the player gets a notification that leads to the building shop instead.
-        if (!user.Sector.HasActiveBuilding(138, 1))
+        if (!user.Sector.HasActiveBuilding(BuildingTypeId.BuildingIdIndustrialRadar, 1))
         {
           AppModel.Notifications.Push("notification-radarMissing_message", NotificationGroupId.None, NotificationTransitionType.BuildingShopFormCommandTab);
           return;
