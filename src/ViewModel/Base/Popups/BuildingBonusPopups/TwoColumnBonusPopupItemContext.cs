@@ -1,5 +1,6 @@
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 
@@ -21,7 +22,7 @@ namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
 
 			switch (buildTypeId)
 			{
-				case 127:
+				case BuildingTypeId.BuildingIdResearchCenter:
 					// Without a research acceleration value both cells stay empty, even if stat
 					// effects exist.
 					if (levelInfo.ResearchAcceleration.HasValue)
@@ -47,7 +48,7 @@ namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
 					}
 					break;
 
-				case 100:
+				case BuildingTypeId.BuildingIdSenate:
 					// This uses the same language-dependent sign as the one-column popup.
 					if (levelInfo.BuildingAcceleration.HasValue)
 						FirstBonus.Set(string.Format("{0}{1}%", Localizer.IsRussian ? "+" : "-", levelInfo.BuildingAcceleration.Value));
