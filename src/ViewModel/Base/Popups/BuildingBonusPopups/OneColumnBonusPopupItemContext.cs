@@ -1,5 +1,6 @@
 using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.ViewModel.Base.Common.Contextes.Core;
@@ -25,46 +26,46 @@ namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
 
 			switch (buildTypeId)
 			{
-				case 109:
+				case BuildingTypeId.BuildingIdBank:
 					ResourceType.Set(0);
 					Bonus.Set(levelInfo.StorageLimit.Money);
 					break;
 
-				case 106:
+				case BuildingTypeId.BuildingIdHousingEstate:
 					ResourceType.Set(0);
 					Bonus.Set(string.Format("{0} {1}", levelInfo.Resources.Money, Localizer.Instance.Localize("forms-formBuildingInfo_perHour")));
 					break;
 
-				case 154:
+				case BuildingTypeId.BuildingIdSilverMine:
 					ResourceType.Set(12);
 					Bonus.Set(string.Format("{0} {1}", levelInfo.Resources.Silver, Localizer.Instance.Localize("forms-formBuildingInfo_perHour")));
 					break;
 
-				case 127:
+				case BuildingTypeId.BuildingIdResearchCenter:
 					// Types with an optional bonus leave the cell empty when the value is missing,
 					// and not "???".
 					if (levelInfo.ResearchAcceleration.HasValue)
 						Bonus.Set(string.Format("+{0}%", levelInfo.ResearchAcceleration));
 					break;
 
-				case 137:
+				case BuildingTypeId.BuildingIdIndustrialSyndicate:
 					if (levelInfo.OccupiedLocationsLimit.HasValue)
 						Bonus.Set(levelInfo.OccupiedLocationsLimit.Value);
 					break;
 
-				case 124:
+				case BuildingTypeId.BuildingIdTradeGate:
 					if (levelInfo.CaravanQuantity.HasValue)
 						Bonus.Set(string.Format("{0} {1}", levelInfo.CaravanQuantity.Value, Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-items")));
 					break;
 
-				case 126:
+				case BuildingTypeId.BuildingIdTransportService:
 					// The speed in brackets is the base caravan speed scaled by the percent and
 					// then by 60. For example, base 0.5 with +20% gives 0.5 * 1.2 * 60 = 36.
 					if (levelInfo.CaravanSpeed.HasValue)
 						Bonus.Set(string.Format("+{0}% ({1} {2})", levelInfo.CaravanSpeed, StaticData.Current.CaravanSpeed * ((100 + levelInfo.CaravanSpeed) / (double)100) * 60, Localizer.Instance.Localize("forms-formUnitDescription_kmh")));
 					break;
 
-				case 100:
+				case BuildingTypeId.BuildingIdSenate:
 					// The sign depends on the language. Russian text shows the bonus as "+N%", and
 					// other languages show it as "-N%".
 					if (levelInfo.BuildingAcceleration.HasValue)
@@ -78,23 +79,23 @@ namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
 						Bonus.Set(string.Format("+{0}% ({1})", levelInfo.CaravanCapacityPercent, StaticData.Current.CaravanCapacity * ((100 + levelInfo.CaravanCapacityPercent) / (double)100)));
 					break;
 
-				case 103:
-				case 105:
-				case 107:
+				case BuildingTypeId.BuildingIdUraniumPreparationFactory:
+				case BuildingTypeId.BuildingIdMetallurgicalComplex:
+				case BuildingTypeId.BuildingIdFinancialCorporation:
 					Bonus.Set(string.Format("{0}%", Resources.Scale(levelInfo.MiningAcceleration, 100).GetAny()));
 					// Type 107 maps to resource 0, type 103 to resource 1, and type 105 to
 					// resource 2.
-					ResourceType.Set(buildTypeId == 107 ? 0 : buildTypeId == 103 ? 1 : 2);
+					ResourceType.Set(buildTypeId == BuildingTypeId.BuildingIdFinancialCorporation ? 0 : buildTypeId == BuildingTypeId.BuildingIdUraniumPreparationFactory ? 1 : 2);
 					break;
 
-				case 121:
+				case BuildingTypeId.BuildingIdDetectors:
 					if (levelInfo.DefenceIntelligencePoints.HasValue)
 						Bonus.Set(string.Format("+{0}", levelInfo.DefenceIntelligencePoints));
 					break;
 
-				case 122:
-				case 200:
-				case 202:
+				case BuildingTypeId.BuildingIdGunTurrets:
+				case BuildingTypeId.BuildingIdWallLevel1:
+				case BuildingTypeId.BuildingIdWallLevel1Gate:
 					if (levelInfo.DefenceBonusPoints.HasValue)
 						Bonus.Set(string.Format("+{0}", levelInfo.DefenceBonusPoints));
 					break;
