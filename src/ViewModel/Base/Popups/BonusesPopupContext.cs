@@ -96,9 +96,9 @@ namespace Assets.ViewModel.Base.Popups
 						int buildTypeId = base.CurrentState.BuildTypeId;
 						// Only type ids 102 and 104 get a description; any other production
 						// building leaves FirstBonusDescription unset.
-						if (buildTypeId != 102)
+						if (buildTypeId != BuildingTypeId.BuildingIdUraniumMine)
 						{
-							if (buildTypeId == 104)
+							if (buildTypeId == BuildingTypeId.BuildingIdTitaniumShaft)
 								FirstBonusDescription.Set(Localizer.Instance.Localize("forms-formBuildingInfo_titaniumSecondBonusDecription"));
 						}
 						else
@@ -133,20 +133,20 @@ namespace Assets.ViewModel.Base.Popups
 					// Ids not listed keep the rows but get no heading or resource icon.
 					switch (base.CurrentState.BuildTypeId)
 					{
-						case 106:
+						case BuildingTypeId.BuildingIdHousingEstate:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-produces"));
 							// ResourceType is only set for ids whose rows show a resource amount;
 							// otherwise it keeps its initial -1.
 							ResourceType.Set(0);
 							break;
-						case 154:
+						case BuildingTypeId.BuildingIdSilverMine:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-produces"));
 							ResourceType.Set(12);
 							break;
-						case 124:
+						case BuildingTypeId.BuildingIdTradeGate:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-caravans"));
 							break;
-						case 126:
+						case BuildingTypeId.BuildingIdTransportService:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-caravanSpeed"));
 							break;
 						case 125:
@@ -157,9 +157,9 @@ namespace Assets.ViewModel.Base.Popups
 				case PopupType.TwoColumnBonusPopup:
 					SetBonuses(currentLevel, sot.BuildingInfo, TwoColumnBonuses, (int level, bool needHighlight, BuildingLevelInfo buildingLevelInfo) => new TwoColumnBonusPopupItemContext(level, needHighlight, base.CurrentState.BuildTypeId, buildingLevelInfo));
 					int buildTypeId2 = base.CurrentState.BuildTypeId;
-					if (buildTypeId2 != 100)
+					if (buildTypeId2 != BuildingTypeId.BuildingIdSenate)
 					{
-						if (buildTypeId2 == 127)
+						if (buildTypeId2 == BuildingTypeId.BuildingIdResearchCenter)
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-researchSpeed"));
 					}
 					else
@@ -173,31 +173,31 @@ namespace Assets.ViewModel.Base.Popups
 					SetBonuses(currentLevel, sot.BuildingInfo, OneColumnBonuses, (int level, bool needHighlight, BuildingLevelInfo buildingLevelInfo) => new OneColumnBonusPopupItemContext(level, needHighlight, base.CurrentState.BuildTypeId, buildingLevelInfo));
 					switch (base.CurrentState.BuildTypeId)
 					{
-						case 137:
+						case BuildingTypeId.BuildingIdIndustrialSyndicate:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-mine"));
 							break;
-						case 107:
+						case BuildingTypeId.BuildingIdFinancialCorporation:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-creditMiningBoost"));
 							ResourceType.Set(0);
 							break;
-						case 103:
+						case BuildingTypeId.BuildingIdUraniumPreparationFactory:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-uraniumMiningBoost"));
 							ResourceType.Set(1);
 							break;
-						case 105:
+						case BuildingTypeId.BuildingIdMetallurgicalComplex:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-titaniteMiningBoost"));
 							ResourceType.Set(2);
 							break;
-						case 121:
+						case BuildingTypeId.BuildingIdDetectors:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-defenceFromIntelligence"));
 							break;
 						// Three type ids share one defence heading.
-						case 200:
-						case 202:
-						case 122:
+						case BuildingTypeId.BuildingIdWallLevel1:
+						case BuildingTypeId.BuildingIdWallLevel1Gate:
+						case BuildingTypeId.BuildingIdGunTurrets:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-defence"));
 							break;
-						case 156:
+						case BuildingTypeId.BuildingIdHeroCraftWorkshop:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("forms-BuildingInfo_heroWorkshopBonus_craftSpeed"));
 							break;
 					}
