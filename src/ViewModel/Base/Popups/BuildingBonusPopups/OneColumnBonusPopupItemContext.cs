@@ -27,17 +27,17 @@ namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
 			switch (buildTypeId)
 			{
 				case BuildingTypeId.BuildingIdBank:
-					ResourceType.Set(0);
+					ResourceType.Set((int)ResourceTypeId.Money);
 					Bonus.Set(levelInfo.StorageLimit.Money);
 					break;
 
 				case BuildingTypeId.BuildingIdHousingEstate:
-					ResourceType.Set(0);
+					ResourceType.Set((int)ResourceTypeId.Money);
 					Bonus.Set(string.Format("{0} {1}", levelInfo.Resources.Money, Localizer.Instance.Localize("forms-formBuildingInfo_perHour")));
 					break;
 
 				case BuildingTypeId.BuildingIdSilverMine:
-					ResourceType.Set(12);
+					ResourceType.Set((int)ResourceTypeId.Silver);
 					Bonus.Set(string.Format("{0} {1}", levelInfo.Resources.Silver, Localizer.Instance.Localize("forms-formBuildingInfo_perHour")));
 					break;
 
@@ -85,7 +85,7 @@ namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
 					Bonus.Set(string.Format("{0}%", Resources.Scale(levelInfo.MiningAcceleration, 100).GetAny()));
 					// Type 107 maps to resource 0, type 103 to resource 1, and type 105 to
 					// resource 2.
-					ResourceType.Set(buildTypeId == BuildingTypeId.BuildingIdFinancialCorporation ? 0 : buildTypeId == BuildingTypeId.BuildingIdUraniumPreparationFactory ? 1 : 2);
+					ResourceType.Set(buildTypeId == BuildingTypeId.BuildingIdFinancialCorporation ? (int)ResourceTypeId.Money : buildTypeId == BuildingTypeId.BuildingIdUraniumPreparationFactory ? (int)ResourceTypeId.Uranium : (int)ResourceTypeId.Titanite);
 					break;
 
 				case BuildingTypeId.BuildingIdDetectors:
