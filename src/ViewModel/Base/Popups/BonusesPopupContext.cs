@@ -137,11 +137,11 @@ namespace Assets.ViewModel.Base.Popups
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-produces"));
 							// ResourceType is only set for ids whose rows show a resource amount;
 							// otherwise it keeps its initial -1.
-							ResourceType.Set(0);
+							ResourceType.Set((int)ResourceTypeId.Money);
 							break;
 						case BuildingTypeId.BuildingIdSilverMine:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-produces"));
-							ResourceType.Set(12);
+							ResourceType.Set((int)ResourceTypeId.Silver);
 							break;
 						case BuildingTypeId.BuildingIdTradeGate:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-caravans"));
@@ -178,15 +178,15 @@ namespace Assets.ViewModel.Base.Popups
 							break;
 						case BuildingTypeId.BuildingIdFinancialCorporation:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-creditMiningBoost"));
-							ResourceType.Set(0);
+							ResourceType.Set((int)ResourceTypeId.Money);
 							break;
 						case BuildingTypeId.BuildingIdUraniumPreparationFactory:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-uraniumMiningBoost"));
-							ResourceType.Set(1);
+							ResourceType.Set((int)ResourceTypeId.Uranium);
 							break;
 						case BuildingTypeId.BuildingIdMetallurgicalComplex:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-titaniteMiningBoost"));
-							ResourceType.Set(2);
+							ResourceType.Set((int)ResourceTypeId.Titanite);
 							break;
 						case BuildingTypeId.BuildingIdDetectors:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-defenceFromIntelligence"));
