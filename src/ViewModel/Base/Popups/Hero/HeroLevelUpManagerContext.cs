@@ -4,6 +4,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Hero;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base.Common.Contextes;
 
 namespace Assets.ViewModel.Base.Popups.Hero
@@ -63,7 +64,7 @@ namespace Assets.ViewModel.Base.Popups.Hero
             // level with the new one.
             HeroLevelInfo oldLevelInfo = StaticData.Current.HeroData.HeroLevelInfoByLevel[_localLevel.Value];
             HeroLevelInfo newLevelInfo = StaticData.Current.HeroData.HeroLevelInfoByLevel[user.Hero.Level];
-            TroopsTypeInfo troopsType = StaticData.GetObjectType(9300).TroopsInfo;
+            TroopsTypeInfo troopsType = StaticData.GetObjectType((int)TroopsTypeId.HeroUnit1).TroopsInfo;
             TroopsLevelInfo levelInfo = troopsType.GetLevelInfo<TroopsLevelInfo>(user.Hero.Level);
             TroopsLevelInfo previousLevelInfo = troopsType.GetLevelInfo<TroopsLevelInfo>(_localLevel.Value);
             if (newLevelInfo == null || oldLevelInfo == null)
