@@ -6,6 +6,7 @@ using Assets.Model.Base.Common.Logging;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Hero.Data;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Model.Base.Gameplay;
@@ -78,7 +79,7 @@ namespace Assets.ViewModel.Base.Popups.Hero
             if (!_hasLostLevel)
                 return;
 
-            TroopsTypeInfo troopsType = StaticData.GetObjectType(9300).TroopsInfo;
+            TroopsTypeInfo troopsType = StaticData.GetObjectType((int)TroopsTypeId.HeroUnit1).TroopsInfo;
             TroopsLevelInfo currentLevelInfo = troopsType.GetLevelInfo<TroopsLevelInfo>(user.Hero.Level);
             HeroLevelInfo currentHeroLevelInfo = StaticData.Current.HeroData.GetHeroLevelInfo(user.Hero.Level);
             // The deltas compare the current level with the next one, which is the level the hero
