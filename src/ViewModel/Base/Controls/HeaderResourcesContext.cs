@@ -2,6 +2,7 @@
 
 using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common;
+using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 
@@ -76,9 +77,9 @@ namespace Assets.ViewModel.Base.Controls
             BiochipsCount.Set((int)resources.Biochips);
 
             // Item counts are read by fixed item ids.
-            Resources.SetConstructionItems(user.Items.GetItemsCount(2300), true, string.Empty);
-            Resources.SetUpgradableUnitItems(user.Items.GetItemsCount(2310), true, string.Empty);
-            Resources.SetTechResearchItems(user.Items.GetItemsCount(2340), true, string.Empty);
+            Resources.SetConstructionItems(user.Items.GetItemsCount((int)ItemTypeId.ConstractionItem), true, string.Empty);
+            Resources.SetUpgradableUnitItems(user.Items.GetItemsCount((int)ItemTypeId.UnitUpgradeItem), true, string.Empty);
+            Resources.SetTechResearchItems(user.Items.GetItemsCount((int)ItemTypeId.TechResearchItem), true, string.Empty);
         }
 
         #endregion
