@@ -59,10 +59,10 @@ namespace Assets.ViewModel.Base.Controls
 
 			EffectDescriptionText.Set(effect.GetDescription(user, false, null));
 
-			// Despite its name, this flag is true when the effects are off: the hero is dead, or
-			// at least one effect is inactive.
-			var active = user.Hero.State == HeroState.Dead || !heroStat.AppliedEffects.All(el => el.IsActive);
-			var activation = active ? Activation.Inactive : Activation.Active;
+			// This flag is true when the effects are off: the hero is dead, or at least one effect
+			// is inactive.
+			var inactive = user.Hero.State == HeroState.Dead || !heroStat.AppliedEffects.All(el => el.IsActive);
+			var activation = inactive ? Activation.Inactive : Activation.Active;
 
 			EffectValueText.Set(heroStat.GetBonusFromEffectsTextSigned(activation == Activation.Active ? EntityEffectsManager.StatEffectsByActivation.Active : EntityEffectsManager.StatEffectsByActivation.Inactive) + "%");
 			EffectActivationFlag.Set(activation);
