@@ -285,9 +285,9 @@ namespace Assets.ViewModel.Base.TDR.Popups
 
         public void OnOpenArsenalClicked()
         {
-            // Despite its name, this is true when an arsenal building (type 139) is among the
-            // active buildings, which is when the form may open.
-            bool needArsenal = false;
+            // This is true when an arsenal building (type 139) is among the active buildings,
+            // which is when the form may open.
+            bool hasArsenal = false;
             using (UserReadContext user = AppModel.ReadUser())
             {
                 IEnumerable<SceneObject> activeBuildings = user.Sector.GetActiveBuildings();
@@ -295,12 +295,12 @@ namespace Assets.ViewModel.Base.TDR.Popups
                 {
                     if (building.TypeId == ArsenalTypeId)
                     {
-                        needArsenal = true;
+                        hasArsenal = true;
                         break;
                     }
                 }
             }
-            if (needArsenal)
+            if (hasArsenal)
             {
                 Close(false);
                 AppViewModel.Forms.Open(FormType.ArtifactsForm, new ArtifactsContext.State());
