@@ -75,7 +75,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
             // HasBonusEffect and BonusName unchanged.
             if (!sceneObject.Type.BuildingInfo.IsResource)
                 return;
-            bool flag = false;
+            bool hasBonusEffect = false;
             WonderBonus wonderBonus = Assets.Model.Base.Gameplay.Static.StaticData.Current.WonderData.GetWonderBonus(user.Alliance.AppliedWonderBonus.Value);
             foreach (EntityStatEffect effect in wonderBonus.Effects)
             {
@@ -83,30 +83,30 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                 {
                     case EntityStatKindId.SectorStorageCapacity:
                         if (sceneObject.TypeId == 108 || sceneObject.TypeId == 109)
-                            flag = true;
+                            hasBonusEffect = true;
                         break;
                     case EntityStatKindId.SectorMiningMoney:
                         if (sceneObject.TypeId == 106)
-                            flag = true;
+                            hasBonusEffect = true;
                         break;
                     case EntityStatKindId.SectorMiningTitanite:
                         if (sceneObject.TypeId == 104 || sceneObject.TypeId == 199)
-                            flag = true;
+                            hasBonusEffect = true;
                         break;
                     case EntityStatKindId.SectorMiningUranium:
                         if (sceneObject.TypeId == 102 || sceneObject.TypeId == 198)
-                            flag = true;
+                            hasBonusEffect = true;
                         break;
                     // Stats with no case here skip straight to the next effect.
                     default:
                         continue;
                 }
                 // Stops at the first matching effect; later effects cannot clear the flag.
-                if (flag)
+                if (hasBonusEffect)
                     break;
             }
-            HasBonusEffect.Set(flag);
-            if (!flag)
+            HasBonusEffect.Set(hasBonusEffect);
+            if (!hasBonusEffect)
                 return;
             BonusName.Set(wonderBonus.Name);
         }
