@@ -74,24 +74,24 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         /// </summary>
         private static int UnlocksTech(SceneObjectType sot, int level, List<SceneObjectType> dependentObjects)
         {
-            int num = -1;
+            int unlockedTechLevel = -1;
             foreach (SceneObjectType objectType in dependentObjects)
             {
                 if (objectType.IsTechnology)
                 {
-                    for (int index1 = 0; index1 < objectType.SaleableInfo.LevelInfos.Length; ++index1)
+                    for (int levelIndex = 0; levelIndex < objectType.SaleableInfo.LevelInfos.Length; ++levelIndex)
                     {
-                        SaleableLevelInfo levelInfo = objectType.SaleableInfo.LevelInfos[index1];
-                        for (int index2 = 0; index2 < levelInfo.RequiredObjects.Length; ++index2)
+                        SaleableLevelInfo levelInfo = objectType.SaleableInfo.LevelInfos[levelIndex];
+                        for (int requirementIndex = 0; requirementIndex < levelInfo.RequiredObjects.Length; ++requirementIndex)
                         {
-                            RequiredObject requiredObject = levelInfo.RequiredObjects[index2];
+                            RequiredObject requiredObject = levelInfo.RequiredObjects[requirementIndex];
                             if (requiredObject.TypeId == sot.Id && requiredObject.Level == level)
-                                num = Mathf.Max(num, index1 + 1);
+                                unlockedTechLevel = Mathf.Max(unlockedTechLevel, levelIndex + 1);
                         }
                     }
                 }
             }
-            return num;
+            return unlockedTechLevel;
         }
 
         public enum DependentObjectsType
