@@ -60,9 +60,9 @@ namespace Assets.ViewModel.Base.Forms.Chat
             {
                 // The ban block is built only in moderator mode and only while the global room tab
                 // is active, so a dropdown index is never read unless this ran.
-                bool flag = userReadContext.KnownUsers.CheckCurrentUserModeratorMode() && (AppModel.Chat.ActiveRoomTabIndex == ChatManager.RoomTabType.GlobalRoom);
-                this.UserIsModerator.Set(flag);
-                if (flag)
+                bool isModerator = userReadContext.KnownUsers.CheckCurrentUserModeratorMode() && (AppModel.Chat.ActiveRoomTabIndex == ChatManager.RoomTabType.GlobalRoom);
+                this.UserIsModerator.Set(isModerator);
+                if (isModerator)
                 {
                     this.BuildModerationBlock();
                 }
