@@ -133,9 +133,9 @@ namespace Assets.ViewModel.Base.Forms.Clans.ClanMembers
             // The remaining messages are the limit minus those sent today, chosen by leader or
             // deputy, and clamped at 0 for display. For example, a limit of 5 with 7 sent shows
             // (0/5).
-            int i = user.Alliance.IsAllianceLead ? (StaticData.Current.AllianceData.LeaderMessagesDailyLimit) - user.Alliance.Message.LeaderDailyMessagesSent : (StaticData.Current.AllianceData.DeputyMessagesDailyLimit)  - user.Alliance.Message.DeputiesDailyMessagesSent;
-            int i2 = user.Alliance.IsAllianceLead ? StaticData.Current.AllianceData.LeaderMessagesDailyLimit : StaticData.Current.AllianceData.DeputyMessagesDailyLimit;
-            return string.Format("{0} ({1}/{2})", localize, i < 0 ? 0 : i, i2);
+            int remaining = user.Alliance.IsAllianceLead ? (StaticData.Current.AllianceData.LeaderMessagesDailyLimit) - user.Alliance.Message.LeaderDailyMessagesSent : (StaticData.Current.AllianceData.DeputyMessagesDailyLimit)  - user.Alliance.Message.DeputiesDailyMessagesSent;
+            int limit = user.Alliance.IsAllianceLead ? StaticData.Current.AllianceData.LeaderMessagesDailyLimit : StaticData.Current.AllianceData.DeputyMessagesDailyLimit;
+            return string.Format("{0} ({1}/{2})", localize, remaining < 0 ? 0 : remaining, limit);
         }
 
         private void TabIndexOnChange ()
