@@ -106,17 +106,17 @@ namespace Assets.ViewModel.Base.Forms.Faq
 			{
 				// One slot more than the types for the leading "all" entry; e.g. 3 types give 4
 				// items, type i at index i+1.
-				string[] array = new string[AppViewModel.KayakoSupport.TicketTypes.Count + 1];
+				string[] filterTitles = new string[AppViewModel.KayakoSupport.TicketTypes.Count + 1];
 				_ticketTypes.Clear();
 				HaveTickets.Set((AppViewModel.KayakoSupport.Tickets.Count > 0));
-				array[0] = Localizer.Instance.Localize("forms-supportForm-filter-all");
+				filterTitles[0] = Localizer.Instance.Localize("forms-supportForm-filter-all");
 				_ticketTypes.Add(0, -1);
 				for (int i = 0; i < AppViewModel.KayakoSupport.TicketTypes.Count; i++)
 				{
-					array[i + 1] = AppViewModel.KayakoSupport.TicketTypes[i].Title;
+					filterTitles[i + 1] = AppViewModel.KayakoSupport.TicketTypes[i].Title;
 					_ticketTypes.Add(i + 1, AppViewModel.KayakoSupport.TicketTypes[i].Id);
 				}
-				TicketTypeFilters.Set(array.Select((string f) => new DropDownItemContext.DropdownItemState
+				TicketTypeFilters.Set(filterTitles.Select((string f) => new DropDownItemContext.DropdownItemState
 				{
 					SpriteName = string.Empty,
 					Text = f
@@ -136,7 +136,7 @@ namespace Assets.ViewModel.Base.Forms.Faq
 
 		private void SetItems()
 		{
-			List<Ticket> list = new List<Ticket>();
+			List<Ticket> matchingTickets = new List<Ticket>();
 			foreach (Ticket ticket in AppViewModel.KayakoSupport.Tickets)
 			{
 				// Index 0 passes every ticket; other indexes keep only tickets whose TypeId
@@ -158,21 +158,21 @@ namespace Assets.ViewModel.Base.Forms.Faq
 					// Search matches a substring of the subject, ignoring case.
 					if (ticket.Subject.IndexOf(SearchText, System.StringComparison.InvariantCultureIgnoreCase) != -1)
 					{
-						list.Add(ticket);
+						matchingTickets.Add(ticket);
 					}
 				}
 				else
 				{
-					list.Add(ticket);
+					matchingTickets.Add(ticket);
 				}
 			}
 			// Order: open before closed, then unread open before read open, then newest last post
 			// first, tickets without posts last.
-			List<Ticket> list2 = list.OrderBy((Ticket i) => i.IsClosed).ThenBy((Ticket i) => i.IsRead && !i.IsClosed)
+			List<Ticket> sortedTickets = matchingTickets.OrderBy((Ticket i) => i.IsClosed).ThenBy((Ticket i) => i.IsRead && !i.IsClosed)
 				.ThenByDescending((Ticket i) => (i.LastPost == null) ? System.DateTime.MinValue : i.LastPost.DateTime)
 				.ThenBy((Ticket i) => !i.IsRead)
 				.ToList();
-			Tickets.Set(list2);
+			Tickets.Set(sortedTickets);
 			// Set only when tickets exist but none pass the filters, to tell "no match" apart from
 			// "no tickets".
 			HaveNoTicketsToMatch.Set(!AotFixes.AotAny(Tickets) && AotFixes.AotAny(AppViewModel.KayakoSupport.Tickets));
