@@ -45,9 +45,9 @@ namespace Assets.ViewModel.Base.Forms.Faq
 			}
 			else
 			{
-				FaqArticleFormContext.State state2 = new FaqArticleFormContext.State();
-				state2.Article = _currentInfo.ArticleInfo;
-				AppViewModel.Forms.Open(FormType.FaqArticleForm, state2);
+				FaqArticleFormContext.State articleState = new FaqArticleFormContext.State();
+				articleState.Article = _currentInfo.ArticleInfo;
+				AppViewModel.Forms.Open(FormType.FaqArticleForm, articleState);
 			}
 		}
 	}
