@@ -149,11 +149,11 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 			long targetUserId = extUnit.TargetUserId;
 			if (targetUserId > 0L)
 			{
-				UserNote userNote2 = AppModel.UserNotes[targetUserId];
-				if (userNote2 != null)
+				UserNote targetNote = AppModel.UserNotes[targetUserId];
+				if (targetNote != null)
 				{
-					this.AvatarContextTo.Set(userNote2);
-					this.NameTo.Set(userNote2.UserName);
+					this.AvatarContextTo.Set(targetNote);
+					this.NameTo.Set(targetNote.UserName);
 					this._toLoaded = true;
 				}
 			}
