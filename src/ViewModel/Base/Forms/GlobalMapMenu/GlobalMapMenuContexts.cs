@@ -622,15 +622,15 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 			MissileStrikesAvailable.Set(user.Interactions.GetAggressiveActionsCount(ActionType.MissileStrike));
 			IsMissileStrikeEnable.Set(AppModel.Settings.Features.IsMissilesEnabled);
 			// True only when the target is in the same alliance as the player.
-			bool flag = base.Note.AllianceId.HasValue && user.Alliance.HasAlliance && user.Alliance.Id == base.Note.AllianceId.Value;
+			bool isSameAlliance = base.Note.AllianceId.HasValue && user.Alliance.HasAlliance && user.Alliance.Id == base.Note.AllianceId.Value;
 			if (user.Alliance.HasAlliance)
 			{
 				// Invitation needs leader or deputy rank, a target level at or above the
 				// alliance's required level, falling back to the static minimum, and no pending
 				// invitation to that user.
-				int num = user.Alliance.Membership.RequiredMemberLevel ?? StaticData.Current.AllianceData.MinimumMemberLevel;
-				this.EnableInvitationButton.Set(user.Alliance.HasAlliance && user.Alliance.UserRankId.HasValue && (user.Alliance.UserRankId.Value == AllianceMemberRankId.Leader || user.Alliance.UserRankId.Value == AllianceMemberRankId.Deputy) && base.Note.Level >= num && user.Alliance.Membership.Invitations.All((AllianceInvitation i) => i.UserId != base.Note.Id));
-				this.Sendresources.Set(flag);
+				int requiredLevel = user.Alliance.Membership.RequiredMemberLevel ?? StaticData.Current.AllianceData.MinimumMemberLevel;
+				this.EnableInvitationButton.Set(user.Alliance.HasAlliance && user.Alliance.UserRankId.HasValue && (user.Alliance.UserRankId.Value == AllianceMemberRankId.Leader || user.Alliance.UserRankId.Value == AllianceMemberRankId.Deputy) && base.Note.Level >= requiredLevel && user.Alliance.Membership.Invitations.All((AllianceInvitation i) => i.UserId != base.Note.Id));
+				this.Sendresources.Set(isSameAlliance);
 			}
 			// With no alliance Sendresources keeps its old value, initially false, so the invite
 			// option shows; with an alliance it shows only for players outside it.
