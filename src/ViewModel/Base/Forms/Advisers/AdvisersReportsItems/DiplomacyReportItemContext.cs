@@ -184,11 +184,11 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
                 if (ReportType.Value <= (int)Type.EmbassyNegative)
                 {
                     var sceneObjects = user.Sector.GetActiveBuildings();
-                    foreach (SceneObject obj in sceneObjects)
+                    foreach (SceneObject building in sceneObjects)
                     {
                         // Scene object type 101 is the only type that allows opening the embassy
                         // form; without an active one the user gets a notification instead.
-                        if (obj.TypeId != 101)
+                        if (building.TypeId != 101)
                             continue;
                         hasActiveBasement = true;
                         break;
