@@ -93,26 +93,26 @@ namespace Assets.ViewModel.Base.Forms.Clans
         {
             StringBuilder builder = new StringBuilder();
             AlianceAchievementBonusInfo bonusInfo = levelInfos[level].BonusInfo;
-            AlianceAchievementBonusInfo info2 = (level > 0) ? levelInfos[level - 1].BonusInfo : new AlianceAchievementBonusInfo();
+            AlianceAchievementBonusInfo previousBonusInfo = (level > 0) ? levelInfos[level - 1].BonusInfo : new AlianceAchievementBonusInfo();
             // Differences within 0.0001 count as unchanged, which hides float noise between
             // levels. The rating factor is shown as a percent, e.g. 0.05 gives 5.
-            if ((bonusInfo.BonusAllianceRatingK > 0.0) && (Math.Abs((double) (bonusInfo.BonusAllianceRatingK - info2.BonusAllianceRatingK)) > 0.0001))
+            if ((bonusInfo.BonusAllianceRatingK > 0.0) && (Math.Abs((double) (bonusInfo.BonusAllianceRatingK - previousBonusInfo.BonusAllianceRatingK)) > 0.0001))
             {
                 builder.AppendLine(string.Format(Localizer.Instance.Localize("allianceAchievementBonus_Alliance_Rating"), bonusInfo.BonusAllianceRatingK * 100.0));
             }
-            if ((bonusInfo.AntigenBonus > 0.0) && (Math.Abs((double) (bonusInfo.AntigenBonus - info2.AntigenBonus)) > 0.0001))
+            if ((bonusInfo.AntigenBonus > 0.0) && (Math.Abs((double) (bonusInfo.AntigenBonus - previousBonusInfo.AntigenBonus)) > 0.0001))
             {
                 builder.AppendLine(string.Format(Localizer.Instance.Localize("allianceAchievementBonus_Antigen"), bonusInfo.AntigenBonus));
             }
-            if ((bonusInfo.AttackBonus > 0.0) && (Math.Abs((double) (bonusInfo.AttackBonus - info2.AttackBonus)) > 0.0001))
+            if ((bonusInfo.AttackBonus > 0.0) && (Math.Abs((double) (bonusInfo.AttackBonus - previousBonusInfo.AttackBonus)) > 0.0001))
             {
                 builder.AppendLine(string.Format(Localizer.Instance.Localize("allianceAchievementBonus_Attack"), bonusInfo.AttackBonus));
             }
-            if ((bonusInfo.DefenseBonus > 0.0) && (Math.Abs((double) (bonusInfo.DefenseBonus - info2.DefenseBonus)) > 0.0001))
+            if ((bonusInfo.DefenseBonus > 0.0) && (Math.Abs((double) (bonusInfo.DefenseBonus - previousBonusInfo.DefenseBonus)) > 0.0001))
             {
                 builder.AppendLine(string.Format(Localizer.Instance.Localize("allianceAchievementBonus_Defense"), bonusInfo.DefenseBonus));
             }
-            if ((bonusInfo.IntelligenceBonus > 0.0) && (Math.Abs((double) (bonusInfo.IntelligenceBonus - info2.IntelligenceBonus)) > 0.0001))
+            if ((bonusInfo.IntelligenceBonus > 0.0) && (Math.Abs((double) (bonusInfo.IntelligenceBonus - previousBonusInfo.IntelligenceBonus)) > 0.0001))
             {
                 builder.AppendLine(string.Format(Localizer.Instance.Localize("allianceAchievementBonus_Intelligence"), bonusInfo.IntelligenceBonus));
             }
