@@ -177,14 +177,14 @@ namespace Assets.ViewModel.Base.Forms.Artifacts
         {
             // The property value is read inside the handler because OnChange passes no argument;
             // true means a drag started and false means it ended.
-            var val = (bool)IsDragging.GetRawValue();
+            var isDragging = (bool)IsDragging.GetRawValue();
 
-            if (val && OnDragStartAction != null)
+            if (isDragging && OnDragStartAction != null)
             {
                 OnDragStartAction(_idx);
             }
 
-            if (!val && OnDragEndAction != null)
+            if (!isDragging && OnDragEndAction != null)
             {
                 OnDragEndAction(_idx);
             }
