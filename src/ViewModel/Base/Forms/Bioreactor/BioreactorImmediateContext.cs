@@ -123,12 +123,12 @@ namespace Assets.ViewModel.Base.Forms.Bioreactor
 		{
  			 // The slider value is a double, so it is rounded to whole packages; for example, 2.6
  			 // becomes 3 and the preview shows three times the package cost.
- 			 var val = (int)Math.Round(SliderSelectorValue.Value);
+ 			 var packages = (int)Math.Round(SliderSelectorValue.Value);
 			 
-			 RequiredResources.Set(Resources.Scale(_packageCost, val));
+			 RequiredResources.Set(Resources.Scale(_packageCost, packages));
 			 // The input field shows titanite only, for example 3 packages times 50 titanite gives
 			 // 150.
-			 InputSelectorValue.Set(val * (int)Math.Round(_packageCost.Titanite));
+			 InputSelectorValue.Set(packages * (int)Math.Round(_packageCost.Titanite));
 		}
 		
 		private void ZeroBorderReachCheck(int value)
