@@ -85,9 +85,9 @@ namespace Assets.ViewModel.Base.Forms.Emitters
                 new GetOwnLocationsCmd(new List<long> { CurrentState.LocationId })
                     .IfOk(c =>
                     {
-                        using (var temp = AppModel.ReadUser())
+                        using (var freshUser = AppModel.ReadUser())
                         {
-                            RefreshData(temp);
+                            RefreshData(freshUser);
                         }
                     })
                     .Execute();
