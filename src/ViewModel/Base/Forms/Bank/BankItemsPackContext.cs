@@ -162,7 +162,7 @@ namespace Assets.ViewModel.Base.Forms.Bank
             SetColorScheme();
             // Graphics type 2 always uses the priority picture, even when it is empty; otherwise
             // the quest's second picture is used only if one is set.
-            if ((int) GraphicsType.Value == 2)
+            if (GraphicsType.Value == 2)
             {
                 UrlCrystalIcon.Set(GetFirstDepositPictureUrl((AggresiveOfferPriority) ItemPriority.Value));
             }
@@ -180,27 +180,27 @@ namespace Assets.ViewModel.Base.Forms.Bank
         /// </summary>
         private void SetColorScheme()
         {
-            if ((int)GraphicsType.Value == 3)
+            if (GraphicsType.Value == 3)
             {
                 ColorScheme.Set((int) ColorSchemeType.Green);
                 return;
             }
-            if ((int)GraphicsType.Value == 2 && (AggresiveOfferPriority)ItemPriority.Value == AggresiveOfferPriority.High)
+            if (GraphicsType.Value == 2 && (AggresiveOfferPriority)ItemPriority.Value == AggresiveOfferPriority.High)
             {
                 ColorScheme.Set((int) ColorSchemeType.Purple);
                 return;
             }
-            if ((int)GraphicsType.Value == 2 && (AggresiveOfferPriority)ItemPriority.Value == AggresiveOfferPriority.Medium)
+            if (GraphicsType.Value == 2 && (AggresiveOfferPriority)ItemPriority.Value == AggresiveOfferPriority.Medium)
             {
                 ColorScheme.Set((int) ColorSchemeType.Red);
                 return;
             }
-            if ((int)GraphicsType.Value == 2)
+            if (GraphicsType.Value == 2)
             {
                 ColorScheme.Set((int) ColorSchemeType.Blue);
                 return;
             }
-            if ((int)GraphicsType.Value == 1)
+            if (GraphicsType.Value == 1)
             {
                 ColorScheme.Set((int) ColorSchemeType.Blue);
             }
