@@ -372,7 +372,7 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.TroopsInSector
             {
                 OwnerId = unit.OwnerUserId,
                 FilterCategories = TroopsFilterCategories.AllyUnit,
-                GeneralTroopsAmount = (long)unit.TroopsPayload.TotalCount,
+                GeneralTroopsAmount = unit.TroopsPayload.TotalCount,
                 TroopsPower = user.EntityEffects.CalculateTroopsPower(unit.TroopsPayload, unit.OwnerUserId),
                 GeneralTitle = "form-formCommandCenter_tabMySector_reinforcementFromUser",
                 IsUnclickable = false,
