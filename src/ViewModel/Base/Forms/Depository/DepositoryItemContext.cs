@@ -237,7 +237,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 				{
 					// Artifacts need an active Arsenal of level 1 or higher; otherwise a
 					// notification is pushed and nothing is executed.
-					if (user.Sector.HasActiveBuilding((int)BuildingTypeId.BuildingIdArsenal, 1) == false)
+					if (user.Sector.HasActiveBuilding(BuildingTypeId.BuildingIdArsenal, 1) == false)
 					{
 						AppModel.Notifications.Push("forms-depositoryForm_artifactItem_sectorDoesNotHaveArsenal");
 
@@ -306,7 +306,7 @@ namespace Assets.ViewModel.Base.Forms.Depository
 			// the HasValue test adds nothing.
 			if (this._itemType.EffectTypeId == ItemEffectTypeId.CaravansCapacity && this._itemType.EffectTypeId.HasValue)
 			{
-				if (user.Sector.HasAnyBuilding((int)BuildingTypeId.BuildingIdTradeGate) == false)
+				if (user.Sector.HasAnyBuilding(BuildingTypeId.BuildingIdTradeGate) == false)
 				{
 					AppModel.Notifications.Push("forms-depositoryForm_caravansCapacityItem_sectorDoesNotHaveTradeGate");
 
