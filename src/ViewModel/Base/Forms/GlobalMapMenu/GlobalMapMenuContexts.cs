@@ -292,7 +292,7 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 			this.ResourceCapacity.Set(string.Format("{0}/{1}", Math.Round(user.Locations.GetMineRemainingResources(base.Note)), base.Note.MineInfo.ResourceTotal));
 			// Fraction left, for example 1250 of 5000 gives 0.25; a ResourceTotal of 0 divides by
 			// zero and yields NaN or Infinity.
-			this.LocationProgress.Set((float)(user.Locations.GetMineRemainingResources(base.Note) / (double)base.Note.MineInfo.ResourceTotal));
+			this.LocationProgress.Set((float)(user.Locations.GetMineRemainingResources(base.Note) / base.Note.MineInfo.ResourceTotal));
 		}
 
 		private void UpdateStatus()
