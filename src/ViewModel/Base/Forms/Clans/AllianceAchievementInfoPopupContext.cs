@@ -74,7 +74,7 @@ namespace Assets.ViewModel.Base.Forms.Clans
                         this.NextGoalText.Set(string.Format(achievementType.TextGoal, string.Format("{0}{1}[-]", "[82BDF9]", achievementType.LevelInfos[((ReadProperty<int>) this.Level)].Value)));
                         // With no progress value the text shows 0 as current progress.
                         this.CurrentText.Set(string.Format(achievementType.TextProgress, this.CurrentState.Value.HasValue ? ((object) this.CurrentState.Value.Value) : ((object) 0L), achievementType.LevelInfos[((ReadProperty<int>) this.Level)].Value));
-                        this.NextAllianceBonusValue.Set(this.GetAllianceBonuses(achievementType.LevelInfos, (int) ((ReadProperty<int>) this.Level)));
+                        this.NextAllianceBonusValue.Set(this.GetAllianceBonuses(achievementType.LevelInfos, (int) this.Level));
                     }
                 }
             }
