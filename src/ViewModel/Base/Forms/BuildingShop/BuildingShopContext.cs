@@ -126,7 +126,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingShop
             foreach (var tabObj in Enum.GetValues(typeof(Tabs)))
             {
                 // FillBuildingCollections reads _openedTab, so it has to be set before each fill.
-                _openedTab = (Tabs)(int)tabObj;
+                _openedTab = (Tabs)tabObj;
                 switch (_openedTab)
                 {
                     case Tabs.Resource:
@@ -151,7 +151,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingShop
                         break;
                 }
                 if (count > 0)
-                    return (Tabs)(int)tabObj;
+                    return (Tabs)tabObj;
             }
             return Tabs.Resource;
         }
