@@ -8,6 +8,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {
@@ -82,19 +83,19 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                 switch (effect.Stat)
                 {
                     case EntityStatKindId.SectorStorageCapacity:
-                        if (sceneObject.TypeId == 108 || sceneObject.TypeId == 109)
+                        if (sceneObject.TypeId == BuildingTypeId.BuildingIdWarehouse || sceneObject.TypeId == BuildingTypeId.BuildingIdBank)
                             hasBonusEffect = true;
                         break;
                     case EntityStatKindId.SectorMiningMoney:
-                        if (sceneObject.TypeId == 106)
+                        if (sceneObject.TypeId == BuildingTypeId.BuildingIdHousingEstate)
                             hasBonusEffect = true;
                         break;
                     case EntityStatKindId.SectorMiningTitanite:
-                        if (sceneObject.TypeId == 104 || sceneObject.TypeId == 199)
+                        if (sceneObject.TypeId == BuildingTypeId.BuildingIdTitaniumShaft || sceneObject.TypeId == BuildingTypeId.BuildingIdTitaniumOre)
                             hasBonusEffect = true;
                         break;
                     case EntityStatKindId.SectorMiningUranium:
-                        if (sceneObject.TypeId == 102 || sceneObject.TypeId == 198)
+                        if (sceneObject.TypeId == BuildingTypeId.BuildingIdUraniumMine || sceneObject.TypeId == BuildingTypeId.BuildingIdUraniumOre)
                             hasBonusEffect = true;
                         break;
                     // Stats with no case here skip straight to the next effect.
