@@ -49,7 +49,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
         {
             int typeId = sceneObject.TypeId;
             // Types 199 and 198 never get the details button, even when upgradeable.
-            DisplayBonusDetailsButton.Set(sceneObject.IsUpgradeable && typeId != 199 && typeId != 198);
+            DisplayBonusDetailsButton.Set(sceneObject.IsUpgradeable && typeId != BuildingTypeId.BuildingIdTitaniumOre && typeId != BuildingTypeId.BuildingIdUraniumOre);
             HasNextLevel.Set(sceneObject.IsUpgradeable);
             IsNotBuilt.Set(!sceneObject.IsBuilt);
             // CurrentLevel and NextLevel are flags, so one call may fill both lists; if
@@ -71,48 +71,48 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
             // Type ids with no case here open no popup at all.
             switch (_buildTypeId)
             {
-                case 106:
-                case 124:
+                case BuildingTypeId.BuildingIdHousingEstate:
+                case BuildingTypeId.BuildingIdTradeGate:
                 case 125:
-                case 126:
-                case 154:
+                case BuildingTypeId.BuildingIdTransportService:
+                case BuildingTypeId.BuildingIdSilverMine:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.OneColumnBonusPopup);
                     break;
-                case 100:
-                case 127:
+                case BuildingTypeId.BuildingIdSenate:
+                case BuildingTypeId.BuildingIdResearchCenter:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.TwoColumnBonusPopup);
                     break;
-                case 103:
-                case 105:
-                case 107:
-                case 121:
-                case 122:
-                case 156:
-                case 200:
-                case 202:
-                case 137:
+                case BuildingTypeId.BuildingIdUraniumPreparationFactory:
+                case BuildingTypeId.BuildingIdMetallurgicalComplex:
+                case BuildingTypeId.BuildingIdFinancialCorporation:
+                case BuildingTypeId.BuildingIdDetectors:
+                case BuildingTypeId.BuildingIdGunTurrets:
+                case BuildingTypeId.BuildingIdHeroCraftWorkshop:
+                case BuildingTypeId.BuildingIdWallLevel1:
+                case BuildingTypeId.BuildingIdWallLevel1Gate:
+                case BuildingTypeId.BuildingIdIndustrialSyndicate:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.OneColumnBonusStaticTablePopup);
                     break;
-                case 102:
-                case 104:
+                case BuildingTypeId.BuildingIdUraniumMine:
+                case BuildingTypeId.BuildingIdTitaniumShaft:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.ResourceProductionBonusPopup);
                     break;
-                case 150:
+                case BuildingTypeId.BuildingIdBunker:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.BunkerBonusPopup);
                     break;
-                case 101:
+                case BuildingTypeId.BuildingIdConsulate:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.EmbassyBonusPopup);
                     break;
-                case 108:
+                case BuildingTypeId.BuildingIdWarehouse:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.WarehouseBonusPopup);
                     break;
-                case 138:
+                case BuildingTypeId.BuildingIdIndustrialRadar:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.RadarBonusPopup);
                     break;
-                case 800:
+                case BuildingTypeId.BuildingIdExtractorRig:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.ExtractorRigBonusPopup);
                     break;
-                case 109:
+                case BuildingTypeId.BuildingIdBank:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.BuildingBankBonusPopup);
                     break;
             }
