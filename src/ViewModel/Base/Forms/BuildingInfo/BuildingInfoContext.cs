@@ -14,6 +14,7 @@ using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay;
+using Assets.Model.Base.Gameplay.Items.Data;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {
@@ -69,14 +70,14 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
 				return true;
 			switch (sceneObject.TypeId)
 			{
-			case 138:
+			case BuildingTypeId.BuildingIdIndustrialRadar:
 				var radarState = new RadarContext.State
 				{
 					TabToOpen = RadarContext.Tab.RadarLocations
 				};
 				AppViewModel.Forms.Open(FormType.RadarForm, radarState);
 				break;
-			case 600:
+			case BuildingTypeId.BuildingIdCyborgLaboratory:
 				var cyberlabState = new CyberlabContext.State
 				{
 					TabToOpen = CyberlabContext.Tab.InvitedFriends,
@@ -84,31 +85,31 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
 				};
 				AppViewModel.Forms.Open(FormType.CyberlabForm, cyberlabState);
 				break;
-			case 124:
+			case BuildingTypeId.BuildingIdTradeGate:
 				var tradeGatewayState = new TradeGatewayContext.State
 				{
 					TabToOpen = TradeGatewayContext.Tab.Resources
 				};
 				AppViewModel.Forms.Open(FormType.TradeGatewayForm, tradeGatewayState);
 				break;
-			case 139:
+			case BuildingTypeId.BuildingIdArsenal:
 				var artifactsState = new ArtifactsContext.State();
 				AppViewModel.Forms.Open(FormType.ArtifactsForm, artifactsState);
 				break;
-			case 101:
+			case BuildingTypeId.BuildingIdConsulate:
 				var embassyState = new Embassy.EmbassyContext.State
 				{
 					TabToOpen = Embassy.EmbassyContext.Tab.AllianceInfo
 				};
 				AppViewModel.Forms.Open(FormType.EmbassyForm, embassyState);
 				break;
-			case 149:
+			case BuildingTypeId.BuildingIdBioreactor:
 				AppViewModel.Forms.Open(FormType.BioreactorForm, null);
 				break;
 
-            case 112:
-            case 141:
-            case 142:
+            case BuildingTypeId.BuildingIdBarracks:
+            case BuildingTypeId.BuildingIdDefensiveUnits:
+            case BuildingTypeId.BuildingIdSpecialForcesUnits:
                 // In wizard mode these three types open no unit shop.
                 if (!AppViewModel.SceneManager.MainSceneContext.Sector.WizardMode)
                 {
@@ -119,7 +120,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                     AppViewModel.Forms.Open(FormType.UnitShopForm, state);
                 }
                 break;
-            case 114:
+            case BuildingTypeId.BuildingIdMotorizedInfantryFactory:
                 {
                     var state = new UnitShop.UnitShopContext.State
                     {
@@ -128,7 +129,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                     AppViewModel.Forms.Open(FormType.UnitShopForm, state);
                 }
                 break;
-            case 116:
+            case BuildingTypeId.BuildingIdArtillerySystemsCenter:
                 {
                     var state = new UnitShop.UnitShopContext.State
                     {
@@ -137,7 +138,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                     AppViewModel.Forms.Open(FormType.UnitShopForm, state);
                 }
                 break;
-            case 118:
+            case BuildingTypeId.BuildingIdAirbase:
                 {
                     var state = new UnitShop.UnitShopContext.State
                     {
@@ -173,7 +174,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
             // Gears are judged from the max level's required items only, not the current one.
             var requiredItemsCountByTypeId = levelInfos[soRef.MaxLevel - 1].RequiredItemsCountByTypeId;
             if (requiredItemsCountByTypeId != null)
-                isBuildForMilitary = requiredItemsCountByTypeId.ContainsKey(2300);
+                isBuildForMilitary = requiredItemsCountByTypeId.ContainsKey((int)ItemTypeId.ConstractionItem);
 
             // Any uranium, titanite or money cost shows primary resources; a price with none of
             // them shows crystals only.
