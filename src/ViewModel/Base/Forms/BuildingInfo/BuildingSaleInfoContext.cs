@@ -10,6 +10,7 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
 using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Items.Data;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {
@@ -113,11 +114,11 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
 
             // Item type 2300 is shown as a construction item on both price lists only when the
             // level asks for more than zero of it.
-            if( levelInfo.RequiredItemsCountByTypeId != null && levelInfo.RequiredItemsCountByTypeId.ContainsKey( 2300 )
-                && levelInfo.RequiredItemsCountByTypeId[2300] > 0 )
+            if( levelInfo.RequiredItemsCountByTypeId != null && levelInfo.RequiredItemsCountByTypeId.ContainsKey( (int)ItemTypeId.ConstractionItem )
+                && levelInfo.RequiredItemsCountByTypeId[(int)ItemTypeId.ConstractionItem] > 0 )
             {
-                var itemsInStorage = user.Items.GetItemsCount( 2300 );
-                var itemsRequired = levelInfo.RequiredItemsCountByTypeId[2300];
+                var itemsInStorage = user.Items.GetItemsCount( (int)ItemTypeId.ConstractionItem );
+                var itemsRequired = levelInfo.RequiredItemsCountByTypeId[(int)ItemTypeId.ConstractionItem];
 
                 Price.SetConstructionItems(itemsRequired, itemsInStorage >= itemsRequired, string.Empty);
                 GoldMoneyPrice.SetConstructionItems(itemsRequired, itemsInStorage >= itemsRequired, string.Empty);
