@@ -4,6 +4,7 @@ using Assets.Model.Base.Gameplay.Shop.Commands;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Model.Base.Common.Misc;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {
@@ -37,7 +38,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
             _soFinder.SetObject( so );
             IsBroken.Set( so.BuildingInfo.Broken );
             // Type 510 never shows the improve button; broken buildings show repair in its place.
-            ImproveButtonVisibility.Set( so.TypeId != 510 && !so.BuildingInfo.Broken );
+            ImproveButtonVisibility.Set( so.TypeId != BuildingTypeId.BuildingIdRobot21 && !so.BuildingInfo.Broken );
         }
 
         /// <summary> Выполняет ремонт здания </summary>
