@@ -5,6 +5,7 @@ using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Common.SceneObjects;
 using Assets.Model.Base.Common.Misc;
 using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {
@@ -35,7 +36,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
             TypeId.Set(sceneObject.TypeId);
             Level.Set(BuildingFormatHelper.GetBuildingPreviewLevel(sceneObject));
             // The extra line is shown only for type 850, built and below its max level.
-            ShowAdditionalInfo.Set(sceneObject.TypeId == 850 && sceneObject.IsBuilt && sceneObject.Level != sceneObject.MaxLevel);
+            ShowAdditionalInfo.Set(sceneObject.TypeId == BuildingTypeId.BuildingIdLogisticsCenter && sceneObject.IsBuilt && sceneObject.Level != sceneObject.MaxLevel);
             if (!ShowAdditionalInfo.Value)
                 return;
             AdditionalInfoText.Set(Localizer.Instance.Localize("forms-buildingInfo-additionalInfoSpecialResourceAvailableQuantity", new object[0]));
