@@ -6,6 +6,7 @@ using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.BuildingInfo
 {
@@ -50,7 +51,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
                 var itemContext = new RelatedObjItemContext();
                 // Only for type 110: every item except the last hides its asterisk, so only the
                 // final entry shows one.
-                var hideAsterisk = (i != requiredObjects.Count - 1) && (sot == 110);
+                var hideAsterisk = (i != requiredObjects.Count - 1) && (sot == BuildingTypeId.BuildingIdCommandCenter);
                 itemContext.Set(item, hideAsterisk);
                 return itemContext;
             }).ToList();
