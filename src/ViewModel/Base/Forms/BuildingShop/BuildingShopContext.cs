@@ -202,16 +202,16 @@ namespace Assets.ViewModel.Base.Forms.BuildingShop
                 //получение доступных типов строений для защитной категории
                 var maxWallsForSector = StaticData.Current.MaxWallsPerSector;
                 var maxTowersForSector = StaticData.Current.MaxTowersPerSector;
-                var walls = user.Sector.GetBuildingsByType(200);
-                var bases = user.Sector.GetBuildingsByType(121);
-                var turrets = user.Sector.GetBuildingsByType(122);
+                var walls = user.Sector.GetBuildingsByType(BuildingTypeId.BuildingIdWallLevel1);
+                var bases = user.Sector.GetBuildingsByType(BuildingTypeId.BuildingIdDetectors);
+                var turrets = user.Sector.GetBuildingsByType(BuildingTypeId.BuildingIdGunTurrets);
                 var availableBuildings = new Collection<BuildingShopItemContext>();
 
                 //добавление только доступных типов в массив 
                 foreach (var building in collection)
                 {
-                    if ((int) building.BuildingTypeId == 121 ||
-                        (int) building.BuildingTypeId == 122)
+                    if ((int) building.BuildingTypeId == BuildingTypeId.BuildingIdDetectors ||
+                        (int) building.BuildingTypeId == BuildingTypeId.BuildingIdGunTurrets)
                     {
                         // Types 121 and 122 share one tower cap, so building either one counts
                         // against both.
@@ -219,7 +219,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingShop
                         if (towerCount >= maxTowersForSector)
                             continue;
                     }
-                    if ((int) building.BuildingTypeId == 200)
+                    if ((int) building.BuildingTypeId == BuildingTypeId.BuildingIdWallLevel1)
                     {
                         if (walls.Count() >= maxWallsForSector)
                             continue;
