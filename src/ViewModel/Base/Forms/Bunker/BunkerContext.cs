@@ -11,6 +11,7 @@ using Assets.ViewModel.Base.Forms.BuildingInfo;
 using Assets.ViewModel.Base.Forms.SendTroops;
 using Assets.ViewModel.Base.Forms.TroopsSending;
 using Assets.Views.Base.Forms;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.Bunker
 {
@@ -38,7 +39,7 @@ namespace Assets.ViewModel.Base.Forms.Bunker
         {
             // The bunker is found by building type 150; the finder is resolved again on each
             // refresh.
-            _soFinder.SetObject(user.Sector.GetBuildingByType(150));
+            _soFinder.SetObject(user.Sector.GetBuildingByType(BuildingTypeId.BuildingIdBunker));
             BattleParameters.Set(AppModel.UserId, MapObjectTypeId.UserOrLocation);
             // The payload is built once here, and its troops are replaced on every refresh so the
             // battle parameters match the current bunker contents.
