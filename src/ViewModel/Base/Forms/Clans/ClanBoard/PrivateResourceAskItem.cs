@@ -6,6 +6,7 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Forms.CommandCenter.TroopsInSector;
 using Assets.ViewModel.Base.Forms.TradeGateway;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.Clans.ClanBoard
 {
@@ -64,7 +65,7 @@ namespace Assets.ViewModel.Base.Forms.Clans.ClanBoard
             {
                 // Sending requires a building of type 124. Without it a notification leads to the
                 // building shop's command tab and no form opens.
-                if (!user.Sector.HasAnyBuilding(124))
+                if (!user.Sector.HasAnyBuilding(BuildingTypeId.BuildingIdTradeGate))
                 {
                     Model.Base.AppModel.Notifications.Push("forms-formBlackMarket-specialOfferItemRendererView-tradeGateRequieredText", NotificationGroupId.None, Model.Base.Common.Notification.NotificationTransitionType.BuildingShopFormCommandTab);
                     return;
