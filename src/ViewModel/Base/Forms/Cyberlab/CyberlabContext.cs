@@ -8,6 +8,7 @@ using Assets.ViewModel.Base.Common.Contextes;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.BuildingShop;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.Cyberlab
 {
@@ -44,7 +45,7 @@ namespace Assets.ViewModel.Base.Forms.Cyberlab
         {
             // Building type 600 is expected to exist in the sector; the title comes from its type
             // name.
-            var invitationsBd = user.Sector.GetBuildingByType(600, 0);
+            var invitationsBd = user.Sector.GetBuildingByType(BuildingTypeId.BuildingIdCyborgLaboratory, 0);
             TitleText.Set(invitationsBd.Type.Name);
         }
 
