@@ -20,6 +20,7 @@ using Assets.Model.Base.Gameplay.Raids;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Network.GameServer;
 using System;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 {
@@ -177,7 +178,7 @@ namespace Assets.ViewModel.Base.Forms.GlobalMapMenu
 				{
 					// Caravans are managed in the trade gateway, which needs that building;
 					// without it only a notification is pushed and the popup stays open.
-					if (!user.Sector.HasAnyBuilding(124))
+					if (!user.Sector.HasAnyBuilding(BuildingTypeId.BuildingIdTradeGate))
 					{
 						AppModel.Notifications.Push("forms-formBlackMarket-specialOfferItemRendererView-tradeGateRequieredText");
 						return;
