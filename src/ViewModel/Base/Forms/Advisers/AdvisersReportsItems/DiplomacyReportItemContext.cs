@@ -19,6 +19,7 @@ using Assets.ViewModel.Base.Controls;
 using Assets.ViewModel.Base.Forms.Clans;
 using Assets.ViewModel.Base.Forms.Embassy;
 using UnityEngine;
+using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 
 namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
 {
@@ -188,7 +189,7 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
                     {
                         // Scene object type 101 is the only type that allows opening the embassy
                         // form; without an active one the user gets a notification instead.
-                        if (building.TypeId != 101)
+                        if (building.TypeId != BuildingTypeId.BuildingIdConsulate)
                             continue;
                         hasActiveBasement = true;
                         break;
