@@ -2,6 +2,7 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info;
 using Assets.Model.Base.Gameplay.Static;
+using Assets.Model.Base.Gameplay.Troops;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -34,58 +35,58 @@ namespace Assets.ViewModel.Base.Forms.Artifacts
                 case AffectedGroupId.Trooper:
                     // GetObjectType's result is dereferenced without a check, so a type id missing
                     // from static data throws here.
-                    return StaticData.GetObjectType(1).Name;                    
+                    return StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit1).Name;                    
                 case AffectedGroupId.Cyberdog:
-                    return StaticData.GetObjectType(2).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit2).Name;
                 case AffectedGroupId.Gladiator:
-                    return StaticData.GetObjectType(3).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit3).Name;
                 case AffectedGroupId.Valkyrie:
-                    return StaticData.GetObjectType(4).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.InfantryUnit4).Name;
                 case AffectedGroupId.DefensiveUnit1:
-                    return StaticData.GetObjectType(37).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.DefensiveInfantryUnit1).Name;
                 case AffectedGroupId.DefensiveUnit2:
-                    return StaticData.GetObjectType(38).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.DefensiveInfantryUnit2).Name;
                 case AffectedGroupId.DefensiveUnit3:
-                    return StaticData.GetObjectType(39).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.DefensiveInfantryUnit3).Name;
                 case AffectedGroupId.DefensiveUnit4:
-                    return StaticData.GetObjectType(40).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.DefensiveInfantryUnit4).Name;
                 case AffectedGroupId.SpecialUnit1:
-                    return StaticData.GetObjectType(45).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.SpecialForcesInfantryUnit1).Name;
                 case AffectedGroupId.SpecialUnit2:
-                    return StaticData.GetObjectType(46).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.SpecialForcesInfantryUnit2).Name;
                 case AffectedGroupId.Armored1:
-                    return StaticData.GetObjectType(5).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.ArmoredUnit1).Name;
                 case AffectedGroupId.SiegeTank:
-                    return StaticData.GetObjectType(8).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.ArmoredUnit4).Name;
                 case AffectedGroupId.LightTank:
-                    return StaticData.GetObjectType(6).Name;                    
+                    return StaticData.GetObjectType((int)TroopsTypeId.ArmoredUnit2).Name;                    
                 case AffectedGroupId.Armored3:
-                    return StaticData.GetObjectType(7).Name;                
+                    return StaticData.GetObjectType((int)TroopsTypeId.ArmoredUnit3).Name;                
                 case AffectedGroupId.SpecialUnit3:
-                    return StaticData.GetObjectType(47).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.SpecialForcesInfantryUnit3).Name;
                 case AffectedGroupId.Air1:
-                    return StaticData.GetObjectType(13).Name;                    
+                    return StaticData.GetObjectType((int)TroopsTypeId.AirUnit1).Name;                    
                 case AffectedGroupId.Air2:
-                    return StaticData.GetObjectType(14).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.AirUnit2).Name;
                    
                 case AffectedGroupId.Air3:
-                    return StaticData.GetObjectType(15).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.AirUnit3).Name;
                 case AffectedGroupId.SpecialUnit4:
-                    return StaticData.GetObjectType(48).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.SpecialForcesInfantryUnit4).Name;
                 case AffectedGroupId.IncubatorUnit3:
-                    return StaticData.GetObjectType(9000).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.IncubatorUnit3).Name;
                 case AffectedGroupId.IncubatorUnit2:
-                    return StaticData.GetObjectType(62).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.IncubatorUnit2).Name;
                 case AffectedGroupId.IncubatorUnit1:
-                    return StaticData.GetObjectType(59).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.IncubatorUnit1).Name;
                 case AffectedGroupId.Artillery1:
-                    return StaticData.GetObjectType(9).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.ArtilleryUnit1).Name;
                 case AffectedGroupId.Artillery2:
-                    return StaticData.GetObjectType(10).Name;                    
+                    return StaticData.GetObjectType((int)TroopsTypeId.ArtilleryUnit2).Name;                    
                 case AffectedGroupId.Artillery4:
-                    return StaticData.GetObjectType(12).Name;
+                    return StaticData.GetObjectType((int)TroopsTypeId.ArtilleryUnit4).Name;
                 case AffectedGroupId.IncubatorUnit4:
-                    return StaticData.GetObjectType(9003).Name;                    
+                    return StaticData.GetObjectType((int)TroopsTypeId.IncubatorUnit4).Name;                    
 
                 case AffectedGroupId.Infantry:
                     return Localizer.Instance.Localize("forms-formChoseTroops_infantry");
