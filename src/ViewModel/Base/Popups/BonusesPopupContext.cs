@@ -149,7 +149,7 @@ namespace Assets.ViewModel.Base.Popups
 						case BuildingTypeId.BuildingIdTransportService:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-caravanSpeed"));
 							break;
-						case 125:
+						case BuildingTypeId.BuildingIdChamberOfCommerce:
 							FirstBonusDescription.Set(Localizer.Instance.Localize("model-data-scenes-types-info-buildingTypeInfo-caravanCapacity"));
 							break;
 					}

@@ -73,7 +73,7 @@ namespace Assets.ViewModel.Base.Forms.BuildingInfo
             {
                 case BuildingTypeId.BuildingIdHousingEstate:
                 case BuildingTypeId.BuildingIdTradeGate:
-                case 125:
+                case BuildingTypeId.BuildingIdChamberOfCommerce:
                 case BuildingTypeId.BuildingIdTransportService:
                 case BuildingTypeId.BuildingIdSilverMine:
                     OpenBonusPopup(_buildId, _buildTypeId, PopupType.OneColumnBonusPopup);

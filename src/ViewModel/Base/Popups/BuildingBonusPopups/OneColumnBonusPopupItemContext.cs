@@ -72,7 +72,7 @@ namespace Assets.ViewModel.Base.Popups.BuildingBonusPopups
 						Bonus.Set(string.Format("{0}{1}%", Localizer.IsRussian ? "+" : "-", levelInfo.BuildingAcceleration.Value));
 					break;
 
-				case 125:
+				case BuildingTypeId.BuildingIdChamberOfCommerce:
 					// The capacity in brackets is the base caravan capacity scaled by the percent.
 					// For example, base 1000 with +25% gives 1250.
 					if (levelInfo.CaravanCapacityPercent.HasValue)
