@@ -362,15 +362,14 @@ namespace Assets.Model.Base.Gameplay.Troops
                     continue;
                 }
 
-                // Counts of items for the same missile type are summed under one key. The cast to
-                // int truncates large item counts.
+                // Counts of items for the same missile type are summed under one key.
                 if (returned.ContainsKey((int)missileItem.Type.Missile.Value))
                 {
-                    returned[(int)missileItem.Type.Missile.Value] += (int)missileItem.Count;
+                    returned[(int)missileItem.Type.Missile.Value] += missileItem.Count;
                 }
                 else
                 {
-                    returned.Add((int)missileItem.Type.Missile.Value, (int)missileItem.Count);
+                    returned.Add((int)missileItem.Type.Missile.Value, missileItem.Count);
                 }
             }
 
