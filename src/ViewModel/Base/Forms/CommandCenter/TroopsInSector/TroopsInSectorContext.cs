@@ -111,15 +111,15 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.TroopsInSector
             if (data.GeneralTitle != null)
                 Title.SetLocalizedValue(data.GeneralTitle);
 
-            // Despite the name, this is true only for allied reinforcement rows. Their owner is
-            // the user who sent the troops, so the avatar shows that sender.
-            bool isEnemyTroopsOwner = _filterCategories == TroopsFilterCategories.AllyUnit;
+            // This is true only for allied reinforcement rows. Their owner is the user who sent
+            // the troops, so the avatar shows that sender.
+            bool isAllyTroopsOwner = _filterCategories == TroopsFilterCategories.AllyUnit;
 
             IsInvasion.Set(_filterCategories == TroopsFilterCategories.EnemyInThisSector);
 
             // An owner on an emitter or reinforcement row takes priority over every target branch.
             // The first matching branch alone sets the avatar, TargetId and text.
-            if ((_ownerId.HasValue) && ( _isEmitter || isEnemyTroopsOwner))
+            if ((_ownerId.HasValue) && ( _isEmitter || isAllyTroopsOwner))
             {
                 UserNote note = AppModel.UserNotes[_ownerId.Value];
                 SetAvatarContext(note, Title, Localizer.Instance.Localize("common-unitsInSector_title", note.UserName));
