@@ -143,10 +143,10 @@ namespace Assets.ViewModel.Base.Forms.CommandCenter.MovingUnits
 
 			var timeSpan = unit.LeftTime;
 			var state = UnitHelper.GetUnitState(unit);
-			// Despite its name, this is true for every state other than the two pending ones.
-			// During those, LeftSeconds is not updated.
-			var returningState = !(state == UnitHelper.UnitState.UnitStatePendingArrival || state == UnitHelper.UnitState.UnitStatePendingDepartureBack);
-			if (timeSpan != null && returningState)
+			// This is true for every state other than the two pending ones. During those,
+			// LeftSeconds is not updated.
+			var isNotPending = !(state == UnitHelper.UnitState.UnitStatePendingArrival || state == UnitHelper.UnitState.UnitStatePendingDepartureBack);
+			if (timeSpan != null && isNotPending)
 			{
 				LeftSeconds.Set((float)timeSpan.Value.TotalSeconds);
 			}
