@@ -4,6 +4,7 @@ namespace Assets.Views.Controls.Bindings
     using System.Collections.Generic;
     using System.Globalization;
 
+    using Assets.Model.Base.Gameplay.Quests;
     using Assets.ViewModel.Base.Common.Contextes.Core;
     using Assets.Views.Common.Binding.Core;
     using Assets.Views.Common.Binding.Core.Helpers;
@@ -315,12 +316,12 @@ namespace Assets.Views.Controls.Bindings
                 spriteIndex = AchievementIcons.BraredexId;
             }
             
-            if (id == 70759)
+            if (id == FeatureQuestId.BindAccount)
             {
                 spriteIndex = AchievementIcons.BindAccount;
             }
 
-            if (id == 70756)
+            if (id == FeatureQuestId.ViralityAchievement)
             {
                 spriteIndex = AchievementIcons.Virality;
             }
