@@ -379,7 +379,7 @@ namespace Assets.Views.Base.Wizard2
                                     // below use GetByPrototype on the same id. The two calls
                                     // return different objects and cannot be swapped for each
                                     // other.
-                                    var quest = user.Quests.GetStateByPrototype(154002);
+                                    var quest = user.Quests.GetStateByPrototype((int)QuestPrototypeId.CreateFirstHeroItem);
                                     // If no quest exists for the prototype, control falls through
                                     // to the prototype-only state.
                                     if (quest != null)
@@ -411,7 +411,7 @@ namespace Assets.Views.Base.Wizard2
                                 {
                                     // Same prototype id as the other crafting steps. If it
                                     // changes, it must change in every one of them.
-                                    var quest = user.Quests.GetByPrototype(154002);
+                                    var quest = user.Quests.GetByPrototype(QuestPrototypeId.CreateFirstHeroItem);
                                     // QuestHeroItemId is optional. Reading .Value only after the
                                     // null and HasValue checks avoids throwing when the quest has
                                     // no item yet.
@@ -462,7 +462,7 @@ namespace Assets.Views.Base.Wizard2
                                         {
                                             // The same quest lookup as for the crafting step, so
                                             // both point at the same item type.
-                                            var quest = user.Quests.GetByPrototype(154002);
+                                            var quest = user.Quests.GetByPrototype(QuestPrototypeId.CreateFirstHeroItem);
                                             // The item is looked up in the inventory only if the
                                             // quest carries an item id. Otherwise item stays null.
                                             var item = quest != null && quest.QuestHeroItemId.HasValue ? user.Hero.Inventory.GetHeroItemByTypeId(quest.QuestHeroItemId.Value) : null;
@@ -491,7 +491,7 @@ namespace Assets.Views.Base.Wizard2
                                 using (var user = AppModel.ReadUser())
                                 {
                                     // Same prototype id as the other crafting steps.
-                                    var quest = user.Quests.GetByPrototype(154002);
+                                    var quest = user.Quests.GetByPrototype(QuestPrototypeId.CreateFirstHeroItem);
                                     // The match is on TypeId, so the first hero item of the
                                     // quest's type is selected. The ternary skips the search when
                                     // the quest has no item id.
