@@ -88,7 +88,7 @@ namespace Assets.Model.Base.Gameplay.Quests.Data {
                     // Daily quests finished by using an item raise no notification.
                     if (quest.CategoryId == QuestCategoryId.Daily && !IsComplitedByItem()) AppModel.Notifications.Push("notification-daily_finished", NotificationGroupId.DailyQuests, NotificationTransitionType.DailyQuestsForm);
                     switch (PrototypeId) {
-                        case 200184: AppModel.MainThread.DispatchOrEnqueue("Advertising report", () => AppModel.Advertising.TryReportCompleteTutorial()); break;
+                        case FluentQuestId.FinishAllTutorial: AppModel.MainThread.DispatchOrEnqueue("Advertising report", () => AppModel.Advertising.TryReportCompleteTutorial()); break;
                     }
                 } 
 				// The state is queued only once it has been fully updated.
