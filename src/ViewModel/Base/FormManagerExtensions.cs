@@ -73,7 +73,7 @@ namespace Assets.ViewModel.Base
                 switch (typeId)
                 {
                     #region Tabbed
-                    case 600:
+                    case BuildingTypeId.BuildingIdCyborgLaboratory:
                         // At level 0 these buildings fall through to the generic building info
                         // form below.
                         if (level > 0)
@@ -85,11 +85,11 @@ namespace Assets.ViewModel.Base
                         break;
                     // Bunker, command center, senate and black market open their own form even at
                     // level 0.
-                    case 150:
+                    case BuildingTypeId.BuildingIdBunker:
                         var tab1 = tabNumber.HasValue ? (BunkerContext.Tab)tabNumber.Value : BunkerContext.Tab.Research;
                         forms.OpenSync(FormType.BunkerForm, new BunkerContext.State() { TabToOpen = tab1});
                         return;
-                    case 124:
+                    case BuildingTypeId.BuildingIdTradeGate:
                         if (level > 0)
                         {
                             var tab = tabNumber.HasValue ? (Assets.ViewModel.Base.Forms.TradeGateway.TradeGatewayContext.Tab)tabNumber.Value : Assets.ViewModel.Base.Forms.TradeGateway.TradeGatewayContext.Tab.Delivery;
@@ -97,14 +97,14 @@ namespace Assets.ViewModel.Base
                             return;
                         }   
                         break;
-                    case 110:
+                    case BuildingTypeId.BuildingIdCommandCenter:
                         var tab6 = tabNumber.HasValue ? (Assets.ViewModel.Base.Forms.CommandCenter.CommandCenterContext.Tab)tabNumber.Value : Assets.ViewModel.Base.Forms.CommandCenter.CommandCenterContext.Tab.Attack;
                         forms.OpenSync(FormType.CommandCenterForm, new CommandCenterContext.State() { TabToOpen = tab6 });
                         return;
-                    case 100:
+                    case BuildingTypeId.BuildingIdSenate:
                         forms.OpenSync(FormType.SenateForm, new SenateContext());
                         return;
-                    case 138:
+                    case BuildingTypeId.BuildingIdIndustrialRadar:
                         if (level > 0)
                         {
                             var tab = tabNumber.HasValue ? (RadarContext.Tab)tabNumber.Value : RadarContext.Tab.Timing;
@@ -112,7 +112,7 @@ namespace Assets.ViewModel.Base
                             return;
                         }   
                         break;
-                    case 101:     
+                    case BuildingTypeId.BuildingIdConsulate:     
                         if (level > 0)
                         {
                             var tab = tabNumber.HasValue ? (Assets.ViewModel.Base.Forms.Embassy.EmbassyContext.Tab)tabNumber.Value : Assets.ViewModel.Base.Forms.Embassy.EmbassyContext.Tab.LevelingUp;
@@ -120,11 +120,11 @@ namespace Assets.ViewModel.Base
                             return;
                         }   
                         break;
-                    case 120:
+                    case BuildingTypeId.BuildingIdBlackMarket:
                         var tab7 = tabNumber.HasValue ? (BlackMarketContext.BMTabs)tabNumber.Value : BlackMarketContext.BMTabs.Conversion;
                         forms.OpenSync(FormType.BlackMarketForm, new BlackMarketContext.State() { TabToOpen = tab7});
                         return;
-                    case 149:
+                    case BuildingTypeId.BuildingIdBioreactor:
                         if (level > 0)
                         {
                             var tab8 = tabNumber.HasValue ? (Assets.ViewModel.Base.Forms.Bioreactor.BioreactorContext.Tab) tabNumber.Value : Assets.ViewModel.Base.Forms.Bioreactor.BioreactorContext.Tab.Making;
@@ -132,7 +132,7 @@ namespace Assets.ViewModel.Base
                             return;
                         }
                         break;
-                    case 112:
+                    case BuildingTypeId.BuildingIdBarracks:
                         if (level > 0)
                         {
                             var tab = tabNumber.HasValue ? (UnitShopContext.Tab)tabNumber.Value : UnitShopContext.Tab.Infantry;
@@ -142,43 +142,43 @@ namespace Assets.ViewModel.Base
                         break;
                     // Types 141 and 142 share the infantry tab and ignore tabNumber, as do 114,
                     // 116 and 118 with their fixed tabs.
-                    case 141:
-                    case 142:
+                    case BuildingTypeId.BuildingIdDefensiveUnits:
+                    case BuildingTypeId.BuildingIdSpecialForcesUnits:
                         if (level > 0)
                         {
                             forms.OpenSync(FormType.UnitShopForm, new UnitShopContext.State() { TabToOpen = UnitShopContext.Tab.Infantry });
                             return;
                         }
                         break;
-                    case 114:
+                    case BuildingTypeId.BuildingIdMotorizedInfantryFactory:
                         if (level > 0)
                         {
                             forms.OpenSync(FormType.UnitShopForm, new UnitShopContext.State() { TabToOpen = UnitShopContext.Tab.Armoured });
                             return;
                         }
                         break;
-                    case 116:
+                    case BuildingTypeId.BuildingIdArtillerySystemsCenter:
                         if (level > 0)
                         {
                             forms.OpenSync(FormType.UnitShopForm, new UnitShopContext.State() { TabToOpen = UnitShopContext.Tab.Artillery });
                             return;
                         }
                         break;
-                    case 118:
+                    case BuildingTypeId.BuildingIdAirbase:
                         if (level > 0)
                         {
                             forms.OpenSync(FormType.UnitShopForm, new UnitShopContext.State() { TabToOpen = UnitShopContext.Tab.Aerospace });
                             return;
                         }
                         break;
-                    case 139:
+                    case BuildingTypeId.BuildingIdArsenal:
                         if (level > 0)
                         {
                             forms.OpenSync (FormType.ArtifactsForm, new ArtifactsContext.State ());
                             return;
                         }
                         break;
-                    case 155:
+                    case BuildingTypeId.BuildingIdHeroBuilding:
                         if (level > 0)
                         {              
                             // The tutorial step "PressHeroBuilding" sends the player to hero
@@ -195,7 +195,7 @@ namespace Assets.ViewModel.Base
                             }
                         }
                         break;
-                    case 156:
+                    case BuildingTypeId.BuildingIdHeroCraftWorkshop:
                         if (level > 0)
                         {  
                             // During the "PressCraftWorkshopBuilding" step the forge opens on the
