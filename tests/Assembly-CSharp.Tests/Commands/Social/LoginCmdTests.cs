@@ -66,6 +66,26 @@ namespace Assembly_CSharp.Tests.Commands.Social
 		}
 
 		[Fact]
+		public void ResettingToAGuestDropsTheStoredFacebookLogin()
+		{
+			var stored = SignedInSession.Run(() =>
+			{
+				var authServer = AppModel.Settings.AuthServer;
+				var kept = authServer.Credentials;
+				authServer.ResetCredentialsTo(AuthenticateUtils.AccountType.Authorized);
+				authServer.Credentials = kept;
+				authServer.ResetCredentialsTo(AuthenticateUtils.AccountType.Guest);
+				authServer.Credentials = kept;
+				authServer.ServerToSelect = null;
+				var loaded = AuthenticateUtils.LoadCredentials();
+				AuthenticateUtils.SaveCredentials(AuthenticateUtils.AccountType.Authorized);
+				return loaded;
+			});
+
+			Assert.False(stored != null && stored.ShouldUseFacebook);
+		}
+
+		[Fact]
 		public void PushTokenIsSentToTheAuthServerWithTheDeviceType()
 		{
 			Assert.True(SignedInSession.Execute(() => new SetDeviceTokenAuthCmd("push-token-1")));

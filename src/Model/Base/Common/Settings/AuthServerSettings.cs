@@ -45,6 +45,7 @@ namespace Assets.Model.Base.Common.Settings
             switch (accountType)
             {
                 case AuthenticateUtils.AccountType.Anonymous:
+                case AuthenticateUtils.AccountType.Guest:
                     AuthenticateUtils.SaveCredentials(AuthenticateUtils.AccountType.Authorized);
                     break;
                 case AuthenticateUtils.AccountType.Authorized:
