@@ -68,6 +68,16 @@ namespace Assembly_CSharp.Tests.Gameplay
 		}
 
 		[Fact]
+		public void MergeKeepsTheUnitsOwnHeroSquad()
+		{
+			var unit = new Unit { TroopsPayload = new TroopsPayload { Troops = Make(1, 10), HeroSquad = new HeroSquad { Troops = Make(2, 4) } } };
+
+			unit.MergeTroopsPayload(new TroopsPayload { Troops = Make(1, 5) });
+
+			Assert.Equal(4, unit.TroopsPayload.Troops.Get((TroopsTypeId)2));
+		}
+
+		[Fact]
 		public void UnitSurvivesTheServerFormatWithTheSameContentHash()
 		{
 			var departure = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);

@@ -242,13 +242,15 @@ namespace Assets.Model.Base.Gameplay.Units
 		}
 
 		/// <summary>
-		/// Collapses hero squad troops into the main troops and leaves HeroSquad null. The existing
-		/// TroopsPayload must be non-null.
+		/// Collapses both hero squads' troops into the main troops and leaves HeroSquad null. The
+		/// existing TroopsPayload must be non-null.
 		/// </summary>
 		public void MergeTroopsPayload(TroopsPayload payload)
 		{
 			var prev = TroopsPayload;
 			var troops = Assets.Model.Base.Gameplay.Troops.Troops.AddTroops(prev.Troops, payload.Troops);
+			if (!prev.HeroSquadIsNullOrEmpty)
+				troops = Assets.Model.Base.Gameplay.Troops.Troops.AddTroops(troops, prev.HeroSquad.Troops);
 			var heroSquad = Assets.Model.Base.Gameplay.Troops.Troops.AddTroops(troops, payload.HeroSquadIsNullOrEmpty ? new Assets.Model.Base.Gameplay.Troops.Troops() : payload.HeroSquad.Troops);
 
 			TroopsPayload = new TroopsPayload
@@ -268,7 +270,8 @@ namespace Assets.Model.Base.Gameplay.Units
 			TroopsPayload = new TroopsPayload
 			{
 				Order = prev.Order,
-				Troops = merge
+				Troops = merge,
+				HeroSquad = prev.HeroSquad
 			};
 		}
 
