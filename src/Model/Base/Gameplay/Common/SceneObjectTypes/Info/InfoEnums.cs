@@ -56,9 +56,9 @@ namespace Assets.Model.Base.Gameplay.Common.SceneObjectTypes.Info
         City = 0x10,
 
         /// <summary>
-        /// Values combine as bit flags, so every member except Wonder is a single bit.
+        /// Values combine as bit flags, so every target is a single bit.
         /// </summary>
-        Wonder = 0x11,
+        Wonder = 0x20,
         /// <summary>
         /// All has to be widened whenever a new target bit is added.
         /// </summary>
