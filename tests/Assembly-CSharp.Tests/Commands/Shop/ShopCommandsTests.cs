@@ -105,6 +105,23 @@ namespace Assembly_CSharp.Tests.Commands.Shop
         }
 
         [Fact]
+        public void AFailedInstantResourceConversionGivesBackItsInputAndLeavesNoCurrentJob()
+        {
+            ShopSession.PlaceBuilding(ShopSession.BuildingType(8805, Resources.FromMoney(1000)), 5005, 50);
+            ShopSession.EditStaticData(data => data.ResourcesConversionData = new StaticResourcesConversionData
+            {
+                ConversionJobTypes = new List<ResourcesConversionJobType> { new ResourcesConversionJobType { Id = 8, InResources = Resources.FromBiochips(10), OutResources = Resources.FromMoney(50) } }
+            });
+            ShopSession.SetResources(Resources.FromBiochips(10));
+            SignedInSession.SetNextFault("StartConversionJob", ErrorCode.Generic_ObjectNotFound, "refused");
+
+            Assert.False(SignedInSession.Execute(() => new StartResourceConversionJobCmd(8, 1)));
+
+            Assert.Equal(10, ShopSession.GetResources().Biochips);
+            Assert.Null(SignedInSession.Run(() => ShopSession.Read(user => user.ResourcesConversion.CurrentJob)));
+        }
+
+        [Fact]
         public void BuyTroopsWithoutConstructionTimeChargesTheCountAndAddsTheTroops()
         {
             ShopSession.EnsureTypes(new SceneObjectType

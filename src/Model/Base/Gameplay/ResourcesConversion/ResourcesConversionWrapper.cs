@@ -71,13 +71,14 @@ namespace Assets.Model.Base.Gameplay.ResourcesConversion
         }
 
         /// <summary>
-        /// Reverses FinishJob's credit. It sets CurrentJob to the given job even when that job was
-        /// instant.
+        /// Reverses FinishJob's credit. Only a timed job becomes the current job again; an instant
+        /// job never was one, so a running timed job stays current.
         /// </summary>
         public void UndoJob(ResourcesConversionJob job)
         {
             Resources.Substract(job.OutResources);
-            GameData.ResourcesConversionData.CurrentJob = job;
+            if (job.ConversionFinishTime.HasValue)
+                GameData.ResourcesConversionData.CurrentJob = job;
         }
     }
 }
