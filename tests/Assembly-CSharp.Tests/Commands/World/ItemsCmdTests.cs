@@ -81,6 +81,17 @@ namespace Assembly_CSharp.Tests.Commands.World
             Assert.Equal(boosts + 3, World.Read(u => u.Items.GetItemsCount(2300)));
         }
 
+        [Fact]
+        public void UndoingACappedWorkerItemTakesAwayOnlyTheWorkersItAdded()
+        {
+            var item = new ItemType { Id = 9505, KindId = ItemKindId.ConstructionWorker, ConstructionWorkers = 50 };
+            var count = World.Read(u => u.ConstructionData.ConstructionWorkersCount);
+
+            World.Edit(u => u.Items.UndoActivateItem(u.Items.ActivateItem(item)));
+
+            Assert.Equal(count, World.Read(u => u.ConstructionData.ConstructionWorkersCount));
+        }
+
         internal static void AddItemType(string json)
         {
             var type = json.FromJsonStr<ItemType>(false);

@@ -128,7 +128,7 @@ namespace Assets.Model.Base.Gameplay.Items {
                     ActivateItemTroops(item);
                     break;
                 case ItemKindId.ConstructionWorker:
-                    ActivateItemConstructionWorker(item);
+                    ActivateItemConstructionWorker(item, state);
                     break;
                 case ItemKindId.Artifact:
                     ActivateItemArtifact(item, state);
@@ -205,14 +205,16 @@ namespace Assets.Model.Base.Gameplay.Items {
             User.Units.OnUnitStateChanged.Enqueue(fromBunker);
         }
 
-        private void ActivateItemConstructionWorker(ItemType item) {
+        private void ActivateItemConstructionWorker(ItemType item, ItemActivationState state) {
             var count = item.ConstructionWorkers ?? 0;
             // The cap is one more than the number of extra worker prices. For example, three
             // prices allow at most four workers, and two workers plus five from an item give four.
+            // The workers added are stored in the state so undo takes away only those.
             var maxWorkersCount = StaticData.Current.ConstructionData.ExtraWorkerPrices.Length + 1;
             if (count > 0 && ConstructionData.ConstructionWorkersCount < maxWorkersCount) {
                 var result = count + ConstructionData.ConstructionWorkersCount;
-                ConstructionData.ConstructionWorkersCount = Math.Min(result, maxWorkersCount);
+                state.AddedConstructionWorkers = Math.Min(result, maxWorkersCount) - ConstructionData.ConstructionWorkersCount;
+                ConstructionData.ConstructionWorkersCount += state.AddedConstructionWorkers;
             }
             // Runs even when the count did not change, so worker state is refreshed on every use.
             User.Workers.Update();
@@ -392,7 +394,7 @@ namespace Assets.Model.Base.Gameplay.Items {
         }
 
         private void UndoActivateItemConstructionWorker(ItemActivationState state) {
-            ConstructionData.ConstructionWorkersCount -= state.Item.ConstructionWorkers ?? 0;
+            ConstructionData.ConstructionWorkersCount -= state.AddedConstructionWorkers;
             User.Workers.Update();
         }
 

@@ -13,6 +13,7 @@ namespace Assets.Model.Base.Gameplay.Items.Commands
         public Resources AddedResources;
         public SceneObject DeletedArtifact;
         public long AddedArtifactId;
+        public int AddedConstructionWorkers;
         public DrawingPart RecievedDrawningPart;
 
         public ItemActivationState(ItemType item)
