@@ -272,5 +272,23 @@ namespace Assembly_CSharp.Tests.Commands.Shop
                 });
             }
         }
+
+        [Fact]
+        public void WorkersUpdateWithoutStaticConstructionDataKeepsTheFreeWorkers()
+        {
+            var data = SignedInSession.Run(() => StaticData.Current.ConstructionData);
+            var free = ShopSession.Read(user => user.Workers.FreeWorkersCount);
+            ShopSession.EditStaticData(d => d.ConstructionData = null);
+            try
+            {
+                ShopSession.Edit(user => user.Workers.Update());
+
+                Assert.Equal(free, ShopSession.Read(user => user.Workers.FreeWorkersCount));
+            }
+            finally
+            {
+                ShopSession.EditStaticData(d => d.ConstructionData = data);
+            }
+        }
     }
 }

@@ -120,8 +120,8 @@ namespace Assets.Model.Base.Gameplay.Users {
             int availiableCount = ConstructionData.ConstructionWorkersCount;
 
             // The same next-worker price is attached to every disabled slot, indexed by how many
-            // workers are unlocked.
-            Resources price = StaticData.Current.ConstructionData.GetWorkerNextPrice(availiableCount);
+            // workers are unlocked; without static construction data there is no price.
+            Resources price = (StaticData.Current.ConstructionData == null) ? null : StaticData.Current.ConstructionData.GetWorkerNextPrice(availiableCount);
 
             // Slots at or beyond the unlocked count become disabled; e.g. 2 unlocked of 5 disables
             // slots 2 to 4.
