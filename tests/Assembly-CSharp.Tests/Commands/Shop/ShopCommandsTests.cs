@@ -15,6 +15,7 @@ using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
 using Assets.Model.Base.Gameplay.Units;
 using Assets.Model.Base.Gameplay.Units.States;
+using Assets.Model.Base.Gameplay.Users.Data;
 using Assets.Model.Base.Gameplay.Shop.Commands;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -271,6 +272,12 @@ namespace Assembly_CSharp.Tests.Commands.Shop
                     user.Workers.Update();
                 });
             }
+        }
+
+        [Fact]
+        public void TheConstructionDataHashTellsTheRobotDiscountApart()
+        {
+            Assert.NotEqual(new ConstructionData().CalcHash(), new ConstructionData { BuildRobotWithDiscount = true }.CalcHash());
         }
 
         [Fact]

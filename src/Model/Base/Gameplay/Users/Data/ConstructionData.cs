@@ -196,6 +196,7 @@ namespace Assets.Model.Base.Gameplay.Users.Data
             hash = hash * 397 ^ BuildTrooperFaster.GetHashCode();
             hash = hash * 397 ^ BuildDogFaster.GetHashCode();
             hash = hash * 397 ^ BuildReconFaster.GetHashCode();
+            hash = hash * 397 ^ BuildRobotWithDiscount.GetHashCode();
             hash = hash * 397 ^ ConstructionWorkersCount;
             hash = hash * 397 ^ RegularResearchersCount;
             hash = hash * 397 ^ ActiveRepairingRobotsCount;
