@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
 using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Items.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
+using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Controls.MainScene.ActionPanel;
 using Assets.ViewModel.Base.Forms.Boost;
@@ -99,6 +101,14 @@ namespace Assembly_CSharp.Tests.Forms
             {
                 EditStatic(s => s.SceneObjectTypes.Single(t => t.Id == 152).SaleableInfo.LevelInfos[1].ConstructionSeconds = 120);
             }
+        }
+
+        [Fact]
+        public void ACancelOnATroopsRowWhoseUnitHasArrivedDoesNothing()
+        {
+            var row = SignedInSession.ReadUser(u => new ActionProgressTrackingContext(new Unit { UnitId = 9901, OwnerUserId = AppModel.UserId, TargetUserId = 1 }, u));
+
+            SignedInSession.Run(row.OnCancelPressed);
         }
     }
 }

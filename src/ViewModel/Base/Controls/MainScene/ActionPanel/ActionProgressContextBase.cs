@@ -549,7 +549,7 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
         }
 
         /// <summary>
-        /// unit is dereferenced without a null check. With the item path, the panel is reset and
+        /// Nothing happens once the unit is gone. With the item path, the panel is reset and
         /// the command is sent only after the player confirms. Without it, both happen at once.
         /// </summary>
         public sealed override void OnCancelPressed()
@@ -557,6 +557,8 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
             using (var user = AppModel.ReadUser())
             {
                 var unit = ObjectFinder.GetCorrespondingObject(user);
+                if (unit == null)
+                    return;
 
                 if (unit.IsCancelableByItem(user))
                 {
