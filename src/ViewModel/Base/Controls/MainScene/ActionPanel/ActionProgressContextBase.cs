@@ -488,12 +488,14 @@ namespace Assets.ViewModel.Base.Controls.MainScene.ActionPanel
         }
 
         /// <summary>
-        /// The unit is not null-checked here. Before an instant return, gold is checked and any
+        /// Nothing happens once the unit is gone. Before an instant return, gold is checked and any
         /// shortfall is shown in the missing crystals popup.
         /// </summary>
         public override void OnBoostPressed()
         {
             var unit = ObjectFinder.GetCorrespondingObject();
+            if (unit == null)
+                return;
             var boostKind = (BoostKindId)BoostKind.Value;
             switch (boostKind)
             {
