@@ -1,9 +1,12 @@
 using System.Linq;
 using Assembly_CSharp.Tests.Session;
 using Assets.Model.Base;
+using Assets.Model.Base.Gameplay.Locations.Notes;
 using Assets.Model.Base.Gameplay.Map;
+using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Users.Notes;
 using Assets.ViewModel.Base;
+using Assets.ViewModel.Base.Controls.MainScene.Map;
 using Assets.ViewModel.Base.Forms.GlobalMapMenu;
 using Assets.ViewModel.Base.Forms.Mail;
 using Assets.ViewModel.Base.Forms.SendTroops;
@@ -32,6 +35,24 @@ namespace Assembly_CSharp.Tests.Forms
 
             var dialog = OpenFormBy<MailDialogFormContext>(FormType.MailDialogForm, menu.OnOpenDialogClick);
             Assert.Equal(880088, dialog.CurrentState.DialogUserId);
+        }
+
+        [Fact]
+        public void AMineOnTheMapShowsTheNameOfItsNewNote()
+        {
+            var type = SignedInSession.Run(() => StaticData.Current.MineData.MineTypes[0].TypeId);
+            var mine = new GlobalMapLocationContext();
+            SignedInSession.Run(() =>
+            {
+                mine.Set(new LocationNote { Id = 7201, Name = "Old", MapPos = new MapPos(3, 4), MineInfo = new LocationNoteMineData { TypeId = type } });
+                mine.Enable();
+                AppViewModel.RefreshQueue.Refresh();
+                mine.Set(new LocationNote { Id = 7201, Name = "New", MapPos = new MapPos(3, 4), MineInfo = new LocationNoteMineData { TypeId = type } });
+                AppViewModel.RefreshQueue.Refresh();
+                mine.Disable();
+            });
+
+            Assert.Equal("New", mine.View.Value.LocationName);
         }
 
         [Fact]

@@ -26,6 +26,11 @@ namespace Assets.ViewModel.Base.Controls.MainScene.Map
 		
 		public readonly IntProperty MineTypeIndex = new IntProperty();
 		
+		protected override bool CheckEquals(LocationNote value)
+		{
+			return base.CheckEquals(value) && this.Note.Name == value.Name && this.Note.MineInfo.TypeId == value.MineInfo.TypeId;
+		}
+		
 		protected override void OnRefresh(UserReadContext user)
 		{
 			// Positions are updated on every refresh, even if the mine type lookup fails below.
