@@ -7,6 +7,7 @@ using Assets.Model.Base.Gameplay.Common;
 using Assets.Model.Base.Gameplay.Common.SceneObjectTypes;
 using Assets.Model.Base.Gameplay.Technologies;
 using Assets.Model.Base.Gameplay.Trading.Commands;
+using Assets.Model.Base.Gameplay.Units;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.TradeGateway;
 using Json;
@@ -45,6 +46,22 @@ namespace Assembly_CSharp.Tests.Forms
             // The user offers what the found offers ask for, and asks what they offer.
             Assert.Equal((int)OfferTypeFilter.Titanite, make.ResourcesSelection.MyResourceId.Value);
             Assert.Equal((int)OfferTypeFilter.Uranium, make.ResourcesSelection.AlienResourceId.Value);
+        }
+
+        [Fact]
+        public void ACaravansRowRefreshesOnceItsCaravansHaveArrived()
+        {
+            var row = new CaravansItemContext();
+            var mark = SignedInSession.Run(() => ConsoleLog.Instance.Count);
+            SignedInSession.Run(() =>
+            {
+                row.Set(null, new CaravansItemContext.ItemData { MyUnit = new Unit { UnitId = 9902, OwnerUserId = AppModel.UserId, TargetUserId = 901 } });
+                row.Enable();
+                AppViewModel.RefreshQueue.Refresh();
+                row.Disable();
+            });
+
+            AssertNoReportedException(mark);
         }
 
         /// <summary>

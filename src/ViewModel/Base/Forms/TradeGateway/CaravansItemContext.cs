@@ -175,8 +175,10 @@ namespace Assets.ViewModel.Base.Forms.TradeGateway
 
         private void SetAvatar(ItemData data)
         {
-            // When there is no TheirUnit, MyUnit is dereferenced directly, so each item must hold
-            // at least one unit; FetchMyCaravans always assigns one.
+            // Once both units have arrived or been removed there is no one to show, and the
+            // avatar stays as it was.
+            if (data.TheirUnit == null && data.MyUnit == null)
+                return;
             long otherUserId = (data.TheirUnit != null) ? data.TheirUnit.OwnerUserId : data.MyUnit.TargetUserId;
             var user = AppModel.UserNotes[otherUserId];
             Avatar.Set(user);
