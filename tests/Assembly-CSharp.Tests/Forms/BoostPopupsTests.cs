@@ -108,7 +108,15 @@ namespace Assembly_CSharp.Tests.Forms
         {
             var row = SignedInSession.ReadUser(u => new ActionProgressTrackingContext(new Unit { UnitId = 9901, OwnerUserId = AppModel.UserId, TargetUserId = 1 }, u));
 
-            SignedInSession.Run(row.OnCancelPressed);
+            SignedInSession.Run(row.Enable);
+            try
+            {
+                SignedInSession.Run(row.OnCancelPressed);
+            }
+            finally
+            {
+                SignedInSession.Run(row.Disable);
+            }
         }
     }
 }
