@@ -152,6 +152,19 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheContactSearchFindsAContactWhoseNameArrivesAfterTheSearch()
+        {
+            EditUser(user => user.RawGameData.KnownUsersData.FriendUserIds = new List<long> { Writer + 3 });
+            var contacts = OpenForm<MailFormContext>(FormType.MailForm).ContactsTab;
+            SignedInSession.SetNextAnswer("GetUserNotes", "{\"z\":[{\"i\":" + (Writer + 3) + ",\"n\":\"Quill\"}]}");
+
+            SignedInSession.Run(() => { contacts.SearchText.Set("qui"); contacts.OnSearchClick(); });
+
+            SignedInSession.StepUntil(() => contacts.SearchResultItems.Count == 1, "the contact's note");
+            Assert.Equal(Writer + 3, contacts.SearchResultItems[0].UserId);
+        }
+
+        [Fact]
         public void TheChatListsTheRoomsAndSendsTheTypedLine()
         {
             var chat = OpenForm<ChatFormContext>(FormType.ChatForm);

@@ -115,14 +115,25 @@ namespace Assets.ViewModel.Base.Forms.Mail
                     .Select(i => new MailContactItemContext(i));
 
                 var result = new List<MailContactItemContext>();
+                var searchText = _searchText;
                 foreach (var mailContactItemContext in usersList)
                 {
-                    // Names come from the async note request, so a row whose note has not arrived
-                    // yet is matched against its current, possibly empty, name.
-                    if (mailContactItemContext.PlayerName.Value.Contains(_searchText, System.StringComparison.OrdinalIgnoreCase) ||
-                        mailContactItemContext.NoteTextIsPresent && mailContactItemContext.NoteText.Value.Contains(_searchText, System.StringComparison.OrdinalIgnoreCase))
+                    if (IsMatch(mailContactItemContext))
                     {
                         result.Add(mailContactItemContext);
+                    }
+                    else if (mailContactItemContext.NoteText.Value == null)
+                    {
+                        // Names come from the async note request, so a row whose note has not
+                        // arrived yet is matched again once the note fills its name and note text,
+                        // as long as the same search is still shown.
+                        var pendingItem = mailContactItemContext;
+                        pendingItem.NoteText.OnChange += () =>
+                        {
+                            if (searchText != _searchText || !IsMatch(pendingItem) || SearchResultItems.Any(r => r.UserId == pendingItem.UserId)) return;
+                            SearchResultItems.Add(pendingItem);
+                            IsContactsNotFound.Set(false);
+                        };
                     }
                 }
 
@@ -131,6 +142,12 @@ namespace Assets.ViewModel.Base.Forms.Mail
                 // the shown results.
                 IsContactsNotFound.Set(result.Count < 1);
             }
+        }
+
+        private bool IsMatch(MailContactItemContext item)
+        {
+            return item.PlayerName.Value != null && item.PlayerName.Value.Contains(_searchText, System.StringComparison.OrdinalIgnoreCase) ||
+                   item.NoteTextIsPresent && item.NoteText.Value.Contains(_searchText, System.StringComparison.OrdinalIgnoreCase);
         }
 
         public void OnSearchClick()
