@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assembly_CSharp.Tests.Session;
+using Assets.Model.Base;
 using Assets.Model.Base.Common.Localization;
+using Assets.Model.Base.Gameplay;
 using Assets.Model.Base.Gameplay.Quests.Completions;
 using Assets.Model.Base.Gameplay.Quests.Data;
 using Assets.Model.Base.Gameplay.Static.Data;
@@ -9,7 +12,9 @@ using Assets.Model.Base.Gameplay.Troops;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.DailyQuests;
 using Assets.ViewModel.Base.Forms.PromoQuests;
+using Assets.ViewModel.Base.Forms.Questinfo;
 using Assets.ViewModel.Base.Forms.Quests;
+using Assets.ViewModel.Base.Forms.TechInfo;
 using Assets.ViewModel.Base.Popups;
 using Xunit;
 
@@ -98,6 +103,25 @@ namespace Assembly_CSharp.Tests.Forms
 
             Assert.Equal("Train", details.Title.Value);
             Assert.False(details.IsCompleted.Value);
+        }
+
+        [Fact]
+        public void ATechnologyQuestsGoToButtonOpensTheTechnologysInfo()
+        {
+            var quest = new Quest { Id = 8106, PrototypeId = 8106, Name = new LocalizedText { Value = "Research" }, Group = QuestGroup.Military };
+            var state = OpenQuest(quest, QuestStateId.InProgress);
+            var details = new TechnologyQuestContext();
+            SignedInSession.Run(() =>
+            {
+                using (var user = AppModel.ReadUser())
+                {
+                    details.BaseSet(1050, new UserRef<QuestState>(user, state), quest);
+                }
+            });
+
+            var info = OpenFormBy<TechInfoContext>(FormType.TechnologyInfoForm, details.OnTransferClick);
+
+            Assert.Equal("Tactics", info.TitleText.Value);
         }
 
         [Fact]

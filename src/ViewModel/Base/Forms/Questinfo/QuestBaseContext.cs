@@ -526,6 +526,7 @@ namespace Assets.ViewModel.Base.Forms.Questinfo
                 var state = requiredSceneObject == null
                     ? new TechInfoContext.State(userContext, _sceneObjectType)
                     : new TechInfoContext.State(requiredSceneObject);
+                AppViewModel.Forms.Open(FormType.TechnologyInfoForm, state);
             }
         }
 
