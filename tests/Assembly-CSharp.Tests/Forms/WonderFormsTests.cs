@@ -8,7 +8,9 @@ using Assets.Model.Base.Common.Localization;
 using Assets.Model.Base.Gameplay.Alliances;
 using Assets.Model.Base.Gameplay.Alliances.Notes;
 using Assets.Model.Base.Gameplay.EntityEffects.Data;
+using Assets.Model.Base.Gameplay.Locations;
 using Assets.Model.Base.Gameplay.Locations.Notes;
+using Assets.Model.Base.Gameplay.Locations.Wonder;
 using Assets.Model.Base.Gameplay.Static;
 using Assets.Model.Base.Gameplay.Static.Data;
 using Assets.Model.Base.Gameplay.Troops;
@@ -69,6 +71,27 @@ namespace Assembly_CSharp.Tests.Forms
             SignedInSession.StepUntil(() => wonder.InfoTab.OwnerAllianceLeader.Value == "Heron King", "the leader's name");
             Assert.True(wonder.InfoTab.HasOwner.Value);
             Assert.Equal("Herons", wonder.InfoTab.OwnerAlliance.Value);
+        }
+
+        [Fact]
+        public void TheBonusesTabSetToAnotherWonderShowsThatWondersBonuses()
+        {
+            Edit(u => typeof(AllianceWrapper).GetField("_allianceRefreshTimeMs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(u.Alliance, int.MaxValue));
+            using (new OwnAlliance())
+            using (WonderBonuses())
+            {
+                EditUser(u => u.Locations.UpdateLocations(new List<Location>
+                {
+                    new Location { Id = 7091, GameData = new LocationGameData { OccupantAllianceId = 8290, WonderData = new LocationWonderData { Bonuses = new Dictionary<long, int> { { 8290, 1 } } } } },
+                    new Location { Id = 7092, GameData = new LocationGameData { OccupantAllianceId = 8291, WonderData = new LocationWonderData() } }
+                }));
+                var wonder = OpenForm<WonderInfoContext>(FormType.WonderInfoForm, new WonderInfoContext.State { TabToOpen = WonderInfoContext.Tab.Bonuses, WonderId = 7091 });
+                Assert.False(wonder.BonusesTab.OwnerBonus.BonusIsEmpty.Value);
+
+                SignedInSession.Run(() => { wonder.BonusesTab.Set(7092); AppViewModel.RefreshQueue.Refresh(); });
+
+                Assert.True(wonder.BonusesTab.OwnerBonus.BonusIsEmpty.Value);
+            }
         }
 
         [Fact]

@@ -38,8 +38,8 @@ namespace Assets.ViewModel.Base.Forms.Wonder
 
         /// <summary>
         /// Keys are slot positions 0 to 6: 0 is the holder, 1-3 positive, 4-6 negative, matching
-        /// the indexes given to the item contexts below. Built once and then edited by the
-        /// selection callbacks.
+        /// the indexes given to the item contexts below. Built once per wonder and then edited by
+        /// the selection callbacks.
         /// </summary>
         private Dictionary<int, WonderSettingsTabContext.BonusState> _allyAndBonusStates;
         private LocationNote _locationNote;
@@ -82,6 +82,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
                 return;
 
             _id = locationId;
+            _allyAndBonusStates = null;
 
             // Callbacks are reassigned on every location change; assignment replaces rather than
             // adds, so they are never attached twice.
@@ -119,8 +120,9 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             if (_locationNote.OccupantAllianceId == null)
                 return;
 
-            // The state is built only on the first refresh with an occupant, so later refreshes
-            // keep the user's unsent edits instead of reloading the server bonuses.
+            // The state is built only on the first refresh with an occupant after a wonder is set,
+            // so later refreshes keep the user's unsent edits instead of reloading the server
+            // bonuses.
             if (_allyAndBonusStates == null)
             {
                 GenerateState(_location.GameData.WonderData.Bonuses);
