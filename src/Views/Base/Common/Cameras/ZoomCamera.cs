@@ -23,11 +23,10 @@ namespace Assets.Views.Base.Common.Cameras
         protected Vector2 InitialScale { get; private set; }
 
 
-        public void ZoomTo(Vector2? target, float newZoom)
+        public virtual void ZoomTo(Vector2? target, float newZoom)
         {
-            // Passes the difference as the wheel delta; subclasses add or subtract it with their
-            // own sign, so the result is only newZoom where that sign matches. The result is
-            // clamped to MinZoom..MaxZoom.
+            // Passes the difference as the wheel delta for a subclass that subtracts it; one that
+            // adds it overrides this. The result is clamped to MinZoom..MaxZoom.
             PerformZoomChange(target, Zoom - newZoom);
         }
 

@@ -12,6 +12,12 @@ namespace Assets.Views.Base.Common.Cameras
             PerformZoomChange(null, 0.008f);
         }
 
+        public override void ZoomTo(Vector2? target, float newZoom)
+        {
+            // The wheel delta is added here, so it is the step from Zoom up to newZoom.
+            PerformZoomChange(target, newZoom - Zoom);
+        }
+
         public override void PerformZoomChange(Vector2? target, float wheelValue)
         {
             var realNewZoomConst = Zoom + wheelValue;
