@@ -137,8 +137,8 @@ namespace Assets.Views.Base.Controls.Bindings
 				return;
 			}
 
-			// DontShow receives the IsVisible value as is, so true here sets DontShow to true.
-			TimerReceiver.DontShow = _isVisible.Value;
+			// DontShow is the opposite of IsVisible, so a visible timer is shown.
+			TimerReceiver.DontShow = !_isVisible.Value;
 		}
 		
 		private void OnTimeout()
