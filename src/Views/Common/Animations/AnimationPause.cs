@@ -37,10 +37,10 @@ namespace Assets.Views.Common.Animations
         [ContextMenu("Pause")]
         public void Pause()
         {
+            SaveAnimState();
+
             foreach (var animator in Animators)
                 animator.enabled = false;
-
-            SaveAnimState();
         }
 
         public virtual void SaveAnimState()
