@@ -120,9 +120,9 @@ namespace Assets.Views.Common.Buttons
                 return;
             }
             var color = Datas[(int)_color];
-            // Early exit compares the full colour including alpha, so a preset differing only in
-            // alpha is still applied with the target's own alpha kept.
-            if (Target.color == color.Color)
+            // Early exit compares the full colour including alpha, and the brightness, so a preset
+            // differing only in alpha or brightness is still applied with the target's own alpha kept.
+            if (Target.color == color.Color && Target.Brightness == color.Brightness)
             {
                 return;
             }
