@@ -6,6 +6,7 @@ using Assets.Model.Base.Common.Analytics;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes.Core;
 using Assets.Views.Base.Common.Binding.Collections;
+using Assets.Views.Base.Common.Cameras;
 using Assets.Views.Base.Common.Binding.Core;
 using Assets.Views.Base.Common.Binding.UI;
 using Assets.Views.Base.Common.Binding2.ControlsEctensions;
@@ -273,6 +274,19 @@ namespace Assembly_CSharp.Tests.Views
         }
 
         [Fact]
+        public void ColorsPresetTakesTheBrightnessOfAPresetOfTheSameColour()
+        {
+            EngineLoop.Reset();
+            var title = new GameObject("Title");
+            title.AddComponent<UILabel>();
+            var preset = title.AddComponent<TDRColorsPreset>();
+            preset.SetColor(ColorType.GreenButton);
+
+            preset.SetColor(ColorType.AllyGreenHeader);
+            Assert.Equal(TDRColorsPreset.GetColor(ColorType.AllyGreenHeader).Brightness, preset.Target.Brightness);
+        }
+
+        [Fact]
         public void TabManagerSwitchesTabsWhoseButtonsHaveNoTabButtonLook()
         {
             EngineLoop.Reset();
@@ -345,6 +359,37 @@ namespace Assembly_CSharp.Tests.Views
             EngineLoop.Step();
 
             Assert.Equal(1, context.Expired);
+        }
+
+        [Fact]
+        public void TimerBindingShowsTheTimerWhileItIsVisible()
+        {
+            EngineLoop.Reset();
+            var context = new TimerContext();
+            context.Shown.Set(true);
+            GameObject clock;
+            var form = Form("Clock", out clock);
+            var label = clock.AddComponent<UILabel>();
+            clock.AddComponent<Timer>();
+            var binding = clock.AddComponent<TimerBinding>();
+            binding.Path = new BindingPath("Seconds");
+            binding.IsVisiblePath = new BindingPath("Shown");
+            form.SetContext(context);
+            EngineLoop.Step();
+
+            Assert.NotEqual(string.Empty, label.text);
+        }
+
+        [Fact]
+        public void PerspectiveZoomCameraZoomsToTheAskedZoom()
+        {
+            EngineLoop.Reset();
+            var view = new GameObject("Camera");
+            view.AddComponent<Camera>();
+            var camera = view.AddComponent<ZoomCameraPerspective>();
+
+            camera.ZoomTo(null, 1.5f);
+            Assert.Equal(1.5, camera.Zoom, 3);
         }
 
         [Fact]
