@@ -127,11 +127,10 @@ namespace Assets.ViewModel.Base.Forms.Mail
                         // Names come from the async note request, so a row whose note has not
                         // arrived yet is matched again once the note fills its name and note text,
                         // as long as the same search is still shown.
-                        var pendingItem = mailContactItemContext;
-                        pendingItem.NoteText.OnChange += () =>
+                        mailContactItemContext.NoteText.OnChange += () =>
                         {
-                            if (searchText != _searchText || !IsMatch(pendingItem) || SearchResultItems.Any(r => r.UserId == pendingItem.UserId)) return;
-                            SearchResultItems.Add(pendingItem);
+                            if (searchText != _searchText || !IsMatch(mailContactItemContext) || SearchResultItems.Any(r => r.UserId == mailContactItemContext.UserId)) return;
+                            SearchResultItems.Add(mailContactItemContext);
                             IsContactsNotFound.Set(false);
                         };
                     }
