@@ -9,6 +9,7 @@ using Assets.Model.Base;
 using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Forms.Advisers;
 using Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems;
+using Assets.ViewModel.Base.Forms.Embassy;
 using Assets.ViewModel.Base.Forms.Rating;
 using Assets.ViewModel.Base.Forms.TechInfo;
 using Xunit;
@@ -84,6 +85,29 @@ namespace Assembly_CSharp.Tests.Forms
             finally
             {
                 EditUser(u => u.RawGameData.MessageData.Messages.RemoveAll(m => m.Header.Id == 7104));
+            }
+        }
+
+        [Fact]
+        public void AnEmbassyReportOpensTheEmbassyAndNotTheClanForm()
+        {
+            EditUser(u => u.RawGameData.MessageData.Messages.Add(new Message
+            {
+                Header = new MessageHeader { Id = 7105, Revision = 1 },
+                Body = new MessageBody { TypeId = MessageTypeId.ClanAccepted, Time = DateTime.UtcNow, UserIdFrom = 901, UserIdTo = AppModel.UserId }
+            }));
+            try
+            {
+                var advisers = OpenForm<AdvisersContext>(FormType.AdvisersForm, new AdvisersContext.State { Tab = AdvisersContext.Tabs.DiplomacyReports });
+                var report = advisers.DiplomacyReports.Reports.Single();
+
+                OpenFormBy<EmbassyContext>(FormType.EmbassyForm, report.ShowDetails);
+                SignedInSession.StepFrames(3);
+                Assert.Equal(FormType.EmbassyForm, AppViewModel.Forms.CurrentForm.Type);
+            }
+            finally
+            {
+                EditUser(u => u.RawGameData.MessageData.Messages.RemoveAll(m => m.Header.Id == 7105));
             }
         }
 

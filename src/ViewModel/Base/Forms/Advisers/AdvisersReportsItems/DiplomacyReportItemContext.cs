@@ -203,12 +203,12 @@ namespace Assets.ViewModel.Base.Forms.Advisers.AdvisersReportsItems
                         });
                     else
                         AppModel.Notifications.Push("tools-navigationMessagePopUpManager-consulateReqTitle");
+                    return;
                 }
                 else if (_allianceId.HasValue)
                 {
-                    // hasAlliance is set only in this branch; embassy reports and reports without
-                    // an alliance id leave it false, so the MyClan case below opens
-                    // Recommendations for them.
+                    // hasAlliance is set only in this branch; reports without an alliance id
+                    // leave it false, so the MyClan case below opens Recommendations for them.
                     hasAlliance = user.Alliance.HasAlliance;
 
                     userIsInTheAlliance = user.Alliance.HasAlliance && user.Alliance.Id == _allianceId.Value;
