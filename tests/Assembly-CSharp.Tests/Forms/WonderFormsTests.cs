@@ -95,6 +95,17 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheBonusesTabOpensWithEmptySlotsForACachedLocationWithoutWonderData()
+        {
+            // The location's note, made from it, has no wonder part, so there is no wonder note.
+            EditUser(u => u.Locations.UpdateLocations(new List<Location> { new Location { Id = 7093, GameData = new LocationGameData { OccupantAllianceId = 8290 } } }));
+
+            var wonder = OpenForm<WonderInfoContext>(FormType.WonderInfoForm, new WonderInfoContext.State { TabToOpen = WonderInfoContext.Tab.Bonuses, WonderId = 7093 });
+
+            Assert.True(wonder.BonusesTab.OwnerBonus.BonusIsEmpty.Value);
+        }
+
+        [Fact]
         public void TheBonusPickerOffersTheUnusedBonusesOfTheSlotsKindAndAnswersThePick()
         {
             using (WonderBonuses())

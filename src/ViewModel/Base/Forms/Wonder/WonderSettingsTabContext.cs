@@ -117,7 +117,7 @@ namespace Assets.ViewModel.Base.Forms.Wonder
             if (_location == null)
                 return;
 
-            if (_locationNote.OccupantAllianceId == null)
+            if (_locationNote == null || _locationNote.OccupantAllianceId == null)
                 return;
 
             // The state is built only on the first refresh with an occupant after a wonder is set,
