@@ -106,6 +106,25 @@ namespace Assembly_CSharp.Tests.Forms
         }
 
         [Fact]
+        public void TheBonusesTabSkipsABonusThatTheStaticDataDoesNotKnow()
+        {
+            Edit(u => typeof(AllianceWrapper).GetField("_allianceRefreshTimeMs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(u.Alliance, int.MaxValue));
+            using (new OwnAlliance())
+            using (WonderBonuses())
+            {
+                EditUser(u => u.Locations.UpdateLocations(new List<Location>
+                {
+                    new Location { Id = 7094, GameData = new LocationGameData { OccupantAllianceId = 8290, WonderData = new LocationWonderData { Bonuses = new Dictionary<long, int> { { 8290, 1 }, { 8291, 9 }, { 8292, 3 } } } } }
+                }));
+
+                var wonder = OpenForm<WonderInfoContext>(FormType.WonderInfoForm, new WonderInfoContext.State { TabToOpen = WonderInfoContext.Tab.Bonuses, WonderId = 7094 });
+
+                Assert.True(wonder.BonusesTab.FirstPositiveBonus.BonusIsEmpty.Value);
+                Assert.False(wonder.BonusesTab.FirstNegativeBonus.BonusIsEmpty.Value);
+            }
+        }
+
+        [Fact]
         public void TheBonusPickerOffersTheUnusedBonusesOfTheSlotsKindAndAnswersThePick()
         {
             using (WonderBonuses())

@@ -226,9 +226,8 @@ namespace Assets.ViewModel.Base.Forms.Wonder
                 }
 
                 WonderBonus currentBonus = StaticData.Current.WonderData.GetWonderBonus(bonus.Value);
-                // GetWonderBonus is not null-checked here, unlike elsewhere; an unknown bonus id
-                // in the server data throws.
-                if (currentBonus.Kind == kind)
+                // A bonus id unknown to the static data is skipped, as elsewhere.
+                if (currentBonus != null && currentBonus.Kind == kind)
                 {
                     // Filled entries take the next free key, so positive bonuses must be added
                     // before negative ones for keys 1-3 and 4-6 to line up.
