@@ -1,10 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Assembly_CSharp.Tests.ModelCore;
+using Assembly_CSharp.Tests.ViewModelCore;
 using Assets.Model.Base;
 using Assets.Model.Base.Common.Analytics;
+using Assets.ViewModel.Base;
 using Assets.ViewModel.Base.Common;
 using Assets.ViewModel.Base.Common.Contextes.Core;
+using Assets.ViewModel.Base.Common.Navigation;
 using Assets.Views.Base.Common.Binding.Collections;
 using Assets.Views.Base.Common.Cameras;
 using Assets.Views.Base.Common.Binding.Core;
@@ -15,6 +19,7 @@ using Assets.Views.Base.Common.Binding2.PropertyBlock;
 using Assets.Views.Base.Common.Binding2.SynchBlock;
 using Assets.Views.Base.Common.Binding2.TransportBlock;
 using Assets.Views.Base.Common.Buttons;
+using Assets.Views.Base.Common.Swipe;
 using Assets.Views.Base.Controls;
 using Assets.Views.Base.Controls.Bindings;
 using Assets.Views.Base.GlobalMap.Troops;
@@ -509,6 +514,34 @@ namespace Assembly_CSharp.Tests.Views
             list.SetActive(true);
             for (var i = 0; i < 3; i++) EngineLoop.Step();
             Assert.Equal(top, list.transform.localPosition);
+        }
+
+        [Fact]
+        public void VerticalSwipeDownFromTheTopEdgeClosesTheForm()
+        {
+            TestMainThread.Run(() =>
+            {
+                ViewModelScene.Load();
+                ViewModelScene.AddForm(FormType.UnitShopForm);
+                AppViewModel.Forms.OpenSync(FormType.UnitShopForm, "shop");
+                // The form swipe controller is internal to the game, so it is reached by name.
+                var type = typeof(SwipeController).Assembly.GetType("Assets.Views.Base.Common.Swipe.SwipeFormController");
+                var swipe = (SwipeController)new GameObject("Swipe").AddComponent(type);
+                type.GetField("UseVerticalSwipe").SetValue(swipe, true);
+                EngineLoop.Step();
+                var size = AppViewModel.Layers.GetRootSize(LayerId.Forms);
+
+                // A touch at the top edge, as Update takes it from the engine, dragged down over
+                // half the height and let go; the drag handler finds no touch in the stand-in, logs
+                // that and stops, so the test drags.
+                type.GetField("_touchPosition", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(swipe, new Vector2(size.x / 2, size.y - 1));
+                swipe.OnPress(true);
+                swipe.OnDrag(new Vector2(0, -size.y * 0.6f));
+                swipe.OnPress(false);
+                ViewModelScene.Frame();
+
+                Assert.Null(AppViewModel.Forms.CurrentForm);
+            });
         }
     }
 }

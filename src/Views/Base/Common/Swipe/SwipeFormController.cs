@@ -8,7 +8,7 @@ namespace Assets.Views.Base.Common.Swipe
 {
     /// <summary>
     /// Turns swipes that start in an edge strip into navigation. A left-edge swipe to the right
-    /// opens the previous form, and a bottom-edge swipe down closes the form when vertical swipe is
+    /// opens the previous form, and a top-edge swipe down closes the form when vertical swipe is
     /// on.
     /// </summary>
     internal class SwipeFormController : SwipeController
@@ -120,11 +120,11 @@ namespace Assets.Views.Base.Common.Swipe
 
         public override void OnSwiped(Directions direction)
         {
-            // Only Down and Right swipes act, and each only when it began at the matching edge.
+            // Only Down and Right swipes act, and each only when it began at the opposite edge.
             switch (direction)
             {
                 case Directions.Down:
-                    if (_touchBorder == Directions.Down && UseVerticalSwipe)
+                    if (_touchBorder == Directions.Up && UseVerticalSwipe)
                     {
                         AppViewModel.Forms.Close();
                     }
