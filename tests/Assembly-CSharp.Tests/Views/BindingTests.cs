@@ -74,6 +74,14 @@ namespace Assembly_CSharp.Tests.Views
             }
         }
 
+        private class Counter : MonoBehaviour
+        {
+            public int Count()
+            {
+                return 1;
+            }
+        }
+
         private static NguiVariableDataContext Form(string child, out GameObject widget)
         {
             var form = new GameObject("Form");
@@ -395,6 +403,15 @@ namespace Assembly_CSharp.Tests.Views
 
             camera.ZoomTo(null, 1.5f);
             Assert.Equal(1.5, camera.Zoom, 3);
+        }
+
+        [Fact]
+        public void MethodReferenceToAMethodThatReturnsAValueMakesNoCall()
+        {
+            var counter = new GameObject("Counter").AddComponent<Counter>();
+            var reference = new ComponentMethodReference(counter, "Count");
+
+            reference.Invoke();
         }
 
         [Fact]

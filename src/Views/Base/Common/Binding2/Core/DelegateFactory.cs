@@ -564,8 +564,8 @@ namespace Assets.Views.Base.Common.Binding2.Core
                                                                             .Factory.CreateDelegate(methodInfo);
                                                                });
             
-            // With a null target no call is made.
-            if (_target != null)
+            // With a null target, or a method that gets no wrapper, no call is made.
+            if (_target != null && del != null)
             {
                 // _isExtension must match how the method was resolved, because the static wrapper
                 // expects the receiver as its first argument.
